@@ -1,0 +1,14 @@
+namespace Net.Hockeyapp.Android
+{
+	using global::System;
+	using Android.Content;
+	using Android.OS;
+
+	public class Constants
+	{
+		/// <summary>
+		/// Mutable static with no initializer; reads default to zero until something assigns it.
+		/// </summary>
+		public static double ANDROID_VERSION;
+	}
+}

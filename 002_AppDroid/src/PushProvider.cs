@@ -1,0 +1,11 @@
+namespace App.Droid
+{
+    /// <summary>
+    /// Which push service is used to register the device.
+    /// </summary>
+    public enum PushProvider
+    {
+        Google,
+        Baidu
+    }
+}

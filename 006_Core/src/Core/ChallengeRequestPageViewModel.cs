@@ -1,0 +1,29 @@
+using Core.Views;
+using Gartevia;
+using Core.Controllers;
+using Core.Models;
+using Core.Services;
+using Core.Http;
+using Core.EC;
+using Vernacular;
+using Core.Html;
+using Core.Signal;
+using Newtonsoft.Json.Linq;
+using Core.Model;
+using Core.UI;
+using Omlet.EC;
+
+namespace Core
+{
+	/// <summary>
+	/// Tab labels for the challenge request page.
+	/// </summary>
+	public class ChallengeRequestPageViewModel : ViewModel
+	{
+		/// <summary>
+		/// Static, so these can be read without creating an instance.
+		/// </summary>
+		static public string LocalizedRequests { get { return Catalog.GetString("REQUESTS", "https://translations.example/translation/2015_August_V1/Games/ChallengeRequestPageViewModel_LocalizedRequests.png"); } }
+		static public string LocalizedWaiting { get { return Catalog.GetString ("WAITING", "https://translations.example/translation/2015_August_V1/Games/ChallengeRequestPageViewModel_LocalizedWaiting.png"); } }
+	}
+}

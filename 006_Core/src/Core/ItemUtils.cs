@@ -1,0 +1,341 @@
+using System;
+using Gartevia;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
+using System.Net.Http;
+using Core.Messaging;
+using Core.Model;
+using System.IO.Compression;
+
+namespace Core
+{
+	/// <summary>
+	/// Static helpers for checking, removing and sharing store items (apps and sticker packs)
+	/// against the shared local storage and the message pipeline.
+	/// </summary>
+	public class ItemUtils
+    {
+        /// <summary>
+        /// Deletes the stored AppItem for this app and raises an app-updated event; a null app or
+        /// null ItemId, or no stored row, does nothing.
+        /// </summary>
+        public static void RemoveAppFromDatabase(OmletAppItem app)
+        {
+            if (app == null || app.ItemId == null)
+            {
+                return;
+            }
+            // The lookup and delete run under one lock on the shared storage so no other locked
+            // writer can change the row between the read and the delete.
+            lock (Core.App.Shared.Storage)
+            {
+                AppItem appItem = Core.App.Shared.Storage.GetObjectByKey<AppItem>(LDUtils.CreateKey(app.ItemId));
+
+                if (appItem != null)
+                {
+                    Core.App.Shared.Storage.DeleteObject(appItem, null);
+                    // Only raised when a row was actually deleted, so listeners are not woken for
+                    // a no-op.
+                    Core.App.AppPipelineProvider.Instance.EventCoordinator.NotifyAppItemUpdated();
+                }
+            }
+        }
+
+        /// <summary>
+        /// True only when the item's creator equals the current account; any null along the app,
+        /// ItemId or Creator path yields false.
+        /// </summary>
+        public static bool OwnerOfApp(OmletAppItem app)
+        { 
+            if (app == null || app.ItemId == null || app.ItemId.Creator == null)
+            {
+                return false;
+            }
+            else if (app.ItemId.Creator == AppSupport.Shared.MyAccount)
+            {
+                return true;
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Asks the server whether the item has a share grant. Any failure, including a missing
+        /// client, is logged and reported as false, so false does not prove no link exists.
+        /// </summary>
+        public async static System.Threading.Tasks.Task<bool> HaveShareLink(LDItemId ldItemId)
+        {
+            LDDoesItemHaveGrantRequest lDDoesItemHaveGrantRequest2;
+            try
+            {
+                WsRpcClient<LDDeviceToClusterRequestContainer, LDDeviceToClusterResponseContainer> pipelineClient2 = await Pipeline.SharedInstance.Client.MsgClient;
+                LDDoesItemHaveGrantRequest lDDoesItemHaveGrantRequest = new LDDoesItemHaveGrantRequest();
+                lDDoesItemHaveGrantRequest.ItemId = ldItemId;
+                lDDoesItemHaveGrantRequest2 = lDDoesItemHaveGrantRequest;
+                bool flag = await pipelineClient2.Call<bool>(lDDoesItemHaveGrantRequest2);
+                return flag;
+            }
+            catch (Exception exception)
+            {
+                Logger.WriteLine(exception.Message);
+                Logger.WriteLine(exception.StackTrace);
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Blocks the calling thread on the async call via Result; the bytes must be the JSON form
+        /// of an LDItemId.
+        /// </summary>
+        public static bool HaveShareLink(byte[] ldItemId)
+        {
+            LDItemId lDItemId = JsonUtils.DeserializeObject<LDItemId>(ldItemId);
+            return HaveShareLink(lDItemId).Result;
+        }
+
+        /// <summary>
+        /// Returns the share link from a generate-grant request, or null on a null response or any
+        /// exception.
+        /// </summary>
+        public async static System.Threading.Tasks.Task<string> GetShareLink(LDItemId ldItemId)
+        {
+            try
+            {
+                WsRpcClient<LDDeviceToClusterRequestContainer, LDDeviceToClusterResponseContainer> pipelineClient2 = await Pipeline.SharedInstance.Client.MsgClient;
+                LDGenerateGrantForItemRequest lDGenerateGrantForItemRequest = new LDGenerateGrantForItemRequest();
+                lDGenerateGrantForItemRequest.ItemId = ldItemId;
+                LDGenerateGrantForItemResponse lDGenerateGrantForItemResponse = await pipelineClient2.Call<LDGenerateGrantForItemResponse>(lDGenerateGrantForItemRequest);
+
+                if (lDGenerateGrantForItemResponse != null)
+                {
+                    return lDGenerateGrantForItemResponse.ShareLink;
+                }
+            }
+            catch (Exception exception)
+            {
+                Logger.WriteLine(exception.Message);
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Synchronous wrapper that blocks on Result; input is the JSON-serialized LDItemId.
+        /// </summary>
+        public static string GetShareLink(byte[] ldItemId)
+        {
+            LDItemId lDItemId = JsonUtils.DeserializeObject<LDItemId>(ldItemId);
+            return GetShareLink(lDItemId).Result;
+        }
+    
+        /// <summary>
+        /// Sends the same generate-grant request as GetShareLink, so enabling sharing also returns
+        /// the link, or null on failure.
+        /// </summary>
+        public async static System.Threading.Tasks.Task<string> EnableShare(LDItemId ldItemId)
+        {
+            try
+            {
+                WsRpcClient<LDDeviceToClusterRequestContainer, LDDeviceToClusterResponseContainer> pipelineClient2 = await Pipeline.SharedInstance.Client.MsgClient;
+                LDGenerateGrantForItemRequest lDGenerateGrantForItemRequest = new LDGenerateGrantForItemRequest();
+                lDGenerateGrantForItemRequest.ItemId = ldItemId;
+                LDGenerateGrantForItemResponse lDGenerateGrantForItemResponse = await pipelineClient2.Call<LDGenerateGrantForItemResponse>(lDGenerateGrantForItemRequest);
+
+                if (lDGenerateGrantForItemResponse != null)
+                {
+                    return lDGenerateGrantForItemResponse.ShareLink;
+                }
+            }
+            catch (Exception exception)
+            {
+                Logger.WriteLine(exception.Message);
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// async void: callers cannot await it or see failures; exceptions are only logged here and
+        /// the response is ignored.
+        /// </summary>
+        public async static void DisableShare(LDItemId ldItemId)
+        {
+            try
+            {
+                WsRpcClient<LDDeviceToClusterRequestContainer, LDDeviceToClusterResponseContainer> msgClient = await Pipeline.SharedInstance.Client.MsgClient;
+                LDDeleteGrantForItemRequest lDDeleteGrantForItemRequest = new LDDeleteGrantForItemRequest();
+                lDDeleteGrantForItemRequest.ItemId = ldItemId;
+                LDSimpleResponse lDSimpleResponse = await msgClient.Call<LDSimpleResponse>(lDDeleteGrantForItemRequest);
+            }
+            catch (Exception exception)
+            {
+                Logger.WriteLine(exception.Message);
+            }
+        }
+        /// <summary>
+        /// True only when the response names an app or sticker pack that is already in the given
+        /// storage. The app check runs first, so an item carrying both infos is judged as an app.
+        /// </summary>
+        public static bool AlreadyHave(LDGetItemInfoResponse response, GarteviaStorageContext storage)
+        {
+            LDItemId lDItemId;
+
+            lDItemId = GetLDItemIdFromResponse(response);
+
+            if (lDItemId == null)
+            {
+                return false;
+            }
+
+            if (IsApp(response))
+            {
+                if (GetAppFromResponse(response, storage) != null)
+                {
+                    return true;
+                }
+                return false;
+            }
+
+            if (IsSticker(response))
+            {
+                if (GetStickerFromResponse(response, storage) != null)
+                {
+                    return true;
+                }
+                return false;
+            }
+
+            return false;
+        }
+
+        /// <summary>
+        /// Throws if response or its ItemInfoContainer is null; callers must pass a filled
+        /// response.
+        /// </summary>
+        public static bool IsApp(LDGetItemInfoResponse response)
+        {
+            if (response.ItemInfoContainer.AppInfo != null)
+            {
+                return true;
+            }
+            return false;
+        }
+
+        public static bool IsSticker(LDGetItemInfoResponse response)
+        {
+            if (response.ItemInfoContainer.StickerPackInfo != null)
+            {
+                return true;
+            }
+            return false;
+        }
+
+        public static AppItem GetAppFromResponse(LDGetItemInfoResponse response, GarteviaStorageContext storage)
+        {
+            LDItemId lDItemId;
+
+            lDItemId = GetLDItemIdFromResponse(response);
+
+            if (lDItemId == null)
+            {
+                return null;
+            }
+            AppItem appItem = storage.GetObjectByKey<AppItem>(LDUtils.CreateKey(lDItemId));
+
+            return appItem;
+        }
+
+        public static StickerItem GetStickerFromResponse(LDGetItemInfoResponse response, GarteviaStorageContext storage)
+        {
+            LDItemId lDItemId;
+            lDItemId = GetLDItemIdFromResponse(response);
+
+            if (lDItemId == null)
+            {
+                return null;
+            }
+            StickerItem stickerItem = storage.GetObjectByKey<StickerItem>(LDUtils.CreateKey(lDItemId));
+
+            return stickerItem;
+        }
+
+        /// <summary>
+        /// When both app and sticker info are set, the sticker pack's id wins because it is
+        /// assigned last.
+        /// </summary>
+        public static LDItemId GetLDItemIdFromResponse(LDGetItemInfoResponse response)
+        {
+            LDItemId ldItemId = null;
+            if (IsApp(response))
+            {
+                ldItemId = response.ItemInfoContainer.AppInfo.ImmutableContainer.AppInfoImmutable.ItemId;
+            }
+            if (IsSticker(response))
+            {
+                ldItemId = response.ItemInfoContainer.StickerPackInfo.ImmutableContainer.StickerPackInfoImmutable.ItemId;
+            }
+
+            return ldItemId;
+        }
+
+        /// <summary>
+        /// Passes a possibly null id to CreateKey when the response is neither an app nor a sticker
+        /// pack.
+        /// </summary>
+        public static byte[] GetLDItemIdByteArrayFromResponse(LDGetItemInfoResponse response)
+        {
+            return LDUtils.CreateKey(GetLDItemIdFromResponse(response));
+        }
+        
+        /// <summary>
+        /// Each platform's flags are set only if that platform is enabled. Android flags come from
+        /// nullable bools, with null meaning false. iOS and web flags are true only for a non-empty
+        /// URL; for example, WebEnabled true with WebGame "" gives WebGame false.
+        /// </summary>
+        public static void SetPlatformAppTypeFlags(ref AppItem localApp, LDAppInfo serverApp)
+        {
+            LDAppInfoUserMutable appLDAppInfoUserMutable = serverApp.UserMutableContainer.AppInfoUserMutable;
+            bool wasAndroidEnabled = ParseBoolNullable(appLDAppInfoUserMutable.AndroidEnabled);
+            localApp.AndroidDrawer = wasAndroidEnabled && ParseBoolNullable(appLDAppInfoUserMutable.AndroidDrawer);
+            localApp.AndroidEditor = wasAndroidEnabled && ParseBoolNullable(appLDAppInfoUserMutable.AndroidEditor);
+            localApp.AndroidGame = wasAndroidEnabled && ParseBoolNullable(appLDAppInfoUserMutable.AndroidGame);
+            bool wasIOSEnabled = ParseBoolNullable(appLDAppInfoUserMutable.IOSEnabled);
+            localApp.IOSDrawer = wasIOSEnabled && SaneIOSMarketUrl(appLDAppInfoUserMutable.IOSDrawer);
+            localApp.IOSEditor = wasIOSEnabled && SaneIOSMarketUrl(appLDAppInfoUserMutable.IOSEditor);
+            localApp.IOSGame = wasIOSEnabled && SaneIOSMarketUrl(appLDAppInfoUserMutable.IOSGame);
+            bool wasWebEnabled = ParseBoolNullable(appLDAppInfoUserMutable.WebEnabled);
+            localApp.WebDrawer = wasWebEnabled && SaneWebUrl(appLDAppInfoUserMutable.WebDrawer);
+            localApp.WebEditor = wasWebEnabled && SaneWebUrl(appLDAppInfoUserMutable.WebEditor);
+            localApp.WebGame = wasWebEnabled && SaneWebUrl(appLDAppInfoUserMutable.WebGame);
+        }
+
+        /// <summary>
+        /// Treats a missing value as false, the same as GetValueOrDefault.
+        /// </summary>
+        public static bool ParseBoolNullable(bool? b)
+        {
+            return b == null ? false : b.Value;
+        }
+
+        /// <summary>
+        /// Only checks for a non-null, non-empty string; the URL format is not validated.
+        /// </summary>
+        public static bool SaneIOSMarketUrl(string url)
+        {
+            if (url != null && url.Length > 0)
+            {
+                return true;
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Only checks for a non-null, non-empty string, the same as the iOS check.
+        /// </summary>
+        public static bool SaneWebUrl(string url)
+        {
+            if (url != null && url.Length > 0)
+            {
+                return true;
+            }
+            return false;
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using Core.Messaging;
+using Core.Model;
+using Content.Ddx;
+using SQLite;
+using HttpData;
+
+namespace Core.Messaging
+{
+	/// <summary>
+	/// Both values are nullable and stay null while there is no pending message or hash.
+	/// </summary>
+	public interface IPersistentMessageRequestHandler : IPersistentRequestHandler
+	{
+		long? PendingMessageId { get; }
+		long? PendingHashForSend { get; }		
+	}
+}

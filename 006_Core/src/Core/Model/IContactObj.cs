@@ -1,0 +1,14 @@
+using Core.Messaging;
+using Content.Ddx;
+using Gartevia;
+
+namespace Core.Model
+{
+	/// <summary>
+	/// The contact details are wrapped in one LDContactDetails value.
+	/// </summary>
+	public interface IContactObj : IObj
+	{
+		LDContactDetails Details { get; set; }
+	}
+}

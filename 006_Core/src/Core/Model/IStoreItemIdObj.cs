@@ -1,0 +1,14 @@
+using Core.Messaging;
+using Content.Ddx;
+using Gartevia;
+
+namespace Core.Model
+{
+	/// <summary>
+	/// Holds a single LDItemId.
+	/// </summary>
+	public interface IStoreItemIdObj : IObj
+	{	
+		LDItemId ItemId { get; set; }
+	}
+}

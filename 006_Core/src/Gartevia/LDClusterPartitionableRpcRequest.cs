@@ -1,0 +1,16 @@
+using System.Collections.Concurrent;
+using System.Net.Sockets;
+using System.Runtime.Serialization;
+using Org.Java_websocket.Drafts;
+using Org.Json;
+
+namespace Gartevia
+{
+	/// <summary>
+	/// Request type with no members of its own; everything comes from LDJSONLoggable.
+	/// </summary>
+	[DataContract]
+	public class LDClusterPartitionableRpcRequest : LDJSONLoggable
+	{
+	}
+}
