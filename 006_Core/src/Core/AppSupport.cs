@@ -9,7 +9,6 @@ using System.IO;
 using System.Diagnostics;
 using Gartevia;        
 using Core.Model;
-using Core.Android;
 using Core.Messaging;
 using Core.Protocol;
 using C5;

@@ -1,7 +1,5 @@
 using System;
-using Core.ServerApi;
 using Core.Model;
-using Core.Utilities;
 using Xamarin.Auth;
 using C5;
 

@@ -1,7 +1,5 @@
-using Core.Controllers;
 using Core.Html;
 using Core.Model;
-using Core.UI;
 using Newtonsoft.Json.Linq;
 using Vernacular;
 

@@ -3,9 +3,7 @@ using System.Threading;
 using System.Dynamic;
 using Gartevia;
 using Core.Model;
-using Core.Controllers;
 using Core.Html;
-using Core.UI;
 using Newtonsoft.Json.Linq;
 using Vernacular;
 using Xamarin.Geolocation;
@@ -13,7 +11,6 @@ using Xamarin.Auth;
 using Xamarin.Media;
 using System.Linq;
 using System.Threading.Tasks;
-using Assets;
 
 namespace Core
 {

@@ -1,17 +1,9 @@
-using Core.Views;
 using Gartevia;
-using Core.Controllers;
-using Core.Models;
-using Core.Services;
 using Core.Http;
-using Core.EC;
 using Vernacular;
 using Core.Html;
-using Core.Signal;
 using Newtonsoft.Json.Linq;
 using Core.Model;
-using Core.UI;
-using Omlet.EC;
 
 namespace Core
 {

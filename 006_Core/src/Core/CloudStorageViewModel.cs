@@ -4,7 +4,6 @@ using System.Text;
 using System.Threading.Tasks;
 using Core.Model;
 using Core.Messaging;
-using Core.Messaging.Processor;
 using Gartevia;
 using Core.App;
 using Vernacular;

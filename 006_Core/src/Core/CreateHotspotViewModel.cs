@@ -6,9 +6,7 @@ using System.Threading.Tasks;
 using Core.App;
 using Core.Messaging;
 using Core.Model;
-using Core.Network;
 using Core.Nearby;
-using Core.Network.Location;
 using Core.Util;
 using Newtonsoft.Json;
 

@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using Core.Html;
 using Core.Model;
 using Core.App;
-using Core.Platform;
 
 namespace Core
 {

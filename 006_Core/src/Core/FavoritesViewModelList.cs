@@ -6,9 +6,7 @@ using AppSupport;
 using Vernacular;
 using Core.Util;
 using Core.Model;
-using Core.Content;
 using Core.App;
-using Core.Networking;
 
 namespace Core
 {

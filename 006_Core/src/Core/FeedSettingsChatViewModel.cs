@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using C5;
 using Core.Model;
 using Core.Nearby;
-using LdGatheringLib;
 using Xamarin;
 using System.Threading.Tasks;
 using System.Diagnostics.CodeAnalysis;

@@ -7,10 +7,8 @@ using System.Text;
 using System.Threading.Tasks;
 using Core.AppModel;
 using Core.Messaging;
-using Core.Messaging.Crypto;
 using Core.Protocol;
 using Core.YeouijuModel;
-using Core.SerialEntities.Objects;
 using Core.YeouijuModel.Extensions;
 
 namespace Core

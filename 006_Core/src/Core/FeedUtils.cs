@@ -1,7 +1,6 @@
 using Core.Messaging;
 using Core.Model;
 using Core.Model.DatabaseHelpers;
-using Core.Model.Sync;
 using Gartevia;
 using System;
 using System.Collections.Generic;

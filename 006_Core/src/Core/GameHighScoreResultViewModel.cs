@@ -3,11 +3,8 @@ using System.Text;
 using System.Threading.Tasks;
 using Core.Model;
 using Gartevia;
-using Core.Games;
 using Vernacular;
 using Core.Nearby;
-using Core.Menus;
-using Core.Collections;
 using Core.Html;
 
 namespace Core {

@@ -12,7 +12,6 @@ using Gartevia;
 using Core.App;
 using System.Text;
 using Vernacular;
-using Core.Streaming;
 using System.Runtime.CompilerServices;
 using System.Net.Http;
 using Core.Nearby;

@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using Core.Messaging;
 using Core.Model;
 using Core.Nearby;
-using Core.Ui;
 using Core.Html;
 
 using Newtonsoft.Json;

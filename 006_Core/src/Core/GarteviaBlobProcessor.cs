@@ -15,7 +15,6 @@ using System.Net.Http;
 using Core.Messaging;
 using Gartevia;
 using Newtonsoft.Json.Linq;
-using CGS;
 
 namespace Core
 {

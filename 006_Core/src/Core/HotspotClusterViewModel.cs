@@ -1,8 +1,6 @@
 using Gartevia.Extras;
 using System.Collections.Generic;
-using Core.Model.Source;
 using Core.Model;
-using Core.Model.Broadcast;
 using Vernacular=Vernacular;
 
 namespace Core

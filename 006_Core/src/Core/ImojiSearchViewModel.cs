@@ -1,13 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
-using Core.Json;
 using Core.Html;
-using Core.Platform;
-using Core.Web;
-using Core.Web.WebServices;
 using Xamarin;
-using Core.Collections;
 using Core.CoreShared.ImageSearch;
 using Vernacular;
 

@@ -1,6 +1,5 @@
 using Vernacular;
 using Core.Model;
-using Core.Games;
 
 namespace Core
 {

@@ -14,11 +14,6 @@ using Vernacular;
 
 using Core.Html;
 using Core.Messaging;
-using Core.Services;
-using Core.Settings;
-using Core.Subscriptions;
-using Core.StoreProducts;
-using Core.Widgets;
 using Core.Model;
 
 namespace Core

@@ -7,8 +7,6 @@ using Core.App;
 using Core.Model;
 using Gartevia;
 using Core.Messaging;
-using Core.Messaging.Processor;
-using Core.Messaging.Manager;
 using Vernacular;
 
 namespace Core

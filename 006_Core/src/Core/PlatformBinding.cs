@@ -15,7 +15,6 @@ using Android.Views;
 using Core.Html;
 using Android.Graphics.Drawables;
 using Android.Content.Res;
-using Server;
 
 namespace Core
 {

@@ -12,7 +12,6 @@ using Core.Model;
 using Core.Html;
 using Gartevia;
 using Newtonsoft.Json;
-using Core.Entertainment;
 
 namespace Core
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Core.Model;
-using System.Async;
 using Core.Html;
 using Core.App;
 using System.Threading;

@@ -8,9 +8,6 @@ using Newtonsoft.Json;
 
 using Gartevia;
 using Core.App;
-using Core.Data;
-using Core.Data.Index;
-using Core.Files;
 using Core.Html;
 using Core.Messaging;
 using Core.Model;

@@ -8,8 +8,6 @@ using Core.App;
 using Core.Model;
 using Core.Html;
 using Core.Util;
-using Core.Networking;
-using Core.Platform;
 using AppSupport;
 using Vernacular;
 

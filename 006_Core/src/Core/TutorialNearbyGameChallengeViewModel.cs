@@ -1,8 +1,6 @@
 using Gartevia;
 using Core.Html;
 using Core.Model;
-using Core.Controllers;
-using Core.UI;
 using Newtonsoft.Json.Linq;
 using Vernacular;
 

@@ -1,7 +1,6 @@
 using System.Linq;
 using Core.Model;
 using Core.Util;
-using Core.Model.TestUtil;
 using System.Collections.Generic;
 using Core.Model.AppStorageContext;
 

@@ -16,7 +16,6 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using C5;
-using CGS;
 using Lucene.Net.Util.Cache;
 using Core.AppModel;
 using Core.Http;
