@@ -9,21 +9,21 @@ using Core.Html;
 
 namespace Core
 {
-	public class AppListViewModel : FilterableViewModelList<OmletAppItem>
+	public class AppListViewModel : FilterableViewModelList<ElvoraAppItem>
 	{
 		public interface IAppListOptionsProvider : IContextProvider
 		{
 			void ShareLink(string shareLink);
 		}
 
-		private OmletAppItemFactory _Factory;
+		private ElvoraAppItemFactory _Factory;
 
-		private List<OmletAppItem> _AllApps;
-		private List<OmletAppItem> _VisibleApps;
+		private List<ElvoraAppItem> _AllApps;
+		private List<ElvoraAppItem> _VisibleApps;
 
 		public AppListDataSource _DataSource;
 
-		public AppListViewModel(OmletAppItemFactory factory, AppListDataSource source):
+		public AppListViewModel(ElvoraAppItemFactory factory, AppListDataSource source):
 			base(null)
 		{
 			this._Factory = factory;
@@ -31,7 +31,7 @@ namespace Core
 			Items = source.AllAppItems(ref _AllApps, factory).ToList();
 		}
 
-		public OmletAppItemFactory Factory
+		public ElvoraAppItemFactory Factory
 		{
 			get
 			{
@@ -101,7 +101,7 @@ namespace Core
 		/// <param name="ctx">Context.</param>
 		/// <param name="app">App.</param>
 		/// <param name="shareLink">Share link.</param>
-		public async void ShowAppOptions(AppListViewModel.IAppListOptionsProvider ctx, OmletAppItem app, string shareLink) {
+		public async void ShowAppOptions(AppListViewModel.IAppListOptionsProvider ctx, ElvoraAppItem app, string shareLink) {
 			var share = Catalog.GetString ("Share", "Send a link to allow users to acquire an Omlet app.");
 			var disableShare = Catalog.GetString ("Disable Share", "Disable all share links.");
 			var enableShare = Catalog.GetString ("Enable Share", "Creates a new share link if it does not exist.");
@@ -154,7 +154,7 @@ namespace Core
 		/// </summary>
 		/// <param name="filter">Filter.</param>
 		/// <param name="c">App item.</param>
-		protected override bool FilterItem(string filter, OmletAppItem c)
+		protected override bool FilterItem(string filter, ElvoraAppItem c)
 		{
 			return c.Name.IndexOf(filter, StringComparison.CurrentCultureIgnoreCase) >= 0;
 		}
@@ -164,12 +164,12 @@ namespace Core
 		/// </summary>
 		/// <returns>The comparer.</returns>
 		/// <param name="filter">Filter.</param>
-		protected override Comparer<OmletAppItem> GetComparer(string filter)
+		protected override Comparer<ElvoraAppItem> GetComparer(string filter)
 		{
 			return new AppComparer(filter);
 		}
 
-		private class AppComparer : Comparer<OmletAppItem>
+		private class AppComparer : Comparer<ElvoraAppItem>
 		{
 			private readonly string _Filter;
 
@@ -178,7 +178,7 @@ namespace Core
 				_Filter = filter;
 			}
 
-			public override int Compare(OmletAppItem x, OmletAppItem y)
+			public override int Compare(ElvoraAppItem x, ElvoraAppItem y)
 			{
 				var name = x.Name;
 				var oname = y.Name;
@@ -215,7 +215,7 @@ namespace Core
 		}
 
 
-		public override IEnumerable<OmletAppItem> AllItems
+		public override IEnumerable<ElvoraAppItem> AllItems
 		{
 			get
 			{
@@ -225,7 +225,7 @@ namespace Core
 			}
 		}
 
-		public override IEnumerable<OmletAppItem> InitialVisibleItems
+		public override IEnumerable<ElvoraAppItem> InitialVisibleItems
 		{
 			get
 			{
@@ -247,7 +247,7 @@ namespace Core
 		public class AllAppsDataSource : AppListDataSource {
 			public AllAppsDataSource () {}
 
-			public override IEnumerable<OmletAppItem> AllAppItems(ref List<OmletAppItem> allApps, OmletAppItemFactory factory)
+			public override IEnumerable<ElvoraAppItem> AllAppItems(ref List<ElvoraAppItem> allApps, ElvoraAppItemFactory factory)
 			{
 				allApps = factory.ListAllDrawerApps ();
 				return allApps;
@@ -261,7 +261,7 @@ namespace Core
 		public class MyAppsDataSource : AppListDataSource {
 			public MyAppsDataSource () {}
 
-			public override IEnumerable<OmletAppItem> AllAppItems(ref List<OmletAppItem> allApps, OmletAppItemFactory factory)
+			public override IEnumerable<ElvoraAppItem> AllAppItems(ref List<ElvoraAppItem> allApps, ElvoraAppItemFactory factory)
 			{
 				allApps = factory.ListPinnedApps ();
 				// Entries whose package name contains "omlet.moreapps" are dropped from the pinned
@@ -276,7 +276,7 @@ namespace Core
 		}
 
 		public abstract class AppListDataSource {
-			public abstract IEnumerable<OmletAppItem> AllAppItems (ref List<OmletAppItem> allApps, OmletAppItemFactory factory);
+			public abstract IEnumerable<ElvoraAppItem> AllAppItems (ref List<ElvoraAppItem> allApps, ElvoraAppItemFactory factory);
 		}
 	}
 }

@@ -14,13 +14,13 @@ namespace Core
         private string _OpponentId;
         private long _Score;
         private LDContactProfile _OpponentProfile;
-        private OmletAppItem _ChallengeGame;
+        private ElvoraAppItem _ChallengeGame;
 
         /// <summary>
         /// The score is stored as given and shown through EnemyScore. Nothing here checks it for
         /// range or sign.
         /// </summary>
-        public ChallengeSentViewModel(string opponentId, OmletAppItem challengeGame, long score)
+        public ChallengeSentViewModel(string opponentId, ElvoraAppItem challengeGame, long score)
         {
             _OpponentId = opponentId;
             _Score = score;
@@ -39,7 +39,7 @@ namespace Core
             return _OpponentProfile;
         }
 
-        public OmletAppItem ChallengeGame { get { return _ChallengeGame; } }
+        public ElvoraAppItem ChallengeGame { get { return _ChallengeGame; } }
 
         public string OpponentId { get { return _OpponentId; } }
 

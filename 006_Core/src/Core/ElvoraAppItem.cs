@@ -57,7 +57,7 @@ namespace Core
             return LocalizedDescription(PlatformUtils.ElvoraUILocale);
         } 
 
-        public string LocalizedDescription(ElvoraLocale locale)
+        public string LocalizedDescription(OmletLocale locale)
         {
             string deflang = DefaultDescription;
             string localizedString;
@@ -150,7 +150,7 @@ namespace Core
             return LocalizedName(PlatformUtils.ElvoraUILocale);
         } 
 
-        public string LocalizedName(ElvoraLocale locale)
+        public string LocalizedName(OmletLocale locale)
         {
             string deflang = DefaultName;
             string localizedString;
@@ -189,7 +189,7 @@ namespace Core
             return IsLocalizedFor(PlatformUtils.ElvoraUILocale);
         }
 
-        public bool IsLocalizedFor(ElvoraLocale locale)
+        public bool IsLocalizedFor(OmletLocale locale)
         {
             // Parse failures leave the dictionary null, so this returns false instead of throwing.
             Dictionary<string, string> tmpDict = null;
@@ -215,7 +215,7 @@ namespace Core
         /// cannot tell variants apart; other languages use the two-letter code, e.g. "es". A null
         /// locale yields an empty key, which finds nothing in normal maps.
         /// </summary>
-        private static string GetISOLocaleString(ElvoraLocale locale)
+        private static string GetISOLocaleString(OmletLocale locale)
         {
             string localizedString = string.Empty;
             if (locale == null)

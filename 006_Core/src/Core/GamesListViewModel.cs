@@ -11,11 +11,11 @@ namespace Core
 	/// <summary>
 	/// This view model class represents a view model for Games List View.
 	/// </summary>
-	public class GamesListViewModel : FilterableViewModelList<OmletAppItem>
+	public class GamesListViewModel : FilterableViewModelList<ElvoraAppItem>
 	{
 		public abstract class GamesListDataSource
 		{
-			public abstract IEnumerable<OmletAppItem> AllGamesItems (ref List<OmletAppItem> allApps, OmletAppItemFactory factory);
+			public abstract IEnumerable<ElvoraAppItem> AllGamesItems (ref List<ElvoraAppItem> allApps, ElvoraAppItemFactory factory);
 		}
 
 		public class AllGamesDataSource : GamesListDataSource
@@ -33,7 +33,7 @@ namespace Core
 			/// The list is built on the first call and stored through ref in the caller's field.
 			/// Later calls return that cached list until the field is set back to null.
 			/// </summary>
-			public override IEnumerable<OmletAppItem> AllGamesItems (ref List<OmletAppItem> allGames, OmletAppItemFactory factory)
+			public override IEnumerable<ElvoraAppItem> AllGamesItems (ref List<ElvoraAppItem> allGames, ElvoraAppItemFactory factory)
 			{
 				if (allGames == null) {
 					allGames = factory.ListAllGameApps ();
@@ -54,7 +54,7 @@ namespace Core
 				get{ return typeof(MyAppsDataSource).ToString(); }
 			}
 
-			public override IEnumerable<OmletAppItem> AllGamesItems (ref List<OmletAppItem> allApps, OmletAppItemFactory factory)
+			public override IEnumerable<ElvoraAppItem> AllGamesItems (ref List<ElvoraAppItem> allApps, ElvoraAppItemFactory factory)
 			{
 				if (allApps == null) {
 					allApps = factory.ListAllGameApps ();
@@ -68,14 +68,14 @@ namespace Core
 		/// <summary>
 		/// Helper comparer used for matching apps.
 		/// </summary>
-		private class AppComparer : Comparer<OmletAppItem> {
+		private class AppComparer : Comparer<ElvoraAppItem> {
 			private readonly string _Filter;
 
 			public AppComparer(string filter) {
 				_Filter = filter;
 			}
 
-			public override int Compare(OmletAppItem x, OmletAppItem y) {
+			public override int Compare(ElvoraAppItem x, ElvoraAppItem y) {
 				var a = x.Name;
 				var b = y.Name;
 				// IndexOf gives the position of the filter in the name, or -1 when the filter is
@@ -106,12 +106,12 @@ namespace Core
 
 		}
 
-		private OmletAppItemFactory _Factory;
-		private List<OmletAppItem> _AllApps;
-		private List<OmletAppItem> _VisibleApps;
+		private ElvoraAppItemFactory _Factory;
+		private List<ElvoraAppItem> _AllApps;
+		private List<ElvoraAppItem> _VisibleApps;
 		public GamesListViewModel.GamesListDataSource _DataSource;
 
-		public GamesListViewModel (OmletAppItemFactory factory, GamesListDataSource source) : base(null)
+		public GamesListViewModel (ElvoraAppItemFactory factory, GamesListDataSource source) : base(null)
 		{
 			this._Factory = factory;
 			// The DataSource getter throws when the value is null, so a null source fails when it
@@ -122,7 +122,7 @@ namespace Core
 			Items = source.AllGamesItems(ref _AllApps, factory).ToList ();
 		}
 
-		public OmletAppItemFactory Factory {
+		public ElvoraAppItemFactory Factory {
 			get { return _Factory; }
 		}
 
@@ -158,7 +158,7 @@ namespace Core
 			Items = _Factory.ListAllGameApps ();
 		}
 
-		public async void ShowAppOptions(AppListViewModel.IAppListOptionsProvider ctx, OmletAppItem app, string shareLink)
+		public async void ShowAppOptions(AppListViewModel.IAppListOptionsProvider ctx, ElvoraAppItem app, string shareLink)
 		{
 
 			string shareLinkString = Catalog.GetString("Share", "Send a link to allow users to acquire an Omlet app.");
@@ -224,21 +224,21 @@ namespace Core
 			base.InvalidateData ();
 		}
 
-		protected override bool FilterItem(string filter, OmletAppItem c) {
+		protected override bool FilterItem(string filter, ElvoraAppItem c) {
 			return c.Name.IndexOf(filter, StringComparison.OrdinalIgnoreCase) >= 0;
 		}
 
-		protected override Comparer<OmletAppItem> GetComparer(string filter) {
+		protected override Comparer<ElvoraAppItem> GetComparer(string filter) {
 			return new AppComparer(filter);
 		}
 
-		public override IEnumerable<OmletAppItem> AllItems {
+		public override IEnumerable<ElvoraAppItem> AllItems {
 			get {
 				return DataSource.AllGamesItems (ref _AllApps, Factory);
 			}
 		}
 
-		public override IEnumerable<OmletAppItem> InitialVisibleItems {
+		public override IEnumerable<ElvoraAppItem> InitialVisibleItems {
 			get {
 				if (_VisibleApps == null) {
 					// The data source assigns _AllApps through ref; its return value is ignored.

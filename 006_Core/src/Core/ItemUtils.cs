@@ -19,7 +19,7 @@ namespace Core
         /// Deletes the stored AppItem for this app and raises an app-updated event; a null app or
         /// null ItemId, or no stored row, does nothing.
         /// </summary>
-        public static void RemoveAppFromDatabase(OmletAppItem app)
+        public static void RemoveAppFromDatabase(ElvoraAppItem app)
         {
             if (app == null || app.ItemId == null)
             {
@@ -45,7 +45,7 @@ namespace Core
         /// True only when the item's creator equals the current account; any null along the app,
         /// ItemId or Creator path yields false.
         /// </summary>
-        public static bool OwnerOfApp(OmletAppItem app)
+        public static bool OwnerOfApp(ElvoraAppItem app)
         { 
             if (app == null || app.ItemId == null || app.ItemId.Creator == null)
             {
