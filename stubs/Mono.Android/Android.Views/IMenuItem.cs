@@ -1,0 +1,14 @@
+// Stand-in for Android.Views.IMenuItem: one item of a menu.
+using Android.Runtime;
+
+namespace Android.Views
+{
+    public interface IMenuItem : IJavaObject
+    {
+        int ItemId { get; }
+        View ActionView { get; }
+        IMenuItem SetActionView(View view);
+        IMenuItem SetTitle(string title);
+        IMenuItem SetVisible(bool visible);
+    }
+}
