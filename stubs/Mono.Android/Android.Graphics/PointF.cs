@@ -1,0 +1,19 @@
+// Stand-in for Android.Graphics.PointF: a point of float coordinates.
+namespace Android.Graphics
+{
+    public class PointF : Java.Lang.Object
+    {
+        public PointF()
+        {
+        }
+
+        public PointF(float x, float y)
+        {
+            X = x;
+            Y = y;
+        }
+
+        public float X;
+        public float Y;
+    }
+}

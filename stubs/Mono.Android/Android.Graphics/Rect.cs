@@ -1,0 +1,32 @@
+// Stand-in for Android.Graphics.Rect: a rectangle of int coordinates.
+namespace Android.Graphics
+{
+    public sealed class Rect : Java.Lang.Object
+    {
+        public Rect()
+        {
+        }
+
+        public Rect(int left, int top, int right, int bottom)
+        {
+            Set(left, top, right, bottom);
+        }
+
+        public int Left;
+        public int Top;
+        public int Right;
+        public int Bottom;
+
+        public int Width() => Right - Left;
+
+        public int Height() => Bottom - Top;
+
+        public void Set(int left, int top, int right, int bottom)
+        {
+            Left = left;
+            Top = top;
+            Right = right;
+            Bottom = bottom;
+        }
+    }
+}

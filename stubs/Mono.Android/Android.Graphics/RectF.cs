@@ -1,0 +1,36 @@
+// Stand-in for Android.Graphics.RectF: a rectangle of float coordinates.
+namespace Android.Graphics
+{
+    public class RectF : Java.Lang.Object
+    {
+        public RectF()
+        {
+        }
+
+        public RectF(float left, float top, float right, float bottom)
+        {
+            Set(left, top, right, bottom);
+        }
+
+        public RectF(RectF r) : this(r.Left, r.Top, r.Right, r.Bottom)
+        {
+        }
+
+        public float Left;
+        public float Top;
+        public float Right;
+        public float Bottom;
+
+        public float Width() => Right - Left;
+
+        public float Height() => Bottom - Top;
+
+        public void Set(float left, float top, float right, float bottom)
+        {
+            Left = left;
+            Top = top;
+            Right = right;
+            Bottom = bottom;
+        }
+    }
+}

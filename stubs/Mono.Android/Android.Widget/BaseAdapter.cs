@@ -1,0 +1,52 @@
+// Stand-in for Android.Widget.BaseAdapter and BaseAdapter<T>: the base of the app's adapters. It
+// tells the adapter views that show it when its data changed, and they ask it for the views again.
+using System;
+using Android.Runtime;
+using Android.Views;
+
+namespace Android.Widget
+{
+    public abstract class BaseAdapter : Java.Lang.Object, IListAdapter, ISpinnerAdapter
+    {
+        protected BaseAdapter()
+        {
+        }
+
+        protected BaseAdapter(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
+        {
+        }
+
+        internal event Action DataChanged;
+
+        public abstract int Count { get; }
+
+        public abstract Java.Lang.Object GetItem(int position);
+
+        public abstract long GetItemId(int position);
+
+        public abstract View GetView(int position, View convertView, ViewGroup parent);
+
+        public virtual void NotifyDataSetChanged()
+        {
+            DataChanged?.Invoke();
+        }
+    }
+
+    public abstract class BaseAdapter<T> : BaseAdapter
+    {
+        protected BaseAdapter()
+        {
+        }
+
+        protected BaseAdapter(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
+        {
+        }
+
+        public abstract T this[int position] { get; }
+
+        public override Java.Lang.Object GetItem(int position)
+        {
+            return this[position] as Java.Lang.Object;
+        }
+    }
+}

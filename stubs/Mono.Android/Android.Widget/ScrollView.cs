@@ -1,0 +1,28 @@
+// Stand-in for Android.Widget.ScrollView: a vertically scrolling frame.
+using System;
+using Android.Content;
+using Android.Runtime;
+using Android.Util;
+using Android.Views;
+
+namespace Android.Widget
+{
+    public class ScrollView : FrameLayout
+    {
+        public ScrollView(Context context) : base(context)
+        {
+        }
+
+        public ScrollView(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+        }
+
+        public ScrollView(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle)
+        {
+        }
+
+        protected ScrollView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
+        {
+        }
+    }
+}

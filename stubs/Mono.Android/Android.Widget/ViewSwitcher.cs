@@ -1,0 +1,28 @@
+// Stand-in for Android.Widget.ViewSwitcher: a view animator of two children.
+using System;
+using Android.Content;
+using Android.Runtime;
+using Android.Util;
+using Android.Views;
+
+namespace Android.Widget
+{
+    public class ViewSwitcher : ViewAnimator
+    {
+        public ViewSwitcher(Context context) : base(context)
+        {
+        }
+
+        public ViewSwitcher(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+        }
+
+        public ViewSwitcher(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle)
+        {
+        }
+
+        protected ViewSwitcher(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
+        {
+        }
+    }
+}
