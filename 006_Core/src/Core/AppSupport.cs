@@ -18,7 +18,6 @@ using System.Threading;
 #if MEASURE_QUEUES
 using Measurement = OmletProfiling.Profile.Empty;
 #else
-using Measurement = OmletProfiling.Quiet<MeasureCategory,MeasureSubject,MeasureAction>;
 #endif
 
 namespace Core
