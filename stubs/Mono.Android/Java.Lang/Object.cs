@@ -11,14 +11,33 @@ namespace Java.Lang
 
         public Object(IntPtr handle, JniHandleOwnership transfer)
         {
-            Handle = handle;
+            SetHandle(handle, transfer);
         }
 
         public IntPtr Handle { get; protected set; }
 
+        public JniHandleOwnership HandleOwnership { get; private set; }
+
         protected virtual Type ThresholdType => GetType();
 
         protected virtual IntPtr ThresholdClass => IntPtr.Zero;
+
+        public Class Class => Class.FromType(GetType());
+
+        protected void SetHandle(IntPtr value, JniHandleOwnership transfer)
+        {
+            Handle = value;
+            HandleOwnership = transfer;
+            JavaObjects.Register(this);
+        }
+
+        public static T GetObject<T>(IntPtr handle, JniHandleOwnership transfer) where T : class, IJavaObject
+            => JavaObjects.Get<T>(handle);
+
+        public static T GetObject<T>(IntPtr jnienv, IntPtr handle, JniHandleOwnership transfer) where T : class, IJavaObject
+            => JavaObjects.Get<T>(handle);
+
+        public virtual string ToString(int unused) => ToString();
 
         public void Dispose()
         {
@@ -27,5 +46,14 @@ namespace Java.Lang
         }
 
         protected virtual void Dispose(bool disposing) { }
+
+        public static implicit operator Object(string value) => value == null ? null : new Java.Lang.String(value);
+        public static implicit operator Object(int value) => new Java.Lang.Integer(value);
+        public static implicit operator Object(long value) => new Java.Lang.Long(value);
+        public static implicit operator Object(bool value) => new Java.Lang.Boolean(value);
+        public static implicit operator Object(double value) => new Java.Lang.Double(value);
+        public static implicit operator Object(float value) => new Java.Lang.Float(value);
+
+        public static explicit operator string(Object value) => value?.ToString();
     }
 }

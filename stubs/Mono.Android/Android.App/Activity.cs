@@ -1,0 +1,242 @@
+// Stand-in for Android.App.Activity: one screen of the app. The host (see AndroidHost) attaches
+// its base context and intent and drives its lifecycle; starting another activity, setting a
+// result and finishing go to the host's queue. RunOnUiThread runs the action at once on the main
+// thread, else queues it on the main looper.
+using System;
+using Android.Content;
+using Android.Content.PM;
+using Android.Content.Res;
+using Android.OS;
+using Android.Runtime;
+
+namespace Android.App
+{
+    public class Activity : ContextWrapper
+    {
+        FragmentManager _FragmentManager;
+        Intent _Intent;
+
+        public Activity() { }
+
+        protected Activity(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
+
+        public virtual Intent Intent
+        {
+            get => _Intent;
+            set => _Intent = value;
+        }
+
+        public Application Application => AndroidHost.Application;
+
+        public int ThemeResId { get; private set; }
+
+        public virtual void SetTheme(int resid) => ThemeResId = resid;
+
+        public Activity Parent { get; internal set; }
+
+        public bool IsFinishing { get; private set; }
+
+        public bool IsDestroyed { get; private set; }
+
+        public bool IsChangingConfigurations => false;
+
+        // Where in its lifecycle the activity is (set by the Perform… steps).
+        public ActivityState State { get; private set; }
+
+        public Result ResultCode { get; private set; } = Result.Canceled;
+
+        public Intent ResultData { get; private set; }
+
+        public string CallingPackage => null;
+
+        public ComponentName CallingActivity => null;
+
+        public ComponentName ComponentName => new ComponentName(PackageName, GetType().FullName);
+
+        public Java.Lang.ICharSequence TitleFormatted { get; set; }
+
+        public string Title
+        {
+            get => TitleFormatted?.ToString();
+            set => TitleFormatted = value == null ? null : new Java.Lang.String(value);
+        }
+
+        public void SetTitle(int titleId) => Title = GetString(titleId);
+
+        public ScreenOrientation RequestedOrientation { get; set; } = ScreenOrientation.Unspecified;
+
+        public virtual FragmentManager FragmentManager => _FragmentManager ?? (_FragmentManager = new FragmentManager(this));
+
+        public void RunOnUiThread(Action action)
+        {
+            if (action == null)
+                return;
+            if (Looper.MainLooper.IsCurrentThread)
+                action();
+            else
+                new Handler(Looper.MainLooper).Post(action);
+        }
+
+        public void RunOnUiThread(Java.Lang.IRunnable action)
+        {
+            if (action != null)
+                RunOnUiThread(action.Run);
+        }
+
+        public virtual void StartActivityForResult(Intent intent, int requestCode) => StartActivityForResult(intent, requestCode, null);
+
+        public virtual void StartActivityForResult(Intent intent, int requestCode, Bundle options) =>
+            AndroidHost.Send(new HostRequest { Kind = HostRequestKind.StartActivityForResult, Intent = intent, Sender = this, RequestCode = requestCode, Options = options });
+
+        public void StartActivityForResult(Type activityType, int requestCode) => StartActivityForResult(new Intent(this, activityType), requestCode);
+
+        public void StartActivity(Type type) => StartActivity(new Intent(this, type));
+
+        public void SetResult(Result resultCode) => SetResult(resultCode, null);
+
+        public void SetResult(Result resultCode, Intent data)
+        {
+            ResultCode = resultCode;
+            ResultData = data;
+            AndroidHost.Send(new HostRequest { Kind = HostRequestKind.SetResult, Sender = this, ResultCode = resultCode, Intent = data });
+        }
+
+        public virtual void Finish()
+        {
+            if (IsFinishing)
+                return;
+            IsFinishing = true;
+            AndroidHost.Send(new HostRequest { Kind = HostRequestKind.Finish, Sender = this, ResultCode = ResultCode, Intent = ResultData });
+        }
+
+        public void FinishAffinity() => Finish();
+
+        public void OverridePendingTransition(int enterAnim, int exitAnim) { }
+
+        public virtual void InvalidateOptionsMenu() { }
+
+        public bool MoveTaskToBack(bool nonRoot) => true;
+
+        public virtual void OnBackPressed() => Finish();
+
+        public virtual void OnConfigurationChanged(Configuration newConfig) { }
+
+        public virtual void OnLowMemory() { }
+
+        public virtual void OnTrimMemory(TrimMemory level) { }
+
+        public virtual void OnAttachedToWindow() { }
+
+        public virtual void OnDetachedFromWindow() { }
+
+        public virtual void OnWindowFocusChanged(bool hasFocus) { }
+
+        public virtual void OnUserInteraction() { }
+
+        protected virtual void OnCreate(Bundle savedInstanceState) { }
+        protected virtual void OnPostCreate(Bundle savedInstanceState) { }
+        protected virtual void OnStart() { }
+        protected virtual void OnRestart() { }
+        protected virtual void OnRestoreInstanceState(Bundle savedInstanceState) { }
+        protected virtual void OnResume() { }
+        protected virtual void OnPostResume() { }
+        protected virtual void OnPause() { }
+        protected virtual void OnSaveInstanceState(Bundle outState) { }
+        protected virtual void OnStop() { }
+        protected virtual void OnDestroy() { }
+        protected virtual void OnNewIntent(Intent intent) { }
+        protected virtual void OnActivityResult(int requestCode, Result resultCode, Intent data) { }
+        protected virtual void OnUserLeaveHint() { }
+
+        public virtual void OnAttachFragment(Fragment fragment) { }
+
+        internal void PerformCreate(Bundle savedInstanceState)
+        {
+            State = ActivityState.Created;
+            OnCreate(savedInstanceState);
+            if (savedInstanceState != null)
+                OnRestoreInstanceState(savedInstanceState);
+            OnPostCreate(savedInstanceState);
+        }
+
+        internal void PerformStart()
+        {
+            if (State == ActivityState.Stopped)
+                OnRestart();
+            State = ActivityState.Started;
+            OnStart();
+            _FragmentManager?.DispatchStart();
+        }
+
+        internal void PerformResume()
+        {
+            State = ActivityState.Resumed;
+            OnResume();
+            _FragmentManager?.DispatchResume();
+            OnPostResume();
+        }
+
+        internal void PerformPause()
+        {
+            State = ActivityState.Paused;
+            _FragmentManager?.DispatchPause();
+            OnPause();
+        }
+
+        internal Bundle PerformSaveInstanceState()
+        {
+            var b = new Bundle();
+            OnSaveInstanceState(b);
+            return b;
+        }
+
+        internal void PerformStop()
+        {
+            State = ActivityState.Stopped;
+            _FragmentManager?.DispatchStop();
+            OnStop();
+        }
+
+        internal void PerformDestroy()
+        {
+            State = ActivityState.Destroyed;
+            _FragmentManager?.DispatchDestroy();
+            OnDestroy();
+            IsDestroyed = true;
+        }
+
+        internal void PerformNewIntent(Intent intent) => OnNewIntent(intent);
+
+        internal void PerformActivityResult(int requestCode, Result resultCode, Intent data) => OnActivityResult(requestCode, resultCode, data);
+
+        internal bool PerformBackPressed()
+        {
+            if (_FragmentManager != null && _FragmentManager.PopBackStackImmediate())
+                return true;
+            OnBackPressed();
+            return IsFinishing;
+        }
+    }
+
+    public enum ActivityState
+    {
+        Initialized,
+        Created,
+        Started,
+        Resumed,
+        Paused,
+        Stopped,
+        Destroyed,
+    }
+
+    public enum TrimMemory
+    {
+        Complete = 80,
+        Moderate = 60,
+        Background = 40,
+        UiHidden = 20,
+        RunningCritical = 15,
+        RunningLow = 10,
+        RunningModerate = 5,
+    }
+}

@@ -1,0 +1,142 @@
+// Part of the stand-in for the Android platform: what the Android host (the system) does for an
+// app, reduced to what a runner in this process needs. Read this before writing a runner.
+//
+// - Data: every app folder (Context.FilesDir, CacheDir, GetDatabasePath, shared preferences) lies
+//   under DataRoot/PackageName. DataRoot is the environment variable APP_DATA_ROOT when set, else
+//   "<temp>/app-data"; both may be set before the first use.
+// - Requests: Context.StartActivity/StartActivityForResult/StartService/StopService/
+//   BindService/UnbindService/SendBroadcast and Activity.Finish/SetResult do not act themselves;
+//   each adds a HostRequest to this queue (and raises Requested). The runner takes them with
+//   TryTake and plays the system's part: it makes the activity the intent names (Intent.Component
+//   .ClassName, or Intent.ComponentType), calls Attach(activity, baseContext, intent) and then the
+//   lifecycle helpers below (Create, Start, Resume, Pause, Stop, Destroy, NewIntent,
+//   ActivityResult), which call the activity's protected On… methods.
+// - Broadcasts: receivers registered with Context.RegisterReceiver are kept in Receivers;
+//   DeliverBroadcast(intent) calls OnReceive on those whose filter matches.
+// - The main thread: Handler.Post and Activity.RunOnUiThread queue their action on
+//   Android.OS.Looper.MainLooper; the runner pumps it (Looper.MainLooper.RunPending(), RunOne or
+//   Looper.Loop()).
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using Android.Content;
+using Android.OS;
+
+namespace Android.App
+{
+    public enum HostRequestKind
+    {
+        StartActivity,
+        StartActivityForResult,
+        StartService,
+        StopService,
+        BindService,
+        UnbindService,
+        SendBroadcast,
+        SetResult,
+        Finish,
+    }
+
+    public sealed class HostRequest
+    {
+        public HostRequestKind Kind { get; set; }
+        public Intent Intent { get; set; }
+        public Context Sender { get; set; }
+        public int RequestCode { get; set; } = -1;
+        public Result ResultCode { get; set; }
+        public Bundle Options { get; set; }
+        public IServiceConnection Connection { get; set; }
+
+        // The fragment that asked (StartActivityForResult from a fragment): its OnActivityResult gets the result.
+        public Fragment Fragment { get; set; }
+
+        public override string ToString() => Kind + " " + Intent;
+    }
+
+    public static class AndroidHost
+    {
+        public const string DataRootVariable = "APP_DATA_ROOT";
+
+        static string _DataRoot;
+
+        public static string DataRoot
+        {
+            get
+            {
+                if (_DataRoot == null)
+                {
+                    var v = Environment.GetEnvironmentVariable(DataRootVariable);
+                    _DataRoot = string.IsNullOrEmpty(v) ? Path.Combine(Path.GetTempPath(), "app-data") : v;
+                }
+                return _DataRoot;
+            }
+            set { _DataRoot = value; }
+        }
+
+        public static string PackageName { get; set; } = "app";
+
+        // The app's own folder, made on first use.
+        public static string AppDataDir => Folder(Path.Combine(DataRoot, PackageName));
+
+        internal static string Folder(string path)
+        {
+            Directory.CreateDirectory(path);
+            return path;
+        }
+
+        // The Application object; Context.ApplicationContext answers it when set.
+        public static Application Application { get; set; }
+
+        static readonly ConcurrentQueue<HostRequest> Queue = new ConcurrentQueue<HostRequest>();
+
+        public static event Action<HostRequest> Requested;
+
+        public static void Send(HostRequest request)
+        {
+            Queue.Enqueue(request);
+            Requested?.Invoke(request);
+        }
+
+        public static bool TryTake(out HostRequest request) => Queue.TryDequeue(out request);
+
+        public static int PendingRequests => Queue.Count;
+
+        // Receivers registered at run time, with their filters.
+        public static readonly List<KeyValuePair<BroadcastReceiver, IntentFilter>> Receivers = new List<KeyValuePair<BroadcastReceiver, IntentFilter>>();
+
+        public static int DeliverBroadcast(Context context, Intent intent)
+        {
+            List<KeyValuePair<BroadcastReceiver, IntentFilter>> all;
+            lock (Receivers)
+                all = new List<KeyValuePair<BroadcastReceiver, IntentFilter>>(Receivers);
+            var n = 0;
+            foreach (var kv in all)
+                if (kv.Value == null || kv.Value.Matches(intent))
+                {
+                    kv.Key.OnReceive(context, intent);
+                    n++;
+                }
+            return n;
+        }
+
+        // Gives a component made by the runner its base context (and an activity its intent).
+        public static void Attach(ContextWrapper component, Context baseContext, Intent intent = null)
+        {
+            component.AttachBase(baseContext);
+            if (component is Activity a && intent != null)
+                a.Intent = intent;
+        }
+
+        public static void Create(Activity activity, Bundle savedInstanceState = null) => activity.PerformCreate(savedInstanceState);
+        public static void Start(Activity activity) => activity.PerformStart();
+        public static void Resume(Activity activity) => activity.PerformResume();
+        public static void Pause(Activity activity) => activity.PerformPause();
+        public static void Stop(Activity activity) => activity.PerformStop();
+        public static void Destroy(Activity activity) => activity.PerformDestroy();
+        public static void NewIntent(Activity activity, Intent intent) => activity.PerformNewIntent(intent);
+        public static void ActivityResult(Activity activity, int requestCode, Result resultCode, Intent data) => activity.PerformActivityResult(requestCode, resultCode, data);
+        public static bool BackPressed(Activity activity) => activity.PerformBackPressed();
+        public static void ActivityResult(Fragment fragment, int requestCode, Result resultCode, Intent data) => fragment.PerformActivityResult(requestCode, resultCode, data);
+    }
+}

@@ -1,0 +1,109 @@
+// Stand-in for Android.App.Dialog: a small window over an activity. Showing and dismissing only
+// keep the state and tell the listeners.
+using System;
+using Android.Content;
+using Android.OS;
+using Android.Runtime;
+
+namespace Android.App
+{
+    public class Dialog : Java.Lang.Object, IDialogInterface
+    {
+        bool _Created;
+
+        public Dialog(Context context) { Context = context; }
+
+        public Dialog(Context context, int theme) : this(context) { ThemeResId = theme; }
+
+        protected Dialog(Context context, bool cancelable, EventHandler cancelHandler) : this(context)
+        {
+            Cancelable = cancelable;
+            if (cancelHandler != null)
+                CancelEvent += cancelHandler;
+        }
+
+        protected Dialog(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+        public Context Context { get; }
+
+        public int ThemeResId { get; }
+
+        public Activity OwnerActivity { get; set; }
+
+        public bool IsShowing { get; private set; }
+
+        public bool Cancelable { get; private set; } = true;
+
+        public bool CanceledOnTouchOutside { get; private set; } = true;
+
+        public Java.Lang.ICharSequence TitleFormatted { get; private set; }
+
+        public event EventHandler ShowEvent;
+        public event EventHandler DismissEvent;
+        public event EventHandler CancelEvent;
+
+        IDialogInterfaceOnDismissListener _OnDismiss;
+        IDialogInterfaceOnCancelListener _OnCancel;
+        IDialogInterfaceOnShowListener _OnShow;
+
+        public void SetOnDismissListener(IDialogInterfaceOnDismissListener listener) => _OnDismiss = listener;
+        public void SetOnCancelListener(IDialogInterfaceOnCancelListener listener) => _OnCancel = listener;
+        public void SetOnShowListener(IDialogInterfaceOnShowListener listener) => _OnShow = listener;
+
+        public virtual void SetTitle(int titleId) => SetTitle(Context?.GetString(titleId));
+
+        public void SetTitle(string title) => TitleFormatted = title == null ? null : new Java.Lang.String(title);
+
+        public virtual void SetTitle(Java.Lang.ICharSequence title) => TitleFormatted = title;
+
+        public void SetCancelable(bool flag) => Cancelable = flag;
+
+        public void SetCanceledOnTouchOutside(bool cancel) => CanceledOnTouchOutside = cancel;
+
+        public virtual void Show()
+        {
+            if (IsShowing)
+                return;
+            if (!_Created)
+            {
+                _Created = true;
+                OnCreate(null);
+            }
+            IsShowing = true;
+            OnStart();
+            ShowEvent?.Invoke(this, EventArgs.Empty);
+            _OnShow?.OnShow(this);
+        }
+
+        public void Hide() => IsShowing = false;
+
+        public virtual void Dismiss()
+        {
+            if (!IsShowing)
+                return;
+            IsShowing = false;
+            OnStop();
+            DismissEvent?.Invoke(this, EventArgs.Empty);
+            _OnDismiss?.OnDismiss(this);
+        }
+
+        public virtual void Cancel()
+        {
+            CancelEvent?.Invoke(this, EventArgs.Empty);
+            _OnCancel?.OnCancel(this);
+            Dismiss();
+        }
+
+        public virtual void OnBackPressed()
+        {
+            if (Cancelable)
+                Cancel();
+        }
+
+        protected virtual void OnCreate(Bundle savedInstanceState) { }
+
+        protected virtual void OnStart() { }
+
+        protected virtual void OnStop() { }
+    }
+}

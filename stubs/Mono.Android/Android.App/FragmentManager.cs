@@ -1,0 +1,295 @@
+// Stand-in for Android.App.FragmentManager and FragmentTransaction: the fragments of an activity
+// (or of a parent fragment), with a back stack of committed transactions. A transaction runs its
+// steps when committed, bringing each added fragment up to the activity's state.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Android.OS;
+using Android.Runtime;
+
+namespace Android.App
+{
+    public class FragmentManager : Java.Lang.Object
+    {
+        internal readonly List<Fragment> Added = new List<Fragment>();
+        readonly Stack<FragmentTransaction> _BackStack = new Stack<FragmentTransaction>();
+        readonly Activity _Activity;
+        readonly Fragment _Parent;
+
+        internal FragmentManager(Activity activity, Fragment parent = null)
+        {
+            _Activity = activity;
+            _Parent = parent;
+        }
+
+        public IList<Fragment> Fragments => Added.ToList();
+
+        public int BackStackEntryCount => _BackStack.Count;
+
+        public FragmentTransaction BeginTransaction() => new FragmentTransaction(this);
+
+        public Fragment FindFragmentByTag(string tag) => tag == null ? null : Added.LastOrDefault(f => f.Tag == tag);
+
+        public Fragment FindFragmentById(int id) => Added.LastOrDefault(f => f.Id == id);
+
+        public bool ExecutePendingTransactions() => false;
+
+        public void PopBackStack() => PopBackStackImmediate();
+
+        public void PopBackStack(string name, PopBackStackFlags flags) => PopBackStackImmediate(name, flags);
+
+        public bool PopBackStackImmediate()
+        {
+            if (_BackStack.Count == 0)
+                return false;
+            _BackStack.Pop().Reverse();
+            return true;
+        }
+
+        public bool PopBackStackImmediate(string name, PopBackStackFlags flags)
+        {
+            if (name == null)
+                return PopBackStackImmediate();
+            if (!_BackStack.Any(t => t.Name == name))
+                return false;
+            while (_BackStack.Count > 0)
+            {
+                var t = _BackStack.Peek();
+                if (t.Name == name && (flags & PopBackStackFlags.Inclusive) == 0)
+                    break;
+                _BackStack.Pop().Reverse();
+                if (t.Name == name)
+                    break;
+            }
+            return true;
+        }
+
+        public void PutFragment(Bundle bundle, string key, Fragment fragment) => bundle?.PutString(key, fragment?.Tag);
+
+        public Fragment GetFragment(Bundle bundle, string key) => FindFragmentByTag(bundle?.GetString(key));
+
+        internal void PushBackStack(FragmentTransaction t) => _BackStack.Push(t);
+
+        ActivityState HostState => _Activity?.State ?? ActivityState.Initialized;
+
+        internal void AddFragment(Fragment f, int containerId, string tag)
+        {
+            if (Added.Contains(f))
+                return;
+            f.Id = containerId;
+            if (tag != null)
+                f.Tag = tag;
+            f.FragmentManager = this;
+            f.ParentFragment = _Parent;
+            f.IsRemoving = false;
+            f.Activity = _Activity;
+            Added.Add(f);
+            f.OnAttach((Android.Content.Context)_Activity);
+            f.OnAttach(_Activity);
+            _Activity?.OnAttachFragment(f);
+            f.OnCreate(null);
+            FragmentViews.Create(f, containerId);
+            f.OnActivityCreated(null);
+            f.OnViewStateRestored(null);
+            var state = HostState;
+            if (state >= ActivityState.Started && state <= ActivityState.Paused)
+                f.OnStart();
+            if (state == ActivityState.Resumed)
+            {
+                f.IsResumed = true;
+                f.OnResume();
+            }
+        }
+
+        internal void RemoveFragment(Fragment f)
+        {
+            if (!Added.Remove(f))
+                return;
+            f.IsRemoving = true;
+            if (f.IsResumed)
+            {
+                f.IsResumed = false;
+                f.OnPause();
+            }
+            var state = HostState;
+            if (state >= ActivityState.Started && state <= ActivityState.Paused)
+                f.OnStop();
+            f.OnDestroyView();
+            FragmentViews.Remove(f);
+            f.OnDestroy();
+            f.OnDetach();
+            f.Activity = null;
+        }
+
+        internal void DispatchStart() { foreach (var f in Added.ToList()) f.OnStart(); }
+
+        internal void DispatchResume()
+        {
+            foreach (var f in Added.ToList())
+            {
+                f.IsResumed = true;
+                f.OnResume();
+            }
+        }
+
+        internal void DispatchPause()
+        {
+            foreach (var f in Added.ToList())
+            {
+                f.IsResumed = false;
+                f.OnPause();
+            }
+        }
+
+        internal void DispatchStop() { foreach (var f in Added.ToList()) f.OnStop(); }
+
+        internal void DispatchDestroy()
+        {
+            foreach (var f in Added.ToList())
+            {
+                f.OnDestroyView();
+                f.OnDestroy();
+                f.OnDetach();
+            }
+        }
+    }
+
+    [Flags]
+    public enum PopBackStackFlags
+    {
+        None = 0,
+        Inclusive = 1,
+    }
+
+    public class FragmentTransaction : Java.Lang.Object
+    {
+        readonly FragmentManager _Manager;
+        readonly List<Action> _Do = new List<Action>();
+        readonly List<Action> _Undo = new List<Action>();
+        bool _AddToBackStack;
+
+        internal FragmentTransaction(FragmentManager manager) { _Manager = manager; }
+
+        internal string Name { get; private set; }
+
+        public FragmentTransaction Add(Fragment fragment, string tag) => Add(0, fragment, tag);
+
+        public FragmentTransaction Add(int containerViewId, Fragment fragment) => Add(containerViewId, fragment, null);
+
+        public FragmentTransaction Add(int containerViewId, Fragment fragment, string tag)
+        {
+            _Do.Add(() => _Manager.AddFragment(fragment, containerViewId, tag));
+            _Undo.Add(() => _Manager.RemoveFragment(fragment));
+            return this;
+        }
+
+        public FragmentTransaction Replace(int containerViewId, Fragment fragment) => Replace(containerViewId, fragment, null);
+
+        public FragmentTransaction Replace(int containerViewId, Fragment fragment, string tag)
+        {
+            var removed = new List<Fragment>();
+            _Do.Add(() =>
+            {
+                removed.Clear();
+                removed.AddRange(_Manager.Added.Where(f => f.Id == containerViewId && f != fragment));
+                foreach (var f in removed)
+                    _Manager.RemoveFragment(f);
+                _Manager.AddFragment(fragment, containerViewId, tag);
+            });
+            _Undo.Add(() =>
+            {
+                _Manager.RemoveFragment(fragment);
+                foreach (var f in removed)
+                    _Manager.AddFragment(f, containerViewId, f.Tag);
+            });
+            return this;
+        }
+
+        public FragmentTransaction Remove(Fragment fragment)
+        {
+            var id = fragment?.Id ?? 0;
+            _Do.Add(() => _Manager.RemoveFragment(fragment));
+            _Undo.Add(() => _Manager.AddFragment(fragment, id, fragment.Tag));
+            return this;
+        }
+
+        public FragmentTransaction Show(Fragment fragment)
+        {
+            _Do.Add(() => SetHidden(fragment, false));
+            _Undo.Add(() => SetHidden(fragment, true));
+            return this;
+        }
+
+        public FragmentTransaction Hide(Fragment fragment)
+        {
+            _Do.Add(() => SetHidden(fragment, true));
+            _Undo.Add(() => SetHidden(fragment, false));
+            return this;
+        }
+
+        static void SetHidden(Fragment f, bool hidden)
+        {
+            if (f == null || f.IsHidden == hidden)
+                return;
+            f.IsHidden = hidden;
+            f.OnHiddenChanged(hidden);
+        }
+
+        public FragmentTransaction Detach(Fragment fragment) => Remove(fragment);
+
+        public FragmentTransaction Attach(Fragment fragment) => Add(fragment?.Id ?? 0, fragment, fragment?.Tag);
+
+        public FragmentTransaction AddToBackStack(string name)
+        {
+            _AddToBackStack = true;
+            Name = name;
+            return this;
+        }
+
+        public FragmentTransaction DisallowAddToBackStack() { _AddToBackStack = false; return this; }
+
+        public FragmentTransaction SetCustomAnimations(int enter, int exit) => this;
+
+        public FragmentTransaction SetCustomAnimations(int enter, int exit, int popEnter, int popExit) => this;
+
+        public FragmentTransaction SetTransition(FragmentTransit transit) => this;
+
+        public FragmentTransaction SetBreadCrumbTitle(string text) => this;
+
+        public bool IsEmpty => _Do.Count == 0;
+
+        public int Commit()
+        {
+            foreach (var a in _Do)
+                a();
+            if (_AddToBackStack)
+                _Manager.PushBackStack(this);
+            return _AddToBackStack ? _Manager.BackStackEntryCount - 1 : -1;
+        }
+
+        public int CommitAllowingStateLoss() => Commit();
+
+        internal void Reverse()
+        {
+            for (var i = _Undo.Count - 1; i >= 0; i--)
+                _Undo[i]();
+        }
+    }
+
+    public enum FragmentTransit
+    {
+        None = 0,
+        Unset = -1,
+        FragmentOpen = 4097,
+        FragmentClose = 8194,
+        FragmentFade = 4099,
+    }
+
+    // Where a fragment's view goes into its container: filled in once views exist.
+    static class FragmentViews
+    {
+        public static void Create(Fragment f, int containerId) { }
+
+        public static void Remove(Fragment f) { }
+    }
+}

@@ -1,0 +1,51 @@
+// Stand-in for Android.App.Notification: a status-bar notification, kept as data.
+using System;
+using Android.Runtime;
+
+namespace Android.App
+{
+    public class Notification : Java.Lang.Object
+    {
+        public Notification() { }
+
+        public Notification(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
+
+        public long When { get; set; }
+
+        public int Icon { get; set; }
+
+        public Java.Lang.ICharSequence TickerText { get; set; }
+
+        public PendingIntent ContentIntent { get; set; }
+
+        public PendingIntent DeleteIntent { get; set; }
+
+        public NotificationFlags Flags { get; set; }
+
+        public NotificationDefaults Defaults { get; set; }
+
+        public int Number { get; set; }
+    }
+
+    [Flags]
+    public enum NotificationFlags
+    {
+        ShowLights = 1,
+        OngoingEvent = 2,
+        Insistent = 4,
+        OnlyAlertOnce = 8,
+        AutoCancel = 16,
+        NoClear = 32,
+        ForegroundService = 64,
+        HighPriority = 128,
+    }
+
+    [Flags]
+    public enum NotificationDefaults
+    {
+        All = -1,
+        Sound = 1,
+        Vibrate = 2,
+        Lights = 4,
+    }
+}

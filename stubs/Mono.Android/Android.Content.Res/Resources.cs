@@ -1,0 +1,103 @@
+// Stand-in for Android.Content.Res.Resources: the app's resources by id. No packaged resource
+// values exist here: a value the host has put (Put) is answered, else a string resource answers its
+// entry name from the app's Resource class and a number its type's zero.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using Android.Runtime;
+using Android.Util;
+
+namespace Android.Content.Res
+{
+    public class Resources : Java.Lang.Object
+    {
+        internal static readonly Resources App = new Resources(new AssetManager(), new DisplayMetrics(), new Configuration());
+
+        public static Resources System => App;
+
+        readonly Dictionary<int, object> _Values = new Dictionary<int, object>();
+
+        public Resources(AssetManager assets, DisplayMetrics metrics, Configuration config)
+        {
+            Assets = assets;
+            DisplayMetrics = metrics;
+            Configuration = config;
+        }
+
+        public AssetManager Assets { get; }
+
+        public DisplayMetrics DisplayMetrics { get; }
+
+        public Configuration Configuration { get; }
+
+        // Gives a resource id its value (what the packaged resources would hold).
+        public void Put(int id, object value)
+        {
+            lock (_Values)
+                _Values[id] = value;
+        }
+
+        T Value<T>(int id, T otherwise)
+        {
+            lock (_Values)
+                return _Values.TryGetValue(id, out var v) && v is T t ? t : otherwise;
+        }
+
+        public string GetString(int id) => Value<string>(id, null) ?? ResourceIdManager.EntryName(id) ?? "";
+
+        public string GetString(int id, params Java.Lang.Object[] formatArgs) =>
+            JavaFormat.Format(GetString(id), formatArgs?.Select(a => (object)a?.ToString()).ToArray());
+
+        public Java.Lang.ICharSequence GetText(int id) => new Java.Lang.String(GetString(id));
+
+        public Java.Lang.ICharSequence GetTextFormatted(int id) => GetText(id);
+
+        public string GetQuantityString(int id, int quantity) => GetString(id);
+
+        public string GetQuantityString(int id, int quantity, params Java.Lang.Object[] formatArgs) => GetString(id, formatArgs);
+
+        public string[] GetStringArray(int id) => Value<string[]>(id, new string[0]);
+
+        public int[] GetIntArray(int id) => Value<int[]>(id, new int[0]);
+
+        public int GetInteger(int id) => Value(id, 0);
+
+        public bool GetBoolean(int id) => Value(id, false);
+
+        public float GetDimension(int id) => Value(id, 0f);
+
+        public int GetDimensionPixelSize(int id) => (int)Math.Round(GetDimension(id));
+
+        public int GetDimensionPixelOffset(int id) => (int)GetDimension(id);
+
+        public int GetIdentifier(string name, string defType, string defPackage) => ResourceIdManager.IdOf(defType, name);
+
+        public string GetResourceEntryName(int resid) => ResourceIdManager.EntryName(resid);
+
+        public string GetResourceName(int resid) => ResourceIdManager.EntryName(resid);
+
+        public Stream OpenRawResource(int id) => Assets.Open(Path.Combine("raw", GetResourceEntryName(id) ?? id.ToString(CultureInfo.InvariantCulture)));
+
+        public void UpdateConfiguration(Configuration config, DisplayMetrics metrics) { }
+    }
+
+    // Java's String.format for the %s/%d/%1$s forms resources use, over .NET formatting.
+    static class JavaFormat
+    {
+        public static string Format(string format, object[] args)
+        {
+            if (format == null || args == null || args.Length == 0)
+                return format;
+            var next = 0;
+            return global::System.Text.RegularExpressions.Regex.Replace(format, @"%(?:(\d+)\$)?[-#+ 0,(]*\d*(?:\.\d+)?([sdfxXc%])", m =>
+            {
+                if (m.Groups[2].Value == "%")
+                    return "%";
+                var i = m.Groups[1].Success ? int.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture) - 1 : next++;
+                return i >= 0 && i < args.Length ? Convert.ToString(args[i], CultureInfo.InvariantCulture) : m.Value;
+            });
+        }
+    }
+}

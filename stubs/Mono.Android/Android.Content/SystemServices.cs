@@ -1,0 +1,35 @@
+// Part of the stand-in for Android.Content.Context: the system services Context.GetSystemService
+// answers, one each a process, made on first ask.
+using System;
+using System.Collections.Generic;
+
+namespace Android.Content
+{
+    static class SystemServices
+    {
+        static readonly Dictionary<string, Java.Lang.Object> Made = new Dictionary<string, Java.Lang.Object>();
+
+        public static Java.Lang.Object Get(Context context, string name)
+        {
+            if (name == null)
+                return null;
+            lock (Made)
+            {
+                if (Made.TryGetValue(name, out var s))
+                    return s;
+                s = Make(context, name);
+                if (s != null)
+                    Made[name] = s;
+                return s;
+            }
+        }
+
+        static Java.Lang.Object Make(Context context, string name)
+        {
+            switch (name)
+            {
+                default: return null;
+            }
+        }
+    }
+}

@@ -1,0 +1,28 @@
+// Stand-in for Android.Database.ContentObserver: told when content at a URI changes.
+using System;
+using Android.OS;
+using Android.Runtime;
+
+namespace Android.Database
+{
+    public abstract class ContentObserver : Java.Lang.Object
+    {
+        protected ContentObserver(Handler handler) { Handler = handler; }
+
+        protected ContentObserver(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
+
+        protected Handler Handler { get; }
+
+        public virtual void OnChange(bool selfChange) { }
+
+        public virtual bool DeliverSelfNotifications() => false;
+
+        public void DispatchChange(bool selfChange)
+        {
+            if (Handler == null)
+                OnChange(selfChange);
+            else
+                Handler.Post(() => OnChange(selfChange));
+        }
+    }
+}

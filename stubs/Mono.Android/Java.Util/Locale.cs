@@ -1,0 +1,68 @@
+// Stand-in for Java.Util.Locale (java.util.Locale), over .NET's CultureInfo.
+using System;
+using System.Globalization;
+using Android.Runtime;
+
+namespace Java.Util
+{
+    public sealed class Locale : Java.Lang.Object
+    {
+        public static readonly Locale English = new Locale("en");
+        public static readonly Locale Us = new Locale("en", "US");
+        public static readonly Locale Root = new Locale("");
+
+        public Locale(string language) : this(language, "") { }
+
+        public Locale(string language, string country) : this(language, country, "") { }
+
+        public Locale(string language, string country, string variant)
+        {
+            Language = (language ?? "").ToLowerInvariant();
+            Country = (country ?? "").ToUpperInvariant();
+            Variant = variant ?? "";
+        }
+
+        public static Locale Default
+        {
+            get
+            {
+                var c = CultureInfo.CurrentCulture;
+                var parts = c.Name.Split('-');
+                return new Locale(parts[0], parts.Length > 1 ? parts[parts.Length - 1] : "");
+            }
+        }
+
+        public static void SetDefault(Locale locale)
+        {
+            if (locale == null)
+                return;
+            try
+            {
+                CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo(locale.ToLanguageTag());
+            }
+            catch (CultureNotFoundException) { }
+        }
+
+        public string Language { get; }
+
+        public string Country { get; }
+
+        public string Variant { get; }
+
+        public string DisplayLanguage => Culture()?.DisplayName ?? Language;
+
+        public string DisplayName => Culture()?.DisplayName ?? ToString();
+
+        public string ToLanguageTag() => Country.Length == 0 ? Language : Language + "-" + Country;
+
+        CultureInfo Culture()
+        {
+            try { return CultureInfo.GetCultureInfo(ToLanguageTag()); }
+            catch (CultureNotFoundException) { return null; }
+        }
+
+        public override string ToString() => Country.Length == 0 ? Language : Language + "_" + Country;
+        public override bool Equals(object obj) => obj is Locale l && l.ToString() == ToString() && l.Variant == Variant;
+        public override int GetHashCode() => ToString().GetHashCode();
+    }
+}
