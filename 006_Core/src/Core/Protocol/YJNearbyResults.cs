@@ -3,7 +3,6 @@ using System.Runtime.Serialization;
 using System.Runtime.Serialization.Json;
 using System.Web;
 using System.Xml.Serialization;
-using Core.Networking;
 
 namespace Core.Protocol
 {
