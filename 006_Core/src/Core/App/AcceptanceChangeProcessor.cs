@@ -11,7 +11,7 @@ namespace Core.App
 	/// Applies acceptance changes to a feed: blocking deletes the feed and its content, any other
 	/// value is stored on the feed.
 	/// </summary>
-	class AcceptanceChangeProcessor : IMessageProcessor<AppStorageContext>
+	class AcceptanceChangeProcessor : IMessageProcessor<AppModel.AppStorageContext>
 	{
 		System.Threading.Tasks.Task _Commit;
 
@@ -20,12 +20,12 @@ namespace Core.App
 
 		}	
 
-		public void BeginBatch(AppStorageContext storage, System.Threading.Tasks.Task commit)
+		public void BeginBatch(AppModel.AppStorageContext storage, System.Threading.Tasks.Task commit)
 		{
 			_Commit = commit;
 		}
 
-		public object ProcessMessage(AppStorageContext storage, Feed feed, LDMessage msg, MMessage reference)
+		public object ProcessMessage(AppModel.AppStorageContext storage, Feed feed, LDMessage msg, MMessage reference)
 		{
 			// Only accept acceptance changes owned by this account.
 			if (msg.Owner != storage.Messaging.Device.Account)
@@ -69,12 +69,12 @@ namespace Core.App
 			return null;
 		}
 
-		public void ProcessDeleteMessage(AppStorageContext storage, Feed feed, LDMessage msg, MMessage reference)
+		public void ProcessDeleteMessage(AppModel.AppStorageContext storage, Feed feed, LDMessage msg, MMessage reference)
 		{
 			
 		}
 
-		public void EndBatch(AppStorageContext storage)
+		public void EndBatch(AppModel.AppStorageContext storage)
 		{
 			_Commit = null;
 		}

@@ -13,7 +13,7 @@ namespace Core.App
 		/// Delivery acks only move a member's LastAck forward; a missing timestamp counts as 0 and
 		/// changes nothing.
 		/// </summary>
-		public override object ProcessObject(Model.AppStorageContext storage, Model.Feed feed, Gartevia.LDMessage msg, Model.MMessage reference, Model.DbObj obj, Model.DbObj existing)
+		public override object ProcessObject(AppModel.AppStorageContext storage, Model.Feed feed, Gartevia.LDMessage msg, Model.MMessage reference, Model.DbObj obj, Model.DbObj existing)
 		{
 			var ackObj = obj as Model.IAckObj;
 			long ack = ackObj.AckTimestamp ?? 0;

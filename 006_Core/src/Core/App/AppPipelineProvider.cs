@@ -4,11 +4,11 @@ using Core.Model;
 
 namespace Core.App
 {
-	public class AppPipelineProvider : IPipelineProvider<AppStorageContext>
+	public class AppPipelineProvider : IPipelineProvider<AppModel.AppStorageContext>
 	{
 		private static AppPipelineProvider _Instance;
 
-		private IMessageProcessor<AppStorageContext> _PersistentProcessor;
+		private IMessageProcessor<AppModel.AppStorageContext> _PersistentProcessor;
 		private IRealtimeMessageProcessor _RealtimeProcessor;
 		private EventCoordinator _EventCoordinator;
 		public static long? LastNotificationDate;
@@ -26,9 +26,9 @@ namespace Core.App
 		/// A connection made here is owned by the new context; a connection passed in stays owned
 		/// by the caller, so the flag is false.
 		/// </summary>
-		public AppStorageContext CreateStorageContext(SQLite.SQLiteConnection conn = null)
+		public AppModel.AppStorageContext CreateStorageContext(SQLite.SQLiteConnection conn = null)
 		{
-			return AppStorageContext.Create(conn ?? DatabaseHelpers.Connect(), conn == null);
+			return AppModel.AppStorageContext.Create(conn ?? AppModel.DatabaseHelpers.Connect(), conn == null);
 		}
 
 		public void OnTrimMemory(int level)
@@ -53,7 +53,7 @@ namespace Core.App
 
 		#region IPipelineProvider members
 
-		public IMessageProcessor<AppStorageContext> PersistentProcessor
+		public IMessageProcessor<AppModel.AppStorageContext> PersistentProcessor
 		{
 			get
 			{
@@ -61,7 +61,7 @@ namespace Core.App
 				// go to ObjectProcessor.
 				if (_PersistentProcessor == null)
 				{
-					var typedProc = new TypedMessageProcessor<AppStorageContext>();
+					var typedProc = new TypedMessageProcessor<AppModel.AppStorageContext>();
 					var nearbyProc = new NearbyProcessor();
 
 					typedProc.DefaultProcessor = new ObjectProcessor();

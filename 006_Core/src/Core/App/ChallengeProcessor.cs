@@ -13,7 +13,7 @@ namespace Core.App
 	/// Turns game challenge sync messages into stored GameChallenge rows, keyed by the
 	/// re-serialized challenge id, and queues notifications to run after the batch commits.
 	/// </summary>
-	public class ChallengeProcessor : IMessageProcessor<AppStorageContext>
+	public class ChallengeProcessor : IMessageProcessor<AppModel.AppStorageContext>
 	{
 		static ChallengeProcessor _Instance;
 		System.Threading.Tasks.Task _Commit;
@@ -74,7 +74,7 @@ namespace Core.App
 		/// The commit task is kept only for the batch, so notifications queued with ContinueWith
 		/// run after the rows are written.
 		/// </summary>
-		public void BeginBatch (AppStorageContext storage, System.Threading.Tasks.Task commit)
+		public void BeginBatch (AppModel.AppStorageContext storage, System.Threading.Tasks.Task commit)
 		{
 			_Commit = commit;
 		}
@@ -84,12 +84,12 @@ namespace Core.App
 			// do nothing
 		}
 
-		public  void EndBatch(AppStorageContext storage)
+		public  void EndBatch(AppModel.AppStorageContext storage)
 		{
 			_Commit = null;
 		}
 
-		public object ProcessMessage (AppStorageContext storage, Feed feed, LDMessage msg, MMessage reference)
+		public object ProcessMessage (AppModel.AppStorageContext storage, Feed feed, LDMessage msg, MMessage reference)
 		{
 			var id = JsonUtils.DeserializeObject<LDGameChallengeId> (msg.Id.Id);
 			var key = JsonUtils.SerializeObject (id);
@@ -243,7 +243,7 @@ namespace Core.App
 					
 						// The notification insert runs as a separate storage action, outside the
 						// current batch.
-						Pipeline.SharedInstance.Client.MessageProcessor.ProcessAction (delegate (GarteviaStorageContext storage, System.Threading.Tasks.Task commit) {
+						Pipeline.SharedInstance.Client.MessageProcessor.ProcessAction (delegate (YeouijuStorageContext storage, System.Threading.Tasks.Task commit) {
 
 							//Insert new notification for challenge, whether I initiated the challenge or was challenged
 							var notification = new Notification () {
@@ -294,7 +294,7 @@ namespace Core.App
 			return ret;
 		}	
 
-		public void ProcessDeleteMessage (AppStorageContext storage, Feed feed, LDMessage msg, MMessage reference)
+		public void ProcessDeleteMessage (AppModel.AppStorageContext storage, Feed feed, LDMessage msg, MMessage reference)
 		{			
 			// do nothing
 		}

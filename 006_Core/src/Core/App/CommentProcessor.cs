@@ -12,7 +12,7 @@ namespace Core.App
 		/// <summary>
 		/// Links a comment to its parent object, copies the parent's thumbnail data and counts it.
 		/// </summary>
-		public override object ProcessObject(Model.AppStorageContext storage, Model.Feed feed, Gartevia.LDMessage msg, Model.MMessage reference, Model.DbObj obj, Model.DbObj existing)
+		public override object ProcessObject(AppModel.AppStorageContext storage, Model.Feed feed, Gartevia.LDMessage msg, Model.MMessage reference, Model.DbObj obj, Model.DbObj existing)
 		{
 			var comment = obj as Model.ICommentObj;
 

@@ -16,12 +16,12 @@ namespace Core.App
 		{
 		}
 
-		public override void BeginBatch (Core.Model.AppStorageContext storage, System.Threading.Tasks.Task commit)
+		public override void BeginBatch (Core.AppModel.AppStorageContext storage, System.Threading.Tasks.Task commit)
 		{
 			_Commit = commit;
 		}
 
-		public override object ProcessObject (Core.Model.AppStorageContext storage, Core.Model.Feed feed, Gartevia.LDMessage msg, Core.Model.MMessage reference, Core.Model.DbObj obj, Core.Model.DbObj existing)
+		public override object ProcessObject (Core.AppModel.AppStorageContext storage, Core.Model.Feed feed, Gartevia.LDMessage msg, Core.Model.MMessage reference, Core.Model.DbObj obj, Core.Model.DbObj existing)
 		{
 			try {
 				// The message id bytes are read as UTF-8 to get the document id.

@@ -25,7 +25,7 @@ namespace Core.App
 
 
 
-		public override object ProcessObject(Core.Model.AppStorageContext storage, Core.Model.Feed feed, Gartevia.LDMessage msg, Core.Model.MMessage reference, Model.DbObj obj, Model.DbObj existing)
+		public override object ProcessObject(Core.AppModel.AppStorageContext storage, Core.Model.Feed feed, Gartevia.LDMessage msg, Core.Model.MMessage reference, Model.DbObj obj, Model.DbObj existing)
 		{
 			// Favorites synced from another account's feed must not change this user's favorites.
 			if (!Utils.FeedUtils.IsMeFeed(storage.Messaging.Device.Account, msg.Feed))
@@ -50,7 +50,7 @@ namespace Core.App
 		}
 
 
-		public override void ProcessDeleteObject(Core.Model.AppStorageContext storage, Core.Model.Feed feed, Gartevia.LDMessage msg, Core.Model.MMessage reference, Model.DbObj existing)
+		public override void ProcessDeleteObject(Core.AppModel.AppStorageContext storage, Core.Model.Feed feed, Gartevia.LDMessage msg, Core.Model.MMessage reference, Model.DbObj existing)
 		{
 			if (!Utils.FeedUtils.IsMeFeed(storage.Messaging.Device.Account, msg.Feed))
 			{
@@ -71,7 +71,7 @@ namespace Core.App
 
 
 
-		private void ProcessFavoriteFeed(Core.Model.AppStorageContext storage, Gartevia.LDMessage msg)
+		private void ProcessFavoriteFeed(Core.AppModel.AppStorageContext storage, Gartevia.LDMessage msg)
 		{
 			Gartevia.LDFeed favorite = Gartevia.LDFeed.Decode(System.Text.Encoding.UTF8.GetString(msg.Id.Id));
 			string feedId = favorite.Encoded;
@@ -102,7 +102,7 @@ namespace Core.App
 		}
 
 
-		private void ProcessDeleteFavoriteFeed(Core.Model.AppStorageContext storage, Gartevia.LDMessage msg)
+		private void ProcessDeleteFavoriteFeed(Core.AppModel.AppStorageContext storage, Gartevia.LDMessage msg)
 		{
 			string feedId = Gartevia.LDFeed.Decode(System.Text.Encoding.UTF8.GetString(msg.Id.Id)).Encoded;
 			Model.Feed feed = storage.GetObjectByKey<Model.Feed>(feedId);
@@ -120,7 +120,7 @@ namespace Core.App
 		}
 
 
-		private void ProcessFavoritePerson(Core.Model.AppStorageContext storage, Gartevia.LDMessage msg)
+		private void ProcessFavoritePerson(Core.AppModel.AppStorageContext storage, Gartevia.LDMessage msg)
 		{
 			string identityId = System.Text.Encoding.UTF8.GetString(msg.Id.Id);
 			Model.RawIdentity favorite = Model.RawIdentity.Create(identityId, Model.RawIdentity.IdentityType.Gartevia);
@@ -140,7 +140,7 @@ namespace Core.App
 		}
 
 
-		private void ProcessDeleteFavoritePerson(Core.Model.AppStorageContext storage, Gartevia.LDMessage msg)
+		private void ProcessDeleteFavoritePerson(Core.AppModel.AppStorageContext storage, Gartevia.LDMessage msg)
 		{
 			string identityId = System.Text.Encoding.UTF8.GetString(msg.Id.Id);
 			// The account is looked up by the raw identity string; if none is found, nothing is

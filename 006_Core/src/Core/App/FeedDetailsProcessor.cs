@@ -14,7 +14,7 @@ namespace Core.App
 		{
 		}
 
-		public override object ProcessObject (AppStorageContext storage, Feed feed, LDMessage msg, MMessage reference, DbObj obj, DbObj existing)
+		public override object ProcessObject (AppModel.AppStorageContext storage, Feed feed, LDMessage msg, MMessage reference, DbObj obj, DbObj existing)
 		{
 			if (feed == null)
 				throw new System.InvalidProgramException ("Feed must exist before processing its details");

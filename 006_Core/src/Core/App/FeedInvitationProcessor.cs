@@ -13,7 +13,7 @@ namespace Core.App
 
 
 
-		public override object ProcessObject(Model.AppStorageContext storage, Model.Feed feed, Gartevia.LDMessage msg, Model.MMessage reference, Model.DbObj obj, Model.DbObj existing)
+		public override object ProcessObject(AppModel.AppStorageContext storage, Model.Feed feed, Gartevia.LDMessage msg, Model.MMessage reference, Model.DbObj obj, Model.DbObj existing)
 		{
 			var addedObj = obj as Model.IMembershipObj;
 			// As with direct adds, an invitation with no adder is ignored before the base class
@@ -50,7 +50,7 @@ namespace Core.App
 			return retval;
 		}
 
-		public override void ProcessDeleteObject(Model.AppStorageContext storage, Model.Feed feed, Gartevia.LDMessage msg, Model.MMessage reference, Model.DbObj deleted)
+		public override void ProcessDeleteObject(AppModel.AppStorageContext storage, Model.Feed feed, Gartevia.LDMessage msg, Model.MMessage reference, Model.DbObj deleted)
 		{
 			base.ProcessDeleteObject(storage, feed, msg, reference, deleted);
 

@@ -10,7 +10,7 @@ namespace Core.App
 		{
 		}
 
-		public override object ProcessObject (AppStorageContext storage, Feed control_feed, LDMessage msg, MMessage reference, DbObj obj, DbObj existing)
+		public override object ProcessObject (AppModel.AppStorageContext storage, Feed control_feed, LDMessage msg, MMessage reference, DbObj obj, DbObj existing)
 		{
 			if (msg.Feed.Account != storage.Messaging.Device.Account)
 				return null;

@@ -8,7 +8,7 @@ namespace Core.App
 	/// membership, write access and fetch state in step with them.
 	/// </summary>
 	class FeedMembershipProcessor
-		: Core.Messaging.IMessageProcessor<Core.Model.AppStorageContext>
+		: Core.Messaging.IMessageProcessor<Core.AppModel.AppStorageContext>
 	{
 		private System.Threading.Tasks.Task _Commit;
 		private bool _RenderablesUpdated;
@@ -25,7 +25,7 @@ namespace Core.App
 		/// Called once per batch before any message; the commit task is kept so follow-up work can
 		/// wait until the batch is stored.
 		/// </summary>
-		public void BeginBatch(Model.AppStorageContext storage, System.Threading.Tasks.Task commit)
+		public void BeginBatch(AppModel.AppStorageContext storage, System.Threading.Tasks.Task commit)
 		{
 			_RenderablesUpdated = false;
 			_Commit = commit;
@@ -46,14 +46,14 @@ namespace Core.App
 
 
 
-		public void EndBatch(Model.AppStorageContext storage)
+		public void EndBatch(AppModel.AppStorageContext storage)
 		{
 			_Commit = null;
 		}
 
 
 
-		public object ProcessMessage(Model.AppStorageContext storage, Model.Feed feed, Gartevia.LDMessage msg, Model.MMessage reference)
+		public object ProcessMessage(AppModel.AppStorageContext storage, Model.Feed feed, Gartevia.LDMessage msg, Model.MMessage reference)
 		{
 			Model.IMembershipObj obj;
 			try
@@ -124,7 +124,7 @@ namespace Core.App
 
 
 
-		public void ProcessDeleteMessage(Model.AppStorageContext storage, Model.Feed feed, Gartevia.LDMessage msg, Model.MMessage reference)
+		public void ProcessDeleteMessage(AppModel.AppStorageContext storage, Model.Feed feed, Gartevia.LDMessage msg, Model.MMessage reference)
 		{
 			var addedAccountIdentity = Model.RawIdentity.Create(System.Text.Encoding.UTF8.GetString(msg.Id.Id), Model.RawIdentity.IdentityType.Gartevia);
 			var removed = storage.GetObjectByKey<Model.Identity>(addedAccountIdentity.ToString());

@@ -12,7 +12,7 @@ namespace Core.App
 	/// Applies synced game challenge settings by opting in to gaming with the flag from the
 	/// message.
 	/// </summary>
-	class GameChallengeSettingsProcessor : IMessageProcessor<AppStorageContext>
+	class GameChallengeSettingsProcessor : IMessageProcessor<AppModel.AppStorageContext>
 	{
 		System.Threading.Tasks.Task _Commit;
 
@@ -33,7 +33,7 @@ namespace Core.App
 			public bool ServerKicked { get; set; }
 		}
 
-		public void BeginBatch (AppStorageContext storage, System.Threading.Tasks.Task commit)
+		public void BeginBatch (AppModel.AppStorageContext storage, System.Threading.Tasks.Task commit)
 		{
 			_Commit = commit;
 		}
@@ -43,12 +43,12 @@ namespace Core.App
 			// do nothing
 		}
 
-		public void EndBatch (AppStorageContext storage)
+		public void EndBatch (AppModel.AppStorageContext storage)
 		{
 			_Commit = null;
 		}
 
-		public object ProcessMessage (AppStorageContext storage, Feed feed, LDMessage msg, MMessage reference)
+		public object ProcessMessage (AppModel.AppStorageContext storage, Feed feed, LDMessage msg, MMessage reference)
 		{
 			var game_settings = JsonUtils.DeserializeObject<GameChallengeSettingsObj> (msg.Body);
 			// Beta opt-in happens on every message, before the flag is read.
@@ -61,7 +61,7 @@ namespace Core.App
 		}
 
 		//We don't really want to process delete messages in this case
-		public void ProcessDeleteMessage (AppStorageContext storage, Feed feed, LDMessage msg, MMessage reference)
+		public void ProcessDeleteMessage (AppModel.AppStorageContext storage, Feed feed, LDMessage msg, MMessage reference)
 		{
 			// do nothing
 		}
@@ -71,17 +71,17 @@ namespace Core.App
 	/// Takes the cloud configuration only from this account's own "c" feed with the ME key;
 	/// messages from any other feed are ignored.
 	/// </summary>
-	class CloudConfigProcessor : IMessageProcessor<AppStorageContext>
+	class CloudConfigProcessor : IMessageProcessor<AppModel.AppStorageContext>
 	{
 		public CloudConfigProcessor ()
 		{
 		}
 
-		public void BeginBatch (AppStorageContext storage, System.Threading.Tasks.Task commit)
+		public void BeginBatch (AppModel.AppStorageContext storage, System.Threading.Tasks.Task commit)
 		{
 		}
 
-		public object ProcessMessage (AppStorageContext storage, Feed feed, LDMessage msg, MMessage reference)
+		public object ProcessMessage (AppModel.AppStorageContext storage, Feed feed, LDMessage msg, MMessage reference)
 		{
 			if (msg.Feed.Account != storage.Messaging.Device.Account)
 				return null;
@@ -96,13 +96,13 @@ namespace Core.App
 			return null;
 		}
 
-		public void ProcessDeleteMessage (AppStorageContext storage, Feed feed, LDMessage msg, MMessage reference)
+		public void ProcessDeleteMessage (AppModel.AppStorageContext storage, Feed feed, LDMessage msg, MMessage reference)
 		{
 			// Deleting the config message clears the active configuration.
 			CloudProvider.Configuration = null;
 		}
 
-		public void EndBatch(AppStorageContext storage)
+		public void EndBatch(AppModel.AppStorageContext storage)
 		{
 		}
 

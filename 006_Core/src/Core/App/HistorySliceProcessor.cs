@@ -17,7 +17,7 @@ namespace Core.App
 
 		}
 
-		public override object ProcessObject (AppStorageContext storage, Feed feed, LDMessage msg, MMessage reference, DbObj obj, DbObj existing)
+		public override object ProcessObject (AppModel.AppStorageContext storage, Feed feed, LDMessage msg, MMessage reference, DbObj obj, DbObj existing)
 		{
 			var historySlice = obj as IHistorySliceObj;
 

@@ -12,7 +12,7 @@ namespace Core.App
 		/// <summary>
 		/// Stores a feed's join link, taken only from server-published messages.
 		/// </summary>
-		public override object ProcessObject(Model.AppStorageContext storage, Model.Feed feed, Gartevia.LDMessage msg, Model.MMessage reference, Model.DbObj obj, Model.DbObj existing)
+		public override object ProcessObject(AppModel.AppStorageContext storage, Model.Feed feed, Gartevia.LDMessage msg, Model.MMessage reference, Model.DbObj obj, Model.DbObj existing)
 		{
 			var joinObj = obj as Model.IJoinFeedLinkObj;
 

@@ -15,7 +15,7 @@ namespace Core.App
 		/// Read receipts move a member's LastRead, and for the own account the feed's unread count
 		/// too, forward only.
 		/// </summary>
-		public override object ProcessObject(Model.AppStorageContext storage, Model.Feed feed, Gartevia.LDMessage msg, Model.MMessage reference, Model.DbObj obj, Model.DbObj existing)
+		public override object ProcessObject(AppModel.AppStorageContext storage, Model.Feed feed, Gartevia.LDMessage msg, Model.MMessage reference, Model.DbObj obj, Model.DbObj existing)
 		{
 			var lastReadObj = obj as Model.ILastReadObj;
 			if (lastReadObj.LastReadTime == null)

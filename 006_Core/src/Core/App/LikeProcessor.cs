@@ -18,7 +18,7 @@ namespace Core.App
 		public LikeProcessor ()
 		{
 		}
-		public override object ProcessObject (AppStorageContext storage, Feed feed, LDMessage msg, MMessage reference, DbObj obj, DbObj existing)
+		public override object ProcessObject (AppModel.AppStorageContext storage, Feed feed, LDMessage msg, MMessage reference, DbObj obj, DbObj existing)
 		{
 			var like_obj = (ILikeObj)obj;
 
@@ -79,7 +79,7 @@ namespace Core.App
 			return null; // we don't have a real object to show for this
 		}
 
-		public override void ProcessDeleteObject (AppStorageContext storage, Feed feed, LDMessage msg, MMessage reference, DbObj deleted)
+		public override void ProcessDeleteObject (AppModel.AppStorageContext storage, Feed feed, LDMessage msg, MMessage reference, DbObj deleted)
 		{
 			var like_msg = JsonUtils.DeserializeObject<LDMessage> (msg.Id.Id);
 			var target_id = like_msg.Id;
@@ -131,7 +131,7 @@ namespace Core.App
 			}
 		}
 
-		void BuildNotification(AppStorageContext storage, DbObj parent, long serverTimestamp)
+		void BuildNotification(AppModel.AppStorageContext storage, DbObj parent, long serverTimestamp)
 		{
 			var combined_likes = parent.CombinedLikes;
 			var key = string.Format ("{0}-{1}", NotificationType.Like, parent.Id);
@@ -214,7 +214,7 @@ namespace Core.App
 			}
 		}
 
-		public string GetPurePeopleString(AppStorageContext storage, DbObj parent)
+		public string GetPurePeopleString(AppModel.AppStorageContext storage, DbObj parent)
 		{
 			var combined_likes = parent.CombinedLikes;
 			var num_likers = combined_likes.Keys.Count;

@@ -31,7 +31,7 @@ namespace Core.App
 			_Increment = increment;
 			Request = new LDOverwriteMessageRequest() { Feed = feed.DecodedFeed, };
 		}
-		protected override void PopulateRequest (GarteviaStorageContext storage, Task commit)
+		protected override void PopulateRequest (YeouijuStorageContext storage, Task commit)
 		{
 			var obj = storage.GetObjectById<DbObj>(_Reference.Id);
 			if (obj == null) {
@@ -51,9 +51,9 @@ namespace Core.App
 			like_obj.ExplicitId = Request.Id.Id;
 
 			long self_like = 0;
-			obj.Likes.TryGetValue (((AppStorageContext)storage).App.DefaultIdentity.Id, out self_like);
+			obj.Likes.TryGetValue (((AppModel.AppStorageContext)storage).App.DefaultIdentity.Id, out self_like);
 			long self_aggregate_like = 0;
-			obj.AggregateLikes.TryGetValue (((AppStorageContext)storage).App.DefaultIdentity.Id, out self_aggregate_like);
+			obj.AggregateLikes.TryGetValue (((AppModel.AppStorageContext)storage).App.DefaultIdentity.Id, out self_aggregate_like);
 			like_obj.Obj.Tally = (int)self_like + (_Aggregate ? 0 : _Increment);
 			like_obj.Obj.Aggregate = (int)self_aggregate_like + (_Aggregate ? _Increment : 0);
 			like_obj.Obj.Timestamp = JavaMilliTime.Now;

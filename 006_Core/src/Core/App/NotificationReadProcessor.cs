@@ -13,7 +13,7 @@ namespace Core.App
 		/// Only the own account's notification read marker is applied; notifications seen before
 		/// that time are marked read.
 		/// </summary>
-		public override object ProcessObject(Model.AppStorageContext storage, Model.Feed feed, Gartevia.LDMessage msg, Model.MMessage reference, Model.DbObj obj, Model.DbObj existing)
+		public override object ProcessObject(AppModel.AppStorageContext storage, Model.Feed feed, Gartevia.LDMessage msg, Model.MMessage reference, Model.DbObj obj, Model.DbObj existing)
 		{
 			var lastReadObj = obj as Model.INotificationReadObj;
 			if (lastReadObj.LastReadTime == null)

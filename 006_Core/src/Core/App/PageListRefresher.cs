@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 using Core.AppModel;
 using Core.Messaging;
 using Core.Protocol;
-using Core.YeouijuModel;
+using Core.QuadeliaModel;
 
 namespace Core.App
 {

@@ -10,7 +10,7 @@ namespace Core.App
 		{
 		}
 
-		public override object ProcessObject(AppStorageContext storage, Feed feed, LDMessage msg, MMessage reference, DbObj obj, DbObj existing)
+		public override object ProcessObject(AppModel.AppStorageContext storage, Feed feed, LDMessage msg, MMessage reference, DbObj obj, DbObj existing)
 		{
 			if (obj.FullSizeHash == null || obj.ThumbnailHash == null || obj.NullableFullSizeHeight == null || obj.NullableFullSizeWidth == null)
 				return null;

@@ -13,7 +13,7 @@ namespace Core.App
 		/// Updates the own profile from a server-published profile message and the identities it
 		/// lists.
 		/// </summary>
-		public override object ProcessObject(Model.AppStorageContext storage, Model.Feed feed, Gartevia.LDMessage msg, Model.MMessage reference, Model.DbObj obj, Model.DbObj existing)
+		public override object ProcessObject(AppModel.AppStorageContext storage, Model.Feed feed, Gartevia.LDMessage msg, Model.MMessage reference, Model.DbObj obj, Model.DbObj existing)
 		{
 			var profileObj = obj as Model.IProfileObj;
 

@@ -9,7 +9,7 @@ namespace Core.App
 		public RequestDeleteProcessor ()
 		{
 		}
-		public override object ProcessObject (AppStorageContext storage, Feed feed, LDMessage msg, MMessage reference, DbObj obj, DbObj existing)
+		public override object ProcessObject (AppModel.AppStorageContext storage, Feed feed, LDMessage msg, MMessage reference, DbObj obj, DbObj existing)
 		{
 			var delete_obj = (IRequestDeleteObj)obj;
 
@@ -50,7 +50,7 @@ namespace Core.App
 			return null;
 		}
 
-		public static void PerformDelete(AppStorageContext storage, Feed feed, DbObj deleted)
+		public static void PerformDelete(AppModel.AppStorageContext storage, Feed feed, DbObj deleted)
 		{
 			if (deleted.Type == "comment") {
 				var parent = storage.GetObjectById<DbObj> (deleted.ParentId ?? -1);
@@ -79,7 +79,7 @@ namespace Core.App
 			DecrementFeedUnreadTimes (storage, feed, deleted);
 		}
 
-		static void DeleteNotificationsForDeletedObj (AppStorageContext storage, DbObj inFlightObj)
+		static void DeleteNotificationsForDeletedObj (AppModel.AppStorageContext storage, DbObj inFlightObj)
 		{
 			var key = string.Format ("{0}-{1}", NotificationType.Like, inFlightObj.Id);
 			var existing = storage.Locked(sc => sc.GetObjectByKey<Notification> (key));
@@ -88,7 +88,7 @@ namespace Core.App
 			}
 		}
 
-		public static void DecrementFeedUnreadTimes(AppStorageContext storage, Feed feed, DbObj obj)
+		public static void DecrementFeedUnreadTimes(AppModel.AppStorageContext storage, Feed feed, DbObj obj)
 		{
 			// Reset unread counts
 			if (feed.LastReadTime != null && feed.LastReadTime <= obj.ServerTimestamp) {
@@ -104,7 +104,7 @@ namespace Core.App
 			}
 		}
 
-		public static void UpdateFeedRenderables(AppStorageContext storage, Feed feed)
+		public static void UpdateFeedRenderables(AppModel.AppStorageContext storage, Feed feed)
 		{
 			storage.FlushChanges ();
 

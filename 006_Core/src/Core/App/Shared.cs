@@ -4,9 +4,9 @@ namespace Core.App
 {
 	public static class Shared
 	{
-		private static AppStorageContext _Storage;
+		private static AppModel.AppStorageContext _Storage;
 
-		public static AppStorageContext Storage
+		public static AppModel.AppStorageContext Storage
 		{
 			get
 			{
@@ -18,7 +18,7 @@ namespace Core.App
 					{
 						if (_Storage == null)
 						{
-							_Storage = AppStorageContext.Create(DatabaseHelpers.Connect(), true);
+							_Storage = AppModel.AppStorageContext.Create(AppModel.DatabaseHelpers.Connect(), true);
 							// The connection demands the context's own lock, matching the lock
 							// taken by Locked.
 							_Storage.DatabaseConnection.RequiredLock = _Storage;
@@ -30,7 +30,7 @@ namespace Core.App
 			}
 		}
 
-		public static bool IsSharedStorageContext(BaseStorageContext baseStorageContext)
+		public static bool IsSharedStorageContext(Messaging.BaseStorageContext baseStorageContext)
 		{
 			return ReferenceEquals(baseStorageContext, _Storage);	
 		}

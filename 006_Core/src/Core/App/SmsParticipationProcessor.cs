@@ -11,7 +11,7 @@ namespace Core.App
 	/// <summary>
 	/// Mirrors the SMS opt-out flag, but only from this account's features feed.
 	/// </summary>
-	class SmsParticipationProcessor : IMessageProcessor<AppStorageContext>
+	class SmsParticipationProcessor : IMessageProcessor<AppModel.AppStorageContext>
 	{
 		public SmsParticipationProcessor ()
 		{
@@ -24,12 +24,12 @@ namespace Core.App
 			public bool OptOut { get; set; }
 		}
 
-		public void BeginBatch(AppStorageContext storage, System.Threading.Tasks.Task commit)
+		public void BeginBatch(AppModel.AppStorageContext storage, System.Threading.Tasks.Task commit)
 		{
 
 		}
 
-		public object ProcessMessage(AppStorageContext storage, Feed feed, LDMessage msg, MMessage reference)
+		public object ProcessMessage(AppModel.AppStorageContext storage, Feed feed, LDMessage msg, MMessage reference)
 		{
 			if (!FeedUtils.IsFeaturesFeed(storage.Messaging.Device.Account, msg.Feed))
 				return null;
@@ -40,7 +40,7 @@ namespace Core.App
 			return null;
 		}
 
-		public void ProcessDeleteMessage(AppStorageContext storage, Feed feed, LDMessage msg, MMessage reference)
+		public void ProcessDeleteMessage(AppModel.AppStorageContext storage, Feed feed, LDMessage msg, MMessage reference)
 		{
 			if (!FeedUtils.IsFeaturesFeed(storage.Messaging.Device.Account, msg.Feed))
 				return;
@@ -55,7 +55,7 @@ namespace Core.App
 			}
 		}
 
-		public void EndBatch(AppStorageContext storage)
+		public void EndBatch(AppModel.AppStorageContext storage)
 		{
 		}
 

@@ -20,14 +20,14 @@ namespace Core.App
 		{
 		}
 
-		public override void BeginBatch(Model.AppStorageContext storage, Task commit)
+		public override void BeginBatch(AppModel.AppStorageContext storage, Task commit)
 		{
 			base.BeginBatch(storage, commit);
 			_NotifyAppsUpdated = false;
 			_NotifyStickersUpdated = false;
 		}
 
-		public override object ProcessObject(Model.AppStorageContext storage, Model.Feed feed, Gartevia.LDMessage msg, Model.MMessage reference, Model.DbObj obj, Model.DbObj existing)
+		public override object ProcessObject(AppModel.AppStorageContext storage, Model.Feed feed, Gartevia.LDMessage msg, Model.MMessage reference, Model.DbObj obj, Model.DbObj existing)
 		{
 			byte[] referencedId = msg.Id.Id;
 			var storeItemId = Utils.JsonUtils.DeserializeObject<Gartevia.LDItemId>(msg.Id.Id);

@@ -10,7 +10,7 @@ namespace Core.App
 	/// Copies each synced key and value into the SynchronizedPreferences store; a later message for
 	/// the same key overwrites the earlier one.
 	/// </summary>
-	public class SynchronizedPreferenceProcessor : IMessageProcessor<AppStorageContext>
+	public class SynchronizedPreferenceProcessor : IMessageProcessor<AppModel.AppStorageContext>
 	{
 		System.Threading.Tasks.Task _Commit;
 
@@ -29,7 +29,7 @@ namespace Core.App
 
 		}
 
-		public void BeginBatch (AppStorageContext storage, System.Threading.Tasks.Task commit)
+		public void BeginBatch (AppModel.AppStorageContext storage, System.Threading.Tasks.Task commit)
 		{
 			_Commit = commit;
 		}
@@ -39,12 +39,12 @@ namespace Core.App
 			// do nothing
 		}
 
-		public  void EndBatch(AppStorageContext storage)
+		public  void EndBatch(AppModel.AppStorageContext storage)
 		{
 			_Commit = null;
 		}
 
-		public object ProcessMessage (AppStorageContext storage, Feed feed, LDMessage msg, MMessage reference)
+		public object ProcessMessage (AppModel.AppStorageContext storage, Feed feed, LDMessage msg, MMessage reference)
 		{
 			var syncedPrefsObj = JsonUtils.DeserializeObject<SynchronizedPreferenceObj> (msg.Body);
 			var appPreferences = AppPreferences.Load ("SynchronizedPreferences");
@@ -54,7 +54,7 @@ namespace Core.App
 			return null;
 		}
 
-		public void ProcessDeleteMessage (AppStorageContext storage, Feed feed, LDMessage msg, MMessage reference)
+		public void ProcessDeleteMessage (AppModel.AppStorageContext storage, Feed feed, LDMessage msg, MMessage reference)
 		{
 			// do nothing
 		}

@@ -10,7 +10,7 @@ using MonoDroid.Dehydrator;
 using C5;
 using Newtonsoft.Json.Linq;
 using System.Web;
-using Core.YeouijuModel;
+using Core.QuadeliaModel;
 using System.Threading.Tasks;
 
 namespace Core.App

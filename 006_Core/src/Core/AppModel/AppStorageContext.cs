@@ -10,7 +10,7 @@ using SQLite;
 using Core.Storage;
 using System.Linq.Expressions;
 using Core.Messaging;
-using Core.YeouijuModel;
+using Core.QuadeliaModel;
 using Core.DataStructures;
 using Newtonsoft.Json;
 using Java.Security;

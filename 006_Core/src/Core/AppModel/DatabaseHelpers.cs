@@ -8,7 +8,7 @@ namespace Core.AppModel
     using System.Runtime.CompilerServices;
     using System.Threading.Tasks;
     using global::Core.Messaging;
-    using global::Core.YeouijuModel;
+    using global::Core.QuadeliaModel;
     using Newtonsoft.Json;
     using SQLite;
 

@@ -5,7 +5,7 @@ using Core.Protocol;
 using StatementContext = Core.Messaging.SQLiteStorageContext.StatementContext;
 using SQLiteRow = Core.Messaging.SQLiteStorageContext.Row;
 using ManagedThread=Core.Messaging.StorageThread.ManagedNativeThread;
-using Core.YeouijuModel;
+using Core.QuadeliaModel;
 using System.Collections.Concurrent;
 using Xamarin;
 
