@@ -7,7 +7,7 @@ namespace Core.CloudStorage {
 		/// <summary>
 		/// Thrown for failures that retrying will not fix.
 		/// </summary>
-		public PermanentException( string message, Exception e ) : base( message, e )
+		public PermanentException( string message, Exception e = null ) : base( message, e )
 		{
 		}
 	}
@@ -18,7 +18,7 @@ namespace Core.CloudStorage {
 		/// <summary>
 		/// A permanent failure tied to the account, mapped from 403.
 		/// </summary>
-		public PermanentAccountException(string message, Exception e ) : base( message, e )
+		public PermanentAccountException(string message, Exception e = null ) : base( message, e )
 		{
 
 		}
@@ -31,7 +31,7 @@ namespace Core.CloudStorage {
 		/// Mapped from 401. Derives from TemporaryException, so a new token and a retry are
 		/// expected.
 		/// </summary>
-		public TokenExpiredException( string message, Exception e ) : base( message, e, null )
+		public TokenExpiredException( string message, Exception e = null ) : base( message, e, null )
 		{
 
 		}
@@ -44,7 +44,7 @@ namespace Core.CloudStorage {
 		/// Mapped from 507. It is treated as temporary, since freeing space can make a retry
 		/// succeed.
 		/// </summary>
-		public OutOfSpaceException( string message, Exception e ) : base( message, e, null )
+		public OutOfSpaceException( string message, Exception e = null ) : base( message, e, null )
 		{
 
 		}
@@ -56,7 +56,7 @@ namespace Core.CloudStorage {
 		/// <summary>
 		/// retryAfter, when set, gives the earliest time to try again.
 		/// </summary>
-		public NetworkException( string message, Exception e, DateTime? retryAfter = null ) : base( message, e, retryAfter )
+		public NetworkException( string message, Exception e = null, DateTime? retryAfter = null ) : base( message, e, retryAfter )
 		{
 
 		}
@@ -68,7 +68,7 @@ namespace Core.CloudStorage {
 		/// <summary>
 		/// Mapped from 404 or a missing path segment. Catch it before PermanentException.
 		/// </summary>
-		public MissingException( string message, Exception e ) : base( message, e )
+		public MissingException( string message, Exception e = null ) : base( message, e )
 		{
 
 		}

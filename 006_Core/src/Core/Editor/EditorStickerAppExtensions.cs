@@ -1,6 +1,4 @@
 using System;
-using Core.Stickers;
-using Core.Geometry;
 using Gartevia;
 
 namespace Core.Editor

@@ -1,4 +1,3 @@
-using Core.Geometry;
 
 namespace Core.Editor
 {

@@ -1,0 +1,9 @@
+namespace Core.Html
+{
+	/// <summary>
+	/// A screen that lays itself out from templates.
+	/// </summary>
+	public interface ILayoutProvider
+	{
+	}
+}
