@@ -345,7 +345,7 @@ namespace Core.Html {
         static readonly Lazy<TextTemplate> _IScrollJs = new Lazy<TextTemplate>(()=>TextTemplate.FromResource("Library/iscroll.js"));
 
         static readonly Lazy<TextTemplate> _NumericJs = new Lazy<TextTemplate>(()=>TextTemplate.FromResource("Library/numeric.js"));
-        static readonly Lazy<TextTemplate> _HammerJs = new Lazy<TextTemplate>(()=>TextTemplate.FromResource("Library/hammer.min.js", utf8:true));
+        static readonly Lazy<TextTemplate> _HammerJs = new Lazy<TextTemplate>(()=>TextTemplate.FromResource("Library/hammer.min.js"));
 
         public virtual void HammerJs(StringBuilder sb) {
             _HammerJs.Value.ApplyAndWriteTo(sb, this);
@@ -417,7 +417,7 @@ namespace Core.Html {
 
     public abstract class SimpleHtmlProvider<TNativeBinding> : _SimpleHtmlProvider
             where TNativeBinding : IContextProvider {
-        protected SimpleHtmlProvider(string name, string feedKey) : base(name, feedKey) { }
+        protected SimpleHtmlProvider(string name, string feedKey = null) : base(name, feedKey) { }
 
         public abstract PlatformBinding<TNativeBinding> Binding { get; set; }
 

@@ -108,7 +108,7 @@ namespace Core.Screens {
     /// Free packs only: asks for confirmation, verifies the claim with the server using "FREE" as
     /// the signature, then downloads. Already purchased packs do nothing.
     /// </summary>
-    public async Task LaunchFreePurchaseFlow(YJElvoraStickerPack stickerPack, string mode) {
+    public async Task LaunchFreePurchaseFlow(YJOmletStickerPack stickerPack, string mode) {
       var iabPurchasableItem = _LoadedProducts.FirstOrDefault(x=>x.ProductId == stickerPack.ProductId);
       if(!iabPurchasableItem.Purchased) {
         try {
@@ -142,7 +142,7 @@ namespace Core.Screens {
     /// Downloads the pack into both collections. The one matching the mode ("Drawer" means
     /// Chattable) is the returned task; the other runs in the background.
     /// </summary>
-    public Task DownloadStickerPack(YJElvoraStickerPack stickerPack, IProgress<DownloadProgress> progress, string mode) {
+    public Task DownloadStickerPack(YJOmletStickerPack stickerPack, IProgress<DownloadProgress> progress, string mode) {
       LibraryImagesCollection chatUiCollection =  mode == "Drawer" ? LibraryImagesCollection.GetCollectionOfType (LibraryImagesCollection.CollectionType.Chattable) : LibraryImagesCollection.GetCollectionOfType (LibraryImagesCollection.CollectionType.Sticker);
       ExceptionSupport.IgnoreExceptions(chatUiCollection.RefreshCollectionAsync(bootstrap: false));
       LibraryImagesCollection backgroundCollection = mode != "Drawer" ? LibraryImagesCollection.GetCollectionOfType (LibraryImagesCollection.CollectionType.Chattable) : LibraryImagesCollection.GetCollectionOfType (LibraryImagesCollection.CollectionType.Sticker);
@@ -176,10 +176,10 @@ namespace Core.Screens {
       return chatUiTask;
     }
     
-    public static async Task<List<YJElvoraStickerPack>> GetStickerPacksAsync() {
+    public static async Task<List<YJOmletStickerPack>> GetStickerPacksAsync() {
       var client = Pipeline.SharedInstance.Client;
       try {
-        var stickerPackList = await client.GetAsync<YJElvoraStickerPackList>("/a/api/0/libraryimages/store/stickerpacks");
+        var stickerPackList = await client.GetAsync<YJOmletStickerPackList>("/a/api/0/libraryimages/store/stickerpacks");
         return stickerPackList.StickerPacks;
       } catch (Exception) {
         Console.WriteLine("Error connecting to endpoint: /a/api/0/store/stickerpacks");
@@ -192,7 +192,7 @@ namespace Core.Screens {
     /// </summary>
     public static async Task<bool> VerifyPurchaseAndGrantAccessAsync(string data, string signature) {
       var client = Pipeline.SharedInstance.Client;
-      var purchase = new YJElvoraStickerPackPurchase();
+      var purchase = new YJOmletStickerPackPurchase();
       purchase.Certificate = "elvora";
       purchase.Data = data;
       purchase.Signature = signature;
