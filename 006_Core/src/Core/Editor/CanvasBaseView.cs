@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using AppSupport;
 using System.Threading.Tasks;
 using Android.Views;
 using Gartevia;

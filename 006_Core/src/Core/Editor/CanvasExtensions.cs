@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using AppSupport;
 using Core.Model;
 
 namespace Core.Editor
