@@ -17,7 +17,7 @@ namespace Core.App
 		{
 			var ackObj = obj as Model.IAckObj;
 			long ack = ackObj.AckTimestamp ?? 0;
-			var identity = ContactProcessor.AddOrUpdateIdentity(storage, _Commit, Model.RawIdentity.Create(msg.Owner, Model.RawIdentity.IdentityType.Gartevia));
+			var identity = ContactProcessor.AddOrUpdateIdentity(storage, _Commit, RawIdentity.Create(msg.Owner, RawIdentity.IdentityType.Gartevia));
 			Model.FeedMember existingMember = new Model.FeedMember
 			{
 				FeedId = feed.Id,

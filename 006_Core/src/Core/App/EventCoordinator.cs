@@ -1,6 +1,5 @@
 using Core.Messaging;
 using Core.Model;
-using GamesUtil;
 using Gartevia;
 using System;
 using System.Collections.Generic;
@@ -404,7 +403,7 @@ namespace Core.App
             SpecialHeartNeedCheck(this, new SpecialHeartCheckEventArgs { SpecialHeartLabel = specialHeartLabel, CheckValue = value });
         }
 
-        public void NotifyGameSettingsChanged(GameSettings.Type type, bool enabled)
+        public void NotifyGameSettingsChanged(GamesUtil.GameSettings.Type type, bool enabled)
         {
             GameSettingsChanged(this, new GameSettingsChangedEventArgs { SettingsType = type, Enabled = enabled });
         }
@@ -497,7 +496,7 @@ namespace Core.App
 
         public class GameSettingsChangedEventArgs : EventArgs
         {
-            public GameSettings.Type SettingsType;
+            public GamesUtil.GameSettings.Type SettingsType;
             public bool Enabled;
         }
 

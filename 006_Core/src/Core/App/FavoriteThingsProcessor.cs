@@ -123,7 +123,7 @@ namespace Core.App
 		private void ProcessFavoritePerson(Core.AppModel.AppStorageContext storage, Gartevia.LDMessage msg)
 		{
 			string identityId = System.Text.Encoding.UTF8.GetString(msg.Id.Id);
-			Model.RawIdentity favorite = Model.RawIdentity.Create(identityId, Model.RawIdentity.IdentityType.Gartevia);
+			RawIdentity favorite = RawIdentity.Create(identityId, RawIdentity.IdentityType.Gartevia);
 			Model.Identity linkedIdentity = ContactProcessor.AddOrUpdateIdentity(storage, _Commit, favorite);
 
 			var account = storage.GetObjectById<Model.MAccount>(linkedIdentity.AccountId);

@@ -32,7 +32,7 @@ namespace Core.App
 			lock (Shared.Storage)
 			{
 				feed = Shared.Storage.GetObjectByKey<Model.Feed>(msg.Feed.Encoded);
-				sender = Shared.Storage.GetObjectByKey<Model.Identity>(Model.RawIdentity.Create(msg.Sender, Model.RawIdentity.IdentityType.Gartevia).ToString());
+				sender = Shared.Storage.GetObjectByKey<Model.Identity>(RawIdentity.Create(msg.Sender, RawIdentity.IdentityType.Gartevia).ToString());
 				// Activity from our own account is dropped so the user never sees their own
 				// typing.
 				if ((sender != null) && sender.Owned)

@@ -36,7 +36,7 @@ namespace Core.App
 			}
 			else
 			{
-				Model.RawIdentity addedIdentity = Model.RawIdentity.Create(System.Text.Encoding.UTF8.GetString(msg.Id.Id), Model.RawIdentity.IdentityType.Hashed);
+				RawIdentity addedIdentity = RawIdentity.Create(System.Text.Encoding.UTF8.GetString(msg.Id.Id), RawIdentity.IdentityType.Hashed);
 				// An unresolved invitee gets the localized placeholder name "Someone".
 				added = ContactProcessor.AddOrUpdateIdentity(storage, _Commit, addedIdentity, Vernacular.Catalog.GetString("Someone", "Generic name for a person you don't know who was invited to a chat room"));
 			}
@@ -71,7 +71,7 @@ namespace Core.App
 				}
 			}
 
-			Model.RawIdentity identity = Model.RawIdentity.Create(System.Text.Encoding.UTF8.GetString(msg.Id.Id), Model.RawIdentity.IdentityType.Hashed);
+			RawIdentity identity = RawIdentity.Create(System.Text.Encoding.UTF8.GetString(msg.Id.Id), RawIdentity.IdentityType.Hashed);
 			existing = storage.GetObjectByKey<Model.Identity>(identity.ToString());
 			if (existing != null)
 			{

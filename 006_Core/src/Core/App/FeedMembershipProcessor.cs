@@ -75,8 +75,8 @@ namespace Core.App
 				return null;
 			}
 
-			var addedAccountIdentity = Model.RawIdentity.Create(System.Text.Encoding.UTF8.GetString(msg.Id.Id), Model.RawIdentity.IdentityType.Gartevia);
-			var adderIdentity = Model.RawIdentity.Create(obj.AdderAccount, Model.RawIdentity.IdentityType.Gartevia);
+			var addedAccountIdentity = RawIdentity.Create(System.Text.Encoding.UTF8.GetString(msg.Id.Id), RawIdentity.IdentityType.Gartevia);
+			var adderIdentity = RawIdentity.Create(obj.AdderAccount, RawIdentity.IdentityType.Gartevia);
 			Model.Identity addedAccount = ContactProcessor.AddOrUpdateIdentity(storage, _Commit, adderIdentity);
 			Model.Identity added = ContactProcessor.AddOrUpdateIdentity(storage, _Commit, addedAccountIdentity);
 			// Clears bit 1 of the added identity's flags as soon as it becomes a member.
@@ -126,7 +126,7 @@ namespace Core.App
 
 		public void ProcessDeleteMessage(AppModel.AppStorageContext storage, Model.Feed feed, Gartevia.LDMessage msg, Model.MMessage reference)
 		{
-			var addedAccountIdentity = Model.RawIdentity.Create(System.Text.Encoding.UTF8.GetString(msg.Id.Id), Model.RawIdentity.IdentityType.Gartevia);
+			var addedAccountIdentity = RawIdentity.Create(System.Text.Encoding.UTF8.GetString(msg.Id.Id), RawIdentity.IdentityType.Gartevia);
 			var removed = storage.GetObjectByKey<Model.Identity>(addedAccountIdentity.ToString());
 
 			if (removed == null)

@@ -21,8 +21,8 @@ namespace Core.App
 				return null;
 			}
 
-			var owner = Model.RawIdentity.Create(msg.Owner, Model.RawIdentity.IdentityType.Gartevia);
-			if (owner.Type != Model.RawIdentity.IdentityType.Server)
+			var owner = RawIdentity.Create(msg.Owner, RawIdentity.IdentityType.Gartevia);
+			if (owner.Type != RawIdentity.IdentityType.Server)
 			{
 				// only process server-published links
 				return null;

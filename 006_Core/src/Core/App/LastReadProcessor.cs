@@ -24,7 +24,7 @@ namespace Core.App
 			}
 
 			long last = lastReadObj.LastReadTime.Value;
-			var identity = ContactProcessor.AddOrUpdateIdentity(storage, _Commit, Model.RawIdentity.Create(msg.Owner, Model.RawIdentity.IdentityType.Gartevia));
+			var identity = ContactProcessor.AddOrUpdateIdentity(storage, _Commit, RawIdentity.Create(msg.Owner, RawIdentity.IdentityType.Gartevia));
 			Model.FeedMember existingMember = new Model.FeedMember
 			{
 				FeedId = feed.Id,

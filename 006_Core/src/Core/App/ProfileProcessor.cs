@@ -22,8 +22,8 @@ namespace Core.App
 				return null;
 			}
 
-			var owner = Model.RawIdentity.Create(msg.Owner, Model.RawIdentity.IdentityType.Gartevia);
-			if (owner.Type != Model.RawIdentity.IdentityType.Server)
+			var owner = RawIdentity.Create(msg.Owner, RawIdentity.IdentityType.Gartevia);
+			if (owner.Type != RawIdentity.IdentityType.Server)
 			{
 				// only process server-published profiles
 				return null;
@@ -35,7 +35,7 @@ namespace Core.App
 			}
 
 			// The profile always applies to this device's account, whoever it names.
-			var identity = ContactProcessor.AddOrUpdateIdentity(storage, _Commit, Model.RawIdentity.Create(storage.Messaging.Device.Account, Model.RawIdentity.IdentityType.Gartevia),
+			var identity = ContactProcessor.AddOrUpdateIdentity(storage, _Commit, RawIdentity.Create(storage.Messaging.Device.Account, RawIdentity.IdentityType.Gartevia),
 				profileObj.ProfileDetails.Name,
 				GarteviaBlobProcessor.HashForGarteviaUrl(profileObj.ProfileDetails.ProfilePictureLink),
 				profileObj.ProfileDetails.Version, storage.Messaging.Device.Account, false,

@@ -6,7 +6,6 @@ using Core.Protocol;
 using Core.AppModel;
 using Core.Messaging;
 using Newtonsoft.Json;
-using MonoDroid.Dehydrator;
 using C5;
 using Newtonsoft.Json.Linq;
 using System.Web;

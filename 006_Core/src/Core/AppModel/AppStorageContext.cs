@@ -3,25 +3,13 @@ using Android.App;
 using Android.Content;
 using Android.OS;
 using Android.Runtime;
-using Core.Interfaces;
-using Core.Common;
-using Core.Json;
 using SQLite;
-using Core.Storage;
 using System.Linq.Expressions;
 using Core.Messaging;
 using Core.QuadeliaModel;
-using Core.DataStructures;
 using Newtonsoft.Json;
-using Java.Security;
-using Core.Utilities;
 using Core.Http;
-using Core.Api;
-using ExifJhead;
-using Core.Platform;
-using Core.Collections;
 using Android.Util;
-using Core.Cryptography;
 
 namespace Core.AppModel
 {

@@ -22,7 +22,7 @@ namespace Core.AppModel
 
             }
 
-            public override void Dispose()
+            public new void Dispose()
             {
                 bool disposeReal = false;
                 lock (_ConnectionPool)

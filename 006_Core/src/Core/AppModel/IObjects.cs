@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Core.Messaging;
 using Core.Protocol;
 using Core.Util;
-using Core.Util.Images;
 
 namespace Core.AppModel
 {

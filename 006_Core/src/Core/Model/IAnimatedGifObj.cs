@@ -1,4 +1,3 @@
-using Core.Common.Location;
 using Core.Model;
 using Gartevia;
 

@@ -1,4 +1,3 @@
-using Core.Common;
 
 namespace Core.Model
 {

@@ -1,4 +1,3 @@
-using Content.Ddx;
 using Core.Model;
 
 namespace Core.Model

@@ -1,5 +1,4 @@
 using Core.Messaging;
-using Content.Ddx;
 using Gartevia;
 
 namespace Core.Model

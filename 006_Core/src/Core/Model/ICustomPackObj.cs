@@ -1,5 +1,3 @@
-using Core.Common;
-using Content.Ddx;
 
 namespace Core.Model
 {

@@ -1,5 +1,4 @@
 using Core.Model;
-using Content.Ddx;
 
 namespace Core.Model
 {

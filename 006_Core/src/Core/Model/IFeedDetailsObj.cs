@@ -1,5 +1,3 @@
-using Core.Common;
-using Core.Common.Concurrency;
 
 namespace Core.Model
 {

@@ -1,7 +1,4 @@
-using Core.Common;
-using Core.Common.Location;
 
-using Content.Ddx;
 using Core.Model;
 
 namespace Core.Model

@@ -1,4 +1,3 @@
-using Content.Ddx;
 using Gartevia;
 
 namespace Core.Model

@@ -1,0 +1,184 @@
+using System;
+using System.Text;
+using System.Threading.Tasks;
+using Core.AppModel;
+using Core.Messaging;
+using Gartevia;
+
+namespace Core.App
+{
+	/// <summary>
+	/// The pipeline's default processor and the base of the per-type ones: turns a message into a
+	/// stored object. ProcessMessage reads the message body into an object, stamps it with the
+	/// message's feed, sender, type and time, and hands it to ProcessObject with the object stored
+	/// earlier for the same message, if any. The base ProcessObject stores it (replacing that
+	/// earlier one) and moves the feed's latest renderable to it; a subclass adds its own work
+	/// around that, or stores nothing by not calling it.
+	/// </summary>
+	public class ObjectProcessor : IMessageProcessor<AppStorageContext>
+	{
+		protected Task _Commit;
+
+		/// <summary>
+		/// The processor the pipeline hands every object to, when this one was made as part of it.
+		/// </summary>
+		protected readonly IMessageProcessor<AppStorageContext> _Root;
+
+		/// <summary>
+		/// The storage of the batch or object being processed, where delayed messages are kept.
+		/// </summary>
+		private AppStorageContext _Storage;
+
+		public ObjectProcessor()
+		{
+		}
+
+		public ObjectProcessor(IMessageProcessor<AppStorageContext> root)
+		{
+			_Root = root;
+		}
+
+		public virtual void BeginBatch(AppStorageContext storage, Task commit)
+		{
+			_Storage = storage;
+			_Commit = commit;
+		}
+
+		public virtual void EndBatch(AppStorageContext storage)
+		{
+		}
+
+		public virtual void PostBatch()
+		{
+			_Commit = null;
+		}
+
+		public virtual object ProcessMessage(AppStorageContext storage, Model.Feed feed, LDMessage msg, Model.MMessage reference)
+		{
+			_Storage = storage;
+			var body = msg.Body == null || msg.Body.Length == 0 ? LDMessage.EmptyBody : msg.Body;
+			var obj = JsonUtils.DeserializeObject<Model.DbObj>(Encoding.UTF8.GetString(body));
+			var existing = storage.GetObjectByKey<Model.DbObj>(reference.Id);
+
+			obj.MessageId = reference.Id;
+			obj.FeedId = feed.Id;
+			obj.Type = msg.Id.Type;
+			obj.Timestamp = msg.MilliTimestamp;
+			obj.ServerTimestamp = msg.MilliTimestamp;
+			if (msg.Owner != null)
+				obj.SenderId = SenderFor(storage, msg.Owner).Id;
+
+			return ProcessObject(storage, feed, msg, reference, obj, existing);
+		}
+
+		public virtual void ProcessDeleteMessage(AppStorageContext storage, Model.Feed feed, LDMessage msg, Model.MMessage reference)
+		{
+			var existing = storage.GetObjectByKey<Model.DbObj>(reference.Id);
+			if (existing != null)
+				ProcessDeleteObject(storage, feed, msg, reference, existing);
+		}
+
+		/// <summary>
+		/// Stores the object, in place of the one stored earlier for the same message, and makes
+		/// it the feed's latest renderable when it is newer. Returns the stored object.
+		/// </summary>
+		public virtual object ProcessObject(AppStorageContext storage, Model.Feed feed, LDMessage msg, Model.MMessage reference, Model.DbObj obj, Model.DbObj existing)
+		{
+			_Storage = storage;
+			if (existing != null)
+			{
+				obj.Id = existing.Id;
+				storage.UpdateObject(obj, typeof(Model.DbObj));
+			}
+			else
+			{
+				storage.InsertObject(obj, typeof(Model.DbObj));
+			}
+
+			if (obj.Renderable && (feed.RenderableTime ?? 0) < obj.ServerTimestamp && IsInterestingUpdate(obj))
+			{
+				feed.RenderableTime = obj.ServerTimestamp;
+				feed.RenderableObjId = obj.Id;
+				storage.UpdateObject(feed);
+			}
+			return obj;
+		}
+
+		public virtual void ProcessDeleteObject(AppStorageContext storage, Model.Feed feed, LDMessage msg, Model.MMessage reference, Model.DbObj deleted)
+		{
+			storage.DeleteObject(deleted, typeof(Model.DbObj));
+		}
+
+		/// <summary>
+		/// Stores an object the pipeline received, in place of the one stored earlier under the
+		/// same universal id.
+		/// </summary>
+		public virtual void ProcessObject(AppStorageContext storage, InFlightObj obj)
+		{
+			_Storage = storage;
+			var existing = obj.UniversalId == null ? null : storage.GetObjectByKey<DbObj>(obj.UniversalId);
+			if (existing != null)
+			{
+				obj.Id = existing.Id;
+				storage.UpdateObject(obj, typeof(DbObj));
+			}
+			else
+			{
+				storage.InsertObject(obj, typeof(DbObj));
+			}
+		}
+
+		/// <summary>
+		/// Keeps a message whose object refers to another that has not arrived yet, under that
+		/// object's id, to be processed again once it does.
+		/// </summary>
+		protected void DelayProcessingForDependency(LDMessage msg, byte[] dependency)
+		{
+			_Storage.InsertObject(new Model.DelayedObj
+			{
+				Dependency = dependency,
+				ShortDependency = CommonUtils.SafeHashCode(dependency),
+				DateAdded = JavaMilliTime.Now,
+				Message = Encoding.UTF8.GetBytes(JsonUtils.SerializeObject(msg)),
+			});
+		}
+
+		/// <summary>
+		/// Records that processing waits on the object with the given id, which has not arrived
+		/// yet.
+		/// </summary>
+		protected void DelayProcessingForDependency(byte[] dependency)
+		{
+			_Storage.InsertObject(new DelayedObj
+			{
+				Dependency = dependency,
+				ShortDependency = CommonUtils.SafeHashCode(dependency),
+				DateAdded = JavaMilliTime.Now,
+			});
+		}
+
+		/// <summary>
+		/// Whether the object should show as the feed's latest activity: it is shown, not hidden,
+		/// not silent and not deleted.
+		/// </summary>
+		public static bool IsInterestingUpdate(Model.DbObj obj)
+		{
+			return obj.Renderable && !obj.Hidden && !obj.Silent && !obj.Deleted;
+		}
+
+		/// <summary>
+		/// The identity of the account that sent a message, stored on first sight.
+		/// </summary>
+		private static Model.Identity SenderFor(AppStorageContext storage, string account)
+		{
+			var principal = RawIdentity.Create(account, RawIdentity.IdentityType.Gartevia).ToString();
+			var identity = storage.GetObjectByKey<Model.Identity>(principal);
+			if (identity == null)
+			{
+				identity = new Model.Identity { Principal = principal };
+				storage.InsertObject(identity);
+			}
+			return identity;
+		}
+	}
+}
