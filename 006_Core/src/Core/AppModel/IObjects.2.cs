@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Core.Messaging;
 using Core.Protocol;
 using Core.Util;
+using Core.Util.Images;
 
 namespace Core.AppModel
 {
