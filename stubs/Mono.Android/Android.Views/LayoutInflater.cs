@@ -87,6 +87,7 @@ namespace Android.Views
                 view = Instantiate(ViewType(element), attrs) ?? (element.HasElements ? new FrameLayout(Context, attrs) : new View(Context, attrs));
                 if (view is ViewGroup group)
                     AddChildren(element, group);
+                view.FinishInflate();
             }
             if (parent != null)
                 view.LayoutParameters = parent.GenerateLayoutParams(attrs);

@@ -1,5 +1,6 @@
 // Stand-in for Android.Views.View: a rectangle of the screen. It keeps what is set on it (id, tag,
-// visibility, layout params, enabled...), its listeners, and calls them when asked to; it draws nothing.
+// visibility, layout params, padding, bounds...), its listeners and event handlers, and calls them
+// when asked to (PerformClick, DispatchTouchEvent...); it draws nothing visible.
 using System;
 using System.Collections.Generic;
 using Android.Content;
@@ -7,6 +8,7 @@ using Android.Graphics;
 using Android.Graphics.Drawables;
 using Android.Runtime;
 using Android.Util;
+using Android.Views.Animations;
 
 namespace Android.Views
 {
@@ -17,12 +19,46 @@ namespace Android.Views
         Gone = 8,
     }
 
+    public enum LayerType
+    {
+        None = 0,
+        Software = 1,
+        Hardware = 2,
+    }
+
+    public enum ScreenState
+    {
+        Off = 0,
+        On = 1,
+    }
+
+    public enum MeasureSpecMode
+    {
+        Unspecified = 0,
+        Exactly = 1073741824,
+        AtMost = -2147483648,
+    }
+
+    public enum FocusSearchDirection
+    {
+        Backward = 1,
+        Forward = 2,
+        Left = 17,
+        Up = 33,
+        Right = 66,
+        Down = 130,
+    }
+
     public class View : Java.Lang.Object
     {
         public const int NoId = -1;
 
         Dictionary<int, Java.Lang.Object> _KeyedTags;
         IOnClickListener _OnClickListener;
+        IOnTouchListener _OnTouchListener;
+        IOnKeyListener _OnKeyListener;
+        ViewTreeObserver _ViewTreeObserver;
+        ViewStates _Visibility;
 
         public View(Context context)
         {
@@ -49,13 +85,293 @@ namespace Android.Views
 
         public virtual Java.Lang.Object Tag { get; set; }
 
-        public virtual ViewStates Visibility { get; set; }
+        public virtual ViewStates Visibility
+        {
+            get { return _Visibility; }
+            set
+            {
+                if (_Visibility == value)
+                    return;
+                _Visibility = value;
+                OnVisibilityChanged(this, value);
+            }
+        }
 
         public virtual bool Enabled { get; set; } = true;
+
+        public virtual bool Activated { get; set; }
+
+        public virtual bool Selected { get; set; }
+
+        public bool Clickable { get; set; }
+
+        public bool Focusable { get; set; }
+
+        public bool FocusableInTouchMode { get; set; }
+
+        public bool IsFocused { get; private set; }
+
+        public bool SaveEnabled { get; set; } = true;
+
+        public bool VerticalScrollBarEnabled { get; set; } = true;
+
+        public float Alpha { get; set; } = 1f;
+
+        public float Rotation { get; set; }
+
+        public float TranslationX { get; set; }
+
+        public float TranslationY { get; set; }
+
+        public float PivotX { get; set; }
+
+        public float PivotY { get; set; }
+
+        public LayerType LayerType { get; private set; }
 
         public virtual ViewGroup.LayoutParams LayoutParameters { get; set; }
 
         public IViewParent Parent { get; internal set; }
+
+        public View RootView
+        {
+            get
+            {
+                var view = this;
+                while (view.Parent is View parent)
+                    view = parent;
+                return view;
+            }
+        }
+
+        public ViewTreeObserver ViewTreeObserver => RootView._ViewTreeObserver ?? (RootView._ViewTreeObserver = new ViewTreeObserver());
+
+        public Drawable Background { get; private set; }
+
+        public void SetBackgroundColor(Color color)
+        {
+            Background = new ColorDrawable(color);
+        }
+
+        public virtual void SetBackgroundResource(int resid)
+        {
+            Background = null;
+        }
+
+        public void SetBackgroundDrawable(Drawable d)
+        {
+            Background = d;
+        }
+
+        // Where layout has put the view, relative to its parent.
+        public int Left { get; private set; }
+        public int Top { get; private set; }
+        public int Right { get; private set; }
+        public int Bottom { get; private set; }
+        public int Width => Right - Left;
+        public int Height => Bottom - Top;
+
+        public int MeasuredWidth { get; private set; }
+        public int MeasuredHeight { get; private set; }
+
+        public int PaddingLeft { get; private set; }
+        public int PaddingTop { get; private set; }
+        public int PaddingRight { get; private set; }
+        public int PaddingBottom { get; private set; }
+
+        public virtual void SetPadding(int left, int top, int right, int bottom)
+        {
+            PaddingLeft = left;
+            PaddingTop = top;
+            PaddingRight = right;
+            PaddingBottom = bottom;
+        }
+
+        public virtual void SetPaddingRelative(int start, int top, int end, int bottom)
+        {
+            SetPadding(start, top, end, bottom);
+        }
+
+        public float GetY() => Top + TranslationY;
+
+        public void SetY(float y)
+        {
+            TranslationY = y - Top;
+        }
+
+        public void Layout(int l, int t, int r, int b)
+        {
+            var changed = l != Left || t != Top || r != Right || b != Bottom;
+            int oldWidth = Width, oldHeight = Height;
+            Left = l;
+            Top = t;
+            Right = r;
+            Bottom = b;
+            if (changed && (oldWidth != Width || oldHeight != Height))
+                OnSizeChanged(Width, Height, oldWidth, oldHeight);
+            OnLayout(changed, l, t, r, b);
+        }
+
+        public void Measure(int widthMeasureSpec, int heightMeasureSpec)
+        {
+            OnMeasure(widthMeasureSpec, heightMeasureSpec);
+        }
+
+        protected virtual void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
+        {
+            SetMeasuredDimension(MeasureSpec.GetSize(widthMeasureSpec), MeasureSpec.GetSize(heightMeasureSpec));
+        }
+
+        protected void SetMeasuredDimension(int measuredWidth, int measuredHeight)
+        {
+            MeasuredWidth = measuredWidth;
+            MeasuredHeight = measuredHeight;
+        }
+
+        protected virtual void OnLayout(bool changed, int left, int top, int right, int bottom)
+        {
+        }
+
+        protected virtual void OnSizeChanged(int w, int h, int oldw, int oldh)
+        {
+        }
+
+        public static int ResolveSize(int size, int measureSpec)
+        {
+            switch (MeasureSpec.GetMode(measureSpec))
+            {
+                case MeasureSpecMode.AtMost: return Math.Min(size, MeasureSpec.GetSize(measureSpec));
+                case MeasureSpecMode.Exactly: return MeasureSpec.GetSize(measureSpec);
+                default: return size;
+            }
+        }
+
+        public bool GetGlobalVisibleRect(Rect r)
+        {
+            var location = new int[2];
+            GetLocationInWindow(location);
+            r.Set(location[0], location[1], location[0] + Width, location[1] + Height);
+            return Visibility == ViewStates.Visible && Width > 0 && Height > 0;
+        }
+
+        public void GetHitRect(Rect outRect)
+        {
+            outRect.Set(Left, Top, Right, Bottom);
+        }
+
+        public void GetLocationInWindow(int[] location)
+        {
+            int x = 0, y = 0;
+            for (var view = this; view != null; view = view.Parent as View)
+            {
+                x += view.Left;
+                y += view.Top;
+            }
+            location[0] = x;
+            location[1] = y;
+        }
+
+        public void GetWindowVisibleDisplayFrame(Rect outRect)
+        {
+            var root = RootView;
+            outRect.Set(0, 0, root.Width, root.Height);
+        }
+
+        public virtual void Draw(Canvas canvas)
+        {
+            OnDraw(canvas);
+        }
+
+        protected virtual void OnDraw(Canvas canvas)
+        {
+        }
+
+        public void Invalidate()
+        {
+        }
+
+        public void PostInvalidate()
+        {
+        }
+
+        public virtual void RequestLayout()
+        {
+        }
+
+        public bool RequestFocus()
+        {
+            if (!Focusable && !FocusableInTouchMode)
+                return false;
+            SetFocused(true);
+            return true;
+        }
+
+        public virtual void ClearFocus()
+        {
+            SetFocused(false);
+        }
+
+        void SetFocused(bool focused)
+        {
+            if (IsFocused == focused)
+                return;
+            IsFocused = focused;
+            FocusChange?.Invoke(this, new FocusChangeEventArgs(focused));
+        }
+
+        public void SetLayerType(LayerType layerType, Paint paint)
+        {
+            LayerType = layerType;
+        }
+
+        public Animation Animation { get; private set; }
+
+        public void StartAnimation(Animation animation)
+        {
+            Animation = animation;
+            animation?.Run();
+        }
+
+        public void ClearAnimation()
+        {
+            Animation = null;
+        }
+
+        public ViewPropertyAnimator Animate() => new ViewPropertyAnimator(this);
+
+        public static View Inflate(Context context, int resource, ViewGroup root)
+        {
+            return LayoutInflater.From(context).Inflate(resource, root);
+        }
+
+        protected virtual void OnDetachedFromWindow()
+        {
+        }
+
+        protected virtual void OnVisibilityChanged(View changedView, ViewStates visibility)
+        {
+        }
+
+        protected virtual void OnWindowVisibilityChanged(ViewStates visibility)
+        {
+        }
+
+        public virtual void OnScreenStateChanged(ScreenState screenState)
+        {
+        }
+
+        protected virtual void OnFinishInflate()
+        {
+        }
+
+        protected virtual void OnScrollChanged(int l, int t, int oldl, int oldt)
+        {
+        }
+
+        protected virtual int[] OnCreateDrawableState(int extraSpace)
+        {
+            return new int[extraSpace];
+        }
 
         // What a layout file's element sets on the view it makes (see LayoutInflater).
         internal virtual void ApplyAttributes(IAttributeSet attrs)
@@ -70,6 +386,11 @@ namespace Android.Views
             }
             if (AttributeValue(attrs, "enabled") == "false")
                 Enabled = false;
+        }
+
+        internal void FinishInflate()
+        {
+            OnFinishInflate();
         }
 
         internal static string AttributeValue(IAttributeSet attrs, string name)
@@ -128,9 +449,28 @@ namespace Android.Views
         // Clicks: the Click event and the listener, both called by PerformClick.
         public event EventHandler Click;
 
+        public event EventHandler<LongClickEventArgs> LongClick;
+
+        public event EventHandler<TouchEventArgs> Touch;
+
+        public event EventHandler<KeyEventArgs> KeyPress;
+
+        public event EventHandler<FocusChangeEventArgs> FocusChange;
+
         public void SetOnClickListener(IOnClickListener l)
         {
             _OnClickListener = l;
+            Clickable = true;
+        }
+
+        public void SetOnTouchListener(IOnTouchListener l)
+        {
+            _OnTouchListener = l;
+        }
+
+        public void SetOnKeyListener(IOnKeyListener l)
+        {
+            _OnKeyListener = l;
         }
 
         public virtual bool PerformClick()
@@ -150,9 +490,127 @@ namespace Android.Views
             return handled;
         }
 
+        public virtual bool PerformLongClick()
+        {
+            var longClick = LongClick;
+            if (longClick == null)
+                return false;
+            var args = new LongClickEventArgs(true);
+            longClick(this, args);
+            return args.Handled;
+        }
+
+        // A touch goes to the touch listener, then the Touch handlers, then OnTouchEvent.
+        public virtual bool DispatchTouchEvent(MotionEvent e)
+        {
+            if (!Enabled)
+                return false;
+            if (_OnTouchListener != null && _OnTouchListener.OnTouch(this, e))
+                return true;
+            var touch = Touch;
+            if (touch != null)
+            {
+                var args = new TouchEventArgs(true, e);
+                touch(this, args);
+                if (args.Handled)
+                    return true;
+            }
+            return OnTouchEvent(e);
+        }
+
+        public virtual bool OnTouchEvent(MotionEvent e)
+        {
+            if (!Clickable || !Enabled)
+                return false;
+            if (e.Action == MotionEventActions.Up)
+                PerformClick();
+            return true;
+        }
+
+        // A key goes to the key listener, then the KeyPress handlers.
+        public virtual bool DispatchKeyEvent(KeyEvent e)
+        {
+            if (_OnKeyListener != null && _OnKeyListener.OnKey(this, e.KeyCode, e))
+                return true;
+            var keyPress = KeyPress;
+            if (keyPress == null)
+                return false;
+            var args = new KeyEventArgs(true, e.KeyCode, e);
+            keyPress(this, args);
+            return args.Handled;
+        }
+
         public interface IOnClickListener : IJavaObject
         {
             void OnClick(View v);
+        }
+
+        public interface IOnTouchListener : IJavaObject
+        {
+            bool OnTouch(View v, MotionEvent e);
+        }
+
+        public interface IOnKeyListener : IJavaObject
+        {
+            bool OnKey(View v, Keycode keyCode, KeyEvent e);
+        }
+
+        public class LongClickEventArgs : EventArgs
+        {
+            public LongClickEventArgs(bool handled)
+            {
+                Handled = handled;
+            }
+
+            public bool Handled { get; set; }
+        }
+
+        public class TouchEventArgs : EventArgs
+        {
+            public TouchEventArgs(bool handled, MotionEvent e)
+            {
+                Handled = handled;
+                Event = e;
+            }
+
+            public bool Handled { get; set; }
+            public MotionEvent Event { get; }
+        }
+
+        public class KeyEventArgs : EventArgs
+        {
+            public KeyEventArgs(bool handled, Keycode keyCode, KeyEvent e)
+            {
+                Handled = handled;
+                KeyCode = keyCode;
+                Event = e;
+            }
+
+            public bool Handled { get; set; }
+            public Keycode KeyCode { get; }
+            public KeyEvent Event { get; }
+        }
+
+        public class FocusChangeEventArgs : EventArgs
+        {
+            public FocusChangeEventArgs(bool hasFocus)
+            {
+                HasFocus = hasFocus;
+            }
+
+            public bool HasFocus { get; }
+        }
+
+        // A size and a mode packed in one int, as OnMeasure gets them.
+        public static class MeasureSpec
+        {
+            const int ModeMask = unchecked((int)0xC0000000);
+
+            public static MeasureSpecMode GetMode(int measureSpec) => (MeasureSpecMode)(measureSpec & ModeMask);
+
+            public static int GetSize(int measureSpec) => measureSpec & ~ModeMask;
+
+            public static int MakeMeasureSpec(int size, MeasureSpecMode mode) => (size & ~ModeMask) | ((int)mode & ModeMask);
         }
     }
 }
