@@ -10,7 +10,6 @@ using System.Security.Cryptography;
 using System.Threading;
 using System.Threading.Tasks;
 using Core.CloudStorage.BaiduPCS;
-using Core.Crypto;
 using Core.Utilities.Chunks;
 using Gartevia;
 namespace Core.CloudStorage
@@ -352,7 +351,7 @@ namespace Core.CloudStorage
 			{
 				CloudFileInfo info = new CloudFileInfo()
 				{
-					Identifier = file.FileId,
+					Identifier = file.Path,
 					UniqueReleventPath = file.Path.Substring(8),
 					IsDirectory = file.IsDir,
 					Size = !file.IsDir ? file.BlockList.Count * OutChunk.KChunkSize : -1,

@@ -1,4 +1,3 @@
-using Core.Auth;
 using Gartevia;
 using System;
 using System.Collections.Generic;

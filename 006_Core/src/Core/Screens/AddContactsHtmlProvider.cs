@@ -3,7 +3,6 @@ using System.Text;
 using System.Web;
 using Core.AppModel;
 using Core.Html;
-using Core.JabberNetwork;
 using Core.Protocol;
 using PhoneNumbers;
 using Vernacular;

@@ -1,7 +1,6 @@
 using System.Text;
 using Core.AppModel;
 using Core.Html;
-using Core.JabberNetwork;
 using Core.Protocol;
 using PhoneNumbers;
 using Vernacular;

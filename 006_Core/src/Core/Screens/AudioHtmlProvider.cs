@@ -1,12 +1,9 @@
 using System;
 using Core.Html;
-using Core.Platform;
 using Core.App;
 using Core.Model;
 using System.Threading;
 using System.Threading.Tasks;
-using Core.Client;
-using Core.Net;
 using Core.Util;
 using System.IO;
 

@@ -2,7 +2,6 @@ using System;
 using Core.Model;
 using Core.Html;
 using Core.Nearby;
-using Core.Network;
 using System.Threading.Tasks;
 using Gartevia;
 using Core.Messaging;

@@ -5,16 +5,14 @@ namespace Core.Screens {
 	using System.Text;
 	using System.Threading;
 	using Core.Html;
-	using Core.Json;
 	using System.Threading.Tasks;
 	using System.Collections.Generic;
-	using Core.YeouijuModel;
+	using Core.QuadeliaModel;
 	using C5;
 	using System.Net.Http;
 	using System.Net.Http.Headers;
 	using Newtonsoft.Json;
 	using Core.Messaging;
-	using Core.Api;
 	using Core.AppModel;
     using Core;
 	public class EmailConfirmHtmlProvider : SimpleHtmlProvider<EmailConfirmHtmlProvider.INativeBinding> {

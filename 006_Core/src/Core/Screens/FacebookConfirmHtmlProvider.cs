@@ -3,7 +3,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Core.Html;
 using Core.Screens;
-using Core.YeouijuModel;
+using Core.QuadeliaModel;
 
 namespace Core.Screens {
     public class FacebookConfirmHtmlProvider : SimpleHtmlProvider<FacebookConfirmHtmlProvider.INativeBinding> {

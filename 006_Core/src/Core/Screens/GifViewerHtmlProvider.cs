@@ -6,10 +6,7 @@ namespace Core.Screens {
     using System.Xml.Serialization;
     using C5;
     using Core.AppModel;
-    using Core.Api;
-    using Core.Json;
     using Core.Html;
-    using Core.Json;
     using Core.Messaging;
     using Newtonsoft.Json;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Core.AppModel;
 using Core.Html;
-using Core.JabberNetwork;
 using Core.Protocol;
 using Core.App;
 using Core.Nearby;

@@ -10,7 +10,7 @@ using Core.Protocol;
 using Core.Nearby;
 using Core.MapService;
 using Core.Messaging;
-using Core.YeouijuModel;
+using Core.QuadeliaModel;
 
 namespace Core.Screens
 {

@@ -2,15 +2,13 @@ namespace Core.Screens {
 	using System;
 	using System.Text;
 	using Core.Html;
-	using Core.Json;
 	using System.Threading.Tasks;
-	using Core.YeouijuModel;
+	using Core.QuadeliaModel;
 	using C5;
 	using System.Net.Http;
 	using System.Net.Http.Headers;
 	using Newtonsoft.Json;
 	using Core.Messaging;
-	using Core.Api;
 	using Core.AppModel;
     using Core;
 	public class PhoneConfirmHtmlProvider : SimpleHtmlProvider<PhoneConfirmHtmlProvider.INativeBinding> {

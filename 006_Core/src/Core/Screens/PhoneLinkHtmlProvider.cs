@@ -6,7 +6,6 @@ using Action = System.Action;
 using Core.Html;
 using System.Runtime.Serialization;
 using Newtonsoft.Json;
-using Core.Networking;
 using Core.Messaging;
 using Core.Protocol;
 using PhoneNumbers;

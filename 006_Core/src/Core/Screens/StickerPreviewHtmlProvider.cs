@@ -1,7 +1,6 @@
 using System;
 using Core.AppModel;
 using Core.Html;
-using Core.Stickers;
 using System.Text;
 
 namespace Core.Screens

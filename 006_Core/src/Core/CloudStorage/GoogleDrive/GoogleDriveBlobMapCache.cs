@@ -1,6 +1,5 @@
 using System.Collections.Concurrent;
 
-using Core.Serialization;
 using Core.Model;
 
 namespace Core.CloudStorage.GoogleDrive

@@ -3,12 +3,8 @@ using System.Collections.Concurrent;
 using Core;
 using System.Threading;
 using System.Threading.Tasks;
-using Navajo.Http;
 using Gartevia;
 using Core.Model;
-using Core.Serialization;
-using Gartevia.Getters;
-using Gartevia.Exceptions;
 
 namespace Core.CloudStorage.GoogleDrive
 {
