@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using SQLite;
-using Core.Api;
 using Core.App;
 
 namespace Core.Messaging

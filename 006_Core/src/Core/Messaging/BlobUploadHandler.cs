@@ -9,8 +9,6 @@ using System.Web;
 
 using Newtonsoft.Json;
 using Core.Model;
-using Core.Common;
-using Core.Common.Connectivity;
 
 using Gartevia;
 using Core.Protocol;
@@ -80,7 +78,7 @@ namespace Core.Messaging
 			}
 		}
 
-		public void RequestAboutToBeScheduled(GarteviaClient client, MOutgoing outgoing, GarteviaStorageContext storage, Task commit)
+		public void RequestAboutToBeScheduled(GarteviaClient client, MOutgoing outgoing, YeouijuStorageContext storage, Task commit)
 		{
 		}
 
@@ -96,7 +94,7 @@ namespace Core.Messaging
 			return remote;
 		}
 
-		public void RequestCompleted(Object result, GarteviaStorageContext storage, Task commit)
+		public void RequestCompleted(Object result, YeouijuStorageContext storage, Task commit)
 		{
 			if (result is Exception)
 			{

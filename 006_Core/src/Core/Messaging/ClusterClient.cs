@@ -144,7 +144,7 @@ namespace Core.Messaging
         }
 
         public void SetPipelineProvider<TStorageContext>(IPipelineProvider<TStorageContext> provider)
-            where TStorageContext : GarteviaStorageContext
+            where TStorageContext : YeouijuStorageContext
         {
             MessageProcessor.SetPipelineProvider(provider);
         }

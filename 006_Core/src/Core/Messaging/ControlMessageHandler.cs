@@ -7,8 +7,6 @@ using System.Web;
 
 using Newtonsoft.Json;
 using Core.Model;
-using Core.Common;
-using Core.Common.Connectivity;
 using Core.App;
 
 using Gartevia;
@@ -60,7 +58,7 @@ namespace Core.Messaging
 			return await connection.CallEncoded(Request);
 		}
 
-		public void RequestAboutToBeScheduled(GarteviaClient client, MOutgoing outgoing, GarteviaStorageContext store, Task commit)
+		public void RequestAboutToBeScheduled(GarteviaClient client, MOutgoing outgoing, YeouijuStorageContext store, Task commit)
 		{
 		}
 
@@ -68,7 +66,7 @@ namespace Core.Messaging
 		{
 		}
 
-		public void RequestCompleted(Object result, GarteviaStorageContext store, Task commit)
+		public void RequestCompleted(Object result, YeouijuStorageContext store, Task commit)
 		{
 			if (NotifyResult != null)
 			{

@@ -48,7 +48,7 @@ namespace Core.Messaging {
                     // The canonical feed key is built from shared storage, so it is computed under
                     // the storage lock.
                     lock (App.Shared.Storage) {
-                        LDFeed feed = FeedUtils.MakeCanonicalFeedKey((GarteviaStorageContext)App.Shared.Storage, Request.Sender,
+                        LDFeed feed = FeedUtils.MakeCanonicalFeedKey((YeouijuStorageContext)App.Shared.Storage, Request.Sender,
                             Request.Recipients, Request.FeedKind);
                         _Slice = CommonUtils.SafeHashCode(feed);
                     }
@@ -56,7 +56,7 @@ namespace Core.Messaging {
                 return _Slice.Value;
             }
         }
-        public void RequestAboutToBeScheduled(GarteviaClient client, MOutgoing outgoing, GarteviaStorageContext storage, Task commit) {
+        public void RequestAboutToBeScheduled(GarteviaClient client, MOutgoing outgoing, YeouijuStorageContext storage, Task commit) {
             // nothing to do
         }
 
@@ -69,7 +69,7 @@ namespace Core.Messaging {
             _Length = new FileInfo(GarteviaBlobProcessor.LocalPathForBlob(Request.BlobHash, BlobFilter.None, new object[0])).Length;
             return await Pipeline.SharedInstance.Client.BlobProcessor.PerformUploadTask(_Request);
         }
-        public void RequestCompleted(object result, GarteviaStorageContext storage, Task commit) {
+        public void RequestCompleted(object result, YeouijuStorageContext storage, Task commit) {
             Exception e = result as Exception;
             // A failed upload sends no message and leaves the completion source unset.
             if (e != null) return;

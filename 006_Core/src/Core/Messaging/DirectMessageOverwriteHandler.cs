@@ -8,8 +8,6 @@ using System.Web;
 
 using Newtonsoft.Json;
 using Core.Model;
-using Core.Common;
-using Core.Common.Connectivity;
 using Core.App;
 
 using Gartevia;
@@ -62,7 +60,7 @@ namespace Core.Messaging
 					// Feed key generation reads shared storage, so it runs under the same lock as
 					// other users of App.Shared.Storage.
 					lock (App.Shared.Storage) {
-						GeneratedFeedKey = FeedUtils.MakeCanonicalFeedKey((GarteviaStorageContext)App.Shared.Storage, Request.Sender, Request.Recipients, Request.FeedKind);
+						GeneratedFeedKey = FeedUtils.MakeCanonicalFeedKey((YeouijuStorageContext)App.Shared.Storage, Request.Sender, Request.Recipients, Request.FeedKind);
 					}
 					if(GeneratedFeedKey == null){
 						_Slice = (-1);
@@ -74,12 +72,12 @@ namespace Core.Messaging
 			}
 		}
 
-		public virtual void RequestAboutToBeScheduled(GarteviaClient client, MOutgoing outgoing, GarteviaStorageContext storage, Task commit)
+		public virtual void RequestAboutToBeScheduled(GarteviaClient client, MOutgoing outgoing, YeouijuStorageContext storage, Task commit)
 		{
 			LDFeed feedk = null;
 			lock (App.Shared.Storage)
 			{
-				GeneratedFeedKey = FeedUtils.MakeCanonicalFeedKey((GarteviaStorageContext)App.Shared.Storage, Request.Sender, Request.Recipients, Request.FeedKind);
+				GeneratedFeedKey = FeedUtils.MakeCanonicalFeedKey((YeouijuStorageContext)App.Shared.Storage, Request.Sender, Request.Recipients, Request.FeedKind);
 			}
 			if (GeneratedFeedKey != null) {
 				feedk = GeneratedFeedKey;
@@ -133,7 +131,7 @@ namespace Core.Messaging
 			return await connection.Call<LDSendDirectMessageResponse>(Request);
 		}
 
-		public void RequestCompleted(Object result, GarteviaStorageContext storage, Task commit)
+		public void RequestCompleted(Object result, YeouijuStorageContext storage, Task commit)
 		{
 			var msg = storage.GetObjectById<MMessage>(LocalMessageId);
 			if (msg == null)

@@ -7,7 +7,6 @@ using Gartevia;
 using System;
 using System.Collections.Generic;
 
-using Xamarin.Mobile;
 
 namespace Core.Messaging
 {
@@ -18,7 +17,7 @@ namespace Core.Messaging
     public class GarteviaMessageProcessor
     {
         private readonly Stopwatch _BatchTimer = new Stopwatch();
-        private readonly Queue<Action<GarteviaStorageContext, Task>> _DatabaseActions = new Queue<Action<GarteviaStorageContext, Task>>();
+        private readonly Queue<Action<YeouijuStorageContext, Task>> _DatabaseActions = new Queue<Action<YeouijuStorageContext, Task>>();
         private readonly AsyncManualResetEvent _ProcessingEvent = new AsyncManualResetEvent();
         private readonly AsyncManualResetEvent _StartedEvent = new AsyncManualResetEvent();
         private readonly Stopwatch _TotalTimer = new Stopwatch();
@@ -29,7 +28,7 @@ namespace Core.Messaging
         /// Guard for code that must run on the processor's connection; the tag it checks is set in
         /// SetPipelineProvider.
         /// </summary>
-        public static void CheckProcessorThread(GarteviaStorageContext storage)
+        public static void CheckProcessorThread(YeouijuStorageContext storage)
         {
             if (storage.DatabaseConnection.OwningComponent != "GarteviaMessageProcessor")
             {
@@ -103,7 +102,7 @@ namespace Core.Messaging
             await _StartedEvent.WaitAsync();
 
             // Captured once, so a pipeline swapped in later is not used by this loop.
-            IMessageProcessor<GarteviaStorageContext> persistentProc = PersistentPipeline;
+            IMessageProcessor<YeouijuStorageContext> persistentProc = PersistentPipeline;
 
             while (_ProcessorState != ProcessorState.Cancelled)
             {
@@ -148,7 +147,7 @@ namespace Core.Messaging
                     _ActionProcessingTimer.Start();
                     while (true)
                     {
-                        Action<GarteviaStorageContext, Task> lump;
+                        Action<YeouijuStorageContext, Task> lump;
                         lock (_ProcessingLock)
                         {
                             // The lock is held only for each dequeue, so producers can keep
@@ -218,7 +217,7 @@ namespace Core.Messaging
         /// Returns null when the message is a duplicate, is an echo of a pending send, or throws in
         /// its handler. The commit task lets work be deferred until the batch is saved.
         /// </summary>
-        public ProcessedRecord ProcessObj(Task commit, LDMessage raw, IMessageProcessor<GarteviaStorageContext> proc, long? hashForSend)
+        public ProcessedRecord ProcessObj(Task commit, LDMessage raw, IMessageProcessor<YeouijuStorageContext> proc, long? hashForSend)
         {
             _DeduplicatingTimer.Start();
             var feed = _Storage.GetObjectByKey<Feed>(raw.EncodedFeed);
@@ -319,14 +318,14 @@ namespace Core.Messaging
         private Stopwatch _MessageProcessingTimer = new Stopwatch();
         private Stopwatch _EndBatchTimer = new Stopwatch();
         private Stopwatch _CommitTimer = new Stopwatch();
-        public TypedMessageProcessor<GarteviaStorageContext> PersistentPipeline { get; set; }
+        public TypedMessageProcessor<YeouijuStorageContext> PersistentPipeline { get; set; }
 
         private bool StuffToProcess()
         {
             return _DatabaseActions.Count > 0;
         }
 
-        public void ProcessAction(Action<GarteviaStorageContext, Task> action)
+        public void ProcessAction(Action<YeouijuStorageContext, Task> action)
         {
             lock (_ProcessingLock)
             {
@@ -335,7 +334,7 @@ namespace Core.Messaging
             }
         }
 
-        public Task ProcessActionAsync(Action<GarteviaStorageContext, Task> action)
+        public Task ProcessActionAsync(Action<YeouijuStorageContext, Task> action)
         {
             var completion = new TaskCompletionSource<object>();
             lock (_ProcessingLock)
@@ -385,7 +384,7 @@ namespace Core.Messaging
         }
 
         public void SetPipelineProvider<TStorageContext>(IPipelineProvider<TStorageContext> provider)
-            where TStorageContext : GarteviaStorageContext
+            where TStorageContext : YeouijuStorageContext
         {
             var storage = provider.CreateStorageContext(DatabaseHelpers.Connect());
             _Storage = storage;
@@ -395,8 +394,8 @@ namespace Core.Messaging
 
             _RealtimePipeline = new RealtimeTypedMessageProcessor(provider.RealtimeProcessor);
 
-            IMessageProcessor<GarteviaStorageContext> proc = new ContextConvertingProcessor<GarteviaStorageContext, TStorageContext>(storage, provider.PersistentProcessor);
-            PersistentPipeline = new TypedMessageProcessor<GarteviaStorageContext>(proc);
+            IMessageProcessor<YeouijuStorageContext> proc = new ContextConvertingProcessor<YeouijuStorageContext, TStorageContext>(storage, provider.PersistentProcessor);
+            PersistentPipeline = new TypedMessageProcessor<YeouijuStorageContext>(proc);
             // Both reference types share one handler class, but each key gets its own instance
             // with its own batch list.
             PersistentPipeline["eref"] = new BlobRefProcessor(_GarteviaClient);
@@ -404,7 +403,7 @@ namespace Core.Messaging
         }
 
         private RealtimeTypedMessageProcessor _RealtimePipeline;
-        private GarteviaStorageContext _Storage;
+        private YeouijuStorageContext _Storage;
 
         private enum ProcessorState
         {
@@ -414,7 +413,7 @@ namespace Core.Messaging
     }
 
 
-    class BlobRefProcessor : IMessageProcessor<GarteviaStorageContext>
+    class BlobRefProcessor : IMessageProcessor<YeouijuStorageContext>
     {
         private readonly GarteviaClient _Client;
         /// <summary>
@@ -428,12 +427,12 @@ namespace Core.Messaging
             _Client = client;
         }
 
-        public void BeginBatch(GarteviaStorageContext storage, Task commit)
+        public void BeginBatch(YeouijuStorageContext storage, Task commit)
         {
             _Batch = new List<byte[]>();
         }
 
-        public object ProcessMessage(GarteviaStorageContext storage, Feed feed, LDMessage msg, MMessage reference)
+        public object ProcessMessage(YeouijuStorageContext storage, Feed feed, LDMessage msg, MMessage reference)
         {
             try
             {
@@ -471,11 +470,11 @@ namespace Core.Messaging
             return null;
         }
 
-        public void ProcessDeleteMessage(GarteviaStorageContext storage, Feed feed, LDMessage msg, MMessage reference)
+        public void ProcessDeleteMessage(YeouijuStorageContext storage, Feed feed, LDMessage msg, MMessage reference)
         {
         }
 
-        public void EndBatch(GarteviaStorageContext storage)
+        public void EndBatch(YeouijuStorageContext storage)
         {
         }
 

@@ -106,7 +106,7 @@ namespace Core.Messaging
 						// exception), resets the backoff, decrements the pending count and deletes
 						// the stored record, so a request that reaches here is never resent after
 						// a restart.
-						Action<GarteviaStorageContext, Task> TryDeliver = delegate (GarteviaStorageContext Storage, Task Commit)
+						Action<YeouijuStorageContext, Task> TryDeliver = delegate (YeouijuStorageContext Storage, Task Commit)
 						{
 							Logger.WriteLine("completing queue {0} job {1}", _Slice, next.Handler.GetType());
 							var q = next.Handler as IPersistentMessageRequestHandler;
@@ -233,14 +233,14 @@ namespace Core.Messaging
 				// lock.
 				if (_MessagesToSend.Count > 0)
 				{
-					await this._Sender._GarteviaClient.MessageProcessor.ProcessActionAsync(delegate (GarteviaStorageContext storage, Task commit)
+					await this._Sender._GarteviaClient.MessageProcessor.ProcessActionAsync(delegate (YeouijuStorageContext storage, Task commit)
 					{
 						PurgeAbortedRequestsOnProcessor(storage);
 					});
 				}
 			}
 
-			void PurgeAbortedRequestsOnProcessor(GarteviaStorageContext storage)
+			void PurgeAbortedRequestsOnProcessor(YeouijuStorageContext storage)
 			{
 				List<OutboundRequest> PurgeList = null;
 				lock (_MessagesToSend)
@@ -312,7 +312,7 @@ namespace Core.Messaging
 		{
 			var outbound = new OutboundRequest() { Handler = handler };
 
-			await this._GarteviaClient.MessageProcessor.ProcessActionAsync(delegate (GarteviaStorageContext storage, Task Commit)
+			await this._GarteviaClient.MessageProcessor.ProcessActionAsync(delegate (YeouijuStorageContext storage, Task Commit)
 			{
 				var storedRequest = new MOutgoing
 				{
@@ -627,7 +627,7 @@ namespace Core.Messaging
 		/// Must run on the storage processor inside its transaction. The request is queued only
 		/// after commit completes, so an uncommitted record is never sent.
 		/// </summary>
-		public void ScheduleMessageFromProcessorThread(GarteviaStorageContext storage, Task commit, IPersistentRequestHandler handler, bool atFront = false)
+		public void ScheduleMessageFromProcessorThread(YeouijuStorageContext storage, Task commit, IPersistentRequestHandler handler, bool atFront = false)
 		{
 			var outbound = new OutboundRequest() { Handler = handler };
 
@@ -668,14 +668,14 @@ namespace Core.Messaging
 			await ScheduleMessage(handle);            
 		}
 
-		public void SendControlMessageFromProcessorThread(GarteviaStorageContext storage, Task commit, object request, Gartevia.LDFeed slice = null)
+		public void SendControlMessageFromProcessorThread(YeouijuStorageContext storage, Task commit, object request, Gartevia.LDFeed slice = null)
 		{
             Gartevia.LDDeviceToClusterRequestContainer container = this._GarteviaClient.MsgEncoder.EncodeCall(request);
 			var handle = ControlMessageHandler.Create(container, slice);
 			ScheduleMessageFromProcessorThread(storage, commit, handle);
 		}
 
-		public void SendControlMessageFromProcessorThread(GarteviaStorageContext storage, Task commit, object request, 
+		public void SendControlMessageFromProcessorThread(YeouijuStorageContext storage, Task commit, object request, 
 			TaskCompletionSource<Object> notifyResult, Gartevia.LDFeed slice = null)
 		{
             Gartevia.LDDeviceToClusterRequestContainer container = this._GarteviaClient.MsgEncoder.EncodeCall(request);
@@ -690,7 +690,7 @@ namespace Core.Messaging
 			await ScheduleMessage(handle);
 		}
 
-		public void SendMessageFromProcessorThread(GarteviaStorageContext storage, Task commit, Gartevia.LDOverwriteMessageRequest message)
+		public void SendMessageFromProcessorThread(YeouijuStorageContext storage, Task commit, Gartevia.LDOverwriteMessageRequest message)
 		{
 			var outbound = new MessageOverwriteHandler { Request = message };
 			ScheduleMessageFromProcessorThread(storage, commit, outbound);
@@ -702,7 +702,7 @@ namespace Core.Messaging
 			await ScheduleMessage(handle);
 		}
 
-		public void SendDeleteFromProcessorThread(GarteviaStorageContext storage, Task commit, Gartevia.LDDeleteMessageRequest delete)
+		public void SendDeleteFromProcessorThread(YeouijuStorageContext storage, Task commit, Gartevia.LDDeleteMessageRequest delete)
 		{
 			var outbound = new MessageDeleteHandler { Request = delete };
 			ScheduleMessageFromProcessorThread(storage, commit, outbound);

@@ -1,6 +1,5 @@
 using Core.Model;
 using System.Threading.Tasks;
-using Core.Common;
 
 namespace Core.Messaging
 {

@@ -1,8 +1,6 @@
 using Core.Messaging;
 using Core.Model;
-using Content.Ddx;
 using SQLite;
-using HttpData;
 
 namespace Core.Messaging
 {

@@ -3,9 +3,7 @@ using Core.Messaging;
 using Core.Model;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Content.Ddx;
 using SQLite;
-using HttpData;
 
 namespace Core.Messaging
 {
@@ -20,12 +18,12 @@ namespace Core.Messaging
 		/// Perform returns an object, and that same result is later passed to RequestCompleted.
 		/// </summary>
 		Task<object> Perform(GarteviaClient client);
-		void RequestAboutToBeScheduled (GarteviaClient client, MOutgoing outgoing, GarteviaStorageContext store, Task commit);
+		void RequestAboutToBeScheduled (GarteviaClient client, MOutgoing outgoing, YeouijuStorageContext store, Task commit);
 		/// <summary>
 		/// The handlers passed in are already locked by the caller.
 		/// </summary>
 		void RequestScheduledOnQueue (GarteviaMessageSender.SendQueue queue, IEnumerable<OutboundRequest> lockedQueuedHandlers);
-		void RequestCompleted (object result, GarteviaStorageContext store, Task commit);
+		void RequestCompleted (object result, YeouijuStorageContext store, Task commit);
 		string Type { get; }
 	}
 }

@@ -1,7 +1,5 @@
 using Core.Model;
 using Core.Messaging;
-using Core.Services;
-using Core.Design;
 using System.Collections.Concurrent;
 using SQLite;
 
@@ -11,7 +9,7 @@ namespace Core.Messaging
 	/// Supplies the realtime and persistent message processors and creates a storage context for
 	/// each SQLite connection.
 	/// </summary>
-	public interface IPipelineProvider<TStorageContext> where TStorageContext : GarteviaStorageContext
+	public interface IPipelineProvider<TStorageContext> where TStorageContext : YeouijuStorageContext
 	{
 		IRealtimeMessageProcessor RealtimeProcessor { get; }
 		IMessageProcessor<TStorageContext> PersistentProcessor { get; }

@@ -1,6 +1,5 @@
 using Core.App;
 using Core.Model;
-using Core.Utils;
 using Gartevia;
 using Newtonsoft.Json;
 using System;
@@ -92,7 +91,7 @@ namespace Core.Messaging
             return url;
         }
 
-        public void RequestAboutToBeScheduled(GarteviaClient client, MOutgoing outgoing, GarteviaStorageContext store, Task commit)
+        public void RequestAboutToBeScheduled(GarteviaClient client, MOutgoing outgoing, YeouijuStorageContext store, Task commit)
         { }
 
         public void RequestScheduledOnQueue(GarteviaMessageSender.SendQueue queue, IEnumerable<OutboundRequest> lockedQueuedHandlers)
@@ -102,7 +101,7 @@ namespace Core.Messaging
         /// Only a non-null LDGetItemInfoResponse reaches the store; any other result is dropped
         /// silently.
         /// </summary>
-        public void RequestCompleted(object result, GarteviaStorageContext store, Task commit)
+        public void RequestCompleted(object result, YeouijuStorageContext store, Task commit)
         {
 
             if (result == null)
@@ -151,7 +150,7 @@ namespace Core.Messaging
         /// Marks an existing app or sticker pack as pinned and refreshes its share url. Returns
         /// false when the response is neither kind.
         /// </summary>
-        private bool EnableIfInDatabase(LDGetItemInfoResponse response, GarteviaStorageContext storage, Task commit)
+        private bool EnableIfInDatabase(LDGetItemInfoResponse response, YeouijuStorageContext storage, Task commit)
         {
 
             if (ItemUtils.IsApp(response))
@@ -191,7 +190,7 @@ namespace Core.Messaging
         /// Returns true only when something new was written, which decides the toast and the update
         /// notification.
         /// </summary>
-        private bool InsertIntoDatabase(LDGetItemInfoResponse response, GarteviaStorageContext storage, Task commit)
+        private bool InsertIntoDatabase(LDGetItemInfoResponse response, YeouijuStorageContext storage, Task commit)
         {
 
             if (ItemUtils.IsApp(response))
@@ -424,13 +423,13 @@ namespace Core.Messaging
             return response;
         }
 
-        public void RequestAboutToBeScheduled(GarteviaClient client, MOutgoing outgoing, GarteviaStorageContext storage, Task commit)
+        public void RequestAboutToBeScheduled(GarteviaClient client, MOutgoing outgoing, YeouijuStorageContext storage, Task commit)
         { }
 
         public void RequestScheduledOnQueue(GarteviaMessageSender.SendQueue queue, IEnumerable<OutboundRequest> pending)
         { }
 
-        public void RequestCompleted(object result, GarteviaStorageContext storage, Task commit)
+        public void RequestCompleted(object result, YeouijuStorageContext storage, Task commit)
         { }
     }
 }

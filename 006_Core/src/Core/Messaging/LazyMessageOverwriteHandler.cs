@@ -11,14 +11,14 @@ namespace Core.Messaging {
     /// </summary>
     public abstract class LazyMessageOverwriteHandler: MessageOverwriteHandler {
 
-        protected abstract void PopulateRequest(GarteviaStorageContext storage, Task commit);
+        protected abstract void PopulateRequest(YeouijuStorageContext storage, Task commit);
 
 
         /// <summary>
         /// The request is populated before the base scheduling logic runs, so the base sees the
         /// completed request.
         /// </summary>
-        public override void RequestAboutToBeScheduled(GarteviaClient client, MOutgoing outgoing, GarteviaStorageContext storage, Task commit) {
+        public override void RequestAboutToBeScheduled(GarteviaClient client, MOutgoing outgoing, YeouijuStorageContext storage, Task commit) {
             PopulateRequest(storage, commit);
             base.RequestAboutToBeScheduled(client, outgoing, storage, commit);
         }

@@ -7,8 +7,6 @@ using System.Web;
 
 using Newtonsoft.Json;
 using Core.Model;
-using Core.Common;
-using Core.Common.Connectivity;
 
 using Gartevia;
 
@@ -54,7 +52,7 @@ namespace Core.Messaging
 			}
 		}
 
-		public void RequestAboutToBeScheduled(GarteviaClient client, MOutgoing outgoing, GarteviaStorageContext storage, Task commit)
+		public void RequestAboutToBeScheduled(GarteviaClient client, MOutgoing outgoing, YeouijuStorageContext storage, Task commit)
 		{
 			// The deletion is first applied locally as a tombstone message carrying only feed, id
 			// and the deleted flag.
@@ -106,7 +104,7 @@ namespace Core.Messaging
 			return await connection.Call(Request);
 		}
 
-		public void RequestCompleted(Object result, GarteviaStorageContext storage, Task commit)
+		public void RequestCompleted(Object result, YeouijuStorageContext storage, Task commit)
 		{
 			var msg = storage.GetObjectById<MMessage>(LocalMessageId);
 			if (msg == null)

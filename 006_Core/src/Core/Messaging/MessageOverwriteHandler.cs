@@ -1,7 +1,5 @@
 using Core.App;
-using Core.Math;
 using Core.Model;
-using Core.Utils;
 using Gartevia;
 using System;
 using System.Linq;
@@ -68,7 +66,7 @@ namespace Core.Messaging
         public virtual void RequestAboutToBeScheduled(
             GarteviaClient client,
             MOutgoing outgoing,
-            GarteviaStorageContext storage,
+            YeouijuStorageContext storage,
             Task commit)
         {
             var message = new Gartevia.LDMessage()
@@ -120,7 +118,7 @@ namespace Core.Messaging
             return await msgClient.Call(Request);
         }
 
-        public void RequestCompleted(object result, GarteviaStorageContext storage, Task commit)
+        public void RequestCompleted(object result, YeouijuStorageContext storage, Task commit)
         {
             var msg = storage.GetObjectById<MMessage>(LocalMessageId);
 

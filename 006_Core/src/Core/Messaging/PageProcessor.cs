@@ -5,7 +5,7 @@ using System.Text;
 using System.Threading.Tasks;
 using Core.Protocol;
 using System.Net.Http;
-using Core.YeouijuModel;
+using Core.QuadeliaModel;
 using System.Security.Cryptography;
 using Core.AppModel;
 using Core.App;

@@ -1,7 +1,5 @@
 using Core.Model;
 using Core.Messaging;
-using Core.Services;
-using Core.Design;
 using System.Collections.Concurrent;
 using SQLite;
 

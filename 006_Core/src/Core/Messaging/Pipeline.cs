@@ -72,7 +72,7 @@ namespace Core.Messaging
         /// and _StartupTaskCompletionSource completes only after all of them have started.
         /// </summary>
         public void Start<TStorageContext>(IPipelineProvider<TStorageContext> provider)
-            where TStorageContext : Model.GarteviaStorageContext
+            where TStorageContext : YeouijuStorageContext
         {
             // Quick exit without locking; the locked check inside the task is what actually makes
             // startup happen only once.

@@ -4,7 +4,6 @@ using System.Runtime.Serialization;
 using System.Collections.Generic;
 
 using Core.App;
-using Core.Host;
 using Core.Model;
 
 using Gartevia;
@@ -55,7 +54,7 @@ namespace Core.Messaging {
             }
         }
 
-        public void RequestAboutToBeScheduled(GarteviaClient client, MOutgoing outgoing, GarteviaStorageContext storage, Task commit) {
+        public void RequestAboutToBeScheduled(GarteviaClient client, MOutgoing outgoing, YeouijuStorageContext storage, Task commit) {
         }
 
         public void RequestScheduledOnQueue(GarteviaMessageSender.SendQueue queue, IEnumerable<OutboundRequest> pending) {
@@ -65,7 +64,7 @@ namespace Core.Messaging {
         /// Runs with the storage context before commit; UI notifications are chained onto commit so
         /// they fire only after the writes are saved.
         /// </summary>
-        public void RequestCompleted(object result, GarteviaStorageContext storage, Task commit) {
+        public void RequestCompleted(object result, YeouijuStorageContext storage, Task commit) {
             LDGetItemInfoResponse resp = null;
             try {
                 if(result is Exception) {

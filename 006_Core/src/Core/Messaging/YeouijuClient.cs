@@ -9,13 +9,9 @@ using System.Text;
 using System.Threading.Tasks;
 using System.Web;
 using Core.AppModel;
-using Core.Messaging.Pipeline.Blobs;
-using Core.Messaging.Pipeline;
 using Core.Messaging;
-using Core.Networking;
 using Core.Protocol;
 using Newtonsoft.Json;
-using Diva;
 using System.Diagnostics;
 
 namespace Core.Messaging

@@ -7,7 +7,7 @@ using System.Diagnostics;
 using Xamarin.Auth;
 
 using Core.Messaging;
-using Core.YeouijuModel;
+using Core.QuadeliaModel;
 using Core.AppModel;
 using Core.Protocol;
 

@@ -8,9 +8,8 @@ using System.Text;
 using System.Threading.Tasks;
 using Core.AppModel;
 using Core.Protocol;
-using Core.Settings;
 using Core.Util;
-using Core.YeouijuModel;
+using Core.QuadeliaModel;
 
 namespace Core.Messaging
 {

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Core.AppModel;
 using Core.Protocol;
-using Core.YeouijuModel;
+using Core.QuadeliaModel;
 using Lucene.Net.Util.Cache;
 using SQLite;
 using SHA256 = System.Security.Cryptography.SHA256;
