@@ -21,6 +21,9 @@ namespace Gartevia
         public readonly Dictionary<String, Byte[]> ClusterPublicKeys;
         public readonly List<Uri> IdpEndpoints;
         public readonly Byte[] IdpPublicKey;
+        public readonly GarteviaStrength IdpAuthnRequirement;
+        public readonly SessionTemplate SessionTemplate;
+        public readonly Byte[] Handshake;
 
         /// <summary>
         /// Reads the whole stream and disposes it, so the caller cannot use it afterwards.
@@ -35,6 +38,9 @@ namespace Gartevia
                 IdpEndpoints = publicKeys.IdpEndpoints;
                 IdpPublicKey = publicKeys.IdpKey;
                 ClusterPublicKeys = publicKeys.ClusterKeys;
+                IdpAuthnRequirement = publicKeys.IdpAuthnRequirement;
+                SessionTemplate = new SessionTemplate(publicKeys.SessionTemplate ?? new Byte[0]);
+                Handshake = publicKeys.Handshake;
             }
         }
 

@@ -105,6 +105,9 @@ namespace Gartevia
         [DataMember(Name = "IdpKey")] public Byte[] IdpKey;
         [DataMember(Name = "ReadOnlyEndpoints")]  public List<Uri> ReadOnlyEndpoints;
         [DataMember(Name = "ReadOnlyKey")] public Byte[] ReadOnlyKey;
+        [DataMember(Name = "IdpAuthnRequirement")] public GarteviaStrength IdpAuthnRequirement;
+        [DataMember(Name = "SessionTemplate")] public Byte[] SessionTemplate;
+        [DataMember(Name = "Handshake")] public Byte[] Handshake;
     }
 
     #endregion

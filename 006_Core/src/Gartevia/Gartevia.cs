@@ -637,6 +637,16 @@ public class LDHelloChallengeRequest : LDJSONLoggable
 	// NOTE: api key to determine what cluster the source device wants to connect to
 	[DataMember(Name="a")]
 	public byte[] ApiKey = null;
+
+	/// <summary>
+	/// The device's Curve25519 public key and the session ciphers it can use (MethodTypes), for
+	/// a cluster that requires an encrypted session.
+	/// </summary>
+	[DataMember(Name="pk")]
+	public byte[] ClientPublicKey = null;
+
+	[DataMember(Name="ms")]
+	public string[] RequestedMethods = null;
 }
 
 ///////////////////////////////////////////////////////////////////////////////////////////////////////
@@ -704,6 +714,16 @@ public class LDCompleteChallengeRequest : LDJSONLoggable
 	/// </summary>
 	[DataMember(Name="pr")]
 	public int? PushReceivedSinceLastConnection = null;
+
+	/// <summary>
+	/// The chosen session cipher and the session's handshake message encrypted under the agreed
+	/// key, which the server sends back as it reads it.
+	/// </summary>
+	[DataMember(Name="me")]
+	public string Method = null;
+
+	[DataMember(Name="re")]
+	public byte[] Response = null;
 }
 
 ///////////////////////////////////////////////////////////////////////////////////////////////////////

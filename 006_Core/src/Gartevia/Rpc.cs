@@ -642,6 +642,16 @@ namespace Gartevia
         /// </summary>
         [DataMember (Name = "l")]
         public string LocationIndicator;
+
+        /// <summary>
+        /// The handshake message of LDCompleteChallenge as the server decrypted and re-encrypted
+        /// it; UnderCoercion is 1 where the server reports that it answers under coercion.
+        /// </summary>
+        [DataMember (Name = "re")]
+        public byte[] Response;
+
+        [DataMember (Name = "u")]
+        public int UnderCoercion;
     }
 
     #endregion

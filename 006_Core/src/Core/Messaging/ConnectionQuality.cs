@@ -37,6 +37,8 @@ namespace Core.Messaging
       this.Detail = detail;
     }
 
+    public ApiException(Gartevia.Error error) : this(error.Code, error.Detail) {}
+
     /// <summary>
     /// The comparison is exact and case-sensitive; only the literal "UnknownError" counts as
     /// retryable.

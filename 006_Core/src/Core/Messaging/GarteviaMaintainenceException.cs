@@ -7,6 +7,8 @@ namespace Core.Messaging
     /// </summary>
     public class GarteviaMaintainenceException : GarteviaNetworkException
     {
+        public GarteviaMaintainenceException(System.Exception e) : base(e) {}
+
         public override bool IsNetworkError { get { return true; } }
         /// <summary>
         /// Not permanent, so callers retry later instead of failing.

@@ -326,39 +326,39 @@ namespace Core.Messaging
                 if (_ClusterConfiguration.IdpAuthnRequirement == Gartevia.GarteviaStrength.Required)
                 {
                     var req = new RequestContainer();
-                    req.HelloChallenge = new Gartevia.LDHelloChallenge();
+                    req.HelloChallenge = new Gartevia.LDHelloChallengeRequest();
                     req.HelloChallenge.ClientPublicKey = _ClientPublicKey;
                     req.HelloChallenge.RequestedMethods = new string[]{
                             Gartevia.MethodTypes.AesCbc128,
                     };
                     var resp = await CallImmediate(req, onlyIfIsThisSession);
                     var secret = new byte[32];
-                    if (secret.Length != MontgomeryCurve25519.KeyExchange(secret, 0, resp.HelloChallenge.Response, 0, _ClientPrivateKey, 0))
+                    if (secret.Length != MontgomeryCurve25519.KeyExchange(secret, 0, resp.HelloChallenge.DestinationResponse, 0, _ClientPrivateKey, 0))
                     {
-                        throw new GarteviaException("SecurityFailure", "Could not compute session key");
+                        throw new ApiException("SecurityFailure", "Could not compute session key");
                     }
                     var sha = SHA256.Create();
-                    _Cipher.Key = sha.ComputeHash(sha.ComputeHash(_ClusterConfiguration.SessionTemplate.XorSecret(secret, _ClientPublicKey, resp.HelloChallenge.Response)));
+                    _Cipher.Key = sha.ComputeHash(sha.ComputeHash(_ClusterConfiguration.SessionTemplate.XorSecret(secret, _ClientPublicKey, resp.HelloChallenge.DestinationResponse)));
 					var md5 = MD5.Create();
 					_Cipher.IV = md5.ComputeHash(_Cipher.Key);
                     {
                         var encrypt = _Cipher.CreateEncryptor();
                         var decrypt = _Cipher.CreateDecryptor();
-                        var message = _ClusterConfiguration.SessionTemplate.XorHandshake(_ClusterConfiguration.Handshake, secret, _ClientPublicKey, resp.HelloChallenge.Response);
+                        var message = _ClusterConfiguration.SessionTemplate.XorHandshake(_ClusterConfiguration.Handshake, secret, _ClientPublicKey, resp.HelloChallenge.DestinationResponse);
                         Array.Copy(secret, message, 8);
                         Logger.WriteLine("Completing {0}.\nHello {1}, response {2}",
                                          _Cluster,
                                          Convert.ToBase64String(_ClientPublicKey),
-                                         Convert.ToBase64String(resp.HelloChallenge.Response));
+                                         Convert.ToBase64String(resp.HelloChallenge.DestinationResponse));
                         var encryptedMessage = encrypt.TransformFinalBlock(message, 0, message.Length);
                         var req2 = new RequestContainer();
-                        req2.CompleteChallenge = new Gartevia.LDCompleteChallenge();
+                        req2.CompleteChallenge = new Gartevia.LDCompleteChallengeRequest();
                         req2.CompleteChallenge.Method = Gartevia.MethodTypes.AesCbc128;
                         req2.CompleteChallenge.Response = encryptedMessage;
                         var resp2 = await CallImmediate(req2, onlyIfIsThisSession);
                         if (new SoapHexBinary(resp2.CompleteChallenge.Response).ToString() != new SoapHexBinary(encryptedMessage).ToString())
                         {
-                            throw new GarteviaException(new Gartevia.Error { Code = "AesSetupFailure", Detail = "Failed to set up aes", Any = (resp2.CompleteChallenge.UnderCoercion == 1 ? Gartevia.Error.Reason.UnderCoercion : 0) });
+                            throw new ApiException(new Gartevia.Error { Code = "AesSetupFailure", Detail = "Failed to set up aes", Any = (resp2.CompleteChallenge.UnderCoercion == 1 ? Gartevia.Error.Reason.UnderCoercion : 0) });
                         }
                         _Encryptor = encrypt;
                         _Decryptor = decrypt;

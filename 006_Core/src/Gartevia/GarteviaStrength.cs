@@ -1,0 +1,11 @@
+namespace Gartevia
+{
+	/// <summary>
+	/// Whether a cluster requires the encrypted-session handshake before any call.
+	/// </summary>
+	public enum GarteviaStrength
+	{
+		None,
+		Required
+	}
+}
