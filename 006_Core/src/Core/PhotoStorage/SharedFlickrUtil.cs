@@ -3,9 +3,7 @@ using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Security.Cryptography.X509Certificates;
 using System.Xml.Serialization;
-using Core.Html.Bco;
 using Newtonsoft.Json;
-using Platform.Web;
 using System.Runtime.Serialization;
 using Xamarin.Auth;
 
