@@ -16,8 +16,18 @@ namespace Xamarin.Auth
 
         bool _HasCompleted;
 
+        // The sign-in page, as an intent for StartActivity.
+        public Intent GetUI(Context context)
+        {
+            if (context == null)
+                throw new ArgumentNullException("context");
+            var intent = new Intent(context, typeof(WebAuthenticatorActivity));
+            intent.PutExtra(WebAuthenticatorActivity.ExtraStateKey, WebAuthenticatorActivity.Keep(this));
+            return intent;
+        }
+
         // The sign-in page was closed without signing in.
-        protected void OnCancelled()
+        internal void OnCancelled()
         {
             if (_HasCompleted)
                 return;
