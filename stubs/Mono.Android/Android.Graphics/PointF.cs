@@ -15,5 +15,16 @@ namespace Android.Graphics
 
         public float X;
         public float Y;
+
+        public void Set(float x, float y)
+        {
+            X = x;
+            Y = y;
+        }
+
+        public void Set(PointF p)
+        {
+            Set(p.X, p.Y);
+        }
     }
 }

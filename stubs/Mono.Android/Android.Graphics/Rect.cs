@@ -21,6 +21,14 @@ namespace Android.Graphics
 
         public int Height() => Bottom - Top;
 
+        public void Offset(int dx, int dy)
+        {
+            Left += dx;
+            Top += dy;
+            Right += dx;
+            Bottom += dy;
+        }
+
         public void Set(int left, int top, int right, int bottom)
         {
             Left = left;

@@ -3,6 +3,13 @@ namespace Android.Graphics
 {
     public class Shader : Java.Lang.Object
     {
+        internal Matrix LocalMatrix { get; private set; }
+
+        public void SetLocalMatrix(Matrix localM)
+        {
+            LocalMatrix = localM;
+        }
+
         public enum TileMode
         {
             Clamp = 0,

@@ -28,5 +28,7 @@ namespace Android.Graphics
         public static Typeface Create(string familyName, TypefaceStyle style) => new Typeface(familyName, style);
 
         public static Typeface Create(Typeface family, TypefaceStyle style) => new Typeface(family?.Family, style);
+
+        public static Typeface CreateFromAsset(Android.Content.Res.AssetManager mgr, string path) => new Typeface(path, TypefaceStyle.Normal);
     }
 }

@@ -4,6 +4,7 @@ namespace Android.Views.InputMethods
     public enum ImeAction
     {
         ImeNull = 0,
+        Unspecified = 0,
         None = 1,
         Go = 2,
         Search = 3,

@@ -1,24 +1,22 @@
 // Part of the stand-in for Android's resource system: what aapt compiles into the app package.
 // Here the app's resource files are read as they are, from a folder: $APP_RESOURCES_DIR, else
 // Resources/ beside the assembly that holds the app's Resource class. An id is turned into its
-// name (and back) through the app's generated Resource class (Resource.Layout, Resource.Id, ...).
+// name (and back) through the app's generated Resource class (see ResourceIdManager).
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Xml.Linq;
+using Android.Runtime;
 
 namespace Android.Views
 {
     internal static class AppResourceFiles
     {
         static readonly object _Lock = new object();
-        static readonly Dictionary<string, Dictionary<string, int>> _ByName = new Dictionary<string, Dictionary<string, int>>();
-        static readonly Dictionary<string, Dictionary<int, string>> _ById = new Dictionary<string, Dictionary<int, string>>();
         static Dictionary<string, string> _Strings;
         static string _Folder;
-        static int _AssemblyCount;
 
         // The resource folder: the one that holds layout/, values/, menu/...
         internal static string Folder
@@ -42,19 +40,10 @@ namespace Android.Views
         }
 
         // The name of a resource id of a kind ("Layout", "Id", "String", "Menu"...), or null.
-        internal static string NameOf(string kind, int id)
-        {
-            string name;
-            return Table(kind, out _).TryGetValue(id, out name) ? name : null;
-        }
+        internal static string NameOf(string kind, int id) => ResourceIdManager.EntryName(id);
 
         // The id that the app's Resource class gives a name of a kind, or 0.
-        internal static int IdOf(string kind, string name)
-        {
-            Table(kind, out var byName);
-            int id;
-            return byName.TryGetValue(name, out id) ? id : 0;
-        }
+        internal static int IdOf(string kind, string name) => ResourceIdManager.IdOf(kind, name);
 
         // The file res/<folder>/<name>.xml, or null when there is none.
         internal static XDocument Load(string folder, string name)
@@ -63,6 +52,23 @@ namespace Android.Views
                 return null;
             var path = Path.Combine(Folder, folder, name + ".xml");
             return File.Exists(path) ? XDocument.Load(path) : null;
+        }
+
+        // The picture file of a drawable: res/drawable*/<name>.<png|jpg|gif|webp>, or null.
+        internal static string FindDrawable(string name)
+        {
+            if (name == null || !Directory.Exists(Folder))
+                return null;
+            foreach (var dir in Directory.GetDirectories(Folder, "drawable*").OrderBy(d => d, StringComparer.Ordinal))
+            {
+                foreach (var ext in new[] { ".png", ".jpg", ".gif", ".webp" })
+                {
+                    var path = Path.Combine(dir, name + ext);
+                    if (File.Exists(path))
+                        return path;
+                }
+            }
+            return null;
         }
 
         // What a resource reference ("@string/x") or a literal in a resource file stands for.
@@ -118,59 +124,15 @@ namespace Android.Views
             return text.Replace("\\n", "\n").Replace("\\'", "'").Replace("\\\"", "\"").Replace("\\t", "\t");
         }
 
-        static Dictionary<int, string> Table(string kind, out Dictionary<string, int> byName)
-        {
-            lock (_Lock)
-            {
-                var count = AppDomain.CurrentDomain.GetAssemblies().Length;
-                if (count != _AssemblyCount)
-                {
-                    _ByName.Clear();
-                    _ById.Clear();
-                    _AssemblyCount = count;
-                }
-                Dictionary<int, string> byId;
-                if (!_ById.TryGetValue(kind, out byId))
-                {
-                    byId = new Dictionary<int, string>();
-                    byName = new Dictionary<string, int>();
-                    foreach (var type in ResourceClasses(kind))
-                    {
-                        foreach (var field in type.GetFields(BindingFlags.Public | BindingFlags.Static))
-                        {
-                            if (field.FieldType != typeof(int))
-                                continue;
-                            var value = (int)field.GetValue(null);
-                            if (!byName.ContainsKey(field.Name))
-                                byName[field.Name] = value;
-                            if (!byId.ContainsKey(value))
-                                byId[value] = field.Name;
-                        }
-                    }
-                    _ById[kind] = byId;
-                    _ByName[kind] = byName;
-                }
-                byName = _ByName[kind];
-                return byId;
-            }
-        }
-
-        // The nested classes Resource+<kind> of the loaded assemblies, the app's (the biggest) first.
+        // The app's Resource+Layout class: the one of the loaded assemblies with the most layouts.
         static IEnumerable<Type> ResourceClasses(string kind)
         {
-            var suffix = "Resource+" + kind;
-            var found = new List<Type>();
-            foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
-            {
-                if (assembly.IsDynamic)
-                    continue;
-                foreach (var type in LoadableTypes(assembly))
-                {
-                    if (type.FullName != null && (type.FullName == suffix || type.FullName.EndsWith("." + suffix, StringComparison.Ordinal)))
-                        found.Add(type);
-                }
-            }
-            return found.OrderByDescending(t => t.GetFields(BindingFlags.Public | BindingFlags.Static).Length);
+            var suffix = ".Resource+" + kind;
+            return AppDomain.CurrentDomain.GetAssemblies()
+                .Where(a => !a.IsDynamic)
+                .SelectMany(LoadableTypes)
+                .Where(t => t.FullName != null && t.FullName.EndsWith(suffix, StringComparison.Ordinal))
+                .OrderByDescending(t => t.GetFields(BindingFlags.Public | BindingFlags.Static).Length);
         }
 
         internal static IEnumerable<Type> LoadableTypes(Assembly assembly)

@@ -49,6 +49,13 @@ namespace Android.Views
         Down = 130,
     }
 
+    public enum OverScrollMode
+    {
+        Always = 0,
+        IfContentScrolls = 1,
+        Never = 2,
+    }
+
     public class View : Java.Lang.Object
     {
         public const int NoId = -1;
@@ -128,6 +135,25 @@ namespace Android.Views
         public float PivotY { get; set; }
 
         public LayerType LayerType { get; private set; }
+
+        public OverScrollMode OverScrollMode { get; set; }
+
+        public int MinimumHeight { get; private set; }
+
+        public void SetMinimumHeight(int minHeight) => MinimumHeight = minHeight;
+
+        public int ScrollX { get; private set; }
+
+        public int ScrollY { get; private set; }
+
+        public virtual void ScrollTo(int x, int y)
+        {
+            int oldX = ScrollX, oldY = ScrollY;
+            ScrollX = x;
+            ScrollY = y;
+            if (oldX != x || oldY != y)
+                OnScrollChanged(x, y, oldX, oldY);
+        }
 
         public virtual ViewGroup.LayoutParams LayoutParameters { get; set; }
 

@@ -8,6 +8,13 @@ using Android.Util;
 
 namespace Android.Views
 {
+    public enum DescendantFocusability
+    {
+        BeforeDescendants = 131072,
+        AfterDescendants = 262144,
+        BlockDescendants = 393216,
+    }
+
     public abstract class ViewGroup : View, IViewParent
     {
         readonly List<View> _Children = new List<View>();
@@ -30,6 +37,32 @@ namespace Android.Views
 
         public int ChildCount => _Children.Count;
 
+        public DescendantFocusability DescendantFocusability { get; set; } = DescendantFocusability.BeforeDescendants;
+
+        public bool ClipChildren { get; private set; } = true;
+
+        public bool ClipToPadding { get; private set; } = true;
+
+        public void SetClipChildren(bool clipChildren) => ClipChildren = clipChildren;
+
+        public void SetClipToPadding(bool clipToPadding) => ClipToPadding = clipToPadding;
+
+        public virtual bool OnInterceptTouchEvent(MotionEvent ev) => false;
+
+        public virtual void RequestDisallowInterceptTouchEvent(bool disallowIntercept)
+        {
+            (Parent as ViewGroup)?.RequestDisallowInterceptTouchEvent(disallowIntercept);
+        }
+
+        protected void MeasureChildren(int widthMeasureSpec, int heightMeasureSpec)
+        {
+            foreach (var child in _Children.ToArray())
+            {
+                if (child.Visibility != ViewStates.Gone)
+                    child.Measure(widthMeasureSpec, heightMeasureSpec);
+            }
+        }
+
         public View GetChildAt(int index)
         {
             return index >= 0 && index < _Children.Count ? _Children[index] : null;
@@ -50,10 +83,9 @@ namespace Android.Views
             if (child == null)
                 return;
             (child.Parent as ViewGroup)?.RemoveView(child);
-            if (@params != null)
-                child.LayoutParameters = @params;
-            else if (child.LayoutParameters == null)
-                child.LayoutParameters = GenerateDefaultLayoutParams();
+            if (@params == null)
+                @params = child.LayoutParameters ?? GenerateDefaultLayoutParams();
+            child.LayoutParameters = CheckLayoutParams(@params) ? @params : GenerateLayoutParams(@params);
             if (index < 0 || index > _Children.Count)
                 _Children.Add(child);
             else
@@ -64,6 +96,16 @@ namespace Android.Views
         public virtual LayoutParams GenerateLayoutParams(IAttributeSet attrs)
         {
             return new LayoutParams(Context, attrs);
+        }
+
+        protected virtual LayoutParams GenerateLayoutParams(LayoutParams p)
+        {
+            return p;
+        }
+
+        protected virtual bool CheckLayoutParams(LayoutParams p)
+        {
+            return p != null;
         }
 
         protected virtual LayoutParams GenerateDefaultLayoutParams()
@@ -134,6 +176,21 @@ namespace Android.Views
             public LayoutParams(Context c, IAttributeSet attrs)
                 : this(Size(View.AttributeValue(attrs, "layout_width")), Size(View.AttributeValue(attrs, "layout_height")))
             {
+            }
+
+            // "center_horizontal|bottom" and the like, as a layout file writes a gravity.
+            internal static GravityFlags GravityOf(string value)
+            {
+                var gravity = GravityFlags.NoGravity;
+                if (value == null)
+                    return gravity;
+                foreach (var part in value.Split('|'))
+                {
+                    GravityFlags flag;
+                    if (Enum.TryParse(part.Replace("_", ""), true, out flag))
+                        gravity |= flag;
+                }
+                return gravity;
             }
 
             // "match_parent", "wrap_content", or a size in pixels ("48dp" counts a dp as a pixel).

@@ -1,5 +1,6 @@
 // Stand-in for Android.Widget.AdapterView and AdapterView<T>: a view group whose children are the
-// views its adapter gives for its items; it asks again whenever the adapter's data changes.
+// views its adapter gives for its items; it asks again whenever the adapter's data changes. Item
+// clicks and long clicks go to the listener and the handlers; the selection keeps its position.
 using System;
 using Android.Content;
 using Android.Runtime;
@@ -10,7 +11,12 @@ namespace Android.Widget
 {
     public abstract class AdapterView : ViewGroup
     {
+        public const int InvalidPosition = -1;
+
         IAdapter _Adapter;
+        IOnItemClickListener _OnItemClickListener;
+        IOnItemSelectedListener _OnItemSelectedListener;
+        View _EmptyView;
 
         protected AdapterView(Context context) : base(context)
         {
@@ -44,30 +50,114 @@ namespace Android.Widget
 
         public int Count => _Adapter == null ? 0 : _Adapter.Count;
 
+        public int FirstVisiblePosition => 0;
+
+        public int LastVisiblePosition => Count - 1;
+
+        public int SelectedItemPosition { get; private set; } = InvalidPosition;
+
+        public Java.Lang.Object SelectedItem =>
+            _Adapter != null && SelectedItemPosition >= 0 && SelectedItemPosition < _Adapter.Count ? _Adapter.GetItem(SelectedItemPosition) : null;
+
+        public virtual void SetSelection(int position)
+        {
+            SelectedItemPosition = position;
+            var view = GetChildAt(position);
+            if (_OnItemSelectedListener != null && view != null)
+                _OnItemSelectedListener.OnItemSelected(this, view, position, GetItemIdAtPosition(position));
+        }
+
+        public long GetItemIdAtPosition(int position)
+        {
+            return _Adapter == null || position < 0 ? InvalidPosition : _Adapter.GetItemId(position);
+        }
+
+        public View EmptyView
+        {
+            get { return _EmptyView; }
+            set
+            {
+                _EmptyView = value;
+                UpdateEmptyView();
+            }
+        }
+
+        public IOnItemClickListener OnItemClickListener
+        {
+            get { return _OnItemClickListener; }
+            set { _OnItemClickListener = value; }
+        }
+
+        public IOnItemSelectedListener OnItemSelectedListener
+        {
+            get { return _OnItemSelectedListener; }
+            set { _OnItemSelectedListener = value; }
+        }
+
         public event EventHandler<ItemClickEventArgs> ItemClick;
+
+        public event EventHandler<ItemLongClickEventArgs> ItemLongClick;
 
         public virtual bool PerformItemClick(View view, int position, long id)
         {
+            var handled = false;
+            if (_OnItemClickListener != null)
+            {
+                _OnItemClickListener.OnItemClick(this, view, position, id);
+                handled = true;
+            }
             var handler = ItemClick;
+            if (handler != null)
+            {
+                handler(this, new ItemClickEventArgs(this, view, position, id));
+                handled = true;
+            }
+            return handled;
+        }
+
+        // What a long press on an item does: the ItemLongClick handlers hear of it.
+        internal bool PerformItemLongClick(View view, int position, long id)
+        {
+            var handler = ItemLongClick;
             if (handler == null)
                 return false;
-            handler(this, new ItemClickEventArgs(this, view, position, id));
-            return true;
+            var args = new ItemLongClickEventArgs(true, this, view, position, id);
+            handler(this, args);
+            return args.Handled;
         }
 
         // The children: one view per item, as the adapter makes them.
         internal virtual void Populate()
         {
             RemoveAllViews();
-            if (_Adapter == null)
-                return;
-            var count = _Adapter.Count;
-            for (var i = 0; i < count; i++)
+            if (_Adapter != null)
             {
-                var child = _Adapter.GetView(i, null, this);
-                if (child != null)
-                    AddView(child);
+                var count = _Adapter.Count;
+                for (var i = 0; i < count; i++)
+                {
+                    var child = _Adapter.GetView(i, null, this);
+                    if (child != null)
+                        AddView(child);
+                }
             }
+            UpdateEmptyView();
+        }
+
+        void UpdateEmptyView()
+        {
+            if (_EmptyView != null)
+                _EmptyView.Visibility = Count == 0 ? ViewStates.Visible : ViewStates.Gone;
+        }
+
+        public interface IOnItemClickListener : IJavaObject
+        {
+            void OnItemClick(AdapterView parent, View view, int position, long id);
+        }
+
+        public interface IOnItemSelectedListener : IJavaObject
+        {
+            void OnItemSelected(AdapterView parent, View view, int position, long id);
+            void OnNothingSelected(AdapterView parent);
         }
 
         public class ItemClickEventArgs : EventArgs
@@ -80,6 +170,24 @@ namespace Android.Widget
                 Id = id;
             }
 
+            public AdapterView Parent { get; }
+            public View View { get; }
+            public int Position { get; }
+            public long Id { get; }
+        }
+
+        public class ItemLongClickEventArgs : EventArgs
+        {
+            public ItemLongClickEventArgs(bool handled, AdapterView parent, View view, int position, long id)
+            {
+                Handled = handled;
+                Parent = parent;
+                View = view;
+                Position = position;
+                Id = id;
+            }
+
+            public bool Handled { get; set; }
             public AdapterView Parent { get; }
             public View View { get; }
             public int Position { get; }

@@ -1,9 +1,9 @@
-// Stand-in for Android.Widget.AutoCompleteTextView: an edit text that offers completions.
+// Stand-in for Android.Widget.AutoCompleteTextView: an edit text that offers completions from its
+// adapter; there is no drop-down to show here, so it keeps the adapter and the threshold.
 using System;
 using Android.Content;
 using Android.Runtime;
 using Android.Util;
-using Android.Views;
 
 namespace Android.Widget
 {
@@ -22,6 +22,14 @@ namespace Android.Widget
         }
 
         protected AutoCompleteTextView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
+        {
+        }
+
+        public IListAdapter Adapter { get; set; }
+
+        public int Threshold { get; set; } = 2;
+
+        public void DismissDropDown()
         {
         }
     }

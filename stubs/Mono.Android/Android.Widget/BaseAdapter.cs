@@ -26,6 +26,18 @@ namespace Android.Widget
 
         public abstract View GetView(int position, View convertView, ViewGroup parent);
 
+        public virtual bool HasStableIds => false;
+
+        public virtual bool IsEmpty => Count == 0;
+
+        public virtual int ViewTypeCount => 1;
+
+        public virtual int GetItemViewType(int position) => 0;
+
+        public virtual bool AreAllItemsEnabled() => true;
+
+        public virtual bool IsEnabled(int position) => true;
+
         public virtual void NotifyDataSetChanged()
         {
             DataChanged?.Invoke();

@@ -1,4 +1,5 @@
-// Stand-in for Android.Widget.CompoundButton: a button with a checked state.
+// Stand-in for Android.Widget.CompoundButton: a button with a checked state; clicking toggles it,
+// and the CheckedChange handlers hear of every change.
 using System;
 using Android.Content;
 using Android.Runtime;
@@ -7,8 +8,10 @@ using Android.Views;
 
 namespace Android.Widget
 {
-    public abstract class CompoundButton : Button
+    public abstract class CompoundButton : Button, ICheckable
     {
+        bool _Checked;
+
         protected CompoundButton(Context context) : base(context)
         {
         }
@@ -23,6 +26,50 @@ namespace Android.Widget
 
         protected CompoundButton(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
         {
+        }
+
+        public virtual bool Checked
+        {
+            get { return _Checked; }
+            set
+            {
+                if (_Checked == value)
+                    return;
+                _Checked = value;
+                CheckedChange?.Invoke(this, new CheckedChangeEventArgs(this, value));
+            }
+        }
+
+        public virtual void Toggle()
+        {
+            Checked = !Checked;
+        }
+
+        public override bool PerformClick()
+        {
+            Toggle();
+            return base.PerformClick();
+        }
+
+        public event EventHandler<CheckedChangeEventArgs> CheckedChange;
+
+        internal override void ApplyAttributes(IAttributeSet attrs)
+        {
+            base.ApplyAttributes(attrs);
+            if (AttributeValue(attrs, "checked") == "true")
+                _Checked = true;
+        }
+
+        public class CheckedChangeEventArgs : EventArgs
+        {
+            public CheckedChangeEventArgs(CompoundButton buttonView, bool isChecked)
+            {
+                ButtonView = buttonView;
+                IsChecked = isChecked;
+            }
+
+            public CompoundButton ButtonView { get; }
+            public bool IsChecked { get; }
         }
     }
 }

@@ -35,19 +35,39 @@ namespace Android.Widget
             return new LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent);
         }
 
+        protected override ViewGroup.LayoutParams GenerateLayoutParams(ViewGroup.LayoutParams p)
+        {
+            return new LayoutParams(p);
+        }
+
+        protected override bool CheckLayoutParams(ViewGroup.LayoutParams p)
+        {
+            return p is LayoutParams;
+        }
+
         public new class LayoutParams : MarginLayoutParams
         {
             public LayoutParams(int width, int height) : base(width, height)
             {
             }
 
+            public LayoutParams(int width, int height, GravityFlags gravity) : base(width, height)
+            {
+                Gravity = gravity;
+            }
+
             public LayoutParams(Context c, IAttributeSet attrs) : base(c, attrs)
             {
+                Gravity = GravityOf(View.AttributeValue(attrs, "layout_gravity"));
             }
 
             public LayoutParams(ViewGroup.LayoutParams source) : base(source)
             {
+                if (source is LayoutParams f)
+                    Gravity = f.Gravity;
             }
+
+            public GravityFlags Gravity { get; set; } = (GravityFlags)(-1);
         }
     }
 }

@@ -1,11 +1,21 @@
-// Stand-in for Android.Widget.GridView: a grid of the adapter's item views.
+// Stand-in for Android.Widget.GridView: a grid of the adapter's item views; it keeps its columns
+// and spacing.
 using System;
 using Android.Content;
 using Android.Runtime;
 using Android.Util;
+using Android.Views;
 
 namespace Android.Widget
 {
+    public enum StretchMode
+    {
+        NoStretch = 0,
+        SpacingWidth = 1,
+        ColumnWidth = 2,
+        SpacingWidthUniform = 3,
+    }
+
     public class GridView : AbsListView
     {
         public GridView(Context context) : base(context)
@@ -23,5 +33,21 @@ namespace Android.Widget
         protected GridView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
         {
         }
+
+        public virtual int NumColumns { get; set; } = -1;
+
+        public virtual int ColumnWidth { get; private set; }
+
+        public void SetColumnWidth(int columnWidth) => ColumnWidth = columnWidth;
+
+        public int VerticalSpacing { get; private set; }
+
+        public void SetVerticalSpacing(int verticalSpacing) => VerticalSpacing = verticalSpacing;
+
+        public StretchMode StretchMode { get; set; } = StretchMode.ColumnWidth;
+
+        public GravityFlags Gravity { get; private set; }
+
+        public void SetGravity(GravityFlags gravity) => Gravity = gravity;
     }
 }

@@ -1,4 +1,5 @@
-// Stand-in for Android.Widget.HorizontalScrollView: a horizontally scrolling frame.
+// Stand-in for Android.Widget.HorizontalScrollView: a frame that scrolls its child sideways; a
+// smooth scroll ends at once.
 using System;
 using Android.Content;
 using Android.Runtime;
@@ -23,6 +24,11 @@ namespace Android.Widget
 
         protected HorizontalScrollView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
         {
+        }
+
+        public void SmoothScrollTo(int x, int y)
+        {
+            ScrollTo(x, y);
         }
     }
 }

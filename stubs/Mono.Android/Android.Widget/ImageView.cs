@@ -1,4 +1,5 @@
-// Stand-in for Android.Widget.ImageView: a view that shows a picture; it keeps what it is given.
+// Stand-in for Android.Widget.ImageView: a view that shows a picture; it keeps what it is given to
+// show and how (scale type, matrix, bounds).
 using System;
 using Android.Content;
 using Android.Graphics;
@@ -11,6 +12,8 @@ namespace Android.Widget
 {
     public class ImageView : View
     {
+        ScaleType _ScaleType = ScaleType.FitCenter;
+
         public ImageView(Context context) : base(context)
         {
         }
@@ -42,6 +45,53 @@ namespace Android.Widget
         public virtual void SetImageResource(int resId)
         {
             SetImageDrawable(null);
+        }
+
+        public virtual void SetImageURI(Android.Net.Uri uri)
+        {
+            SetImageDrawable(null);
+        }
+
+        public Matrix ImageMatrix { get; set; } = new Matrix();
+
+        public virtual ScaleType GetScaleType() => _ScaleType;
+
+        public virtual void SetScaleType(ScaleType scaleType)
+        {
+            _ScaleType = scaleType;
+        }
+
+        public bool AdjustViewBounds { get; private set; }
+
+        public virtual void SetAdjustViewBounds(bool adjustViewBounds) => AdjustViewBounds = adjustViewBounds;
+
+        public int MaxWidth { get; private set; } = int.MaxValue;
+
+        public int MaxHeight { get; private set; } = int.MaxValue;
+
+        public virtual void SetMaxWidth(int maxWidth) => MaxWidth = maxWidth;
+
+        public virtual void SetMaxHeight(int maxHeight) => MaxHeight = maxHeight;
+
+        public sealed class ScaleType : Java.Lang.Object
+        {
+            public static readonly ScaleType Matrix = new ScaleType("MATRIX");
+            public static readonly ScaleType FitXy = new ScaleType("FIT_XY");
+            public static readonly ScaleType FitStart = new ScaleType("FIT_START");
+            public static readonly ScaleType FitCenter = new ScaleType("FIT_CENTER");
+            public static readonly ScaleType FitEnd = new ScaleType("FIT_END");
+            public static readonly ScaleType Center = new ScaleType("CENTER");
+            public static readonly ScaleType CenterCrop = new ScaleType("CENTER_CROP");
+            public static readonly ScaleType CenterInside = new ScaleType("CENTER_INSIDE");
+
+            readonly string _Name;
+
+            ScaleType(string name)
+            {
+                _Name = name;
+            }
+
+            public override string ToString() => _Name;
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Android.Widget.ProgressBar: a progress indicator; it keeps its progress.
+// Stand-in for Android.Widget.ProgressBar: a progress indicator; it keeps its progress and range.
 using System;
 using Android.Content;
 using Android.Runtime;
@@ -24,5 +24,11 @@ namespace Android.Widget
         protected ProgressBar(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
         {
         }
+
+        public bool Indeterminate { get; set; }
+
+        public int Max { get; set; } = 100;
+
+        public int Progress { get; set; }
     }
 }

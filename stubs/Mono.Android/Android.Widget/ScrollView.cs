@@ -1,9 +1,8 @@
-// Stand-in for Android.Widget.ScrollView: a vertically scrolling frame.
+// Stand-in for Android.Widget.ScrollView: a frame that scrolls its child up and down.
 using System;
 using Android.Content;
 using Android.Runtime;
 using Android.Util;
-using Android.Views;
 
 namespace Android.Widget
 {

@@ -1,14 +1,27 @@
-// Stand-in for Android.Widget.TextView: a view that shows a text; it keeps the text and its settings.
+// Stand-in for Android.Widget.TextView: a view that shows a text. It keeps the text and its
+// settings, and tells its TextChanged handlers when the text changes; an editor action is
+// told to the listener and the EditorAction handlers.
 using System;
 using Android.Content;
+using Android.Graphics;
+using Android.Graphics.Drawables;
 using Android.Runtime;
+using Android.Text;
+using Android.Text.Method;
+using Android.Text.Util;
 using Android.Util;
 using Android.Views;
+using Android.Views.InputMethods;
+using Java.Lang;
 
 namespace Android.Widget
 {
     public class TextView : View
     {
+        ICharSequence _Text = new Java.Lang.String("");
+        IOnEditorActionListener _OnEditorActionListener;
+        readonly Drawable[] _CompoundDrawables = new Drawable[4];
+
         public TextView(Context context) : base(context)
         {
         }
@@ -25,7 +38,146 @@ namespace Android.Widget
         {
         }
 
-        public virtual string Text { get; set; } = "";
+        public string Text
+        {
+            get { return _Text.ToString(); }
+            set { TextFormatted = new Java.Lang.String(value ?? ""); }
+        }
+
+        public ICharSequence TextFormatted
+        {
+            get { return _Text; }
+            set
+            {
+                var before = _Text.Length();
+                _Text = value ?? new Java.Lang.String("");
+                OnTextSet(before);
+            }
+        }
+
+        public void SetText(string text, BufferType type)
+        {
+            Text = text;
+        }
+
+        public void SetText(ICharSequence text, BufferType type)
+        {
+            TextFormatted = text;
+        }
+
+        // What setting the text does: the TextChanged handlers hear of it.
+        internal virtual void OnTextSet(int before)
+        {
+            TextChanged?.Invoke(this, new TextChangedEventArgs(_Text.ToString(), 0, before, _Text.Length()));
+        }
+
+        public event EventHandler<TextChangedEventArgs> TextChanged;
+
+        public string Hint
+        {
+            get { return HintFormatted?.ToString(); }
+            set { HintFormatted = value == null ? null : new Java.Lang.String(value); }
+        }
+
+        public ICharSequence HintFormatted { get; set; }
+
+        public float TextSize { get; set; } = 14f;
+
+        public Typeface Typeface { get; set; }
+
+        public void SetTypeface(Typeface tf, TypefaceStyle style)
+        {
+            Typeface = Typeface.Create(tf, style);
+        }
+
+        public int CurrentTextColor { get; private set; } = Color.Black;
+
+        public void SetTextColor(Color color)
+        {
+            CurrentTextColor = color;
+        }
+
+        public GravityFlags Gravity { get; set; } = GravityFlags.Top | GravityFlags.Start;
+
+        public TextUtils.TruncateAt Ellipsize { get; set; }
+
+        public IMovementMethod MovementMethod { get; set; }
+
+        public MatchOptions AutoLinkMask { get; set; }
+
+        public TextPaint Paint { get; } = new TextPaint();
+
+        public int MaxLines { get; private set; } = int.MaxValue;
+
+        public void SetMaxLines(int maxlines)
+        {
+            MaxLines = maxlines;
+        }
+
+        public void SetSingleLine(bool singleLine)
+        {
+            MaxLines = singleLine ? 1 : int.MaxValue;
+        }
+
+        public int MaxWidth { get; private set; } = int.MaxValue;
+
+        public void SetMaxWidth(int maxpixels)
+        {
+            MaxWidth = maxpixels;
+        }
+
+        public int MinHeight { get; private set; }
+
+        public void SetMinHeight(int minHeight)
+        {
+            MinHeight = minHeight;
+        }
+
+        public InputTypes InputType { get; set; } = InputTypes.ClassText;
+
+        public void SetRawInputType(InputTypes type)
+        {
+            InputType = type;
+        }
+
+        public bool FreezesText { get; set; }
+
+        public int CompoundDrawablePadding { get; set; }
+
+        public void SetCompoundDrawablesWithIntrinsicBounds(Drawable left, Drawable top, Drawable right, Drawable bottom)
+        {
+            _CompoundDrawables[0] = left;
+            _CompoundDrawables[1] = top;
+            _CompoundDrawables[2] = right;
+            _CompoundDrawables[3] = bottom;
+        }
+
+        public void SetCompoundDrawablesWithIntrinsicBounds(int left, int top, int right, int bottom)
+        {
+            SetCompoundDrawablesWithIntrinsicBounds(null, null, null, null);
+        }
+
+        public Drawable[] GetCompoundDrawables() => (Drawable[])_CompoundDrawables.Clone();
+
+        public virtual bool OnTextContextMenuItem(int id)
+        {
+            return false;
+        }
+
+        // Editor actions (the keyboard's action key): the listener first, then the handlers.
+        public event EventHandler<EditorActionEventArgs> EditorAction;
+
+        public void SetOnEditorActionListener(IOnEditorActionListener l)
+        {
+            _OnEditorActionListener = l;
+        }
+
+        public void OnEditorAction(ImeAction actionCode)
+        {
+            if (_OnEditorActionListener != null && _OnEditorActionListener.OnEditorAction(this, actionCode, null))
+                return;
+            EditorAction?.Invoke(this, new EditorActionEventArgs(true, actionCode, null));
+        }
 
         internal override void ApplyAttributes(IAttributeSet attrs)
         {
@@ -33,6 +185,35 @@ namespace Android.Widget
             var text = AttributeValue(attrs, "text");
             if (text != null)
                 Text = AppResourceFiles.ResolveText(text) ?? "";
+            var hint = AttributeValue(attrs, "hint");
+            if (hint != null)
+                Hint = AppResourceFiles.ResolveText(hint);
+        }
+
+        public enum BufferType
+        {
+            Normal = 0,
+            Spannable = 1,
+            Editable = 2,
+        }
+
+        public interface IOnEditorActionListener : IJavaObject
+        {
+            bool OnEditorAction(TextView v, ImeAction actionId, KeyEvent e);
+        }
+
+        public class EditorActionEventArgs : EventArgs
+        {
+            public EditorActionEventArgs(bool handled, ImeAction actionId, KeyEvent e)
+            {
+                Handled = handled;
+                ActionId = actionId;
+                Event = e;
+            }
+
+            public bool Handled { get; set; }
+            public ImeAction ActionId { get; }
+            public KeyEvent Event { get; }
         }
     }
 }

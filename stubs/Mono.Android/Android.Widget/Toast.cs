@@ -18,6 +18,13 @@ namespace Android.Widget
 
         internal string Text { get; private set; }
 
+        internal Views.GravityFlags Gravity { get; private set; }
+
+        public void SetGravity(Views.GravityFlags gravity, int xOffset, int yOffset)
+        {
+            Gravity = gravity;
+        }
+
         public static Toast MakeText(Context context, string text, ToastLength duration)
         {
             return new Toast(context) { Text = text };

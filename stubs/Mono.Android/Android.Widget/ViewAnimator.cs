@@ -9,6 +9,8 @@ namespace Android.Widget
 {
     public class ViewAnimator : FrameLayout
     {
+        int _Displayed;
+
         public ViewAnimator(Context context) : base(context)
         {
         }
@@ -17,12 +19,33 @@ namespace Android.Widget
         {
         }
 
-        public ViewAnimator(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle)
+        protected ViewAnimator(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
         {
         }
 
-        protected ViewAnimator(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
+        public View CurrentView => GetChildAt(_Displayed);
+
+        public int DisplayedChild
         {
+            get { return _Displayed; }
+            set
+            {
+                var count = ChildCount;
+                _Displayed = count == 0 ? 0 : (value % count + count) % count;
+                for (var i = 0; i < count; i++)
+                    GetChildAt(i).Visibility = i == _Displayed ? ViewStates.Visible : ViewStates.Gone;
+            }
+        }
+
+        public virtual void ShowNext() => DisplayedChild = _Displayed + 1;
+
+        public virtual void ShowPrevious() => DisplayedChild = _Displayed - 1;
+
+        public override void AddView(View child, int index, ViewGroup.LayoutParams @params)
+        {
+            base.AddView(child, index, @params);
+            if (child != null && ChildCount > 1 && child != CurrentView)
+                child.Visibility = ViewStates.Gone;
         }
     }
 }

@@ -3,7 +3,6 @@ using System;
 using Android.Content;
 using Android.Runtime;
 using Android.Util;
-using Android.Views;
 
 namespace Android.Widget
 {
@@ -14,10 +13,6 @@ namespace Android.Widget
         }
 
         public ViewSwitcher(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-        }
-
-        public ViewSwitcher(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle)
         {
         }
 
