@@ -6,8 +6,16 @@ using Android.Runtime;
 
 namespace Android.Views.Animations
 {
+    public enum RepeatMode
+    {
+        Restart = 1,
+        Reverse = 2,
+    }
+
     public abstract class Animation : Java.Lang.Object
     {
+        public const int Infinite = -1;
+
         IAnimationListener _Listener;
 
         protected Animation()
@@ -17,6 +25,23 @@ namespace Android.Views.Animations
         public virtual long Duration { get; set; }
 
         public virtual bool FillAfter { get; set; }
+
+        public virtual bool FillEnabled { get; set; }
+
+        public virtual long StartOffset { get; set; }
+
+        public virtual int RepeatCount { get; set; }
+
+        public virtual RepeatMode RepeatMode { get; set; } = RepeatMode.Restart;
+
+        // The sizes the animation works against (its own and its parent's).
+        public virtual void Initialize(int width, int height, int parentWidth, int parentHeight)
+        {
+        }
+
+        public void Cancel()
+        {
+        }
 
         public virtual IInterpolator Interpolator { get; set; }
 

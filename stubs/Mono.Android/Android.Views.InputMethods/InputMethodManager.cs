@@ -1,6 +1,7 @@
 // Stand-in for Android.Views.InputMethods.InputMethodManager: shows and hides the soft keyboard;
-// there is none here, so it keeps whether it was asked to show.
+// there is none here, so it keeps which view it was last asked to show it for.
 using System;
+using Android.OS;
 
 namespace Android.Views.InputMethods
 {
@@ -24,6 +25,22 @@ namespace Android.Views.InputMethods
     {
         internal InputMethodManager()
         {
+        }
+
+        internal View ShownFor { get; private set; }
+
+        public bool ShowSoftInput(View view, ShowFlags flags)
+        {
+            ShownFor = view;
+            return view != null;
+        }
+
+        public bool HideSoftInputFromWindow(IBinder windowToken, HideSoftInputFlags flags)
+        {
+            if (ShownFor == null || ShownFor.WindowToken != windowToken)
+                return false;
+            ShownFor = null;
+            return true;
         }
     }
 }

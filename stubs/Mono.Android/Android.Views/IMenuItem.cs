@@ -10,5 +10,6 @@ namespace Android.Views
         IMenuItem SetActionView(View view);
         IMenuItem SetTitle(string title);
         IMenuItem SetVisible(bool visible);
+        IMenuItem SetIcon(Android.Graphics.Drawables.Drawable icon);
     }
 }

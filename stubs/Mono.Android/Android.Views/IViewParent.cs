@@ -6,5 +6,6 @@ namespace Android.Views
     public interface IViewParent : IJavaObject
     {
         IViewParent Parent { get; }
+        void RequestTransparentRegion(View child);
     }
 }

@@ -57,5 +57,13 @@ namespace Android.Views
             Visible = visible;
             return this;
         }
+
+        internal Android.Graphics.Drawables.Drawable Icon { get; private set; }
+
+        public IMenuItem SetIcon(Android.Graphics.Drawables.Drawable icon)
+        {
+            Icon = icon;
+            return this;
+        }
     }
 }

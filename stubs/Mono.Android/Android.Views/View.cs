@@ -6,9 +6,9 @@ using System.Collections.Generic;
 using Android.Content;
 using Android.Graphics;
 using Android.Graphics.Drawables;
+using Android.OS;
 using Android.Runtime;
 using Android.Util;
-using Android.Views.Animations;
 
 namespace Android.Views
 {
@@ -65,6 +65,7 @@ namespace Android.Views
         IOnTouchListener _OnTouchListener;
         IOnKeyListener _OnKeyListener;
         ViewTreeObserver _ViewTreeObserver;
+        IBinder _WindowToken;
         ViewStates _Visibility;
 
         public View(Context context)
@@ -168,6 +169,23 @@ namespace Android.Views
                     view = parent;
                 return view;
             }
+        }
+
+        // The window a view tree is shown in is its root view's.
+        public IBinder WindowToken => RootView._WindowToken ?? (RootView._WindowToken = new Binder());
+
+        public Android.Content.Res.Resources Resources => Context?.Resources;
+
+        public Handler Handler => new Handler(Looper.MainLooper);
+
+        // Runs the action on the main thread's loop.
+        public bool Post(Action action) => Handler.Post(action);
+
+        public bool PostDelayed(Action action, long delayMillis) => Handler.PostDelayed(action, delayMillis);
+
+        public void BringToFront()
+        {
+            (Parent as ViewGroup)?.BringChildToFront(this);
         }
 
         public ViewTreeObserver ViewTreeObserver => RootView._ViewTreeObserver ?? (RootView._ViewTreeObserver = new ViewTreeObserver());
@@ -350,9 +368,9 @@ namespace Android.Views
             LayerType = layerType;
         }
 
-        public Animation Animation { get; private set; }
+        public Animations.Animation Animation { get; private set; }
 
-        public void StartAnimation(Animation animation)
+        public void StartAnimation(Animations.Animation animation)
         {
             Animation = animation;
             animation?.Run();
@@ -387,6 +405,16 @@ namespace Android.Views
         }
 
         protected virtual void OnFinishInflate()
+        {
+        }
+
+        // The state a view saves when its activity is saved: nothing of its own here.
+        protected virtual IParcelable OnSaveInstanceState()
+        {
+            return null;
+        }
+
+        protected virtual void OnRestoreInstanceState(IParcelable state)
         {
         }
 

@@ -113,6 +113,16 @@ namespace Android.Views
             return new LayoutParams(LayoutParams.WrapContent, LayoutParams.WrapContent);
         }
 
+        public virtual void BringChildToFront(View child)
+        {
+            if (_Children.Remove(child))
+                _Children.Add(child);
+        }
+
+        public virtual void RequestTransparentRegion(View child)
+        {
+        }
+
         public virtual void RemoveView(View view)
         {
             if (view != null && _Children.Remove(view))

@@ -1,7 +1,8 @@
 // Stand-in for Android.Views.ViewPropertyAnimator: animates a view's properties; here a started
-// animation sets the end values at once.
+// animation sets the end values at once and tells its listener it ended.
 using System;
 using System.Collections.Generic;
+using Android.Animation;
 
 namespace Android.Views
 {
@@ -9,6 +10,7 @@ namespace Android.Views
     {
         readonly View _View;
         readonly List<Action> _Changes = new List<Action>();
+        Animator.IAnimatorListener _Listener;
 
         internal ViewPropertyAnimator(View view)
         {
@@ -27,8 +29,20 @@ namespace Android.Views
             return this;
         }
 
+        public ViewPropertyAnimator TranslationXBy(float value)
+        {
+            _Changes.Add(() => _View.TranslationX += value);
+            return this;
+        }
+
         public ViewPropertyAnimator SetDuration(long duration)
         {
+            return this;
+        }
+
+        public ViewPropertyAnimator SetListener(Animator.IAnimatorListener listener)
+        {
+            _Listener = listener;
             return this;
         }
 
@@ -37,6 +51,7 @@ namespace Android.Views
             foreach (var change in _Changes)
                 change();
             _Changes.Clear();
+            _Listener?.OnAnimationEnd(null);
         }
     }
 }

@@ -10,10 +10,12 @@ namespace Android.Widget
 {
     public enum StretchMode
     {
+        AutoFit = -1,
         NoStretch = 0,
-        SpacingWidth = 1,
+        StretchSpacing = 1,
+        StretchColumnWidth = 2,
         ColumnWidth = 2,
-        SpacingWidthUniform = 3,
+        StretchSpacingUniform = 3,
     }
 
     public class GridView : AbsListView
@@ -44,7 +46,7 @@ namespace Android.Widget
 
         public void SetVerticalSpacing(int verticalSpacing) => VerticalSpacing = verticalSpacing;
 
-        public StretchMode StretchMode { get; set; } = StretchMode.ColumnWidth;
+        public StretchMode StretchMode { get; set; } = StretchMode.StretchColumnWidth;
 
         public GravityFlags Gravity { get; private set; }
 
