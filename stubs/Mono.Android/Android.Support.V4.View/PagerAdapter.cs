@@ -1,0 +1,64 @@
+// Stand-in for the Android support library's Android.Support.V4.View.PagerAdapter: what a ViewPager
+// asks for its pages; it tells the pagers that show it when its data changed.
+using System;
+using Android.Runtime;
+using Android.Views;
+
+namespace Android.Support.V4.View
+{
+    public abstract class PagerAdapter : Java.Lang.Object
+    {
+        public const int PositionUnchanged = -1;
+        public const int PositionNone = -2;
+
+        protected PagerAdapter()
+        {
+        }
+
+        protected PagerAdapter(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
+        {
+        }
+
+        internal event Action DataChanged;
+
+        public abstract int Count { get; }
+
+        public abstract bool IsViewFromObject(Android.Views.View view, Java.Lang.Object @object);
+
+        public virtual Java.Lang.Object InstantiateItem(ViewGroup container, int position)
+        {
+            return null;
+        }
+
+        public virtual void DestroyItem(ViewGroup container, int position, Java.Lang.Object @object)
+        {
+        }
+
+        public virtual void StartUpdate(ViewGroup container)
+        {
+        }
+
+        public virtual void FinishUpdate(ViewGroup container)
+        {
+        }
+
+        public virtual void SetPrimaryItem(ViewGroup container, int position, Java.Lang.Object @object)
+        {
+        }
+
+        public virtual int GetItemPosition(Java.Lang.Object @object)
+        {
+            return PositionUnchanged;
+        }
+
+        public virtual Java.Lang.ICharSequence GetPageTitleFormatted(int position)
+        {
+            return null;
+        }
+
+        public virtual void NotifyDataSetChanged()
+        {
+            DataChanged?.Invoke();
+        }
+    }
+}
