@@ -1,8 +1,6 @@
 namespace Net.Hockeyapp.Android
 {
 	using global::System;
-	using Android.Content;
-	using Android.OS;
 
 	public class Constants
 	{

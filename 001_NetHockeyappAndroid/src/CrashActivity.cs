@@ -1,8 +1,6 @@
 namespace Net.Hockeyapp.Android
 {
 	using global::System;
-	using Android.App;
-	using Android.OS;
 
 	partial class CrashActivity
 	{

@@ -5,7 +5,7 @@ namespace Net.Hockeyapp.Android
 {
 	// Metadata.xml XPath class reference: path="/api/package[@name='net.hockeyapp.android']/class[@name='CrashManagerListener']"
 	[global::Android.Runtime.Register ("net/hockeyapp/android/CrashManagerListener", DoNotGenerateAcw=true)]
-	public abstract class CrashManagerListener : StringListener {
+	public abstract partial class CrashManagerListener : StringListener {
 		/// <summary>
 		/// Global reference to the Java class. It is filled on first use and reused afterwards.
 		/// `new` hides StringListener's field so this type resolves its own Java class and not the

@@ -1,4 +1,3 @@
-using Java.Lang.Reflect;
 using Android.Runtime;
 
 namespace Net.Hockeyapp.Android

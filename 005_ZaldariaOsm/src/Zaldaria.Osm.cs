@@ -8,7 +8,7 @@ namespace Zaldaria.Osm
 	/// JNI on Handle. DoNotGenerateAcw keeps the build from emitting a Java wrapper for this type.
 	/// </summary>
 	[global::Android.Runtime.Register ("zaldaria/osm/IOsmService$Stub", DoNotGenerateAcw=true)]
-	internal class OsmServiceStubInvoker : global::Zaldaria.Osm.OsmServiceStub {
+	internal partial class OsmServiceStubInvoker : global::Zaldaria.Osm.OsmServiceStub {
 		public OsmServiceStubInvoker (IntPtr handle, global::Android.Runtime.JniHandleOwnership transfer) : base (handle, transfer) {}
 
 		static IntPtr id_isLoggedIn;

@@ -1,6 +1,7 @@
-// Stand-in for Android.Content.Res.Resources: the app's resources by id. No packaged resource
-// values exist here: a value the host has put (Put) is answered, else a string resource answers its
-// entry name from the app's Resource class and a number its type's zero.
+// Stand-in for Android.Content.Res.Resources: the app's resources by id. A value the host has put
+// (Put) is answered first; a string comes from the app's resource files (values/*.xml, read by
+// Android.Views.AppResourceFiles), else it is the entry name the app's Resource class gives the id;
+// a number without a value is its type's zero.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -45,7 +46,11 @@ namespace Android.Content.Res
                 return _Values.TryGetValue(id, out var v) && v is T t ? t : otherwise;
         }
 
-        public string GetString(int id) => Value<string>(id, null) ?? ResourceIdManager.EntryName(id) ?? "";
+        public string GetString(int id)
+        {
+            var name = Android.Views.AppResourceFiles.NameOf("String", id);
+            return Value<string>(id, null) ?? (name == null ? null : Android.Views.AppResourceFiles.GetString(name)) ?? name ?? "";
+        }
 
         public string GetString(int id, params Java.Lang.Object[] formatArgs) =>
             JavaFormat.Format(GetString(id), formatArgs?.Select(a => (object)a?.ToString()).ToArray());
@@ -72,11 +77,49 @@ namespace Android.Content.Res
 
         public int GetDimensionPixelOffset(int id) => (int)GetDimension(id);
 
-        public int GetIdentifier(string name, string defType, string defPackage) => ResourceIdManager.IdOf(defType, name);
+        // "type/name" or a name with its type, as the app's Resource class names them.
+        public int GetIdentifier(string name, string defType, string defPackage)
+        {
+            if (name == null)
+                return 0;
+            var colon = name.IndexOf(':');
+            if (colon >= 0)
+                name = name.Substring(colon + 1);
+            var slash = name.IndexOf('/');
+            if (slash >= 0)
+            {
+                defType = name.Substring(0, slash);
+                name = name.Substring(slash + 1);
+            }
+            return defType == null ? 0 : Android.Views.AppResourceFiles.IdOf(Kind(defType), name);
+        }
 
-        public string GetResourceEntryName(int resid) => ResourceIdManager.EntryName(resid);
+        static readonly string[] Kinds = { "Animation", "Animator", "Array", "Attribute", "Boolean", "Color", "Dimension", "Drawable", "Id", "Integer", "Layout", "Menu", "Mipmap", "Plurals", "Raw", "String", "Style", "Styleable", "Xml" };
 
-        public string GetResourceName(int resid) => ResourceIdManager.EntryName(resid);
+        static string Kind(string type)
+        {
+            switch (type)
+            {
+                case "anim": return "Animation";
+                case "attr": return "Attribute";
+                case "bool": return "Boolean";
+                case "dimen": return "Dimension";
+                default: return char.ToUpperInvariant(type[0]) + type.Substring(1);
+            }
+        }
+
+        public string GetResourceEntryName(int resid)
+        {
+            foreach (var kind in Kinds)
+            {
+                var name = Android.Views.AppResourceFiles.NameOf(kind, resid);
+                if (name != null)
+                    return name;
+            }
+            return null;
+        }
+
+        public string GetResourceName(int resid) => GetResourceEntryName(resid);
 
         public Stream OpenRawResource(int id) => Assets.Open(Path.Combine("raw", GetResourceEntryName(id) ?? id.ToString(CultureInfo.InvariantCulture)));
 

@@ -35,6 +35,9 @@ namespace Android.OS
 
         public virtual IInterface QueryLocalInterface(string descriptor) => descriptor == _Descriptor ? _Owner : null;
 
+        // A transaction from another process; none come here.
+        protected virtual bool OnTransact(int code, Parcel data, Parcel reply, int flags) => false;
+
         public static int CallingUid => 0;
 
         public static int CallingPid => Environment.ProcessId;

@@ -44,6 +44,8 @@ namespace Android.Runtime
             var known = Peek(handle);
             if (known != null && (type == null || type.IsInstanceOfType(known)))
                 return known;
+            if (JniRefs.Resolve(handle) is string s)
+                return type == null || type.IsAssignableFrom(typeof(Java.Lang.String)) ? new Java.Lang.String(s) : null;
             var peerType = PeerType(type ?? typeof(Java.Lang.Object));
             var ctor = peerType?.GetConstructor(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance, null,
                 new[] { typeof(IntPtr), typeof(JniHandleOwnership) }, null);

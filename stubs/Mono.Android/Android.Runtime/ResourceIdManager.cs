@@ -1,65 +1,9 @@
 // Stand-in for Xamarin.Android's Android.Runtime.ResourceIdManager. The ids in the app's Resource
-// classes are final here (nothing to refresh); it also maps ids to their entry names and back,
-// from the nested classes (Resource.String, Resource.Id, …) of the loaded assemblies' Resource types.
-using System;
-using System.Collections.Generic;
-using System.Reflection;
-
+// classes are final here (no packaged app to match them against), so there is nothing to refresh.
 namespace Android.Runtime
 {
     public static class ResourceIdManager
     {
-        static readonly object Gate = new object();
-        static Dictionary<int, string> _Names;
-        static Dictionary<string, int> _Ids;
-
         public static void UpdateIdValues() { }
-
-        static void Load()
-        {
-            lock (Gate)
-            {
-                if (_Names != null)
-                    return;
-                var names = new Dictionary<int, string>();
-                var ids = new Dictionary<string, int>(StringComparer.Ordinal);
-                foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
-                {
-                    if (asm.IsDynamic)
-                        continue;
-                    Type[] types;
-                    try { types = asm.GetTypes(); }
-                    catch (ReflectionTypeLoadException e) { types = Array.FindAll(e.Types, t => t != null); }
-                    foreach (var t in types)
-                    {
-                        if (t.Name != "Resource" || t.IsNested)
-                            continue;
-                        foreach (var kind in t.GetNestedTypes())
-                            foreach (var f in kind.GetFields(BindingFlags.Public | BindingFlags.Static))
-                            {
-                                if (f.FieldType != typeof(int))
-                                    continue;
-                                var id = (int)f.GetValue(null);
-                                names[id] = f.Name;
-                                ids[kind.Name.ToLowerInvariant() + "/" + f.Name] = id;
-                            }
-                    }
-                }
-                _Ids = ids;
-                _Names = names;
-            }
-        }
-
-        internal static string EntryName(int id)
-        {
-            Load();
-            return _Names.TryGetValue(id, out var n) ? n : null;
-        }
-
-        internal static int IdOf(string type, string name)
-        {
-            Load();
-            return name != null && type != null && _Ids.TryGetValue(type.ToLowerInvariant() + "/" + name, out var id) ? id : 0;
-        }
     }
 }

@@ -24,7 +24,14 @@ namespace Java.Lang
 
         public Class Class => Class.FromType(GetType());
 
-        protected void SetHandle(IntPtr value, JniHandleOwnership transfer)
+        // A Java reference for an object made in .NET, given when it is first passed to Java.
+        internal void EnsureHandle()
+        {
+            if (Handle == IntPtr.Zero)
+                SetHandle(JavaObjects.NewHandle(), JniHandleOwnership.DoNotTransfer);
+        }
+
+        public void SetHandle(IntPtr value, JniHandleOwnership transfer)
         {
             Handle = value;
             HandleOwnership = transfer;

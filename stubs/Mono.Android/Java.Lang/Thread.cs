@@ -6,6 +6,14 @@ namespace Java.Lang
 {
     public class Thread : Object, IRunnable
     {
+        [Register("java/lang/Thread$UncaughtExceptionHandler", "", "Java.Lang.Thread/IUncaughtExceptionHandlerInvoker")]
+        public interface IUncaughtExceptionHandler : IJavaObject
+        {
+            void UncaughtException(Thread t, Throwable e);
+        }
+
+        public static IUncaughtExceptionHandler DefaultUncaughtExceptionHandler { get; set; }
+
         readonly IRunnable _Target;
         readonly Action _Action;
         System.Threading.Thread _Thread;
