@@ -1,21 +1,23 @@
 // Part of the stand-in for Android's resource system: what aapt compiles into the app package.
 // Here the app's resource files are read as they are, from a folder: $APP_RESOURCES_DIR, else
 // Resources/ beside the assembly that holds the app's Resource class. An id is turned into its
-// name (and back) through the app's generated Resource class (see ResourceIdManager).
+// name (and back) through the app's generated Resource class (Resource.Layout, Resource.Id, ...).
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Xml.Linq;
-using Android.Runtime;
 
 namespace Android.Views
 {
     internal static class AppResourceFiles
     {
         static readonly object _Lock = new object();
+        static readonly Dictionary<string, Dictionary<string, int>> _ByName = new Dictionary<string, Dictionary<string, int>>();
+        static readonly Dictionary<string, Dictionary<int, string>> _ById = new Dictionary<string, Dictionary<int, string>>();
         static Dictionary<string, string> _Strings;
+        static int _AssemblyCount;
         static string _Folder;
 
         // The resource folder: the one that holds layout/, values/, menu/...
@@ -40,10 +42,20 @@ namespace Android.Views
         }
 
         // The name of a resource id of a kind ("Layout", "Id", "String", "Menu"...), or null.
-        internal static string NameOf(string kind, int id) => ResourceIdManager.EntryName(id);
+        internal static string NameOf(string kind, int id)
+        {
+            string name;
+            return Table(kind, out _).TryGetValue(id, out name) ? name : null;
+        }
 
         // The id that the app's Resource class gives a name of a kind, or 0.
-        internal static int IdOf(string kind, string name) => ResourceIdManager.IdOf(kind, name);
+        internal static int IdOf(string kind, string name)
+        {
+            Dictionary<string, int> byName;
+            Table(kind, out byName);
+            int id;
+            return name != null && byName.TryGetValue(name, out id) ? id : 0;
+        }
 
         // The file res/<folder>/<name>.xml, or null when there is none.
         internal static XDocument Load(string folder, string name)
@@ -124,7 +136,46 @@ namespace Android.Views
             return text.Replace("\\n", "\n").Replace("\\'", "'").Replace("\\\"", "\"").Replace("\\t", "\t");
         }
 
-        // The app's Resource+Layout class: the one of the loaded assemblies with the most layouts.
+        // The ids of a kind, both ways, from the Resource+<kind> classes of the loaded assemblies
+        // (made again when more assemblies are loaded).
+        static Dictionary<int, string> Table(string kind, out Dictionary<string, int> byName)
+        {
+            lock (_Lock)
+            {
+                var count = AppDomain.CurrentDomain.GetAssemblies().Length;
+                if (count != _AssemblyCount)
+                {
+                    _ByName.Clear();
+                    _ById.Clear();
+                    _AssemblyCount = count;
+                }
+                Dictionary<int, string> byId;
+                if (!_ById.TryGetValue(kind, out byId))
+                {
+                    byId = new Dictionary<int, string>();
+                    byName = new Dictionary<string, int>();
+                    foreach (var type in ResourceClasses(kind))
+                    {
+                        foreach (var field in type.GetFields(BindingFlags.Public | BindingFlags.Static))
+                        {
+                            if (field.FieldType != typeof(int))
+                                continue;
+                            var value = (int)field.GetValue(null);
+                            if (!byName.ContainsKey(field.Name))
+                                byName[field.Name] = value;
+                            if (!byId.ContainsKey(value))
+                                byId[value] = field.Name;
+                        }
+                    }
+                    _ById[kind] = byId;
+                    _ByName[kind] = byName;
+                }
+                byName = _ByName[kind];
+                return byId;
+            }
+        }
+
+        // The nested classes Resource+<kind> of the loaded assemblies, the app's (the biggest) first.
         static IEnumerable<Type> ResourceClasses(string kind)
         {
             var suffix = ".Resource+" + kind;
