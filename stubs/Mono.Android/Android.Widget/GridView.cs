@@ -1,11 +1,23 @@
-// Stand-in for Android.Widget.GridView: a grid of the adapter's item views.
+// Stand-in for Android.Widget.GridView: a grid of the adapter's item views; it keeps its columns
+// and spacing.
 using System;
 using Android.Content;
 using Android.Runtime;
 using Android.Util;
+using Android.Views;
 
 namespace Android.Widget
 {
+    public enum StretchMode
+    {
+        AutoFit = -1,
+        NoStretch = 0,
+        StretchSpacing = 1,
+        StretchColumnWidth = 2,
+        ColumnWidth = 2,
+        StretchSpacingUniform = 3,
+    }
+
     public class GridView : AbsListView
     {
         public GridView(Context context) : base(context)
@@ -23,5 +35,21 @@ namespace Android.Widget
         protected GridView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
         {
         }
+
+        public virtual int NumColumns { get; set; } = -1;
+
+        public virtual int ColumnWidth { get; private set; }
+
+        public void SetColumnWidth(int columnWidth) => ColumnWidth = columnWidth;
+
+        public int VerticalSpacing { get; private set; }
+
+        public void SetVerticalSpacing(int verticalSpacing) => VerticalSpacing = verticalSpacing;
+
+        public StretchMode StretchMode { get; set; } = StretchMode.StretchColumnWidth;
+
+        public GravityFlags Gravity { get; private set; }
+
+        public void SetGravity(GravityFlags gravity) => Gravity = gravity;
     }
 }
