@@ -298,7 +298,7 @@ namespace Core.Messaging {
                             } else if(feed.Acceptance == 3) {
                                 // For acceptance 3 the feed is deleted together with the Like
                                 // notifications whose referenced object belongs to it.
-                                var app_storage = (AppStorageContext)storage;
+                                var app_storage = (AppModel.AppStorageContext)storage;
                                 var likes = new List<Notification>();
                                 foreach(var notification in app_storage.App.ListLatestNotifications<Notification>()) {
                                     if(notification.Type == NotificationType.Like) {

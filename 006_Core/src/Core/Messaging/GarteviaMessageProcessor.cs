@@ -462,7 +462,7 @@ namespace Core.Messaging
                     _Batch.Add(blobref.Hash);
                 }
 
-                AppSupport.Shared.SetRefNotification((AppStorageContext)storage, msg, blobref, msg.Timestamp / 1000);
+                AppSupport.Shared.SetRefNotification((AppModel.AppStorageContext)storage, msg, blobref, msg.Timestamp / 1000);
             } catch (Exception ex)
             {
                 Logger.WriteLine("Failed to decode blobRef: {0}", ex);

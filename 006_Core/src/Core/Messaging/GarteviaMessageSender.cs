@@ -433,7 +433,7 @@ namespace Core.Messaging
 					// every start.
 					Logger.WriteLine("Corrupted item being sent {0}", ex);
 
-					App.Shared.Storage.Locked(delegate (AppStorageContext sc)
+					App.Shared.Storage.Locked(delegate (AppModel.AppStorageContext sc)
 					{
 						sc.DeleteObject(record);
 					});
@@ -452,7 +452,7 @@ namespace Core.Messaging
 				{
 					Logger.WriteLine("Corrupted item being enqueued {0}", ex);
 
-					App.Shared.Storage.Locked(delegate (AppStorageContext sc)
+					App.Shared.Storage.Locked(delegate (AppModel.AppStorageContext sc)
 					{
 						sc.DeleteObject(x.Record);
 					});

@@ -68,6 +68,16 @@ namespace Core.Messaging
             }
         }
         /// <summary>
+        /// Completes once Start has attached the provider and started the sync.
+        /// </summary>
+        public Task StartupTask
+        {
+            get
+            {
+                return this._StartupTaskCompletionSource.Task;
+            }
+        }
+        /// <summary>
         /// Returns without waiting for startup; the provider and sync start on a thread-pool task,
         /// and _StartupTaskCompletionSource completes only after all of them have started.
         /// </summary>
