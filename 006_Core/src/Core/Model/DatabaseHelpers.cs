@@ -707,7 +707,7 @@ namespace Core.Model
 			{
 			}
 
-			public override void Dispose()
+			public new void Dispose()
 			{
 				var mustDispose = false;
 
