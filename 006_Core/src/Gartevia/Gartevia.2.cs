@@ -64,6 +64,11 @@ public class LDRegisterPushNotificationKeyRequest : LDJSONLoggable
 [DataContract]
 public class LDInboxDeliveryMessagePush : LDJSONLoggable
 {
+	/// <summary>
+	/// The name a push handler is registered under (WsRpcClient.CallForServices).
+	/// </summary>
+	public const string JsonTypeName = "LDInboxDeliveryMessagePush";
+
 								[DataMember(Name="m")]
 				public LDMessage Message;
 }
@@ -73,6 +78,11 @@ public class LDInboxDeliveryMessagePush : LDJSONLoggable
 [DataContract]
 public class LDInboxDeliveryTerminatedPush : LDJSONLoggable
 {
+	/// <summary>
+	/// The name a push handler is registered under (WsRpcClient.CallForServices).
+	/// </summary>
+	public const string JsonTypeName = "LDInboxDeliveryTerminatedPush";
+
 }
 			/// <summary>
 			/// handles incoming notification LDSetAppleBadgeCountRequest
@@ -1337,6 +1347,11 @@ public class LDFetchNearbyItemsRequest : LDJSONLoggable
 [DataContract]
 public class LDItemBroadcastStateChangedPush : LDJSONLoggable
 {
+	/// <summary>
+	/// The name a push handler is registered under (WsRpcClient.CallForServices).
+	/// </summary>
+	public const string JsonTypeName = "LDItemBroadcastStateChangedPush";
+
 								/// <summary>
 			/// The item, either added or removed
 								/// </summary>

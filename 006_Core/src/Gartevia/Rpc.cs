@@ -1214,6 +1214,11 @@ namespace Gartevia
     [DataContract]
     public class LDMessageDeliveryPush : LDJSONLoggable
     {
+        /// <summary>
+        /// The name a push handler is registered under (WsRpcClient.CallForServices).
+        /// </summary>
+        public const string JsonTypeName = "LDMessageDeliveryPush";
+
         [DataMember (Name = "m")]
         public LDMessage Message;
     }
@@ -1225,6 +1230,11 @@ namespace Gartevia
     [DataContract]
     public class LDRealtimeMessageDeliveryPush : LDJSONLoggable
     {
+        /// <summary>
+        /// The name a push handler is registered under (WsRpcClient.CallForServices).
+        /// </summary>
+        public const string JsonTypeName = "LDRealtimeMessageDeliveryPush";
+
         [DataMember (Name = "m")]
         public LDRealtimeMessage Message;
     }
@@ -1239,6 +1249,11 @@ namespace Gartevia
     [DataContract]
     public class LDMessageTerminatedPush : LDJSONLoggable
     {
+        /// <summary>
+        /// The name a push handler is registered under (WsRpcClient.CallForServices).
+        /// </summary>
+        public const string JsonTypeName = "LDMessageTerminatedPush";
+
         [DataMember (Name = "f")]
         public LDFeed Feed;
     }

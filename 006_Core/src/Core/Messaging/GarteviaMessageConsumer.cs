@@ -228,11 +228,11 @@ namespace Core.Messaging {
                     Gartevia.LDDirtyFeedsResponse resp = null;
                     try {
                         resp = await msgClient.Call<Gartevia.LDDirtyFeedsResponse>(caught_up ?
-                            (object)new Gartevia.LDContinueDirtyFeedsFromRequest {
-                                LastWriteTime = device_state.FeedSyncStart
+                            (object)new Gartevia.LDGetDirtyFeedsRequest {
+                                Since = device_state.FeedSyncStart
                             } :
-                            new Gartevia.LDGetDirtyFeedsSinceRequest {
-                                LastWriteTime = device_state.FeedSyncEnd
+                            new Gartevia.LDGetDirtyFeedsRequest {
+                                Since = device_state.FeedSyncEnd
                             });
                     } catch(GarteviaException e) {
                         Logger.WriteLine("checking dirty feeds failed {0}", e);

@@ -334,6 +334,16 @@ namespace Core.Messaging
             }
         }
 
+        /// <summary>
+        /// Reads a value through the processor's storage, on its thread, between batches.
+        /// </summary>
+        public async Task<T> GetObject<T>(Func<YeouijuStorageContext, T> accessor)
+        {
+            T result = default(T);
+            await ProcessActionAsync((storage, commit) => result = accessor(storage));
+            return result;
+        }
+
         public Task ProcessActionAsync(Action<YeouijuStorageContext, Task> action)
         {
             var completion = new TaskCompletionSource<object>();
@@ -458,7 +468,7 @@ namespace Core.Messaging
                 {
                     // Hosted sources append the web-safe base64 hash as a fragment, so each blob
                     // gets a distinct source string.
-                    storage.Blob.EnsureBlobSource(msg.Timestamp / 1000, msg.Feed.Encoded, blobref.Hash, blobref.Source + "#" + blobref.Hash.ToWebSafeBase64(), blobref.MimeType, blobref.Category, blobref.Length, blobref.Encrypted);
+                    storage.Blob.EnsureBlobSource(msg.Timestamp / 1000, msg.Feed.Encoded, blobref.Hash, blobref.Source + "#" + CommonUtils.ToWebSafeBase64(blobref.Hash), blobref.MimeType, blobref.Category, blobref.Length, blobref.Encrypted);
                     _Batch.Add(blobref.Hash);
                 }
 

@@ -185,6 +185,36 @@ namespace Core.Messaging
             return session;
         }
 
+        /// <summary>
+        /// Hands the pushes of the current session to the handlers of services, chosen by the
+        /// push type's JsonTypeName, after sending arg (if any) in that session. Returns the
+        /// session, which completes when its connection ends; the handlers go with it.
+        /// </summary>
+        public async Task<Task<object>> CallForServices(object arg, Dictionary<string, Action<object>> services) {
+            Task<object> authenticated;
+            Task<object> session;
+            lock (_Pending)
+            {
+                authenticated = _Authenticated.Task;
+                session = _SessionCompletion.Task;
+            }
+            PushDelegate route = push => {
+                var name = push.GetType().GetField("JsonTypeName");
+                Action<object> handler;
+                if (name != null && services.TryGetValue((string)name.GetValue(null), out handler)) handler(push);
+            };
+            Push += route;
+            try {
+                await authenticated;
+                if (arg != null) await CallImmediate(_Encoder.EncodeCall(arg), session);
+            } catch {
+                Push -= route;
+                throw;
+            }
+            session.ContinueWith(t => Push -= route);
+            return session;
+        }
+
         public async Task CallInSession(object arg, Task<object> sessionTask) {
             if (sessionTask != _SessionCompletion.Task) throw new OperationCanceledException();
             var req = _Encoder.EncodeCall(arg);
