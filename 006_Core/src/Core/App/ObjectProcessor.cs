@@ -167,6 +167,15 @@ namespace Core.App
 		}
 
 		/// <summary>
+		/// Whether the object was sent within the last 48 hours, so its blobs are worth fetching
+		/// ahead of being shown.
+		/// </summary>
+		protected static bool IsRecent(Model.IObj obj)
+		{
+			return obj.ServerTimestamp > JavaMilliTime.Now - 48L * 60 * 60 * 1000;
+		}
+
+		/// <summary>
 		/// The identity of the account that sent a message, stored on first sight.
 		/// </summary>
 		private static Model.Identity SenderFor(AppStorageContext storage, string account)
