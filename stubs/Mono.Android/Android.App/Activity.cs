@@ -228,15 +228,4 @@ namespace Android.App
         Stopped,
         Destroyed,
     }
-
-    public enum TrimMemory
-    {
-        Complete = 80,
-        Moderate = 60,
-        Background = 40,
-        UiHidden = 20,
-        RunningCritical = 15,
-        RunningLow = 10,
-        RunningModerate = 5,
-    }
 }

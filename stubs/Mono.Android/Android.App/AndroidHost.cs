@@ -5,7 +5,8 @@
 //   under DataRoot/PackageName. DataRoot is the environment variable APP_DATA_ROOT when set, else
 //   "<temp>/app-data"; both may be set before the first use.
 // - Requests: Context.StartActivity/StartActivityForResult/StartService/StopService/
-//   BindService/UnbindService/SendBroadcast and Activity.Finish/SetResult do not act themselves;
+//   BindService/UnbindService/SendBroadcast, Activity.Finish/SetResult and
+//   ContentResolver.RequestSync do not act themselves;
 //   each adds a HostRequest to this queue (and raises Requested). The runner takes them with
 //   TryTake and plays the system's part: it makes the activity the intent names (Intent.Component
 //   .ClassName, or Intent.ComponentType), calls Attach(activity, baseContext, intent) and then the
@@ -36,6 +37,7 @@ namespace Android.App
         SendBroadcast,
         SetResult,
         Finish,
+        RequestSync,
     }
 
     public sealed class HostRequest
@@ -50,6 +52,10 @@ namespace Android.App
 
         // The fragment that asked (StartActivityForResult from a fragment): its OnActivityResult gets the result.
         public Fragment Fragment { get; set; }
+
+        // A sync request (ContentResolver.RequestSync): the account and the content authority.
+        public Android.Accounts.Account Account { get; set; }
+        public string Authority { get; set; }
 
         public override string ToString() => Kind + " " + Intent;
     }
@@ -66,7 +72,7 @@ namespace Android.App
             {
                 if (_DataRoot == null)
                 {
-                    var v = Environment.GetEnvironmentVariable(DataRootVariable);
+                    var v = System.Environment.GetEnvironmentVariable(DataRootVariable);
                     _DataRoot = string.IsNullOrEmpty(v) ? Path.Combine(Path.GetTempPath(), "app-data") : v;
                 }
                 return _DataRoot;
@@ -104,6 +110,10 @@ namespace Android.App
 
         // Receivers registered at run time, with their filters.
         public static readonly List<KeyValuePair<BroadcastReceiver, IntentFilter>> Receivers = new List<KeyValuePair<BroadcastReceiver, IntentFilter>>();
+
+        // Content providers by authority: the host may add its own; ContentResolver adds the app's
+        // (a class with [ContentProvider]) when first asked.
+        public static readonly Dictionary<string, ContentProvider> Providers = new Dictionary<string, ContentProvider>();
 
         public static int DeliverBroadcast(Context context, Intent intent)
         {

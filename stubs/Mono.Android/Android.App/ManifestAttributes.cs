@@ -27,6 +27,7 @@ namespace Android.App
         public string Permission { get; set; }
         public string Process { get; set; }
         public string TaskAffinity { get; set; }
+        public Android.Views.SoftInput WindowSoftInputMode { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = false, Inherited = false)]

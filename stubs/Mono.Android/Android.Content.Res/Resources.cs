@@ -91,10 +91,8 @@ namespace Android.Content.Res
                 defType = name.Substring(0, slash);
                 name = name.Substring(slash + 1);
             }
-            return defType == null ? 0 : Android.Views.AppResourceFiles.IdOf(Kind(defType), name);
+            return defType == null ? 0 : ResourceIdManager.IdOf(Kind(defType), name);
         }
-
-        static readonly string[] Kinds = { "Animation", "Animator", "Array", "Attribute", "Boolean", "Color", "Dimension", "Drawable", "Id", "Integer", "Layout", "Menu", "Mipmap", "Plurals", "Raw", "String", "Style", "Styleable", "Xml" };
 
         static string Kind(string type)
         {
@@ -104,20 +102,11 @@ namespace Android.Content.Res
                 case "attr": return "Attribute";
                 case "bool": return "Boolean";
                 case "dimen": return "Dimension";
-                default: return char.ToUpperInvariant(type[0]) + type.Substring(1);
+                default: return type;
             }
         }
 
-        public string GetResourceEntryName(int resid)
-        {
-            foreach (var kind in Kinds)
-            {
-                var name = Android.Views.AppResourceFiles.NameOf(kind, resid);
-                if (name != null)
-                    return name;
-            }
-            return null;
-        }
+        public string GetResourceEntryName(int resid) => ResourceIdManager.EntryName(resid);
 
         public string GetResourceName(int resid) => GetResourceEntryName(resid);
 

@@ -28,6 +28,7 @@ namespace Android.Content
         {
             switch (name)
             {
+                case Context.PowerService: return new Android.OS.PowerManager();
                 default: return null;
             }
         }

@@ -40,6 +40,6 @@ namespace Android.OS
 
         public static int CallingUid => 0;
 
-        public static int CallingPid => Environment.ProcessId;
+        public static int CallingPid => System.Environment.ProcessId;
     }
 }

@@ -153,6 +153,6 @@ namespace Android.OS
             return true;
         }
 
-        static long Now() => Environment.TickCount64;
+        static long Now() => System.Environment.TickCount64;
     }
 }

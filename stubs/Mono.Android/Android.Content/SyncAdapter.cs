@@ -1,0 +1,51 @@
+// Stand-in for Android.Content.AbstractThreadedSyncAdapter, ContentProviderClient and SyncResult:
+// what the system's sync manager runs for an account (a sync the app requests goes to the host's
+// queue, see ContentResolver.RequestSync).
+using System;
+using Android.Accounts;
+using Android.OS;
+using Android.Runtime;
+
+namespace Android.Content
+{
+    public abstract class AbstractThreadedSyncAdapter : Java.Lang.Object
+    {
+        protected AbstractThreadedSyncAdapter(Context context, bool autoInitialize)
+        {
+            Context = context;
+            AutoInitialize = autoInitialize;
+        }
+
+        protected AbstractThreadedSyncAdapter(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+        public Context Context { get; }
+
+        public bool AutoInitialize { get; }
+
+        public IBinder SyncAdapterBinder => new Binder();
+
+        public abstract void OnPerformSync(Account account, Bundle extras, string authority, ContentProviderClient provider, SyncResult syncResult);
+
+        public virtual void OnSyncCanceled() { }
+    }
+
+    public class ContentProviderClient : Java.Lang.Object
+    {
+        public ContentProviderClient(string authority) { Authority = authority; }
+
+        internal string Authority { get; }
+
+        public bool Release() => true;
+    }
+
+    public class SyncResult : Java.Lang.Object
+    {
+        public SyncResult() { }
+
+        public bool DatabaseError { get; set; }
+
+        public bool TooManyDeletions { get; set; }
+
+        public bool HasError => DatabaseError;
+    }
+}
