@@ -1,13 +1,16 @@
 // Stand-in for Android.App.Activity: one screen of the app. The host (see AndroidHost) attaches
 // its base context and intent and drives its lifecycle; starting another activity, setting a
 // result and finishing go to the host's queue. RunOnUiThread runs the action at once on the main
-// thread, else queues it on the main looper.
+// thread, else queues it on the main looper. The content view sits in a root frame (ContentRoot)
+// that FindViewById searches; the options menu is made on first ask (OptionsMenu).
 using System;
 using Android.Content;
 using Android.Content.PM;
 using Android.Content.Res;
 using Android.OS;
 using Android.Runtime;
+using Android.Views;
+using Android.Widget;
 
 namespace Android.App
 {
@@ -15,6 +18,9 @@ namespace Android.App
     {
         FragmentManager _FragmentManager;
         Intent _Intent;
+        FrameLayout _ContentRoot;
+        IMenu _OptionsMenu;
+        ActionBar _ActionBar;
 
         public Activity() { }
 
@@ -67,6 +73,96 @@ namespace Android.App
 
         public virtual FragmentManager FragmentManager => _FragmentManager ?? (_FragmentManager = new FragmentManager(this));
 
+        // The frame the content view is put in (android.R.id.content).
+        public FrameLayout ContentRoot => _ContentRoot ?? (_ContentRoot = new FrameLayout(this) { Id = Android.Resource.Id.Content });
+
+        public virtual void SetContentView(int layoutResID)
+        {
+            ContentRoot.RemoveAllViews();
+            LayoutInflater.Inflate(layoutResID, ContentRoot, true);
+            OnContentChanged();
+        }
+
+        public virtual void SetContentView(View view)
+        {
+            ContentRoot.RemoveAllViews();
+            if (view != null)
+                ContentRoot.AddView(view);
+            OnContentChanged();
+        }
+
+        public virtual void SetContentView(View view, ViewGroup.LayoutParams @params)
+        {
+            ContentRoot.RemoveAllViews();
+            if (view != null)
+                ContentRoot.AddView(view, @params);
+            OnContentChanged();
+        }
+
+        public virtual void AddContentView(View view, ViewGroup.LayoutParams @params)
+        {
+            if (view != null)
+                ContentRoot.AddView(view, @params);
+            OnContentChanged();
+        }
+
+        public virtual void OnContentChanged() { }
+
+        public virtual View FindViewById(int id) => ContentRoot.FindViewById(id);
+
+        public T FindViewById<T>(int id) where T : View => ContentRoot.FindViewById<T>(id);
+
+        public LayoutInflater LayoutInflater => LayoutInflater.From(this);
+
+        public virtual MenuInflater MenuInflater => new MenuInflater(this);
+
+        public virtual ActionBar ActionBar => _ActionBar ?? (_ActionBar = new ActionBar(this));
+
+        // The options menu, made and filled (OnCreateOptionsMenu, OnPrepareOptionsMenu) on first ask.
+        public IMenu OptionsMenu
+        {
+            get
+            {
+                if (_OptionsMenu == null)
+                {
+                    _OptionsMenu = new Menu();
+                    OnCreateOptionsMenu(_OptionsMenu);
+                    OnPrepareOptionsMenu(_OptionsMenu);
+                }
+                return _OptionsMenu;
+            }
+        }
+
+        public virtual bool OnCreateOptionsMenu(IMenu menu) => true;
+
+        public virtual bool OnPrepareOptionsMenu(IMenu menu) => true;
+
+        public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
+
+        public virtual void OnOptionsMenuClosed(IMenu menu) { }
+
+        public virtual bool OnKeyDown(Keycode keyCode, KeyEvent e)
+        {
+            if (keyCode == Keycode.Back)
+            {
+                OnBackPressed();
+                return true;
+            }
+            return false;
+        }
+
+        public virtual bool OnKeyUp(Keycode keyCode, KeyEvent e) => false;
+
+        public virtual bool DispatchTouchEvent(MotionEvent ev)
+        {
+            OnUserInteraction();
+            return ContentRoot.DispatchTouchEvent(ev) || OnTouchEvent(ev);
+        }
+
+        public virtual bool OnTouchEvent(MotionEvent e) => false;
+
+        protected virtual Dialog OnCreateDialog(int id) => null;
+
         public void RunOnUiThread(Action action)
         {
             if (action == null)
@@ -113,7 +209,13 @@ namespace Android.App
 
         public void OverridePendingTransition(int enterAnim, int exitAnim) { }
 
-        public virtual void InvalidateOptionsMenu() { }
+        public virtual void InvalidateOptionsMenu()
+        {
+            if (_OptionsMenu == null)
+                return;
+            _OptionsMenu = null;
+            _ = OptionsMenu;
+        }
 
         public bool MoveTaskToBack(bool nonRoot) => true;
 

@@ -1,9 +1,12 @@
 // Stand-in for Android.App.Dialog: a small window over an activity. Showing and dismissing only
-// keep the state and tell the listeners.
+// keep the state and tell the listeners; the content view sits in a root frame that FindViewById
+// searches.
 using System;
 using Android.Content;
 using Android.OS;
 using Android.Runtime;
+using Android.Views;
+using Android.Widget;
 
 namespace Android.App
 {
@@ -37,6 +40,36 @@ namespace Android.App
         public bool CanceledOnTouchOutside { get; private set; } = true;
 
         public Java.Lang.ICharSequence TitleFormatted { get; private set; }
+
+        FrameLayout _ContentRoot;
+
+        public FrameLayout ContentRoot => _ContentRoot ?? (_ContentRoot = new FrameLayout(Context) { Id = Android.Resource.Id.Content });
+
+        public LayoutInflater LayoutInflater => LayoutInflater.From(Context);
+
+        public void SetContentView(int layoutResID)
+        {
+            ContentRoot.RemoveAllViews();
+            LayoutInflater.Inflate(layoutResID, ContentRoot, true);
+        }
+
+        public void SetContentView(View view)
+        {
+            ContentRoot.RemoveAllViews();
+            if (view != null)
+                ContentRoot.AddView(view);
+        }
+
+        public void SetContentView(View view, ViewGroup.LayoutParams @params)
+        {
+            ContentRoot.RemoveAllViews();
+            if (view != null)
+                ContentRoot.AddView(view, @params);
+        }
+
+        public View FindViewById(int id) => ContentRoot.FindViewById(id);
+
+        public T FindViewById<T>(int id) where T : View => ContentRoot.FindViewById<T>(id);
 
         public event EventHandler ShowEvent;
         public event EventHandler DismissEvent;

@@ -5,6 +5,7 @@ using Android.Content;
 using Android.Content.Res;
 using Android.OS;
 using Android.Runtime;
+using Android.Views;
 
 namespace Android.App
 {
@@ -83,6 +84,21 @@ namespace Android.App
         // A result comes back to this fragment's OnActivityResult (through the host, as for activities).
         public void StartActivityForResult(Intent intent, int requestCode) =>
             AndroidHost.Send(new HostRequest { Kind = HostRequestKind.StartActivityForResult, Intent = intent, Sender = Activity, RequestCode = requestCode, Fragment = this });
+
+        // The fragment's view, made by OnCreateView when the fragment is added.
+        public View View { get; internal set; }
+
+        public virtual View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState) => null;
+
+        public virtual void OnViewCreated(View view, Bundle savedInstanceState) { }
+
+        public virtual void OnCreateOptionsMenu(IMenu menu, MenuInflater inflater) { }
+
+        public virtual void OnPrepareOptionsMenu(IMenu menu) { }
+
+        public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
+
+        public virtual void OnDestroyOptionsMenu() { }
 
         public virtual void OnAttach(Activity activity) { }
 

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Android.OS;
 using Android.Runtime;
+using Android.Views;
 
 namespace Android.App
 {
@@ -285,11 +286,37 @@ namespace Android.App
         FragmentFade = 4099,
     }
 
-    // Where a fragment's view goes into its container: filled in once views exist.
+    // A fragment's view: made by OnCreateView (a dialog fragment makes its dialog) and put in the
+    // activity's view of the container id; taken out again when the fragment goes.
     static class FragmentViews
     {
-        public static void Create(Fragment f, int containerId) { }
+        public static void Create(Fragment f, int containerId)
+        {
+            var activity = f.Activity;
+            if (activity == null)
+                return;
+            var parent = f.ParentFragment?.View;
+            var container = containerId == 0 ? null : (parent?.FindViewById(containerId) ?? activity.FindViewById(containerId)) as ViewGroup;
+            var view = f.OnCreateView(LayoutInflater.From(activity), container, null);
+            f.View = view;
+            if (f is DialogFragment df)
+            {
+                df.MakeDialog(view);
+                return;
+            }
+            if (view == null)
+                return;
+            if (container != null && view.Parent == null)
+                container.AddView(view);
+            f.OnViewCreated(view, null);
+        }
 
-        public static void Remove(Fragment f) { }
+        public static void Remove(Fragment f)
+        {
+            var view = f.View;
+            f.View = null;
+            if (view?.Parent is ViewGroup g)
+                g.RemoveView(view);
+        }
     }
 }

@@ -36,10 +36,10 @@ namespace Android.Content
         public int Which { get; }
     }
 
-    public static class DialogButtons
+    public enum DialogButtonType
     {
-        public const int Positive = -1;
-        public const int Negative = -2;
-        public const int Neutral = -3;
+        Positive = -1,
+        Negative = -2,
+        Neutral = -3,
     }
 }
