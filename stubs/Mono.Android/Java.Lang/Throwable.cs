@@ -78,4 +78,30 @@ namespace Java.Lang
         public OutOfMemoryError(string message) : base(message) { }
         public OutOfMemoryError(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
     }
+
+    public class ReflectiveOperationException : Exception
+    {
+        public ReflectiveOperationException() { }
+        public ReflectiveOperationException(string message) : base(message) { }
+    }
+
+    public class ClassNotFoundException : ReflectiveOperationException
+    {
+        public ClassNotFoundException(string message) : base(message) { }
+    }
+
+    public class NoSuchFieldException : ReflectiveOperationException
+    {
+        public NoSuchFieldException(string message) : base(message) { }
+    }
+
+    public class NoSuchMethodException : ReflectiveOperationException
+    {
+        public NoSuchMethodException(string message) : base(message) { }
+    }
+
+    public class IllegalAccessException : ReflectiveOperationException
+    {
+        public IllegalAccessException(string message) : base(message) { }
+    }
 }
