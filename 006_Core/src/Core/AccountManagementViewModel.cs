@@ -180,12 +180,12 @@ namespace Core
         /// </summary>
         public void RegisterIdentitiesUpdatedHandler()
         {
-            GarteviaStorageContext.MessagingContext.DeviceUpdated += OwnedIdentitiesUpdated;
+            YeouijuStorageContext.MessagingContext.DeviceUpdated += OwnedIdentitiesUpdated;
         }
 
         public void UnRegisterIdentitiesUpdatedHandler()
         {
-            GarteviaStorageContext.MessagingContext.DeviceUpdated -= OwnedIdentitiesUpdated;
+            YeouijuStorageContext.MessagingContext.DeviceUpdated -= OwnedIdentitiesUpdated;
         }
 
         /// <summary>

@@ -11,7 +11,7 @@ using Core.AppModel;
 using Core.Html;
 using Core.Messaging;
 using Core.Protocol;
-using Core.YeouijuModel;
+using Core.QuadeliaModel;
 
 namespace Core
 {
@@ -34,7 +34,7 @@ namespace Core
             // that task finishes; failures in either step are swallowed.
             Pipeline.SharedInstance.Client.MessageProcessor.ProcessActionAsync ((storage, commit) => {
                 var feedKey = TypedFeedKey.GenerateControlFeedKey (defaultIdent.Principal, "stickercollection");
-                ExceptionSupport.IgnoreExceptions (CreateFeedWithKeyAsync((AppStorageContext) storage, defaultIdent, feedKey).ContinueWith (t => {
+                ExceptionSupport.IgnoreExceptions (CreateFeedWithKeyAsync((AppModel.AppStorageContext) storage, defaultIdent, feedKey).ContinueWith (t => {
                     var feed = t.Result;
                     var s = Sendable<IStickerObj>.Create(sticker);
                     ExceptionSupport.IgnoreExceptions (s.SendToFeedAsync(feed.Id), true);
@@ -51,7 +51,7 @@ namespace Core
                 var defaultIdent = App.Shared.Storage.Locked (sc => sc.App.DefaultIdentity);
                 Pipeline.SharedInstance.Client.MessageProcessor.ProcessActionAsync ((storage, commit) => {
                     var feedKey = TypedFeedKey.Explicit (defaultIdent.Principal, "ZmF2b3JpdGV0aGluZ3M=");
-                    ExceptionSupport.IgnoreExceptions (CreateFeedWithKeyAsync((AppStorageContext) storage, defaultIdent, feedKey).ContinueWith (t => {
+                    ExceptionSupport.IgnoreExceptions (CreateFeedWithKeyAsync((AppModel.AppStorageContext) storage, defaultIdent, feedKey).ContinueWith (t => {
                         var feed = t.Result;
                         var s = Sendable<INotificationReadObj>.Create();
                         // The read marker is the current time in milliseconds; everything before
@@ -68,7 +68,7 @@ namespace Core
             // The local favourite state and the server request are written in the same processor
             // action so both ride on the same commit.
             await Pipeline.SharedInstance.Client.MessageProcessor.ProcessActionAsync ((YeouijuStorageContext storage, Task commit) => {
-                FavoriteThingsProcessor.Instance.SetFavoriteFeedFromProcessor((AppStorageContext) storage, commit, feedKey, favorite);
+                FavoriteThingsProcessor.Instance.SetFavoriteFeedFromProcessor((AppModel.AppStorageContext) storage, commit, feedKey, favorite);
 
                 var fvr = new YJFeedFavoriteUpdateRequest () {
                     Feed = feedKey,
@@ -109,7 +109,7 @@ namespace Core
                 // The first uncached owned identity is taken as the user's own account.
                 var principal = accounts[0];
                 var identity = ContactProcessor.AddOrUpdateIdentity (
-                    storage as AppStorageContext, commit, 
+                    storage as AppModel.AppStorageContext, commit, 
                     principal, name, hash, (name != null), JavaMilliTime.Now, null, false, true, true, null);
                 
                 // Reload (if important)
@@ -201,7 +201,7 @@ namespace Core
         /// "Cy Wu" gives "Ann, Bob &amp; Cy"; two give "Ann &amp; Bob"; none gives the localized
         /// "You". A null feed also gives "You".
         /// </summary>
-        public static string GenerateNameForFeed (AppStorageContext storage, Feed feed, bool includeOwned = false)
+        public static string GenerateNameForFeed (AppModel.AppStorageContext storage, Feed feed, bool includeOwned = false)
         {
             if (feed == null)
                 return Vernacular.Catalog.GetString ("You");
@@ -258,7 +258,7 @@ namespace Core
         public static void UpdateFeedNamesWithMember(Identity identity)
         {
             Pipeline.SharedInstance.Client.MessageProcessor.ProcessAction ((pStorage, commit) => {
-                var storage = (AppStorageContext)pStorage;
+                var storage = (AppModel.AppStorageContext)pStorage;
                 var feedsWithUnnamed = storage.App.GetUnnamedFeedsWithMember(identity);
                 foreach (var pair in feedsWithUnnamed) {
                     try {
@@ -287,7 +287,7 @@ namespace Core
         /// <returns>Inferred thumbnail hash.</returns>
         /// <param name="storage">Active store context</param>
         /// <param name="feed">Feed object</param>
-        public static byte[] GenerateThumbnailHashForFeed(AppStorageContext storage, Feed feed, bool preferLocal = false)
+        public static byte[] GenerateThumbnailHashForFeed(AppModel.AppStorageContext storage, Feed feed, bool preferLocal = false)
         {
             // Like GenerateNameForFeed, this reads storage and must run on the processor thread.
             YeouijuMessageProcessor.CheckProcessorThread ();
@@ -565,7 +565,7 @@ namespace Core
                     } else {
                         Pipeline.SharedInstance.Client.MessageProcessor.ProcessAction ((storage, commit) => {
                             var feed = storage.GetObjectById<Feed> (feedId);
-                            var app = ((AppStorageContext)storage).App;
+                            var app = ((AppModel.AppStorageContext)storage).App;
                             var defaultIdent = app.DefaultOwnedIdentityForFeed (feed);
                             var requester = defaultIdent.Principal;
                             feed.ThumbnailHash = profileHash;
@@ -608,7 +608,7 @@ namespace Core
                 } else {    
                     Pipeline.SharedInstance.Client.MessageProcessor.ProcessAction ((storage, commit) => {
                         var feed = storage.GetObjectById<Feed> (feedId);
-                        var app = ((AppStorageContext)storage).App;
+                        var app = ((AppModel.AppStorageContext)storage).App;
                         var defaultIdent = app.DefaultOwnedIdentityForFeed (feed);
                         var requester = defaultIdent.Principal;
                         feed.ThumbnailHash = profileHash;
@@ -644,7 +644,7 @@ namespace Core
         private static void PrivateSetFeedName (long feedId, string name)
         {
             Pipeline.SharedInstance.Client.MessageProcessor.ProcessAction ((pstorage, commit) => {
-                var storage = (AppStorageContext) pstorage;
+                var storage = (AppModel.AppStorageContext) pstorage;
                 var feed = storage.GetObjectById<Feed> (feedId);
                 if (feed == null) {
                     Logger.WriteLine ("*** Tried to set the name of a feed that's vanished!");
@@ -692,7 +692,7 @@ namespace Core
         {
             Pipeline.SharedInstance.Client.MessageProcessor.ProcessAction ((storage, commit) => {
                 var feed = storage.GetObjectById<Feed> (feedId);
-                var app = ((AppStorageContext) storage).App;
+                var app = ((AppModel.AppStorageContext) storage).App;
                 var defaultIdent = app.DefaultOwnedIdentityForFeed (feed);
                 var requester = defaultIdent.Principal;
                 feed.Muted = muted;
@@ -727,7 +727,7 @@ namespace Core
         /// locally; otherwise creates the missing pieces, sends create, and sends a join request
         /// only when no default identity was set yet. The task completes after the commit.
         /// </summary>
-        public static Task<Feed> CreateFeedWithKeyAsync (AppStorageContext ctx, Identity requester, TypedFeedKey typedFeedKey = null, string feedName = null)
+        public static Task<Feed> CreateFeedWithKeyAsync (AppModel.AppStorageContext ctx, Identity requester, TypedFeedKey typedFeedKey = null, string feedName = null)
         {
             if (typedFeedKey == null)
                 typedFeedKey = TypedFeedKey.GenerateControlFeedKey (requester.Principal);
@@ -786,7 +786,7 @@ namespace Core
         /// <param name="ctx">Context.</param>
         /// <param name="requester">Requester.</param>
         /// <param name="feedKey">Feed key.</param>
-        public static Task<Feed> EnsureFeedWithKey (AppStorageContext ctx, Identity requester, string feedKey)
+        public static Task<Feed> EnsureFeedWithKey (AppModel.AppStorageContext ctx, Identity requester, string feedKey)
         {
             // Unlike CreateFeedWithKeyAsync this sends nothing to the server and only refreshes
             // the feed after the local insert commits. An existing Feed is returned even if its
@@ -826,7 +826,7 @@ namespace Core
         {
             var tcs = new TaskCompletionSource<Feed> ();
             Pipeline.SharedInstance.Client.MessageProcessor.ProcessAction ((storage, commit) => {
-                var app_storage = (AppStorageContext) storage;
+                var app_storage = (AppModel.AppStorageContext) storage;
                 var feed = app_storage.GetObjectById<Feed> (feedId);
                 // Already finalized feeds return at once, so calling this twice is harmless.
                 if (!feed.LazyCreate) {
@@ -1012,7 +1012,7 @@ namespace Core
             var server_tcs = new TaskCompletionSource<Object>();
             serverFinished = server_tcs.Task;
             Pipeline.SharedInstance.Client.MessageProcessor.ProcessAction ((storage, commit) => {
-                var app_storage = (AppStorageContext) storage;
+                var app_storage = (AppModel.AppStorageContext) storage;
                 var accounts = app_storage.Messaging.OwnedIdentities;
                 var principal = accounts[0];
                 // Try to find TPF account first
@@ -1095,7 +1095,7 @@ namespace Core
             // Does nothing for an unknown id. Like notifications pointing at objects in this feed
             // are gathered so they are deleted along with the feed.
             return Pipeline.SharedInstance.Client.MessageProcessor.ProcessActionAsync ((yjstorage, commit) => {
-                var storage = (AppStorageContext) yjstorage;
+                var storage = (AppModel.AppStorageContext) yjstorage;
                 var feed = storage.GetObjectById<Feed> (feedId);
                 if (feed == null)
                     return;
@@ -1181,7 +1181,7 @@ namespace Core
             DisplayIdentityType displayMode = DisplayIdentityType.ExplicitShow)
         {
             return Pipeline.SharedInstance.Client.MessageProcessor.ProcessActionAsync ((storage, commit) => {
-                var pstorage = (AppStorageContext) storage;
+                var pstorage = (AppModel.AppStorageContext) storage;
                 var yjbros = new List<YJContact> (homies.Count);
                 foreach (var kvp in homies) {
                     var identApp = kvp.Key;

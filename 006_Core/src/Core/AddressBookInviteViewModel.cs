@@ -461,7 +461,7 @@ namespace Core
 			}
 		}
 
-		public class ContactItem : AppStorageContext.ContactItemParameters
+		public class ContactItem : AppModel.AppStorageContext.ContactItemParameters
 		{
 			string _DisplayPrincipal;
 

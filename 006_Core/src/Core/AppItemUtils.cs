@@ -46,7 +46,7 @@ namespace Core
 				return null;
 			}
 			
-			public void RequestAboutToBeScheduled(GarteviaClient client, MOutgoing outgoing, GarteviaStorageContext storage, Task commit)
+			public void RequestAboutToBeScheduled(GarteviaClient client, MOutgoing outgoing, YeouijuStorageContext storage, Task commit)
 			{
 				// The app must already be stored; pinning only updates an existing row and never
 				// inserts one.
@@ -83,7 +83,7 @@ namespace Core
 				// nothing to do here
 			}
 
-			public async void RequestCompleted(object result, GarteviaStorageContext storage, Task commit)
+			public async void RequestCompleted(object result, YeouijuStorageContext storage, Task commit)
 			{
 				return;
 			}
@@ -123,7 +123,7 @@ namespace Core
 			/// Inserts apps not yet stored and rewrites Json only when the serialized AppInfo
 			/// differs; unchanged apps cause no write and no refresh. An empty list does nothing.
 			/// </summary>
-			public void RequestAboutToBeScheduled(GarteviaClient client, MOutgoing outgoing, GarteviaStorageContext storage, Task commit)
+			public void RequestAboutToBeScheduled(GarteviaClient client, MOutgoing outgoing, YeouijuStorageContext storage, Task commit)
 			{
 				bool delta = false;
 				foreach (var app in Apps)
@@ -167,7 +167,7 @@ namespace Core
 				// nothing to do here
 			}
 
-			public async void RequestCompleted(object result, GarteviaStorageContext storage, Task commit)
+			public async void RequestCompleted(object result, YeouijuStorageContext storage, Task commit)
 			{
 				return;
 			}

@@ -43,9 +43,9 @@ namespace Core
 
         public enum Oauth2Service { Facebook, Google, Galvorio };
 
-        public delegate void ObjNotificationUpdater(AppStorageContext storage, DbObj obj, long timestamp);
+        public delegate void ObjNotificationUpdater(AppModel.AppStorageContext storage, DbObj obj, long timestamp);
 
-        public delegate void RefNotificationUpdater(AppStorageContext storage, LDMessage obj, YJBlobReference reference, long timestamp);
+        public delegate void RefNotificationUpdater(AppModel.AppStorageContext storage, LDMessage obj, YJBlobReference reference, long timestamp);
 
         public static readonly CultureInfo EnglishCulture = new CultureInfo("en-US");
 
@@ -126,14 +126,14 @@ namespace Core
             }
         }
 
-        public void SetObjNotification(AppStorageContext storage, DbObj obj, long timestamp)
+        public void SetObjNotification(AppModel.AppStorageContext storage, DbObj obj, long timestamp)
         {
             var handler = ObjNotificationHandler;
             if (handler != null)
                 handler(storage, obj, timestamp);
         }
 
-        public void SetRefNotification(AppStorageContext storage, LDMessage msg, YJBlobReference reference, long timestamp)
+        public void SetRefNotification(AppModel.AppStorageContext storage, LDMessage msg, YJBlobReference reference, long timestamp)
         {
             var handler = RefNotificationHandler;
             if (handler != null)
@@ -404,7 +404,7 @@ namespace Core
             PlatformUtils.PipelineSetup();
             Console.WriteLine("___+++ PIPELINE SETUP IN " + startup_sw.ElapsedMilliseconds);
             // Kick off pipeline processing, database must be loaded before this point
-            Pipeline.SharedInstance.Start<AppStorageContext>(App.AppPipelineProvider.Instance);
+            Pipeline.SharedInstance.Start<AppModel.AppStorageContext>(App.AppPipelineProvider.Instance);
             Console.WriteLine("___+++ PIPELINE STARTED IN " + startup_sw.ElapsedMilliseconds);
             var prefs = AppPreferences.Load();
             if (prefs.Get("contactUpload", false) || prefs.Get("implicitContacts", false))
@@ -640,7 +640,7 @@ namespace Core
                 {
                     await Pipeline.SharedInstance.Client.MessageProcessor.ProcessActionAsync((storage, commit) =>
                     {
-                        var app_storage = (AppStorageContext)(object)storage;
+                        var app_storage = (AppModel.AppStorageContext)(object)storage;
                         var my_identity =
                             App.ContactProcessor.AddOrUpdateIdentity(app_storage, commit, RawIdentity.Create(storage.Messaging.Device.Account, RawIdentity.IdentityType.Gartevia),
                                 profile.ProfileDetails.Name, version: profile.ProfileDetails.Version, hasAppTime: profile.ProfileDetails.HasAppTime, returnNullIfNoChanges: true);
@@ -682,7 +682,7 @@ namespace Core
                 ddevice.Cluster = details.AccountDetails.Cluster;
 
                 var rawIdentity = RawIdentity.Parse(ddevice.AccountPrincipal);
-                var ownedOldIdentity = App.ContactProcessor.AddOrUpdateIdentity((AppStorageContext)(object)storage, commit, rawIdentity, account: ddevice.Account);
+                var ownedOldIdentity = App.ContactProcessor.AddOrUpdateIdentity((AppModel.AppStorageContext)(object)storage, commit, rawIdentity, account: ddevice.Account);
                 ownedOldIdentity.Owned = true; // Found my primary account
                 storage.UpdateObject(ownedOldIdentity);
 
@@ -695,7 +695,7 @@ namespace Core
                 foreach (var identity in newlyAdded)
                 {
                     var rawIdentityOfIdentity = RawIdentity.Parse(identity);
-                    var stateOfOnwedIdentity = App.ContactProcessor.AddOrUpdateIdentity((AppStorageContext)(object)storage, commit, rawIdentityOfIdentity, account: ddevice.Account);
+                    var stateOfOnwedIdentity = App.ContactProcessor.AddOrUpdateIdentity((AppModel.AppStorageContext)(object)storage, commit, rawIdentityOfIdentity, account: ddevice.Account);
                     stateOfOnwedIdentity.Owned = true; // Mark as owned if it isn't already
                     storage.UpdateObject(stateOfOnwedIdentity);
                 }

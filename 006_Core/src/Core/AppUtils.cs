@@ -8,7 +8,7 @@ namespace Core
 	public static class AppUtils
 	{
 		public static byte[] GetSetting(
-			AppStorageContext storage, string key,
+			AppModel.AppStorageContext storage, string key,
 			byte[] defaultValue)
 		{
 			var setting = storage.GetObjectByKey<Setting>(key);
@@ -30,7 +30,7 @@ namespace Core
 		}
 
 		public static bool GetSetting(
-			AppStorageContext storage, string key,
+			AppModel.AppStorageContext storage, string key,
 			bool defaultValue)
 		{
 			var setting = storage.GetObjectByKey<Setting>(key);
@@ -53,7 +53,7 @@ namespace Core
 		}
 
 
-		public static void SetSetting(AppStorageContext storage,
+		public static void SetSetting(AppModel.AppStorageContext storage,
 			string key, byte[] value)
 		{
 			// Inserts a new setting when the key is absent, otherwise overwrites it in place.
@@ -73,7 +73,7 @@ namespace Core
 		}
 
 		public static void SetSetting(
-			AppStorageContext storage,
+			AppModel.AppStorageContext storage,
 			string key, bool value)
 		{
 			// BitConverter stores a boolean as a single byte, which matches the reader in

@@ -1,5 +1,5 @@
 using Core.Model;
-using Core.Model.AppStorageContext;
+using static Core.AppModel.AppStorageContext;
 
 namespace Core
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Core.App;
 using Core.Model;
-using Core.Model.AppStorageContext;
+using static Core.AppModel.AppStorageContext;
 using Core.Util;
 
 namespace Core

@@ -138,7 +138,7 @@ public static class CloudNotificationViewModel
         if (!forceNoti && delta.Days < NotificationPeriodDays)
             return;
 
-        Pipeline.SharedInstance.Client.MessageProcessor.ProcessActionAsync ((GarteviaStorageContext storage, Task commit) => {
+        Pipeline.SharedInstance.Client.MessageProcessor.ProcessActionAsync ((YeouijuStorageContext storage, Task commit) => {
             // The key carries the millisecond timestamp, so each reminder is stored as a separate
             // notification row.
             var key = $"{NotificationType.Cloud}-{currentTimestamp}";

@@ -19,7 +19,7 @@ namespace Core
         /// Rows for both real contacts and section headers; IsSection rows carry only a header
         /// label in DisplayName.
         /// </summary>
-        public class ContactItem : AppStorageContext.ContactItemParameters
+        public class ContactItem : AppModel.AppStorageContext.ContactItemParameters
         {
             public bool IsSection;
             public bool IsFavorite;

@@ -16,7 +16,7 @@ namespace Core
 		public CreateProfileViewModel ()
 		{ 
 			ContactImportMode = ContactManager.ContactUploadMode.BlockingImport;
-			var identity = Shared.Storage.Locked (delegate (AppStorageContext sc) {
+			var identity = Shared.Storage.Locked (delegate (AppModel.AppStorageContext sc) {
 				return sc.App.DefaultIdentity;
 			});
 
@@ -25,12 +25,12 @@ namespace Core
 			for(int i = 0; i < 100 && identity == null; i++)
 			{
 				System.Threading.Thread.Sleep(100);
-				Shared.Storage.Locked (delegate(AppStorageContext sc) {
+				Shared.Storage.Locked (delegate(AppModel.AppStorageContext sc) {
 					// The result is discarded; reading it only touches messaging state between
 					// polls.
 					return sc.Messaging.DirectDevice;
 				});
-				identity = Shared.Storage.Locked (delegate (AppStorageContext sc) {
+				identity = Shared.Storage.Locked (delegate (AppModel.AppStorageContext sc) {
 					return sc.App.DefaultIdentity;
 				});
 			}

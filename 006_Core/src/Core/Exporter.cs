@@ -12,7 +12,7 @@ using System.Net.Http;
 using Core.Messaging;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Core.YeouijuModel;
+using Core.QuadeliaModel;
 using Core.Protocol;
 
 namespace Core

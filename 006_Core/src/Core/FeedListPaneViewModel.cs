@@ -263,7 +263,7 @@ namespace Core
 			}
 		}
 
-		public async Task<Feed> CreateChatFromChatPromp(IContextProvider ctx, AppStorageContext.ContactItemParameters identity)
+		public async Task<Feed> CreateChatFromChatPromp(IContextProvider ctx, AppModel.AppStorageContext.ContactItemParameters identity)
 		{
 			var TextTitle_CreateChat = Vernacular.Catalog.GetString("Start chat?");
 			var TextMessage_CreateChat = String.Format(Vernacular.Catalog.GetString("Start chatting with {0}?"), identity.Name);

@@ -72,7 +72,7 @@ namespace Core
             }
         }
 
-        private string _GetPreferredIdentity(AppStorageContext sc)
+        private string _GetPreferredIdentity(AppModel.AppStorageContext sc)
         {
             return sc.App.DefaultOwnedIdentityForFeed(Feed).Principal;
         }

@@ -8,8 +8,7 @@ using System.Threading.Tasks;
 using Core.AppModel;
 using Core.Messaging;
 using Core.Protocol;
-using Core.YeouijuModel;
-using Core.YeouijuModel.Extensions;
+using Core.QuadeliaModel;
 
 namespace Core
 {
@@ -65,7 +64,7 @@ namespace Core
 							// The lookup is repeated after registration. A recruit whose contact
 							// still cannot be found is logged and left out of the feed, so the
 							// result can have fewer members than requested.
-							var recruit_identity = storage.Locked<Identity, AppStorageContext>((sc) => sc.GetObjectByKey<Identity>(recruit.ToString()));
+							var recruit_identity = storage.Locked<Identity, AppModel.AppStorageContext>((sc) => sc.GetObjectByKey<Identity>(recruit.ToString()));
 							if (recruit_identity == null) {
 								Logger.WriteLine("Could not find recently inserted contact {0}!", recruit);
 							} else {
@@ -115,10 +114,10 @@ namespace Core
 			// produce duplicate membership records or access entries.
 			contacts = contacts.Distinct().ToList();
 			
-			var feed_state = App.Shared.Storage.Locked<MFeedState, AppStorageContext> (sc => sc.GetObjectByKey<MFeedState> (targetFeed.Identifier));
+			var feed_state = App.Shared.Storage.Locked<MFeedState, AppModel.AppStorageContext> (sc => sc.GetObjectByKey<MFeedState> (targetFeed.Identifier));
 			// Both lookups assume the feed state and its default identity exist; a null here fails
 			// at the first use of default_ident.
-			var default_ident = App.Shared.Storage.Locked<Identity, AppStorageContext>((sc) => sc.GetObjectByKey<Identity>(feed_state.DefaultIdentity));
+			var default_ident = App.Shared.Storage.Locked<Identity, AppModel.AppStorageContext>((sc) => sc.GetObjectByKey<Identity>(feed_state.DefaultIdentity));
 
             if (targetFeed.LazyCreate)
             {
@@ -126,7 +125,7 @@ namespace Core
 
 			    Pipeline.SharedInstance.Client.MessageProcessor.ProcessAction(
 					(YeouijuStorageContext procStorage, Task commit) => {
-				    	var storage = (AppStorageContext)procStorage;
+				    	var storage = (AppModel.AppStorageContext)procStorage;
 
 						foreach (var contact in contacts) {
 							storage.App.AddIdentityToFeed (contact, targetFeed);
@@ -263,7 +262,7 @@ namespace Core
 			}
 		}
 
-        public static void RemoveMemberFromFeed(AppStorageContext storage, Feed feed, long feedMemberId)
+        public static void RemoveMemberFromFeed(AppModel.AppStorageContext storage, Feed feed, long feedMemberId)
         {
             Identity ownedIdentity;
             Identity identity;

@@ -144,7 +144,7 @@ namespace Core
 		public static async Task AddIdentitiesToFeed (Feed feed, List<Identity> contacts)
 		{
 			await Pipeline.SharedInstance.Client.MessageProcessor.ProcessActionAsync ((storage2, commit) => {
-				var storage = (AppStorageContext)storage2;
+				var storage = (AppModel.AppStorageContext)storage2;
 				// The passed-in feed may be stale, so it is refetched by Id inside the
 				// transaction. A feed deleted in the meantime aborts the action with an exception.
 				feed = storage.GetObjectById<Feed> (feed.Id); // Refresh in transaction.
@@ -222,7 +222,7 @@ namespace Core
 		public static async Task RemoveMemberFromFeed (Feed feed, long feedMemberId)
 		{
 			await Pipeline.SharedInstance.Client.MessageProcessor.ProcessActionAsync ((storage2, commit) => {
-				var storage = (AppStorageContext)storage2;
+				var storage = (AppModel.AppStorageContext)storage2;
 				feed = storage.GetObjectById<Feed> (feed.Id);
 				// Find the account, if its real do the remove. Otherwise don't.
 				var extraIdentity = storage.GetObjectById<Identity> (feedMemberId);
@@ -316,7 +316,7 @@ namespace Core
 			}
 		}
 
-		public static void UpdateFeedAutoProperties (AppStorageContext storage, Feed feed, Identity person = null)
+		public static void UpdateFeedAutoProperties (AppModel.AppStorageContext storage, Feed feed, Identity person = null)
 		{
 			GarteviaMessageProcessor.CheckProcessorThread (storage);
 
@@ -367,7 +367,7 @@ namespace Core
 					commit.ContinueWith (t => { ExceptionSupport.IgnoreExceptions (lastRead.SendToFeedAsync (feedId), true); });
 				}
 
-				setUnread = ((AppStorageContext)storage).App.ResetUnreadCount (feedId, readTime);
+				setUnread = ((AppModel.AppStorageContext)storage).App.ResetUnreadCount (feedId, readTime);
 			});
 			return setUnread;
 		}
@@ -376,7 +376,7 @@ namespace Core
 		/// Creates a LDFeed identifier given a list of recipients. Recipients are sorted by their account (the top level identifier that refers to a human). This makes it possible to handle the case where we may be iterating over identities or accounts and not get the same key.
 		/// </summary>
 		/// <returns>The canonical feed identifier from identities.</returns>
-		public static LDFeed MakeCanonicalFeedKey (GarteviaStorageContext storage, LDIdentity sender, List<LDIdentity> recipients, string feedKind)
+		public static LDFeed MakeCanonicalFeedKey (YeouijuStorageContext storage, LDIdentity sender, List<LDIdentity> recipients, string feedKind)
 		{
 			// The sender comes first with room for every recipient. If any identity has no stored
 			// Identity or MAccount, the whole key is abandoned with null rather than built from
@@ -405,7 +405,7 @@ namespace Core
 			return Encoding.UTF8.GetBytes (JsonUtils.SerializeObject (meta));
 		}
 
-		static string AccountForLdIdentity (GarteviaStorageContext storage, LDIdentity ldIdentity)
+		static string AccountForLdIdentity (YeouijuStorageContext storage, LDIdentity ldIdentity)
 		{
 			var identity = storage.GetObjectByKey<Identity> (ldIdentity.ToRawIdentity ().ToString ());
 			if (identity != null) {

@@ -13,7 +13,7 @@ namespace Core
 {
     public class FeedsViewModelList : FilterableViewModelList<FeedsViewModelList.FeedListItemParameters>
     {
-        public class FeedListItemParameters : AppStorageContext.FeedWithPictures
+        public class FeedListItemParameters : AppModel.AppStorageContext.FeedWithPictures
         {
             public bool IsSuggestedChat { get; }
 
@@ -384,7 +384,7 @@ namespace Core
             {
                 get { return NearbyExpiration != null && NearbyExpiration > CommonUtils.CurrentTimeMillis(); }
             }
-            public Core.Model.AppStorageContext.ContactItemParameters SuggestedChatMember { get; }
+            public Core.AppModel.AppStorageContext.ContactItemParameters SuggestedChatMember { get; }
 
             public string Membership
             {

@@ -160,7 +160,7 @@ namespace Core {
 		public void SendScoreToFeed(IContextProvider ctx, long feedId)
 		{
 
-			var feed = App.Shared.Storage.Locked((AppStorageContext sc) => sc.GetObjectById<Feed>(feedId));
+			var feed = App.Shared.Storage.Locked((AppModel.AppStorageContext sc) => sc.GetObjectById<Feed>(feedId));
 
 			if (feed != null) {
 				var imr = Sendable<IHighScoreObj>.Create();

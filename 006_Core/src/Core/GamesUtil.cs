@@ -834,7 +834,7 @@ namespace Core
 		/// last time challenge requests were read.
 		/// </summary>
 		public static int PendingChallengesWithMy() {
-			Func<AppStorageContext, List<GameChallenge>> fn = (sc => sc.App.ListUncompletedChallengesWithUser<GameChallenge>(AppSupport.Shared.MyAccount));
+			Func<AppModel.AppStorageContext, List<GameChallenge>> fn = (sc => sc.App.ListUncompletedChallengesWithUser<GameChallenge>(AppSupport.Shared.MyAccount));
 			List<GameChallenge> challengeList = App.Shared.Storage.Locked (fn);
 			if (challengeList == null) {
 				return 0;
@@ -854,7 +854,7 @@ namespace Core
         }
 
 		public static int PendingChallengesWithUserCount(String account) {
-            Func<AppStorageContext, List<GameChallenge>> fn = (sc => sc.App.ListUncompletedChallengesWithUser<GameChallenge>(account));
+            Func<AppModel.AppStorageContext, List<GameChallenge>> fn = (sc => sc.App.ListUncompletedChallengesWithUser<GameChallenge>(account));
 			List<GameChallenge> challengeList = App.Shared.Storage.Locked (fn);
 			if (challengeList == null) {
 				return 0;
@@ -880,7 +880,7 @@ namespace Core
         /// </summary>
         public static async Task<bool> BlockUser(String accountId, string reason)
         {
-            Func<AppStorageContext, MAccount> fn =  delegate(AppStorageContext sc) {
+            Func<AppModel.AppStorageContext, MAccount> fn =  delegate(AppModel.AppStorageContext sc) {
                 return sc.GetObjectByKey<MAccount>(accountId);
             };
             MAccount account = App.Shared.Storage.Locked(fn);
@@ -1014,9 +1014,9 @@ namespace Core
                 }
             } else {
                 RawIdentity rawIdentity = new RawIdentity (OpponentId, RawIdentity.IdentityType.Gartevia);
-                Func<AppStorageContext, Identity> fn = (sc => sc.GetObjectByKey<Identity> (rawIdentity.ToString ()));
+                Func<AppModel.AppStorageContext, Identity> fn = (sc => sc.GetObjectByKey<Identity> (rawIdentity.ToString ()));
                 Identity oppId = await AppSupport.Shared.NavigateProfileFromCreateFeed (ctx, OpponentId);
-                Func<AppStorageContext, Feed> fn2 = (sc => sc.GetObjectByKey<Feed> (Feed.DefaultKeyFromIdentity (oppId)));
+                Func<AppModel.AppStorageContext, Feed> fn2 = (sc => sc.GetObjectByKey<Feed> (Feed.DefaultKeyFromIdentity (oppId)));
                 Feed opponentFeed = App.Shared.Storage.Locked (fn2);
                 return opponentFeed;
             }

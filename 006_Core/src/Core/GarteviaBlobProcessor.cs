@@ -409,9 +409,9 @@ namespace Core
             var blobHash = blob_request.BlobHash;
 
             // Mark object as having failed blob transfer
-            _GarteviaClient.MessageProcessor.ProcessAction(delegate (GarteviaStorageContext storage, Task commit)
+            _GarteviaClient.MessageProcessor.ProcessAction(delegate (YeouijuStorageContext storage, Task commit)
             {
-                var badObjects = ((AppStorageContext)storage).App.GetObjWithBadBlob(blobHash);
+                var badObjects = ((AppModel.AppStorageContext)storage).App.GetObjWithBadBlob(blobHash);
 
                 foreach (var obj in badObjects)
                 {

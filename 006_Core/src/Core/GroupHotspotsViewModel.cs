@@ -31,7 +31,7 @@ namespace Core
 		{
 			// Looked up by the encoded feed key rather than an id, because a nearby item has no
 			// local id until it is joined.
-			var joinedFeed = Shared.Storage.Locked (delegate(AppStorageContext sc) { return sc.GetObjectByKey<Feed>(nearbyFeed.Feed.Encoded); });
+			var joinedFeed = Shared.Storage.Locked (delegate(AppModel.AppStorageContext sc) { return sc.GetObjectByKey<Feed>(nearbyFeed.Feed.Encoded); });
 			if (joinedFeed != null && !joinedFeed.Expired && joinedFeed.HasWriteAccess) {
 				return joinedFeed.Id;
 			}
@@ -42,7 +42,7 @@ namespace Core
 		private static void JoinHotspot(IContextProvider ctx, LDNearbyItemContainer feed, Feed feedToJoin)
 		{
 			// Update the name of hotspot if user has changed since joining the first time.
-			var nearbyFeed = Shared.Storage.Locked (delegate(AppStorageContext sc) { return sc.GetObjectById<Feed>(feedToJoin.Id); });
+			var nearbyFeed = Shared.Storage.Locked (delegate(AppModel.AppStorageContext sc) { return sc.GetObjectById<Feed>(feedToJoin.Id); });
 			if (nearbyFeed != null) {
 				// An empty name is stored as a single space, so the stored name is never empty
 				// even when the chat has no name.
@@ -52,7 +52,7 @@ namespace Core
 					nearbyFeed.Name = feed.FeedMetadata.FeedName;
 				}
 
-				Shared.Storage.Locked(delegate(AppStorageContext sc) { sc.UpdateObject(nearbyFeed); });
+				Shared.Storage.Locked(delegate(AppModel.AppStorageContext sc) { sc.UpdateObject(nearbyFeed); });
 				// Official nearby chats are muted as soon as they are joined.
 				bool officialFeed = ActionUtils.IsOfficialNearbyFeed(nearbyFeed.Identifier);
 				if (officialFeed)

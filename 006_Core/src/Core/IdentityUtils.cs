@@ -24,7 +24,7 @@ namespace Core
         /// Kept in a static field so every call passes the same delegate to Storage.Locked. It runs
         /// only while the storage lock is held.
         /// </summary>
-        static Func<AppStorageContext, List<string>> s_GetOwnedIdentitiesString = (sc) => sc.Messaging.Device.OwnedIdentities;
+        static Func<AppModel.AppStorageContext, List<string>> s_GetOwnedIdentitiesString = (sc) => sc.Messaging.Device.OwnedIdentities;
 
         /// <summary>
         /// Returns an empty list when nothing matches. An owned entry that fails to parse is logged
@@ -140,7 +140,7 @@ namespace Core
                     {
                         // The Gartevia account is stored first. The favourite check and the
                         // feed-name update both use the identity returned here.
-                        Identity identity = Core.App.ContactProcessor.AddOrUpdateIdentity((AppStorageContext)storage, commit, RawIdentity.Create(details.Account, RawIdentity.IdentityType.Gartevia), details.ContactProfile.Name, GarteviaBlobProcessor.HashForGarteviaUrl(details.ContactProfile.ProfilePictureLink), details.ContactProfile.Version, details.Account, true, details.ContactProfile.HasAppTime);
+                        Identity identity = Core.App.ContactProcessor.AddOrUpdateIdentity((AppModel.AppStorageContext)storage, commit, RawIdentity.Create(details.Account, RawIdentity.IdentityType.Gartevia), details.ContactProfile.Name, GarteviaBlobProcessor.HashForGarteviaUrl(details.ContactProfile.ProfilePictureLink), details.ContactProfile.Version, details.Account, true, details.ContactProfile.HasAppTime);
 
                         if (details.ContactProfile.ProfilePictureLink != null)
                         {
@@ -162,13 +162,13 @@ namespace Core
                             // and this account as its owner.
                             foreach (var identityUnderGarteviaAccount in details.ContactProfile.Identities)
                             {
-                                Core.App.ContactProcessor.AddOrUpdateIdentity((AppStorageContext)storage, commit, identityUnderGarteviaAccount.ToRawIdentity(), null, null, null, details.Account, false, null, DisplayIdentityType.NotSet, true);
+                                Core.App.ContactProcessor.AddOrUpdateIdentity((AppModel.AppStorageContext)storage, commit, identityUnderGarteviaAccount.ToRawIdentity(), null, null, null, details.Account, false, null, DisplayIdentityType.NotSet, true);
                             }
                         }
 
                         // The looked-up identity itself is then bound to the same account, with
                         // display NotSet.
-                        Core.App.ContactProcessor.AddOrUpdateIdentity((AppStorageContext)storage, commit, principal, null, null, null, details.Account, false, null, DisplayIdentityType.NotSet, true);
+                        Core.App.ContactProcessor.AddOrUpdateIdentity((AppModel.AppStorageContext)storage, commit, principal, null, null, null, details.Account, false, null, DisplayIdentityType.NotSet, true);
 
                         ActionUtils.UpdateFeedNamesWithMember(identity);
                     });

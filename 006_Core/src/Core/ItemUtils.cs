@@ -173,7 +173,7 @@ namespace Core
         /// True only when the response names an app or sticker pack that is already in the given
         /// storage. The app check runs first, so an item carrying both infos is judged as an app.
         /// </summary>
-        public static bool AlreadyHave(LDGetItemInfoResponse response, GarteviaStorageContext storage)
+        public static bool AlreadyHave(LDGetItemInfoResponse response, YeouijuStorageContext storage)
         {
             LDItemId lDItemId;
 
@@ -227,7 +227,7 @@ namespace Core
             return false;
         }
 
-        public static AppItem GetAppFromResponse(LDGetItemInfoResponse response, GarteviaStorageContext storage)
+        public static AppItem GetAppFromResponse(LDGetItemInfoResponse response, YeouijuStorageContext storage)
         {
             LDItemId lDItemId;
 
@@ -242,7 +242,7 @@ namespace Core
             return appItem;
         }
 
-        public static StickerItem GetStickerFromResponse(LDGetItemInfoResponse response, GarteviaStorageContext storage)
+        public static StickerItem GetStickerFromResponse(LDGetItemInfoResponse response, YeouijuStorageContext storage)
         {
             LDItemId lDItemId;
             lDItemId = GetLDItemIdFromResponse(response);

@@ -305,7 +305,7 @@ namespace Core
     {
       // We only want to migrate the current identity's device authentication
       using (var connector = DatabaseHelpers.Connect ()) {
-        using (var storage = GarteviaStorageContext.Create (connector, false)) {
+        using (var storage = YeouijuStorageContext.Create (connector, false)) {
           // Either value may be null, because both getters log and return null on failure.
           storage.Messaging.SetDeviceAuthentication (GetYeouijuAccount(yj), GetYeouijuDeviceToken(yj));
         }
@@ -554,7 +554,7 @@ namespace Core
     /// In the meantime, we will rely on the old model objects to "serialize" this data into our new formats
     /// This is the hardest part of migration because references are common in the HTML, so we have to account for anything missing
     /// </summary>
-    public static ConversionRecord YJPersistedObjectDataToLDMessage(AppStorageContext storage, Task commit, YJPersistedObjectData o)
+    public static ConversionRecord YJPersistedObjectDataToLDMessage(AppModel.AppStorageContext storage, Task commit, YJPersistedObjectData o)
     {
       // Throws PermanentException if the feed text cannot be converted.
       var feed = YeouijuToGarteviaFeed(o.Feed);
@@ -705,7 +705,7 @@ namespace Core
       return Encoding.UTF8.GetBytes (mod);
     }
 
-    private static MMessage FindMessageWithId (AppStorageContext storage, LDFeed ldFeed, byte[] universalId)
+    private static MMessage FindMessageWithId (AppModel.AppStorageContext storage, LDFeed ldFeed, byte[] universalId)
     {
       // The like and comment parents can only be of these types, and each one is tried in turn
       // against the same universal ID.
@@ -885,7 +885,7 @@ namespace Core
       });
     }
 
-    private static byte[] ReencodeLikes (GarteviaStorageContext storage, Dictionary<long, long> likes)
+    private static byte[] ReencodeLikes (YeouijuStorageContext storage, Dictionary<long, long> likes)
     {
       var result = new Dictionary<long, long>(likes.Count);
       foreach (var kvp in likes) {

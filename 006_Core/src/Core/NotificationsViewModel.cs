@@ -63,7 +63,7 @@ namespace Core
             // outlives the cleared list.
             AppPipelineProvider.LastNotificationDate = default(long?);
             Pipeline.SharedInstance.Client.MessageProcessor.ProcessAction(
-                (store, commit) => ((AppStorageContext)store).App.ClearNotifications()
+                (store, commit) => ((AppModel.AppStorageContext)store).App.ClearNotifications()
             );
         }
 
@@ -174,7 +174,7 @@ namespace Core
                         AppPipelineProvider.LastNotificationDate = lastValidDate;
                         Task.Delay(5000).ContinueWith(t =>
                             Pipeline.SharedInstance.Client.MessageProcessor.ProcessAction(
-                                (store, commit) => ((AppStorageContext)store).App.PruneNotifications(lastDate)
+                                (store, commit) => ((AppModel.AppStorageContext)store).App.PruneNotifications(lastDate)
                             )
                         );
                     }

@@ -490,7 +490,7 @@ namespace Core
 			});
 		}
 
-		public static void updateLastModifiedKVTable(string key, long mostRecentOne, GarteviaStorageContext storage)
+		public static void updateLastModifiedKVTable(string key, long mostRecentOne, YeouijuStorageContext storage)
 		{
 			// Example: 1500 is stored as the UTF-8 bytes of the JSON text "1500".
 			Setting setting = new Setting
@@ -516,7 +516,7 @@ namespace Core
 		/// Download failures are logged and return null, so one bad image does not abort a sync
 		/// batch.
 		/// </summary>
-		public static byte[] ensureItemImage(string link, byte[] decryptedHash, string mimeType, GarteviaStorageContext storage)
+		public static byte[] ensureItemImage(string link, byte[] decryptedHash, string mimeType, YeouijuStorageContext storage)
 		{
 			try {
 				//ensure the image is downloaded

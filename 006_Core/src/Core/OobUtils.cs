@@ -62,7 +62,7 @@ namespace Core
 			}
 
 			public void RequestAboutToBeScheduled(
-				GarteviaClient client, MOutgoing outgoing, GarteviaStorageContext store, Task commit)
+				GarteviaClient client, MOutgoing outgoing, YeouijuStorageContext store, Task commit)
 			{
 			}
 
@@ -72,11 +72,11 @@ namespace Core
 			}
 
 			public void RequestCompleted(
-				object result, GarteviaStorageContext store, Task commit)
+				object result, YeouijuStorageContext store, Task commit)
 			{
 				// Rewrites the same flag once the server call completes, this time through the
 				// request's own storage context.
-				AppUtils.SetSetting((AppStorageContext)(object)store, "smsOptOut", OptOut);
+				AppUtils.SetSetting((AppModel.AppStorageContext)(object)store, "smsOptOut", OptOut);
 			}
 
 			/// <summary>

@@ -27,7 +27,7 @@ namespace Core
 		{
 			// The whole query runs under the storage lock and is copied with ToList before the
 			// lock is released.
-			List<Identity> identities = App.Shared.Storage.Locked<List<Identity>, AppStorageContext>(sc => sc.App.ListHasAppAddressBookContacts<Identity>().ToList());
+			List<Identity> identities = App.Shared.Storage.Locked<List<Identity>, AppModel.AppStorageContext>(sc => sc.App.ListHasAppAddressBookContacts<Identity>().ToList());
 
 			List<SayHiContactItem> contactItems = new List<SayHiContactItem>();
 

@@ -722,7 +722,7 @@ namespace Core
             }
         }
 
-        private byte[] GetObjBody(AppStorageContext storage)
+        private byte[] GetObjBody(AppModel.AppStorageContext storage)
         {
             // ProfileVersion and Timestamp are stamped at serialization, so each send carries the
             // current values rather than those at construction.
@@ -822,7 +822,7 @@ namespace Core
         /// upload any blobs, and it awards no badges, so the object's blobs must already be in
         /// place.
         /// </summary>
-        public void SendToFeedFromProcessorThread(GarteviaStorageContext storage, Task commit, Feed feed)
+        public void SendToFeedFromProcessorThread(YeouijuStorageContext storage, Task commit, Feed feed)
         {
             var objType = TypeOfObj(typeof(TObject), _RealObj);
 
@@ -838,7 +838,7 @@ namespace Core
 
             // The cast assumes the processor storage context is an AppStorageContext; any other
             // context throws InvalidCastException.
-            _RealObj.ProfileVersion = storage.Locked(sc => ((AppStorageContext)sc).App.DefaultIdentity.ProfileVersion);
+            _RealObj.ProfileVersion = storage.Locked(sc => ((AppModel.AppStorageContext)sc).App.DefaultIdentity.ProfileVersion);
             _RealObj.Timestamp = JavaMilliTime.Now;
             request.Body = System.Text.Encoding.UTF8.GetBytes(Core.JsonUtils.SerializeObject(_RealObj));
 

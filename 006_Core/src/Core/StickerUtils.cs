@@ -143,7 +143,7 @@ namespace Core
             /// The sticker is stored locally first, then a server update is queued that puts it at
             /// the front of the remote custom pack, matching the local insert at index 0.
             /// </summary>
-            public async void RequestCompleted(object result, GarteviaStorageContext store, Task commit)
+            public async void RequestCompleted(object result, YeouijuStorageContext store, Task commit)
             {
                 var sticker = result as LDSticker;
                 if (sticker != null)
@@ -161,7 +161,7 @@ namespace Core
 
             public string Type { get { return HandlerType; } }
 
-            public void RequestAboutToBeScheduled(GarteviaClient client, MOutgoing outgoing, GarteviaStorageContext store, Task commit)
+            public void RequestAboutToBeScheduled(GarteviaClient client, MOutgoing outgoing, YeouijuStorageContext store, Task commit)
             {
             }
 
@@ -210,7 +210,7 @@ namespace Core
         {
             CustomStickerPack match = null;
             List<LDSticker> stickersInfo = stickerPackInfo.UserMutableContainer.StickerPackInfoUserMutable.Stickers;
-            List<Model.StickerItem> customPacks = App.Shared.Storage.Locked((AppStorageContext sc) => sc.DatabaseConnection.Table<Model.StickerItem>().Where(x => x.Pinned == true).ToList());
+            List<Model.StickerItem> customPacks = App.Shared.Storage.Locked((AppModel.AppStorageContext sc) => sc.DatabaseConnection.Table<Model.StickerItem>().Where(x => x.Pinned == true).ToList());
 
             List<CustomStickerPack> custom = new List<CustomStickerPack>();
             foreach (var pack in customPacks)
@@ -918,7 +918,7 @@ namespace Core
                 return null;
             }
 
-            public void RequestAboutToBeScheduled(GarteviaClient client, MOutgoing outgoing, GarteviaStorageContext store, Task commit)
+            public void RequestAboutToBeScheduled(GarteviaClient client, MOutgoing outgoing, YeouijuStorageContext store, Task commit)
             {
             }
 
@@ -926,7 +926,7 @@ namespace Core
             {
             }
 
-            public void RequestCompleted(object result, GarteviaStorageContext store, Task commit)
+            public void RequestCompleted(object result, YeouijuStorageContext store, Task commit)
             {
             }
 
@@ -936,7 +936,7 @@ namespace Core
             public long Slice { get { return Stickers.GetHashCode(); } }
             public string Type { get { return HandlerType; } }
 
-            private Model.StickerItem fetchCustomPack(AppStorageContext sc)
+            private Model.StickerItem fetchCustomPack(AppModel.AppStorageContext sc)
             {
                 return sc.GetObjectByKey<Model.StickerItem>(PackKey);
             }
@@ -1072,7 +1072,7 @@ namespace Core
                 return null;
             }
 
-            public void RequestAboutToBeScheduled(GarteviaClient client, MOutgoing outgoing, GarteviaStorageContext store, Task commit)
+            public void RequestAboutToBeScheduled(GarteviaClient client, MOutgoing outgoing, YeouijuStorageContext store, Task commit)
             {
             }
 
@@ -1080,7 +1080,7 @@ namespace Core
             {
             }
 
-            public void RequestCompleted(object result, GarteviaStorageContext store, Task commit)
+            public void RequestCompleted(object result, YeouijuStorageContext store, Task commit)
             {
             }
 

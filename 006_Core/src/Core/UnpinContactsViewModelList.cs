@@ -2,7 +2,7 @@ using System.Linq;
 using Core.Model;
 using Core.Util;
 using System.Collections.Generic;
-using Core.Model.AppStorageContext;
+using static Core.AppModel.AppStorageContext;
 
 namespace Core
 {

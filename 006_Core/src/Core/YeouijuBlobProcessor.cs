@@ -22,7 +22,7 @@ using Core.Http;
 using Core.Messaging;
 using Core.Protocol;
 using Core.Util;
-using Core.YeouijuModel;
+using Core.QuadeliaModel;
 using Newtonsoft.Json;
 
 namespace Core
@@ -132,7 +132,7 @@ namespace Core
                     await Pipeline.SharedInstance.Client.MessageProcessor.ProcessActionAsync(
                         (yjStorage, commit) =>
                         {
-                            var storage = (AppStorageContext)yjStorage;
+                            var storage = (AppModel.AppStorageContext)yjStorage;
 
                             MBlobSource shouldntExist = storage.Locked(sc => sc.Blob.GetBlobSources(blobHash)).FirstOrDefault();
                             // If a source has appeared since the hash was queued, nothing is
@@ -401,7 +401,7 @@ namespace Core
             var blobHash = blob_request.BlobHash;
             _YeouijuClient.MessageProcessor.ProcessAction((storage, commit) =>
             {
-                foreach (var db_obj in ((AppStorageContext)storage).App.GetObjWithBadBlob(blobHash))
+                foreach (var db_obj in ((AppModel.AppStorageContext)storage).App.GetObjWithBadBlob(blobHash))
                 {
                     Logger.WriteLine("Removing dead obj[{0}] with hash {1}",
                         db_obj.Type, CommonUtils.HashAsString(blobHash));
