@@ -1,4 +1,4 @@
-using AppDrawerHtmlProvider;
+using static Core.AppDrawerHtmlProvider;
 
 namespace Core
 {

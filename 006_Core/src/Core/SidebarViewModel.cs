@@ -8,7 +8,6 @@ using Core.App;
 using Core.Model;
 using Core.Html;
 using Core.Util;
-using AppSupport;
 using Vernacular;
 
 #endregion
