@@ -13,11 +13,13 @@ namespace Core
     public static class JsonUtils
     {
         static Newtonsoft.Json.JsonSerializer _JsonSerializer;
+        static Newtonsoft.Json.JsonSerializer _JsonSerializerWithClassNames;
 
         static JsonUtils()
         {
             _JsonSerializer = new Newtonsoft.Json.JsonSerializer();
             _JsonSerializer.NullValueHandling = NullValueHandling.Ignore;
+            _JsonSerializerWithClassNames = JsonSerializer.Create(new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore, TypeNameHandling = TypeNameHandling.Objects });
         }
 
         public static object DeserializeObject(TextReader reader, Type t)
@@ -139,11 +141,11 @@ namespace Core
 
 
 
-        public static string SerializeObject(object obj)
+        public static string SerializeObject(object obj, bool omitClassNames = true)
         {
             try
             {
-                return _JsonSerializer.SerializeObject(obj);
+                return (omitClassNames ? _JsonSerializer : _JsonSerializerWithClassNames).SerializeObject(obj);
             }
             finally
             {
