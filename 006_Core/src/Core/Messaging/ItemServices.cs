@@ -368,7 +368,7 @@ namespace Core.Messaging
                                 // not stop the rest.
                                 if (hash != null)
                                     ExceptionSupport.IgnoreExceptions(Pipeline.SharedInstance.Client.BlobProcessor.PathForHashAsync(null, hash,
-                                                           BlobFilter.None), true);
+                                                           BlobFilter.None, false, System.Threading.CancellationToken.None), true);
                             }
                         }
                         catch (Exception e)

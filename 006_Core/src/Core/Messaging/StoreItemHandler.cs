@@ -279,7 +279,7 @@ namespace Core.Messaging {
                                     var h = GarteviaBlobProcessor.HashForGarteviaUrl(sticker.ThumbnailBlobLinkString);
                                     // Links that do not resolve to a hash are skipped.
                                     if(h == null) continue;
-                                    ExceptionSupport.IgnoreExceptions(Pipeline.SharedInstance.Client.BlobProcessor.PathForHashAsync(null, h), true);
+                                    ExceptionSupport.IgnoreExceptions(Pipeline.SharedInstance.Client.BlobProcessor.PathForHashAsync(null, h, BlobFilter.None, false, System.Threading.CancellationToken.None), true);
                                 }
                             } catch(Exception e) {
                                 Logger.WriteLine("Corrupt sticker pack is likely {0}", e);

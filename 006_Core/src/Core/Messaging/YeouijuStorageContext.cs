@@ -131,6 +131,8 @@ namespace Core.Messaging
 
             private List<string> _OwnedIdentities;
 
+            private Model.MDevice _Device;
+
             internal MessagingContext(YeouijuStorageContext storage)
             {
                 _Context = storage;
@@ -211,6 +213,99 @@ namespace Core.Messaging
             }
 
             public List<MIdentityState> IdentityStates => PreparedGetIdentityStates.ExecuteQuery<MIdentityState>();
+
+            /// <summary>
+            /// This device's state (its private key, account, cluster and feed-sync marks), read
+            /// once for the life of this context.
+            /// </summary>
+            public Model.MDevice Device
+            {
+                get
+                {
+                    lock (_SyncLock)
+                    {
+                        return _Device ?? (_Device = DirectDevice);
+                    }
+                }
+            }
+
+            /// <summary>
+            /// The device state as stored now. The row is made, with a new private key and no
+            /// account, the first time it is read.
+            /// </summary>
+            public Model.MDevice DirectDevice
+            {
+                get
+                {
+                    var device = _Context.DatabaseConnection.Table<Model.MDevice>().FirstOrDefault();
+                    if (device == null)
+                    {
+                        device = new Model.MDevice { DeviceKey = new byte[32], OwnedIdentities = new List<string>() };
+                        RandomNumberGenerator.Fill(device.DeviceKey);
+                        _Context.InsertDirect(device);
+                    }
+                    return device;
+                }
+            }
+
+            /// <summary>
+            /// Takes over an account and the key that authenticates this device for it; a null
+            /// value leaves the stored one.
+            /// </summary>
+            public void SetDeviceAuthentication(string account, byte[] deviceKey)
+            {
+                var device = Device;
+                if (account != null)
+                    device.Account = account;
+                if (deviceKey != null)
+                    device.DeviceKey = deviceKey;
+                _Context.UpdateObject(device);
+            }
+
+            /// <summary>
+            /// Feeds with a fetch from the service still to do (a FETCH_ bit set).
+            /// </summary>
+            public List<Model.Feed> FeedsNeedingWorkFromService
+            {
+                get { return _Context.DatabaseConnection.Table<Model.Feed>().Where(f => f.FetchMask != 0).ToList(); }
+            }
+
+            /// <summary>
+            /// A feed first seen in a message: stored as expired with every fetch still to do.
+            /// </summary>
+            public Model.Feed AddFeed(string encodedFeed)
+            {
+                var feed = new Model.Feed { Identifier = encodedFeed, Expired = true };
+                feed.Kind = feed.DecodedFeed.Kind;
+                _Context.InsertObject(feed);
+                return feed;
+            }
+
+            /// <summary>
+            /// The stored record of the message in its feed, made if new. A received message that
+            /// is not newer than its record was processed already and gives null; a message being
+            /// sent (hashForSend) always goes on, and its record keeps that hash until the server
+            /// confirms the send.
+            /// </summary>
+            public Model.MMessage ShouldProcessMessage(Gartevia.LDMessage raw, Model.Feed feed, long? hashForSend)
+            {
+                var key = raw.GetEncodeFeedIdTypedId(feed);
+                var reference = _Context.GetObjectByKey<Model.MMessage>(key);
+                if (reference == null)
+                {
+                    reference = new Model.MMessage { FeedIdTypedId = key, Timestamp = raw.Timestamp, LastHashForSend = hashForSend };
+                    _Context.InsertObject(reference);
+                    return reference;
+                }
+                if (hashForSend.HasValue)
+                    reference.LastHashForSend = hashForSend;
+                else if (raw.Timestamp <= reference.Timestamp)
+                    return null;
+                else
+                    reference.Timestamp = raw.Timestamp;
+                _Context.UpdateObject(reference);
+                return reference;
+            }
 
             /// <summary>
             /// The first read is outside the lock and returns the cached list if it is present.
@@ -700,6 +795,39 @@ namespace Core.Messaging
                 // Int64.MaxValue as the timestamp means a later call can never replace this
                 // source's details.
                 EnsureBlobSource(Int64.MaxValue, null, hash, source, mimeType, null, length);
+            }
+
+            /// <summary>
+            /// Records a permanent source given by its blob link, under the blob's decrypted hash
+            /// where there is one, else the hash the link names; returns that hash.
+            /// </summary>
+            public byte[] EnsurePermanentBlobSource(string link, byte[] decryptedHash = null, string mimeType = null)
+            {
+                var hash = decryptedHash ?? GarteviaBlobProcessor.HashForGarteviaUrl(link);
+                EnsurePermanentBlobSource(hash, link, mimeType);
+                return hash;
+            }
+
+            /// <summary>
+            /// As below, for a message's blob reference; whether the blob is encrypted is not kept,
+            /// as a blob source has no column for it.
+            /// </summary>
+            public void EnsureBlobSource(long timestamp, string feed, byte[] hash, string source, string mimeType, string category, long? length, bool? encrypted)
+            {
+                EnsureBlobSource(timestamp, feed, hash, source, mimeType, category, length);
+            }
+
+            /// <summary>
+            /// Sets the size of the source's blob to that of the file it was downloaded to.
+            /// </summary>
+            public void UpdateBlobSourceLength(string source, string path)
+            {
+                var blobSource = _Context.GetObjectByKey<MBlobSource>(source);
+                if (blobSource == null)
+                    return;
+                var blob = _Context.GetObjectById<MBlob>(blobSource.BlobId);
+                blob.Size = new FileInfo(path).Length;
+                _Context.UpdateObject(blob);
             }
 
             public void EnsureBlobSource(long timestamp, string feed, byte[] hash, string source, string mimeType, string category, long? length = null)
