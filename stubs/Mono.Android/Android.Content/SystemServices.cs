@@ -29,6 +29,7 @@ namespace Android.Content
             switch (name)
             {
                 case Context.PowerService: return new Android.OS.PowerManager();
+                case Context.AudioService: return new Android.Media.AudioManager();
                 default: return null;
             }
         }
