@@ -26,6 +26,7 @@ namespace Android.Content
         public const string KeyguardService = "keyguard";
         public const string LayoutInflaterService = "layout_inflater";
         public const string LocationService = "location";
+        public const string NfcService = "nfc";
         public const string NotificationService = "notification";
         public const string PowerService = "power";
         public const string SensorService = "sensor";

@@ -30,6 +30,9 @@ namespace Android.Content
             {
                 case Context.PowerService: return new Android.OS.PowerManager();
                 case Context.AudioService: return new Android.Media.AudioManager();
+                case Context.TelephonyService: return new Android.Telephony.TelephonyManager();
+                case Context.LocationService: return new Android.Locations.LocationManager();
+                case Context.NfcService: return new Android.Nfc.NfcManager();
                 default: return null;
             }
         }
