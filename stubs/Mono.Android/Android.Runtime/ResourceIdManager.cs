@@ -12,6 +12,7 @@ namespace Android.Runtime
         static readonly object Gate = new object();
         static Dictionary<int, string> _Names;
         static Dictionary<string, int> _Ids;
+        static int _AssemblyCount;
 
         public static void UpdateIdValues() { }
 
@@ -19,8 +20,11 @@ namespace Android.Runtime
         {
             lock (Gate)
             {
-                if (_Names != null)
+                // Read again when assemblies were loaded since (the app's may come after the first ask).
+                var count = AppDomain.CurrentDomain.GetAssemblies().Length;
+                if (_Names != null && count == _AssemblyCount)
                     return;
+                _AssemblyCount = count;
                 var names = new Dictionary<int, string>();
                 var ids = new Dictionary<string, int>(StringComparer.Ordinal);
                 foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())

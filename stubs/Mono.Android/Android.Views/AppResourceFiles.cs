@@ -17,8 +17,8 @@ namespace Android.Views
         static readonly Dictionary<string, Dictionary<string, int>> _ByName = new Dictionary<string, Dictionary<string, int>>();
         static readonly Dictionary<string, Dictionary<int, string>> _ById = new Dictionary<string, Dictionary<int, string>>();
         static Dictionary<string, string> _Strings;
-        static string _Folder;
         static int _AssemblyCount;
+        static string _Folder;
 
         // The resource folder: the one that holds layout/, values/, menu/...
         internal static string Folder
@@ -51,9 +51,10 @@ namespace Android.Views
         // The id that the app's Resource class gives a name of a kind, or 0.
         internal static int IdOf(string kind, string name)
         {
-            Table(kind, out var byName);
+            Dictionary<string, int> byName;
+            Table(kind, out byName);
             int id;
-            return byName.TryGetValue(name, out id) ? id : 0;
+            return name != null && byName.TryGetValue(name, out id) ? id : 0;
         }
 
         // The file res/<folder>/<name>.xml, or null when there is none.
@@ -63,6 +64,23 @@ namespace Android.Views
                 return null;
             var path = Path.Combine(Folder, folder, name + ".xml");
             return File.Exists(path) ? XDocument.Load(path) : null;
+        }
+
+        // The picture file of a drawable: res/drawable*/<name>.<png|jpg|gif|webp>, or null.
+        internal static string FindDrawable(string name)
+        {
+            if (name == null || !Directory.Exists(Folder))
+                return null;
+            foreach (var dir in Directory.GetDirectories(Folder, "drawable*").OrderBy(d => d, StringComparer.Ordinal))
+            {
+                foreach (var ext in new[] { ".png", ".jpg", ".gif", ".webp" })
+                {
+                    var path = Path.Combine(dir, name + ext);
+                    if (File.Exists(path))
+                        return path;
+                }
+            }
+            return null;
         }
 
         // What a resource reference ("@string/x") or a literal in a resource file stands for.
@@ -118,6 +136,8 @@ namespace Android.Views
             return text.Replace("\\n", "\n").Replace("\\'", "'").Replace("\\\"", "\"").Replace("\\t", "\t");
         }
 
+        // The ids of a kind, both ways, from the Resource+<kind> classes of the loaded assemblies
+        // (made again when more assemblies are loaded).
         static Dictionary<int, string> Table(string kind, out Dictionary<string, int> byName)
         {
             lock (_Lock)
@@ -158,19 +178,12 @@ namespace Android.Views
         // The nested classes Resource+<kind> of the loaded assemblies, the app's (the biggest) first.
         static IEnumerable<Type> ResourceClasses(string kind)
         {
-            var suffix = "Resource+" + kind;
-            var found = new List<Type>();
-            foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
-            {
-                if (assembly.IsDynamic)
-                    continue;
-                foreach (var type in LoadableTypes(assembly))
-                {
-                    if (type.FullName != null && (type.FullName == suffix || type.FullName.EndsWith("." + suffix, StringComparison.Ordinal)))
-                        found.Add(type);
-                }
-            }
-            return found.OrderByDescending(t => t.GetFields(BindingFlags.Public | BindingFlags.Static).Length);
+            var suffix = ".Resource+" + kind;
+            return AppDomain.CurrentDomain.GetAssemblies()
+                .Where(a => !a.IsDynamic)
+                .SelectMany(LoadableTypes)
+                .Where(t => t.FullName != null && t.FullName.EndsWith(suffix, StringComparison.Ordinal))
+                .OrderByDescending(t => t.GetFields(BindingFlags.Public | BindingFlags.Static).Length);
         }
 
         internal static IEnumerable<Type> LoadableTypes(Assembly assembly)
