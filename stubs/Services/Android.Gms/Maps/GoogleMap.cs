@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using Android.Gms.Maps.Model;
+using Android.Locations;
 using Android.Runtime;
 
 namespace Android.Gms.Maps
@@ -25,6 +26,16 @@ namespace Android.Gms.Maps
             void OnMapLoaded();
         }
 
+        public class MyLocationChangeEventArgs : EventArgs
+        {
+            public MyLocationChangeEventArgs(Location location)
+            {
+                Location = location;
+            }
+
+            public Location Location { get; private set; }
+        }
+
         readonly List<Marker> _Markers = new List<Marker>();
         readonly List<Circle> _Circles = new List<Circle>();
         ILocationSource _LocationSource;
@@ -40,11 +51,55 @@ namespace Android.Gms.Maps
 
         public CameraPosition CameraPosition { get; private set; }
 
-        public bool MyLocationEnabled { get; set; }
+        // Raised with each location the location layer shows, while it is enabled.
+        public event EventHandler<MyLocationChangeEventArgs> MyLocationChange;
+
+        public bool MyLocationEnabled
+        {
+            get { return _MyLocationEnabled; }
+            set
+            {
+                if (value == _MyLocationEnabled)
+                    return;
+                _MyLocationEnabled = value;
+                if (_LocationSource == null)
+                    return;
+                if (value)
+                    _LocationSource.Activate(new LocationLayer(this));
+                else
+                    _LocationSource.Deactivate();
+            }
+        }
+
+        bool _MyLocationEnabled;
+
+        // The map's location layer, as the location source's listener.
+        sealed class LocationLayer : Java.Lang.Object, ILocationSourceOnLocationChangedListener
+        {
+            readonly GoogleMap _Map;
+
+            public LocationLayer(GoogleMap map)
+            {
+                _Map = map;
+            }
+
+            public void OnLocationChanged(Location location)
+            {
+                if (!_Map._MyLocationEnabled)
+                    return;
+                var handler = _Map.MyLocationChange;
+                if (handler != null)
+                    handler(_Map, new MyLocationChangeEventArgs(location));
+            }
+        }
 
         public void SetLocationSource(ILocationSource source)
         {
+            if (_LocationSource != null && _MyLocationEnabled)
+                _LocationSource.Deactivate();
             _LocationSource = source;
+            if (_LocationSource != null && _MyLocationEnabled)
+                _LocationSource.Activate(new LocationLayer(this));
         }
 
         public void SetOnCameraChangeListener(IOnCameraChangeListener listener)
@@ -105,6 +160,7 @@ namespace Android.Gms.Maps
     // Told of each new location by the location source.
     public interface ILocationSourceOnLocationChangedListener : IJavaObject
     {
+        void OnLocationChanged(Location location);
     }
 
     // A move of the map's camera.
