@@ -1,6 +1,6 @@
 // Stands in for the NGif library's Gif.Components.AnimatedGifEncoder (not served by any
-// registry), as the app calls it with its own ImageReference frames; the GIF itself is
-// written by the served SixLabors.ImageSharp package. Frames are gathered from Start on and
+// registry), as the app calls it with its own ImageReference frames (their decoded bitmaps);
+// the GIF itself is written by the served SixLabors.ImageSharp package. Frames are gathered from Start on and
 // the file is written by Finish.
 using System;
 using System.Collections.Generic;
@@ -64,34 +64,17 @@ namespace Gif.Components
 				return false;
 			if (_Width == 0)
 				SetSize(im.Width, im.Height);
-			var frame = new Image<Rgba32>(_Width, _Height);
 			var bitmap = im.DirectImage;
-			if (bitmap != null)
-			{
-				for (var y = 0; y < Math.Min(_Height, bitmap.Height); y++)
-				{
-					for (var x = 0; x < Math.Min(_Width, bitmap.Width); x++)
-					{
-						var argb = (uint)bitmap.GetPixel(x, y);
-						frame[x, y] = new Rgba32((byte)(argb >> 16), (byte)(argb >> 8), (byte)argb, (byte)(argb >> 24));
-					}
-				}
-			}
-			else if (im.Image != null)
-			{
-				using (var decoded = Image.Load<Rgba32>(im.Image))
-				{
-					for (var y = 0; y < Math.Min(_Height, decoded.Height); y++)
-					{
-						for (var x = 0; x < Math.Min(_Width, decoded.Width); x++)
-							frame[x, y] = decoded[x, y];
-					}
-				}
-			}
-			else
-			{
-				frame.Dispose();
+			if (bitmap == null)
 				return false;
+			var frame = new Image<Rgba32>(_Width, _Height);
+			for (var y = 0; y < Math.Min(_Height, bitmap.Height); y++)
+			{
+				for (var x = 0; x < Math.Min(_Width, bitmap.Width); x++)
+				{
+					var argb = (uint)bitmap.GetPixel(x, y);
+					frame[x, y] = new Rgba32((byte)(argb >> 16), (byte)(argb >> 8), (byte)argb, (byte)(argb >> 24));
+				}
 			}
 			_Frames.Add(frame);
 			return true;
