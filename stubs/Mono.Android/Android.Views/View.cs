@@ -131,11 +131,19 @@ namespace Android.Views
 
         public float TranslationY { get; set; }
 
+        public float ScaleX { get; set; } = 1f;
+
+        public float ScaleY { get; set; } = 1f;
+
         public float PivotX { get; set; }
 
         public float PivotY { get; set; }
 
         public LayerType LayerType { get; private set; }
+
+        public StatusBarVisibility SystemUiVisibility { get; set; }
+
+        public bool IsHardwareAccelerated => false;
 
         public OverScrollMode OverScrollMode { get; set; }
 
@@ -425,6 +433,22 @@ namespace Android.Views
         protected virtual int[] OnCreateDrawableState(int extraSpace)
         {
             return new int[extraSpace];
+        }
+
+        // The drawable state (pressed, checked...) is asked for again; no state is drawn here.
+        public void RefreshDrawableState()
+        {
+            OnCreateDrawableState(0);
+        }
+
+        // Copies additionalState into the zero slots at the end of baseState.
+        protected static int[] MergeDrawableStates(int[] baseState, int[] additionalState)
+        {
+            var i = baseState.Length - 1;
+            while (i >= 0 && baseState[i] == 0)
+                i--;
+            Array.Copy(additionalState, 0, baseState, i + 1, additionalState.Length);
+            return baseState;
         }
 
         // What a layout file's element sets on the view it makes (see LayoutInflater).

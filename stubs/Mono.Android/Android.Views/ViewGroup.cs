@@ -49,6 +49,8 @@ namespace Android.Views
 
         public virtual bool OnInterceptTouchEvent(MotionEvent ev) => false;
 
+        public virtual bool OnInterceptHoverEvent(MotionEvent e) => false;
+
         public virtual void RequestDisallowInterceptTouchEvent(bool disallowIntercept)
         {
             (Parent as ViewGroup)?.RequestDisallowInterceptTouchEvent(disallowIntercept);

@@ -1,4 +1,5 @@
-// Stand-in for Android.Widget.ScrollView: a frame that scrolls its child up and down.
+// Stand-in for Android.Widget.ScrollView: a frame that scrolls its child up and down; a smooth scroll
+// ends at once.
 using System;
 using Android.Content;
 using Android.Runtime;
@@ -22,6 +23,11 @@ namespace Android.Widget
 
         protected ScrollView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
         {
+        }
+
+        public void SmoothScrollTo(int x, int y)
+        {
+            ScrollTo(x, y);
         }
     }
 }

@@ -1,0 +1,113 @@
+// Stand-in for Android.Views.Window: the top-level window of an activity or dialog. Its decor view
+// holds the content view (id android.R.id.content), which SetContentView fills from a layout or a
+// view; it keeps its attributes, flags and soft input mode.
+using System;
+using Android.Content;
+using Android.Graphics.Drawables;
+
+namespace Android.Views
+{
+    [Flags]
+    public enum WindowManagerFlags
+    {
+        DimBehind = 2,
+        NotFocusable = 8,
+        NotTouchModal = 32,
+        KeepScreenOn = 128,
+        LayoutInScreen = 256,
+        Fullscreen = 1024,
+    }
+
+    public enum WindowFeatures
+    {
+        NoTitle = 1,
+        Progress = 2,
+        ActionBar = 8,
+        ActionBarOverlay = 9,
+    }
+
+    public class Window : Java.Lang.Object
+    {
+        readonly FrameLayoutRoot _Decor;
+        readonly Widget.FrameLayout _Content;
+
+        public Window(Context context)
+        {
+            Context = context;
+            _Decor = new FrameLayoutRoot(context);
+            _Content = new Widget.FrameLayout(context) { Id = Android.Resource.Id.Content };
+            _Decor.AddView(_Content);
+        }
+
+        public Context Context { get; }
+
+        public View DecorView => _Decor;
+
+        public WindowManagerLayoutParams Attributes { get; set; } = new WindowManagerLayoutParams();
+
+        public SoftInput SoftInputMode => Attributes.SoftInputMode;
+
+        public LayoutInflater LayoutInflater => LayoutInflater.From(Context);
+
+        public void SetSoftInputMode(SoftInput mode)
+        {
+            Attributes.SoftInputMode = mode;
+        }
+
+        public void AddFlags(WindowManagerFlags flags)
+        {
+            Attributes.Flags |= flags;
+        }
+
+        public void ClearFlags(WindowManagerFlags flags)
+        {
+            Attributes.Flags &= ~flags;
+        }
+
+        public bool RequestFeature(WindowFeatures featureId) => true;
+
+        public void SetBackgroundDrawable(Drawable drawable)
+        {
+            _Decor.SetBackgroundDrawable(drawable);
+        }
+
+        public void SetBackgroundDrawableResource(int resId)
+        {
+            _Decor.SetBackgroundResource(resId);
+        }
+
+        public void SetContentView(int layoutResID)
+        {
+            _Content.RemoveAllViews();
+            LayoutInflater.Inflate(layoutResID, _Content, true);
+        }
+
+        public void SetContentView(View view)
+        {
+            SetContentView(view, new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent));
+        }
+
+        public void SetContentView(View view, ViewGroup.LayoutParams @params)
+        {
+            _Content.RemoveAllViews();
+            AddContentView(view, @params);
+        }
+
+        public void AddContentView(View view, ViewGroup.LayoutParams @params)
+        {
+            _Content.AddView(view, @params);
+        }
+
+        public View FindViewById(int id) => _Decor.FindViewById(id);
+
+        public T FindViewById<T>(int id) where T : View => _Decor.FindViewById<T>(id);
+
+        // The decor view: the root of the window's view tree.
+        sealed class FrameLayoutRoot : Widget.FrameLayout
+        {
+            public FrameLayoutRoot(Context context) : base(context)
+            {
+            }
+        }
+    }
+}
