@@ -24,6 +24,10 @@ namespace Android.Views
 
         public SurfaceOrientation Rotation { get; internal set; }
 
+        public int Width => _Metrics.WidthPixels;
+
+        public int Height => _Metrics.HeightPixels;
+
         public void GetMetrics(DisplayMetrics outMetrics)
         {
             outMetrics.SetTo(_Metrics);
