@@ -35,6 +35,15 @@ namespace Android.Graphics
             return new Bitmap(width, height, config);
         }
 
+        // The part of source from (x, y), width by height.
+        public static Bitmap CreateBitmap(Bitmap source, int x, int y, int width, int height)
+        {
+            var result = new Bitmap(width, height, source._Config);
+            for (var row = 0; row < result.Height; row++)
+                Array.Copy(source._Pixels, (y + row) * source.Width + x, result._Pixels, row * result.Width, result.Width);
+            return result;
+        }
+
         // Scaled by taking the nearest source pixel.
         public static Bitmap CreateScaledBitmap(Bitmap src, int dstWidth, int dstHeight, bool filter)
         {

@@ -19,6 +19,8 @@ namespace Android.Graphics
 
         public int Width() => Right - Left;
 
+        public bool Contains(int x, int y) => Left < Right && Top < Bottom && x >= Left && x < Right && y >= Top && y < Bottom;
+
         public int Height() => Bottom - Top;
 
         public void Offset(int dx, int dy)

@@ -16,6 +16,12 @@ namespace Android.Graphics
         {
         }
 
+        public RectF(Rect r) : this(r.Left, r.Top, r.Right, r.Bottom)
+        {
+        }
+
+        public bool Contains(float x, float y) => Left < Right && Top < Bottom && x >= Left && x < Right && y >= Top && y < Bottom;
+
         public float Left;
         public float Top;
         public float Right;

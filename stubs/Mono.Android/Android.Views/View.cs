@@ -198,7 +198,7 @@ namespace Android.Views
 
         public ViewTreeObserver ViewTreeObserver => RootView._ViewTreeObserver ?? (RootView._ViewTreeObserver = new ViewTreeObserver());
 
-        public Drawable Background { get; private set; }
+        public Drawable Background { get; set; }
 
         public void SetBackgroundColor(Color color)
         {

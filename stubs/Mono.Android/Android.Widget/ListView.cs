@@ -45,6 +45,11 @@ namespace Android.Widget
             Populate();
         }
 
+        public void AddHeaderView(View v, Java.Lang.Object data, bool isSelectable)
+        {
+            AddHeaderView(v);
+        }
+
         public void AddFooterView(View v)
         {
             _Footers.Add(v);
