@@ -149,7 +149,27 @@ namespace Android.Views
 
         public int MinimumHeight { get; private set; }
 
+        public int MinimumWidth { get; private set; }
+
         public void SetMinimumHeight(int minHeight) => MinimumHeight = minHeight;
+
+        protected int SuggestedMinimumWidth => Math.Max(MinimumWidth, Background?.IntrinsicWidth ?? 0);
+
+        protected int SuggestedMinimumHeight => Math.Max(MinimumHeight, Background?.IntrinsicHeight ?? 0);
+
+        // Shown: visible, as are all its ancestors.
+        public bool IsShown
+        {
+            get
+            {
+                for (var view = this; view != null; view = view.Parent as View)
+                {
+                    if (view.Visibility != ViewStates.Visible)
+                        return false;
+                }
+                return true;
+            }
+        }
 
         public int ScrollX { get; private set; }
 
@@ -343,6 +363,10 @@ namespace Android.Views
         }
 
         public void PostInvalidate()
+        {
+        }
+
+        public void PostInvalidateOnAnimation()
         {
         }
 

@@ -152,6 +152,11 @@ namespace Android.Widget
             _CompoundDrawables[3] = bottom;
         }
 
+        public void SetCompoundDrawables(Drawable left, Drawable top, Drawable right, Drawable bottom)
+        {
+            SetCompoundDrawablesWithIntrinsicBounds(left, top, right, bottom);
+        }
+
         public void SetCompoundDrawablesWithIntrinsicBounds(int left, int top, int right, int bottom)
         {
             SetCompoundDrawablesWithIntrinsicBounds(null, null, null, null);
