@@ -207,6 +207,15 @@ namespace Android.App
 
         public void FinishAffinity() => Finish();
 
+        // Goes up to the given activity: this one finishes and the host is asked for the target.
+        public virtual bool NavigateUpTo(Intent upIntent)
+        {
+            if (upIntent != null)
+                StartActivity(new Intent(upIntent).AddFlags(ActivityFlags.ClearTop));
+            Finish();
+            return upIntent != null;
+        }
+
         public void OverridePendingTransition(int enterAnim, int exitAnim) { }
 
         public virtual void InvalidateOptionsMenu()

@@ -127,6 +127,16 @@ namespace Android.App
             Dismiss();
         }
 
+        public virtual bool OnKeyDown(Keycode keyCode, KeyEvent e)
+        {
+            if (keyCode != Keycode.Back)
+                return false;
+            OnBackPressed();
+            return true;
+        }
+
+        public virtual bool OnKeyUp(Keycode keyCode, KeyEvent e) => false;
+
         public virtual void OnBackPressed()
         {
             if (Cancelable)

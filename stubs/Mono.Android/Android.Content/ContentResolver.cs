@@ -134,7 +134,7 @@ namespace Android.Content
                 }).Select(kv => kv.Value.Value).Distinct().ToList();
             foreach (var o in told)
                 if (o != observer || o.DeliverSelfNotifications())
-                    o.DispatchChange(o == observer);
+                    o.DispatchChange(o == observer, uri);
         }
 
         static string SyncKey(Account account, string authority) => account?.Type + "/" + account?.Name + "/" + authority;

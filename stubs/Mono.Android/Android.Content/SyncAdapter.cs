@@ -27,6 +27,8 @@ namespace Android.Content
         public abstract void OnPerformSync(Account account, Bundle extras, string authority, ContentProviderClient provider, SyncResult syncResult);
 
         public virtual void OnSyncCanceled() { }
+
+        public virtual void OnSyncCanceled(Java.Lang.Thread thread) => OnSyncCanceled();
     }
 
     public class ContentProviderClient : Java.Lang.Object

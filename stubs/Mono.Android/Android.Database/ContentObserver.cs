@@ -15,14 +15,18 @@ namespace Android.Database
 
         public virtual void OnChange(bool selfChange) { }
 
+        public virtual void OnChange(bool selfChange, Android.Net.Uri uri) => OnChange(selfChange);
+
         public virtual bool DeliverSelfNotifications() => false;
 
-        public void DispatchChange(bool selfChange)
+        public void DispatchChange(bool selfChange) => DispatchChange(selfChange, null);
+
+        public void DispatchChange(bool selfChange, Android.Net.Uri uri)
         {
             if (Handler == null)
-                OnChange(selfChange);
+                OnChange(selfChange, uri);
             else
-                Handler.Post(() => OnChange(selfChange));
+                Handler.Post(() => OnChange(selfChange, uri));
         }
     }
 }
