@@ -131,17 +131,45 @@ namespace Android.Views
 
         public float TranslationY { get; set; }
 
+        public float ScaleX { get; set; } = 1f;
+
+        public float ScaleY { get; set; } = 1f;
+
         public float PivotX { get; set; }
 
         public float PivotY { get; set; }
 
         public LayerType LayerType { get; private set; }
 
+        public StatusBarVisibility SystemUiVisibility { get; set; }
+
+        public bool IsHardwareAccelerated => false;
+
         public OverScrollMode OverScrollMode { get; set; }
 
         public int MinimumHeight { get; private set; }
 
+        public int MinimumWidth { get; private set; }
+
         public void SetMinimumHeight(int minHeight) => MinimumHeight = minHeight;
+
+        protected int SuggestedMinimumWidth => Math.Max(MinimumWidth, Background?.IntrinsicWidth ?? 0);
+
+        protected int SuggestedMinimumHeight => Math.Max(MinimumHeight, Background?.IntrinsicHeight ?? 0);
+
+        // Shown: visible, as are all its ancestors.
+        public bool IsShown
+        {
+            get
+            {
+                for (var view = this; view != null; view = view.Parent as View)
+                {
+                    if (view.Visibility != ViewStates.Visible)
+                        return false;
+                }
+                return true;
+            }
+        }
 
         public int ScrollX { get; private set; }
 
@@ -190,7 +218,7 @@ namespace Android.Views
 
         public ViewTreeObserver ViewTreeObserver => RootView._ViewTreeObserver ?? (RootView._ViewTreeObserver = new ViewTreeObserver());
 
-        public Drawable Background { get; private set; }
+        public Drawable Background { get; set; }
 
         public void SetBackgroundColor(Color color)
         {
@@ -338,6 +366,10 @@ namespace Android.Views
         {
         }
 
+        public void PostInvalidateOnAnimation()
+        {
+        }
+
         public virtual void RequestLayout()
         {
         }
@@ -425,6 +457,22 @@ namespace Android.Views
         protected virtual int[] OnCreateDrawableState(int extraSpace)
         {
             return new int[extraSpace];
+        }
+
+        // The drawable state (pressed, checked...) is asked for again; no state is drawn here.
+        public void RefreshDrawableState()
+        {
+            OnCreateDrawableState(0);
+        }
+
+        // Copies additionalState into the zero slots at the end of baseState.
+        protected static int[] MergeDrawableStates(int[] baseState, int[] additionalState)
+        {
+            var i = baseState.Length - 1;
+            while (i >= 0 && baseState[i] == 0)
+                i--;
+            Array.Copy(additionalState, 0, baseState, i + 1, additionalState.Length);
+            return baseState;
         }
 
         // What a layout file's element sets on the view it makes (see LayoutInflater).
