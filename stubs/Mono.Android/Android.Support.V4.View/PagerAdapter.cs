@@ -1,6 +1,8 @@
 // Stand-in for the Android support library's Android.Support.V4.View.PagerAdapter: what a ViewPager
 // asks for its pages; it tells the pagers that show it when its data changed.
 using System;
+using System.Collections.Generic;
+using Android.Database;
 using Android.Runtime;
 using Android.Views;
 
@@ -19,7 +21,7 @@ namespace Android.Support.V4.View
         {
         }
 
-        internal event Action DataChanged;
+        readonly List<DataSetObserver> _Observers = new List<DataSetObserver>();
 
         public abstract int Count { get; }
 
@@ -56,9 +58,25 @@ namespace Android.Support.V4.View
             return null;
         }
 
+        public virtual void RegisterDataSetObserver(DataSetObserver observer)
+        {
+            lock (_Observers)
+                _Observers.Add(observer);
+        }
+
+        public virtual void UnregisterDataSetObserver(DataSetObserver observer)
+        {
+            lock (_Observers)
+                _Observers.Remove(observer);
+        }
+
         public virtual void NotifyDataSetChanged()
         {
-            DataChanged?.Invoke();
+            DataSetObserver[] observers;
+            lock (_Observers)
+                observers = _Observers.ToArray();
+            foreach (var o in observers)
+                o.OnChanged();
         }
     }
 }

@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Android.Content;
+using Android.Database;
 using Android.Runtime;
 using Android.Util;
 using Android.Views;
@@ -19,6 +20,7 @@ namespace Android.Support.V4.View
         readonly Dictionary<int, Java.Lang.Object> _Items = new Dictionary<int, Java.Lang.Object>();
         readonly List<IOnPageChangeListener> _Listeners = new List<IOnPageChangeListener>();
         PagerAdapter _Adapter;
+        DataSetObserver _Observer;
         int _CurrentItem;
         int _OffscreenPageLimit = 1;
 
@@ -39,9 +41,11 @@ namespace Android.Support.V4.View
             get { return _Adapter; }
             set
             {
+                if (_Observer == null)
+                    _Observer = new PagerObserver(this);
                 if (_Adapter != null)
                 {
-                    _Adapter.DataChanged -= DataSetChanged;
+                    _Adapter.UnregisterDataSetObserver(_Observer);
                     _Adapter.StartUpdate(this);
                     foreach (var item in _Items.ToList())
                         _Adapter.DestroyItem(this, item.Key, item.Value);
@@ -52,7 +56,7 @@ namespace Android.Support.V4.View
                 _CurrentItem = 0;
                 if (_Adapter != null)
                 {
-                    _Adapter.DataChanged += DataSetChanged;
+                    _Adapter.RegisterDataSetObserver(_Observer);
                     Populate();
                 }
             }
@@ -165,6 +169,18 @@ namespace Android.Support.V4.View
             if (_Items.TryGetValue(_CurrentItem, out current))
                 _Adapter.SetPrimaryItem(this, _CurrentItem, current);
             _Adapter.FinishUpdate(this);
+        }
+
+        sealed class PagerObserver : DataSetObserver
+        {
+            readonly ViewPager _Pager;
+
+            public PagerObserver(ViewPager pager)
+            {
+                _Pager = pager;
+            }
+
+            public override void OnChanged() => _Pager.DataSetChanged();
         }
 
         public interface IOnPageChangeListener : IJavaObject

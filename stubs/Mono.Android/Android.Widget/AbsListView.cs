@@ -72,6 +72,19 @@ namespace Android.Widget
                 _Checked.Remove(position);
         }
 
+        public Android.Util.SparseBooleanArray CheckedItemPositions
+        {
+            get
+            {
+                if (ChoiceMode == ChoiceMode.None)
+                    return null;
+                var positions = new Android.Util.SparseBooleanArray();
+                foreach (var p in _Checked)
+                    positions.Put(p, true);
+                return positions;
+            }
+        }
+
         public void InvalidateViews()
         {
             Populate();

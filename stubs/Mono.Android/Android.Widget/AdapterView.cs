@@ -3,6 +3,7 @@
 // clicks and long clicks go to the listener and the handlers; the selection keeps its position.
 using System;
 using Android.Content;
+using Android.Database;
 using Android.Runtime;
 using Android.Util;
 using Android.Views;
@@ -14,6 +15,7 @@ namespace Android.Widget
         public const int InvalidPosition = -1;
 
         IAdapter _Adapter;
+        DataSetObserver _Observer;
         IOnItemClickListener _OnItemClickListener;
         IOnItemSelectedListener _OnItemSelectedListener;
         View _EmptyView;
@@ -39,11 +41,11 @@ namespace Android.Widget
             get { return _Adapter; }
             set
             {
-                if (_Adapter is BaseAdapter old)
-                    old.DataChanged -= Populate;
+                if (_Observer == null)
+                    _Observer = new PopulatingObserver(this);
+                _Adapter?.UnregisterDataSetObserver(_Observer);
                 _Adapter = value;
-                if (_Adapter is BaseAdapter added)
-                    added.DataChanged += Populate;
+                _Adapter?.RegisterDataSetObserver(_Observer);
                 Populate();
             }
         }
@@ -147,6 +149,18 @@ namespace Android.Widget
         {
             if (_EmptyView != null)
                 _EmptyView.Visibility = Count == 0 ? ViewStates.Visible : ViewStates.Gone;
+        }
+
+        sealed class PopulatingObserver : DataSetObserver
+        {
+            readonly AdapterView _View;
+
+            public PopulatingObserver(AdapterView view)
+            {
+                _View = view;
+            }
+
+            public override void OnChanged() => _View.Populate();
         }
 
         public interface IOnItemClickListener : IJavaObject

@@ -1,6 +1,8 @@
 // Stand-in for Android.Widget.BaseAdapter and BaseAdapter<T>: the base of the app's adapters. It
 // tells the adapter views that show it when its data changed, and they ask it for the views again.
 using System;
+using System.Collections.Generic;
+using Android.Database;
 using Android.Runtime;
 using Android.Views;
 
@@ -16,7 +18,7 @@ namespace Android.Widget
         {
         }
 
-        internal event Action DataChanged;
+        readonly List<DataSetObserver> _Observers = new List<DataSetObserver>();
 
         public abstract int Count { get; }
 
@@ -38,9 +40,25 @@ namespace Android.Widget
 
         public virtual bool IsEnabled(int position) => true;
 
+        public virtual void RegisterDataSetObserver(DataSetObserver observer)
+        {
+            lock (_Observers)
+                _Observers.Add(observer);
+        }
+
+        public virtual void UnregisterDataSetObserver(DataSetObserver observer)
+        {
+            lock (_Observers)
+                _Observers.Remove(observer);
+        }
+
         public virtual void NotifyDataSetChanged()
         {
-            DataChanged?.Invoke();
+            DataSetObserver[] observers;
+            lock (_Observers)
+                observers = _Observers.ToArray();
+            foreach (var o in observers)
+                o.OnChanged();
         }
     }
 

@@ -20,5 +20,9 @@ namespace Android.Widget
         public long GetItemId(int position) => WrappedAdapter?.GetItemId(position) ?? -1;
 
         public View GetView(int position, View convertView, ViewGroup parent) => WrappedAdapter?.GetView(position, convertView, parent);
+
+        public void RegisterDataSetObserver(Android.Database.DataSetObserver observer) => WrappedAdapter?.RegisterDataSetObserver(observer);
+
+        public void UnregisterDataSetObserver(Android.Database.DataSetObserver observer) => WrappedAdapter?.UnregisterDataSetObserver(observer);
     }
 }

@@ -11,6 +11,8 @@ namespace Android.Widget
         Java.Lang.Object GetItem(int position);
         long GetItemId(int position);
         View GetView(int position, View convertView, ViewGroup parent);
+        void RegisterDataSetObserver(Android.Database.DataSetObserver observer);
+        void UnregisterDataSetObserver(Android.Database.DataSetObserver observer);
     }
 
     public interface IListAdapter : IAdapter

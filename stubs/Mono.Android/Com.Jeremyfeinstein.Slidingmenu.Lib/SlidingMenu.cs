@@ -88,13 +88,24 @@ namespace Com.Jeremyfeinstein.Slidingmenu.Lib
 
         public event EventHandler Closed;
 
-        // Puts the menu in the activity: it takes the activity's content view as its content.
+        // Puts the menu in the activity: the views of the activity's content frame become its
+        // content, and it takes their place in the frame.
         public void AttachToActivity(Activity activity, int slideStyle)
         {
-            Attached = activity;
+            var frame = activity.FindViewById(Android.Resource.Id.Content) as ViewGroup;
+            if (frame == null)
+                return;
+            var content = new FrameLayout(activity);
+            while (frame.ChildCount > 0)
+            {
+                var child = frame.GetChildAt(0);
+                frame.RemoveView(child);
+                content.AddView(child);
+            }
+            Content = content;
+            (Parent as ViewGroup)?.RemoveView(this);
+            frame.AddView(this);
         }
-
-        internal Activity Attached { get; private set; }
 
         public void ShowMenu() => ShowMenu(true);
 
