@@ -1,5 +1,4 @@
 using System;
-using Xamarin.Mobile;
 
 namespace Core
 {
