@@ -9,7 +9,6 @@ using System.IO;
 using System.Diagnostics;
 using Gartevia;        
 using Core.Model;
-using Core.Android;
 using Core.Messaging;
 using Core.Protocol;
 using C5;
@@ -19,7 +18,6 @@ using System.Threading;
 #if MEASURE_QUEUES
 using Measurement = OmletProfiling.Profile.Empty;
 #else
-using Measurement = OmletProfiling.Quiet<MeasureCategory,MeasureSubject,MeasureAction>;
 #endif
 
 namespace Core

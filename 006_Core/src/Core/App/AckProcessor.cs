@@ -13,11 +13,11 @@ namespace Core.App
 		/// Delivery acks only move a member's LastAck forward; a missing timestamp counts as 0 and
 		/// changes nothing.
 		/// </summary>
-		public override object ProcessObject(Model.AppStorageContext storage, Model.Feed feed, Gartevia.LDMessage msg, Model.MMessage reference, Model.DbObj obj, Model.DbObj existing)
+		public override object ProcessObject(AppModel.AppStorageContext storage, Model.Feed feed, Gartevia.LDMessage msg, Model.MMessage reference, Model.DbObj obj, Model.DbObj existing)
 		{
 			var ackObj = obj as Model.IAckObj;
 			long ack = ackObj.AckTimestamp ?? 0;
-			var identity = ContactProcessor.AddOrUpdateIdentity(storage, _Commit, Model.RawIdentity.Create(msg.Owner, Model.RawIdentity.IdentityType.Gartevia));
+			var identity = ContactProcessor.AddOrUpdateIdentity(storage, _Commit, RawIdentity.Create(msg.Owner, RawIdentity.IdentityType.Gartevia));
 			Model.FeedMember existingMember = new Model.FeedMember
 			{
 				FeedId = feed.Id,

@@ -13,7 +13,7 @@ namespace Core.App
 
 
 
-		public override object ProcessObject(Model.AppStorageContext storage, Model.Feed feed, Gartevia.LDMessage msg, Model.MMessage reference, Model.DbObj obj, Model.DbObj existing)
+		public override object ProcessObject(AppModel.AppStorageContext storage, Model.Feed feed, Gartevia.LDMessage msg, Model.MMessage reference, Model.DbObj obj, Model.DbObj existing)
 		{
 			var addedObj = obj as Model.IMembershipObj;
 			// As with direct adds, an invitation with no adder is ignored before the base class
@@ -36,7 +36,7 @@ namespace Core.App
 			}
 			else
 			{
-				Model.RawIdentity addedIdentity = Model.RawIdentity.Create(System.Text.Encoding.UTF8.GetString(msg.Id.Id), Model.RawIdentity.IdentityType.Hashed);
+				RawIdentity addedIdentity = RawIdentity.Create(System.Text.Encoding.UTF8.GetString(msg.Id.Id), RawIdentity.IdentityType.Hashed);
 				// An unresolved invitee gets the localized placeholder name "Someone".
 				added = ContactProcessor.AddOrUpdateIdentity(storage, _Commit, addedIdentity, Vernacular.Catalog.GetString("Someone", "Generic name for a person you don't know who was invited to a chat room"));
 			}
@@ -50,7 +50,7 @@ namespace Core.App
 			return retval;
 		}
 
-		public override void ProcessDeleteObject(Model.AppStorageContext storage, Model.Feed feed, Gartevia.LDMessage msg, Model.MMessage reference, Model.DbObj deleted)
+		public override void ProcessDeleteObject(AppModel.AppStorageContext storage, Model.Feed feed, Gartevia.LDMessage msg, Model.MMessage reference, Model.DbObj deleted)
 		{
 			base.ProcessDeleteObject(storage, feed, msg, reference, deleted);
 
@@ -71,7 +71,7 @@ namespace Core.App
 				}
 			}
 
-			Model.RawIdentity identity = Model.RawIdentity.Create(System.Text.Encoding.UTF8.GetString(msg.Id.Id), Model.RawIdentity.IdentityType.Hashed);
+			RawIdentity identity = RawIdentity.Create(System.Text.Encoding.UTF8.GetString(msg.Id.Id), RawIdentity.IdentityType.Hashed);
 			existing = storage.GetObjectByKey<Model.Identity>(identity.ToString());
 			if (existing != null)
 			{

@@ -12,7 +12,7 @@ namespace Core.App
 		/// <summary>
 		/// Stores a feed's join link, taken only from server-published messages.
 		/// </summary>
-		public override object ProcessObject(Model.AppStorageContext storage, Model.Feed feed, Gartevia.LDMessage msg, Model.MMessage reference, Model.DbObj obj, Model.DbObj existing)
+		public override object ProcessObject(AppModel.AppStorageContext storage, Model.Feed feed, Gartevia.LDMessage msg, Model.MMessage reference, Model.DbObj obj, Model.DbObj existing)
 		{
 			var joinObj = obj as Model.IJoinFeedLinkObj;
 
@@ -21,8 +21,8 @@ namespace Core.App
 				return null;
 			}
 
-			var owner = Model.RawIdentity.Create(msg.Owner, Model.RawIdentity.IdentityType.Gartevia);
-			if (owner.Type != Model.RawIdentity.IdentityType.Server)
+			var owner = RawIdentity.Create(msg.Owner, RawIdentity.IdentityType.Gartevia);
+			if (owner.Type != RawIdentity.IdentityType.Server)
 			{
 				// only process server-published links
 				return null;

@@ -15,7 +15,7 @@ namespace Core.App
 		/// Read receipts move a member's LastRead, and for the own account the feed's unread count
 		/// too, forward only.
 		/// </summary>
-		public override object ProcessObject(Model.AppStorageContext storage, Model.Feed feed, Gartevia.LDMessage msg, Model.MMessage reference, Model.DbObj obj, Model.DbObj existing)
+		public override object ProcessObject(AppModel.AppStorageContext storage, Model.Feed feed, Gartevia.LDMessage msg, Model.MMessage reference, Model.DbObj obj, Model.DbObj existing)
 		{
 			var lastReadObj = obj as Model.ILastReadObj;
 			if (lastReadObj.LastReadTime == null)
@@ -24,7 +24,7 @@ namespace Core.App
 			}
 
 			long last = lastReadObj.LastReadTime.Value;
-			var identity = ContactProcessor.AddOrUpdateIdentity(storage, _Commit, Model.RawIdentity.Create(msg.Owner, Model.RawIdentity.IdentityType.Gartevia));
+			var identity = ContactProcessor.AddOrUpdateIdentity(storage, _Commit, RawIdentity.Create(msg.Owner, RawIdentity.IdentityType.Gartevia));
 			Model.FeedMember existingMember = new Model.FeedMember
 			{
 				FeedId = feed.Id,

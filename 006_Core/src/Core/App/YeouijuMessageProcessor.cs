@@ -6,11 +6,10 @@ using Core.Protocol;
 using Core.AppModel;
 using Core.Messaging;
 using Newtonsoft.Json;
-using MonoDroid.Dehydrator;
 using C5;
 using Newtonsoft.Json.Linq;
 using System.Web;
-using Core.YeouijuModel;
+using Core.QuadeliaModel;
 using System.Threading.Tasks;
 
 namespace Core.App

@@ -2,10 +2,7 @@ using System;
 using Core.Messaging;
 using C5;
 using Core.Protocol;
-using StatementContext = Core.Messaging.SQLiteStorageContext.StatementContext;
-using SQLiteRow = Core.Messaging.SQLiteStorageContext.Row;
-using ManagedThread=Core.Messaging.StorageThread.ManagedNativeThread;
-using Core.YeouijuModel;
+using Core.QuadeliaModel;
 using System.Collections.Concurrent;
 using Xamarin;
 
