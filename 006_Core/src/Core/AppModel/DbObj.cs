@@ -14,7 +14,7 @@ namespace Core.AppModel
 	/// <summary>
 	/// For EVERYTHING the server sends us.
 	/// </summary>
-	[Preserve(AllMembers = true)]
+	[Android.Runtime.Preserve(AllMembers = true)]
 	[Table("Obj")]
 	[DataContract()]
 	public class DbObj :
