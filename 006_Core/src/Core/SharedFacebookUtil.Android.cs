@@ -288,7 +288,7 @@ namespace Core
 						progress.Done();
 						progress = null;
 
-						var progress_message = context.GetString("Album successfully shared with friends", null);
+						var progress_message = Vernacular.Catalog.GetString("Album successfully shared with friends", null);
 						Logger.WriteLine("[Facebook] Share album success");
 
 						if (!context.IsFinishedOrFinishing)

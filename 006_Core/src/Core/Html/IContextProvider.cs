@@ -1,12 +1,69 @@
+using System.Threading;
+using System.Threading.Tasks;
+using Android.App;
+
 namespace Core.Html
 {
     /// <summary>
     /// A screen that view models and platform tasks can reach a context through: the app's
     /// activities, fragments and services implement it (App.Droid.BaseActivity,
     /// ViewModelFragment, OobService, ...), and IContextProviderExtensions.GetContext turns it
-    /// into the Activity that shows dialogs and starts intents.
+    /// into the Activity that shows dialogs and starts intents. The members below work from the
+    /// screen's activity, so an implementing screen need not write them.
     /// </summary>
     public interface IContextProvider
     {
+        /// <summary>
+        /// True once the screen has no activity any more, or its activity is finishing or
+        /// destroyed.
+        /// </summary>
+        bool IsFinishedOrFinishing
+        {
+            get
+            {
+                var activity = ScreenActivity(this);
+                return activity == null || activity.IsFinishing || activity.IsDestroyed;
+            }
+        }
+
+        /// <summary>
+        /// Whether this screen can show dialogs: an activity or a fragment in one can, a service
+        /// cannot.
+        /// </summary>
+        bool PlatformCanShowRichUI
+        {
+            get { return ScreenActivity(this) != null; }
+        }
+
+        /// <summary>
+        /// Cancels what the screen started when it goes away; a screen that keeps no such token
+        /// gives CancellationToken.None.
+        /// </summary>
+        CancellationToken CancellationToken
+        {
+            get { return CancellationToken.None; }
+        }
+
+        /// <summary>
+        /// Whether the screen is in the foreground (resumed) now.
+        /// </summary>
+        Task<bool> ForegroundActive()
+        {
+            object screen = this;
+            var lifecycle = screen as IManagedLifecycle;
+            if (lifecycle != null)
+                return Task.FromResult(lifecycle.IsResumed && !lifecycle.IsDestroyed);
+            var fragment = screen as Fragment;
+            if (fragment != null)
+                return Task.FromResult(fragment.IsResumed);
+            return Task.FromResult(!IsFinishedOrFinishing);
+        }
+
+        private static Activity ScreenActivity(IContextProvider provider)
+        {
+            object screen = provider;
+            var fragment = screen as Fragment;
+            return fragment != null ? fragment.Activity : screen as Activity;
+        }
     }
 }
