@@ -67,8 +67,7 @@ namespace Core.Util
                 _Next = doubled > _Max ? _Max : doubled;
             }
             var wait = Task.Delay(delay, cancel);
-            if (groupReset != null)
-                await Task.WhenAny(wait, groupReset);
+            await Task.WhenAny(groupReset == null ? new[] { wait } : new[] { wait, groupReset });
             cancel.ThrowIfCancellationRequested();
         }
     }
