@@ -49,7 +49,7 @@ namespace Core
 				}
 				else
 				{
-					_StackTrace = Environment.StackTrace;
+					_StackTrace = System.Environment.StackTrace;
 					MonitorAction(action);
 				}
 			}
@@ -61,7 +61,7 @@ namespace Core
 				}
 				else
 				{
-					_StackTrace = Environment.StackTrace;
+					_StackTrace = System.Environment.StackTrace;
 					_MainHandler.Post(() => { MonitorAction(action); });
 				}
 			}
