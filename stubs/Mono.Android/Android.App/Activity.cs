@@ -1,8 +1,8 @@
 // Stand-in for Android.App.Activity: one screen of the app. The host (see AndroidHost) attaches
 // its base context and intent and drives its lifecycle; starting another activity, setting a
 // result and finishing go to the host's queue. RunOnUiThread runs the action at once on the main
-// thread, else queues it on the main looper. The content view sits in a root frame (ContentRoot)
-// that FindViewById searches; the options menu is made on first ask (OptionsMenu).
+// thread, else queues it on the main looper. The content view goes into the activity's Window,
+// which FindViewById searches; the options menu is made on first ask (OptionsMenu).
 using System;
 using Android.Content;
 using Android.Content.PM;
@@ -18,7 +18,7 @@ namespace Android.App
     {
         FragmentManager _FragmentManager;
         Intent _Intent;
-        FrameLayout _ContentRoot;
+        Window _Window;
         IMenu _OptionsMenu;
         ActionBar _ActionBar;
 
@@ -73,44 +73,75 @@ namespace Android.App
 
         public virtual FragmentManager FragmentManager => _FragmentManager ?? (_FragmentManager = new FragmentManager(this));
 
-        // The frame the content view is put in (android.R.id.content).
-        public FrameLayout ContentRoot => _ContentRoot ?? (_ContentRoot = new FrameLayout(this) { Id = Android.Resource.Id.Content });
+        public virtual Window Window => _Window ?? (_Window = new Window(this));
+
+        public IWindowManager WindowManager => (IWindowManager)GetSystemService(WindowService);
 
         public virtual void SetContentView(int layoutResID)
         {
-            ContentRoot.RemoveAllViews();
-            LayoutInflater.Inflate(layoutResID, ContentRoot, true);
+            Window.SetContentView(layoutResID);
             OnContentChanged();
         }
 
         public virtual void SetContentView(View view)
         {
-            ContentRoot.RemoveAllViews();
-            if (view != null)
-                ContentRoot.AddView(view);
+            Window.SetContentView(view);
             OnContentChanged();
         }
 
         public virtual void SetContentView(View view, ViewGroup.LayoutParams @params)
         {
-            ContentRoot.RemoveAllViews();
-            if (view != null)
-                ContentRoot.AddView(view, @params);
+            Window.SetContentView(view, @params);
             OnContentChanged();
         }
 
         public virtual void AddContentView(View view, ViewGroup.LayoutParams @params)
         {
-            if (view != null)
-                ContentRoot.AddView(view, @params);
+            Window.AddContentView(view, @params);
             OnContentChanged();
         }
 
         public virtual void OnContentChanged() { }
 
-        public virtual View FindViewById(int id) => ContentRoot.FindViewById(id);
+        public virtual View FindViewById(int id) => Window.FindViewById(id);
 
-        public T FindViewById<T>(int id) where T : View => ContentRoot.FindViewById<T>(id);
+        public T FindViewById<T>(int id) where T : View => Window.FindViewById<T>(id);
+
+        public View CurrentFocus => FindFocused(Window.DecorView);
+
+        static View FindFocused(View v)
+        {
+            if (v == null)
+                return null;
+            if (v.IsFocused)
+                return v;
+            if (v is ViewGroup g)
+                for (var i = 0; i < g.ChildCount; i++)
+                {
+                    var f = FindFocused(g.GetChildAt(i));
+                    if (f != null)
+                        return f;
+                }
+            return null;
+        }
+
+        // The class name relative to the package ("App.Droid.X" in package "App.Droid" is ".X").
+        public string LocalClassName
+        {
+            get
+            {
+                var name = GetType().FullName;
+                var pkg = PackageName;
+                return pkg != null && name.StartsWith(pkg + ".") ? name.Substring(pkg.Length + 1) : name;
+            }
+        }
+
+        // Made again with the same intent: the host is asked to start it and this one finishes.
+        public virtual void Recreate()
+        {
+            AndroidHost.Send(new HostRequest { Kind = HostRequestKind.StartActivity, Intent = new Intent(Intent ?? new Intent(this, GetType())), Sender = this });
+            Finish();
+        }
 
         public LayoutInflater LayoutInflater => LayoutInflater.From(this);
 
@@ -156,7 +187,7 @@ namespace Android.App
         public virtual bool DispatchTouchEvent(MotionEvent ev)
         {
             OnUserInteraction();
-            return ContentRoot.DispatchTouchEvent(ev) || OnTouchEvent(ev);
+            return Window.DecorView.DispatchTouchEvent(ev) || OnTouchEvent(ev);
         }
 
         public virtual bool OnTouchEvent(MotionEvent e) => false;

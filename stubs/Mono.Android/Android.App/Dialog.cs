@@ -1,6 +1,6 @@
 // Stand-in for Android.App.Dialog: a small window over an activity. Showing and dismissing only
-// keep the state and tell the listeners; the content view sits in a root frame that FindViewById
-// searches.
+// keep the state and tell the listeners; the content view goes into the dialog's Window, which
+// FindViewById searches.
 using System;
 using Android.Content;
 using Android.OS;
@@ -41,35 +41,30 @@ namespace Android.App
 
         public Java.Lang.ICharSequence TitleFormatted { get; private set; }
 
-        FrameLayout _ContentRoot;
+        Window _Window;
 
-        public FrameLayout ContentRoot => _ContentRoot ?? (_ContentRoot = new FrameLayout(Context) { Id = Android.Resource.Id.Content });
+        public Window Window => _Window ?? (_Window = new Window(Context));
 
         public LayoutInflater LayoutInflater => LayoutInflater.From(Context);
 
-        public void SetContentView(int layoutResID)
-        {
-            ContentRoot.RemoveAllViews();
-            LayoutInflater.Inflate(layoutResID, ContentRoot, true);
-        }
+        public void SetContentView(int layoutResID) => Window.SetContentView(layoutResID);
 
-        public void SetContentView(View view)
-        {
-            ContentRoot.RemoveAllViews();
-            if (view != null)
-                ContentRoot.AddView(view);
-        }
+        public void SetContentView(View view) => Window.SetContentView(view);
 
-        public void SetContentView(View view, ViewGroup.LayoutParams @params)
-        {
-            ContentRoot.RemoveAllViews();
-            if (view != null)
-                ContentRoot.AddView(view, @params);
-        }
+        public void SetContentView(View view, ViewGroup.LayoutParams @params) => Window.SetContentView(view, @params);
 
-        public View FindViewById(int id) => ContentRoot.FindViewById(id);
+        public View FindViewById(int id) => Window.FindViewById(id);
 
-        public T FindViewById<T>(int id) where T : View => ContentRoot.FindViewById<T>(id);
+        public T FindViewById<T>(int id) where T : View => Window.FindViewById<T>(id);
+
+        // The message a dismissal sends (Message.SendToTarget) to its handler.
+        public Message DismissMessage { get; private set; }
+
+        public void SetDismissMessage(Message msg) => DismissMessage = msg;
+
+        public Message CancelMessage { get; private set; }
+
+        public void SetCancelMessage(Message msg) => CancelMessage = msg;
 
         public event EventHandler ShowEvent;
         public event EventHandler DismissEvent;
@@ -118,12 +113,16 @@ namespace Android.App
             OnStop();
             DismissEvent?.Invoke(this, EventArgs.Empty);
             _OnDismiss?.OnDismiss(this);
+            if (DismissMessage != null)
+                Message.Obtain(DismissMessage).SendToTarget();
         }
 
         public virtual void Cancel()
         {
             CancelEvent?.Invoke(this, EventArgs.Empty);
             _OnCancel?.OnCancel(this);
+            if (CancelMessage != null)
+                Message.Obtain(CancelMessage).SendToTarget();
             Dismiss();
         }
 

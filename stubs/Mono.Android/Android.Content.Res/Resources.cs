@@ -63,6 +63,21 @@ namespace Android.Content.Res
 
         public string GetQuantityString(int id, int quantity, params Java.Lang.Object[] formatArgs) => GetString(id, formatArgs);
 
+        // The drawable's picture from the app's resource files (drawable*/<name>.png…); a drawable
+        // without one is a transparent colour, which draws nothing.
+        public Android.Graphics.Drawables.Drawable GetDrawable(int id)
+        {
+            var d = Value<Android.Graphics.Drawables.Drawable>(id, null);
+            if (d != null)
+                return d;
+            var bitmap = Android.Graphics.BitmapFactory.DecodeResource(this, id);
+            return bitmap != null
+                ? new Android.Graphics.Drawables.BitmapDrawable(this, bitmap)
+                : (Android.Graphics.Drawables.Drawable)new Android.Graphics.Drawables.ColorDrawable(Android.Graphics.Color.Transparent);
+        }
+
+        public Android.Graphics.Color GetColor(int id) => new Android.Graphics.Color(Value(id, 0));
+
         public string[] GetStringArray(int id) => Value<string[]>(id, new string[0]);
 
         public int[] GetIntArray(int id) => Value<int[]>(id, new int[0]);

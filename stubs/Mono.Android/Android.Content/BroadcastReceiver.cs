@@ -13,18 +13,26 @@ namespace Android.Content
 
         public abstract void OnReceive(Context context, Intent intent);
 
-        public int ResultCode { get; set; }
+        // An ordered broadcast's result, kept for the host that delivered it.
+        public Android.App.Result ResultCode { get; set; }
 
         public string ResultData { get; set; }
 
-        public bool IsOrderedBroadcast => false;
+        public Android.OS.Bundle ResultExtras { get; set; }
 
-        public void AbortBroadcast() { }
+        public bool IsOrderedBroadcast { get; set; }
 
-        public void SetResult(int code, string data, Android.OS.Bundle extras)
+        public bool AbortBroadcastRequested { get; private set; }
+
+        public void AbortBroadcast() => AbortBroadcastRequested = true;
+
+        public void InvokeAbortBroadcast() => AbortBroadcast();
+
+        public void SetResult(Android.App.Result code, string data, Android.OS.Bundle extras)
         {
             ResultCode = code;
             ResultData = data;
+            ResultExtras = extras;
         }
     }
 }

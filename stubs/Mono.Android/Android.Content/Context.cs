@@ -83,6 +83,10 @@ namespace Android.Content
 
         public virtual string[] FileList() => FilesDir.List();
 
+        public virtual Java.IO.File GetFileStreamPath(string name) => new Java.IO.File(Path.Combine(FilesDir.AbsolutePath, name));
+
+        public TypedArray ObtainStyledAttributes(Android.Util.IAttributeSet set, int[] attrs) => TypedArray.From(set, attrs, Resources.DisplayMetrics);
+
         static Java.IO.File Dir(string sub) => new Java.IO.File(AndroidHost.Folder(Path.Combine(AndroidHost.AppDataDir, sub)));
 
         public virtual ISharedPreferences GetSharedPreferences(string name, FileCreationMode mode) => SharedPreferences.Open(name);

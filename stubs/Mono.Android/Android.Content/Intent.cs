@@ -32,6 +32,7 @@ namespace Android.Content
         public const string CategoryOpenable = "android.intent.category.OPENABLE";
         public const string ExtraAllowMultiple = "android.intent.extra.ALLOW_MULTIPLE";
         public const string ExtraEmail = "android.intent.extra.EMAIL";
+        public const string ExtraInitialIntents = "android.intent.extra.INITIAL_INTENTS";
         public const string ExtraLocalOnly = "android.intent.extra.LOCAL_ONLY";
         public const string ExtraShortcutIconResource = "android.intent.extra.shortcut.ICON_RESOURCE";
         public const string ExtraShortcutIntent = "android.intent.extra.shortcut.INTENT";
@@ -173,6 +174,7 @@ namespace Android.Content
         public Intent PutExtra(string name, string[] value) => Put(name, value);
         public Intent PutExtra(string name, Bundle value) => Put(name, value);
         public Intent PutExtra(string name, IParcelable value) => Put(name, value);
+        public Intent PutExtra(string name, IParcelable[] value) => Put(name, value);
         public Intent PutExtra(string name, Java.IO.ISerializable value) => Put(name, value);
         public Intent PutExtra(string name, Java.Lang.ICharSequence value) => Put(name, value);
         public Intent PutStringArrayListExtra(string name, IList<string> value) => Put(name, value);
@@ -195,7 +197,90 @@ namespace Android.Content
         public Java.Lang.ICharSequence GetCharSequenceExtra(string name) => _Extras?.GetCharSequence(name);
         public IList<string> GetStringArrayListExtra(string name) => _Extras?.GetStringArrayList(name);
         public IList<Java.Lang.Integer> GetIntegerArrayListExtra(string name) => _Extras?.GetIntegerArrayList(name);
-        public IList<IParcelable> GetParcelableArrayListExtra(string name) => _Extras?.GetParcelableArrayList(name);
+        // The list as .NET values (a Java box becomes its value), as Xamarin.Android hands it over.
+        public System.Collections.IList GetParcelableArrayListExtra(string name)
+        {
+            var list = _Extras?.GetRaw(name) as System.Collections.IEnumerable;
+            if (list == null)
+                return null;
+            var values = new System.Collections.ArrayList();
+            foreach (var item in list)
+                values.Add(item is Java.Lang.Integer i ? i.IntValue() : item is Java.Lang.Long l ? l.LongValue() : item is Java.Lang.Number n ? n.DoubleValue() : item is Java.Lang.String js ? js.ToString() : item);
+            return values;
+        }
+        public IParcelable[] GetParcelableArrayExtra(string name) => _Extras?.GetParcelableArray(name);
+
+        public ClipData ClipData { get; set; }
+
+        public void SetExtrasClassLoader(Java.Lang.ClassLoader loader) { }
+
+        // An intent written as a URI: "intent:…#Intent;…;end" (Android's form) or any other URI,
+        // which becomes a view intent for it.
+        public static Intent ParseUri(string uri, IntentUriType flags)
+        {
+            if (uri == null)
+                throw new Java.Net.URISyntaxException(uri, "null");
+            var hash = uri.IndexOf("#Intent;", StringComparison.Ordinal);
+            if (!uri.StartsWith("intent:", StringComparison.Ordinal) || hash < 0)
+                return new Intent(ActionView, Android.Net.Uri.Parse(uri));
+            var data = uri.Substring("intent:".Length, hash - "intent:".Length);
+            var intent = new Intent(ActionView);
+            if (data.Length > 0)
+                intent.Data = Android.Net.Uri.Parse(data);
+            foreach (var part in uri.Substring(hash + "#Intent;".Length).Split(';'))
+            {
+                if (part == "end")
+                    break;
+                var eq = part.IndexOf('=');
+                if (eq < 0)
+                    continue;
+                var key = part.Substring(0, eq);
+                var value = Android.Net.Uri.Decode(part.Substring(eq + 1));
+                switch (key)
+                {
+                    case "action": intent.Action = value; break;
+                    case "category": intent.AddCategory(value); break;
+                    case "type": intent.Type = value; break;
+                    case "package": intent.Package = value; break;
+                    case "component":
+                        var slash = value.IndexOf('/');
+                        var pkg = slash < 0 ? value : value.Substring(0, slash);
+                        var cls = slash < 0 ? "" : value.Substring(slash + 1);
+                        intent.SetClassName(pkg, cls.StartsWith(".") ? pkg + cls : cls);
+                        break;
+                    case "scheme": intent.Data = Android.Net.Uri.Parse(value + ":" + data); break;
+                    case "launchFlags": intent.Flags = (ActivityFlags)Convert.ToInt32(value, value.StartsWith("0x") ? 16 : 10); break;
+                    default:
+                        if (key.Length > 2 && key[1] == '.')
+                        {
+                            var name = key.Substring(2);
+                            switch (key[0])
+                            {
+                                case 'S': intent.PutExtra(name, value); break;
+                                case 'B': intent.PutExtra(name, value == "true"); break;
+                                case 'i': intent.PutExtra(name, int.Parse(value, System.Globalization.CultureInfo.InvariantCulture)); break;
+                                case 'l': intent.PutExtra(name, long.Parse(value, System.Globalization.CultureInfo.InvariantCulture)); break;
+                            }
+                        }
+                        break;
+                }
+            }
+            return intent;
+        }
+
+        // A resource (package and name) an app shortcut takes its icon from.
+        public class ShortcutIconResource : Java.Lang.Object, IParcelable
+        {
+            public string PackageName { get; set; }
+
+            public string ResourceName { get; set; }
+
+            public static ShortcutIconResource FromContext(Context context, int resourceId) => new ShortcutIconResource
+            {
+                PackageName = context?.PackageName,
+                ResourceName = context?.PackageName + ":" + context?.Resources.GetResourceName(resourceId),
+            };
+        }
 
         public static Intent CreateChooser(Intent target, Java.Lang.ICharSequence title)
         {
@@ -218,6 +303,14 @@ namespace Android.Content
             if (_Extras != null && !_Extras.IsEmpty) parts.Add("(has extras)");
             return "Intent { " + string.Join(" ", parts) + " }";
         }
+    }
+
+    [Flags]
+    public enum IntentUriType
+    {
+        None = 0,
+        Scheme = 1,
+        AndroidAppScheme = 2,
     }
 
     [Flags]

@@ -1,5 +1,6 @@
 // Part of the stand-in for Android.Content.Context: the system services Context.GetSystemService
-// answers, one each a process, made on first ask.
+// answers, one each a process, made on first ask (a layout inflater for the application context;
+// an activity's own inflater comes from LayoutInflater.From).
 using System;
 using System.Collections.Generic;
 
@@ -28,6 +29,12 @@ namespace Android.Content
         {
             switch (name)
             {
+                case Context.WindowService: return new Android.Views.WindowManager(new Android.Views.Display(context.Resources.DisplayMetrics));
+                case Context.LayoutInflaterService: return Android.Views.LayoutInflater.From(Android.App.Application.Context);
+                case Context.InputMethodService: return new Android.Views.InputMethods.InputMethodManager();
+                case Context.ClipboardService: return new ClipboardManager();
+                case Context.ConnectivityService: return new Android.Net.ConnectivityManager();
+                case Context.VibratorService: return new Android.OS.Vibrator();
                 case Context.PowerService: return new Android.OS.PowerManager();
                 case Context.AudioService: return new Android.Media.AudioManager();
                 case Context.TelephonyService: return new Android.Telephony.TelephonyManager();

@@ -17,6 +17,9 @@ namespace Android.Net
 
         public static Uri Parse(string uriString) => uriString == null ? null : new StringUri(uriString);
 
+        public static Uri FromParts(string scheme, string ssp, string fragment) =>
+            new StringUri(scheme + ":" + Encode(ssp) + (fragment == null ? "" : "#" + Encode(fragment)));
+
         public static Uri FromFile(Java.IO.File file) => file == null ? null : new StringUri(new System.Uri(file.AbsolutePath).AbsoluteUri);
 
         public static Uri WithAppendedPath(Uri baseUri, string pathSegment) => baseUri.BuildUpon().AppendEncodedPath(pathSegment).Build();

@@ -92,6 +92,7 @@ namespace Android.OS
         public void PutIntegerArrayList(string key, IList<Java.Lang.Integer> value) => Put(key, value);
         public void PutParcelable(string key, IParcelable value) => Put(key, value);
         public void PutParcelableArrayList(string key, IList<IParcelable> value) => Put(key, value);
+        public void PutParcelableArray(string key, IParcelable[] value) => Put(key, value);
         public void PutSerializable(string key, Java.IO.ISerializable value) => Put(key, value);
         public void PutBundle(string key, Bundle value) => Put(key, value);
         public void PutCharSequence(string key, Java.Lang.ICharSequence value) => Put(key, value);
@@ -116,6 +117,7 @@ namespace Android.OS
         public IList<Java.Lang.Integer> GetIntegerArrayList(string key) => Read<IList<Java.Lang.Integer>>(key, null);
         public Java.Lang.Object GetParcelable(string key) => Read<IParcelable>(key, null) as Java.Lang.Object;
         public IList<IParcelable> GetParcelableArrayList(string key) => Read<IList<IParcelable>>(key, null);
+        public IParcelable[] GetParcelableArray(string key) => Read<IParcelable[]>(key, null);
         public Java.IO.ISerializable GetSerializable(string key) => Read<Java.IO.ISerializable>(key, null);
         public Bundle GetBundle(string key) => Read<Bundle>(key, null);
         public Java.Lang.ICharSequence GetCharSequence(string key) => Read<Java.Lang.ICharSequence>(key, null);

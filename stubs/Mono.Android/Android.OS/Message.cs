@@ -22,6 +22,11 @@ namespace Android.OS
 
         public static Message Obtain(Handler h, int what) => new Message { Target = h, What = what };
 
+        public static Message Obtain(Message orig) => orig == null ? new Message() : new Message
+        {
+            What = orig.What, Arg1 = orig.Arg1, Arg2 = orig.Arg2, Obj = orig.Obj, Data = new Bundle(orig.Data), Target = orig.Target, Callback = orig.Callback,
+        };
+
         public void SendToTarget() => Target?.SendMessage(this);
     }
 }

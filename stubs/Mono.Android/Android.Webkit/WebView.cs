@@ -131,6 +131,10 @@ namespace Android.Webkit
 
         public void ClearHistory() => _History.Clear();
 
+        public void ClearFormData() { }
+
+        public void FreeMemory() { }
+
         public void OnPause() => IsPaused = true;
 
         public void OnResume() => IsPaused = false;

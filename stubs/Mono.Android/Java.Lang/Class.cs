@@ -19,6 +19,8 @@ namespace Java.Lang
 
         public Class Superclass => FromType(Type?.BaseType);
 
+        public ClassLoader ClassLoader => ClassLoader.SystemClassLoader;
+
         // The .NET type of that name, or the one bound to that Java name ([Register]).
         public static Class ForName(string className)
         {

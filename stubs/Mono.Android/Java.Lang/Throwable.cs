@@ -48,6 +48,8 @@ namespace Java.Lang
     {
         public IllegalArgumentException() { }
         public IllegalArgumentException(string message) : base(message) { }
+        public IllegalArgumentException(string message, Throwable cause) : base(message, cause) { }
+        public IllegalArgumentException(Throwable cause) : base(cause) { }
         public IllegalArgumentException(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
     }
 
@@ -103,5 +105,35 @@ namespace Java.Lang
     public class IllegalAccessException : ReflectiveOperationException
     {
         public IllegalAccessException(string message) : base(message) { }
+    }
+
+    public class NumberFormatException : IllegalArgumentException
+    {
+        public NumberFormatException() { }
+        public NumberFormatException(string message) : base(message) { }
+    }
+
+    public class ClassCastException : RuntimeException
+    {
+        public ClassCastException() { }
+        public ClassCastException(string message) : base(message) { }
+    }
+
+    public class UnsupportedOperationException : RuntimeException
+    {
+        public UnsupportedOperationException() { }
+        public UnsupportedOperationException(string message) : base(message) { }
+    }
+
+    public class Error : Throwable
+    {
+        public Error() { }
+        public Error(string message) : base(message) { }
+    }
+
+    public class IllegalAccessError : Error
+    {
+        public IllegalAccessError() { }
+        public IllegalAccessError(string message) : base(message) { }
     }
 }

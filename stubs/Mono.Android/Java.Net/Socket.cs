@@ -42,6 +42,11 @@ namespace Java.Net
         public override string ToString() => HostName + "/" + HostAddress;
     }
 
+    public class URISyntaxException : Java.Lang.Exception
+    {
+        public URISyntaxException(string input, string reason) : base(reason + ": " + input) { }
+    }
+
     public class UnknownHostException : Java.IO.IOException
     {
         public UnknownHostException(string message) : base(message) { }

@@ -10,6 +10,8 @@ namespace Java.Util
         public static readonly Locale English = new Locale("en");
         public static readonly Locale Us = new Locale("en", "US");
         public static readonly Locale Root = new Locale("");
+        public static readonly Locale SimplifiedChinese = new Locale("zh", "CN");
+        public static readonly Locale TraditionalChinese = new Locale("zh", "TW");
 
         public Locale(string language) : this(language, "") { }
 
@@ -52,6 +54,17 @@ namespace Java.Util
         public string DisplayLanguage => Culture()?.DisplayName ?? Language;
 
         public string DisplayName => Culture()?.DisplayName ?? ToString();
+
+        public string DisplayCountry
+        {
+            get
+            {
+                if (Country.Length == 0)
+                    return "";
+                try { return new System.Globalization.RegionInfo(Country).DisplayName; }
+                catch (ArgumentException) { return Country; }
+            }
+        }
 
         public string ToLanguageTag() => Country.Length == 0 ? Language : Language + "-" + Country;
 
