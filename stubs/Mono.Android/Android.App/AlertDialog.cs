@@ -45,6 +45,10 @@ namespace Android.App
 
         public void SetIcon(int iconId) => IconId = iconId;
 
+        public Android.Graphics.Drawables.Drawable Icon { get; private set; }
+
+        public void SetIcon(Android.Graphics.Drawables.Drawable icon) => Icon = icon;
+
         public void SetButton(int whichButton, string text, EventHandler<DialogClickEventArgs> handler)
         {
             _ButtonTexts[whichButton] = text;
@@ -106,6 +110,7 @@ namespace Android.App
             public Builder SetMessage(int messageId) => SetMessage(Text(messageId));
             public Builder SetMessage(Java.Lang.ICharSequence message) => Step(d => d.SetMessage(message));
             public Builder SetIcon(int iconId) => Step(d => d.SetIcon(iconId));
+            public Builder SetIcon(Android.Graphics.Drawables.Drawable icon) => Step(d => d.SetIcon(icon));
             public Builder SetView(View view) => Step(d => d.SetView(view));
             public Builder SetView(int layoutResId) => Step(d => d.SetView(LayoutInflater.From(_Context).Inflate(layoutResId, null)));
             public Builder SetCustomTitle(View customTitleView) => this;

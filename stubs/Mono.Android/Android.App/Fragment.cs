@@ -71,7 +71,7 @@ namespace Android.App
 
         public string GetString(int resId, params Java.Lang.Object[] formatArgs) => Resources.GetString(resId, formatArgs);
 
-        public Java.Lang.ICharSequence GetText(int resId) => Resources.GetText(resId);
+        public string GetText(int resId) => Resources.GetText(resId);
 
         public void SetHasOptionsMenu(bool hasMenu) => HasOptionsMenu = hasMenu;
 

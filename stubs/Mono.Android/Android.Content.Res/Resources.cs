@@ -55,9 +55,29 @@ namespace Android.Content.Res
         public string GetString(int id, params Java.Lang.Object[] formatArgs) =>
             JavaFormat.Format(GetString(id), formatArgs?.Select(a => (object)a?.ToString()).ToArray());
 
-        public Java.Lang.ICharSequence GetText(int id) => new Java.Lang.String(GetString(id));
+        public string GetText(int id) => GetString(id);
 
-        public Java.Lang.ICharSequence GetTextFormatted(int id) => GetText(id);
+        public Java.Lang.ICharSequence GetTextFormatted(int id) => new Java.Lang.String(GetString(id));
+
+        public Theme NewTheme() => new Theme(this);
+
+        // A theme's attribute values. The stand-in theme knows the action bar's size (Android's
+        // default of 56dp); other attributes are not set.
+        public sealed class Theme : Java.Lang.Object
+        {
+            readonly Resources _Resources;
+
+            internal Theme(Resources resources) { _Resources = resources; }
+
+            public bool ResolveAttribute(int resid, TypedValue outValue, bool resolveRefs)
+            {
+                if (resid != Android.Resource.Attribute.ActionBarSize || outValue == null)
+                    return false;
+                outValue.Type = DataType.Dimension;
+                outValue.Data = TypedValue.ComplexFromInt(56, ComplexUnitType.Dip);
+                return true;
+            }
+        }
 
         public string GetQuantityString(int id, int quantity) => GetString(id);
 

@@ -1,31 +1,24 @@
 // Stand-in for Android.Content.ClipboardManager and ClipData: the device's clipboard, holding one
-// clip (plain text or a URI) for this process.
+// clip (plain text or a URI) for this process; its text is the first item's (the older
+// Android.Text.ClipboardManager view of it).
 using System;
 using System.Collections.Generic;
 using Android.Runtime;
 
 namespace Android.Content
 {
-    public class ClipboardManager : Java.Lang.Object
+    public class ClipboardManager : Android.Text.ClipboardManager
     {
         internal ClipboardManager() { }
-
-        protected ClipboardManager(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
         public ClipData PrimaryClip { get; set; }
 
         public bool HasPrimaryClip => PrimaryClip != null;
 
-        public Java.Lang.ICharSequence TextFormatted
+        public override Java.Lang.ICharSequence TextFormatted
         {
             get => PrimaryClip?.ItemCount > 0 ? PrimaryClip.GetItemAt(0).TextFormatted : null;
             set => PrimaryClip = ClipData.NewPlainText(new Java.Lang.String(""), value);
-        }
-
-        public string Text
-        {
-            get => TextFormatted?.ToString();
-            set => PrimaryClip = ClipData.NewPlainText("", value);
         }
     }
 
@@ -46,6 +39,8 @@ namespace Android.Content
         public Java.Lang.ICharSequence Label { get; }
 
         public string[] MimeTypes { get; }
+
+        public ClipDescription Description => new ClipDescription(Label, MimeTypes);
 
         public int ItemCount => _Items.Count;
 
@@ -80,5 +75,22 @@ namespace Android.Content
 
             public Intent Intent { get; }
         }
+    }
+
+    public class ClipDescription : Java.Lang.Object
+    {
+        readonly string[] _MimeTypes;
+
+        public ClipDescription(Java.Lang.ICharSequence label, string[] mimeTypes)
+        {
+            Label = label;
+            _MimeTypes = mimeTypes ?? new string[0];
+        }
+
+        public Java.Lang.ICharSequence Label { get; }
+
+        public int MimeTypeCount => _MimeTypes.Length;
+
+        public string GetMimeType(int index) => _MimeTypes[index];
     }
 }

@@ -144,9 +144,13 @@ namespace Android.Content
 
         public string GetString(int resId, params Java.Lang.Object[] formatArgs) => Resources.GetString(resId, formatArgs);
 
-        public Java.Lang.ICharSequence GetText(int resId) => Resources.GetText(resId);
+        public string GetText(int resId) => Resources.GetText(resId);
 
-        public string GetTextFormatted(int resId) => Resources.GetString(resId);
+        public Java.Lang.ICharSequence GetTextFormatted(int resId) => Resources.GetTextFormatted(resId);
+
+        Resources.Theme _Theme;
+
+        public virtual Resources.Theme Theme => _Theme ?? (_Theme = Resources.NewTheme());
 
         public virtual Permission CheckCallingOrSelfPermission(string permission) => Permission.Granted;
 
