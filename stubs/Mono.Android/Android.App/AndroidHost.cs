@@ -15,8 +15,11 @@
 // - Broadcasts: receivers registered with Context.RegisterReceiver are kept in Receivers;
 //   DeliverBroadcast(intent) calls OnReceive on those whose filter matches.
 // - The main thread: Handler.Post and Activity.RunOnUiThread queue their action on
-//   Android.OS.Looper.MainLooper; the runner pumps it (Looper.MainLooper.RunPending(), RunOne or
-//   Looper.Loop()).
+//   Android.OS.Looper.MainLooper; the runner calls Looper.PrepareMainLooper() on the thread that
+//   plays the UI thread (RunOnUiThread then runs at once there) and pumps the queue
+//   (Looper.MainLooper.RunPending(), RunOne(timeout) or Looper.Loop()).
+// - Content providers: ContentResolver finds the app's [ContentProvider] classes itself (see
+//   Providers); an ordered broadcast's result stays on the receiver (ResultCode…).
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
