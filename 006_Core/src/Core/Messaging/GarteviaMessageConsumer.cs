@@ -228,11 +228,11 @@ namespace Core.Messaging {
                     Gartevia.LDDirtyFeedsResponse resp = null;
                     try {
                         resp = await msgClient.Call<Gartevia.LDDirtyFeedsResponse>(caught_up ?
-                            (object)new Gartevia.LDContinueDirtyFeedsFromRequest {
-                                LastWriteTime = device_state.FeedSyncStart
+                            (object)new Gartevia.LDGetDirtyFeedsRequest {
+                                Since = device_state.FeedSyncStart
                             } :
-                            new Gartevia.LDGetDirtyFeedsSinceRequest {
-                                LastWriteTime = device_state.FeedSyncEnd
+                            new Gartevia.LDGetDirtyFeedsRequest {
+                                Since = device_state.FeedSyncEnd
                             });
                     } catch(GarteviaException e) {
                         Logger.WriteLine("checking dirty feeds failed {0}", e);
@@ -298,7 +298,7 @@ namespace Core.Messaging {
                             } else if(feed.Acceptance == 3) {
                                 // For acceptance 3 the feed is deleted together with the Like
                                 // notifications whose referenced object belongs to it.
-                                var app_storage = (AppStorageContext)storage;
+                                var app_storage = (AppModel.AppStorageContext)storage;
                                 var likes = new List<Notification>();
                                 foreach(var notification in app_storage.App.ListLatestNotifications<Notification>()) {
                                     if(notification.Type == NotificationType.Like) {

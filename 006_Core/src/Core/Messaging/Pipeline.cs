@@ -68,11 +68,21 @@ namespace Core.Messaging
             }
         }
         /// <summary>
+        /// Completes once Start has attached the provider and started the sync.
+        /// </summary>
+        public Task StartupTask
+        {
+            get
+            {
+                return this._StartupTaskCompletionSource.Task;
+            }
+        }
+        /// <summary>
         /// Returns without waiting for startup; the provider and sync start on a thread-pool task,
         /// and _StartupTaskCompletionSource completes only after all of them have started.
         /// </summary>
         public void Start<TStorageContext>(IPipelineProvider<TStorageContext> provider)
-            where TStorageContext : Model.GarteviaStorageContext
+            where TStorageContext : YeouijuStorageContext
         {
             // Quick exit without locking; the locked check inside the task is what actually makes
             // startup happen only once.
