@@ -81,7 +81,13 @@ namespace Android.Widget
 
         public ICharSequence HintFormatted { get; set; }
 
+        // In pixels, as Android answers it.
         public float TextSize { get; set; } = 14f;
+
+        public void SetTextSize(ComplexUnitType unit, float size)
+        {
+            TextSize = TypedValue.ApplyDimension(unit, size, (Context?.Resources ?? Android.Content.Res.Resources.System).DisplayMetrics);
+        }
 
         public Typeface Typeface { get; set; }
 
