@@ -4,6 +4,7 @@ using System;
 using Android.Content;
 using Android.Runtime;
 using Android.Util;
+using Android.Views;
 
 namespace Android.Widget
 {
@@ -28,6 +29,15 @@ namespace Android.Widget
         public void SmoothScrollTo(int x, int y)
         {
             ScrollTo(x, y);
+        }
+
+        // Scrolls to the top or the bottom of the child.
+        public bool FullScroll(FocusSearchDirection direction)
+        {
+            var child = GetChildAt(0);
+            var bottom = child == null ? 0 : Math.Max(0, child.Height - Height);
+            ScrollTo(ScrollX, direction == FocusSearchDirection.Down ? bottom : 0);
+            return true;
         }
     }
 }
