@@ -15,8 +15,6 @@ namespace Android.App
 
         public static Context Context => (Context)AndroidHost.Application ?? FallbackContext.Instance;
 
-        public static Android.OS.Handler SynchronizationContext { get; } = new Android.OS.Handler(Android.OS.Looper.MainLooper);
-
         public virtual void OnCreate()
         {
             if (AndroidHost.Application == null)

@@ -1,7 +1,9 @@
 // Stand-in for Android.OS.Looper: a thread's queue of timed actions. The main looper
 // (Looper.MainLooper) is the app's one UI thread: whoever plays the host pumps it, either by
 // calling Loop() on its own thread (until Quit) or step by step with RunPending()/RunOne().
-// Its thread is the thread that last pumped it.
+// Its thread is the thread that last pumped it (or called PrepareMainLooper); that thread gets a
+// SynchronizationContext that posts to the main looper, as Xamarin.Android's UI thread has, so
+// awaits and TaskScheduler.FromCurrentSynchronizationContext come back to it.
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -48,6 +50,34 @@ namespace Android.OS
         {
             Main.OwnerThread = System.Threading.Thread.CurrentThread;
             Current.Value = Main;
+            Main.InstallContext();
+        }
+
+        void InstallContext()
+        {
+            if (this == Main && !(SynchronizationContext.Current is MainContext))
+                SynchronizationContext.SetSynchronizationContext(new MainContext());
+        }
+
+        sealed class MainContext : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback d, object state) => Main.Enqueue(() => d(state), 0, null, null);
+
+            public override void Send(SendOrPostCallback d, object state)
+            {
+                if (Main.IsCurrentThread)
+                {
+                    d(state);
+                    return;
+                }
+                using (var done = new ManualResetEventSlim())
+                {
+                    Main.Enqueue(() => { try { d(state); } finally { done.Set(); } }, 0, null, null);
+                    done.Wait();
+                }
+            }
+
+            public override SynchronizationContext CreateCopy() => this;
         }
 
         // The current thread's looper runs its queue until Quit is called.
@@ -127,6 +157,7 @@ namespace Android.OS
         public bool RunOne(TimeSpan timeout)
         {
             OwnerThread = System.Threading.Thread.CurrentThread;
+            InstallContext();
             Entry next = null;
             var deadline = timeout == Timeout.InfiniteTimeSpan ? long.MaxValue : Now() + (long)timeout.TotalMilliseconds;
             lock (_Gate)
