@@ -642,6 +642,16 @@ namespace Gartevia
         /// </summary>
         [DataMember (Name = "l")]
         public string LocationIndicator;
+
+        /// <summary>
+        /// The handshake message of LDCompleteChallenge as the server decrypted and re-encrypted
+        /// it; UnderCoercion is 1 where the server reports that it answers under coercion.
+        /// </summary>
+        [DataMember (Name = "re")]
+        public byte[] Response;
+
+        [DataMember (Name = "u")]
+        public int UnderCoercion;
     }
 
     #endregion
@@ -1204,6 +1214,11 @@ namespace Gartevia
     [DataContract]
     public class LDMessageDeliveryPush : LDJSONLoggable
     {
+        /// <summary>
+        /// The name a push handler is registered under (WsRpcClient.CallForServices).
+        /// </summary>
+        public const string JsonTypeName = "LDMessageDeliveryPush";
+
         [DataMember (Name = "m")]
         public LDMessage Message;
     }
@@ -1215,6 +1230,11 @@ namespace Gartevia
     [DataContract]
     public class LDRealtimeMessageDeliveryPush : LDJSONLoggable
     {
+        /// <summary>
+        /// The name a push handler is registered under (WsRpcClient.CallForServices).
+        /// </summary>
+        public const string JsonTypeName = "LDRealtimeMessageDeliveryPush";
+
         [DataMember (Name = "m")]
         public LDRealtimeMessage Message;
     }
@@ -1229,6 +1249,11 @@ namespace Gartevia
     [DataContract]
     public class LDMessageTerminatedPush : LDJSONLoggable
     {
+        /// <summary>
+        /// The name a push handler is registered under (WsRpcClient.CallForServices).
+        /// </summary>
+        public const string JsonTypeName = "LDMessageTerminatedPush";
+
         [DataMember (Name = "f")]
         public LDFeed Feed;
     }

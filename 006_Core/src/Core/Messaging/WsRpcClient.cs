@@ -185,6 +185,36 @@ namespace Core.Messaging
             return session;
         }
 
+        /// <summary>
+        /// Hands the pushes of the current session to the handlers of services, chosen by the
+        /// push type's JsonTypeName, after sending arg (if any) in that session. Returns the
+        /// session, which completes when its connection ends; the handlers go with it.
+        /// </summary>
+        public async Task<Task<object>> CallForServices(object arg, Dictionary<string, Action<object>> services) {
+            Task<object> authenticated;
+            Task<object> session;
+            lock (_Pending)
+            {
+                authenticated = _Authenticated.Task;
+                session = _SessionCompletion.Task;
+            }
+            PushDelegate route = push => {
+                var name = push.GetType().GetField("JsonTypeName");
+                Action<object> handler;
+                if (name != null && services.TryGetValue((string)name.GetValue(null), out handler)) handler(push);
+            };
+            Push += route;
+            try {
+                await authenticated;
+                if (arg != null) await CallImmediate(_Encoder.EncodeCall(arg), session);
+            } catch {
+                Push -= route;
+                throw;
+            }
+            session.ContinueWith(t => Push -= route);
+            return session;
+        }
+
         public async Task CallInSession(object arg, Task<object> sessionTask) {
             if (sessionTask != _SessionCompletion.Task) throw new OperationCanceledException();
             var req = _Encoder.EncodeCall(arg);
@@ -326,39 +356,39 @@ namespace Core.Messaging
                 if (_ClusterConfiguration.IdpAuthnRequirement == Gartevia.GarteviaStrength.Required)
                 {
                     var req = new RequestContainer();
-                    req.HelloChallenge = new Gartevia.LDHelloChallenge();
+                    req.HelloChallenge = new Gartevia.LDHelloChallengeRequest();
                     req.HelloChallenge.ClientPublicKey = _ClientPublicKey;
                     req.HelloChallenge.RequestedMethods = new string[]{
                             Gartevia.MethodTypes.AesCbc128,
                     };
                     var resp = await CallImmediate(req, onlyIfIsThisSession);
                     var secret = new byte[32];
-                    if (secret.Length != MontgomeryCurve25519.KeyExchange(secret, 0, resp.HelloChallenge.Response, 0, _ClientPrivateKey, 0))
+                    if (secret.Length != MontgomeryCurve25519.KeyExchange(secret, 0, resp.HelloChallenge.DestinationResponse, 0, _ClientPrivateKey, 0))
                     {
-                        throw new GarteviaException("SecurityFailure", "Could not compute session key");
+                        throw new ApiException("SecurityFailure", "Could not compute session key");
                     }
                     var sha = SHA256.Create();
-                    _Cipher.Key = sha.ComputeHash(sha.ComputeHash(_ClusterConfiguration.SessionTemplate.XorSecret(secret, _ClientPublicKey, resp.HelloChallenge.Response)));
+                    _Cipher.Key = sha.ComputeHash(sha.ComputeHash(_ClusterConfiguration.SessionTemplate.XorSecret(secret, _ClientPublicKey, resp.HelloChallenge.DestinationResponse)));
 					var md5 = MD5.Create();
 					_Cipher.IV = md5.ComputeHash(_Cipher.Key);
                     {
                         var encrypt = _Cipher.CreateEncryptor();
                         var decrypt = _Cipher.CreateDecryptor();
-                        var message = _ClusterConfiguration.SessionTemplate.XorHandshake(_ClusterConfiguration.Handshake, secret, _ClientPublicKey, resp.HelloChallenge.Response);
+                        var message = _ClusterConfiguration.SessionTemplate.XorHandshake(_ClusterConfiguration.Handshake, secret, _ClientPublicKey, resp.HelloChallenge.DestinationResponse);
                         Array.Copy(secret, message, 8);
                         Logger.WriteLine("Completing {0}.\nHello {1}, response {2}",
                                          _Cluster,
                                          Convert.ToBase64String(_ClientPublicKey),
-                                         Convert.ToBase64String(resp.HelloChallenge.Response));
+                                         Convert.ToBase64String(resp.HelloChallenge.DestinationResponse));
                         var encryptedMessage = encrypt.TransformFinalBlock(message, 0, message.Length);
                         var req2 = new RequestContainer();
-                        req2.CompleteChallenge = new Gartevia.LDCompleteChallenge();
+                        req2.CompleteChallenge = new Gartevia.LDCompleteChallengeRequest();
                         req2.CompleteChallenge.Method = Gartevia.MethodTypes.AesCbc128;
                         req2.CompleteChallenge.Response = encryptedMessage;
                         var resp2 = await CallImmediate(req2, onlyIfIsThisSession);
                         if (new SoapHexBinary(resp2.CompleteChallenge.Response).ToString() != new SoapHexBinary(encryptedMessage).ToString())
                         {
-                            throw new GarteviaException(new Gartevia.Error { Code = "AesSetupFailure", Detail = "Failed to set up aes", Any = (resp2.CompleteChallenge.UnderCoercion == 1 ? Gartevia.Error.Reason.UnderCoercion : 0) });
+                            throw new ApiException(new Gartevia.Error { Code = "AesSetupFailure", Detail = "Failed to set up aes", Any = (resp2.CompleteChallenge.UnderCoercion == 1 ? Gartevia.Error.Reason.UnderCoercion : 0) });
                         }
                         _Encryptor = encrypt;
                         _Decryptor = decrypt;
