@@ -15,6 +15,9 @@ namespace Android.App
 
         public static Context Context => (Context)AndroidHost.Application ?? FallbackContext.Instance;
 
+        // Posts to the main looper (see Android.OS.Looper).
+        public static System.Threading.SynchronizationContext SynchronizationContext => Android.OS.Looper.MainSynchronizationContext;
+
         public virtual void OnCreate()
         {
             if (AndroidHost.Application == null)

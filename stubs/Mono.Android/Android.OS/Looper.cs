@@ -53,10 +53,13 @@ namespace Android.OS
             Main.InstallContext();
         }
 
+        // What posts to the main looper (Xamarin.Android's Application.SynchronizationContext).
+        internal static readonly SynchronizationContext MainSynchronizationContext = new MainContext();
+
         void InstallContext()
         {
             if (this == Main && !(SynchronizationContext.Current is MainContext))
-                SynchronizationContext.SetSynchronizationContext(new MainContext());
+                SynchronizationContext.SetSynchronizationContext(MainSynchronizationContext);
         }
 
         sealed class MainContext : SynchronizationContext
