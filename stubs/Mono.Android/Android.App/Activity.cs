@@ -77,6 +77,8 @@ namespace Android.App
 
         public IWindowManager WindowManager => (IWindowManager)GetSystemService(WindowService);
 
+        public bool RequestWindowFeature(WindowFeatures featureId) => Window.RequestFeature(featureId);
+
         public virtual void SetContentView(int layoutResID)
         {
             Window.SetContentView(layoutResID);

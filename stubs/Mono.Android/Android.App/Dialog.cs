@@ -47,6 +47,8 @@ namespace Android.App
 
         public LayoutInflater LayoutInflater => LayoutInflater.From(Context);
 
+        public bool RequestWindowFeature(int featureId) => Window.RequestFeature((WindowFeatures)featureId);
+
         public void SetContentView(int layoutResID) => Window.SetContentView(layoutResID);
 
         public void SetContentView(View view) => Window.SetContentView(view);
