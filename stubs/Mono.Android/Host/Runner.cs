@@ -36,7 +36,7 @@ namespace Android.Host
             void Show(Activity a)
             {
                 var lines = new List<string> { a.GetType().Name };
-                Texts(a.ContentRoot, lines);
+                Texts(a.Window.DecorView, lines);
                 screens.Add(lines.ToArray());
                 output.WriteLine("== " + string.Join(System.Environment.NewLine + "   ", lines));
             }
