@@ -77,6 +77,13 @@ namespace Android.App
 
         public IWindowManager WindowManager => (IWindowManager)GetSystemService(WindowService);
 
+        // The window's content frame (android.R.id.content), where the host runner reads the screen.
+        public FrameLayout ContentRoot => Window.ContentParent;
+
+        // An activity's inflater is its own (it inflates with the activity as the views' context).
+        public override Java.Lang.Object GetSystemService(string name) =>
+            name == LayoutInflaterService ? LayoutInflater.From(this) : base.GetSystemService(name);
+
         public bool RequestWindowFeature(WindowFeatures featureId) => Window.RequestFeature(featureId);
 
         public virtual void SetContentView(int layoutResID)

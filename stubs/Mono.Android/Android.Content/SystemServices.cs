@@ -1,6 +1,6 @@
 // Part of the stand-in for Android.Content.Context: the system services Context.GetSystemService
-// answers, one each a process, made on first ask (a layout inflater for the application context;
-// an activity's own inflater comes from LayoutInflater.From).
+// answers, one each a process, made on first ask; a layout inflater is made for the context that
+// asks (an activity answers its own, see Activity.GetSystemService).
 using System;
 using System.Collections.Generic;
 
@@ -14,6 +14,8 @@ namespace Android.Content
         {
             if (name == null)
                 return null;
+            if (name == Context.LayoutInflaterService)
+                return Android.Views.LayoutInflater.From(context);
             lock (Made)
             {
                 if (Made.TryGetValue(name, out var s))
@@ -30,7 +32,6 @@ namespace Android.Content
             switch (name)
             {
                 case Context.WindowService: return new Android.Views.WindowManager(new Android.Views.Display(context.Resources.DisplayMetrics));
-                case Context.LayoutInflaterService: return Android.Views.LayoutInflater.From(Android.App.Application.Context);
                 case Context.InputMethodService: return new Android.Views.InputMethods.InputMethodManager();
                 case Context.ClipboardService: return new ClipboardManager();
                 case Context.ConnectivityService: return new Android.Net.ConnectivityManager();
@@ -40,6 +41,7 @@ namespace Android.Content
                 case Context.TelephonyService: return new Android.Telephony.TelephonyManager();
                 case Context.LocationService: return new Android.Locations.LocationManager();
                 case Context.NfcService: return new Android.Nfc.NfcManager();
+                case Context.AccountService: return Android.Accounts.AccountManager.Get(context);
                 default: return null;
             }
         }

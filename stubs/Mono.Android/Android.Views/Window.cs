@@ -43,6 +43,9 @@ namespace Android.Views
 
         public View DecorView => _Decor;
 
+        // The content frame (android.R.id.content) that SetContentView fills.
+        internal Widget.FrameLayout ContentParent => _Content;
+
         public WindowManagerLayoutParams Attributes { get; set; } = new WindowManagerLayoutParams();
 
         public SoftInput SoftInputMode => Attributes.SoftInputMode;
