@@ -134,8 +134,10 @@ namespace Android.App
         }
 
         // Gives a component made by the runner its base context (and an activity its intent).
+        // The first one (as the app's start) brings the app's resource ids into the libraries'.
         public static void Attach(ContextWrapper component, Context baseContext, Intent intent = null)
         {
+            Android.Runtime.ResourceIdManager.UpdateIdValues();
             component.AttachBase(baseContext);
             if (component is Activity a && intent != null)
                 a.Intent = intent;

@@ -1,5 +1,6 @@
 // Stand-in for Android.App.Application: the app's one process-wide context. Made by the host (it
-// becomes AndroidHost.Application when created).
+// becomes AndroidHost.Application when created); making it brings the app's resource ids into the
+// libraries' Resource classes (ResourceIdManager.UpdateIdValues), as the app's start does.
 using System;
 using Android.Content;
 using Android.Content.Res;
@@ -9,9 +10,15 @@ namespace Android.App
 {
     public class Application : ContextWrapper
     {
-        public Application() { }
+        public Application()
+        {
+            ResourceIdManager.UpdateIdValues();
+        }
 
-        protected Application(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+        protected Application(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
+        {
+            ResourceIdManager.UpdateIdValues();
+        }
 
         public static Context Context => (Context)AndroidHost.Application ?? FallbackContext.Instance;
 

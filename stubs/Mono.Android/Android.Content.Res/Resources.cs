@@ -126,7 +126,7 @@ namespace Android.Content.Res
                 defType = name.Substring(0, slash);
                 name = name.Substring(slash + 1);
             }
-            return defType == null ? 0 : ResourceIdManager.IdOf(Kind(defType), name);
+            return defType == null ? 0 : Android.Views.AppResourceFiles.IdOf(Kind(defType), name);
         }
 
         static string Kind(string type)
@@ -137,11 +137,11 @@ namespace Android.Content.Res
                 case "attr": return "Attribute";
                 case "bool": return "Boolean";
                 case "dimen": return "Dimension";
-                default: return type;
+                default: return type.Length == 0 ? type : char.ToUpperInvariant(type[0]) + type.Substring(1);
             }
         }
 
-        public string GetResourceEntryName(int resid) => ResourceIdManager.EntryName(resid);
+        public string GetResourceEntryName(int resid) => Android.Views.AppResourceFiles.NameOf(resid);
 
         public string GetResourceName(int resid) => GetResourceEntryName(resid);
 

@@ -26,7 +26,7 @@ namespace Android.Content.Res
             var values = new string[attrs?.Length ?? 0];
             for (var i = 0; i < values.Length; i++)
             {
-                var name = ResourceIdManager.EntryName(attrs[i]);
+                var name = Android.Views.AppResourceFiles.NameOf("Attribute", attrs[i]);
                 for (var k = 0; name != null && set != null && k < set.AttributeCount; k++)
                     if (string.Equals(set.GetAttributeName(k), name, StringComparison.Ordinal))
                         values[i] = Android.Views.AppResourceFiles.ResolveText(set.GetAttributeValue(k));

@@ -1,8 +1,10 @@
-// Stand-in for Xamarin.Android's Android.Runtime.ResourceIdManager. The ids in the app's Resource
-// classes are final here (nothing to refresh); it also maps ids to their entry names and back,
-// from the nested classes (Resource.String, Resource.Id, …) of the loaded assemblies' Resource types.
+// Stand-in for Xamarin.Android's Android.Runtime.ResourceIdManager. UpdateIdValues finds the app's
+// generated Resource class (a top-level Resource with a static UpdateIdValues) and calls its
+// UpdateIdValues once, which writes the app's ids into the Resource classes of the libraries it
+// uses. The host calls it when the application starts (Application, AndroidHost.Attach); the
+// Resource classes call it from their type initializers. Ids and names: see AppResourceFiles.
 using System;
-using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 
 namespace Android.Runtime
@@ -10,60 +12,26 @@ namespace Android.Runtime
     public static class ResourceIdManager
     {
         static readonly object Gate = new object();
-        static Dictionary<int, string> _Names;
-        static Dictionary<string, int> _Ids;
-        static int _AssemblyCount;
+        static bool _Updated;
 
-        public static void UpdateIdValues() { }
-
-        static void Load()
+        public static void UpdateIdValues()
         {
             lock (Gate)
             {
-                // Read again when assemblies were loaded since (the app's may come after the first ask).
-                var count = AppDomain.CurrentDomain.GetAssemblies().Length;
-                if (_Names != null && count == _AssemblyCount)
+                if (_Updated)
                     return;
-                _AssemblyCount = count;
-                var names = new Dictionary<int, string>();
-                var ids = new Dictionary<string, int>(StringComparer.Ordinal);
-                foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
-                {
-                    if (asm.IsDynamic)
-                        continue;
-                    Type[] types;
-                    try { types = asm.GetTypes(); }
-                    catch (ReflectionTypeLoadException e) { types = Array.FindAll(e.Types, t => t != null); }
-                    foreach (var t in types)
-                    {
-                        if (t.Name != "Resource" || t.IsNested)
-                            continue;
-                        foreach (var kind in t.GetNestedTypes())
-                            foreach (var f in kind.GetFields(BindingFlags.Public | BindingFlags.Static))
-                            {
-                                if (f.FieldType != typeof(int))
-                                    continue;
-                                var id = (int)f.GetValue(null);
-                                names[id] = f.Name;
-                                ids[kind.Name.ToLowerInvariant() + "/" + f.Name] = id;
-                            }
-                    }
-                }
-                _Ids = ids;
-                _Names = names;
+                // Looked for again on a later call while the app's assembly is not loaded yet.
+                var update = AppDomain.CurrentDomain.GetAssemblies()
+                    .Where(a => !a.IsDynamic)
+                    .SelectMany(Android.Views.AppResourceFiles.LoadableTypes)
+                    .Where(t => t.Name == "Resource" && !t.IsNested)
+                    .Select(t => t.GetMethod("UpdateIdValues", BindingFlags.Public | BindingFlags.Static, null, Type.EmptyTypes, null))
+                    .FirstOrDefault(m => m != null);
+                if (update == null)
+                    return;
+                _Updated = true;
+                update.Invoke(null, null);
             }
-        }
-
-        internal static string EntryName(int id)
-        {
-            Load();
-            return _Names.TryGetValue(id, out var n) ? n : null;
-        }
-
-        internal static int IdOf(string type, string name)
-        {
-            Load();
-            return name != null && type != null && _Ids.TryGetValue(type.ToLowerInvariant() + "/" + name, out var id) ? id : 0;
         }
     }
 }

@@ -48,6 +48,13 @@ namespace Android.Views
             return Table(kind, out _).TryGetValue(id, out name) ? name : null;
         }
 
+        // The name of a resource id of any kind (styleable indexes aside), or null.
+        internal static string NameOf(int id)
+        {
+            var kinds = ResourceClasses(null).Select(t => t.Name).Where(k => k != "Styleable").Distinct().ToList();
+            return kinds.Select(k => NameOf(k, id)).FirstOrDefault(n => n != null);
+        }
+
         // The id that the app's Resource class gives a name of a kind, or 0.
         internal static int IdOf(string kind, string name)
         {
@@ -175,14 +182,15 @@ namespace Android.Views
             }
         }
 
-        // The nested classes Resource+<kind> of the loaded assemblies, the app's (the biggest) first.
+        // The nested classes Resource+<kind> (every kind when null) of the loaded assemblies, the
+        // app's (the biggest) first.
         static IEnumerable<Type> ResourceClasses(string kind)
         {
             var suffix = ".Resource+" + kind;
             return AppDomain.CurrentDomain.GetAssemblies()
                 .Where(a => !a.IsDynamic)
                 .SelectMany(LoadableTypes)
-                .Where(t => t.FullName != null && t.FullName.EndsWith(suffix, StringComparison.Ordinal))
+                .Where(t => t.FullName != null && (kind == null ? t.IsNested && t.DeclaringType.Name == "Resource" && !t.DeclaringType.IsNested : t.FullName.EndsWith(suffix, StringComparison.Ordinal)))
                 .OrderByDescending(t => t.GetFields(BindingFlags.Public | BindingFlags.Static).Length);
         }
 
