@@ -123,6 +123,8 @@ namespace Android.Views
 
         public bool VerticalScrollBarEnabled { get; set; } = true;
 
+        public virtual ScrollbarStyles ScrollBarStyle { get; set; }
+
         public float Alpha { get; set; } = 1f;
 
         public float Rotation { get; set; }
