@@ -13,7 +13,8 @@
 //   lifecycle helpers below (Create, Start, Resume, Pause, Stop, Destroy, NewIntent,
 //   ActivityResult), which call the activity's protected On… methods.
 // - Broadcasts: receivers registered with Context.RegisterReceiver are kept in Receivers;
-//   DeliverBroadcast(intent) calls OnReceive on those whose filter matches.
+//   DeliverBroadcast(intent) calls OnReceive on those whose filter matches; DeliverBroadcast(request)
+//   also plays an ordered broadcast (SendOrderedBroadcast) through to its result receiver.
 // - The main thread: Handler.Post and Activity.RunOnUiThread queue their action on
 //   Android.OS.Looper.MainLooper; the runner calls Looper.PrepareMainLooper() on the thread that
 //   plays the UI thread (RunOnUiThread then runs at once there) and pumps the queue
@@ -55,6 +56,13 @@ namespace Android.App
 
         // The fragment that asked (StartActivityForResult from a fragment): its OnActivityResult gets the result.
         public Fragment Fragment { get; set; }
+
+        // An ordered broadcast (Context.SendOrderedBroadcast): its receivers run one after another,
+        // each seeing the result so far, and the result receiver (if any) gets the final result.
+        public bool Ordered { get; set; }
+        public BroadcastReceiver ResultReceiver { get; set; }
+        public string ResultData { get; set; }
+        public Bundle ResultExtras { get; set; }
 
         // A sync request (ContentResolver.RequestSync): the account and the content authority.
         public Android.Accounts.Account Account { get; set; }
@@ -130,6 +138,43 @@ namespace Android.App
                     kv.Key.OnReceive(context, intent);
                     n++;
                 }
+            return n;
+        }
+
+        // Delivers a SendBroadcast request: to the matching receivers, in order and passing the result
+        // on when it is ordered (an aborted one goes no further), then to its result receiver.
+        public static int DeliverBroadcast(HostRequest request)
+        {
+            if (!request.Ordered)
+                return DeliverBroadcast(request.Sender, request.Intent);
+            List<KeyValuePair<BroadcastReceiver, IntentFilter>> all;
+            lock (Receivers)
+                all = new List<KeyValuePair<BroadcastReceiver, IntentFilter>>(Receivers);
+            var code = request.ResultCode;
+            var data = request.ResultData;
+            var extras = request.ResultExtras;
+            var n = 0;
+            foreach (var kv in all)
+            {
+                if (kv.Value != null && !kv.Value.Matches(request.Intent))
+                    continue;
+                var r = kv.Key;
+                r.IsOrderedBroadcast = true;
+                r.SetResult(code, data, extras);
+                r.OnReceive(request.Sender, request.Intent);
+                n++;
+                code = r.ResultCode;
+                data = r.ResultData;
+                extras = r.ResultExtras;
+                if (r.AbortBroadcastRequested)
+                    break;
+            }
+            if (request.ResultReceiver != null)
+            {
+                request.ResultReceiver.IsOrderedBroadcast = true;
+                request.ResultReceiver.SetResult(code, data, extras);
+                request.ResultReceiver.OnReceive(request.Sender, request.Intent);
+            }
             return n;
         }
 

@@ -124,7 +124,11 @@ namespace Android.Content
 
         public virtual void SendBroadcast(Intent intent, string receiverPermission) => SendBroadcast(intent);
 
-        public virtual void SendOrderedBroadcast(Intent intent, string receiverPermission) => SendBroadcast(intent);
+        public virtual void SendOrderedBroadcast(Intent intent, string receiverPermission) =>
+            SendOrderedBroadcast(intent, receiverPermission, null, null, Result.Ok, null, null);
+
+        public virtual void SendOrderedBroadcast(Intent intent, string receiverPermission, BroadcastReceiver resultReceiver, Handler scheduler, Result initialCode, string initialData, Bundle initialExtras) =>
+            AndroidHost.Send(new HostRequest { Kind = HostRequestKind.SendBroadcast, Intent = intent, Sender = this, Ordered = true, ResultReceiver = resultReceiver, ResultCode = initialCode, ResultData = initialData, ResultExtras = initialExtras });
 
         public virtual Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter)
         {

@@ -194,7 +194,7 @@ namespace Android.Content
         public Bundle GetBundleExtra(string name) => _Extras?.GetBundle(name);
         public Java.Lang.Object GetParcelableExtra(string name) => _Extras?.GetParcelable(name);
         public Java.IO.ISerializable GetSerializableExtra(string name) => _Extras?.GetSerializable(name);
-        public Java.Lang.ICharSequence GetCharSequenceExtra(string name) => _Extras?.GetCharSequence(name);
+        public string GetCharSequenceExtra(string name) => _Extras?.GetCharSequence(name);
         public IList<string> GetStringArrayListExtra(string name) => _Extras?.GetStringArrayList(name);
         public IList<Java.Lang.Integer> GetIntegerArrayListExtra(string name) => _Extras?.GetIntegerArrayList(name);
         // The list as .NET values (a Java box becomes its value), as Xamarin.Android hands it over.

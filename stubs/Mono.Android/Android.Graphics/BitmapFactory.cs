@@ -81,7 +81,7 @@ namespace Android.Graphics
             public Bitmap InBitmap { get; set; }
             public bool InMutable { get; set; }
             public bool InPurgeable { get; set; }
-            public byte[] InTempStorage { get; set; }
+            public System.Collections.Generic.IList<byte> InTempStorage { get; set; }
             public int OutWidth { get; set; }
             public int OutHeight { get; set; }
             public string OutMimeType { get; set; }

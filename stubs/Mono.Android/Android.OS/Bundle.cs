@@ -120,7 +120,8 @@ namespace Android.OS
         public IParcelable[] GetParcelableArray(string key) => Read<IParcelable[]>(key, null);
         public Java.IO.ISerializable GetSerializable(string key) => Read<Java.IO.ISerializable>(key, null);
         public Bundle GetBundle(string key) => Read<Bundle>(key, null);
-        public Java.Lang.ICharSequence GetCharSequence(string key) => Read<Java.Lang.ICharSequence>(key, null);
+        // A text kept as a char sequence or a string (Xamarin's string form of getCharSequence).
+        public string GetCharSequence(string key) => Read<object>(key, null) is object v && (v is string || v is Java.Lang.ICharSequence) ? v.ToString() : null;
 
         public override string ToString() => "Bundle[" + string.Join(", ", _Values.Keys) + "]";
     }
