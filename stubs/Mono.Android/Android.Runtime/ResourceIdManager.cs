@@ -16,12 +16,13 @@ namespace Android.Runtime
 
         public static void UpdateIdValues()
         {
+            MethodInfo update;
             lock (Gate)
             {
                 if (_Updated)
                     return;
                 // Looked for again on a later call while the app's assembly is not loaded yet.
-                var update = AppDomain.CurrentDomain.GetAssemblies()
+                update = AppDomain.CurrentDomain.GetAssemblies()
                     .Where(a => !a.IsDynamic)
                     .SelectMany(Android.Views.AppResourceFiles.LoadableTypes)
                     .Where(t => t.Name == "Resource" && !t.IsNested)
@@ -30,8 +31,9 @@ namespace Android.Runtime
                 if (update == null)
                     return;
                 _Updated = true;
-                update.Invoke(null, null);
             }
+            // Outside the lock: the Resource classes' type initializers it sets off call back here.
+            update.Invoke(null, null);
         }
     }
 }
