@@ -41,6 +41,27 @@ namespace Core
 			get { return _WireTypes[(int)Type]; }
 		}
 
+		/// <summary>
+		/// Whether the identity is a person's, to be listed among contacts: not a server's, a bare
+		/// hash or one of unknown kind.
+		/// </summary>
+		public bool IsAppropriateForContactList
+		{
+			get
+			{
+				return Type != IdentityType.Unknown && Type != IdentityType.Hashed && Type != IdentityType.Server && Type != IdentityType.Raw;
+			}
+		}
+
+		/// <summary>
+		/// What to show for the identity when no name is known: its value, or nothing for a hashed
+		/// identity, whose value is only its hash.
+		/// </summary>
+		public string FakeName
+		{
+			get { return Type == IdentityType.Hashed ? string.Empty : Value; }
+		}
+
 		private RawIdentity(IdentityType type, string value)
 		{
 			Type = type;

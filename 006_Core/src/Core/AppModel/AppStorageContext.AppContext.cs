@@ -106,6 +106,17 @@ namespace Core.AppModel
 			{
 				get { return Principal; }
 			}
+
+			[Ignore]
+			public RawIdentity ParsedPrincipal
+			{
+				get { return ParsePrincipal(); }
+			}
+
+			public RawIdentity ParsePrincipal()
+			{
+				return IdentityApp.Parse(Principal).Identity;
+			}
 		}
 
 		public partial class AppContext : IDisposable
