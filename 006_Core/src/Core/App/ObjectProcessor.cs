@@ -25,6 +25,12 @@ namespace Core.App
 		protected readonly IMessageProcessor<AppStorageContext> _Root;
 
 		/// <summary>
+		/// Set when the batch stored or removed an object shown in a feed; the batch then tells
+		/// the event coordinator once it is stored.
+		/// </summary>
+		protected bool _RenderablesUpdated;
+
+		/// <summary>
 		/// The storage of the batch or object being processed, where delayed messages are kept.
 		/// </summary>
 		private AppStorageContext _Storage;
@@ -42,6 +48,7 @@ namespace Core.App
 		{
 			_Storage = storage;
 			_Commit = commit;
+			_RenderablesUpdated = false;
 		}
 
 		public virtual void EndBatch(AppStorageContext storage)
@@ -50,6 +57,9 @@ namespace Core.App
 
 		public virtual void PostBatch()
 		{
+			if (_RenderablesUpdated)
+				AppPipelineProvider.Instance.EventCoordinator.NotifyNewRenderables();
+			_RenderablesUpdated = false;
 			_Commit = null;
 		}
 
@@ -94,6 +104,8 @@ namespace Core.App
 			{
 				storage.InsertObject(obj, typeof(Model.DbObj));
 			}
+			if (obj.Renderable)
+				_RenderablesUpdated = true;
 
 			if (obj.Renderable && (feed.RenderableTime ?? 0) < obj.ServerTimestamp && IsInterestingUpdate(obj))
 			{

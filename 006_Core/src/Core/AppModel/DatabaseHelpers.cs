@@ -90,7 +90,7 @@ namespace Core.AppModel
 
 		static void CreateDatabase()
 		{
-			ElvoraStopwatch.DumpTime("CreateDatabase start");
+			OmletStopwatch.DumpTime("CreateDatabase start");
 			var appDefaults = AppPreferences.Load();
 			// When this preference is set, all user data including the database file is removed
 			// before the database is reopened, so the create below starts from nothing.
@@ -203,7 +203,7 @@ namespace Core.AppModel
 			// Set only after a successful commit; if migration throws, Connect keeps refusing
 			// connections.
 			DatabaseInitialized = true;
-			ElvoraStopwatch.DumpTime("CreateDatabase end");
+			OmletStopwatch.DumpTime("CreateDatabase end");
 		}
 
 		public static async Task ClearMostData()
