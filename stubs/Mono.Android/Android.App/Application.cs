@@ -1,5 +1,6 @@
 // Stand-in for Android.App.Application: the app's one process-wide context. Made by the host (it
-// becomes AndroidHost.Application when created).
+// becomes AndroidHost.Application when created); making it brings the app's resource ids into the
+// libraries' Resource classes (ResourceIdManager.UpdateIdValues), as the app's start does.
 using System;
 using Android.Content;
 using Android.Content.Res;
@@ -9,13 +10,20 @@ namespace Android.App
 {
     public class Application : ContextWrapper
     {
-        public Application() { }
+        public Application()
+        {
+            ResourceIdManager.UpdateIdValues();
+        }
 
-        protected Application(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+        protected Application(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
+        {
+            ResourceIdManager.UpdateIdValues();
+        }
 
         public static Context Context => (Context)AndroidHost.Application ?? FallbackContext.Instance;
 
-        public static Android.OS.Handler SynchronizationContext { get; } = new Android.OS.Handler(Android.OS.Looper.MainLooper);
+        // Posts to the main looper (see Android.OS.Looper).
+        public static System.Threading.SynchronizationContext SynchronizationContext => Android.OS.Looper.MainSynchronizationContext;
 
         public virtual void OnCreate()
         {

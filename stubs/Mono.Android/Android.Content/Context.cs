@@ -83,6 +83,10 @@ namespace Android.Content
 
         public virtual string[] FileList() => FilesDir.List();
 
+        public virtual Java.IO.File GetFileStreamPath(string name) => new Java.IO.File(Path.Combine(FilesDir.AbsolutePath, name));
+
+        public TypedArray ObtainStyledAttributes(Android.Util.IAttributeSet set, int[] attrs) => TypedArray.From(set, attrs, Resources.DisplayMetrics);
+
         static Java.IO.File Dir(string sub) => new Java.IO.File(AndroidHost.Folder(Path.Combine(AndroidHost.AppDataDir, sub)));
 
         public virtual ISharedPreferences GetSharedPreferences(string name, FileCreationMode mode) => SharedPreferences.Open(name);
@@ -140,9 +144,13 @@ namespace Android.Content
 
         public string GetString(int resId, params Java.Lang.Object[] formatArgs) => Resources.GetString(resId, formatArgs);
 
-        public Java.Lang.ICharSequence GetText(int resId) => Resources.GetText(resId);
+        public string GetText(int resId) => Resources.GetText(resId);
 
-        public string GetTextFormatted(int resId) => Resources.GetString(resId);
+        public Java.Lang.ICharSequence GetTextFormatted(int resId) => Resources.GetTextFormatted(resId);
+
+        Resources.Theme _Theme;
+
+        public virtual Resources.Theme Theme => _Theme ?? (_Theme = Resources.NewTheme());
 
         public virtual Permission CheckCallingOrSelfPermission(string permission) => Permission.Granted;
 
