@@ -8,8 +8,6 @@ using Android.Content;
 using Android.Support.V4.Content;
 using Android.Graphics;
 
-using Xamarin.Mobile;
-using Xamarin.Mobile.Media;
 
 using Newtonsoft.Json;
 using C5;
