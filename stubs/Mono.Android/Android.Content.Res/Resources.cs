@@ -55,13 +55,48 @@ namespace Android.Content.Res
         public string GetString(int id, params Java.Lang.Object[] formatArgs) =>
             JavaFormat.Format(GetString(id), formatArgs?.Select(a => (object)a?.ToString()).ToArray());
 
-        public Java.Lang.ICharSequence GetText(int id) => new Java.Lang.String(GetString(id));
+        public string GetText(int id) => GetString(id);
 
-        public Java.Lang.ICharSequence GetTextFormatted(int id) => GetText(id);
+        public Java.Lang.ICharSequence GetTextFormatted(int id) => new Java.Lang.String(GetString(id));
+
+        public Theme NewTheme() => new Theme(this);
+
+        // A theme's attribute values. The stand-in theme knows the action bar's size (Android's
+        // default of 56dp); other attributes are not set.
+        public sealed class Theme : Java.Lang.Object
+        {
+            readonly Resources _Resources;
+
+            internal Theme(Resources resources) { _Resources = resources; }
+
+            public bool ResolveAttribute(int resid, TypedValue outValue, bool resolveRefs)
+            {
+                if (resid != Android.Resource.Attribute.ActionBarSize || outValue == null)
+                    return false;
+                outValue.Type = DataType.Dimension;
+                outValue.Data = TypedValue.ComplexFromInt(56, ComplexUnitType.Dip);
+                return true;
+            }
+        }
 
         public string GetQuantityString(int id, int quantity) => GetString(id);
 
         public string GetQuantityString(int id, int quantity, params Java.Lang.Object[] formatArgs) => GetString(id, formatArgs);
+
+        // The drawable's picture from the app's resource files (drawable*/<name>.png…); a drawable
+        // without one is a transparent colour, which draws nothing.
+        public Android.Graphics.Drawables.Drawable GetDrawable(int id)
+        {
+            var d = Value<Android.Graphics.Drawables.Drawable>(id, null);
+            if (d != null)
+                return d;
+            var bitmap = Android.Graphics.BitmapFactory.DecodeResource(this, id);
+            return bitmap != null
+                ? new Android.Graphics.Drawables.BitmapDrawable(this, bitmap)
+                : (Android.Graphics.Drawables.Drawable)new Android.Graphics.Drawables.ColorDrawable(Android.Graphics.Color.Transparent);
+        }
+
+        public Android.Graphics.Color GetColor(int id) => new Android.Graphics.Color(Value(id, 0));
 
         public string[] GetStringArray(int id) => Value<string[]>(id, new string[0]);
 
@@ -91,7 +126,7 @@ namespace Android.Content.Res
                 defType = name.Substring(0, slash);
                 name = name.Substring(slash + 1);
             }
-            return defType == null ? 0 : ResourceIdManager.IdOf(Kind(defType), name);
+            return defType == null ? 0 : Android.Views.AppResourceFiles.IdOf(Kind(defType), name);
         }
 
         static string Kind(string type)
@@ -102,11 +137,11 @@ namespace Android.Content.Res
                 case "attr": return "Attribute";
                 case "bool": return "Boolean";
                 case "dimen": return "Dimension";
-                default: return type;
+                default: return type.Length == 0 ? type : char.ToUpperInvariant(type[0]) + type.Substring(1);
             }
         }
 
-        public string GetResourceEntryName(int resid) => ResourceIdManager.EntryName(resid);
+        public string GetResourceEntryName(int resid) => Android.Views.AppResourceFiles.NameOf(resid);
 
         public string GetResourceName(int resid) => GetResourceEntryName(resid);
 
