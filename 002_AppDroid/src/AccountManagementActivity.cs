@@ -9,7 +9,6 @@ using Android.Widget;
 
 using Core;
 using Core.Model;
-using Core.Json.Omlib;
 
 namespace App.Droid
 {

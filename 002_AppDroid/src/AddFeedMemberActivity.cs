@@ -7,7 +7,6 @@ using Android.Views;
 using Android.Widget;
 
 using Core;
-using Core.ActionPipeline;
 using Core.Model;
 using System.Runtime.CompilerServices;
 

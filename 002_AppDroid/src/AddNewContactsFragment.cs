@@ -17,7 +17,6 @@ using ZXing.Mobile;
 using Xamarin.Facebook;
 using Android.Net;
 using Xamarin.Facebook.Widget;
-using Xamarin.Mobile;
 using System.Threading;
 using System.Threading.Tasks;
 

@@ -7,10 +7,7 @@ using Android.Views;
 using Android.Widget;
 
 using Core;
-using Core.Api;
-using Core.ActionPipeline;
 using Core.Html;
-using Core.Mapping;
 using Core.Model;
 using Java.Lang;
 

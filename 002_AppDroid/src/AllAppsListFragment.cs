@@ -266,7 +266,7 @@ namespace App.Droid
 						holder.Icon.SetImageDrawable((app as ElvoraIntentDrawerAppItem).DrawableIcon);
 
 					} else if (app.IsBundled) {
-						var result = await ElvoraBitmapLoader.GetAppIconAssetBitmapAsync (view.Context, app.IconBlobLinkString, size, holder.CancellationTokenSource.Token);
+						var result = await OmletBitmapLoader.GetAppIconAssetBitmapAsync (view.Context, app.IconBlobLinkString, size, holder.CancellationTokenSource.Token);
 						// The row was rebound while loading, so the bitmap is released and not
 						// shown.
 						if (id != ((ViewHolder)view.Tag).Id)
@@ -287,7 +287,7 @@ namespace App.Droid
 					} 
 					else if (!string.IsNullOrEmpty(app.IconBlobLinkString))
 					{
-						var result = await ElvoraBitmapLoader.GetAppIconBitmapAsync (view.Context, app.ThumbnailHash, size, holder.CancellationTokenSource.Token);
+						var result = await OmletBitmapLoader.GetAppIconBitmapAsync (view.Context, app.ThumbnailHash, size, holder.CancellationTokenSource.Token);
 						if (id != ((ViewHolder)view.Tag).Id)
 						{
 							result.ReleaseReference();
@@ -331,7 +331,7 @@ namespace App.Droid
 				public long Id { get; set; }				
 				public ImageView Icon { get; set; }
 				public ImageView HeartIcon { get; set; }
-				public ElvoraBitmapLoader.CachedBitmap CachedBitmap { get; set; }
+				public OmletBitmapLoader.CachedBitmap CachedBitmap { get; set; }
 				
 				public TextView AppTitle { get; set; }
 				public TextView AppPublisher { get; set; }

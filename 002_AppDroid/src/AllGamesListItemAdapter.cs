@@ -15,9 +15,9 @@ using Core;
 namespace App.Droid
 {
     // Adapter for the listing in landing activity
-    internal class AllGamesListItemAdapter : ViewModelListAdapter<OmletAppItem>
+    internal class AllGamesListItemAdapter : ViewModelListAdapter<ElvoraAppItem>
     {
-        private OmletAppItemFactory _Factory;
+        private ElvoraAppItemFactory _Factory;
         private readonly OmletBitmapTracker _Tracker;
 
         private ViewModelFragment _ViewModelFragment;
@@ -26,7 +26,7 @@ namespace App.Droid
         /// Takes the list items plus the factory, bitmap tracker and fragment that every view
         /// holder created by this adapter shares.
         /// </summary>
-        public AllGamesListItemAdapter (ViewModelList<OmletAppItem> items, OmletAppItemFactory factory, OmletBitmapTracker tracker, ViewModelFragment viewModelFragment)
+        public AllGamesListItemAdapter (ViewModelList<ElvoraAppItem> items, ElvoraAppItemFactory factory, OmletBitmapTracker tracker, ViewModelFragment viewModelFragment)
             : base(items)
         {
             this._Factory = factory;
@@ -45,7 +45,7 @@ namespace App.Droid
             // The holder is always stored in the row's Tag, so a recycled row can be cast back to
             // ViewHolder without a lookup.
             ViewHolder holder;
-            OmletAppItem app = this.Items[position];
+            ElvoraAppItem app = this.Items[position];
 
             if (view == null)
             {
@@ -105,7 +105,7 @@ namespace App.Droid
         /// Loads the icon asynchronously and sets it only if the row still shows the same position
         /// when the load finishes.
         /// </summary>
-        private async Task LoadThumbnail(View view, OmletAppItem app, ViewHolder holder)
+        private async Task LoadThumbnail(View view, ElvoraAppItem app, ViewHolder holder)
         {
             // Id holds the list position set by Bind; this value is compared with the row's
             // current holder after each await to detect that the row was rebound.
@@ -261,14 +261,14 @@ namespace App.Droid
             // Game publisher.
             public TextView AppPublisher { get; set; }
 
-            private OmletAppItemFactory _Factory { get; set; }
+            private ElvoraAppItemFactory _Factory { get; set; }
 
             public CancellationTokenSource CancellationTokenSource { get; set; }
 
             public string Key { get; set; }
 
             // method: initialize set the elements of the holder from the given view
-            public void Initialize(View v, OmletAppItemFactory factory)
+            public void Initialize(View v, ElvoraAppItemFactory factory)
             {
                 this.Icon = v.FindViewById<ImageView>(Resource.Id.GameIcon);
                 this.AppTitle = v.FindViewById<TextView>(Resource.Id.GameTitle);
@@ -307,7 +307,7 @@ namespace App.Droid
             }
 
             // method: Assigns element properties from the given app item
-            public void Bind(OmletAppItem app, int position)
+            public void Bind(ElvoraAppItem app, int position)
             {
                 this.AppTitle.Text = app.Name;
                 this.AppPublisher.Text = app.Description;

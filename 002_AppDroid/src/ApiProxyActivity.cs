@@ -8,8 +8,6 @@ using Android.Widget;
 using Android.Net;
 using System.Threading.Tasks;
 using Android.Content.PM;
-using Core.Api;
-using OmletMusic;
 using Android.Util;
 
 namespace App.Droid

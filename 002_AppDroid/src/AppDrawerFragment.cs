@@ -17,7 +17,6 @@ using App.Editor;
 using Core;
 using Core.App;
 using Core.Html;
-using Core.Imaging;
 using Core.Model;
 using DK.Ostebaronen.Droid.ViewPagerIndicator;
 using Gartevia;
@@ -66,7 +65,7 @@ namespace App.Droid
         class AppAdapter : PagerAdapter
         {
             AppGridAdapter _GridAdapter;
-            List<OmletAppItem> _Apps;
+            List<ElvoraAppItem> _Apps;
             public int NumAppsPerPage = 8;
             IOmletAppItemLaunch _Binding;
             float _SystemFontScale = 1.0f;
@@ -74,7 +73,7 @@ namespace App.Droid
             CirclePageIndicator _AppIndicator;
             OmletBitmapTracker _Tracker;
 
-            public AppAdapter(IOmletAppItemLaunch binding, List<OmletAppItem> apps, float pagerHeight, OmletBitmapTracker tracker, CirclePageIndicator indicator)
+            public AppAdapter(IOmletAppItemLaunch binding, List<ElvoraAppItem> apps, float pagerHeight, OmletBitmapTracker tracker, CirclePageIndicator indicator)
             {
                 _Binding = binding;
                 _Apps = apps;
@@ -83,7 +82,7 @@ namespace App.Droid
                 _Tracker = tracker;
             }
 
-            public AppAdapter(IOmletAppItemLaunch binding, List<OmletAppItem> apps, float pagerHeight, OmletBitmapTracker tracker, CirclePageIndicator indicator, float fontScale) : this(binding, apps, pagerHeight, tracker, indicator)
+            public AppAdapter(IOmletAppItemLaunch binding, List<ElvoraAppItem> apps, float pagerHeight, OmletBitmapTracker tracker, CirclePageIndicator indicator, float fontScale) : this(binding, apps, pagerHeight, tracker, indicator)
             {
                 _SystemFontScale = fontScale;
             }
@@ -224,13 +223,13 @@ namespace App.Droid
 
         class AppGridAdapter : BaseAdapter
         {
-            List<OmletAppItem> _Apps;
+            List<ElvoraAppItem> _Apps;
             readonly int _Page;
             OmletBitmapTracker _Tracker;
             float _SystemFontScale = 1.0f;
             float AppPagerHeight;
 
-            public AppGridAdapter(Context c, List<OmletAppItem> apps, int page, float pagerHeight, OmletBitmapTracker tracker)
+            public AppGridAdapter(Context c, List<ElvoraAppItem> apps, int page, float pagerHeight, OmletBitmapTracker tracker)
             {
                 _Apps = apps;
                 _Page = page;
@@ -238,7 +237,7 @@ namespace App.Droid
                 _Tracker = tracker;
             }
 
-            public AppGridAdapter(Context c, List<OmletAppItem> apps, int page, float pagerHeight, OmletBitmapTracker tracker, float fontScale) : this (c, apps, page, pagerHeight, tracker)
+            public AppGridAdapter(Context c, List<ElvoraAppItem> apps, int page, float pagerHeight, OmletBitmapTracker tracker, float fontScale) : this (c, apps, page, pagerHeight, tracker)
             {
                 _SystemFontScale = fontScale;
             }
@@ -320,7 +319,7 @@ namespace App.Droid
                 return view;
             }
 
-            async void LoadThumbnail(View view, OmletAppItem app, AppViewHolder holder)
+            async void LoadThumbnail(View view, ElvoraAppItem app, AppViewHolder holder)
             {
                 // The position is captured at the start so that, after the asynchronous load, the
                 // code can detect whether the view now shows another app.
@@ -389,7 +388,7 @@ namespace App.Droid
                 AppTitle = v.FindViewById<TextView>(Resource.Id.appTitle);
             }
 
-            public void LoadData (OmletAppItem app)
+            public void LoadData (ElvoraAppItem app)
             {
                 AppTitle.Text = app.Name;
             }
@@ -438,11 +437,11 @@ namespace App.Droid
 
         #region IContextProvider
         AppAdapter _AppAdapter;
-        List<OmletAppItem> _Apps;
+        List<ElvoraAppItem> _Apps;
         Core.Model.Feed _Feed;
         public const int _PredecessorTablet = 1;
         public int _Predecessor;
-        OmletDroidAppItemFactory _Factory;
+        ElvoraDroidAppItemFactory _Factory;
         float _AppPagerHeight;
         OmletBitmapTracker _Tracker;
         #endregion
@@ -520,7 +519,7 @@ namespace App.Droid
             // bottom padding.
             _AppPagerHeight = height - gridspacingheight - 2 * padding;
 
-            var factory = new OmletDroidAppItemFactory ();
+            var factory = new ElvoraDroidAppItemFactory ();
             var _AppItems = factory.ListPinnedApps ();
         }
 
@@ -539,7 +538,7 @@ namespace App.Droid
             // The factory is created lazily here because the one built in OnCreate is kept only as
             // a local.
             if (_Factory == null)
-                _Factory = new OmletDroidAppItemFactory ();
+                _Factory = new ElvoraDroidAppItemFactory ();
             ReloadAppDrawer ();
 
             _AppPagerIndicator.SetViewPager (_AppViewPager);
@@ -647,7 +646,7 @@ namespace App.Droid
             // The list is rebuilt and the adapter replaced on the dispatcher, so the pager always
             // gets a fresh adapter over the current pinned apps.
             new DispatchAdapter ().Invoke (delegate {
-                _Apps = new OmletDroidAppItemFactory ().ListPinnedApps ();
+                _Apps = new ElvoraDroidAppItemFactory ().ListPinnedApps ();
                 float fontScale = this.Resources.Configuration.FontScale;
                 _AppAdapter = new AppAdapter (this, _Apps, _AppPagerHeight, _Tracker, _AppPagerIndicator, fontScale);
 
@@ -831,7 +830,7 @@ namespace App.Droid
 
                                 var apps = _Factory.ListAllDrawerApps ();
 
-                                OmletAppItem app = apps.Find (delegate(OmletAppItem x) {
+                                ElvoraAppItem app = apps.Find (delegate(ElvoraAppItem x) {
                                     return x.AppItem.ItemId.SequenceEqual(appKey);
                                 }); 
 
@@ -996,7 +995,7 @@ namespace App.Droid
         #endregion
         #region App Binding
 
-        OmletAppItem ItemWithId (LDItemId itemId)
+        ElvoraAppItem ItemWithId (LDItemId itemId)
         {
             if (_Apps == null) {
                 return null;
@@ -1004,7 +1003,7 @@ namespace App.Droid
             // The search runs from the end, so when an id appears more than once the last match
             // wins.
             for (int i = _Apps.Count - 1; i >= 0; i--) {
-                OmletAppItem item = _Apps [i];
+                ElvoraAppItem item = _Apps [i];
                 if (item.ItemId.Creator == itemId.Creator && item.ItemId.GivenId == itemId.GivenId && item.ItemId.ItemType == itemId.ItemType) {
                     return item;
                 }

@@ -11,10 +11,8 @@ using Android.Views;
 using Android.Widget;
 
 using Core;
-using Core.AndroidSupport;
 using Core.Model;
 using Core.Html;
-using Core.MessageThreads;
 
 using Gartevia;
 

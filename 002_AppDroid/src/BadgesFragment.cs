@@ -7,7 +7,6 @@ using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 
-using App.Common.Android.Support.Media;
 
 using Core;
 using System.IO;

@@ -19,7 +19,6 @@ namespace App.Droid
 
   using Core;
   using Core.App;
-  using Core.Extensions;
   using Core.Model;
 
   using Net.Hockeyapp.Android;

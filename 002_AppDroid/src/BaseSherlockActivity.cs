@@ -13,7 +13,6 @@ namespace App.Droid
 
   using Core;
   using Core.App;
-  using Core.Extensions;
   using Core.Model;
     
   public abstract class BaseSherlockActivity

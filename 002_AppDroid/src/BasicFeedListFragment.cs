@@ -30,7 +30,7 @@ namespace App.Droid
 		TextView _SearchNoChats;
 		Button _NoChatsStartChatButton;
 
-		ElvoraBitmapTracker _Tracker;
+		OmletBitmapTracker _Tracker;
 
 		bool _UpdateSelection;
 		
@@ -57,7 +57,7 @@ namespace App.Droid
 		{
 			// Created per view, since every view and holder below is registered with it and
 			// released in OnDestroyView.
-			_Tracker = new ElvoraBitmapTracker ();
+			_Tracker = new OmletBitmapTracker ();
 
 			View view = inflater.Inflate (Resource.Layout.feed_list_view, null);
 			_Tracker.RegisterDispose(view);
@@ -260,8 +260,8 @@ namespace App.Droid
 		
 		private class BasicFeedListItemAdapter : ViewModelListAdapter<FeedListItemParameters>
 		{
-			readonly ElvoraBitmapTracker _Tracker;
-			public BasicFeedListItemAdapter(ViewModelList<FeedListItemParameters> items, ElvoraBitmapTracker tracker, long selectedId = -1)
+			readonly OmletBitmapTracker _Tracker;
+			public BasicFeedListItemAdapter(ViewModelList<FeedListItemParameters> items, OmletBitmapTracker tracker, long selectedId = -1)
 				: base(items)
 			{
 				_Tracker = tracker;
@@ -468,7 +468,7 @@ namespace App.Droid
 
 					base.Dispose (disposing);
 				}
-				public void RegisterDispose (ElvoraBitmapTracker tracker)
+				public void RegisterDispose (OmletBitmapTracker tracker)
 				{
 					tracker.RegisterDispose (Icon);
 					tracker.RegisterDispose (Title);

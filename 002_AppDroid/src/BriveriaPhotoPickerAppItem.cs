@@ -5,10 +5,6 @@ using Gartevia;
 using Core.Model;
 
 using Core;
-using Core.Api;
-using Core.GalleryMenu;
-using Core.Json;
-using Core.Store;
 
 
 namespace App.Droid

@@ -18,16 +18,10 @@ using Core.Html;
 using Android.OS.Storage;
 using System.Security.Cryptography;
 using Xamarin.Media;
-using Core.Stickers;
-using Core.Feeds;
-using Core.Apps;
-using OpenGraph_Net;
 using Android.Content.Res;
 using Android.Graphics.Drawables;
 using System.IO;
-using Core.WebApps.Bridge;
 using Intents = Android.Content.Intent;
-using Core.Registration;
 
 
 namespace App.Droid

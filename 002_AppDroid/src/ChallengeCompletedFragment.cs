@@ -9,9 +9,7 @@ using Android.Widget;
 using Android.Graphics;
 
 using Core;
-using Core.Client;
 using Core.Model;
-using Core.Android;
 
 namespace App.Droid
 {
@@ -209,7 +207,7 @@ namespace App.Droid
 
 			// Not awaited, so the status and scores fill in while the game icon loads; its width
 			// is read before layout, when Width is usually still 0.
-			LoadAppThumbnail (OmletDroidAppItemFactory.GetAppItem (_ViewModel.Challenge.EncodedGameId), _GameIconImageView, _GameIconCancellationTokenSource); 
+			LoadAppThumbnail (ElvoraDroidAppItemFactory.GetAppItem (_ViewModel.Challenge.EncodedGameId), _GameIconImageView, _GameIconCancellationTokenSource); 
 
 			// Won and Lost enlarge the winner's card to 93 dip with an 85 dip icon inside, leaving
 			// a 4 dip gold ring on each side; Tie, Aborted and Win keep both cards at layout size.
@@ -426,7 +424,7 @@ namespace App.Droid
 
 		private void Challenge()
 		{
-			var appItem = OmletDroidAppItemFactory.GetAppItem (_ViewModel.Challenge.EncodedGameId);
+			var appItem = ElvoraDroidAppItemFactory.GetAppItem (_ViewModel.Challenge.EncodedGameId);
 			bool isInstalled = DroidGamesUtil.CheckIfGameIsInstalled(appItem);
 
 			// A new challenge needs the game on the device; otherwise the user is asked to install
@@ -486,7 +484,7 @@ namespace App.Droid
 
 		#endregion
 
-		private async System.Threading.Tasks.Task LoadAppThumbnail(OmletAppItem app, ImageView icon, CancellationTokenSource cancellationSource)
+		private async System.Threading.Tasks.Task LoadAppThumbnail(ElvoraAppItem app, ImageView icon, CancellationTokenSource cancellationSource)
 		{
 			int? widthOverride = icon.Width;
 			// Unlike LoadProfilePicture this reads the measured width, which is only 0 before

@@ -39,7 +39,7 @@ namespace App.Droid
         private LDContactProfile _ChallengerProfile;
 		private ElvoraAppItem _App;
         private GameChallenge _CurrentChallenge;
-        private ElvoraBitmapTracker _Tracker;
+        private OmletBitmapTracker _Tracker;
         private CancellationTokenSource _CancellationSource;
 
         private Typeface _TypeFace;
@@ -54,7 +54,7 @@ namespace App.Droid
 
 		public override View OnCreateView (LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
-            _Tracker = new ElvoraBitmapTracker();
+            _Tracker = new OmletBitmapTracker();
             _CancellationSource = new CancellationTokenSource();
 			var layout = inflater.Inflate(Resource.Layout.challengeReceived, null);
            

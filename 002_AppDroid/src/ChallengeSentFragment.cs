@@ -9,7 +9,6 @@ using Android.Views;
 using Android.Views.Animations;
 using Android.Widget;
 using Core;
-using Core.Games;
 using Core.Model;
 
 namespace App.Droid
@@ -57,23 +56,23 @@ namespace App.Droid
                 IsTutorialMode = true;
             }
 
-            OmletAppItem game = null;
+            ElvoraAppItem game = null;
             // Which game is shown: tutorial uses the bundled app, a challenge id resolves its
             // game, otherwise the current encoded game id is used.
             if (IsTutorialMode)
             {
-                var f = new OmletDroidAppItemFactory();
+                var f = new ElvoraDroidAppItemFactory();
                 game = f.SuperOmletApp();
             }
             else if (challengeId != null)
             {
                 var encodedGameId = GamesUtil.GetChallenge(challengeId).EncodedGameId;
-                game = OmletDroidAppItemFactory.GetAppItem(encodedGameId);
+                game = ElvoraDroidAppItemFactory.GetAppItem(encodedGameId);
             }
             else
             {
                 var idBytes = GamesUtil.GetEncodedGameId();
-                game = OmletDroidAppItemFactory.GetAppItem(idBytes);
+                game = ElvoraDroidAppItemFactory.GetAppItem(idBytes);
             }
 
             _ViewModel = new ChallengeSentViewModel(opponentId, game, score);
@@ -285,7 +284,7 @@ namespace App.Droid
             }, addDropShadow: false);
         }
 
-        private async Task LoadAppThumbnail(OmletAppItem app, ImageView icon, CancellationTokenSource cancellationSource)
+        private async Task LoadAppThumbnail(ElvoraAppItem app, ImageView icon, CancellationTokenSource cancellationSource)
         {
             // Before layout the measured width is 0, so the small profile size is used.
             var size = icon.Width;

@@ -13,7 +13,7 @@ namespace App.Droid
 
     public class ChallengesHistoryFragment : ViewModelFragment
     {
-        private ElvoraBitmapTracker _Tracker;
+        private OmletBitmapTracker _Tracker;
 
 		private ListView _ChallengesListView;
 		private LinearLayout _NoRequestLayout;
@@ -43,7 +43,7 @@ namespace App.Droid
 
 		public override View OnCreateView (LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
 		{
-            _Tracker = new ElvoraBitmapTracker();
+            _Tracker = new OmletBitmapTracker();
             screen = inflater.Inflate(Resource.Layout.challenges_history, null);
 
 			// The header inflated here sits above the items, so list positions are offset by one;

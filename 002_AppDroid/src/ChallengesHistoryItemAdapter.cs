@@ -11,7 +11,6 @@ using Core;
 using Core.Model;
 using Java.Lang;
 using Gartevia;
-using Xamarin.Mobile.Media;
 using Android.Text;
 using Android.Util;
 using Exception = System.Exception;
@@ -188,7 +187,7 @@ namespace App.Droid
 			// load game icon
 			if (!updateApp)
 			{
-				OmletAppItem appItem = OmletDroidAppItemFactory.GetAppItem(challenge.EncodedGameId);
+				ElvoraAppItem appItem = ElvoraDroidAppItemFactory.GetAppItem(challenge.EncodedGameId);
 				LoadAppThumbnail(appItem, holder.GameIcon, holder.AppCancellationSource);
 				holder.BundleId = challenge.EncodedGameId;
 			}
@@ -279,7 +278,7 @@ namespace App.Droid
 		/// The icon is set without checking cancellationSource, so it can still land after the row
 		/// is recycled.
 		/// </summary>
-		private async Task LoadAppThumbnail(OmletAppItem app, ImageView icon, CancellationTokenSource cancellationSource)
+		private async Task LoadAppThumbnail(ElvoraAppItem app, ImageView icon, CancellationTokenSource cancellationSource)
 		{
 			Bitmap bitmap = await BitmapFactory.DecodeStreamAsync((await app.GetIconOrPlaceholder()).GetReadStream());
 			OmletBitmapLoader.CachedBitmap loadedBitmap = new OmletBitmapLoader.CachedBitmap(bitmap, "ChallengesHistoryItemAdapter", false);

@@ -16,7 +16,7 @@ namespace App.Droid
     using Android.Support.V4.View;
     using Core;
     using Core.Model;
-    using OmletBitmapLoader;
+    using static OmletBitmapLoader;
 
     public class ChallengesListFragment : ViewModelFragment
     {
@@ -492,7 +492,7 @@ namespace App.Droid
             // different challenge or peer.
             if (!rebindIcon)
             {
-                var app = OmletDroidAppItemFactory.GetAppItem(challenge.EncodedGameId);
+                var app = ElvoraDroidAppItemFactory.GetAppItem(challenge.EncodedGameId);
 
                 // With an unknown game id, the icon and game name from any earlier use of this row
                 // stay as they were.

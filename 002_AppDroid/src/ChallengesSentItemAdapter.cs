@@ -86,7 +86,7 @@ namespace App.Droid
 
             if (!sameChallenge)
             {
-                var app = OmletDroidAppItemFactory.GetAppItem (item.EncodedGameId);
+                var app = ElvoraDroidAppItemFactory.GetAppItem (item.EncodedGameId);
                 if (app != null) {
                     LoadAppThumbnail (app, holder.GameIcon, holder.CancellationSource);
                     holder.GameName.TextFormatted = Html.FromHtml(ChallengesListViewModel.LocalizedWaitingFor (app.Name));
@@ -175,7 +175,7 @@ namespace App.Droid
             }
 		}
 
-        async Task LoadAppThumbnail(Core.OmletAppItem app, ImageView icon, CancellationTokenSource cancellationSource)
+        async Task LoadAppThumbnail(Core.ElvoraAppItem app, ImageView icon, CancellationTokenSource cancellationSource)
         {
             var thumbnailSize = icon.Width;
             // Width is 0 before layout, so 120 dip is used as the decode size.

@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Dynamic;
 using System.Threading.Tasks;
-using ApplicationUtils;
 
 using Android.Content;
 using Android.Graphics;
@@ -18,9 +17,7 @@ using Xamarin.Geolocation;
 using Core;
 using Core.Model;
 using Core.Html;
-using Core.Json;
 
-using Core.Json.MonoDroid;
 using Gartevia;
 
 using scg = global::System.Collections.Generic;

@@ -6,8 +6,6 @@ using Android.Views;
 using Android.Widget;
 using Core;
 using Core.Model;
-using Core.Api;
-using OmletMusic;
 
 namespace App.Droid
 {

@@ -15,7 +15,7 @@ namespace App.Droid
 {
     public class ContactsItemAdapter : ViewModelListAdapter<ContactsViewModel.ContactItem>
     {
-        public ContactsItemAdapter(ViewModelList<ContactsViewModel.ContactItem> items, ElvoraBitmapTracker tracker)
+        public ContactsItemAdapter(ViewModelList<ContactsViewModel.ContactItem> items, OmletBitmapTracker tracker)
             : base(items)
         {
             _Tracker = tracker;
@@ -262,7 +262,7 @@ namespace App.Droid
                 base.Dispose(disposing);
             }
 
-            public void RegisterDispose(ElvoraBitmapTracker tracker)
+            public void RegisterDispose(OmletBitmapTracker tracker)
             {
                 tracker.RegisterDispose(CheckBox);
                 tracker.RegisterDispose(Icon);
@@ -271,7 +271,7 @@ namespace App.Droid
             }
         }
 
-        readonly ElvoraBitmapTracker _Tracker;
+        readonly OmletBitmapTracker _Tracker;
         bool _AllowsSelection;
         HashSet<long> _SelectedIds = new HashSet<long>();
 

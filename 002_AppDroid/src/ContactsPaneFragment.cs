@@ -13,7 +13,7 @@ using Android.Widget;
 using DK.Ostebaronen.Droid.ViewPagerIndicator;
 
 using Core;
-using Core.ContactsViewModel;
+using static Core.ContactsViewModel;
 
 namespace App.Droid
 {

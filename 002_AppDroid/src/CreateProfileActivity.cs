@@ -138,7 +138,7 @@ namespace App.Droid
         {
             try {
                 _ProfileHash = thumbnail;
-                var bitmap = await ElvoraBitmapLoader.GetProfileBitmapAsync (this, thumbnail);
+                var bitmap = await OmletBitmapLoader.GetProfileBitmapAsync (this, thumbnail);
                 if (!isDefault || !_SetProfilePicture) {
                     _ImageView.ImageBitmap = bitmap.Bitmap;
                     _SetProfilePicture = true;

@@ -10,9 +10,8 @@ using Android.App;
 using Core;
 using Core.Html;
 using Core.Model;
-using Core.Android.Views;
 using Gartevia;
-using Core.FeedContentViewModel;
+using static Core.FeedContentViewModel;
 using Vernacular;
 using App.Droid.FeedContentViews;
 

@@ -294,7 +294,7 @@ namespace App.Droid
 
 			int dimensions = context.Resources.GetDimensionPixelSize(Resource.Dimension.preview_stickerHeight);
 
-			var cachedBitmap = await ElvoraBitmapLoader.GetStickerBitmapAsync(context, hash, dimensions, holder.CancellationTokenSource.Token);
+			var cachedBitmap = await OmletBitmapLoader.GetStickerBitmapAsync(context, hash, dimensions, holder.CancellationTokenSource.Token);
 			// The view may have been recycled for another pack while the load was awaited; only
 			// set the bitmap if the holder still belongs to this pack's Id.
 			if(holder.Id == stickerPack.Id)

@@ -5,7 +5,6 @@ using Android.Util;
 using Android.Views;
 using Android.Widget;
 using Android.Graphics.Drawables;
-using App.Common.Android.Support.Media;
 using App.Droid;
 
 namespace App.Editor

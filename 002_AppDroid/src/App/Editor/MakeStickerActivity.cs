@@ -15,7 +15,6 @@ using Core.Model;
 using Android.Media;
 using Android.Content.Res;
 using App.Droid;
-using App.Droid.HTML;
 using CropImageLib;
 using Uri = Android.Net.Uri;
 

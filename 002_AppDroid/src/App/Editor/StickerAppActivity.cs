@@ -10,13 +10,10 @@ using Android.Util;
 using Android.Views;
 using Android.Widget;
 using Core;
-using DroidCore;
 using Core.Editor;
 using Core.Html;
-using Core.Layout;
 using Vernacular;
 using Xamarin.Media;
-using Core.Customization;
 using App.Droid;
 using Point = Android.Graphics.Point;
 

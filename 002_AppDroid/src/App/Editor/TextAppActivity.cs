@@ -8,13 +8,11 @@ using Android.Widget;
 using Core;
 using Core.Editor;
 using Core.Html;
-using DroidCore;
 using Vernacular;
 using Xamarin.Media;
 using App.Droid;
 using Android.App;
 using Android.Content.PM;
-using Core.Customization;
 
 namespace App.Editor
 {
