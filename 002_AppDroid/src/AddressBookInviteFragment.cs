@@ -6,7 +6,6 @@ using Android.App;
 using Android.Content;
 using Android.OS;
 using Android.Provider;
-using Android.Support.V7.App;
 using Android.Text;
 using Android.Util;
 using Android.Views;

@@ -11,7 +11,6 @@ using Android.Views;
 using Android.Widget;
 using Android.Media;
 using Android.Support.V4.View;
-using Android.Support.V4.Widget;
 
 using Core;
 

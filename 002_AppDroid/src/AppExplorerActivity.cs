@@ -57,7 +57,7 @@ namespace App.Droid
 		/// </summary>
 		class PagerAdapter : FragmentPagerAdapter
 		{
-			public PagerAdapter(Activity activity) : base(activity.FragmentManager)
+			public PagerAdapter(Android.App.Activity activity) : base(activity.FragmentManager)
 			{
 			}
 			

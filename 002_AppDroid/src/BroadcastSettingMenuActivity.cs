@@ -15,7 +15,6 @@ using Core;
 using Core.Model;
 using Core.Screens;
 using Core.Html;
-using Android.OS.Storage;
 using System.Security.Cryptography;
 using Xamarin.Media;
 using Android.Content.Res;

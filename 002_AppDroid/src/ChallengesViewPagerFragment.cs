@@ -15,7 +15,6 @@ using DK.Ostebaronen.Droid.ViewPagerIndicator.Interfaces;
 using Core.App;
 using Core.Utilities;
 using Core.Model;
-using Android.Support.V4.Internal;
 using Android.Support.V13.App;
 using Android.Locations;
 using Xamarin.Geolocation;

@@ -9,7 +9,6 @@ using Android.Views;
 using Android.Widget;
 using Core;
 using Android.Graphics;
-using OmlibOps = Core.Omlib.OperationContext;
 using Android.Text;
 using App;
 

@@ -3,7 +3,6 @@ using System;
 using Android.OS;
 using Android.Text;
 using Android.Support.V7.Widget;
-using Android.Support.V4.Widget;
 using Android.Views;
 using Android.Widget;
 using Android.Views.Animations;
@@ -32,9 +31,6 @@ using System.IO;
 using Thread = System.Threading.Thread;
 using File = Java.IO.File;
 
-using Facebook;
-using Facebook.Model;
-using Android.Graphics.Drawables.Shapes;
 
 namespace App.Droid
 {

@@ -3,7 +3,6 @@ using Android.Graphics;
 using Android.OS;
 using Android.Runtime;
 using Android.Support.V4.View;
-using Android.Support.V4.Graphics.Drawable;
 using Android.Util;
 using Android.Widget;
 
