@@ -6,17 +6,13 @@ using Android.App;
 using Android.Content;
 using Android.OS;
 using Android.Provider;
-using Android.Support.V7.App;
 using Android.Text;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
 
 using Core;
-using Core.Api;
-using Core.ActionPipeline;
 using Core.Html;
-using Core.Mapping;
 using Core.Model;
 using Java.Lang;
 using System.Runtime.CompilerServices;
