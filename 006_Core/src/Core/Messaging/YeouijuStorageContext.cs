@@ -13,7 +13,7 @@ using System.Security.Cryptography;
 
 namespace Core.Messaging
 {
-    public class YeouijuStorageContext : BaseStorageContext
+    public class YeouijuStorageContext : Model.BaseStorageContext
     {
         private MessagingContext _Messaging;
 
