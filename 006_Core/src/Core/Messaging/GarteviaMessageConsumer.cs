@@ -354,6 +354,13 @@ namespace Core.Messaging {
             EnqueueFeedsForFetch(to_enqueue);
         }
 
+        /// <summary>
+        /// Pages are slices of a feed's history: the feeds they belong to are queued for fetching.
+        /// </summary>
+        public void AddDiscoveredPages(List<Core.QuadeliaModel.MPageState> pages) {
+            EnqueueFeedsForFetch(pages.Select(p => p.FeedKey).Distinct().Select(key => new Feed { Identifier = key }).ToList());
+        }
+
         public void EnqueueFeedsForFetch(List<Feed> to_fetch) {
             lock(_FetchStateLock) {
                 var become_busy = false;

@@ -27,12 +27,12 @@ namespace Core.Messaging
     public class PageProcessor : IMessageProcessor<YeouijuStorageContext>
     {
         #region Construction
-        public PageProcessor(YeouijuClient client)
+        public PageProcessor(GarteviaClient client)
         {
             _YeouijuClient = client;
         }
 
-        private readonly YeouijuClient _YeouijuClient;
+        private readonly GarteviaClient _YeouijuClient;
         #endregion
 
         #region Message Queueing
@@ -48,6 +48,17 @@ namespace Core.Messaging
         public void ProcessMessage(YeouijuStorageContext storage, YJPersistedObjectData obj)
         {
             _Batch.Add(obj);
+        }
+
+        public object ProcessMessage(YeouijuStorageContext storage, Core.Model.Feed feed, Gartevia.LDMessage msg, Core.Model.MMessage reference)
+        {
+            // A page reference's JSON is the message body.
+            ProcessMessage(storage, new YJPersistedObjectData { Feed = feed.Identifier, Message = msg.Body });
+            return null;
+        }
+
+        public void ProcessDeleteMessage(YeouijuStorageContext storage, Core.Model.Feed feed, Gartevia.LDMessage msg, Core.Model.MMessage reference)
+        {
         }
 
         public void EndBatch(YeouijuStorageContext storage)
