@@ -14,7 +14,7 @@ namespace Core.Messaging
     /// Neither socket client exists until PrivateKey is set. The cluster client also waits for
     /// AccountCluster.
     /// </summary>
-    public class GarteviaClient : IDisposable
+    public partial class GarteviaClient : IDisposable
     {
         private Task _MessageConsumerTask;
         private Task _BlobProcessorTask;

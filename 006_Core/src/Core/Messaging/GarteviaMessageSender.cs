@@ -684,6 +684,38 @@ namespace Core.Messaging
 			ScheduleMessageFromProcessorThread(storage, commit, handle);
 		}
 
+		/// <summary>
+		/// A control request in the plain HTTP form (endpoint and method): sent once the batch is
+		/// committed and retried while the service cannot be reached; a refusal shows
+		/// failureToast and fails the task.
+		/// </summary>
+		public Task SendControlMessageFromProcessor(YeouijuStorageContext storage, Task commit, string endpoint, string method, object data, string failureToast = null)
+		{
+			Pipeline.UserTriedToSendData();
+			return commit.ContinueWith(async delegate
+			{
+				var backoff = Pipeline.CreateNetworkBackoff();
+				while (true)
+				{
+					try
+					{
+						await _GarteviaClient.WebRequestAsync<object>(endpoint, method, true, data);
+						return;
+					}
+					catch (YeouijuException e) when (e.IsNetworkError)
+					{
+						await backoff.DelayAsync();
+					}
+					catch (YeouijuException)
+					{
+						if (failureToast != null)
+							PlatformTasks.Toast(null, failureToast, false);
+						throw;
+					}
+				}
+			}).Unwrap();
+		}
+
 		public async Task SendMessage(Gartevia.LDOverwriteMessageRequest message)
 		{
 			var handle = new MessageOverwriteHandler { Request = message };
