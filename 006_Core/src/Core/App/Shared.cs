@@ -30,7 +30,7 @@ namespace Core.App
 			}
 		}
 
-		public static bool IsSharedStorageContext(Messaging.BaseStorageContext baseStorageContext)
+		public static bool IsSharedStorageContext(BaseStorageContext baseStorageContext)
 		{
 			return ReferenceEquals(baseStorageContext, _Storage);	
 		}

@@ -56,7 +56,7 @@ namespace Core.AppModel
         /// any other code that locks the same context.
         /// </summary>
         public static TReturn Locked<TReturn, TContext>(this TContext context, Func<TContext, TReturn> accessor)
-           where TContext : BaseStorageContext
+           where TContext : Model.BaseStorageContext
         {
             lock (context)
             {
@@ -68,7 +68,7 @@ namespace Core.AppModel
         /// Same as the returning overload, for accessors that produce no value.
         /// </summary>
         public static void Locked<TContext>(this TContext context, Action<TContext> accessor)
-            where TContext : BaseStorageContext
+            where TContext : Model.BaseStorageContext
         {
             lock (context)
             {

@@ -78,6 +78,7 @@ namespace Core.Model
             var map = DatabaseConnection.GetMapping(ty);
             
             map.PK.SetValue(o, newid);
+            DatabaseConnection.FillQuickIndex(o);
             DatabaseConnection.InsertOrReplace(o);
         }
 
@@ -202,6 +203,7 @@ namespace Core.Model
             {
                 foreach (var o in _PendingInserts)
                 {
+                    DatabaseConnection.FillQuickIndex(o);
                     DatabaseConnection.InsertOrReplace(o);
                 }
             }
@@ -210,6 +212,7 @@ namespace Core.Model
                 foreach (var o in _PendingUpdates)
                 {
                     changedTypes.Add(o.GetType());
+                    DatabaseConnection.FillQuickIndex(o);
                     DatabaseConnection.Update(o);
                 }
             }
@@ -298,6 +301,7 @@ namespace Core.Model
             }
             else
             {
+                DatabaseConnection.FillQuickIndex(thing);
                 DatabaseConnection.Update(thing);
             }
         }

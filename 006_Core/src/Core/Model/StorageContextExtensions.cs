@@ -9,14 +9,14 @@ namespace Core.Model
 	public static class StorageContextExtensions
 	{
 		public static TReturn Locked<TReturn, TContext>(this TContext context, Func<TContext, TReturn> accessor)
-			where TContext : Messaging.BaseStorageContext
+			where TContext : BaseStorageContext
 		{
 			lock (context)
 				return accessor(context);
 		}
 		
 		public static void Locked<TContext>(this TContext context, Action<TContext> accessor)
-			where TContext : Messaging.BaseStorageContext
+			where TContext : BaseStorageContext
 		{
 			lock (context)
 				accessor(context);
