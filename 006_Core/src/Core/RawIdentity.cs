@@ -74,6 +74,20 @@ namespace Core
 		}
 
 		/// <summary>
+		/// Takes the kind from the value: an address with '@' is an email, a number (digits, with
+		/// an optional leading '+' and separators) a phone number, anything else an account.
+		/// </summary>
+		public static RawIdentity Create(string value)
+		{
+			if (value.Contains('@'))
+				return new RawIdentity(IdentityType.Email, value);
+			var trimmed = value.Trim();
+			if (trimmed.Length > 0 && trimmed.Any(char.IsDigit) && trimmed.All(c => char.IsDigit(c) || "+-() .".IndexOf(c) >= 0))
+				return new RawIdentity(IdentityType.PhoneNumber, NormalizePhone(trimmed));
+			return new RawIdentity(IdentityType.Gartevia, value);
+		}
+
+		/// <summary>
 		/// Reads a principal "kind:value". A kind that is not known, or a principal without a
 		/// colon, gives an Unknown identity holding the whole principal.
 		/// </summary>

@@ -199,14 +199,24 @@ namespace Core.AppModel
 			/// </summary>
 			public bool AddIdentityToFeed(Identity identity, Feed feed, long addedAt = 0L)
 			{
-				var key = IdentityFeedKey(identity.Id, feed.Id);
+				return AddIdentityToFeed(identity.Id, feed.Id, addedAt);
+			}
+
+			public bool AddIdentityToFeed(Model.Identity identity, Model.Feed feed, long addedAt = 0L)
+			{
+				return AddIdentityToFeed(identity.Id, feed.Id, addedAt);
+			}
+
+			private bool AddIdentityToFeed(long identityId, long feedId, long addedAt)
+			{
+				var key = IdentityFeedKey(identityId, feedId);
 				var member = _Context.GetObjectByKey<FeedMember>(key);
 				if (member == null)
 				{
 					member = new FeedMember
 					{
-						FeedId = feed.Id,
-						IdentityId = identity.Id,
+						FeedId = feedId,
+						IdentityId = identityId,
 						IdentityFeedHash = CommonUtils.SafeHashCode(key),
 						AddedAt = addedAt,
 					};
@@ -227,7 +237,17 @@ namespace Core.AppModel
 			/// </summary>
 			public bool RemoveIdentityFromFeed(Identity identity, Feed feed)
 			{
-				var member = _Context.GetObjectByKey<FeedMember>(IdentityFeedKey(identity.Id, feed.Id));
+				return RemoveIdentityFromFeed(identity.Id, feed.Id);
+			}
+
+			public bool RemoveIdentityFromFeed(Model.Identity identity, Model.Feed feed)
+			{
+				return RemoveIdentityFromFeed(identity.Id, feed.Id);
+			}
+
+			private bool RemoveIdentityFromFeed(long identityId, long feedId)
+			{
+				var member = _Context.GetObjectByKey<FeedMember>(IdentityFeedKey(identityId, feedId));
 				if (member == null || member.Expired)
 					return false;
 				member.Expired = true;
@@ -406,6 +426,30 @@ namespace Core.AppModel
 			}
 
 			/// <summary>
+			/// Removes the feed from this device: its objects, its memberships, the given
+			/// notifications about it and the feed itself.
+			/// </summary>
+			public void DeleteFeedAndContents(Feed feed, List<Notification> notifications)
+			{
+				DeleteFeedAndContents(feed.Id, notifications);
+				_Context.DeleteObject(feed);
+			}
+
+			public void DeleteFeedAndContents(Model.Feed feed, List<Model.Notification> notifications)
+			{
+				DeleteFeedAndContents(feed.Id, notifications);
+				_Context.DeleteObject(feed);
+			}
+
+			private void DeleteFeedAndContents<TNotification>(long feedId, List<TNotification> notifications)
+			{
+				Db.Execute(_SqlDeleteObjectsInFeed, feedId);
+				Db.Execute(_SqlDeleteAllFeedIdentities, feedId);
+				foreach (var notification in notifications)
+					_Context.DeleteObject(notification);
+			}
+
+			/// <summary>
 			/// Deletes the feed's objects from this device's store only.
 			/// </summary>
 			public void DeleteFeedContentsLocal(Feed feed)
@@ -507,6 +551,11 @@ namespace Core.AppModel
 				return Db.Query<DbObj>(_SqlLatestRenderable, feed.Id).FirstOrDefault();
 			}
 
+			public DbObj GetLatestRenderable(Model.Feed feed)
+			{
+				return Db.Query<DbObj>(_SqlLatestRenderable, feed.Id).FirstOrDefault();
+			}
+
 			/// <summary>
 			/// The feed's newest pictures, newest first, at most two, with only Id and
 			/// ServerTimestamp read.
@@ -516,9 +565,9 @@ namespace Core.AppModel
 				return Db.Query<DbObj>(_SqlLatestPictures, feed.Id);
 			}
 
-			public List<DbObj> GetLatestPicture(Feed feed)
+			public List<DbObj> GetLatestPicture(Model.Feed feed)
 			{
-				return GetTwoLatestPictures(feed).Take(1).ToList();
+				return Db.Query<DbObj>(_SqlLatestPictures, feed.Id).Take(1).ToList();
 			}
 
 			public List<T> PicturesForFeed<T>(long feedId) where T : new()
