@@ -608,7 +608,7 @@ namespace App.Droid {
                 //
                 // First, see if we have it in our cache
                 //
-                byte[] thumbnailHash = Core.OmletBlobLoader.GetThumbnailHashForExternalUrl(filePath);
+                byte[] thumbnailHash = Core.ElvoraBlobLoader.GetThumbnailHashForExternalUrl(filePath);
                 lock (_CachedBitmaps) {
                     ct.ThrowIfCancellationRequested();
                     if (thumbnailHash != null && _CachedBitmaps.ContainsKey(thumbnailHash)) {

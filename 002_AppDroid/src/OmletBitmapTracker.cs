@@ -34,7 +34,7 @@ namespace App.Droid
         /// <summary>
         /// A single worker shared by all trackers, so decoding is serialised app wide.
         /// </summary>
-        public static readonly Core.TaskPool LoaderPool = new Core.TaskPool(concurrency: 1);
+        public static readonly Core.TaskPool LoaderPool = new Core.TaskPool(maxConcurrency: 1);
         private static int _PendingToMain = 0;
         private static int _PreloadsRemaining = 0;
         private static object _PendingLock = new object();
@@ -381,34 +381,34 @@ namespace App.Droid
 
         public void GetBitmapFromUrl(string url, string referrerUrl, int maxSize, Core.BlobFilter filter, CancellationToken ct, Func<Bitmap, bool, bool> loaded, Action preRecycle)
         {
-            var hash = App.Core.OmletBlobLoader.GetThumbnailHashForExternalUrl(url);
-            var thumbPath = App.Core.GarteviaBlobProcessor.LocalPathForBlob(hash, (Core.BlobFilter)0, maxSize);
+            var hash = Core.ElvoraBlobLoader.GetThumbnailHashForExternalUrl(url);
+            var thumbPath = Core.GarteviaBlobProcessor.LocalPathForBlob(hash, (Core.BlobFilter)0, maxSize);
             var targetPath = Core.GarteviaBlobProcessor.LocalPathForBlob(hash, filter, maxSize);
 
             GetBitmapFromPath(targetPath, maxSize, ct, loaded, preRecycle, async () =>
             {
-                await App.Core.OmletBlobLoader.GetLocalPathForUrl(url, referrerUrl);
+                await Core.ElvoraBlobLoader.GetLocalPathForUrl(url, referrerUrl);
                 await Core.Messaging.Pipeline.SharedInstance.Client.BlobProcessor.PathForHashAsync(null, hash, filter, true, ct, maxSize);
             });
         }
 
         public void GetBitmapFromUrl(string url, int maxSize, Core.BlobFilter filter, CancellationToken ct, Func<Bitmap, bool, bool> loaded, Action preRecycle)
         {
-            var hash = App.Core.OmletBlobLoader.GetThumbnailHashForExternalUrl(url);
-            var thumbPath = App.Core.GarteviaBlobProcessor.LocalPathForBlob(hash, (Core.BlobFilter)0, maxSize);
-            var targetPath = App.Core.GarteviaBlobProcessor.LocalPathForBlob(hash, filter, maxSize);
+            var hash = Core.ElvoraBlobLoader.GetThumbnailHashForExternalUrl(url);
+            var thumbPath = Core.GarteviaBlobProcessor.LocalPathForBlob(hash, (Core.BlobFilter)0, maxSize);
+            var targetPath = Core.GarteviaBlobProcessor.LocalPathForBlob(hash, filter, maxSize);
 
             GetBitmapFromPath(targetPath, maxSize, ct, loaded, preRecycle, async () =>
             {
-                await App.Core.OmletBlobLoader.GetLocalPathForUrl(url);
+                await Core.ElvoraBlobLoader.GetLocalPathForUrl(url);
                 await Core.Messaging.Pipeline.SharedInstance.Client.BlobProcessor.PathForHashAsync(null, hash, filter, true, ct, maxSize);
             });
         }
 
         public void GetBitmapFromAsset(string resource, int maxSize, Core.BlobFilter filter, CancellationToken ct, Func<Bitmap, bool, bool> loaded, Action preRecycle)
         {
-            var hash = App.Core.OmletBlobLoader.GetThumbnailHashForExternalUrl("asset://" + resource);
-            var path = App.Core.GarteviaBlobProcessor.LocalPathForBlob(hash, (Core.BlobFilter)0, maxSize);
+            var hash = Core.ElvoraBlobLoader.GetThumbnailHashForExternalUrl("asset://" + resource);
+            var path = Core.GarteviaBlobProcessor.LocalPathForBlob(hash, (Core.BlobFilter)0, maxSize);
             var targetPath = Core.GarteviaBlobProcessor.LocalPathForBlob(hash, filter, maxSize);
 
             GetBitmapFromPath(targetPath, maxSize, ct, loaded, preRecycle, async () =>
@@ -426,7 +426,7 @@ namespace App.Droid
 
         public void GetBitmapFromHash(byte[] hash, int maxSize, Core.BlobFilter filter, CancellationToken ct, Func<Bitmap, bool, bool> loaded, Action preRecycle)
         {
-            var path = App.Core.GarteviaBlobProcessor.LocalPathForBlob(hash, filter, maxSize);
+            var path = Core.GarteviaBlobProcessor.LocalPathForBlob(hash, filter, maxSize);
             GetBitmapFromPath(path, maxSize, ct, loaded, preRecycle, () => Core.Messaging.Pipeline.SharedInstance.Client.BlobProcessor.PathForHashAsync(null, hash, filter, true, ct, maxSize));
         }
 
