@@ -285,7 +285,7 @@ namespace App.Editor
                 ViewGroup.LayoutParams.MatchParent);
             layoutParams.Gravity = GravityFlags.Center;
             _EditorCanvasView.LayoutParameters = layoutParams;
-            _EditorCanvasView.SetEditingMode(EditorCanvasView.EditMode.Edit);
+            _EditorCanvasView.SetEditingMode(CanvasBaseView.EditMode.None);
             
             var frameLayout = FindViewById<FrameLayout> (Resource.Id.canvasFrame);
             frameLayout.AddView (_EditorCanvasView);

@@ -29,7 +29,7 @@ namespace App.Editor
 		private const bool HasSweetUI = false;
 
 		public MemeAppActivity ()
-			: base (CanvasBaseView.EditMode.Meme)
+			: base (CanvasBaseView.EditMode.None)
 		{
 		}
 

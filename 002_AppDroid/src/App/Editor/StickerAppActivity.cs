@@ -30,7 +30,7 @@ namespace App.Editor
         private const int RequestMakeSticker = 10;
         private const int RequestPickPictureForCustomSticker = 11;
 
-        public StickerAppActivity () : base( CanvasBaseView.EditMode.SelectionMode )
+        public StickerAppActivity () : base( CanvasBaseView.EditMode.Discrete )
         {
         }
 

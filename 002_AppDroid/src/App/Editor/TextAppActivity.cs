@@ -19,7 +19,7 @@ namespace App.Editor
     [Activity (Label = "Text")]
     public class TextAppActivity : EditorBaseActivity, IEditorTextApp
 	{
-		public TextAppActivity () : base( CanvasBaseView.EditMode.SelectionMode )
+		public TextAppActivity () : base( CanvasBaseView.EditMode.Discrete )
 		{
 		}
 
