@@ -28,7 +28,7 @@ namespace Core.App
 		public override object ProcessObject(Core.AppModel.AppStorageContext storage, Core.Model.Feed feed, Gartevia.LDMessage msg, Core.Model.MMessage reference, Model.DbObj obj, Model.DbObj existing)
 		{
 			// Favorites synced from another account's feed must not change this user's favorites.
-			if (!Utils.FeedUtils.IsMeFeed(storage.Messaging.Device.Account, msg.Feed))
+			if (!FeedUtils.IsMeFeed(storage.Messaging.Device.Account, msg.Feed))
 			{
 				Logger.WriteLine("Ignoring favorite from alternate user {0}", msg.Owner);
 				return null;
@@ -52,7 +52,7 @@ namespace Core.App
 
 		public override void ProcessDeleteObject(Core.AppModel.AppStorageContext storage, Core.Model.Feed feed, Gartevia.LDMessage msg, Core.Model.MMessage reference, Model.DbObj existing)
 		{
-			if (!Utils.FeedUtils.IsMeFeed(storage.Messaging.Device.Account, msg.Feed))
+			if (!FeedUtils.IsMeFeed(storage.Messaging.Device.Account, msg.Feed))
 			{
 				Logger.WriteLine("Ignoring favorite from alternate user {0}", msg.Owner);
 				return;

@@ -45,12 +45,12 @@ namespace Core.App
 				return;
 			}
 
-			var activity = Utils.JsonUtils.DeserializeObject<FeedPresence>(msg.Body);
+			var activity = JsonUtils.DeserializeObject<FeedPresence>(msg.Body);
 			// With no duration given, activity lasts 15 seconds.
 			int duration = activity.Duration ?? 15;
 			// The timestamp is divided by 1000 before conversion, e.g. 1,500,000,000,000,000
 			// becomes 1,500,000,000,000.
-			var timestamp = Utils.CommonUtils.JavaTimestampToDateTime(msg.Timestamp / 1000);
+			var timestamp = CommonUtils.JavaTimestampToDateTime(msg.Timestamp / 1000);
 			var offlineTimestamp = timestamp.AddSeconds(duration);
 			var args = new App.EventCoordinator.UserActivityEventArgs
 			{

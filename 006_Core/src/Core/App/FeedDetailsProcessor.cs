@@ -28,7 +28,7 @@ namespace Core.App
 			else
 			{
 				feed.SpecifiedName = null;
-				feed.Name = ActionUtils.GenerateNameForFeed (storage, feed, false);
+				feed.Name = ActionUtility.GenerateNameForFeed (storage, feed, false);
 			}
 
 			if (feed_obj.ThumbnailLink != null)

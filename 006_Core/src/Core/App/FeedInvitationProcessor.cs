@@ -25,7 +25,7 @@ namespace Core.App
 			}
 			object retval = base.ProcessObject(storage, feed, msg, reference, obj, existing);
 
-			var hashedIdentity = Utils.JsonUtils.DeserializeObject<Gartevia.LDIdentityHash>(msg.Id.Id);
+			var hashedIdentity = JsonUtils.DeserializeObject<Gartevia.LDIdentityHash>(msg.Id.Id);
 			var existingIdentity = storage.GetObjectByKey<Model.HashedIdentity>(hashedIdentity.EncodedForDb);
 			Model.Identity added;
 			// A hashed identity that already resolves to a known principal is used, so no second
@@ -44,7 +44,7 @@ namespace Core.App
 
 			if (storage.App.AddIdentityToFeed(added, feed))
 			{
-				Utils.FeedUtils.UpdateFeedAutoProperties(storage, feed, added);
+				FeedUtils.UpdateFeedAutoProperties(storage, feed, added);
 			}
 
 			return retval;
@@ -56,7 +56,7 @@ namespace Core.App
 
 			// The member is removed both through the resolved principal and through the raw hashed
 			// identity, because either one may have been added to the feed.
-			var hashedIdentity = Utils.JsonUtils.DeserializeObject<Gartevia.LDIdentityHash>(msg.Id.Id);
+			var hashedIdentity = JsonUtils.DeserializeObject<Gartevia.LDIdentityHash>(msg.Id.Id);
 			var existingIdentity = storage.GetObjectByKey<Model.HashedIdentity>(hashedIdentity.EncodedForDb);
 			Model.Identity existing = null;
 			if ((existingIdentity != null) && (existingIdentity.Principal != null))
@@ -67,7 +67,7 @@ namespace Core.App
 			{
 				if (storage.App.RemoveIdentityFromFeed(existing, feed))
 				{
-					Utils.FeedUtils.UpdateFeedAutoProperties(storage, feed, existing);
+					FeedUtils.UpdateFeedAutoProperties(storage, feed, existing);
 				}
 			}
 
@@ -77,7 +77,7 @@ namespace Core.App
 			{
 				if (storage.App.RemoveIdentityFromFeed(existing, feed))
 				{
-					Utils.FeedUtils.UpdateFeedAutoProperties(storage, feed, existing);
+					FeedUtils.UpdateFeedAutoProperties(storage, feed, existing);
 				}
 			}
 		}

@@ -60,7 +60,7 @@ namespace Core.App
 			{
 				// A body that fails to parse is logged and dropped instead of stopping the rest of
 				// the batch.
-				obj = Utils.JsonUtils.DeserializeObject<Model.DbObj>(msg.Body);
+				obj = JsonUtils.DeserializeObject<Model.DbObj>(msg.Body);
 			}
 			catch (Exception e)
 			{
@@ -101,7 +101,7 @@ namespace Core.App
 
 			if (storage.App.AddIdentityToFeed(added, feed))
 			{
-				Utils.FeedUtils.UpdateFeedAutoProperties(storage, feed, added);
+				FeedUtils.UpdateFeedAutoProperties(storage, feed, added);
 			}
 
 			// Our own account was added, so a feed that had expired or become read-only is
@@ -157,7 +157,7 @@ namespace Core.App
 			storage.UpdateObject(removed);
 			if (storage.App.RemoveIdentityFromFeed(removed, feed))
 			{
-				Utils.FeedUtils.UpdateFeedAutoProperties(storage, feed, removed);
+				FeedUtils.UpdateFeedAutoProperties(storage, feed, removed);
 			}
 			// Removing our own account takes away write access but leaves Expired as it was.
 			if (removed.Owned)

@@ -42,7 +42,7 @@ namespace Core.App
 				if (msg.Feed.IsSystemFeed)
 				{
 					// In a system feed, the message id names the feed the receipt refers to.
-					var feedId = Utils.JsonUtils.DeserializeObject<Gartevia.LDFeed>(msg.Id.Id);
+					var feedId = JsonUtils.DeserializeObject<Gartevia.LDFeed>(msg.Id.Id);
 					string myFeedId = feedId.Encoded;
 					feed = storage.GetObjectByKey<Model.Feed>(myFeedId);
 				}

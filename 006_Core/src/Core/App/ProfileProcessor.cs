@@ -53,7 +53,7 @@ namespace Core.App
 			}
 
 			// Feed names built from member names are rebuilt to show the new profile name.
-			Utils.ActionUtils.UpdateFeedNamesWithMember(identity);
+			ActionUtility.UpdateFeedNamesWithMember(identity);
 
 			return null;
 		}

@@ -30,7 +30,7 @@ namespace Core.App
 		public override object ProcessObject(AppModel.AppStorageContext storage, Model.Feed feed, Gartevia.LDMessage msg, Model.MMessage reference, Model.DbObj obj, Model.DbObj existing)
 		{
 			byte[] referencedId = msg.Id.Id;
-			var storeItemId = Utils.JsonUtils.DeserializeObject<Gartevia.LDItemId>(msg.Id.Id);
+			var storeItemId = JsonUtils.DeserializeObject<Gartevia.LDItemId>(msg.Id.Id);
 			if (storeItemId == null)
 			{
 				return null;
@@ -42,7 +42,7 @@ namespace Core.App
 				return null;
 			}
 
-			var subobj = Utils.JsonUtils.DeserializeObject<_ItemIdObj>(msg.Body);
+			var subobj = JsonUtils.DeserializeObject<_ItemIdObj>(msg.Body);
 
 			if (subobj.userRemoved)
 			{
