@@ -1,0 +1,245 @@
+using System.Linq;
+using System.Threading.Tasks;
+using Core.AppModel;
+using Gartevia;
+
+namespace Core.App
+{
+	/// <summary>
+	/// Keeps the stored identities. AddOrUpdateIdentity stores an identity, or updates the stored
+	/// one, with what a message or the service says about it; RefreshIdentityAsync asks the
+	/// service again; as the processor of "!contact" objects it applies the details the account's
+	/// contact list carries for each contact.
+	/// </summary>
+	public class ContactProcessor : ObjectProcessor
+	{
+		public ContactProcessor()
+		{
+		}
+
+		/// <summary>
+		/// Stores the contact's account identity with its profile, its blocked state and the
+		/// identities linked to the account. The contact object itself is not kept.
+		/// </summary>
+		public override object ProcessObject(AppStorageContext storage, Model.Feed feed, LDMessage msg, Model.MMessage reference, Model.DbObj obj, Model.DbObj existing)
+		{
+			var details = ((Model.IContactObj)obj).Details;
+			if (details == null || details.Account == null)
+				return null;
+
+			var identity = AddOrUpdateIdentity(storage, _Commit, RawIdentity.Create(details.Account, RawIdentity.IdentityType.Gartevia),
+				details.Name, GarteviaBlobProcessor.HashForGarteviaUrl(details.ProfilePictureLink), details.Version, details.Account, true, details.HasAppTime);
+			if (identity.Blocked != details.Blocked)
+			{
+				identity.Blocked = details.Blocked;
+				storage.UpdateObject(identity);
+			}
+			if (details.ProfilePictureLink != null)
+				storage.Blob.EnsurePermanentBlobSource(details.ProfilePictureLink, details.ProfileDecryptedHash, "image/jpeg");
+			if (details.Identities != null)
+			{
+				foreach (var linked in details.Identities)
+					AddOrUpdateIdentity(storage, _Commit, linked.ToRawIdentity(), account: details.Account);
+			}
+			return null;
+		}
+
+		/// <summary>
+		/// Asks the service for the identity's current profile and stores it. A value without a
+		/// known kind is taken as an account.
+		/// </summary>
+		public static Task RefreshIdentityAsync(string identity)
+		{
+			var raw = RawIdentity.Parse(identity);
+			if (raw.Type == RawIdentity.IdentityType.Unknown)
+				raw = RawIdentity.Create(identity, RawIdentity.IdentityType.Gartevia);
+			return IdentityUtils.AddOrRefreshUnboundSingleIdentity(raw);
+		}
+
+		/// <summary>
+		/// Stores the identity, or updates the stored one, and returns it.
+		/// A new identity is added now, shown implicitly in the contact lists when showImplicitly
+		/// is set and hidden implicitly otherwise. Name, thumbnail and version are taken unless the
+		/// version is older than the stored one; hasAppTime and a display choice other than NotSet
+		/// replace the stored ones. An account (or the inviter, the account whose own profile
+		/// lists the identity) links the identity to that account, and upToDate marks the
+		/// account's details as fresh from the service. A change is announced to the event
+		/// coordinator unless mute is set. With returnNullIfNoChanges, null is returned when
+		/// nothing changed.
+		/// </summary>
+		public static Model.Identity AddOrUpdateIdentity(AppStorageContext storage, Task commit, RawIdentity identity,
+			string name = null, byte[] thumbnailHash = null, long? version = null, string account = null,
+			bool upToDate = false, long? hasAppTime = null, Model.DisplayIdentityType display = Model.DisplayIdentityType.NotSet,
+			bool showImplicitly = true, bool? mute = null, string inviter = null, bool returnNullIfNoChanges = false)
+		{
+			var principal = identity.ToString();
+			var stored = storage.GetObjectByKey<Model.Identity>(principal);
+			var isNew = stored == null;
+			var changed = isNew;
+			if (isNew)
+			{
+				stored = new Model.Identity
+				{
+					Principal = principal,
+					DateAdded = JavaMilliTime.Now,
+					Display = showImplicitly ? Model.DisplayIdentityType.ImplicitShow : Model.DisplayIdentityType.ImplicitHide,
+				};
+			}
+
+			if (version == null || stored.ProfileVersion == null || version >= stored.ProfileVersion)
+			{
+				if (name != null && name != stored.Name)
+				{
+					stored.Name = name;
+					changed = true;
+				}
+				if (thumbnailHash != null && (stored.ThumbnailHash == null || !stored.ThumbnailHash.SequenceEqual(thumbnailHash)))
+				{
+					stored.ThumbnailHash = thumbnailHash;
+					changed = true;
+				}
+				if (version != null && version != stored.ProfileVersion)
+				{
+					stored.ProfileVersion = version;
+					changed = true;
+				}
+			}
+			if (hasAppTime != null && hasAppTime != stored.HasAppDate)
+			{
+				stored.HasAppDate = hasAppTime;
+				changed = true;
+			}
+			if (display != Model.DisplayIdentityType.NotSet && display != stored.Display)
+			{
+				stored.Display = display;
+				changed = true;
+			}
+
+			if (isNew)
+				storage.InsertObject(stored);
+			var linkTo = account ?? inviter;
+			if (linkTo != null && LinkToAccount(storage, stored, linkTo, upToDate))
+				changed = true;
+			if (changed && !isNew)
+				storage.UpdateObject(stored);
+
+			if (changed && mute != true)
+				AppPipelineProvider.Instance.EventCoordinator.QueueIdentityChangedEvent(stored);
+			return changed || !returnNullIfNoChanges ? stored : null;
+		}
+
+		/// <summary>
+		/// Stores the identity, or updates the stored one, and returns it.
+		/// A new identity is added now with a link of its own (the contact lists list identities
+		/// through their link). The name is taken when it is the person's own (hasCustomName) or
+		/// none is stored yet; a thumbnail and profile time when given. app_date, or
+		/// evidently_alive, says the identity uses the app; owned marks one of this device's
+		/// identities; display replaces the display choice when given. LastModifiedDate moves on
+		/// with each change, or always with force_update_time.
+		/// </summary>
+		public static Identity AddOrUpdateIdentity(AppStorageContext storage, Task commit, string identity,
+			string name = null, byte[] thumbnailHash = null, bool hasCustomName = false, long? profile_time = null,
+			long? app_date = null, bool force_update_time = false, bool owned = false, bool evidently_alive = false,
+			DisplayIdentityType? display = null)
+		{
+			var stored = storage.GetObjectByKey<Identity>(identity);
+			var isNew = stored == null;
+			var changed = isNew;
+			if (isNew)
+				stored = new Identity { Principal = identity, DateAdded = JavaMilliTime.Now, Display = display ?? DisplayIdentityType.NotSet };
+
+			if (name != null && name != stored.Name && (hasCustomName || stored.Name == null))
+			{
+				stored.Name = name;
+				changed = true;
+			}
+			if (thumbnailHash != null && (stored.ThumbnailHash == null || !stored.ThumbnailHash.SequenceEqual(thumbnailHash)))
+			{
+				stored.ThumbnailHash = thumbnailHash;
+				changed = true;
+			}
+			if (profile_time != null && profile_time != stored.ProfileTime)
+			{
+				stored.ProfileTime = profile_time;
+				changed = true;
+			}
+			if (app_date != null && app_date != stored.HasAppDate)
+			{
+				stored.HasAppDate = app_date;
+				changed = true;
+			}
+			if ((app_date != null || evidently_alive) && !stored.HasApp)
+			{
+				stored.HasApp = true;
+				changed = true;
+			}
+			if (owned && !stored.Owned)
+			{
+				stored.Owned = true;
+				changed = true;
+			}
+			if (display != null && display != stored.Display)
+			{
+				stored.Display = display.Value;
+				changed = true;
+			}
+			if (changed || force_update_time)
+				stored.LastModifiedDate = JavaMilliTime.Now;
+
+			if (isNew)
+			{
+				storage.InsertObject(stored);
+				var link = new IdentityLink { LinkingToken = identity, MasterIdentity = stored.Id, LinkedIdentities = new System.Collections.Generic.List<string> { identity } };
+				storage.InsertObject(link);
+				stored.LinkingTokenId = link.Id;
+				storage.UpdateObject(stored);
+			}
+			else if (changed || force_update_time)
+			{
+				storage.UpdateObject(stored);
+			}
+			return stored;
+		}
+
+		/// <summary>
+		/// Links the identity to the account, storing the account on first sight; the account's
+		/// own identity becomes its master. Returns whether the identity changed.
+		/// </summary>
+		private static bool LinkToAccount(AppStorageContext storage, Model.Identity identity, string account, bool upToDate)
+		{
+			var stored = storage.GetObjectByKey<Model.MAccount>(account);
+			var isNew = stored == null;
+			var accountChanged = false;
+			if (isNew)
+				stored = new Model.MAccount { Account = account };
+
+			var linked = stored.LinkedIdentities;
+			if (!linked.Contains(identity.Principal))
+			{
+				linked.Add(identity.Principal);
+				stored.LinkedIdentities = linked;
+				accountChanged = true;
+			}
+			if (stored.MasterIdentity == 0 && identity.Principal == RawIdentity.Create(account, RawIdentity.IdentityType.Gartevia).ToString())
+			{
+				stored.MasterIdentity = identity.Id;
+				accountChanged = true;
+			}
+			if (upToDate && !stored.UptoDate)
+			{
+				stored.UptoDate = true;
+				accountChanged = true;
+			}
+
+			if (isNew)
+				storage.InsertObject(stored);
+			else if (accountChanged)
+				storage.UpdateObject(stored);
+
+			if (identity.AccountId == stored.Id)
+				return false;
+			identity.AccountId = stored.Id;
+			return true;
+		}
+	}
+}
