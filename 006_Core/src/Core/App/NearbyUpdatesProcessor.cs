@@ -28,15 +28,6 @@ namespace Core.App
             LocationMonitor.SharedInstance.HandleNearbyItem (msg);
         }
 
-        public object ProcessMessage(AppStorageContext storage, Core.Model.Feed feed, Gartevia.LDMessage msg, Core.Model.MMessage reference){
-            // The pipeline hands messages in this form; the object is the message body in its feed.
-            ProcessMessage(storage, new YJPersistedObjectData { Feed = feed.Identifier, Message = msg.Body });
-            return null;
-        }
-
-        public void ProcessDeleteMessage(AppStorageContext storage, Core.Model.Feed feed, Gartevia.LDMessage msg, Core.Model.MMessage reference){
-        }
-
         public void EndBatch(AppStorageContext storage){
         }
 
