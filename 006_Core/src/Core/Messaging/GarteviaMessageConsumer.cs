@@ -361,6 +361,20 @@ namespace Core.Messaging {
             EnqueueFeedsForFetch(pages.Select(p => p.FeedKey).Distinct().Select(key => new Feed { Identifier = key }).ToList());
         }
 
+        /// <summary>
+        /// The feeds of the pages leave the fetch queue; a fetch already running finishes.
+        /// </summary>
+        public void UnsyncFeed(List<Core.QuadeliaModel.MPageState> pages) {
+            lock(_FetchStateLock) {
+                foreach(var key in pages.Select(p => p.FeedKey).Distinct()) {
+                    FeedFetchQueueEntry entry;
+                    if(!_PendingFetching.TryGetValue(key, out entry)) continue;
+                    _FeedsToFetch.Delete(entry.QueuePosition);
+                    _PendingFetching.Remove(key);
+                }
+            }
+        }
+
         public void EnqueueFeedsForFetch(List<Feed> to_fetch) {
             lock(_FetchStateLock) {
                 var become_busy = false;

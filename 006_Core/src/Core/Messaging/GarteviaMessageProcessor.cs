@@ -217,7 +217,7 @@ namespace Core.Messaging
         /// Returns null when the message is a duplicate, is an echo of a pending send, or throws in
         /// its handler. The commit task lets work be deferred until the batch is saved.
         /// </summary>
-        public ProcessedRecord ProcessObj(Task commit, LDMessage raw, IMessageProcessor<YeouijuStorageContext> proc, long? hashForSend)
+        public ProcessedRecord ProcessObj(Task commit, LDMessage raw, IMessageProcessor<YeouijuStorageContext> proc, long? hashForSend = null)
         {
             _DeduplicatingTimer.Start();
             var feed = _Storage.GetObjectByKey<Feed>(raw.EncodedFeed);
