@@ -3,13 +3,11 @@ using Android.Content;
 using Android.Content.PM;
 using Android.OS;
 using Android.Support.V4.View;
-using Android.Support.V7.App;
 using Android.Views;
 using Android.Widget;
 
 using Core;
 using Core.Model;
-using Core.Json.Omlib;
 
 namespace App.Droid
 {

@@ -41,6 +41,27 @@ namespace Core
 			get { return _WireTypes[(int)Type]; }
 		}
 
+		/// <summary>
+		/// Whether the identity is a person's, to be listed among contacts: not a server's, a bare
+		/// hash or one of unknown kind.
+		/// </summary>
+		public bool IsAppropriateForContactList
+		{
+			get
+			{
+				return Type != IdentityType.Unknown && Type != IdentityType.Hashed && Type != IdentityType.Server && Type != IdentityType.Raw;
+			}
+		}
+
+		/// <summary>
+		/// What to show for the identity when no name is known: its value, or nothing for a hashed
+		/// identity, whose value is only its hash.
+		/// </summary>
+		public string FakeName
+		{
+			get { return Type == IdentityType.Hashed ? string.Empty : Value; }
+		}
+
 		private RawIdentity(IdentityType type, string value)
 		{
 			Type = type;
@@ -50,6 +71,20 @@ namespace Core
 		public static RawIdentity Create(string value, IdentityType type)
 		{
 			return new RawIdentity(type, value);
+		}
+
+		/// <summary>
+		/// Takes the kind from the value: an address with '@' is an email, a number (digits, with
+		/// an optional leading '+' and separators) a phone number, anything else an account.
+		/// </summary>
+		public static RawIdentity Create(string value)
+		{
+			if (value.Contains('@'))
+				return new RawIdentity(IdentityType.Email, value);
+			var trimmed = value.Trim();
+			if (trimmed.Length > 0 && trimmed.Any(char.IsDigit) && trimmed.All(c => char.IsDigit(c) || "+-() .".IndexOf(c) >= 0))
+				return new RawIdentity(IdentityType.PhoneNumber, NormalizePhone(trimmed));
+			return new RawIdentity(IdentityType.Gartevia, value);
 		}
 
 		/// <summary>

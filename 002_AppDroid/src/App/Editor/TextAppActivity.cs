@@ -8,20 +8,18 @@ using Android.Widget;
 using Core;
 using Core.Editor;
 using Core.Html;
-using DroidCore;
 using Vernacular;
 using Xamarin.Media;
 using App.Droid;
 using Android.App;
 using Android.Content.PM;
-using Core.Customization;
 
 namespace App.Editor
 {
     [Activity (Label = "Text")]
     public class TextAppActivity : EditorBaseActivity, IEditorTextApp
 	{
-		public TextAppActivity () : base( CanvasBaseView.EditMode.SelectionMode )
+		public TextAppActivity () : base( CanvasBaseView.EditMode.Discrete )
 		{
 		}
 
