@@ -207,9 +207,10 @@ namespace Core.CloudStorage.Box {
 			if ( folder_id != null )
 			{
 				Console.Error.WriteLine("Cache hit! {0}", folder_id);
-				// Resolution resumes right after the cached prefix. Its segments are not fetched
-				// again, so folderItem stays null if the whole path was cached.
+				// Resolution resumes right after the cached prefix, whose segments are not fetched
+				// again; the cached folder stands for the path until a later segment is fetched.
 				start_index = maxEnd;
+				folderItem = new BoxFolderItem { Type = "folder", Id = folder_id };
 			}
 
 			if ( folder_id == null )
@@ -241,8 +242,7 @@ namespace Core.CloudStorage.Box {
 				++ i;
 			}
 
-			// Reached when nothing was fetched, for an empty path or one resolved entirely from
-			// the cache.
+			// Reached when nothing was fetched or cached, for a path with no segments.
 			if ( folderItem == null )
 				return BoxFolderItem.getRootFolder();
 			else
