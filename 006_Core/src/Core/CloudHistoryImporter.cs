@@ -12,7 +12,6 @@ using System.IO;
 using Gartevia;
 using System.Web;
 using Core.Messaging;
-using Xamarin.Mobile;
 using System.Runtime.Serialization;
 using Core.Protocol;
 using System.Dynamic;

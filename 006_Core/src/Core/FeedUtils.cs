@@ -1,6 +1,6 @@
 using Core.Messaging;
 using Core.Model;
-using Core.Model.DatabaseHelpers;
+using static Core.Model.DatabaseHelpers;
 using Gartevia;
 using System;
 using System.Collections.Generic;

@@ -4,7 +4,6 @@ using Core.Http;
 using Core.Html;
 using Core.Model;
 using System.Text;
-using Xamarin.Mobile;
 using Newtonsoft.Json.Linq;
 using Xamarin.Geolocation;
 using Vernacular;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Vernacular = OmletMobile.Vernacular;
 using System.Threading.Tasks;
 using Gartevia;
 using Core.Model;

@@ -1,0 +1,20 @@
+using System.Runtime.Serialization;
+
+namespace Core.Protocol
+{
+    /// <summary>
+    /// One change of a YJACLUpdateRequest: Op "Add" or "Remove" of an Access level for an Identity.
+    /// </summary>
+    [DataContract]
+    public class YJACLUpdateEntry
+    {
+        [DataMember(Name = "Op")]
+        public string Op;
+
+        [DataMember(Name = "Access")]
+        public string Access;
+
+        [DataMember(Name = "Identity")]
+        public string Identity;
+    }
+}
