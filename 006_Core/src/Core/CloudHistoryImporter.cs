@@ -482,7 +482,7 @@ namespace Core
 					// This is a network call per feed, made outside any storage lock, so the
 					// results are collected first and written afterwards in one action.
 					feedId = await restore.FeedIdOfDirectory(syncInfo.PathIdentifier, ct);
-				} catch (CloudItemNotFoundException) {
+				} catch (MissingException) {
 					// Keep track of which sync entries we should remove after we've updated other ids.
 					syncIdentifiersToRemove.Add (syncInfo.Id);
 					continue;
