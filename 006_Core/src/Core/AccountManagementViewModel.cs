@@ -6,7 +6,6 @@ using Core.Model;
 using System.Threading.Tasks;
 using System.Threading;
 using System.Runtime.CompilerServices;
-using Gartevia.Extras;
 using Vernacular=Vernacular;
 using Core.Messaging;
 

@@ -1,6 +1,5 @@
 using System.Text;
 using Vernacular=Vernacular;
-using Gartevia.Extras;
 using Core.Model;
 using Gartevia;
 using Core.Messaging;

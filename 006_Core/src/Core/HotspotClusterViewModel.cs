@@ -1,4 +1,3 @@
-using Gartevia.Extras;
 using System.Collections.Generic;
 using Core.Model;
 using Vernacular=Vernacular;
