@@ -30,9 +30,10 @@ namespace Tests.Core
         [Fact]
         public async Task AReceivedMessageIsRecordedInItsFeedAndAppliedOnce()
         {
-            // The database lives in the user's private folder: a fresh one for this run.
+            // The database lives in the app's private folder (here the user's documents): a
+            // fresh one for this run.
             var home = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(home);
+            Directory.CreateDirectory(Path.Combine(home, "Documents"));
             Environment.SetEnvironmentVariable("HOME", home);
 
             var provider = new CountingProvider();
