@@ -643,6 +643,23 @@ namespace Core.AppModel
 				Db.Execute("DELETE FROM Notification");
 			}
 
+			/// <summary>
+			/// Writes the stored notifications' text again in the current language. A friend's
+			/// joining is worded as ContactJoinedProcessor words it; other kinds keep their text.
+			/// </summary>
+			public void TranslateNotifications()
+			{
+				foreach (var notification in ListLatestNotifications<Notification>().Where(n => n.Type == NotificationType.Friend))
+				{
+					var friend = _Context.GetObjectById<Identity>(notification.ReferenceId);
+					if (friend == null)
+						continue;
+					var text = Vernacular.Catalog.Format(Vernacular.Catalog.GetString("{0} just joined Omlet. Send them a message!", "{0} is the name of a friend. This shows up in the notifications tab."), friend.Name);
+					notification.DisplayText = "<b>{0}</b>".F(text);
+					_Context.UpdateObject(notification);
+				}
+			}
+
 			#endregion
 		}
 	}
