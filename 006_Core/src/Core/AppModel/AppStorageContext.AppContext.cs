@@ -457,6 +457,36 @@ namespace Core.AppModel
 				Db.Execute(_SqlDeleteObjectsInFeed, feed.Id);
 			}
 
+			/// <summary>
+			/// The chat with just the person and this device's own identity, the most recently
+			/// active one when there are several; null when there is none.
+			/// </summary>
+			public Feed LatestChatWithIdentity(Identity person)
+			{
+				return ListFeedsForContact(person.Id)
+					.Where(feed => IsDirectChatWith(feed.Id, person.Id))
+					.OrderByDescending(feed => feed.RenderableTime ?? 0)
+					.FirstOrDefault();
+			}
+
+			private bool IsDirectChatWith(long feedId, long personId)
+			{
+				var members = Db.Query<Identity>(_SqlGetIdentitiesForFeed, feedId);
+				return members.Count == 2 && members.Any(m => m.Id == personId) && members.Any(m => m.Owned);
+			}
+
+			/// <summary>
+			/// A chat that nothing has been said in yet and that has no members but this device's
+			/// own identities, to be used before making a new one; null when there is none.
+			/// </summary>
+			public Model.Feed GetEmptyChat()
+			{
+				var sql = "SELECT * FROM Feed WHERE " + ColumnName<Feed>.Of(x => x.Expired) + "=0 AND " + ColumnName<Feed>.Of(x => x.LazyCreate) + "=0 AND "
+					+ ColumnName<Feed>.Of(x => x.RenderableObjId) + "=0";
+				return Db.Query<Model.Feed>(sql)
+					.FirstOrDefault(feed => Db.Query<Identity>(_SqlGetIdentitiesForFeed, feed.Id).All(m => m.Owned));
+			}
+
 			#endregion
 
 			#region unread counts
@@ -599,6 +629,48 @@ namespace Core.AppModel
 			public List<DbObj> GetObjWithBadBlob(byte[] blobHash)
 			{
 				return Db.Query<DbObj>(_SqlGetObjWithBadBlob, CommonUtils.SafeHashCode(blobHash), blobHash);
+			}
+
+			#endregion
+
+			#region game challenges
+
+			/// <summary>
+			/// Challenges still waiting for an answer, the latest updated first.
+			/// </summary>
+			public List<T> ListPendingChallenges<T>() where T : new()
+			{
+				return Db.Query<T>("SELECT * FROM GameChallenge WHERE " + ColumnName<Model.GameChallenge>.Of(x => x.State) + "=?" +
+					" ORDER BY " + ColumnName<Model.GameChallenge>.Of(x => x.UpdatedTimestamp) + " DESC", Model.MatchState.Pending);
+			}
+
+			public List<T> ListCompletedAndRejectedChallenges<T>() where T : new()
+			{
+				return Db.Query<T>("SELECT * FROM GameChallenge WHERE " + ColumnName<Model.GameChallenge>.Of(x => x.State) + " IN (?,?)" +
+					" ORDER BY " + ColumnName<Model.GameChallenge>.Of(x => x.UpdatedTimestamp) + " DESC", Model.MatchState.Completed, Model.MatchState.Rejected);
+			}
+
+			/// <summary>
+			/// Finished challenges the account sent or received.
+			/// </summary>
+			public List<T> ListCompletedChallengesWithUser<T>(string account) where T : new()
+			{
+				return ChallengesWithUser<T>(account, Model.MatchState.Completed);
+			}
+
+			/// <summary>
+			/// Challenges the account sent or received that wait for an answer.
+			/// </summary>
+			public List<T> ListUncompletedChallengesWithUser<T>(string account) where T : new()
+			{
+				return ChallengesWithUser<T>(account, Model.MatchState.Pending);
+			}
+
+			private List<T> ChallengesWithUser<T>(string account, Model.MatchState state) where T : new()
+			{
+				return Db.Query<T>("SELECT * FROM GameChallenge WHERE " + ColumnName<Model.GameChallenge>.Of(x => x.State) + "=? AND (" +
+					ColumnName<Model.GameChallenge>.Of(x => x.SenderId) + "=? OR " + ColumnName<Model.GameChallenge>.Of(x => x.ReceiverId) + "=?)" +
+					" ORDER BY " + ColumnName<Model.GameChallenge>.Of(x => x.UpdatedTimestamp) + " DESC", state, account, account);
 			}
 
 			#endregion
