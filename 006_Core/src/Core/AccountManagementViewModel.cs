@@ -6,7 +6,6 @@ using Core.Model;
 using System.Threading.Tasks;
 using System.Threading;
 using System.Runtime.CompilerServices;
-using Vernacular=Vernacular;
 using Core.Messaging;
 
 namespace Core
@@ -287,7 +286,7 @@ namespace Core
             try
             {
                 // Now, kill all database contents we can find on this device
-                await ActionUtils.IntitiateLogout(true);
+                await ActionUtility.IntitiateLogout(true);
                 // The progress dialog is completed on both the success and failure paths, so it
                 // never stays open.
                 progressCompletion.SetResult(false);

@@ -84,7 +84,7 @@ namespace Core
 			// (either because there were changes to the group or because they want
 			// to start a new one).
 			if ((existingFeed == null) || (reuse == FeedReuse.Create)) {
-				var feed = await ActionUtils.CreateFeedAsync(identities);
+				var feed = await ActionUtility.CreateFeedAsync(identities);
 				return feed;
 			}
 
@@ -114,7 +114,7 @@ namespace Core
 					GA.TrackEvent(GA.Category.UI, GA.Action.NewChatMembersOptionsAccepted, "NewChatMembersOptionsAccepted_ReusedFeed");
 					return existingFeed;
 				case FeedReuse.Create:
-					return (await ActionUtils.CreateFeedAsync(identities));
+					return (await ActionUtility.CreateFeedAsync(identities));
 				case FeedReuse.Prompt:
 					break;
 			}
@@ -152,11 +152,11 @@ namespace Core
 					//reuse old feed
 					return existingFeed;
 				} else {
-					return (await ActionUtils.CreateFeedAsync(identities));
+					return (await ActionUtility.CreateFeedAsync(identities));
 				}
 
 			} else {
-				var feed = (await ActionUtils.CreateFeedAsync(identities));
+				var feed = (await ActionUtility.CreateFeedAsync(identities));
 				// A null result from creation is reported to the caller as a cancellation.
 				if (feed == null)
 					throw new OperationCanceledException();

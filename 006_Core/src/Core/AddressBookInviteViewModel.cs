@@ -156,7 +156,7 @@ namespace Core
 					{
 						try
 						{
-							linkToShare = await ActionUtils.GetFeedSharingLinkAsync(feed);
+							linkToShare = await ActionUtility.GetFeedSharingLinkAsync(feed);
 						}
 						catch
 						{
@@ -170,7 +170,7 @@ namespace Core
 				{
 					try
 					{
-						linkToShare = await ActionUtils.GetAddMeLinkAsync();
+						linkToShare = await ActionUtility.GetAddMeLinkAsync();
 					}
 					catch
 					{

@@ -2,6 +2,7 @@ using Core.Model;
 using System;
 using System.Threading.Tasks;
 using Core.Html;
+using Vernacular;
 
 namespace Core
 {

@@ -95,7 +95,7 @@ namespace Core
             {
                 // Only the feed this screen holds is deleted; clearing the field keeps a second
                 // cancel from deleting it again.
-                ExceptionSupport.DieOnException(ActionUtils.DeleteFeedAsync(_CreatedHotspot.Id));
+                ExceptionSupport.DieOnException(ActionUtility.DeleteFeedAsync(_CreatedHotspot.Id));
                 _CreatedHotspot = null;
             }
         }
@@ -131,18 +131,18 @@ namespace Core
                     // the default hotspot name.
                     if(FeedName != feed.SpecifiedName)
                     {
-                        await ActionUtils.SetFeedNameNoBackgrounding(feed.Id, FeedName);
+                        await ActionUtility.SetFeedNameNoBackgrounding(feed.Id, FeedName);
                     }
                     else if(feed.SpecifiedName == null)
                     {
-                        await ActionUtils.SetFeedNameNoBackgrounding(feed.Id, GpsBroadcaster.DefaultHotspotName);
+                        await ActionUtility.SetFeedNameNoBackgrounding(feed.Id, GpsBroadcaster.DefaultHotspotName);
                     }
 
                     // The picture is only uploaded after SetFeedPhoto, so the default icon is not
                     // sent for an unchanged feed.
                     if(IsDefaultPictureChanged)
                     {
-                        await ActionUtils.SetFeedPictureNoBackgrounding(feed.Id, FeedPicture);
+                        await ActionUtility.SetFeedPictureNoBackgrounding(feed.Id, FeedPicture);
                     }
                 }
                 catch(GarteviaException e)
@@ -224,7 +224,7 @@ namespace Core
                 return;
             }
 
-            var IsCreateOfficialNearby = ActionUtils.HasPermissionOfficialNearby ();
+            var IsCreateOfficialNearby = ActionUtility.HasPermissionOfficialNearby ();
                            
             if(_CreatedHotspot != null)
             {
@@ -236,7 +236,7 @@ namespace Core
                 // in time.
                 _ServerCreatedFeed = new TaskCompletionSource<object>();
 
-                ExceptionSupport.DieOnException(ActionUtils.CreateFeedAsync(null, null, _ServerCreatedFeed).ContinueWith(task =>
+                ExceptionSupport.DieOnException(ActionUtility.CreateFeedAsync(null, null, _ServerCreatedFeed).ContinueWith(task =>
                 {
                     // task.Result rethrows if feed creation failed, which DieOnException then
                     // handles.

@@ -45,7 +45,7 @@ namespace Core
 			// A null name marks a brand new user; on success, SetProfile then sets the say-hi
 			// flag.
 			if (InitialName == null) {
-				ActionUtils.CreatePlaygroundAsync();
+				ActionUtility.CreatePlaygroundAsync();
 			}
 
 			// GA data showed that there hardly any messages sent within this mode, hence requested reducing the buzz frequency to 1 min.
@@ -69,7 +69,7 @@ namespace Core
 		{
 			// The profile change is not awaited and its errors are ignored, so finding friends
 			// proceeds even if it fails.
-			ExceptionSupport.IgnoreExceptions (ActionUtils.ChangeProfile (name, profileHash), true);
+			ExceptionSupport.IgnoreExceptions (ActionUtility.ChangeProfile (name, profileHash), true);
 			bool ok = await ContactManager.Instance.FindFriends (ctx, ContactImportMode, false, true);
 
 			if (ok && InitialName == null) {

@@ -84,8 +84,8 @@ namespace Core
 					ToggleFavorite (ctx, feedId);
 					return;
 				case 1:
-					var hasPermissionOfficialNearby = ActionUtils.HasPermissionOfficialNearby();
-					var isOfficialNearbyFeed = ActionUtils.IsOfficialNearbyFeed(feed.Identifier);
+					var hasPermissionOfficialNearby = ActionUtility.HasPermissionOfficialNearby();
+					var isOfficialNearbyFeed = ActionUtility.IsOfficialNearbyFeed(feed.Identifier);
 					// An official nearby chat can only be toggled by users who hold that
 					// permission.
 					if (isOfficialNearbyFeed && !hasPermissionOfficialNearby)
@@ -129,7 +129,7 @@ namespace Core
 			var feed = App.Shared.Storage.Locked(sc => sc.GetObjectById<Feed>(feedId));
 
 			ExceptionSupport.IgnoreExceptions(
-				ActionUtils.SetFavoriteFeed(feed.Identifier, !feed.Favorite),
+				ActionUtility.SetFavoriteFeed(feed.Identifier, !feed.Favorite),
 				true
 			);
 
@@ -222,7 +222,7 @@ namespace Core
 					GA.TrackEvent (GA.Category.UI, GA.Action.FeedListOptionsSelected, "Leave");
 					var spinner = PlatformTasks.ProgressDialog (ctx, string.Empty, Vernacular.Catalog.GetString("Just a moment..."));
 					ExceptionSupport.IgnoreExceptions (
-						Core.ActionUtils.DeleteFeedAsync (feedId).ContinueWith (t => {
+						Core.ActionUtility.DeleteFeedAsync (feedId).ContinueWith (t => {
 							// Marshalled back to the dispatcher because the continuation may run
 							// on a pool thread.
 							new DispatchAdapter ().Invoke (() => {
@@ -278,7 +278,7 @@ namespace Core
 			if (create)
 			{
 				Core.GA.TrackEvent(GA.Category.Onboarding, GA.Action.FriendChatPromptAccepted);
-				var feed = await Core.ActionUtils.CreateDirectFeedAsync(identity.Id);
+				var feed = await Core.ActionUtility.CreateDirectFeedAsync(identity.Id);
 				return feed;
 			}
 			else

@@ -48,7 +48,7 @@ namespace Core
 			AppPipelineProvider.Instance.EventCoordinator.FeedChanged += FeedChangedInternal;
 			_FeedId = feedId;
 			_Feed = Shared.Storage.Locked (sc => sc.GetObjectById<Feed> (_FeedId));
-			bool canBroadcastSharedFeed = ActionUtils.HasPermissionOfficialNearby ();
+			bool canBroadcastSharedFeed = ActionUtility.HasPermissionOfficialNearby ();
 			_Broadcaster = new GpsBroadcaster (context, canBroadcastSharedFeed); 
 		}
 
@@ -83,7 +83,7 @@ namespace Core
 			// Members who have lost write access get an alert, and no change is made.
 			if (AlertForNoAccess (ctx)) return;
 			GA.TrackEvent (GA.Category.UI, GA.Action.FeedSettingsOptions, "ToggleFeedFavorite");
-			ActionUtils.SetFavoriteFeed (_Feed.Identifier, !_Feed.Favorite);
+			ActionUtility.SetFavoriteFeed (_Feed.Identifier, !_Feed.Favorite);
 			// The local copy is flipped after the action call so that IsFavorite updates without
 			// reloading the feed.
 			_Feed.Favorite = !_Feed.Favorite;
@@ -96,7 +96,7 @@ namespace Core
 			// enabled flag, and the toast describes the change away from it.
 			var isPushEnabled = _Feed.IsPushEnabled;
 			GA.TrackEvent (GA.Category.UI, GA.Action.FeedSettingsOptions, "MuteFeed");
-			ActionUtils.SetFeedMuted (_FeedId, isPushEnabled);
+			ActionUtility.SetFeedMuted (_FeedId, isPushEnabled);
 			if (isPushEnabled) {
 				PlatformTasks.Toast (ctx, Catalog.GetString ("Disabled notifications for this chat.", "Message displayed briefly on the screen when a user chooses to turn off push notifications for a specific chat room"));
 				BadgeManager.Instance.TrySetBadgeAccomplished (BadgeManager.BadgeType.AntiSocial);
@@ -182,7 +182,7 @@ namespace Core
 					// The progress dialog is completed only after DeleteFeedAsync succeeds.
 					var completionSource = PlatformTasks.ProgressDialog (ctx, String.Empty, Catalog.GetString ("Just a moment..."), false);
 
-					await ActionUtils.DeleteFeedAsync (_FeedId);
+					await ActionUtility.DeleteFeedAsync (_FeedId);
 					completionSource.TrySetResult (true);
 					ctx.LeaveChatRoom (); 
 
@@ -275,7 +275,7 @@ namespace Core
 				// A feed without a user-given name is named before it is broadcast. If naming
 				// throws GarteviaException, the broadcast is not attempted at all.
 				if (_Feed.SpecifiedName == null) { 
-					await ActionUtils.SetFeedNameNoBackgrounding 
+					await ActionUtility.SetFeedNameNoBackgrounding 
                             (_Feed.Id, GpsBroadcaster.DefaultHotspotName);
 				}
 			} catch (GarteviaException e) {

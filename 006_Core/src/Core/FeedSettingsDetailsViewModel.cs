@@ -98,7 +98,7 @@ namespace Core
                                 PlatformTasks.AlertDialog (ctx, LocalizedCannotSetChatName, LocalizedCannotSetChatNameMsg)
                             );
                         } else {                            
-                            ActionUtils.SetFeedName(Feed.Id, foo);;
+                            ActionUtility.SetFeedName(Feed.Id, foo);;
                         }
                     }
                     PlatformTasks.HideKeyboard (ctx);

@@ -93,7 +93,7 @@ namespace Core
 			}
 		
 			if (newRecruits.Count > 0) {
-				await ActionUtils.AddContactsAsync (newRecruits);
+				await ActionUtility.AddContactsAsync (newRecruits);
 				await Task.Run (() => {
 					lock (storage) { // We really need some kind of lock manager...
 						foreach (var newRecruit in newRecruits.Keys) {
@@ -119,12 +119,12 @@ namespace Core
 			if (reuse) {
 				// With reuse, an existing chat with the same members is returned without adding
 				// identities to it again.
-				feed = await ActionUtils.GetFeedForIdentities (identities);
+				feed = await ActionUtility.GetFeedForIdentities (identities);
 				if (feed != null) {
 					return feed;
 				}
 			}
-			feed = await ActionUtils.CreateFeedAsync ();
+			feed = await ActionUtility.CreateFeedAsync ();
 			await AddIdentitiesToFeed (feed, identities);
 			return feed;
 		}
@@ -132,7 +132,7 @@ namespace Core
 		public static async Task<Feed> GetOrCreateEmptyChat()
 		{
 			var empty = App.Shared.Storage.Locked (sc => sc.App.GetEmptyChat ());
-			return empty ?? await ActionUtils.CreateFeedAsync();
+			return empty ?? await ActionUtility.CreateFeedAsync();
 		}
 
 		/// <summary>
@@ -263,7 +263,7 @@ namespace Core
 		public static bool IsPlaygroundFeed (string feedIdentifier)
 		{
 			var feed = LDFeed.Decode (feedIdentifier);
-			return CommonUtils.ByteArraysEqual (feed.Key, ActionUtils.PLAYGROUND_RAW);
+			return CommonUtils.ByteArraysEqual (feed.Key, ActionUtility.PLAYGROUND_RAW);
 		}
 
 		private static int DefaultImageCode (string feedIdentifier)
@@ -324,13 +324,13 @@ namespace Core
 				if (string.IsNullOrEmpty (feed.SpecifiedName)) {
 					// The idea being if the name specified is YOU for a 1:1 conversation, and your name's not filled in yet, we'll skip short-circuit.
 					if (person == null || !string.IsNullOrEmpty (person.Name)) {
-						feed.Name = ActionUtils.GenerateNameForFeed (storage, feed);
+						feed.Name = ActionUtility.GenerateNameForFeed (storage, feed);
 						storage.UpdateObject (feed);
 					}
 				}
 
 				if (feed.SpecifiedThumbnail == null) {
-					feed.ThumbnailHash = ActionUtils.GenerateThumbnailHashForFeed (storage, feed);
+					feed.ThumbnailHash = ActionUtility.GenerateThumbnailHashForFeed (storage, feed);
 					storage.UpdateObject (feed);
 				}
 			}

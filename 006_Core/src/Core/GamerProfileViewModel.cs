@@ -101,7 +101,7 @@ namespace Core
                 {
                     // A newly added identity is hidden at once. Fetching it for a profile view
                     // therefore does not make it show up as a visible contact.
-                    identity = await ActionUtils.AddContactAsync (rawIdentity.Value, rawIdentity);
+                    identity = await ActionUtility.AddContactAsync (rawIdentity.Value, rawIdentity);
                     await ContactManager.Instance.SetContactDisplaySetting(identity.Id, DisplayIdentityType.ExplicitHide);
                 }
 

@@ -1,5 +1,4 @@
 using System.Text;
-using Vernacular=Vernacular;
 using Core.Model;
 using Gartevia;
 using Core.Messaging;

@@ -54,9 +54,9 @@ namespace Core
 
 				Shared.Storage.Locked(delegate(AppModel.AppStorageContext sc) { sc.UpdateObject(nearbyFeed); });
 				// Official nearby chats are muted as soon as they are joined.
-				bool officialFeed = ActionUtils.IsOfficialNearbyFeed(nearbyFeed.Identifier);
+				bool officialFeed = ActionUtility.IsOfficialNearbyFeed(nearbyFeed.Identifier);
 				if (officialFeed)
-					ActionUtils.SetFeedMuted(nearbyFeed.Id, true);
+					ActionUtility.SetFeedMuted(nearbyFeed.Id, true);
 			}
 
 			// Runs through the dispatcher; the screen may have been destroyed before this runs, so

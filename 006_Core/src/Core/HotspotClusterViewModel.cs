@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Core.Model;
-using Vernacular=Vernacular;
 
 namespace Core
 {

@@ -170,7 +170,7 @@ namespace Core
                         // display NotSet.
                         Core.App.ContactProcessor.AddOrUpdateIdentity((AppModel.AppStorageContext)storage, commit, principal, null, null, null, details.Account, false, null, DisplayIdentityType.NotSet, true);
 
-                        ActionUtils.UpdateFeedNamesWithMember(identity);
+                        ActionUtility.UpdateFeedNamesWithMember(identity);
                     });
             }
         }

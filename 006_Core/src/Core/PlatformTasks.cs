@@ -6,7 +6,7 @@ using Android.OS;
 
 namespace Core
 {
-	public static class PlatformTasks
+	public static partial class PlatformTasks
 	{
 		public static Task<bool> ComposeEmail(Core.Html.IContextProvider context, string purpose, string recipient, string subject = null, string body = null)
 		{

@@ -59,7 +59,7 @@ namespace Core
 				// remoteLaunchUnregister is requested during logout; any failure in this step, or
 				// in the callbacks after it, lands in the catch below with the connectivity
 				// message.
-				await ActionUtils.IntitiateLogout(remoteLaunchUnregister: true);
+				await ActionUtility.IntitiateLogout(remoteLaunchUnregister: true);
 
 				if (completeLogout != null)
 					completeLogout ();
@@ -260,7 +260,7 @@ namespace Core
 			{
 
 				var newUserName = Vernacular.Catalog.GetString ("Elvora", "Elvora is the name of our app and we'd like to leave it as \"Elvora\" in all languages, if you don't reccomend this for your language please let us know.");
-				elvoraFeedbackIdentity = await ActionUtils.AddContactAsync(newUserName, elvoraRawIdentity);
+				elvoraFeedbackIdentity = await ActionUtility.AddContactAsync(newUserName, elvoraRawIdentity);
 
 				if (elvoraFeedbackIdentity == null) 
 				{
@@ -274,7 +274,7 @@ namespace Core
 			elvoraFeedbackIdentities.Add(elvoraFeedbackIdentity);
 			// The flag passed here asks for the feed to be created if none exists; the
 			// continuation below relies on that and treats a null feed as a broken promise.
-			var feedTask = ActionUtils.GetFeedForIdentities(elvoraFeedbackIdentities, true);
+			var feedTask = ActionUtility.GetFeedForIdentities(elvoraFeedbackIdentities, true);
 
 			ExceptionSupport.DieOnException(feedTask.ContinueWith(task =>
 			{

@@ -523,7 +523,7 @@ namespace Core
 							ids.Add(identity, friend.Name);
 						}
 
-						await ActionUtils.AddContactsAsync(ids);
+						await ActionUtility.AddContactsAsync(ids);
 					});
 
 				if (receivedFriends.Paging != null)

@@ -140,7 +140,7 @@ namespace Core
 							// it is.
 							nameHandler.Invoke(newName);
 
-							ActionUtils.ChangeProfile(newName,
+							ActionUtility.ChangeProfile(newName,
 								App.Shared.Storage.Locked(sc => sc.App.DefaultIdentity.ThumbnailHash));
 	                    }
 					}
@@ -369,7 +369,7 @@ namespace Core
 					"Omlet is the name of our app and we'd like to leave it as " +
 					"\"Omlet\" in all languages, if you don't reccomend this for your language please let us know.");
 				
-				omletIdentity = await ActionUtils.AddContactAsync(omletName, omletRawIdentity);
+				omletIdentity = await ActionUtility.AddContactAsync(omletName, omletRawIdentity);
 				
 				if (omletIdentity == null)
 				{
@@ -386,7 +386,7 @@ namespace Core
 
 			// The true flag asks for the feed to be created when none exists yet; a null result
 			// after that is treated as fatal below.
-			var task = ActionUtils.GetFeedForIdentities(identityList, true);
+			var task = ActionUtility.GetFeedForIdentities(identityList, true);
 
             ExceptionSupport.DieOnException
             (

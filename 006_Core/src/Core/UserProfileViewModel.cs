@@ -250,7 +250,7 @@ namespace Core
             else
             {
                 // first find out if a DF exists
-                var getDF = ActionUtils.GetDirectFeedAsync(Identity.Id, false);
+                var getDF = ActionUtility.GetDirectFeedAsync(Identity.Id, false);
                 // Reuses an existing direct feed when there is one. A new feed is created only
                 // after the user confirms the prompt.
                 ExceptionSupport.DieOnException(getDF.ContinueWith(task =>
@@ -271,7 +271,7 @@ namespace Core
 
         protected void StartDirectFeed(IUserProfileContext ctx)
         {
-            var createDF = ActionUtils.CreateDirectFeedAsync(Identity.Id);
+            var createDF = ActionUtility.CreateDirectFeedAsync(Identity.Id);
             ExceptionSupport.DieOnException(createDF.ContinueWith(task =>
             {
                 var df = task.Result;
