@@ -11,7 +11,7 @@ namespace Core.Html
     /// into the Activity that shows dialogs and starts intents. The members below work from the
     /// screen's activity, so an implementing screen need not write them.
     /// </summary>
-    public interface IContextProvider
+    public partial interface IContextProvider
     {
         /// <summary>
         /// True once the screen has no activity any more, or its activity is finishing or
