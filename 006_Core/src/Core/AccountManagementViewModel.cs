@@ -342,7 +342,7 @@ namespace Core
                         Vernacular.Catalog.GetString("You are currently connected to {0} login.", "https://assets.example/translation/2014_June_V1/AccountManagementHtmlProvider_477.jpg"),
                         iID),
                     possibleActions);
-                PlatformTasks.PresentPopupAsync(popup, ctx.CancellationToken);
+                PlatformTasks.PresentPopupAsync(ctx, popup, ctx.CancellationToken);
             } else {
                 possibleActions.Add(
                     Vernacular.Catalog.Format(
@@ -391,7 +391,7 @@ namespace Core
                     }
                 );
                 PopupChoiceDialog popup = new PopupChoiceDialog("", possibleActions);
-                PlatformTasks.PresentPopupAsync(popup, ctx.CancellationToken);
+                PlatformTasks.PresentPopupAsync(ctx, popup, ctx.CancellationToken);
             }
         }
 
