@@ -1,3 +1,4 @@
+using System;
 using Core.CloudStorage;
 
 namespace Core
@@ -14,5 +15,18 @@ namespace Core
 		public string Identifier { get; set; }
 		public bool IsDirectory { get; set; }
 		public string Name { get; set; }
+		public string UniqueReleventPath { get; set; }
+		public long Size { get; set; }
+		public DateTime Created { get; set; }
+		public DateTime LastModified { get; set; }
+		public string MD5 { get; set; }
+
+		/// <summary>
+		/// Baidu PCS gives file times as seconds since 1970 (UTC).
+		/// </summary>
+		public static DateTime ParseBaiduTimeStamp(long seconds)
+		{
+			return DateTimeOffset.FromUnixTimeSeconds(seconds).UtcDateTime;
+		}
 	}
 }

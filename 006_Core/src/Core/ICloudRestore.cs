@@ -11,7 +11,7 @@ namespace Core
 	/// A connected cloud storage service the chat history is archived to and restored from (the
 	/// Box, OneDrive, Google Drive and Baidu providers of Core.CloudStorage).
 	/// </summary>
-	public interface ICloudRestore
+	public partial interface ICloudRestore
 	{
 		LDCloudConfig Configuration { get; }
 
