@@ -54,7 +54,7 @@ namespace Core
 
         public string LocalizedDescription()
         {
-            return LocalizedDescription(PlatformUtils.ElvoraUILocale);
+            return LocalizedDescription(PlatformUtils.OmletUILocale);
         } 
 
         public string LocalizedDescription(OmletLocale locale)
@@ -147,7 +147,7 @@ namespace Core
 
         public string LocalizedName()
         {
-            return LocalizedName(PlatformUtils.ElvoraUILocale);
+            return LocalizedName(PlatformUtils.OmletUILocale);
         } 
 
         public string LocalizedName(OmletLocale locale)
@@ -186,7 +186,7 @@ namespace Core
         }
         public bool IsLocalized()
         {
-            return IsLocalizedFor(PlatformUtils.ElvoraUILocale);
+            return IsLocalizedFor(PlatformUtils.OmletUILocale);
         }
 
         public bool IsLocalizedFor(OmletLocale locale)

@@ -59,11 +59,11 @@ namespace Core
 			return task.ContinueWith(handler, TaskContinuationOptions.OnlyOnFaulted | TaskContinuationOptions.NotOnRanToCompletion | TaskContinuationOptions.NotOnCanceled | TaskContinuationOptions.ExecuteSynchronously);
 		}
 
-		public static void IgnoreExceptions(this Task task, bool log = true)
+		public static void IgnoreExceptions(this Task task, bool warnEx = true)
 		{
-			// With log false, no continuation is attached, so a fault is neither logged nor
+			// With warnEx false, no continuation is attached, so a fault is neither logged nor
 			// observed.
-			if (log)
+			if (warnEx)
 				task.ContinueWith(LogAndIgnore, TaskContinuationOptions.OnlyOnFaulted | TaskContinuationOptions.NotOnRanToCompletion | TaskContinuationOptions.NotOnCanceled | TaskContinuationOptions.ExecuteSynchronously);
 		}
 

@@ -215,7 +215,7 @@ namespace Core
 			bool result;
 			try {
 				result = await PlatformTasks.ConfirmationDialog (
-					ctx, confirmDialogTitleString, confirmDialogBody, cancel: "Cancel", confirm: "OK");
+					ctx, confirmDialogTitleString, confirmDialogBody, cancelTitle: "Cancel", confirmTitle: "OK");
 
 				if (result) {
 

@@ -141,11 +141,12 @@ namespace Core
 
 
 
-        public static string SerializeObject(object obj, bool omitClassNames = true)
+        public static string SerializeObject(object obj, bool omitClassNames = true, bool indented = false)
         {
             try
             {
-                return (omitClassNames ? _JsonSerializer : _JsonSerializerWithClassNames).SerializeObject(obj);
+                var json = (omitClassNames ? _JsonSerializer : _JsonSerializerWithClassNames).SerializeObject(obj);
+                return indented ? Newtonsoft.Json.Linq.JToken.Parse(json).ToString(Formatting.Indented) : json;
             }
             finally
             {

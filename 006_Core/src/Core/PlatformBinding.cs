@@ -839,7 +839,7 @@ namespace Core
         /// The caller finishes the returned source to close the dialog; if it is cancelled from the
         /// dialog side, the caller can see that in its Task.
         /// </summary>
-        public TaskCompletionSource<bool> ProgressDialog(string title, string message, bool cancelable, 
+        public TaskCompletionSource<bool> ProgressDialog(string title, string message, bool cancelable = false, 
             Progress<string> progress = null, bool stillShowWhenPause = false)
         {
             var completion = new TaskCompletionSource<bool>();

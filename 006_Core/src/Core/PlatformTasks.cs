@@ -75,13 +75,17 @@ namespace Core
 			return binding.ConfirmationDialog(title, message, cancelTitle, confirmTitle, systemCancellable, titleIconPath);
 		}
 
-		public static Task<int> OptionsSelection(Core.Html.IContextProvider context, string title, string[] options, string titleIconPath = null, string[] optionIconPaths = null)
+		/// <summary>
+		/// destructiveIndex names an option to set apart where the platform marks one; Android lists
+		/// every option alike.
+		/// </summary>
+		public static Task<int> OptionsSelection(Core.Html.IContextProvider context, string title, string[] options, string titleIconPath = null, string[] optionIconPaths = null, int? destructiveIndex = null)
 		{
 			var binding = new PlatformBinding<Core.Html.IContextProvider>(context);
 			return binding.OptionsSelection(title, options, titleIconPath, optionIconPaths);
 		}
 
-		public static TaskCompletionSource<bool> ProgressDialog(Core.Html.IContextProvider context, string title, string message, bool cancellable, Progress<string> progress = null)
+		public static TaskCompletionSource<bool> ProgressDialog(Core.Html.IContextProvider context, string title, string message, bool cancellable = false, Progress<string> progress = null)
 		{
 			var binding = new PlatformBinding<Core.Html.IContextProvider>(context);
 			return binding.ProgressDialog(title, message, cancellable, progress, false);
