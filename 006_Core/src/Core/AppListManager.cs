@@ -315,7 +315,7 @@ namespace Core
             if(bundleID == null){
                 return null;
             }
-            else if (!AppSupport.Shared.HasElvoraId) {
+            else if (!AppSupport.Shared.HasOmletId) {
                 throw new ClientAuthenticationException("AppListManager::LikeApp:: Please check for whether or not the current user has an Elvora ID");
             }
 
@@ -350,7 +350,7 @@ namespace Core
             if(bundleID == null){
                 return null;
             }
-            else if (!AppSupport.Shared.HasElvoraId) {
+            else if (!AppSupport.Shared.HasOmletId) {
                 throw new ClientAuthenticationException("AppListManager::UnlikeApp:: Please check for whether or not the current user has an Elvora ID");
             }
 
@@ -383,7 +383,7 @@ namespace Core
 
             if(bundleID == null){
                 return null;
-            } else if (!AppSupport.Shared.HasElvoraId) {
+            } else if (!AppSupport.Shared.HasOmletId) {
                 Console.WriteLine("AppListManager::HasLikedApp: User must have Elvora ID");
                 return null;
             }

@@ -4,6 +4,8 @@ namespace Core
 {
     public static class Constants
     {
+        public const string MIMETYPE_PNG = "image/png";
+
         /// <summary>
         /// Playground feeds get a fixed image; other feeds get one of five default images.
         /// </summary>

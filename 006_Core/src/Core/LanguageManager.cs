@@ -44,7 +44,7 @@ namespace Core
 				// UI locale below.
 				CultureInfo ci = new CultureInfo(CurrentLanguageCode);
 				if (string.IsNullOrEmpty (CurrentLanguageCode)) {
-						ci = PlatformUtils.ElvoraUILocale.GetCultureInfo () ?? CultureInfo.CurrentCulture;
+						ci = PlatformUtils.OmletUILocale.GetCultureInfo () ?? CultureInfo.CurrentCulture;
 				}
 
 				// Chinese script variants get fixed display names instead of the culture's
@@ -63,7 +63,7 @@ namespace Core
 			get {
 				// With no chosen language the UI locale is returned each time and never cached.
 				if (CurrentLanguageCode == string.Empty) {
-					return PlatformUtils.ElvoraUILocale.GetCultureInfo () ?? CultureInfo.CurrentCulture;
+					return PlatformUtils.OmletUILocale.GetCultureInfo () ?? CultureInfo.CurrentCulture;
 				}
 				if (_CurrentCultureInfo == null) {
 					_CurrentCultureInfo = new CultureInfo (CurrentLanguageCode);

@@ -3,7 +3,8 @@ using System.Runtime.Serialization;
 namespace Core.Protocol
 {
     /// <summary>
-    /// One change of a YJACLUpdateRequest: Op "Add" or "Remove" of an Access level for an Identity.
+    /// One change of a YJACLUpdateRequest: Op "Add" or "Remove" of an Access level for an Identity, named as the
+    /// requester knows it.
     /// </summary>
     [DataContract]
     public class YJACLUpdateEntry
@@ -16,5 +17,8 @@ namespace Core.Protocol
 
         [DataMember(Name = "Identity")]
         public string Identity;
+
+        [DataMember(Name = "Name")]
+        public string Name;
     }
 }

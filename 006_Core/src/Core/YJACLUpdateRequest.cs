@@ -6,7 +6,8 @@ namespace Core.Protocol
     /// <summary>
     /// Changes who may do what in a feed (posted to /a/api/0/access): a batch of entries, each
     /// adding or removing one access level (Administrator, Publisher, Subscriber) for an identity,
-    /// asked by the requester, with the pin of a pinned feed.
+    /// asked by the requester, with the pin of a pinned feed; AutoInvite also invites
+    /// the added people not yet on the app.
     /// </summary>
     [DataContract]
     public class YJACLUpdateRequest
@@ -22,5 +23,8 @@ namespace Core.Protocol
 
         [DataMember(Name = "Pin")]
         public string Pin;
+
+        [DataMember(Name = "AutoInvite")]
+        public bool AutoInvite;
     }
 }
