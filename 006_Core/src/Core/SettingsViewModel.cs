@@ -144,7 +144,7 @@ namespace Core
 			// Only iOS offers the third-party access switch; other platforms show QR sign-in
 			// alone.
 			string[] options;
-			if (PlatformUtils.Platform == ApplicationPlatform.iOS) {
+			if (PlatformUtils.Platform == PlatformUtils.PlatformType.IOS) {
 				options = new string[]{qr, grantAccess, denyAccess};
 			} else {
 				options = new string[]{qr};
