@@ -10,7 +10,7 @@ namespace Core.App
 	/// <summary>
 	/// The pipeline's default processor and the base of the per-type ones: turns a message into a
 	/// stored object. ProcessMessage reads the message body into an object, stamps it with the
-	/// message's feed, sender, type and time, and hands it to ProcessObject with the object stored
+	/// message's feed, sender, type and server time, and hands it to ProcessObject with the object stored
 	/// earlier for the same message, if any. The base ProcessObject stores it (replacing that
 	/// earlier one) and moves the feed's latest renderable to it; a subclass adds its own work
 	/// around that, or stores nothing by not calling it.
@@ -73,7 +73,6 @@ namespace Core.App
 			obj.MessageId = reference.Id;
 			obj.FeedId = feed.Id;
 			obj.Type = msg.Id.Type;
-			obj.Timestamp = msg.MilliTimestamp;
 			obj.ServerTimestamp = msg.MilliTimestamp;
 			if (msg.Owner != null)
 				obj.SenderId = SenderFor(storage, msg.Owner).Id;
