@@ -7,7 +7,6 @@ using Android.Content.PM;
 using Android.Util;
 
 using Core;
-using OmletAPI;
 
 using DK.Ostebaronen.Droid.ViewPagerIndicator;
 

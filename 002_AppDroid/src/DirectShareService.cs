@@ -2,19 +2,12 @@ using Android.App;
 using Android.Content;
 using Android.OS;
 using Android.Runtime;
-using zaldaria.omlib.provider;
 using Android.Net;
-using zaldaria.omlib.model;
 using Android.Service.Chooser;
 using Android.Graphics.Drawables;
-using zaldaria.socialkit.musubi;
 using System.Collections.Generic;
 using Android.Views;
-using zaldaria.socialkit;
 using Android.Database;
-using zaldaria.omlib.ui.util;
-using zaldaria.omlib.db;
-using Java.Math;
 using Core.Model;
 
 namespace App.Droid

@@ -10,7 +10,6 @@ using Core;
 using Core.Model;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Core.Social;
 using Core.Nearby;
 
 
@@ -29,7 +28,7 @@ namespace App.Droid
 		/// Returns true only when the game launch happens right away. If the user has not opted in,
 		/// the method returns false at once, and the launch may still follow after the dialog.
 		/// </summary>
-		public static bool StartChallenge(ViewModelFragment context, OmletAppItem app, string challengeToken)
+		public static bool StartChallenge(ViewModelFragment context, ElvoraAppItem app, string challengeToken)
 		{
 			if (GamesUtil.IsOptedIn) {
 				return LaunchGame (context, app, challengeToken, null, -1);
@@ -48,7 +47,7 @@ namespace App.Droid
 			}
 		}
 
-		public static bool StartHighscore(ViewModelFragment context, OmletAppItem app, long gameId, string highscoreToken)
+		public static bool StartHighscore(ViewModelFragment context, ElvoraAppItem app, long gameId, string highscoreToken)
 		{
 			// High-score launches need the network. Without it the method returns false silently.
 			if (!DroidUtil.CheckIfNetworkAvailable(context.Activity)) {
@@ -58,7 +57,7 @@ namespace App.Droid
 			return LaunchGame (context, app, null, highscoreToken, gameId);
 		}
 
-		static bool LaunchGame(ViewModelFragment context, OmletAppItem app, string challengeToken, string highscoreToken, long gameId)
+		static bool LaunchGame(ViewModelFragment context, ElvoraAppItem app, string challengeToken, string highscoreToken, long gameId)
 		{
 			if (context == null) {
 				throw new ArgumentNullException ("DroidGamesUtil::LaunchGame:: A null context is passed in!  Don't do that!");
@@ -174,7 +173,7 @@ namespace App.Droid
 		/// AndroidStoreUrl. If both give null or empty, a no-store dialog is shown. Exceptions from
 		/// either lookup are logged and treated as no URL.
 		/// </summary>
-		public static void DownloadPrompt(ViewModelFragment context, OmletAppItem app)
+		public static void DownloadPrompt(ViewModelFragment context, ElvoraAppItem app)
 		{
 			new DispatchAdapter().Invoke (() => {
 				var url = string.Empty;
@@ -222,7 +221,7 @@ namespace App.Droid
 		/// <summary>
 		/// Supporting method for DownloadPrompt, gives the user a warning that we couldn't find any stores for this game
 		/// </summary>
-		public static void NoAppStorePrompt(ViewModelFragment context, OmletAppItem app){
+		public static void NoAppStorePrompt(ViewModelFragment context, ElvoraAppItem app){
 			PlatformTasks.AlertDialog (context,
 				"No available app store!",
 				SuggestStorePromptString (app),
@@ -239,7 +238,7 @@ namespace App.Droid
 			return Vernacular.Catalog.GetString ("Would you like to download this game from the Play Store?", "Description for the dialog to send the user to the game's play store page");
 		}
 
-		static string SuggestStorePromptString(OmletAppItem app){
+		static string SuggestStorePromptString(ElvoraAppItem app){
 			if (PlatformUtils.IsChina) {
 				return Vernacular.Catalog.GetString ("Try downloading some China App Store!");
 			}
@@ -247,7 +246,7 @@ namespace App.Droid
 		}
 
 		//Suggest a store url for download links to download app, using the appstorelist defined in the OmletAppItem.
-		static string SuggestStoreUrl(OmletAppItem app){
+		static string SuggestStoreUrl(ElvoraAppItem app){
 			PackageManager pm = Android.App.Application.Context.PackageManager;
 			for (int i = 0; i < app.AppStoreList.Count; i++) {
 				string pkg = app.AppStoreList[i].PackageName.Trim();
@@ -275,7 +274,7 @@ namespace App.Droid
 		/// Throws when the app, or its package name, is null. Bundled games count as installed
 		/// without asking the package manager.
 		/// </summary>
-		public static bool CheckIfGameIsInstalled(OmletAppItem app)
+		public static bool CheckIfGameIsInstalled(ElvoraAppItem app)
 		{
 			if (app == null) {
 				throw new ArgumentNullException ("DroidGameUtil::CheckIfGameIsInstalled::Argument: OmletAppItem app was passed in as null, do not do that.");
@@ -307,7 +306,7 @@ namespace App.Droid
 		/// Checks the same things as CheckIfGameIsInstalled and also requires AndroidStoreUrl,
 		/// before showing the Play Store prompt. It does nothing for bundled games.
 		/// </summary>
-		public static void PromptGameInstall(ViewModelFragment context, OmletAppItem app)
+		public static void PromptGameInstall(ViewModelFragment context, ElvoraAppItem app)
 		{
 			if (app == null) {
 				throw new ArgumentNullException ("DroidGameUtil::CheckIfGameIsInstalled::Argument: OmletAppItem app was passed in as null, do not do that.");

@@ -17,11 +17,9 @@ using Android.Content.Res;
 
 using Xamarin;
 using Xamarin.Auth;
-using Xamarin.Utilities.Android;
 
 using FA = Android.Support.V4.App.FragmentActivity;
 using Android.Views.InputMethods;
-using Android.Support.V4.Widget;
 using Android.Provider;
 
 using ZXing.Mobile;

@@ -28,7 +28,7 @@ namespace App.Droid
             var fragment = FragmentManager.FindFragmentByTag(TagMain);
             if (fragment == null)
             {
-                fragment = new ElvoraBrandFragment();
+                fragment = new OmletBrandFragment();
                 // Intent extras are forwarded to the fragment as its arguments.
                 if (Intent != null && Intent.Extras != null)
                     fragment.Arguments = Intent.Extras;

@@ -2,18 +2,12 @@ using System;
 using Core;
 using Core.Model;
 using Gartevia;
-using Core.Helpers;
 using Android.App;
 using Android.Content;
 using Android.Content.PM;
 using System.Collections.Generic;
-using Core.CrudInterfaces;
 using Core.Messaging;
-using Core.Fishly;
 using System.Threading.Tasks;
-using Core.Emails;
-using Core.Live;
-using Core.Feeds;
 using Android.Text;
 using Android.Text.Method;
 using Android.Text.Style;
@@ -86,7 +80,7 @@ namespace App.Droid
                 var app = apps[i];
                 // Bundled, integrated and intent-drawer items are never dropped for language; only
                 // server-published items are checked with IsLocalized.
-                if (app.IsBundled || app.IsIntegrated || app is ElvoraIntentDrawerAppItem)
+                if (app.IsBundled || app.IsIntegrated || app is OmletIntentDrawerAppItem)
                 {
                     continue;
                 }
@@ -311,7 +305,7 @@ namespace App.Droid
                 // "Published".
                 if (app.IsIntegrated || app.AppInfo.SystemMutableContainer.AppInfoSystemMutable.PublishedState == "Published")
                 {
-                    ret.Add(new ElvoraWebDrawerAppItem(app));
+                    ret.Add(new OmletWebDrawerAppItem(app));
                 }
             }
             return ret;
@@ -368,7 +362,7 @@ namespace App.Droid
                 var launchIntent = new Intent(intent);
                 var launchComponent = new ComponentName(resolveInfo.ActivityInfo.ApplicationInfo.PackageName, resolveInfo.ActivityInfo.Name);
                 launchIntent.SetComponent(launchComponent);
-                ret.Add(ElvoraIntentDrawerAppItem.Builder(launchIntent, resolveInfo.ActivityInfo));
+                ret.Add(OmletIntentDrawerAppItem.Builder(launchIntent, resolveInfo.ActivityInfo));
             }
 
 			return ret;
@@ -523,11 +517,11 @@ namespace App.Droid
 			return app;
 		}
 
-		public SuperElvoraAppItem SuperElvoraApp()
+		public SuperOmletAppItem SuperElvoraApp()
 		{
 			var appItem = new AppItem();
 			appItem.ItemId = LDUtils.CreateKey(new LDItemId{ItemType = LDItemId.ITEM_TYPE_APP, Creator = "elvora", GivenId = "elvora.superomlet"});
-			var app = new SuperElvoraAppItem(appItem);
+			var app = new SuperOmletAppItem(appItem);
 			return app;
 		}
 
@@ -603,7 +597,7 @@ namespace App.Droid
             // never matched as an installed app.
             if (item.WebDrawer)
             {
-                return new ElvoraWebDrawerAppItem(item);
+                return new OmletWebDrawerAppItem(item);
             }
 
             // Is there a way to do this with a query?

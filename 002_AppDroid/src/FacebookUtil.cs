@@ -7,14 +7,12 @@ using Android.Widget;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using System.Json;
 using Core.Http;
 using Xamarin.Facebook;
 using Android.Preferences;
 using Android.Text.Util;
 using System.Net.Http;
 using System.Threading;
-using Core.Json;
 
 using File = System.IO.File;
 using Core;

@@ -26,14 +26,11 @@ using Core.Model;
 using Core.Html;
 
 using Xamarin.Media;
-using Java.Nio;
 
 using App.Droid.FeedContentViews;
 
-using zaldaria.nfc;
 
 using ZXing.Mobile;
-using App.Droid.Zxing;
 
 namespace App.Droid
 {

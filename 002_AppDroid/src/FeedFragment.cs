@@ -41,7 +41,7 @@ namespace App.Droid
 	Core.Screens.AudioRecorderHtmlProvider.INativeBinding,
 	ViewTreeObserver.IOnGlobalLayoutListener,
 	FeedContentFragment.IFeedContentHandler,
-	IElvoraAppItemLaunch, 
+	IOmletAppItemLaunch, 
 	FeedContentViewModel.IFeedContextProvider,
 	SpecialHeartViewModel.ISpecialHeartHandler,
 	IContextProvider
@@ -111,7 +111,7 @@ namespace App.Droid
 
 		public EditText TextEntry { get { return _TextEntry;  } }
 
-		ElvoraBitmapTracker _Tracker;
+		OmletBitmapTracker _Tracker;
 
 		AppDrawerFragment _AppDrawer;
 		public const int _PredecessorTablet = 1;
@@ -492,7 +492,7 @@ namespace App.Droid
 
 		public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
 		{
-			_Tracker = new ElvoraBitmapTracker();
+			_Tracker = new OmletBitmapTracker();
 
 			View view = inflater.Inflate(Resource.Layout.feed_fragment, null);
 			_SpecialGroupView = view.FindViewById<ViewGroup>(Resource.Id.special_view_group);

@@ -14,10 +14,8 @@ using Android.Gms.Maps;
 using Android.Gms.Common;
 using Android.Gms.Maps.Model;
 using Core;
-using Core.Screens.Feeds;
 using Core.Nearby;
 using Core.Html;
-using Core.Data;
 using Java.Lang;
 using Core.Model;
 

@@ -20,11 +20,10 @@ using Core;
 using Android.Accounts;
 using Vernacular;
 using Core.Model;
-using Core.FeedsViewModelList;
+using static Core.FeedsViewModelList;
 using Core.App;
 using Core.Util;
 using Core.Messaging;
-using Core.Messaging.Action;
 using Fab = Com.Github.Clans.Fab;
 
 namespace App.Droid

@@ -14,8 +14,8 @@ using Android.Util;
 using Android.Graphics.Drawables;
 
 using Core.Model;
-using Core.Model.AppStorageContext;
-using Core.FeedsViewModelList;
+using static Core.AppModel.AppStorageContext;
+using static Core.FeedsViewModelList;
 using Core;
 
 namespace App.Droid
@@ -26,9 +26,9 @@ namespace App.Droid
 	/// </summary>
 	public class FeedListItemAdapter: ViewModelListAdapter<Core.FeedsViewModelList.FeedListItemParameters>
 	{
-		private readonly ElvoraBitmapTracker _Tracker;
+		private readonly OmletBitmapTracker _Tracker;
 
-		public FeedListItemAdapter(ViewModelList<FeedListItemParameters> items, ElvoraBitmapTracker tracker, long selectedId = -1)
+		public FeedListItemAdapter(ViewModelList<FeedListItemParameters> items, OmletBitmapTracker tracker, long selectedId = -1)
 			:base(items)
 		{
 			_Tracker = tracker;
@@ -368,7 +368,7 @@ namespace App.Droid
 			/// <summary>
 			/// Hands the child views and the fade animation to the tracker for disposal.
 			/// </summary>
-			public void RegisterDispose(ElvoraBitmapTracker tracker)
+			public void RegisterDispose(OmletBitmapTracker tracker)
 			{
 				tracker.RegisterDispose(Icon);
 				tracker.RegisterDispose(Title);

@@ -17,13 +17,6 @@ using Android.Webkit;
 using Android.Widget;
 
 using Core;
-using Core.Android;
-using Core.Api.Social;
-using Core.Json.OSM;
-using Core.Models;
-using Core.Networking;
-using Core.Views;
-using Core.Android.Views;
 using Long = System.Int64;
 using String = System.String;
 using Uri = System.Uri;

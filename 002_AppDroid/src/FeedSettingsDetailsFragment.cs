@@ -9,11 +9,6 @@ using Android.Views;
 using Android.Views.Animations;
 using Android.Widget;
 using Core;
-using Core.Json.Odkb.Feed;
-using Core.Json.Odkb.Feed.Member;
-using Core.Json.Odkb.Feed.Message;
-using Core.Json.OmlibThirdParty.Participant;
-using Core.Json;
 using Core.Model;
 using Java.Lang;
 using Xamarin.Media;
@@ -30,7 +25,7 @@ namespace App.Droid
 	public class FeedSettingsDetailsFragment : ViewModelFragment, IFeedSettingsNativeBinding
 	{
 		FeedSettingsDetailsViewModel _ViewModel;
-		ElvoraBitmapTracker _Tracker;
+		OmletBitmapTracker _Tracker;
 		ImageView _FeedPictureView;
 		TextView _FeedTitleView;
 		LinearLayout _FeedTitleContainer;
@@ -68,7 +63,7 @@ namespace App.Droid
 
 		public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
 		{
-			_Tracker = new ElvoraBitmapTracker();
+			_Tracker = new OmletBitmapTracker();
 			// The source starts out cancelled so that the first LoadFeedPicture call always loads,
 			// even when the feed has no thumbnail hash.
 			_ThumbnailLoadCancellationSource = new CancellationTokenSource();
@@ -409,7 +404,7 @@ namespace App.Droid
 				base.Dispose(disposing);
 			}
 			
-			public void RegisterDispose(ElvoraBitmapTracker tracker)
+			public void RegisterDispose(OmletBitmapTracker tracker)
 			{
 				tracker.RegisterDispose(Icon);
 				tracker.RegisterDispose(MemberName);
@@ -417,13 +412,13 @@ namespace App.Droid
 			}
 		}
 		
-		ElvoraBitmapTracker _Tracker;
+		OmletBitmapTracker _Tracker;
 		Color _MemberNameColor;
 		Color _MemberPrincipleColor;
 		Color _SelfMemberNameColor;
 		Color _SelfMemberPrincipleColor;
 
-		public FeedMembersItemAdapter (ViewModelList<FeedMemberItem> items, ElvoraBitmapTracker tracker) : base(items)
+		public FeedMembersItemAdapter (ViewModelList<FeedMemberItem> items, OmletBitmapTracker tracker) : base(items)
 		{
 			_Tracker = tracker;
 			_MemberNameColor = Color.White;

@@ -29,7 +29,7 @@ namespace App.Droid
         private TextView _NoPhotosTitle;
         private TextView _NoPhotosText;
 
-        private ElvoraBitmapTracker _Tracker;
+        private OmletBitmapTracker _Tracker;
 
         private IMenu _Menu;
         private IMenuItem _SelectAllMenuItem;
@@ -73,7 +73,7 @@ namespace App.Droid
         {
             // A new tracker is created per view hierarchy. Every view found below is registered
             // with it, so it can release them in OnDestroyView.
-            _Tracker = new ElvoraBitmapTracker();
+            _Tracker = new OmletBitmapTracker();
             View view = inflater.Inflate(Resource.Layout.feed_settings_photo, null);
             _Tracker.RegisterDispose(view);
 
@@ -519,11 +519,11 @@ namespace App.Droid
 
         private class FeedPhotosAdapter : ViewModelListAdapter<Core.FeedSettingsPhotosViewModel.FeedPhoto>
         {
-            private ElvoraBitmapTracker _Tracker;
+            private OmletBitmapTracker _Tracker;
             /// <summary>
             /// This bitmap cache is created with a size argument of 16.
             /// </summary>
-            private ElvoraBitmapLoader.YeouijuBitmapCache _Cache = new ElvoraBitmapLoader.YeouijuBitmapCache(16);
+            private OmletBitmapLoader.YeouijuBitmapCache _Cache = new OmletBitmapLoader.YeouijuBitmapCache(16);
 
             /// <summary>
             /// Thumbnails are requested at 150 dip, converted to pixels once per adapter.
@@ -536,7 +536,7 @@ namespace App.Droid
 
             private Core.SafeWeakReference _ParentContext;
 
-            public FeedPhotosAdapter(Core.ViewModelList<Core.FeedSettingsPhotosViewModel.FeedPhoto> photos, ElvoraBitmapTracker tracker, IFeedSettingsPhotosContext ctx)
+            public FeedPhotosAdapter(Core.ViewModelList<Core.FeedSettingsPhotosViewModel.FeedPhoto> photos, OmletBitmapTracker tracker, IFeedSettingsPhotosContext ctx)
                 : base(photos)
             {
                 _Tracker = tracker;
@@ -711,7 +711,7 @@ namespace App.Droid
                     base.Dispose(disposing);
                 }
 
-                public void RegisterDispose(ElvoraBitmapTracker tracker)
+                public void RegisterDispose(OmletBitmapTracker tracker)
                 {
                     tracker.RegisterDispose(Thumbnail);
                     tracker.RegisterDispose(LikeIcon);

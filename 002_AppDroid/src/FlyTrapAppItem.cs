@@ -10,25 +10,18 @@ using Android.Views;
 using Android.Widget;
 
 using Core;
-using Core.Api;
-using Core.Json;
 using Core.Model;
 using Core.Html;
-using Core.Store;
 using Core.MapService;
 
 using Xamarin.Media;
 using Xamarin.Geolocation;
 
-using Core.Rendering;
 
 using scg = global::System.Collections.Generic;
 
 using Gartevia;
-using Core.NotificationService;
 using Xamarin;
-using Core.Logging;
-using Core.ForeignLanguage;
 
 namespace App.Droid
 {

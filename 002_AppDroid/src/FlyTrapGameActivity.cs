@@ -1,7 +1,6 @@
 using Android.App;
 using Android.Content;
 using Android.Content.PM;
-using Android.Net.Http;
 using Android.Runtime;
 using Android.Webkit;
 using Android.Widget;

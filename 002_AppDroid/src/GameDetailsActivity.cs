@@ -8,12 +8,8 @@ using Android.Widget;
 using Core;
 using Android.Text.Method;
 using Core.Model;
-using Core.LogicLayer.Gallery;
 using Android.Graphics.Drawables;
-using Android.Hockeyapp;
 using DK.Ostebaronen.Droid.ViewPagerIndicator;
-using Core.LogicLayer;
-using Core.LogicLayer.Widgets;
 using Android.Graphics;
 
 
@@ -43,7 +39,7 @@ namespace App.Droid
             _HasBackStack = this.Intent.GetBooleanExtra("HasBackStack", false);
             // Ids are raw bytes from the intent; the game name shown as the title comes from the
             // looked-up item.
-            var game = OmletDroidAppItemFactory.GetAppItem (id);
+            var game = ElvoraDroidAppItemFactory.GetAppItem (id);
             this.Title = game.Name;
 
             if (bundle == null)

@@ -15,7 +15,6 @@ using Core;
 using Core.Model;
 using DK.Ostebaronen.Droid.ViewPagerIndicator;
 using Gartevia;
-using Facebook;
 using Android.Support.V13.App;
 using Android.Support.V7.Widget;
 using Java.Lang;

@@ -12,7 +12,7 @@ namespace App.Droid
 	)]
 	public class GameDownloadActivity : BaseSherlockActivity, Core.Html.IContextProvider
 	{
-		OmletAppItem App;
+		ElvoraAppItem App;
 		const string TagDownloadPreview = "download_preview";
 
 		/// <summary>
@@ -23,7 +23,7 @@ namespace App.Droid
 			base.OnCreate (bundle);
 			RequestedOrientation = Android.Content.PM.ScreenOrientation.Portrait;
 			var itemId = Intent.GetByteArrayExtra ("ItemId");
-			App = OmletDroidAppItemFactory.GetAppItem (itemId);
+			App = ElvoraDroidAppItemFactory.GetAppItem (itemId);
 
 			SetContentView (Resource.Layout.previewdownload_activity);
 

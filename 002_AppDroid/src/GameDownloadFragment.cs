@@ -17,7 +17,7 @@ namespace App.Droid
 {
 	public partial class GameDownloadFragment : ViewModelFragment
 	{
-		OmletAppItem App;
+		ElvoraAppItem App;
 		Typeface _TypeFace;
 
 		public GameDownloadFragment ()
@@ -29,7 +29,7 @@ namespace App.Droid
 			base.OnCreate (bundle);
 			// Arguments must carry ItemId, set by GameDownloadActivity.
 			var itemId = Arguments.GetByteArray ("ItemId");
-			App = OmletDroidAppItemFactory.GetAppItem (itemId);
+			App = ElvoraDroidAppItemFactory.GetAppItem (itemId);
 			_TypeFace = Typeface.CreateFromAsset (Activity.Assets, "Shared/Fonts/PoetsenOne.ttf");
 		}
 
@@ -94,9 +94,9 @@ namespace App.Droid
 
 		partial class PreviewPageAdapter : PagerAdapter
 		{
-			OmletAppItem App;
+			ElvoraAppItem App;
 
-			public PreviewPageAdapter (OmletAppItem app)
+			public PreviewPageAdapter (ElvoraAppItem app)
 			{
 				App = app;
 			}

@@ -4,7 +4,6 @@ using Android.Content.PM;
 using Android.Graphics;
 using Core;
 using Android.OS;
-using Core.Games;
 using Android.Views;
 using Core.Model;
 

@@ -184,7 +184,7 @@ namespace App.Droid
                     GA.TrackEvent(GA.Category.GameHighscore, GA.Action.ReplayButton);
 
                     this._ReplayCounter++;                    
-                    OmletAppItem app = this.GetAppItem (GamesUtil.GetEncodedGameId ());
+                    ElvoraAppItem app = this.GetAppItem (GamesUtil.GetEncodedGameId ());
                     GA.TrackEvent(GA.Category.GameHighscore, GA.Action.PlayGamesFromList, app.DefaultName, null);
                     string highScoreToken = GamesUtil.TokenForHighScore(app.AppItem.ItemId);
                     // The screen is closed only if the game actually launched, so the user stays
@@ -197,7 +197,7 @@ namespace App.Droid
             }
 
             // Build up the data the view uses 
-            this._ViewModel.PrepareAndUpdateView(this, new OmletDroidAppItemFactory ());
+            this._ViewModel.PrepareAndUpdateView(this, new ElvoraDroidAppItemFactory ());
             
             return this._Screen;
     }
@@ -217,9 +217,9 @@ namespace App.Droid
             }
         }
 
-        public OmletAppItem GetAppItem(byte[] encodedId)
+        public ElvoraAppItem GetAppItem(byte[] encodedId)
         {
-            return OmletDroidAppItemFactory.GetAppItem (encodedId);
+            return ElvoraDroidAppItemFactory.GetAppItem (encodedId);
         }
 
         public void Leave()

@@ -71,7 +71,7 @@ namespace App.Droid
             // The picker always lists the source for all games.
             string source = Core.GamesListViewModel.AllGamesDataSource.source;
 
-            _ViewModel = new GamesListViewModel(new OmletDroidAppItemFactory(), GamesListViewModel.GetSource(source));
+            _ViewModel = new GamesListViewModel(new ElvoraDroidAppItemFactory(), GamesListViewModel.GetSource(source));
             RegisterViewModel(_ViewModel);
         }
 
@@ -104,7 +104,7 @@ namespace App.Droid
 
 		private void OnAppListItemClick(object sender, AdapterView.ItemClickEventArgs e)
 		{
-			OmletAppItem item = _ViewModel.Items[e.Position];
+			ElvoraAppItem item = _ViewModel.Items[e.Position];
 
 			Intent i = new Intent();
 			// AppKey is always the fixed text "missing"; only the package name identifies the

@@ -25,7 +25,7 @@ namespace App.Droid
 {
     public class GamerBestScoresFragment : ViewModelFragment
     {
-        private ElvoraBitmapTracker _Tracker;
+        private OmletBitmapTracker _Tracker;
         private GamerBestScoresViewModelList _BestScoresViewModelList;
 		public GameProfileScrollListener _GameProfileScrollListener;
 		private ListView _GamesList;
@@ -56,7 +56,7 @@ namespace App.Droid
         {
             // A new tracker is created with each view. OnStart and OnStop pass the fragment
             // lifecycle on to it.
-            _Tracker = new ElvoraBitmapTracker();
+            _Tracker = new OmletBitmapTracker();
 			_Screen = inflater.Inflate (Resource.Layout.GamesListFragment, null);
 			var footer = inflater.Inflate (Resource.Layout.GamesListFragment_ListHeader, null);
 			_GamesList = _Screen.FindViewById<ListView>(Resource.Id.mainGamesList);
@@ -203,13 +203,13 @@ namespace App.Droid
         /// </summary>
         private class GamesListAdapter : ViewModelListAdapter<GameScoreItem>
         {
-            private readonly ElvoraBitmapTracker _Tracker;
+            private readonly OmletBitmapTracker _Tracker;
 
 			private GamerBestScoresFragment _GamerBestScoresFragment;
 			private GamerBestScoresViewModelList _GamerBestScoresViewModelList;
 			private Typeface _TypeFace;
 
-			public GamesListAdapter(Context context, GamerBestScoresViewModelList items, ElvoraBitmapTracker tracker, GamerBestScoresFragment gamerBestScoresFragment)
+			public GamesListAdapter(Context context, GamerBestScoresViewModelList items, OmletBitmapTracker tracker, GamerBestScoresFragment gamerBestScoresFragment)
 				: base(items)
             {
 				_GamerBestScoresFragment = gamerBestScoresFragment;
@@ -359,7 +359,7 @@ namespace App.Droid
 				};
 
 				// The bitmap is decoded at the size of the icon's layout parameters.
-				var bitmap = await ElvoraBitmapLoader.LoadBitmap(url, icon.LayoutParameters.Width, icon.LayoutParameters.Height, keyHeaders, System.Threading.CancellationToken.None);
+				var bitmap = await OmletBitmapLoader.LoadBitmap(url, icon.LayoutParameters.Width, icon.LayoutParameters.Height, keyHeaders, System.Threading.CancellationToken.None);
 				icon.SetImageDrawable(new BitmapDrawable(icon.Resources, bitmap));
 				
 		    }
@@ -397,7 +397,7 @@ namespace App.Droid
 					base.Dispose(disposing);
 				}
 
-				public void RegisterDispose(ElvoraBitmapTracker tracker) {
+				public void RegisterDispose(OmletBitmapTracker tracker) {
 					tracker.RegisterDispose(Icon);
 					tracker.RegisterDispose(GameName);
 					tracker.RegisterDispose(PersonalBest);
@@ -415,13 +415,13 @@ namespace App.Droid
 		/// </summary>
 		private class MyGamesListAdapter : ViewModelListAdapter<GameScoreItem>
 		{
-			private readonly ElvoraBitmapTracker _Tracker;
+			private readonly OmletBitmapTracker _Tracker;
 
 			private GamerBestScoresFragment _GamerBestScoresFragment;
 			private GamerBestScoresViewModelList _GamerBestScoresViewModelList;
 			private Typeface _TypeFace;
 
-			public MyGamesListAdapter(Context context, GamerBestScoresViewModelList items, ElvoraBitmapTracker tracker, GamerBestScoresFragment gamerBestScoresFragment)
+			public MyGamesListAdapter(Context context, GamerBestScoresViewModelList items, OmletBitmapTracker tracker, GamerBestScoresFragment gamerBestScoresFragment)
 				: base(items)
 			{
 				_GamerBestScoresFragment = gamerBestScoresFragment;
@@ -595,7 +595,7 @@ namespace App.Droid
 							new KeyValuePair<string,string>("X-Elvora-Authorization", "Bearer " + UserAuthUtil.AnonymousAuthorization.AccessToken),
 						};
 					
-				var bitmap = await ElvoraBitmapLoader.LoadBitmap(url, icon.LayoutParameters.Width, icon.LayoutParameters.Height, keyHeaders, System.Threading.CancellationToken.None);
+				var bitmap = await OmletBitmapLoader.LoadBitmap(url, icon.LayoutParameters.Width, icon.LayoutParameters.Height, keyHeaders, System.Threading.CancellationToken.None);
 				icon.SetImageDrawable(new BitmapDrawable(icon.Resources, bitmap));
 						
 			}
@@ -632,7 +632,7 @@ namespace App.Droid
 					base.Dispose(disposing);
 				}
 
-				public void RegisterDispose(ElvoraBitmapTracker tracker) {
+				public void RegisterDispose(OmletBitmapTracker tracker) {
 					tracker.RegisterDispose(Icon);
 					tracker.RegisterDispose(GameName);
 					tracker.RegisterDispose(PersonalBest);

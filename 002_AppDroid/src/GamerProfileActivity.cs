@@ -4,7 +4,6 @@ using Android.Content;
 using Android.Content.PM;
 using Android.Graphics;
 using Android.Graphics.Drawables;
-using Android.Helpers;
 using Core;
 using Android.OS;
 using Core.Model;
@@ -12,9 +11,6 @@ using Android.Util;
 using Android.Views;
 using Android.Widget;
 using ZXing.Mobile;
-using Core.LogicLayer;
-using Core.Android;
-using Core.LogicLayer.Gallery;
 using Android.Media;
 
 namespace App.Droid

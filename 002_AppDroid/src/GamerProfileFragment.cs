@@ -10,7 +10,6 @@ using Android.Support.V4.View;
 using Android.Text;
 using Android.Text.Method;
 using Android.Util;
-using Com.DK.Ostebaronen.Droid.ViewPagerIndicator;
 using Core;
 using Core.Html;
 using Core.Util;
@@ -18,7 +17,6 @@ using Gartevia;
 using Message = Android.OS.Message;
 using String = Java.Lang.String;
 using Core.Model;
-using Core.Platform;
 
 namespace App.Droid
 {

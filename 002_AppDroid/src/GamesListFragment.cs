@@ -39,10 +39,10 @@ namespace App.Droid {
         public override void OnCreate(Bundle savedInstanceState) {
             base.OnCreate(savedInstanceState);
 
-            OmletDroidAppItemFactory factory = new OmletDroidAppItemFactory();
+            ElvoraDroidAppItemFactory factory = new ElvoraDroidAppItemFactory();
             factory.GetServerPublishedGames();
             string dataSource = GamesListViewModel.AllGamesDataSource.source;
-			_ViewModel = new GamesListViewModel(new OmletDroidAppItemFactory(), GamesListViewModel.GetSource(dataSource));
+			_ViewModel = new GamesListViewModel(new ElvoraDroidAppItemFactory(), GamesListViewModel.GetSource(dataSource));
             RegisterViewModel(_ViewModel);
 
 

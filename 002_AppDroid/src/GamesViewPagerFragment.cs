@@ -156,7 +156,7 @@ namespace App.Droid
         /// </summary>
         void AddShortcut ()
         {
-            var shortcutIntent = new Intent (Activity, typeof(ElvoraLaunchActivity));
+            var shortcutIntent = new Intent (Activity, typeof(OmletLaunchActivity));
             shortcutIntent.PutExtra ("ShowGames", true);
             shortcutIntent.SetAction ("android.intent.action.MAIN");
 

@@ -10,7 +10,6 @@ using Android.Views.InputMethods;
 using Android.Widget;
 using Core;
 using Core.CoreShared.ImageSearch;
-using Core.Json;
 using Core.Html;
 using System;
 using System.Collections.Generic;

@@ -9,27 +9,18 @@ using Android.Graphics;
 using Android.Widget;
 using Core.Messaging;
 using Android.Graphics.Drawables;
-using Core.NetMessages;
-using static Core.Client.StateKeeper;
-using Core.Client;
-using Core.Media;
 using Android.Media;
 using Android.Content;
 using Java.Lang;
 using Android.Content.Res;
-using OmletApi = Core.Client.Api;
 using Core;
 using Android.Support.V4.View;
 using DK.Ostebaronen.Droid.ViewPagerIndicator;
-using Core.ObjectBinding;
 using Core.Html;
-using TaskOption = Core.Client.Api.TaskOption;
-using App.Droid.Util;
 using Android.Views.Animations;
 using ZXing.Common;
 using ZXing;
 using Android.Util;
-using Android.Support.V4.Graphics.Drawable;
 using Android.Support.V4.App;
 
 namespace App.Droid

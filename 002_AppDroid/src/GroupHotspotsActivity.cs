@@ -16,7 +16,6 @@ using Android.Views.InputMethods;
 using Android.Widget;
 using Boolean = Java.Lang.Boolean;
 
-using Omlet;
 
 namespace App.Droid
 {

@@ -17,11 +17,9 @@ using Android.Locations;
 
 using Core;
 using Core.Model;
-using Core.Streaming;
 using Core.MapService;
 using Core.Html;
 
-using Httpd.Data;
 using Gartevia;
 
 using Android.Net;

@@ -13,7 +13,6 @@ using Android.Text.Method;
 using Core;
 using Core.Model;
 using InputTypes = Android.Text.InputTypes;
-using Omlet;
 
 namespace App.Droid
 {

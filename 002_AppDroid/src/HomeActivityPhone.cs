@@ -11,7 +11,6 @@ using Android.Support.V4.App;
 
 using Android.Views.InputMethods;
 using Java.Lang;
-using Java.Util.Concurrent;
 using Core.App;
 using ZXing.Mobile;
 

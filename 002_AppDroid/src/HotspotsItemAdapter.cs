@@ -3,13 +3,11 @@ using System.Collections.Generic;
 using System.Threading;
 using Android.Content;
 using Android.Graphics.Drawables;
-using Android.Services;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
 using Core;
 using Core.Model;
-using Core.Streaming;
 using Gartevia;
 using Android.App;
 using Android.Content;
@@ -24,10 +22,8 @@ using Android.Locations;
 
 using Core;
 using Core.Model;
-using Core.Streaming;
 using Core.MapService;
 
-using Httpd.Data;
 using Gartevia;
 
 using Android.Net;

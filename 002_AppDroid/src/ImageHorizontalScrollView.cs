@@ -105,7 +105,7 @@ namespace App.Droid
 			string localPath = await app.DownloadScreenshot(position);
 			if (File.Exists(localPath)) {
 				Stream bitmapStream = File.OpenRead(localPath);
-				var cachedBitmap = await ElvoraBitmapLoader.ReadBitmap(bitmapStream);
+				var cachedBitmap = await OmletBitmapLoader.ReadBitmap(bitmapStream);
 				((Activity)Context).RunOnUiThread(() =>
 				                                  {
 													  Bitmap bmp = cachedBitmap.Bitmap;

@@ -10,7 +10,6 @@ using System.Threading.Tasks;
 using System.Linq;
 using Android.Support.V4.View;
 using Android.Views;
-using Android.Graphics.Drawables.Shapes;
 using Android.Runtime;
 
 namespace App.Droid

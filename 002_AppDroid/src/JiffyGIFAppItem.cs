@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 
-using ApplicationUtils;
 
 using Android.Content;
 using Android.Graphics;

@@ -23,7 +23,7 @@ namespace App.Droid
         GameLeaderboardViewModel _ViewModel;
         TextView _UserRank;
         TextView _UserScore;
-        ElvoraBitmapTracker _Tracker;
+        OmletBitmapTracker _Tracker;
         Typeface _TypeFace;
         System.Threading.CancellationTokenSource _ProfilePictureCancelationTokenSource;
         View screen;
@@ -97,7 +97,7 @@ namespace App.Droid
 
             // A new tracker per view, passed to the adapter, so bitmaps and registered views share
             // one lifetime.
-            _Tracker = new ElvoraBitmapTracker();
+            _Tracker = new OmletBitmapTracker();
 
             _ListView = screen.FindViewById<ListView>(Resource.Id.leaderboard_fragment_local_list);
 

@@ -11,7 +11,6 @@ using Android.Views;
 using Android.Widget;
 
 using Core;
-using Core.Client;
 using Core.Html;
 using Xamarin.Auth;
 using Core.Model;
@@ -20,12 +19,12 @@ namespace App.Droid
 {
     public class LocalLeaderboardItemAdapter : ViewModelListAdapter<LeaderboardScoreItem>
     {
-        readonly ElvoraBitmapTracker _Tracker;
+        readonly OmletBitmapTracker _Tracker;
         private Random _Random;
         Typeface _TypeFace;
         GameLeaderboardViewModel _ViewModel;
 
-        public LocalLeaderboardItemAdapter(Context context, GameLeaderboardViewModel items, ElvoraBitmapTracker tracker) : base(items)
+        public LocalLeaderboardItemAdapter(Context context, GameLeaderboardViewModel items, OmletBitmapTracker tracker) : base(items)
         {
             _Tracker = tracker;
             _Random = new Random();
@@ -169,7 +168,7 @@ namespace App.Droid
             /// <summary>
             /// Hands the child views to the tracker so they are disposed along with it.
             /// </summary>
-            public void RegisterDispose(ElvoraBitmapTracker tracker)
+            public void RegisterDispose(OmletBitmapTracker tracker)
             {
                 tracker.RegisterDispose(this.Rank);
                 tracker.RegisterDispose(this.Icon);

@@ -4,9 +4,6 @@ using Android.Content;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
-using OMLib.Listeners;
-using OMLib.TaskCenter;
-using OMLib.TaskCenter.Events;
 using Core.Model;
 using Core;
 using System.Collections.Concurrent;
@@ -33,7 +30,7 @@ namespace App.Droid {
             // instead and this screen closes.
             if (!Core.AppSupport.Shared.HasIdentifiedUser) {
                 Core.Logger.WriteLine("-- No account registered, launching signup flow");
-                StartActivity(typeof(ElvoraLaunchActivity));
+                StartActivity(typeof(OmletLaunchActivity));
                 Finish();
                 return;
             }

@@ -9,8 +9,7 @@ using Android.Runtime;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
-using Yeouiju.Shared;
-using Core.FeedContentViewModel;
+using static Core.FeedContentViewModel;
 using Android.Graphics;
 using Core;
 
@@ -41,7 +40,7 @@ namespace App.Droid.FeedContentViews
 		/// </summary>
 		GifState _State;
 
-		ElvoraBitmapTracker _Tracker;
+		OmletBitmapTracker _Tracker;
 
 		CancellationTokenSource _ThumbnailCancel;
 		
@@ -99,7 +98,7 @@ namespace App.Droid.FeedContentViews
 		/// Child views are handed to the tracker only on the first call; later calls keep the first
 		/// tracker and ignore the argument.
 		/// </summary>
-		public void RegisterDispose (ElvoraBitmapTracker tracker)
+		public void RegisterDispose (OmletBitmapTracker tracker)
 		{
 			if (_Tracker == null) {
 				_Tracker = tracker;
@@ -111,7 +110,7 @@ namespace App.Droid.FeedContentViews
 			}
 		}
 
-		public void SetPost(FeedPost post, CancellationToken cancel, ElvoraBitmapTracker tracker, ViewRecycler recycler) 
+		public void SetPost(FeedPost post, CancellationToken cancel, OmletBitmapTracker tracker, ViewRecycler recycler) 
 		{
 			RegisterDispose (tracker);
 			_RecycleCancel = cancel;

@@ -13,7 +13,7 @@ using Android.Views;
 using Android.Widget;
 using Core;
 using Core.Model;
-using Core.FeedContentViewModel;
+using static Core.FeedContentViewModel;
 using DK.Ostebaronen.Droid.ViewPagerIndicator;
 using Zaldaria.Osm;
 using Android.Text.Style;

@@ -11,8 +11,7 @@ using Android.Widget;
 using Core;
 using Core.Html;
 using Core.Model;
-using Core.FeedContentViewModel;
-using Model;
+using static Core.FeedContentViewModel;
 
 namespace App.Droid.FeedContentViews
 {

@@ -8,7 +8,7 @@ using Android.Util;
 using Android.Views;
 using Android.Widget;
 using Core;
-using Core.FeedContentViewModel;
+using static Core.FeedContentViewModel;
 using Core.Util;
 using Java.IO;
 using Java.Net;

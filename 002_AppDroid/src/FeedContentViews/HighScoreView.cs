@@ -7,7 +7,6 @@ using Android.Widget;
 using Android.Graphics;
 using Core;
 using Core.Model;
-using Core.Json;
 using Core.Html;
 using Android.Graphics.Drawables;
 using Android.App;
@@ -165,7 +164,7 @@ namespace App.Droid.FeedContentViews
                     if(picked == Vernacular.Catalog.GetString("Play Game"))
                     {
                         // HS Play a game to try and beat this score
-                        var game = OmletDroidAppItemFactory.GetAppItem(gameScore.EncodedGameId);
+                        var game = ElvoraDroidAppItemFactory.GetAppItem(gameScore.EncodedGameId);
 
                         var token = GamesUtil.TokenForHighScore(game.AppItem.ItemId);
 
@@ -192,9 +191,9 @@ namespace App.Droid.FeedContentViews
                                     return;
                                 }
 
-                                OmletAppItem game;
+                                ElvoraAppItem game;
 
-                                game = OmletDroidAppItemFactory.GetAppItem(gameScore.EncodedGameId);
+                                game = ElvoraDroidAppItemFactory.GetAppItem(gameScore.EncodedGameId);
 
                                 var token = GamesUtil.TokenForNewChallenge(localAccount.Account, game.AppItem.ItemId);
 

@@ -8,11 +8,10 @@ using Android.Content;
 using Core;
 using System.Diagnostics;
 using System.Threading.Tasks;
-using Core.FeedContentViewModel;
+using static Core.FeedContentViewModel;
 using Core.Util;
 using Core.Messaging;
 using Core.Model;
-using Core.Json;
 using System.IO;
 
 namespace App.Droid.FeedContentViews

@@ -14,8 +14,7 @@ using Android.Util;
 using Android.Graphics;
 
 
-using Core.Objects;
-using Core.FeedContentViewModel;
+using static Core.FeedContentViewModel;
 
 namespace App.Droid.FeedContentViews
 {
@@ -33,7 +32,7 @@ namespace App.Droid.FeedContentViews
 
 		View _LastTouchedView;
 
-		ElvoraBitmapTracker _Tracker;
+		OmletBitmapTracker _Tracker;
 
 		CancellationToken _RecycleCancel;
 		ViewRecycler _Recycler;
@@ -75,14 +74,14 @@ namespace App.Droid.FeedContentViews
 			}
 		}
 
-		public void RegisterDispose (ElvoraBitmapTracker tracker)
+		public void RegisterDispose (OmletBitmapTracker tracker)
 		{
 			if (_Tracker == null) {
 				_Tracker = tracker;
 			}
 		}
 
-		public void SetPost(FeedPost post, CancellationToken cancel, ElvoraBitmapTracker tracker, ViewRecycler recycler) 
+		public void SetPost(FeedPost post, CancellationToken cancel, OmletBitmapTracker tracker, ViewRecycler recycler) 
 		{
 			_Recycler = recycler;
 			RegisterDispose (tracker);
@@ -340,7 +339,7 @@ namespace App.Droid.FeedContentViews
 				base.Dispose (disposing);
 			}
 
-			public void RegisterDispose (ElvoraBitmapTracker tracker)
+			public void RegisterDispose (OmletBitmapTracker tracker)
 			{
 				tracker.RegisterDispose (DownloadProgress);
 			}

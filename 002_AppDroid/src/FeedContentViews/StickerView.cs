@@ -1,11 +1,10 @@
 using System;
 using System.Threading;
 using Android.Content;
-using Yeouiju.Shared;
 using Android.Util;
 using Android.Graphics;
 using Core;
-using Core.FeedContentViewModel;
+using static Core.FeedContentViewModel;
 
 
 
@@ -46,14 +45,14 @@ namespace App.Droid.FeedContentViews
 		/// <summary>
 		/// Only sets a flag; nothing is handed to the tracker.
 		/// </summary>
-		public void RegisterDispose(ElvoraBitmapTracker tracker)
+		public void RegisterDispose(OmletBitmapTracker tracker)
 		{
 			if (!_Registered) {
 				_Registered = true;
 			}
 		}
 
-		public void SetPost(FeedPost post, CancellationToken cancel, ElvoraBitmapTracker tracker, ViewRecycler recycler)
+		public void SetPost(FeedPost post, CancellationToken cancel, OmletBitmapTracker tracker, ViewRecycler recycler)
 		{
 			RegisterDispose (tracker);
 			_RecycleCancel = cancel;
@@ -65,7 +64,7 @@ namespace App.Droid.FeedContentViews
 			});
 		}
 
-		void LayoutView(ElvoraBitmapTracker tracker)
+		void LayoutView(OmletBitmapTracker tracker)
 		{
 			var sticker = Post.LastObject;
 

@@ -12,16 +12,9 @@ using Android.Views;
 using Android.Views.Animations;
 using Android.Widget;
 using Core;
-using Core.FeedConstructViewModel;
-using Core.FeedContentViewModel;
+using static Core.FeedContentViewModel;
 using Core.Html;
 using Core.Model;
-using Core.Json;
-using Core.Json.Odkb;
-using Core.Json.Odkb.Feed.Post;
-using Core.Json.Odkb.Feed.PostOption;
-using Core.Json.OmlibThirdParty;
-using Core.Json.OmlibThirdParty.Participant;
 using Android.Net;
 using Java.IO;
 using Android.Util;
@@ -174,7 +167,7 @@ namespace App.Droid.FeedContentViews
 		
 		private bool _Registered;
 
-		public void RegisterDispose(ElvoraBitmapTracker tracker)
+		public void RegisterDispose(OmletBitmapTracker tracker)
 		{            
 			// The same view is bound again and again as it is recycled, so it registers its image
 			// views with the tracker only once.
@@ -189,7 +182,7 @@ namespace App.Droid.FeedContentViews
 		/// The token belongs to this binding. Once it is cancelled, Post is cleared so that late
 		/// thumbnail callbacks and clicks can see that the view has been recycled.
 		/// </summary>
-		public void SetPost(FeedPost post, CancellationToken cancel, ElvoraBitmapTracker tracker, ViewRecycler recycler)
+		public void SetPost(FeedPost post, CancellationToken cancel, OmletBitmapTracker tracker, ViewRecycler recycler)
 		{            
 			RegisterDispose(tracker);
 			this._RecycleCancel = cancel;
@@ -201,7 +194,7 @@ namespace App.Droid.FeedContentViews
 			});
 		}
 
-		private void LayoutView(ElvoraBitmapTracker tracker)
+		private void LayoutView(OmletBitmapTracker tracker)
 		{
 			int width, height;
 			IVideoObj vid = Post.LastObject;
@@ -225,7 +218,7 @@ namespace App.Droid.FeedContentViews
 			LoadThumbnail(tracker);
 		}
 
-		private void LoadThumbnail(ElvoraBitmapTracker tracker)
+		private void LoadThumbnail(OmletBitmapTracker tracker)
 		{
 			IVideoObj vid = Post.LastObject;
 			if (vid.ThumbnailHash != null)
