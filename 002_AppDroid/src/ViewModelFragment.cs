@@ -5,7 +5,6 @@ namespace App.Droid
   using Android.App;
   using Android.OS;
   using Core;
-  using Core.Extensions;
 
   public abstract class ViewModelFragment : Android.App.Fragment, Core.Html.IContextProvider
   {
