@@ -11,7 +11,6 @@ using System.Threading.Tasks;
 using System.Threading;
 using Android.Support.V4.View;
 using Android.Views;
-using Android.Graphics.Drawables.Shapes;
 using Android.Runtime;
 using Java.Lang;
 

@@ -23,7 +23,6 @@ using System.Threading;
 
 using Core;
 using Core.Model;
-using Android.Graphics.Drawables.Shapes;
 using Vernacular;
 
 namespace App.Droid
