@@ -7,7 +7,6 @@ using Android.Content;
 using Android.OS;
 using Android.Preferences;
 using Android.Views;
-using App.Android;
 using Core;
 using Core.Model;
 using System.IO;

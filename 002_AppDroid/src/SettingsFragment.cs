@@ -18,7 +18,6 @@ using Android.Widget;
 using App.Droid.ContactSyncAdapter;
 
 using Gartevia;
-using Elvora.Sticker;
 using Core;
 using Core.Html;
 using Core.MapService;

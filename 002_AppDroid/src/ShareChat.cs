@@ -1,10 +1,6 @@
 using System;
 using System.Text;
-using Core.Json;
-using Core.Model.CommonOps;
-using System.Json;
 using Core;
-using Core.Api;
 using Core.Http;
 using Core.Screens;
 using Core.Messaging;

@@ -13,9 +13,7 @@ using System.Threading.Tasks;
 using Core;
 using Core.Html;
 using Core.Model;
-using Core.Web;
 using Java.IO;
-using Xamarin.Mobile.Media;
 using Exception = System.Exception;
 
 namespace App.Droid

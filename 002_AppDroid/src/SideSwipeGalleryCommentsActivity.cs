@@ -497,7 +497,7 @@ namespace App.Droid
                         if (objId != ((ViewHolder)view.Tag).Id)
                             return;
 
-                        ElvoraBitmapLoader.CachedBitmap bitmap = await ElvoraBitmapLoader.GetProfileBitmapAsync(view.Context, obj.Sender.ThumbnailHash, size, holder.CancellationSource.Token);
+                        OmletBitmapLoader.CachedBitmap bitmap = await OmletBitmapLoader.GetProfileBitmapAsync(view.Context, obj.Sender.ThumbnailHash, size, holder.CancellationSource.Token);
 
                         // Checked again after the await because the row can be recycled while the
                         // bitmap loads; the reference is released here since the bitmap will not

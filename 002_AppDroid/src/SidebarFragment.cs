@@ -5,7 +5,6 @@ using Android.OS;
 using Android.Views;
 using Android.Widget;
 using Core;
-using Core.Android;
 using Core.App;
 using Core.Html;
 using Core.Model;
@@ -57,7 +56,7 @@ namespace App.Droid {
 
         private bool _IsShowingHotspotIntro;
 
-        private ElvoraBitmapTracker _Tracker;
+        private OmletBitmapTracker _Tracker;
 
         private ImageView _GamesRedDot;
         private ImageView _SettingsRedDot;
@@ -114,7 +113,7 @@ namespace App.Droid {
         }
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState) {
-            _Tracker = new ElvoraBitmapTracker();
+            _Tracker = new OmletBitmapTracker();
 
             // Inflated with a null parent, so layout parameters from the container are not applied
             // to the root.

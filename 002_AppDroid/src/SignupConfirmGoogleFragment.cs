@@ -4,7 +4,6 @@ using System.Linq;
 using Android.Accounts;
 using Android.App;
 using Android.Content;
-using Android.Gms.Auth;
 using Android.Gms.Common;
 using Android.Views;
 using Core;

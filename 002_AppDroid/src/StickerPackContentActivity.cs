@@ -6,24 +6,15 @@ using Android.Graphics;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
-using Refractored.Com.Viewpagerindicator;
-using SlidingMenuSharp;
-using SlidingMenuSharp.App;
 using Android.Text;
 using Android.Webkit;
 using Android.Content.PM;
 using FilenameIO = System.IO.Path;
-using PushNotifications;
-using HockeyApp.Android;
 using Android.Util;
-using Dropbox.CoreApi.Android.Store;
 
 
 using Core;
-using Core.Poc.Android.App;
-using Mime;
 using Vernacular;
-using Dropbox.CoreApi.Android;
 using Android.Support.V7.Widget;
 using Core.Model;
 using Android.Provider;

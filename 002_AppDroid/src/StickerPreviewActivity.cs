@@ -17,12 +17,8 @@ using Gartevia;
 using Vernacular;
 
 using Core;
-using Core.Resources;
 using Core.Utilities;
 using Core.Model;
-using Core.Globalization;
-using Core.Bootstrap;
-using Core.Images;
 using Core.Html;
 
 namespace App.Droid

@@ -5,8 +5,6 @@ using Android.Views;
 using Android.Widget;
 using Android.App;
 using Core;
-using Core.Android;
-using Core.Android.Views;
 using Core.Html;
 using Android.Graphics;
 

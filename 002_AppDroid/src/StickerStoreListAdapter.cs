@@ -13,8 +13,6 @@ using Core;
 using Gartevia;
 using Java.IO;
 using static Core.StickerUtils;
-using Java.Util.Concurrent;
-using Java.Util.Concurrent.Atomic;
 using System.Threading;
 using Android.Graphics;
 using Core.PlatformUtils;
@@ -173,7 +171,7 @@ namespace App.Droid
 			int loaderSize = context.Resources.GetDimensionPixelSize(Resource.Dimension.smallish_avatar);
 
 
-			ElvoraBitmapLoader.CachedBitmap cachedBitmap = await ElvoraBitmapLoader.GetStickerBitmapAsync(context, thumbnailHash, loaderSize, holder.CancellationTokenSource.Token);
+			OmletBitmapLoader.CachedBitmap cachedBitmap = await OmletBitmapLoader.GetStickerBitmapAsync(context, thumbnailHash, loaderSize, holder.CancellationTokenSource.Token);
 
             holder.ThumbnailLoader.Visibility = ViewStates.Gone;
             // During the await the row may have been rebound to another pack. The bitmap is set

@@ -779,7 +779,7 @@ namespace App.Droid
 				public long CategoryId { get; set; }
 				public byte[] CategoryKey { get; set; }
 				public CancellationTokenSource CancellationSource { get; set; }
-				public ElvoraBitmapLoader.CachedBitmap CachedBitmap { get; set; }
+				public OmletBitmapLoader.CachedBitmap CachedBitmap { get; set; }
 			}
 		}
 		// Adapter for loading all stickers currently in a sticker pack/category
@@ -895,7 +895,7 @@ namespace App.Droid
 
 				public StickerView Icon { get; set; }
 
-				public ElvoraBitmapLoader.CachedBitmap CachedBitmap { get; set; }
+				public OmletBitmapLoader.CachedBitmap CachedBitmap { get; set; }
 
 				public long Id { get; set; }
 

@@ -392,8 +392,8 @@ namespace App.Droid
             
             if (forView == null)
             {
-                Core.Logger.WriteLine("Tried to show dialog on a null view! {0}", Environment.StackTrace);
-                Core.GA.TrackEvent (Core.GA.Category.GUI, Core.GA.Action.OneTimeDialog_Null,
+                Core.Logger.WriteLine("Tried to show dialog on a null view! {0}", System.Environment.StackTrace);
+                Core.GA.TrackEvent (Core.GA.Category.UI, Core.GA.Action.BadTutorial,
                     dialogTag.ToString ());
                 return null;
             }

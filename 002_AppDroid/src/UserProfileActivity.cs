@@ -8,7 +8,6 @@ using Android.Widget;
 using Android.OS;
 
 using Core;
-using Core.Crypto;
 using Core.Model;
 
 namespace App.Droid

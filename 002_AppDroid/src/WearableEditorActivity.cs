@@ -1,6 +1,5 @@
 using System;
 using Android.OS;
-using Android.Support.V7.App;
 using Android.Views;
 using Android.Widget;
 using Android.App;

@@ -27,7 +27,7 @@ namespace App.Droid
         private GameLeaderboardViewModel _ViewModel;
         private TextView _UserRank;
         private TextView _UserScore;
-        private ElvoraBitmapTracker _Tracker;
+        private OmletBitmapTracker _Tracker;
         private Typeface _TypeFace;
         private View screen;
         private View _Float_leaderboard_item;
@@ -76,7 +76,7 @@ namespace App.Droid
         {
             screen = inflater.Inflate(Resource.Layout.WorldLeaderboardFragmentLayout, null);
 
-            _Tracker = new ElvoraBitmapTracker();
+            _Tracker = new OmletBitmapTracker();
 
             _ListView = screen.FindViewById<ListView>(Resource.Id.worldLeaderboardListView);
 

@@ -26,7 +26,7 @@ namespace App.Droid
             /// <summary>
             /// Hands the holder's views to the tracker so their disposal follows its lifecycle.
             /// </summary>
-            public void RegisterDispose (ElvoraBitmapTracker tracker) {
+            public void RegisterDispose (OmletBitmapTracker tracker) {
                 tracker.RegisterDispose (Rank);
                 tracker.RegisterDispose (Icon);
                 tracker.RegisterDispose (Name);
@@ -42,12 +42,12 @@ namespace App.Droid
             }
 		}
 
-		private readonly ElvoraBitmapTracker _Tracker;
+		private readonly OmletBitmapTracker _Tracker;
 		private Random _Random;
         private Typeface _TypeFace;
         private GameLeaderboardViewModel _ViewModel;
 
-        public WorldLeaderboardItemAdapter(Context context, GameLeaderboardViewModel items, ElvoraBitmapTracker tracker) : base(items)
+        public WorldLeaderboardItemAdapter(Context context, GameLeaderboardViewModel items, OmletBitmapTracker tracker) : base(items)
 		{
 			_Tracker = tracker;
 			_Random = new Random ();

@@ -14,11 +14,11 @@ namespace App.Droid
 	/// Adapter for the user's games list: binds each app's title and loads its icon in the
 	/// background, keeping view recycling and bitmap references in step.
 	/// </summary>
-	internal class YourGamesListItemAdapter : ViewModelListAdapter<OmletAppItem>
+	internal class YourGamesListItemAdapter : ViewModelListAdapter<ElvoraAppItem>
 	{
-		OmletAppItemFactory _Factory;
+		ElvoraAppItemFactory _Factory;
 
-		public YourGamesListItemAdapter (ViewModelList<OmletAppItem> items, OmletAppItemFactory factory) : base (items) 
+		public YourGamesListItemAdapter (ViewModelList<ElvoraAppItem> items, ElvoraAppItemFactory factory) : base (items) 
 		{
 			_Factory = factory;
 		}
@@ -28,7 +28,7 @@ namespace App.Droid
 			View cell = convertView;
 			ViewHolder holder;
 
-			OmletAppItem app = Items [position];
+			ElvoraAppItem app = Items [position];
 
 			if (cell == null) 
 			{
@@ -67,7 +67,7 @@ namespace App.Droid
 		/// Loads the icon at about the view's width; if the cell was rebound to another position
 		/// before the load finished, the result is released instead of shown.
 		/// </summary>
-		async Task LoadThumbnail(View view, OmletAppItem app, ViewHolder holder)
+		async Task LoadThumbnail(View view, ElvoraAppItem app, ViewHolder holder)
 		{
 			var id = holder.Id;
 
@@ -152,20 +152,20 @@ namespace App.Droid
 			public ImageView Icon { get; set; }
 			public OmletBitmapLoader.CachedBitmap CachedBitmap { get; set; }
 			public TextView AppTitle { get; set; }
-			OmletAppItemFactory _Factory { get; set; }
+			ElvoraAppItemFactory _Factory { get; set; }
 
 			public System.Threading.CancellationTokenSource CancellationTokenSource { get; set; }
 
 			public string Key { get; set; }
 
-			public void Initialize(View v, OmletAppItemFactory factory) 
+			public void Initialize(View v, ElvoraAppItemFactory factory) 
 			{
 				Icon = v.FindViewById<ImageView> (Resource.Id.icon);
 				AppTitle = v.FindViewById<TextView> (Resource.Id.app_title);
 				_Factory = factory;
 			}
 
-			public void Bind(OmletAppItem app, int position)
+			public void Bind(ElvoraAppItem app, int position)
 			{
 				AppTitle.Text = app.Name;
 				Id = position;

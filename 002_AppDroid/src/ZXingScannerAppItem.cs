@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 
-using ApplicationUtils;
 
 using Android.Content;
 using Android.Graphics;
@@ -16,7 +15,6 @@ using ZXing.Mobile;
 using Core;
 using Core.Model;
 using Core.Html;
-using Core.Store;
 
 using Gartevia;
 
