@@ -37,7 +37,7 @@ namespace App.Droid
 
 		public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
 		{
-			View view = inflater.Inflate (Resource.Layout.developer_viewpager_fragment, null);
+			View view = inflater.Inflate (Resource.Layout.developer_view_pager_fragment, null);
 
 			_Pager = view.FindViewById<ViewPager> (Resource.Id.pager);
 			_Adapter = new DeveloperPagerAdapter (this, _Pager.Id);

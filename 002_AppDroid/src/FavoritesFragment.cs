@@ -49,7 +49,7 @@ namespace App.Droid
             // OnFavoritesUpdated only starts a load when the token is already cancelled.
             _NoFavoriteCancellationTokenSource.Cancel();
 
-            View view = inflater.Inflate(Resource.Layout.FavoritesFragment, null);
+            View view = inflater.Inflate(Resource.Layout.favorites_fragment, null);
             _Tracker.RegisterDispose(view);
 
             _FavoritesListView = view.FindViewById<ListView>(Resource.Id.FavoritesListView);

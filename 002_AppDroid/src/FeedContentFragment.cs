@@ -188,7 +188,7 @@ namespace App.Droid
             _FeedListView.FastScrollEnabled = true;
             _Tracker.RegisterDispose(_FeedListView);
 
-            _Header = (RelativeLayout)inflater.Inflate(Resource.Layout.FeedHeader, null);
+            _Header = (RelativeLayout)inflater.Inflate(Resource.Layout.feed_header, null);
             _Tracker.RegisterDispose(_Header);
             _FeedTitleView = _Header.FindViewById<TextView>(Resource.Id.feed_name);
             _Tracker.RegisterDispose(_FeedTitleView);

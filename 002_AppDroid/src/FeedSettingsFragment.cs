@@ -69,7 +69,7 @@ namespace App.Droid
         {
             // Inflated without a parent, so root layout parameters from the layout file are not
             // applied.
-            var view = inflater.Inflate (Resource.Layout.FeedSettingsFragment, null);
+            var view = inflater.Inflate (Resource.Layout.feed_settings_fragment, null);
             _DetailsButton = view.FindViewById<LinearLayout> (Resource.Id.DetailsLayout);
             _DetailsImageView = view.FindViewById<ImageView> (Resource.Id.DetailsImageView);
             _DetailsTextView = view.FindViewById<TextView> (Resource.Id.DetailsTextView);

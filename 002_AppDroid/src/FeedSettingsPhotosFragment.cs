@@ -62,7 +62,7 @@ namespace App.Droid
 
             Activity.Title = _ViewModel.LocalizedClose;
 
-            if (!Application.Context.Resources.GetBoolean(Resource.Boolean.isTablet) && (int)Android.OS.Build.VERSION.SdkInt >= (int)Android.OS.BuildVersionCodes.JellyBean)
+            if (!Application.Context.Resources.GetBoolean(Resource.Boolean.tablet_ui) && (int)Android.OS.Build.VERSION.SdkInt >= (int)Android.OS.BuildVersionCodes.JellyBean)
             {
                 Activity.ActionBar.SetDisplayHomeAsUpEnabled(false);
                 Activity.ActionBar.SetHomeButtonEnabled(true);

@@ -40,11 +40,11 @@ namespace App.Droid
 
         public override View OnCreateView (LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
-            var view = inflater.Inflate (Resource.Layout.FeedSettingsShareFragment, null);
+            var view = inflater.Inflate (Resource.Layout.feed_settings_share_fragment, null);
             _ShareMessageTextView = view.FindViewById<TextView> (Resource.Id.ShareMessageTextView);
             _CopyLinkTextView = view.FindViewById<TextView> (Resource.Id.CopyLinkTextView);
             _LinkTextView = view.FindViewById<TextView> (Resource.Id.LinkTextView);
-            _ShareButton = view.FindViewById<Button> (Resource.Id.ShareButton);
+            _ShareButton = view.FindViewById<Button> (Resource.Id.shareButton);
 
             _ShareMessageTextView.Text = _ViewModel.LocalizedShareDetails;
             _CopyLinkTextView.Text = _ViewModel.LocalizedCopyLink;

@@ -136,7 +136,7 @@ namespace App.Droid
                 this._ScoreRange = this._Screen.FindViewById<TextView>(Resource.Id.textView4);
                 this._ScoreRange.Typeface = this._TypeFace;
 
-                this._MapImage = this._Screen.FindViewById<RoundedImageView>(Resource.Id.mapImage);
+                this._MapImage = this._Screen.FindViewById<RoundedImageView>(Resource.Id.map_image);
 
                 this._Radar = this._Screen.FindViewById<ImageView>(Resource.Id.ivRadar);
 
@@ -178,7 +178,7 @@ namespace App.Droid
                 this._ReplayCounter = 0;
                 // The replay button shares its resource id with the list item's play button but is
                 // found in this layout.
-                Button replayBtn = this._Screen.FindViewById<Button>(Resource.Id.PlayButton);
+                Button replayBtn = this._Screen.FindViewById<Button>(Resource.Id.play_button);
                 replayBtn.Click += (sender, e) =>
                 {                    
                     GA.TrackEvent(GA.Category.GameHighscore, GA.Action.ReplayButton);

@@ -80,7 +80,7 @@ namespace App.Droid
 		{
 			View view = inflater.Inflate(Resource.Layout.games_list, null);
 
-            _GamesListView = view.FindViewById<ListView>(Resource.Id.gameslist);
+            _GamesListView = view.FindViewById<ListView>(Resource.Id.games_list);
 
             _GamesListView.ItemClick += OnAppListItemClick;
             _GamesListView.Adapter = new YourGamesListItemAdapter(_ViewModel, _ViewModel.Factory);

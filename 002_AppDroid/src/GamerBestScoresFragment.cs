@@ -57,7 +57,7 @@ namespace App.Droid
             // A new tracker is created with each view. OnStart and OnStop pass the fragment
             // lifecycle on to it.
             _Tracker = new OmletBitmapTracker();
-			_Screen = inflater.Inflate (Resource.Layout.GamesListFragment, null);
+			_Screen = inflater.Inflate (Resource.Layout.games_list_fragment, null);
 			var footer = inflater.Inflate (Resource.Layout.GamesListFragment_ListHeader, null);
 			_GamesList = _Screen.FindViewById<ListView>(Resource.Id.mainGamesList);
 			_GamesList.AddHeaderView (footer);
@@ -239,10 +239,10 @@ namespace App.Droid
                     holder.Icon = row.FindViewById<ImageView>(Resource.Id.gameThumbnailImage);
 					holder.GameName = row.FindViewById<TextView>(Resource.Id.gameNameHeader);
 					holder.PersonalBestDesc = row.FindViewById<TextView> (Resource.Id.personalBestHeader);
-					holder.PersonalBest = row.FindViewById<TextView> (Resource.Id.personalBest);
-					holder.Challenge = row.FindViewById<Button> (Resource.Id.challengeButton);
+					holder.PersonalBest = row.FindViewById<TextView> (Resource.Id.personal_best);
+					holder.Challenge = row.FindViewById<Button> (Resource.Id.challenge_button);
 					holder.Challenge.Typeface = _TypeFace;
-					holder.Play = row.FindViewById<Button> (Resource.Id.playButton);
+					holder.Play = row.FindViewById<Button> (Resource.Id.play_button);
 					holder.Play.Typeface = _TypeFace;
                     row.Tag = holder;
 					holder.CancellationTokenSource = new CancellationTokenSource ();
@@ -448,13 +448,13 @@ namespace App.Droid
 					holder.Icon = row.FindViewById<ImageView>(Resource.Id.gameThumbnailImage);
 					holder.GameName = row.FindViewById<TextView>(Resource.Id.gameNameHeader);
 					holder.PersonalBestDesc = row.FindViewById<TextView> (Resource.Id.personalBestHeader);
-					holder.PersonalBest = row.FindViewById<TextView> (Resource.Id.personalBest);
+					holder.PersonalBest = row.FindViewById<TextView> (Resource.Id.personal_best);
 					holder.LocalRankLocation = row.FindViewById<TextView> (Resource.Id.locationNameHeader);
 					holder.LocalRank = row.FindViewById<TextView> (Resource.Id.locationRank);
-					holder.WorldRank = row.FindViewById<TextView> (Resource.Id.worldRank);
-					holder.Challenge = row.FindViewById<Button> (Resource.Id.challengeButton);
+					holder.WorldRank = row.FindViewById<TextView> (Resource.Id.world_rank);
+					holder.Challenge = row.FindViewById<Button> (Resource.Id.challenge_button);
 					holder.Challenge.Typeface = _TypeFace;
-					holder.Play = row.FindViewById<Button> (Resource.Id.playButton);
+					holder.Play = row.FindViewById<Button> (Resource.Id.play_button);
 					holder.Play.Typeface = _TypeFace;
 					row.Tag = holder;
 					holder.CancellationTokenSource = new CancellationTokenSource ();

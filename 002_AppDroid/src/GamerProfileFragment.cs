@@ -114,7 +114,7 @@ namespace App.Droid
 
 		public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
 		{
-			View view = inflater.Inflate(Resource.Layout.GamerProfile, null);
+			View view = inflater.Inflate(Resource.Layout.gamer_profile, null);
 			FrameLayout _GameBestScore = view.FindViewById<FrameLayout>(Resource.Id.gamerbestscore);
 			_Btn_Profile = view.FindViewById<ImageView>(Resource.Id.btn_gamer_profile);
 			_Btn_Profile.Click += PersonalProfileBtnClick;

@@ -89,9 +89,9 @@ namespace App.Droid {
             // create challenge notification
             View header = inflater.Inflate(Resource.Layout.notification_game_header, _GamesListView, false);
             _ChallengeNotificationView = header.FindViewById<RelativeLayout>(Resource.Id.challengeNotification);
-            _ChallengeNotificationTitle = header.FindViewById<TextView>(Resource.Id.challengeNotificationTitle);
+            _ChallengeNotificationTitle = header.FindViewById<TextView>(Resource.Id.challenge_notification_title);
             _ChallengeNotificationTitle.Typeface = _Typeface;
-            _ChallengeNotificationMessage = header.FindViewById<TextView>(Resource.Id.challengeNotificationMessage);
+            _ChallengeNotificationMessage = header.FindViewById<TextView>(Resource.Id.challenge_notification_message);
             _ChallengeNotificationMessage.Text = GamesListViewModel.LocalizedViewNow;
             // The header is not selectable, so tapping the banner does not raise ItemClick with
             // position 0. It is handled by its own click event.

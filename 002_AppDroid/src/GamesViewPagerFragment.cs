@@ -72,7 +72,7 @@ namespace App.Droid
         {
             var fragView = inflater.Inflate (Resource.Layout.GenericFragmentWithViewPagerIndicatorLayout, null);
 
-            _Pager = fragView.FindViewById<ViewPager> (Resource.Id.viewpager);
+            _Pager = fragView.FindViewById<ViewPager> (Resource.Id.view_pager);
             _Adapter = new GamesPagerAdapter (this, _Pager.Id);
             _Pager.Adapter = _Adapter;
 

@@ -78,7 +78,7 @@ namespace App.Droid
 			_NoMapCancellationTokenSource = new CancellationTokenSource();
 			_NoMapCancellationTokenSource.Cancel();
 
-			var v = inflater.Inflate(Resource.Layout.GroupHotspotsFragment, null);
+			var v = inflater.Inflate(Resource.Layout.group_hotspots_fragment, null);
 			_Tracker.RegisterDispose(v);
 
 			_MainViewContainer = v.FindViewById<LinearLayout>(Resource.Id.GroupHotspotsFragment_MainViewContainer);

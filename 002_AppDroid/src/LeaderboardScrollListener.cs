@@ -34,7 +34,7 @@ namespace App.Droid {
         private ListView _ListView       { get { if (screen == null) { return null; } return screen.FindViewById<ListView> (Resource.Id.listView_leaderboard); } }
         private CoordinatedHeader _CoordinatedHeader { get { if (_Fragment == null || _Fragment.Activity == null) { return null; } return _Fragment.Activity.FindViewById<CoordinatedHeader> (Resource.Id.magicheader); }}
         private CustomTabPageIndicator _Anchor       { get { if (_Fragment == null || _Fragment.Activity == null) { return null; } return _Fragment.Activity.FindViewById<CustomTabPageIndicator> (Resource.Id.tab_indicator); }}
-        private CustomViewPager _CustomViewPager     { get { if (_Fragment == null || _Fragment.Activity == null) { return null; } return _Fragment.Activity.FindViewById<CustomViewPager> (Resource.Id.viewpager); }}
+        private CustomViewPager _CustomViewPager     { get { if (_Fragment == null || _Fragment.Activity == null) { return null; } return _Fragment.Activity.FindViewById<CustomViewPager> (Resource.Id.view_pager); }}
         private View _ListViewFooter     { get { if (_ListView == null) { return null; } return _ListView.FindViewById<View> (Resource.Id.lytListViewFooter); } }
         private View _ListViewMagic      { get { if (_ListView == null) { return null; } return _ListView.FindViewById<View>(Resource.Id.listview_magic); } }
         private CoordinatedHeader _Shadow { get { if (_Fragment == null || _Fragment.Activity == null) { return null; } return _Fragment.Activity.FindViewById<CoordinatedHeader> (Resource.Id.shadow); } }

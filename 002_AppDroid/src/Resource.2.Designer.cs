@@ -298,7 +298,7 @@ namespace App.Droid
 			}
 		}
 		
-		public class Color
+		public partial class Color
 		{
 			
 			public const int abc_search_url_text_holo = 2131230787;
@@ -382,7 +382,7 @@ namespace App.Droid
 			}
 		}
 		
-		public class Dimension
+		public partial class Dimension
 		{
 			
 			public const int abc_action_bar_default_height = 2131361795;

@@ -91,7 +91,7 @@ namespace App.Droid {
 		/// after it, so stored or hard-coded numeric values are valid only for the build that
 		/// produced them. Refer to these by name instead.
 		/// </summary>
-		public class Layout
+		public partial class Layout
 		{
 			
 			// aapt resource value: 0x7f030000
@@ -903,7 +903,7 @@ namespace App.Droid {
 		/// the type byte differs (0x0f versus 0x03). Identical names in different nested classes
 		/// therefore never collide.
 		/// </summary>
-		public class Menu
+		public partial class Menu
 		{
 			
 			// aapt resource value: 0x7f0f0000
