@@ -7,7 +7,6 @@ using Android.Content.PM;
 using Android.Util;
 
 using Core;
-using OmletAPI;
 
 using DK.Ostebaronen.Droid.ViewPagerIndicator;
 
@@ -38,7 +37,7 @@ namespace App.Droid
 
 		public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
 		{
-			View view = inflater.Inflate (Resource.Layout.developer_viewpager_fragment, null);
+			View view = inflater.Inflate (Resource.Layout.developer_view_pager_fragment, null);
 
 			_Pager = view.FindViewById<ViewPager> (Resource.Id.pager);
 			_Adapter = new DeveloperPagerAdapter (this, _Pager.Id);

@@ -71,7 +71,7 @@ namespace App.Droid
             // The picker always lists the source for all games.
             string source = Core.GamesListViewModel.AllGamesDataSource.source;
 
-            _ViewModel = new GamesListViewModel(new OmletDroidAppItemFactory(), GamesListViewModel.GetSource(source));
+            _ViewModel = new GamesListViewModel(new ElvoraDroidAppItemFactory(), GamesListViewModel.GetSource(source));
             RegisterViewModel(_ViewModel);
         }
 
@@ -80,7 +80,7 @@ namespace App.Droid
 		{
 			View view = inflater.Inflate(Resource.Layout.games_list, null);
 
-            _GamesListView = view.FindViewById<ListView>(Resource.Id.gameslist);
+            _GamesListView = view.FindViewById<ListView>(Resource.Id.games_list);
 
             _GamesListView.ItemClick += OnAppListItemClick;
             _GamesListView.Adapter = new YourGamesListItemAdapter(_ViewModel, _ViewModel.Factory);
@@ -104,7 +104,7 @@ namespace App.Droid
 
 		private void OnAppListItemClick(object sender, AdapterView.ItemClickEventArgs e)
 		{
-			OmletAppItem item = _ViewModel.Items[e.Position];
+			ElvoraAppItem item = _ViewModel.Items[e.Position];
 
 			Intent i = new Intent();
 			// AppKey is always the fixed text "missing"; only the package name identifies the
