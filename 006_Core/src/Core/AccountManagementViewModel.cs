@@ -6,7 +6,6 @@ using Core.Model;
 using System.Threading.Tasks;
 using System.Threading;
 using System.Runtime.CompilerServices;
-using Vernacular=Vernacular;
 using Core.Messaging;
 
 namespace Core
@@ -287,7 +286,7 @@ namespace Core
             try
             {
                 // Now, kill all database contents we can find on this device
-                await ActionUtils.IntitiateLogout(true);
+                await ActionUtility.IntitiateLogout(true);
                 // The progress dialog is completed on both the success and failure paths, so it
                 // never stays open.
                 progressCompletion.SetResult(false);
@@ -343,7 +342,7 @@ namespace Core
                         Vernacular.Catalog.GetString("You are currently connected to {0} login.", "https://assets.example/translation/2014_June_V1/AccountManagementHtmlProvider_477.jpg"),
                         iID),
                     possibleActions);
-                PlatformTasks.PresentPopupAsync(popup, ctx.CancellationToken);
+                PlatformTasks.PresentPopupAsync(ctx, popup, ctx.CancellationToken);
             } else {
                 possibleActions.Add(
                     Vernacular.Catalog.Format(
@@ -392,7 +391,7 @@ namespace Core
                     }
                 );
                 PopupChoiceDialog popup = new PopupChoiceDialog("", possibleActions);
-                PlatformTasks.PresentPopupAsync(popup, ctx.CancellationToken);
+                PlatformTasks.PresentPopupAsync(ctx, popup, ctx.CancellationToken);
             }
         }
 
