@@ -18,7 +18,7 @@ namespace Tests.Core
     /// StallableHttp's handler is process-wide, so these run one at a time.
     /// </summary>
     [Collection("StallableHttp")]
-    public class ScreensTests
+    public partial class ScreensTests
     {
         class RecordingHandler : HttpMessageHandler
         {
