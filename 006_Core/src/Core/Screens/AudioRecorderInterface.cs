@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Threading.Tasks;
 using Android.Media;
+using Stream = System.IO.Stream;
 
 namespace Core.Screens
 {
