@@ -630,16 +630,16 @@ namespace Core.Editor{
 			// Uses the factory's token, so loads not yet started are skipped after Dispose. Each
 			// stage redraws once its blob is cached.
 			var didLoad = this._ImageLoadTaskFactory.StartNew(() => {
-				var localPath = entity.BestAvailableImage(highRes: true);
+				var localPath = entity.BestAvailableImage(blockForThumbnail: true);
 				
 				if (localPath == null && entity.ThumbnailHash != null) {
-					AppSupport.Shared.GetBlobPath(null,entity.ThumbnailHash).Wait();
+					AppSupport.Shared.GetBlobPath(null,entity.ThumbnailHash,true).Wait();
 					this.UpdateCanvas(entity.Invalidate);
 				}
 			}).ContinueWith((t) => {
 				var hash = entity.FullsizeHash;
 				if (hash != null) {
-					AppSupport.Shared.GetBlobPath(null,entity.FullsizeHash).Wait();
+					AppSupport.Shared.GetBlobPath(null,entity.FullsizeHash,true).Wait();
 					this.UpdateCanvas(entity.Invalidate);
 				}
 			},System.Threading.Tasks.TaskContinuationOptions.OnlyOnRanToCompletion);

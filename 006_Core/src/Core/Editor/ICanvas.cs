@@ -8,7 +8,7 @@ namespace Core.Editor
 		/// <summary>
 		/// A null rectangle means there is no specific dirty region given.
 		/// </summary>
-		void Invalidate(RectangleF? dirty);
+		void Invalidate(RectangleF? dirty = null);
 		/// <summary>
 		/// The file path is optional and may be null.
 		/// </summary>

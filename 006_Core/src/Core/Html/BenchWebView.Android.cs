@@ -49,7 +49,7 @@ namespace Core.Html
                 var context = (BenchWebView)_Context.Target;
                 if (context.RouteUrl(url))
                     return true;
-                if (PlatformUtils.LaunchNativeHandlerIfPossible(url, context._View.Context))
+                if (PlatformUtils.LaunchNativeHandlerIfPossible(url, context._View.Context, false, null))
                     return true;
 
                 InstallCookie(url);
@@ -158,7 +158,7 @@ namespace Core.Html
                     return;
 
                 var message = new DdxMessage { InstanceToken = instanceToken, Type = type, JsonData = jsonData };
-                ExceptionSupport.IgnoreExceptions(global::System.Threading.Tasks.Task.Run(() => provider.FromUi(message)), useThreadPool: true);
+                ExceptionSupport.IgnoreExceptions(global::System.Threading.Tasks.Task.Run(() => provider.FromUi(message)), log: true);
             }
 
             [Java.Interop.Export("pull"), JavascriptInterface]
@@ -500,19 +500,19 @@ namespace Core.Html
 
         protected void LoadScreen()
         {
-            ElvoraStopwatch.DumpTime(2, "LoadScreen begin");
+            OmletStopwatch.DumpTime(2, "LoadScreen begin");
             if (_Screen.AbsoluteUrl != null)
             {
                 LoadUrl(_Screen.AbsoluteUrl);
-                ElvoraStopwatch.DumpTime(2, "LoadScreen end 1");
+                OmletStopwatch.DumpTime(2, "LoadScreen end 1");
                 return;
             }
 
             var sb = new StringBuilder();
             Screen.CopyBaseHtmlTo(sb);
-            ElvoraStopwatch.DumpTime(2, "LoadScreen 1");
+            OmletStopwatch.DumpTime(2, "LoadScreen 1");
             LoadNetString(sb);
-            ElvoraStopwatch.DumpTime(2, "LoadScreen end 2");
+            OmletStopwatch.DumpTime(2, "LoadScreen end 2");
         }
     }
 }

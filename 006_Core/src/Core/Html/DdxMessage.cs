@@ -8,7 +8,7 @@ namespace Core.Html
 	/// sent it.
 	/// </summary>
 	public class DdxMessage {
-		public delegate void Delegate(IHtmlProvider provider, string command, object args);
+		public delegate void Delegate(IHtmlProvider provider, string command, object args = null);
 		public string InstanceToken;
 		public string JsonData;
 		public string Type;

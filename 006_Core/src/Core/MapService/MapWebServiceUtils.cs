@@ -84,7 +84,7 @@ namespace Core.MapService
             ps.Add(new KeyValuePair<string, string>("markers", marker_style + "|" + latLngStr));
             ps.Add(new KeyValuePair<string, string>("key", "YOUR_GOOGLE_API_KEY"));
             // The display language follows the app's UI locale, not the device locale.
-            ps.Add(new KeyValuePair<string, string>("hl", PlatformUtils.ElvoraUILocale.GoogleWebInterfaceLanguageCode)); // "hl" - Display localized language
+            ps.Add(new KeyValuePair<string, string>("hl", PlatformUtils.OmletUILocale.GoogleWebInterfaceLanguageCode)); // "hl" - Display localized language
             String paramStr = CommonUtils.EncodeQueryString(ps);
             // With no encoded parameters the bare endpoint is returned; otherwise the encoded
             // string is appended to it as it stands.

@@ -52,7 +52,7 @@ namespace Core.Screens
 		{
 			Binding = new PlatformBinding<INativeBinding>(binding);
 
-			bool hasPermission = ActionUtils.HasPermissionOfficialNearby ();
+			bool hasPermission = ActionUtility.HasPermissionOfficialNearby ();
 			_Broadcaster = new GpsBroadcaster (Binding.NativeBinding, hasPermission);
 			_Broadcaster.StartLocationFetch();
 			_Feed = feed;
@@ -200,7 +200,7 @@ namespace Core.Screens
 				// A feed with no name gets the default hotspot name before broadcasting; a failure
 				// there goes to the failure dialog and nothing is broadcast.
 				if (_Feed.SpecifiedName == null) {
-					await ActionUtils.SetFeedNameNoBackgrounding(_Feed.Id, GpsBroadcaster.DefaultHotspotName);
+					await ActionUtility.SetFeedNameNoBackgrounding(_Feed.Id, GpsBroadcaster.DefaultHotspotName);
 				}
 			}
 			catch(GarteviaException e) {

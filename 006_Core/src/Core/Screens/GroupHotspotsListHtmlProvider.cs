@@ -28,7 +28,7 @@ namespace Core.Screens
 		{
 			Binding = new PlatformBinding<INativeBinding> (binding);
 			_IgnoreJoined = ignoreJoined;
-			if ((PlatformUtils.Platform == DeviceType.Android) && PlatformUtils.IsKindleFire)
+			if ((PlatformUtils.Platform == PlatformUtils.PlatformType.Android) && PlatformUtils.IsKindleFire)
 			{
 				_IsKindle = true;
 			}

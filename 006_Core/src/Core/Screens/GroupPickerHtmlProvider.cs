@@ -56,7 +56,7 @@ namespace Core.Screens
 		{
 			// Loading runs as a task so storage queries and HTML building stay off the calling
 			// thread. A failure there ends the app instead of leaving a half-built screen.
-			ExceptionSupport.DieOnException (this.OSMTask
+			ExceptionSupport.DieOnException (OSMTask
 				.Factory
 				.StartNew (() => {
 					this.Load ();
@@ -348,7 +348,7 @@ namespace Core.Screens
 					ExceptionSupport.DieOnException (LayoutTask.ContinueWith (delegate(Task t) {
 						ToUi.Invoke (this, "ReplaceAll", peopleAndGroups);
 					}));
-					if (PlatformUtils.Platform == DevicePlatform.Android) {
+					if (PlatformUtils.Platform == PlatformUtils.PlatformType.Android) {
 						RunGalTask (filterString, version);
 						return;
 					} else {
@@ -416,7 +416,7 @@ namespace Core.Screens
 							ExceptionSupport.DieOnException (LayoutTask.ContinueWith (delegate(Task t) {
 								ToUi.Invoke (this, "ReplaceAll", peopleAndGroups);
 							}));
-							if (PlatformUtils.Platform == DevicePlatform.Android) {
+							if (PlatformUtils.Platform == PlatformUtils.PlatformType.Android) {
 								RunGalTask (filterString, version);
 								return;
 							} else {
@@ -443,7 +443,7 @@ namespace Core.Screens
 			}));
 			// On Android a directory search is chained after the local results, and its
 			// continuation sends Done. Other platforms send Done directly.
-			if (PlatformUtils.Platform == DevicePlatform.Android) {
+			if (PlatformUtils.Platform == PlatformUtils.PlatformType.Android) {
 				RunGalTask (filterString, version);
 				return;
 			} else {
