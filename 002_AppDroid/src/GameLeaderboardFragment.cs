@@ -136,7 +136,7 @@ namespace App.Droid
                 this._ScoreRange = this._Screen.FindViewById<TextView>(Resource.Id.textView4);
                 this._ScoreRange.Typeface = this._TypeFace;
 
-                this._MapImage = this._Screen.FindViewById<RoundedImageView>(Resource.Id.mapImage);
+                this._MapImage = this._Screen.FindViewById<RoundedImageView>(Resource.Id.map_image);
 
                 this._Radar = this._Screen.FindViewById<ImageView>(Resource.Id.ivRadar);
 
@@ -178,13 +178,13 @@ namespace App.Droid
                 this._ReplayCounter = 0;
                 // The replay button shares its resource id with the list item's play button but is
                 // found in this layout.
-                Button replayBtn = this._Screen.FindViewById<Button>(Resource.Id.PlayButton);
+                Button replayBtn = this._Screen.FindViewById<Button>(Resource.Id.play_button);
                 replayBtn.Click += (sender, e) =>
                 {                    
                     GA.TrackEvent(GA.Category.GameHighscore, GA.Action.ReplayButton);
 
                     this._ReplayCounter++;                    
-                    OmletAppItem app = this.GetAppItem (GamesUtil.GetEncodedGameId ());
+                    ElvoraAppItem app = this.GetAppItem (GamesUtil.GetEncodedGameId ());
                     GA.TrackEvent(GA.Category.GameHighscore, GA.Action.PlayGamesFromList, app.DefaultName, null);
                     string highScoreToken = GamesUtil.TokenForHighScore(app.AppItem.ItemId);
                     // The screen is closed only if the game actually launched, so the user stays
@@ -197,7 +197,7 @@ namespace App.Droid
             }
 
             // Build up the data the view uses 
-            this._ViewModel.PrepareAndUpdateView(this, new OmletDroidAppItemFactory ());
+            this._ViewModel.PrepareAndUpdateView(this, new ElvoraDroidAppItemFactory ());
             
             return this._Screen;
     }
@@ -217,9 +217,9 @@ namespace App.Droid
             }
         }
 
-        public OmletAppItem GetAppItem(byte[] encodedId)
+        public ElvoraAppItem GetAppItem(byte[] encodedId)
         {
-            return OmletDroidAppItemFactory.GetAppItem (encodedId);
+            return ElvoraDroidAppItemFactory.GetAppItem (encodedId);
         }
 
         public void Leave()

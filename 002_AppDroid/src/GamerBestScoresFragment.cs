@@ -25,7 +25,7 @@ namespace App.Droid
 {
     public class GamerBestScoresFragment : ViewModelFragment
     {
-        private ElvoraBitmapTracker _Tracker;
+        private OmletBitmapTracker _Tracker;
         private GamerBestScoresViewModelList _BestScoresViewModelList;
 		public GameProfileScrollListener _GameProfileScrollListener;
 		private ListView _GamesList;
@@ -56,8 +56,8 @@ namespace App.Droid
         {
             // A new tracker is created with each view. OnStart and OnStop pass the fragment
             // lifecycle on to it.
-            _Tracker = new ElvoraBitmapTracker();
-			_Screen = inflater.Inflate (Resource.Layout.GamesListFragment, null);
+            _Tracker = new OmletBitmapTracker();
+			_Screen = inflater.Inflate (Resource.Layout.games_list_fragment, null);
 			var footer = inflater.Inflate (Resource.Layout.GamesListFragment_ListHeader, null);
 			_GamesList = _Screen.FindViewById<ListView>(Resource.Id.mainGamesList);
 			_GamesList.AddHeaderView (footer);
@@ -203,13 +203,13 @@ namespace App.Droid
         /// </summary>
         private class GamesListAdapter : ViewModelListAdapter<GameScoreItem>
         {
-            private readonly ElvoraBitmapTracker _Tracker;
+            private readonly OmletBitmapTracker _Tracker;
 
 			private GamerBestScoresFragment _GamerBestScoresFragment;
 			private GamerBestScoresViewModelList _GamerBestScoresViewModelList;
 			private Typeface _TypeFace;
 
-			public GamesListAdapter(Context context, GamerBestScoresViewModelList items, ElvoraBitmapTracker tracker, GamerBestScoresFragment gamerBestScoresFragment)
+			public GamesListAdapter(Context context, GamerBestScoresViewModelList items, OmletBitmapTracker tracker, GamerBestScoresFragment gamerBestScoresFragment)
 				: base(items)
             {
 				_GamerBestScoresFragment = gamerBestScoresFragment;
@@ -239,10 +239,10 @@ namespace App.Droid
                     holder.Icon = row.FindViewById<ImageView>(Resource.Id.gameThumbnailImage);
 					holder.GameName = row.FindViewById<TextView>(Resource.Id.gameNameHeader);
 					holder.PersonalBestDesc = row.FindViewById<TextView> (Resource.Id.personalBestHeader);
-					holder.PersonalBest = row.FindViewById<TextView> (Resource.Id.personalBest);
-					holder.Challenge = row.FindViewById<Button> (Resource.Id.challengeButton);
+					holder.PersonalBest = row.FindViewById<TextView> (Resource.Id.personal_best);
+					holder.Challenge = row.FindViewById<Button> (Resource.Id.challenge_button);
 					holder.Challenge.Typeface = _TypeFace;
-					holder.Play = row.FindViewById<Button> (Resource.Id.playButton);
+					holder.Play = row.FindViewById<Button> (Resource.Id.play_button);
 					holder.Play.Typeface = _TypeFace;
                     row.Tag = holder;
 					holder.CancellationTokenSource = new CancellationTokenSource ();
@@ -359,7 +359,7 @@ namespace App.Droid
 				};
 
 				// The bitmap is decoded at the size of the icon's layout parameters.
-				var bitmap = await ElvoraBitmapLoader.LoadBitmap(url, icon.LayoutParameters.Width, icon.LayoutParameters.Height, keyHeaders, System.Threading.CancellationToken.None);
+				var bitmap = await OmletBitmapLoader.LoadBitmap(url, icon.LayoutParameters.Width, icon.LayoutParameters.Height, keyHeaders, System.Threading.CancellationToken.None);
 				icon.SetImageDrawable(new BitmapDrawable(icon.Resources, bitmap));
 				
 		    }
@@ -397,7 +397,7 @@ namespace App.Droid
 					base.Dispose(disposing);
 				}
 
-				public void RegisterDispose(ElvoraBitmapTracker tracker) {
+				public void RegisterDispose(OmletBitmapTracker tracker) {
 					tracker.RegisterDispose(Icon);
 					tracker.RegisterDispose(GameName);
 					tracker.RegisterDispose(PersonalBest);
@@ -415,13 +415,13 @@ namespace App.Droid
 		/// </summary>
 		private class MyGamesListAdapter : ViewModelListAdapter<GameScoreItem>
 		{
-			private readonly ElvoraBitmapTracker _Tracker;
+			private readonly OmletBitmapTracker _Tracker;
 
 			private GamerBestScoresFragment _GamerBestScoresFragment;
 			private GamerBestScoresViewModelList _GamerBestScoresViewModelList;
 			private Typeface _TypeFace;
 
-			public MyGamesListAdapter(Context context, GamerBestScoresViewModelList items, ElvoraBitmapTracker tracker, GamerBestScoresFragment gamerBestScoresFragment)
+			public MyGamesListAdapter(Context context, GamerBestScoresViewModelList items, OmletBitmapTracker tracker, GamerBestScoresFragment gamerBestScoresFragment)
 				: base(items)
 			{
 				_GamerBestScoresFragment = gamerBestScoresFragment;
@@ -448,13 +448,13 @@ namespace App.Droid
 					holder.Icon = row.FindViewById<ImageView>(Resource.Id.gameThumbnailImage);
 					holder.GameName = row.FindViewById<TextView>(Resource.Id.gameNameHeader);
 					holder.PersonalBestDesc = row.FindViewById<TextView> (Resource.Id.personalBestHeader);
-					holder.PersonalBest = row.FindViewById<TextView> (Resource.Id.personalBest);
+					holder.PersonalBest = row.FindViewById<TextView> (Resource.Id.personal_best);
 					holder.LocalRankLocation = row.FindViewById<TextView> (Resource.Id.locationNameHeader);
 					holder.LocalRank = row.FindViewById<TextView> (Resource.Id.locationRank);
-					holder.WorldRank = row.FindViewById<TextView> (Resource.Id.worldRank);
-					holder.Challenge = row.FindViewById<Button> (Resource.Id.challengeButton);
+					holder.WorldRank = row.FindViewById<TextView> (Resource.Id.world_rank);
+					holder.Challenge = row.FindViewById<Button> (Resource.Id.challenge_button);
 					holder.Challenge.Typeface = _TypeFace;
-					holder.Play = row.FindViewById<Button> (Resource.Id.playButton);
+					holder.Play = row.FindViewById<Button> (Resource.Id.play_button);
 					holder.Play.Typeface = _TypeFace;
 					row.Tag = holder;
 					holder.CancellationTokenSource = new CancellationTokenSource ();
@@ -595,7 +595,7 @@ namespace App.Droid
 							new KeyValuePair<string,string>("X-Elvora-Authorization", "Bearer " + UserAuthUtil.AnonymousAuthorization.AccessToken),
 						};
 					
-				var bitmap = await ElvoraBitmapLoader.LoadBitmap(url, icon.LayoutParameters.Width, icon.LayoutParameters.Height, keyHeaders, System.Threading.CancellationToken.None);
+				var bitmap = await OmletBitmapLoader.LoadBitmap(url, icon.LayoutParameters.Width, icon.LayoutParameters.Height, keyHeaders, System.Threading.CancellationToken.None);
 				icon.SetImageDrawable(new BitmapDrawable(icon.Resources, bitmap));
 						
 			}
@@ -632,7 +632,7 @@ namespace App.Droid
 					base.Dispose(disposing);
 				}
 
-				public void RegisterDispose(ElvoraBitmapTracker tracker) {
+				public void RegisterDispose(OmletBitmapTracker tracker) {
 					tracker.RegisterDispose(Icon);
 					tracker.RegisterDispose(GameName);
 					tracker.RegisterDispose(PersonalBest);
