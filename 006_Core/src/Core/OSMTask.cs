@@ -3,8 +3,8 @@ using System.Threading.Tasks;
 namespace Core
 {
 	/// <summary>
-	/// Starts background work on the thread pool whatever scheduler the caller runs on, so it
-	/// leaves the UI and message processor threads.
+	/// Where the app starts its background work: OSMTask.Factory runs each job on the thread pool,
+	/// off the UI thread.
 	/// </summary>
 	public static class OSMTask
 	{
