@@ -10,7 +10,6 @@ using Android.Support.V4.View;
 using Android.Text;
 using Android.Text.Method;
 using Android.Util;
-using Com.DK.Ostebaronen.Droid.ViewPagerIndicator;
 using Core;
 using Core.Html;
 using Core.Util;
@@ -18,7 +17,6 @@ using Gartevia;
 using Message = Android.OS.Message;
 using String = Java.Lang.String;
 using Core.Model;
-using Core.Platform;
 
 namespace App.Droid
 {
@@ -116,7 +114,7 @@ namespace App.Droid
 
 		public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
 		{
-			View view = inflater.Inflate(Resource.Layout.GamerProfile, null);
+			View view = inflater.Inflate(Resource.Layout.gamer_profile, null);
 			FrameLayout _GameBestScore = view.FindViewById<FrameLayout>(Resource.Id.gamerbestscore);
 			_Btn_Profile = view.FindViewById<ImageView>(Resource.Id.btn_gamer_profile);
 			_Btn_Profile.Click += PersonalProfileBtnClick;
