@@ -27,7 +27,7 @@ using System.IO;
 
 namespace App.Droid
 {
-    public class AppDrawerFragment : Fragment, IContextProvider, IOmletAppItemLaunch
+    public class AppDrawerFragment : Fragment, IContextProvider, IElvoraAppItemLaunch
     {
         #region statics and constants
         const string ExtraResumeAction = "ResumeAction";
@@ -67,13 +67,13 @@ namespace App.Droid
             AppGridAdapter _GridAdapter;
             List<ElvoraAppItem> _Apps;
             public int NumAppsPerPage = 8;
-            IOmletAppItemLaunch _Binding;
+            IElvoraAppItemLaunch _Binding;
             float _SystemFontScale = 1.0f;
             float AppPagerHeight;
             CirclePageIndicator _AppIndicator;
             OmletBitmapTracker _Tracker;
 
-            public AppAdapter(IOmletAppItemLaunch binding, List<ElvoraAppItem> apps, float pagerHeight, OmletBitmapTracker tracker, CirclePageIndicator indicator)
+            public AppAdapter(IElvoraAppItemLaunch binding, List<ElvoraAppItem> apps, float pagerHeight, OmletBitmapTracker tracker, CirclePageIndicator indicator)
             {
                 _Binding = binding;
                 _Apps = apps;
@@ -82,7 +82,7 @@ namespace App.Droid
                 _Tracker = tracker;
             }
 
-            public AppAdapter(IOmletAppItemLaunch binding, List<ElvoraAppItem> apps, float pagerHeight, OmletBitmapTracker tracker, CirclePageIndicator indicator, float fontScale) : this(binding, apps, pagerHeight, tracker, indicator)
+            public AppAdapter(IElvoraAppItemLaunch binding, List<ElvoraAppItem> apps, float pagerHeight, OmletBitmapTracker tracker, CirclePageIndicator indicator, float fontScale) : this(binding, apps, pagerHeight, tracker, indicator)
             {
                 _SystemFontScale = fontScale;
             }

@@ -37,7 +37,7 @@ namespace App.Droid {
 			IconBlobLinkString = PlatformUtils.GetAssetUrl ("Shared/AppDrawer/Icons/album.png");
 		}
 
-		public override void OnClick (IOmletAppItemLaunch binding){
+		public override void OnClick (IElvoraAppItemLaunch binding){
             binding.DismissAppDrawer();
             // Request code 12 is how the hosting activity tells results from this picker apart
             // from those of the other drawer items (4, 5 and 20).
@@ -89,7 +89,7 @@ namespace App.Droid {
 			IconBlobLinkString = PlatformUtils.GetAssetUrl ("Shared/AppDrawer/Icons/album.png");
 		}
 
-		public override void OnClick (IOmletAppItemLaunch binding){
+		public override void OnClick (IElvoraAppItemLaunch binding){
             binding.DismissAppDrawer();
             binding.Context.StartActivityForResult(MultiPhotoPickerIntent, 4);
         }
@@ -128,7 +128,7 @@ namespace App.Droid {
 			IconBlobLinkString = PlatformUtils.GetAssetUrl ("Shared/AppDrawer/Icons/album.png");
 		}
 
-		public override void OnClick (IOmletAppItemLaunch binding){
+		public override void OnClick (IElvoraAppItemLaunch binding){
             binding.DismissAppDrawer();
             PhotoSelectionUtil.ChoosePicture(binding.Context, 20);
         }
@@ -219,7 +219,7 @@ namespace App.Droid {
 			IconBlobLinkString = PlatformUtils.GetAssetUrl ("Shared/AppDrawer/Icons/moreapps.png");
 		}
 
-		public override void OnClick (IOmletAppItemLaunch binding){
+		public override void OnClick (IElvoraAppItemLaunch binding){
 			var intent = new Intent (binding.Context.GetContext(), typeof(AppExplorerActivity));
             // Request code 5 marks the result from the app explorer.
             binding.Context.StartActivityForResult(intent, 5);

@@ -34,7 +34,7 @@ namespace App.Droid
 			IconBlobLinkString = PlatformUtils.GetAssetUrl("Shared/AppDrawer/Icons/album.png");
 		}
 
-		public override void OnClick(IOmletAppItemLaunch binding)
+		public override void OnClick(IElvoraAppItemLaunch binding)
 		{
 			binding.DismissAppDrawer();
 			binding.Context.StartActivityForResult(MultiPhotoPickerIntent, (int)PhotoSelectionUtil.PictureSelectionSource.PictureTypeFeedUpload);

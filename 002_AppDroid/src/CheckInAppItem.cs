@@ -56,7 +56,7 @@ namespace App.Droid
 			IconBlobLinkString = PlatformUtils.GetAssetUrl("Shared/AppDrawer/Icons/checkin.png");
 		}
 			
-		override public void OnClick(IOmletAppItemLaunch binding)
+		override public void OnClick(IElvoraAppItemLaunch binding)
 		{
 			_Activity = (BaseSherlockActivity)((AppDrawerFragment)binding).Activity;
 			// The current orientation is saved and then locked while the fetch runs. Both the
@@ -201,7 +201,7 @@ namespace App.Droid
 		/// the binding. Otherwise the activity must implement IFeedFragmentOwner, because the feed
 		/// fragment is taken from it.
 		/// </summary>
-		async public void CheckIn(bool success, byte[] mapBlobHash, Position pos, IOmletAppItemLaunch binding, FeedFragment feedFragment = null, String customName = "")
+		async public void CheckIn(bool success, byte[] mapBlobHash, Position pos, IElvoraAppItemLaunch binding, FeedFragment feedFragment = null, String customName = "")
 		{
 			if(_Activity == null)
 			{ 
