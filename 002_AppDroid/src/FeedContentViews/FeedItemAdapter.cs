@@ -531,7 +531,7 @@ namespace App.Droid.FeedContentViews
 			var context = Context;
 			// The like button sits two levels below the row layout, whose Tag is the holder; a
 			// layout change here breaks this lookup.
-			var holder = (ViewHolder)(((Android.Views.View)((Android.Views.View)sender).Parent).Parent).Tag;
+			var holder = (ViewHolder)(((Android.Views.View)((Android.Views.View)sender).Parent.Parent)).Tag;
 			
 			bool? aggregateLike = null;
 
@@ -549,7 +549,7 @@ namespace App.Droid.FeedContentViews
 		void OnLongClickLike(object sender, Android.Views.View.LongClickEventArgs e)
 		{
 			var context = Context;
-			var holder = (ViewHolder)(((Android.Views.View)((Android.Views.View)sender).Parent).Parent).Tag;
+			var holder = (ViewHolder)(((Android.Views.View)((Android.Views.View)sender).Parent.Parent)).Tag;
 			context.ViewModel.ShowItemOptions(context, GetPost(holder.Position), -1);
 		}
 		
