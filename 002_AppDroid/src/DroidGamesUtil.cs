@@ -433,7 +433,7 @@ namespace App.Droid
 		/// intent, then starts it for a result with request code 4. The same intent instance is
 		/// changed on every click.
 		/// </summary>
-		public override void OnClick (IOmletAppItemLaunch binding)
+		public override void OnClick (IElvoraAppItemLaunch binding)
 		{
 			var uri = OSMContentProvider.UriForFeed (binding.Feed);
 			_Intent.PutExtra ("zaldaria.intent.extra.FEED_URI", uri);

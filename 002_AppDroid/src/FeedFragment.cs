@@ -41,7 +41,7 @@ namespace App.Droid
 	Core.Screens.AudioRecorderHtmlProvider.INativeBinding,
 	ViewTreeObserver.IOnGlobalLayoutListener,
 	FeedContentFragment.IFeedContentHandler,
-	IOmletAppItemLaunch, 
+	IElvoraAppItemLaunch, 
 	FeedContentViewModel.IFeedContextProvider,
 	SpecialHeartViewModel.ISpecialHeartHandler,
 	IContextProvider

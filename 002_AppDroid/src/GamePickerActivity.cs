@@ -51,7 +51,7 @@ namespace App.Droid
 		}
 	}
 
-	public class GamePickerFragment : ViewModelFragment, IOmletAppItemLaunch
+	public class GamePickerFragment : ViewModelFragment, IElvoraAppItemLaunch
 	{
         public const int RequestGame = 2;
 

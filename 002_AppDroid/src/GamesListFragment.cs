@@ -12,7 +12,7 @@ using Core.App;
 using Core.Model;
 
 namespace App.Droid {
-    public class GamesListFragment : ViewModelFragment, IOmletAppItemLaunch, AppListViewModel.IAppListOptionsProvider, ViewTreeObserver.IOnGlobalLayoutListener, Core.Html.IContextProvider {
+    public class GamesListFragment : ViewModelFragment, IElvoraAppItemLaunch, AppListViewModel.IAppListOptionsProvider, ViewTreeObserver.IOnGlobalLayoutListener, Core.Html.IContextProvider {
         /// <summary>
         /// Request code for a high score result.
         /// </summary>

@@ -47,7 +47,7 @@ namespace App.Droid
 		/// Without camera access, this returns silently. A device with no camera, or one that
 		/// cannot record video, gets an alert instead.
 		/// </summary>
-		override public void OnClick(IOmletAppItemLaunch binding)
+		override public void OnClick(IElvoraAppItemLaunch binding)
 		{
 			if(!PlatformUtils.HasCameraAccess (binding.Context))
 				return;
