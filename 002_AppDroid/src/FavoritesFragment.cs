@@ -316,7 +316,7 @@ namespace App.Droid
                 dimension = PlatformUtils.ConvertDipToPix(60);
             }
             // Set the displayed bitmap
-            if (favorite.Type == FavoriteGroup.FavoriteType.GROUP_FEED)
+            if (favorite.Type == FavoriteGroup.FavoriteType.Feed)
             {
                 _Tracker.GetFeedIconBitmapFromHash(
                 favorite.Identifier, favorite.ThumbnailHash, dimension, BlobFilter.CROP_TO_CIRCLE,

@@ -133,8 +133,8 @@ namespace App.Droid
 
         private FeedItemAdapter _FeedItemAdapter { get; set; }
 
-        bool IsOfficialNearbyFeed { get { return ActionUtils.IsOfficialNearbyFeed(_ViewModel.Feed.Identifier); } }
-        bool HasPermissionOfficialNearby { get { return ActionUtils.HasPermissionOfficialNearby(); } }
+        bool IsOfficialNearbyFeed { get { return ActionUtility.IsOfficialNearbyFeed(_ViewModel.Feed.Identifier); } }
+        bool HasPermissionOfficialNearby { get { return ActionUtility.HasPermissionOfficialNearby(); } }
 
         public override void OnStart()
         {
@@ -345,7 +345,7 @@ namespace App.Droid
                     }
                     else
                     {
-                        ActionUtils.SetFeedName(_ViewModel.Feed.Id, feedName);
+                        ActionUtility.SetFeedName(_ViewModel.Feed.Id, feedName);
                     }
                 }
                 // The keyboard is hidden whether the entry was accepted, cancelled or failed.
@@ -787,7 +787,7 @@ namespace App.Droid
                         ExceptionSupport.IgnoreExceptions(PhotoSelectionUtil.ProcessMediaFile(t.Result, 640, true).ContinueWith(t2 => {
                             if (t2.IsCanceled || t2.IsFaulted)
                                 return;
-                            ActionUtils.SetFeedPicture(_ViewModel.Feed.Id, t2.Result);
+                            ActionUtility.SetFeedPicture(_ViewModel.Feed.Id, t2.Result);
                         }), true);
                     }, TaskScheduler.FromCurrentSynchronizationContext()), true);
                     break;

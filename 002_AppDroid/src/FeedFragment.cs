@@ -691,7 +691,7 @@ namespace App.Droid
 						ExceptionSupport.DieOnException(PlatformTasks.AlertDialog(this, _ViewModel.LocalizedCannotSetChatName, _ViewModel.LocalizedCannotSetChatNameMsg, null));
 					}
 					else {
-						ActionUtils.SetFeedName (_ViewModel.Feed.Id, name);					
+						ActionUtility.SetFeedName (_ViewModel.Feed.Id, name);					
 					}
 				}
 				PlatformTasks.HideKeyboard(this);
@@ -723,7 +723,7 @@ namespace App.Droid
 					    if (t2.IsCanceled || t2.IsFaulted) {
 						    return;
 					    }
-					    ActionUtils.SetFeedPicture (_ViewModel.Feed.Id, t2.Result);
+					    ActionUtility.SetFeedPicture (_ViewModel.Feed.Id, t2.Result);
 				    }), true);
 			    }, TaskScheduler.FromCurrentSynchronizationContext()), true);
 				break;

@@ -392,7 +392,7 @@ namespace App.Droid
 
 		void NotificationsButtonClicked(object sender, EventArgs eventArgs)
 		{
-			ActionUtils.SyncNotificationReadState();
+			ActionUtility.SyncNotificationReadState();
 			ExceptionSupport.IgnoreExceptions(
 				Pipeline.SharedInstance.Client.MessageProcessor.ProcessActionAsync(
 				new Action<GarteviaStorageContext, Task> (

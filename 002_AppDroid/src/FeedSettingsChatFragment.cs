@@ -180,8 +180,8 @@ namespace App.Droid
 			base.OnStart();
 			// Rechecked on every start so a permission change while the screen was stopped takes
 			// effect.
-			_IsOfficialNearbyFeed = ActionUtils.IsOfficialNearbyFeed(_ViewModel.Feed.Identifier);
-			_HasPermissionOfficialNearby = ActionUtils.HasPermissionOfficialNearby();
+			_IsOfficialNearbyFeed = ActionUtility.IsOfficialNearbyFeed(_ViewModel.Feed.Identifier);
+			_HasPermissionOfficialNearby = ActionUtility.HasPermissionOfficialNearby();
 
 			// An official nearby chat can only be broadcast by users with that permission; for
 			// others the broadcast, PIN and duration controls are disabled but still shown.

@@ -143,8 +143,8 @@ namespace App.Droid
 			// Evaluated on every start so that visibility follows permission changes made while
 			// the screen was in the background. PromptFeedName and SetFeedPicture check the same
 			// flags.
-			_IsOfficialNearbyFeed = ActionUtils.IsOfficialNearbyFeed(_ViewModel.Feed.Identifier);
-			_HasPermissionOfficialNearby = ActionUtils.HasPermissionOfficialNearby();
+			_IsOfficialNearbyFeed = ActionUtility.IsOfficialNearbyFeed(_ViewModel.Feed.Identifier);
+			_HasPermissionOfficialNearby = ActionUtility.HasPermissionOfficialNearby();
 			_Tracker.OnStart();
 			if(_IsOfficialNearbyFeed && !_HasPermissionOfficialNearby)
 			{
@@ -222,7 +222,7 @@ namespace App.Droid
 								{
 									if (t2.IsCanceled || t2.IsFaulted)
 										return;
-									ActionUtils.SetFeedPicture(_ViewModel.Feed.Id, t2.Result);
+									ActionUtility.SetFeedPicture(_ViewModel.Feed.Id, t2.Result);
 								}), true);
 						}, TaskScheduler.FromCurrentSynchronizationContext()), true);
 					return;

@@ -587,7 +587,7 @@ namespace App.Droid
             Core.GA.TrackEvent(Core.GA.Category.ACTION, Core.GA.Action.START_FEED, "StartFeed");
             // A hotspot favourite is already a feed id and opens directly. Any other favourite id
             // is looked up as an Identity to find or create a direct chat.
-            if (favoriteType == Core.FavoriteGroup.FavoriteType.Hotspot)
+            if (favoriteType == Core.FavoriteGroup.FavoriteType.Feed)
             {
                 this.FeedSelected(favoriteId);
                 _FavoritesFragment.TryClearAdapter();
@@ -598,7 +598,7 @@ namespace App.Droid
             // from it.
             _ViewModel = new Core.UserProfileViewModel(user);
             this.RegisterViewModel(_ViewModel);
-            var task = Core.ActionUtils.GetDirectFeedAsync(user.Id, true);
+            var task = Core.ActionUtility.GetDirectFeedAsync(user.Id, true);
             // The continuation does not specify a scheduler. StartChat and the dialog may
             // therefore run off the UI thread, and a faulted lookup is escalated by
             // DieOnException.
@@ -642,7 +642,7 @@ namespace App.Droid
         /// </summary>
         protected void StartDirectFeed()
         {
-            var task = Core.ActionUtils.CreateDirectFeedAsync(_ViewModel.Identity.Id);
+            var task = Core.ActionUtility.CreateDirectFeedAsync(_ViewModel.Identity.Id);
             Core.ExceptionSupport.DieOnException(task.ContinueWith(task2 =>
             {
                 var ff = task2.Result;

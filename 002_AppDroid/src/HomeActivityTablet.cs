@@ -528,7 +528,7 @@ namespace App.Droid {
             _ViewModel = new Core.UserProfileViewModel(identity);
             RegisterViewModel(_ViewModel);
 
-            Task<Core.Model.Feed> directFeedTask = Core.ActionUtils.GetDirectFeedAsync(identity.Id, true);
+            Task<Core.Model.Feed> directFeedTask = Core.ActionUtility.GetDirectFeedAsync(identity.Id, true);
             // The continuation runs on a non-UI thread and starts activities from there. Any fault
             // in the lookup ends the app through DieOnException.
             Core.ExceptionSupport.DieOnException(directFeedTask.ContinueWith(task => {
@@ -553,7 +553,7 @@ namespace App.Droid {
         }
 
         protected void StartDirectFeed() {
-            Task<Core.Model.Feed> createTask = Core.ActionUtils.CreateDirectFeedAsync(_ViewModel.Identity.Id);
+            Task<Core.Model.Feed> createTask = Core.ActionUtility.CreateDirectFeedAsync(_ViewModel.Identity.Id);
             Core.ExceptionSupport.DieOnException(createTask.ContinueWith(task => {
                 Core.Model.Feed feed = task.Result;
                 // When creation returns no feed, nothing is opened.

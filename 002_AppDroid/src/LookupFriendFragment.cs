@@ -207,7 +207,7 @@ namespace App.Droid
                     // value is the contact name.
                     profileName = _ProfileDetails.Name;
                 }
-                await ActionUtils.AddContactAsync(profileName, _ProfileIdentity);
+                await ActionUtility.AddContactAsync(profileName, _ProfileIdentity);
                 PlatformTasks.Toast(this, Vernacular.Catalog.GetString("Added contact."), false);
 
                 Intent data = new Intent();
