@@ -39,12 +39,15 @@ namespace Core
 
 		/// <summary>
 		/// Asks a question answered by one of two options, the first on the left: 0 for the
-		/// first, 1 for the second.
+		/// first, 1 for the second. A cancelTitle or confirmTitle that is not empty labels that
+		/// button in place of its option.
 		/// </summary>
 		public static async Task<int> MessageSelection(IContextProvider context, string title, string message, string titleIconPath, string cancelTitle, string[] options, string confirmTitle)
 		{
-			var second = await ConfirmationDialog(context, title, message, options[0], options[1], true, string.IsNullOrEmpty(titleIconPath) ? null : titleIconPath);
-			return second ? 1 : 0;
+			var first = string.IsNullOrEmpty(cancelTitle) ? options[0] : cancelTitle;
+			var second = string.IsNullOrEmpty(confirmTitle) ? options[1] : confirmTitle;
+			var choseSecond = await ConfirmationDialog(context, title, message, first, second, true, string.IsNullOrEmpty(titleIconPath) ? null : titleIconPath);
+			return choseSecond ? 1 : 0;
 		}
 
 		/// <summary>
