@@ -158,7 +158,7 @@ namespace Core.Html
                     return;
 
                 var message = new DdxMessage { InstanceToken = instanceToken, Type = type, JsonData = jsonData };
-                ExceptionSupport.IgnoreExceptions(global::System.Threading.Tasks.Task.Run(() => provider.FromUi(message)), log: true);
+                ExceptionSupport.IgnoreExceptions(global::System.Threading.Tasks.Task.Run(() => provider.FromUi(message)), true);
             }
 
             [Java.Interop.Export("pull"), JavascriptInterface]
