@@ -43,12 +43,12 @@ namespace Core.Screens {
 			_IdentityUpdateCancel = new CancellationTokenSource();
 			// The continuation runs only when the task ran to completion. Cancellation and faults
 			// skip it, and HandleExceptions deals with the faulted case.
-			_IdentityUpdateTask = AppSupport.Shared.IdentityConfirmedAsync(_IdentityUpdateCancel.Token, identity.ToString())
+			_IdentityUpdateTask = AppSupport.Shared.IdentityConfirmedAsync(_IdentityUpdateCancel.Token, principal: identity.ToString())
 											.ContinueWith(OnIdentityUpdateTaskCompleted, TaskContinuationOptions.OnlyOnRanToCompletion)
 											.HandleExceptions();
 		}
 		
-		protected void OnIdentityUpdateTaskCompleted(Task<IList<MIdentityState>> task) {
+		protected void OnIdentityUpdateTaskCompleted(Task<List<Core.Model.Identity>> task) {
 		   // _IdentityUpdateTask is set to null on hide or dispose. A result that arrives after
 		   // the screen has gone is dropped, so IdentityConfirmed is not dispatched.
 		   if (task.IsCompleted && task.Result != null && _IdentityUpdateTask != null) {

@@ -51,7 +51,7 @@ namespace Core.Screens {
 				Vernacular.Catalog.GetString("Okay", null)).ContinueWith(_ => Back());
 		}
 
-		protected void OnIdentityUpdateTaskCompleted(Task<System.Collections.Generic.IList<MIdentityState>> task)
+		protected void OnIdentityUpdateTaskCompleted(Task<System.Collections.Generic.List<Core.Model.Identity>> task)
 		{
 			Logger.WriteLine ("Identity task completed with result {0}", task.Result);
 
@@ -73,7 +73,7 @@ namespace Core.Screens {
 				_IdentityUpdateCancel = new CancellationTokenSource ();
 				var id = new IdentityApp(RawIdentity.Create (profile.Id, RawIdentity.IdentityType.Facebook), string.Empty).ToString();
 				_IdentityUpdateTask = ExceptionSupport.HandleExceptions(AppSupport.Shared.IdentityConfirmedAsync (
-					_IdentityUpdateCancel.Token, id).ContinueWith (OnIdentityUpdateTaskCompleted, TaskContinuationOptions.OnlyOnRanToCompletion));
+					_IdentityUpdateCancel.Token, principal: id).ContinueWith (OnIdentityUpdateTaskCompleted, TaskContinuationOptions.OnlyOnRanToCompletion));
 			}
 
 			return profile;

@@ -49,13 +49,13 @@ namespace Core.Screens
 			_IdentityUpdateCancel = new CancellationTokenSource();
 			// The continuation runs only if the call ran to completion; on fault or cancellation
 			// the dialog stays open until Dispose.
-			_IdentityUpdateTask = AppSupport.Shared.IdentityConfirmedAsync(_IdentityUpdateCancel.Token, identity.ToString())
+			_IdentityUpdateTask = AppSupport.Shared.IdentityConfirmedAsync(_IdentityUpdateCancel.Token, principal: identity.ToString())
 				.ContinueWith(OnIdentityUpdateTaskCompleted, TaskContinuationOptions.OnlyOnRanToCompletion)
 				.HandleExceptions();
 		
 		}
 
-		protected void OnIdentityUpdateTaskCompleted(Task<IList<Core.QuadeliaModel.MIdentityState>> task)
+		protected void OnIdentityUpdateTaskCompleted(Task<List<Core.Model.Identity>> task)
 		{
 			// _IdentityUpdateTask is cleared by WillHide, so a result that arrives after the
 			// screen is hidden does not raise IdentityConfirmed.

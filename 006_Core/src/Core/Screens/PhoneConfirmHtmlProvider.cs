@@ -52,7 +52,7 @@ namespace Core.Screens {
 				// On success the loader is dismissed before IdentityConfirmed is dispatched. Only
 				// YeouijuException is caught, so any other failure leaves the method with the
 				// loader still showing.
-				await AppSupport.Shared.ConfirmCodeAsync(pin);
+				await AppSupport.Shared.ConfirmCodeAsync(RawIdentity.Create(Phone, RawIdentity.IdentityType.PhoneNumber), pin);
 				DismissLoader();
 				GA.TrackEvent(GA.Category.SignIn, GA.Action.PhoneAccount);
                 Binding.Dispatch(binding => binding.IdentityConfirmed());
