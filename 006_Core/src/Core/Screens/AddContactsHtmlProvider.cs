@@ -165,7 +165,7 @@ namespace Core.Screens
 					{
 						// Normalization can still fail on viable-looking input; any exception here
 						// becomes the same bad-contact alert.
-						var normalized = RawIdentity.NormalizePhone(contactText, null);
+						var normalized = RawIdentity.NormalizePhone(contactText);
 						
 						// dispatch a message to the datamodel
 						Binding.Dispatch(b=>b.AddContactWithPhone(normalized));
