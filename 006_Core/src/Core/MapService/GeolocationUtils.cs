@@ -3,76 +3,103 @@ namespace Core.MapService
     using System;
 
     /// <summary>
-    /// Coordinate sums for the map services: distance between two points, and the WGS-84 to
-    /// GCJ-02 shift that maps of mainland China are drawn in.
+    /// Positions on the maps. A GPS position is WGS-84; the map and geocoding services of China
+    /// draw on grids shifted from it (GCJ-02, and Baidu's BD-09 on top of that), so a position is
+    /// converted before it goes to them. Outside China GCJ-02 is WGS-84 unchanged. Distances are
+    /// along the earth's surface.
     /// </summary>
     public static class GeolocationUtils
     {
-        const double EarthRadiusMeters = 6371000.0;
-        const double FeetPerMeter = 3.28084;
+        const double EarthRadiusMeters = 6371000;
+        const double FeetPerMeter = 3.2808399;
 
         /// <summary>
-        /// Great-circle (haversine) distance, in meters when metric, otherwise in feet.
+        /// Two places closer than this count as one spot: at the map's default view, 6 km across,
+        /// their markers would overlap.
         /// </summary>
-        public static double CalcLatLngDistanceInUnit(double lat1, double lng1, double lat2, double lng2, bool isMetric)
-        {
-            double dLat = ToRadians(lat2 - lat1);
-            double dLng = ToRadians(lng2 - lng1);
-            double a = Math.Sin(dLat / 2) * Math.Sin(dLat / 2) +
-                       Math.Cos(ToRadians(lat1)) * Math.Cos(ToRadians(lat2)) * Math.Sin(dLng / 2) * Math.Sin(dLng / 2);
-            double meters = EarthRadiusMeters * 2 * Math.Atan2(Math.Sqrt(a), Math.Sqrt(1 - a));
-            return isMetric ? meters : meters * FeetPerMeter;
-        }
+        const double NearbyMeters = 500;
 
-        // Krasovsky 1940 ellipsoid, on which GCJ-02 is defined.
-        const double A = 6378245.0;
-        const double EE = 0.00669342162296594323;
+        // The ellipsoid of the GCJ-02 grid: semi-major axis and eccentricity squared.
+        const double GcjAxis = 6378245.0;
+        const double GcjEccentricity = 0.00669342162296594323;
 
-        /// <summary>
-        /// Shifts a GPS (WGS-84) point to GCJ-02. Points outside mainland China's bounding box are
-        /// returned unchanged, as the shift applies only there.
-        /// </summary>
-        public static void ConvertCoordinate_FromWgs84ToGcj02(double wgsLat, double wgsLon, out double gcjLat, out double gcjLon)
+        const double BdPi = Math.PI * 3000.0 / 180.0;
+
+        public static void ConvertCoordinate_FromWgs84ToGcj02(double latitude, double longitude, out double gcjLatitude, out double gcjLongitude)
         {
-            if (wgsLon < 72.004 || wgsLon > 137.8347 || wgsLat < 0.8293 || wgsLat > 55.8271)
+            if (OutOfChina(latitude, longitude))
             {
-                gcjLat = wgsLat;
-                gcjLon = wgsLon;
+                gcjLatitude = latitude;
+                gcjLongitude = longitude;
                 return;
             }
-            double dLat = TransformLat(wgsLon - 105.0, wgsLat - 35.0);
-            double dLon = TransformLon(wgsLon - 105.0, wgsLat - 35.0);
-            double radLat = ToRadians(wgsLat);
-            double magic = Math.Sin(radLat);
-            magic = 1 - EE * magic * magic;
-            double sqrtMagic = Math.Sqrt(magic);
-            dLat = (dLat * 180.0) / ((A * (1 - EE)) / (magic * sqrtMagic) * Math.PI);
-            dLon = (dLon * 180.0) / (A / sqrtMagic * Math.Cos(radLat) * Math.PI);
-            gcjLat = wgsLat + dLat;
-            gcjLon = wgsLon + dLon;
+            var dLat = TransformLatitude(longitude - 105.0, latitude - 35.0);
+            var dLng = TransformLongitude(longitude - 105.0, latitude - 35.0);
+            var radLat = latitude / 180.0 * Math.PI;
+            var magic = Math.Sin(radLat);
+            magic = 1 - GcjEccentricity * magic * magic;
+            var sqrtMagic = Math.Sqrt(magic);
+            dLat = (dLat * 180.0) / ((GcjAxis * (1 - GcjEccentricity)) / (magic * sqrtMagic) * Math.PI);
+            dLng = (dLng * 180.0) / (GcjAxis / sqrtMagic * Math.Cos(radLat) * Math.PI);
+            gcjLatitude = latitude + dLat;
+            gcjLongitude = longitude + dLng;
         }
 
-        static double TransformLat(double x, double y)
+        public static void ConvertCoordinate_FromWgs84ToBd09ll(double latitude, double longitude, out double bdLatitude, out double bdLongitude)
         {
-            double ret = -100.0 + 2.0 * x + 3.0 * y + 0.2 * y * y + 0.1 * x * y + 0.2 * Math.Sqrt(Math.Abs(x));
+            double gcjLatitude, gcjLongitude;
+            ConvertCoordinate_FromWgs84ToGcj02(latitude, longitude, out gcjLatitude, out gcjLongitude);
+            var z = Math.Sqrt(gcjLongitude * gcjLongitude + gcjLatitude * gcjLatitude) + 0.00002 * Math.Sin(gcjLatitude * BdPi);
+            var theta = Math.Atan2(gcjLatitude, gcjLongitude) + 0.000003 * Math.Cos(gcjLongitude * BdPi);
+            bdLongitude = z * Math.Cos(theta) + 0.0065;
+            bdLatitude = z * Math.Sin(theta) + 0.006;
+        }
+
+        /// <summary>
+        /// The distance between two positions, in meters when metric, else in feet.
+        /// </summary>
+        public static double CalcLatLngDistanceInUnit(double latitude1, double longitude1, double latitude2, double longitude2, bool metric)
+        {
+            var meters = DistanceInMeters(latitude1, longitude1, latitude2, longitude2);
+            return metric ? meters : meters * FeetPerMeter;
+        }
+
+        public static bool IsNearby(double latitude1, double longitude1, double latitude2, double longitude2)
+        {
+            return DistanceInMeters(latitude1, longitude1, latitude2, longitude2) < NearbyMeters;
+        }
+
+        static double DistanceInMeters(double latitude1, double longitude1, double latitude2, double longitude2)
+        {
+            var lat1 = latitude1 * Math.PI / 180;
+            var lat2 = latitude2 * Math.PI / 180;
+            var dLat = lat2 - lat1;
+            var dLng = (longitude2 - longitude1) * Math.PI / 180;
+            var a = Math.Sin(dLat / 2) * Math.Sin(dLat / 2) + Math.Cos(lat1) * Math.Cos(lat2) * Math.Sin(dLng / 2) * Math.Sin(dLng / 2);
+            return 2 * EarthRadiusMeters * Math.Asin(Math.Min(1, Math.Sqrt(a)));
+        }
+
+        static bool OutOfChina(double latitude, double longitude)
+        {
+            return longitude < 72.004 || longitude > 137.8347 || latitude < 0.8293 || latitude > 55.8271;
+        }
+
+        static double TransformLatitude(double x, double y)
+        {
+            var ret = -100.0 + 2.0 * x + 3.0 * y + 0.2 * y * y + 0.1 * x * y + 0.2 * Math.Sqrt(Math.Abs(x));
             ret += (20.0 * Math.Sin(6.0 * x * Math.PI) + 20.0 * Math.Sin(2.0 * x * Math.PI)) * 2.0 / 3.0;
             ret += (20.0 * Math.Sin(y * Math.PI) + 40.0 * Math.Sin(y / 3.0 * Math.PI)) * 2.0 / 3.0;
             ret += (160.0 * Math.Sin(y / 12.0 * Math.PI) + 320 * Math.Sin(y * Math.PI / 30.0)) * 2.0 / 3.0;
             return ret;
         }
 
-        static double TransformLon(double x, double y)
+        static double TransformLongitude(double x, double y)
         {
-            double ret = 300.0 + x + 2.0 * y + 0.1 * x * x + 0.1 * x * y + 0.1 * Math.Sqrt(Math.Abs(x));
+            var ret = 300.0 + x + 2.0 * y + 0.1 * x * x + 0.1 * x * y + 0.1 * Math.Sqrt(Math.Abs(x));
             ret += (20.0 * Math.Sin(6.0 * x * Math.PI) + 20.0 * Math.Sin(2.0 * x * Math.PI)) * 2.0 / 3.0;
             ret += (20.0 * Math.Sin(x * Math.PI) + 40.0 * Math.Sin(x / 3.0 * Math.PI)) * 2.0 / 3.0;
             ret += (150.0 * Math.Sin(x / 12.0 * Math.PI) + 300.0 * Math.Sin(x / 30.0 * Math.PI)) * 2.0 / 3.0;
             return ret;
-        }
-
-        static double ToRadians(double degrees)
-        {
-            return degrees * Math.PI / 180.0;
         }
     }
 }
