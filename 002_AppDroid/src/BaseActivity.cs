@@ -6,6 +6,7 @@ namespace App.Droid
   using Android.Content;
   using Android.Gms.Analytics;
   using Android.OS;
+  using Android.Views;
   using Core;
 
   public abstract class BaseActivity

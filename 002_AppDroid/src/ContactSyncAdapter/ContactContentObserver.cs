@@ -196,7 +196,7 @@ namespace App.Droid.ContactSyncAdapter
 			await Core.Messaging.Pipeline.SharedInstance.Client.MessageProcessor.ProcessAction(ScanForContactsWithStorage);
 		}
 
-		async Task ScanForContactsWithStorage(AppStorageContext storage)
+		async Task ScanForContactsWithStorage(Core.AppModel.AppStorageContext storage)
 		{
 			// The first scan waits for application startup plus 12 seconds before reading
 			// contacts.
@@ -525,7 +525,7 @@ namespace App.Droid.ContactSyncAdapter
 		void UpdateDataRowVersions(Dictionary<long, long> dataRowVersions)
 		{
 			Pipeline.SharedInstance.Client.MessageProcessor.ProcessAction((procStorage, commit) => {
-				AppStorageContext storage = (AppStorageContext)procStorage;
+				Core.AppModel.AppStorageContext storage = (Core.AppModel.AppStorageContext)procStorage;
 				foreach (KeyValuePair<long, long> kv in dataRowVersions) {
 					long key = kv.Key;
 					long val = kv.Value;

@@ -72,7 +72,7 @@ namespace App.Droid.ContactSyncAdapter {
             }
         }
 
-        void DoSyncWithStorage(AppStorageContext storage)
+        void DoSyncWithStorage(Core.AppModel.AppStorageContext storage)
         {
             // A second sync that arrives while one is running returns at once and does nothing.
             // The flag is set under the lock so only one caller can win it.
@@ -205,7 +205,7 @@ namespace App.Droid.ContactSyncAdapter {
         /// one with its name, photo, actions, email and phone. It returns early without queuing
         /// anything if the identity, account or master identity is missing.
         /// </summary>
-        void SyncContact(AppStorageContext storage, long identityId)
+        void SyncContact(Core.AppModel.AppStorageContext storage, long identityId)
         {
             var operationList = _OperationList;
 

@@ -525,7 +525,7 @@ namespace App.Editor
 
             // With no current chat, the direct-send option is omitted and the other-chat label
             // drops the word "other".
-            var defaultRecipient = Core.App.Shared.Storage.Locked<Feed, AppStorageContext>(GetCurrentFeed);
+            var defaultRecipient = Core.App.Shared.Storage.Locked<Feed, Core.AppModel.AppStorageContext>(GetCurrentFeed);
 
             string[] options;
             if (defaultRecipient == null)
@@ -849,7 +849,7 @@ namespace App.Editor
             }
         }
 
-        private Feed GetCurrentFeed(AppStorageContext sc)
+        private Feed GetCurrentFeed(Core.AppModel.AppStorageContext sc)
         {
             return sc.GetObjectById<Feed>(_FeedId);
         }
