@@ -393,7 +393,7 @@ namespace App.Droid
             if (forView == null)
             {
                 Core.Logger.WriteLine("Tried to show dialog on a null view! {0}", System.Environment.StackTrace);
-                Core.GA.TrackEvent (Core.GA.Category.UI, Core.GA.Action.BadTutorial,
+                Core.GA.TrackEvent (Core.GA.Category.GUI, Core.GA.Action.OneTimeDialog_Null,
                     dialogTag.ToString ());
                 return null;
             }
