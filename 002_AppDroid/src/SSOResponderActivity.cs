@@ -46,11 +46,11 @@ namespace App.Droid
 
             SetContentView(Resource.Layout.sso_responder);
 
-            contentLayout = FindViewById(Resource.Id.contentLayout);
-            appName = FindViewById<TextView>(Resource.Id.appName);
-            appIcon = FindViewById<ImageView>(Resource.Id.appIcon);
+            contentLayout = FindViewById(Resource.Id.content_layout);
+            appName = FindViewById<TextView>(Resource.Id.app_name);
+            appIcon = FindViewById<ImageView>(Resource.Id.app_icon);
             scopes = FindViewById<TextView>(Resource.Id.scopes);
-            omletId = FindViewById<TextView>(Resource.Id.omletId);
+            omletId = FindViewById<TextView>(Resource.Id.omletid);
             loading = FindViewById<ProgressBar>(Resource.Id.loading);
             allow = FindViewById<Button>(Resource.Id.allowButton);
             deny = FindViewById<Button>(Resource.Id.denyButton);

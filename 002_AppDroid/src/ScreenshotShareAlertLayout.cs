@@ -86,7 +86,7 @@ namespace App.Droid
 			this.Orientation = Orientation.Vertical;
 			LayoutInflater inflater = LayoutInflater.From (this.Context);
 			inflater.Inflate (Resource.Layout.FeedsScreenshotShareAlert, this);
-			_ContentLayout = this.FindViewById<SwipeableLayout> (Resource.Id.Content);
+			_ContentLayout = this.FindViewById<SwipeableLayout> (Resource.Id.content);
 
 			_WindowManager = this.Context.GetSystemService("window").JavaCast<IWindowManager>();
 			Android.Graphics.Point size = new Android.Graphics.Point ();
@@ -95,7 +95,7 @@ namespace App.Droid
 			// example, a 1080x1920 screen gives 1080 - 40 = 1040.
 			_ContentLayout.LayoutParameters.Width = Math.Min(size.X, size.Y) - 2 * DIALOG_MARGIN;
 			_SenderLayout = this.FindViewById<SenderDialogLayout> (Resource.Id.SenderDialog);
-			_FeedsLayout = this.FindViewById<LinearLayout> (Resource.Id.FeedsLayout);
+			_FeedsLayout = this.FindViewById<LinearLayout> (Resource.Id.feeds_layout);
 			_ShareLayout = this.FindViewById<LinearLayout> (Resource.Id.ShareLayout);
 			_SenderLayout.SendMessageButton.Click += this.OnSendMessageClicked;
 

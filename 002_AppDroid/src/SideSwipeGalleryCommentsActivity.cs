@@ -167,19 +167,19 @@ namespace App.Droid
             {
                 View root = inflater.Inflate(Resource.Layout.CommentsFragment, null);
                 root.FindViewById<TextView>(Resource.Id.CommentsTitle).Text = _ViewModel.LocalizedComments;
-                _CommentsContainer = root.FindViewById<RelativeLayout>(Resource.Id.CommentsContainer);
-                _BackButton = root.FindViewById<View>(Resource.Id.BackButton);
-                _SendButton = root.FindViewById<View>(Resource.Id.SendButton);
-                _TextInput = root.FindViewById<EditText>(Resource.Id.TextInput);
+                _CommentsContainer = root.FindViewById<RelativeLayout>(Resource.Id.comments_container);
+                _BackButton = root.FindViewById<View>(Resource.Id.backButton);
+                _SendButton = root.FindViewById<View>(Resource.Id.send_button);
+                _TextInput = root.FindViewById<EditText>(Resource.Id.text_input);
                 _TextInput.Hint = _ViewModel.LocalizedLeaveCommentHere;
                 _CommentsList = root.FindViewById<ListView>(Resource.Id.commentList);
-                root.FindViewById<TextView>(Resource.Id.NoComment).Text = _ViewModel.LocalizedNoComments;
+                root.FindViewById<TextView>(Resource.Id.no_comment).Text = _ViewModel.LocalizedNoComments;
                 _CommentsList.ItemLongClick += OnCommentLongClick;
-                _LikesScrollView = root.FindViewById<HorizontalScrollView>(Resource.Id.likes_scrollview);
+                _LikesScrollView = root.FindViewById<HorizontalScrollView>(Resource.Id.likes_scroll_view);
                 _LikesScrollView.OverScrollMode = OverScrollMode.Never;
-                _LikeButton = root.FindViewById<FeedContentViews.LikeButtonView>(Resource.Id.LikeButton);
-                _LikeGrower = root.FindViewById<ImageView>(Resource.Id.LikeGrower);
-                _LikeText = root.FindViewById<TextView>(Resource.Id.LikeText);
+                _LikeButton = root.FindViewById<FeedContentViews.LikeButtonView>(Resource.Id.likeButton);
+                _LikeGrower = root.FindViewById<ImageView>(Resource.Id.likeGrower);
+                _LikeText = root.FindViewById<TextView>(Resource.Id.like_text);
 
                 _View = root;
 

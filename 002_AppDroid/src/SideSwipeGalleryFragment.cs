@@ -167,13 +167,13 @@ namespace App.Droid
             _ViewPager.Tapped += ToggleBars;
 
             _BackButton = view.FindViewById<ImageButton>(Resource.Id.back_button);
-            _SaveButton = view.FindViewById<ImageButton>(Resource.Id.save_button);
-            _EditButton = view.FindViewById<ImageButton>(Resource.Id.edit_button);
+            _SaveButton = view.FindViewById<ImageButton>(Resource.Id.saveButton);
+            _EditButton = view.FindViewById<ImageButton>(Resource.Id.editButton);
             _ShareButton = view.FindViewById<ImageButton>(Resource.Id.share_button);
-            _DeleteButton = view.FindViewById<ImageButton>(Resource.Id.delete_button);
-            _LikeButton = view.FindViewById<ImageView>(Resource.Id.like_button);
-            _LikeGrower = view.FindViewById<ImageView>(Resource.Id.like_grower);
-            _CommentButton = view.FindViewById<ImageView>(Resource.Id.comment_button);
+            _DeleteButton = view.FindViewById<ImageButton>(Resource.Id.deleteButton);
+            _LikeButton = view.FindViewById<ImageView>(Resource.Id.likeButton);
+            _LikeGrower = view.FindViewById<ImageView>(Resource.Id.likeGrower);
+            _CommentButton = view.FindViewById<ImageView>(Resource.Id.commentButton);
             _LikeCountView = view.FindViewById<TextView>(Resource.Id.like_count);
             _CommentCountView = view.FindViewById<TextView>(Resource.Id.comment_count);
             _LikeContainer = view.FindViewById<View>(Resource.Id.like_pane);

@@ -226,7 +226,7 @@ namespace App.Droid {
                             Arguments = brandFragmentArguments
                         };
                         FragmentManager.BeginTransaction()
-                            .Add(Resource.Id.FragmentHolder, brand, TagBrand)
+                            .Add(Resource.Id.fragment_holder, brand, TagBrand)
                             .Commit();
                     }
                 }
@@ -255,7 +255,7 @@ namespace App.Droid {
                     return;
                 }
 
-                View fragmentHolder = FindViewById(Resource.Id.FragmentHolder);
+                View fragmentHolder = FindViewById(Resource.Id.fragment_holder);
                 fragmentHolder.SetBackgroundColor(Android.Graphics.Color.Black);
                 View rootView = fragmentHolder.RootView;
                 rootView.SetBackgroundColor(Android.Graphics.Color.Black);
@@ -427,7 +427,7 @@ namespace App.Droid {
             if (animated) {
                 transaction.SetCustomAnimations(Resource.Animation.anim_slide_in_right, Resource.Animation.anim_slide_out_left, Resource.Animation.anim_slide_in_left, Resource.Animation.anim_slide_out_right);
             }
-            transaction.Replace(Resource.Id.FragmentHolder, alternative, TagAlternative)
+            transaction.Replace(Resource.Id.fragment_holder, alternative, TagAlternative)
                 .AddToBackStack(null)
                 .Commit();
         }
@@ -441,7 +441,7 @@ namespace App.Droid {
             if (animated) {
                 transaction.SetCustomAnimations(Resource.Animation.anim_slide_in_right, Resource.Animation.anim_slide_out_left, Resource.Animation.anim_slide_in_left, Resource.Animation.anim_slide_out_right);
             }
-            transaction.Replace(Resource.Id.FragmentHolder, brand, TagBrand)
+            transaction.Replace(Resource.Id.fragment_holder, brand, TagBrand)
                 .Commit();
         }
 
@@ -470,7 +470,7 @@ namespace App.Droid {
             if (animated) {
                 transaction.SetCustomAnimations(Resource.Animation.anim_slide_in_right, Resource.Animation.anim_slide_out_left, Resource.Animation.anim_slide_in_left, Resource.Animation.anim_slide_out_right);
             }
-            transaction.Replace(Resource.Id.FragmentHolder, confirmPin, TagConfirmPin)
+            transaction.Replace(Resource.Id.fragment_holder, confirmPin, TagConfirmPin)
                 .AddToBackStack(null)
                 .Commit();
         }
@@ -502,7 +502,7 @@ namespace App.Droid {
             if (animated) {
                 transaction.SetCustomAnimations(Resource.Animation.anim_slide_in_right, Resource.Animation.anim_slide_out_left, Resource.Animation.anim_slide_in_left, Resource.Animation.anim_slide_out_right);
             }
-            transaction.Replace(Resource.Id.FragmentHolder, confirmEmail, TagConfirmEmail)
+            transaction.Replace(Resource.Id.fragment_holder, confirmEmail, TagConfirmEmail)
                 .AddToBackStack(null)
                 .Commit();
         }
@@ -603,10 +603,10 @@ namespace App.Droid {
                 // When linking, the Google screen replaces the current one without a back-stack
                 // entry, so Back leaves the activity.
                 if(Intent != null && Intent.Action == ActionLinkAccount) {
-                    transaction.Replace(Resource.Id.FragmentHolder, confirmEmail, TagConfirmGoogle)
+                    transaction.Replace(Resource.Id.fragment_holder, confirmEmail, TagConfirmGoogle)
                                .Commit();
                 } else {
-                    transaction.Replace(Resource.Id.FragmentHolder, confirmEmail, TagConfirmGoogle)
+                    transaction.Replace(Resource.Id.fragment_holder, confirmEmail, TagConfirmGoogle)
                                .AddToBackStack(null)
                                .Commit();
                 }
@@ -633,7 +633,7 @@ namespace App.Droid {
                 if(clearLast) {
                     transaction.Remove(FragmentManager.FindFragmentByTag(TagBrand));
                 }
-                transaction.Add(Resource.Id.FragmentHolder, main, TagMain)
+                transaction.Add(Resource.Id.fragment_holder, main, TagMain)
                            .Commit();
             } else {
                 var transaction = FragmentManager.BeginTransaction();
@@ -864,7 +864,7 @@ namespace App.Droid {
                 _Dialog = new Dialog(context, Resource.Style.DialogNoAnimation);
                 _Dialog.SetContentView(Resource.Layout.ProgressDialog);
                 _Dialog.SetCancelable(false);
-                _DialogTextView = _Dialog.FindViewById<TextView>(Resource.Id.TextView1);
+                _DialogTextView = _Dialog.FindViewById<TextView>(Resource.Id.textView1);
                 _DialogTextView.Text = LocalizedVerifyPhone;
                 _DialogProgressBar = _Dialog.FindViewById<ProgressBar>(Resource.Id.ProgressBar1);
                 // This max of 60 matches both the Auth_Succeed value and the timeout threshold, so

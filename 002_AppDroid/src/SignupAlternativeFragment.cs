@@ -50,18 +50,18 @@ namespace App.Droid
 
 		public override View OnCreateView (LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
 		{
-			var view = (ViewGroup) inflater.Inflate (Resource.Layout.SignupAlternative, null);
-			_Facebook = view.FindViewById<Button> (Resource.Id.Facebook);
-			_Google = view.FindViewById<Button> (Resource.Id.Google);
+			var view = (ViewGroup) inflater.Inflate (Resource.Layout.signup_alternative, null);
+			_Facebook = view.FindViewById<Button> (Resource.Id.facebook);
+			_Google = view.FindViewById<Button> (Resource.Id.google);
 			_EmailAddress = view.FindViewById<EditText> (Resource.Id.EmailAddress);
 			_EmailSubmit = view.FindViewById<Button> (Resource.Id.SignupSubmitEmail);
-			_PhoneNumber = view.FindViewById<EditText> (Resource.Id.PhoneNumber);
-			_CountryCode = view.FindViewById<TextView> (Resource.Id.CountryCode);
+			_PhoneNumber = view.FindViewById<EditText> (Resource.Id.phone_number);
+			_CountryCode = view.FindViewById<TextView> (Resource.Id.country_code);
 			_PhoneSubmit = view.FindViewById<Button> (Resource.Id.SignupSubmitPhone);
-			_CancelButton = view.FindViewById<RelativeLayout> (Resource.Id.Cancel);
+			_CancelButton = view.FindViewById<RelativeLayout> (Resource.Id.cancel);
 			_EmailSection = view.FindViewById<ViewGroup> (Resource.Id.SignupEmailSection);
 			_PhoneSection = view.FindViewById<ViewGroup> (Resource.Id.SignupPhoneSection);
-			_SignupTrouble = view.FindViewById<TextView> (Resource.Id.SignupTrouble);
+			_SignupTrouble = view.FindViewById<TextView> (Resource.Id.signup_trouble);
 
 			// Strings.
 			_Facebook.Text = Signup.ViewModel.LocalizedSignUpWithFacebook;
@@ -76,7 +76,7 @@ namespace App.Droid
 			_Facebook.Text = Signup.ViewModel.LocalizedFacebook;
 			_Google.Text = Signup.ViewModel.LocalizedGoogle;
 			view.FindViewById<TextView>(Resource.Id.SubTitle).Text = Signup.ViewModel.LocalizedSignUpWithEmail;
-			view.FindViewById<TextView>(Resource.Id.Title).Text = Catalog.GetString ("Sign Up"); 
+			view.FindViewById<TextView>(Resource.Id.title).Text = Catalog.GetString ("Sign Up"); 
 				// Listeners.
 			_Facebook.Click += OnFacebook;
 			_Google.Click += OnGoogle;
@@ -209,7 +209,7 @@ namespace App.Droid
 			// An empty address only changes the button's look. The button stays clickable, and
 			// OnEmail ignores empty input itself.
 			if (String.IsNullOrEmpty(_EmailAddress.Text)) {
-				_EmailSubmit.SetBackgroundResource (Resource.Drawable.ButtonDisabled);
+				_EmailSubmit.SetBackgroundResource (Resource.Drawable.button_disabled);
 				_EmailSubmit.SetTextColor (new Android.Graphics.Color (145, 210, 228));
 			} else {
 				_EmailSubmit.SetBackgroundResource (Resource.Drawable.Button);
@@ -233,7 +233,7 @@ namespace App.Droid
 		private void PhoneTextChanged (object sender, Android.Text.TextChangedEventArgs e)
 		{
 			if (String.IsNullOrEmpty(_PhoneNumber.Text)) {
-				_PhoneSubmit.SetBackgroundResource (Resource.Drawable.ButtonDisabled);
+				_PhoneSubmit.SetBackgroundResource (Resource.Drawable.button_disabled);
 				_PhoneSubmit.SetTextColor (new Android.Graphics.Color (145, 210, 228));
 			} else {
 				_PhoneSubmit.SetBackgroundResource (Resource.Drawable.Button);

@@ -41,17 +41,17 @@ namespace App.Droid
 		{
 			Activity.ActionBar.Title = Catalog.GetString ("Verification sent!");
 
-			var view = (ViewGroup) inflater.Inflate (Resource.Layout.SignupConfirmEmail, null);
+			var view = (ViewGroup) inflater.Inflate (Resource.Layout.signup_confirm_email, null);
 
-			_MyActionbar = view.FindViewById<RelativeLayout> (Resource.Id.MyActionBar);
+			_MyActionbar = view.FindViewById<RelativeLayout> (Resource.Id.my_actionbar);
 			// In the e-mail registration variant this layout's own action bar is hidden.
 			if (Signup.Variant == SignupViewModel.SignupVariant.EmailRegistration) {
 				_MyActionbar.Visibility = ViewStates.Gone;
 			}
-			_CancelButton = view.FindViewById<RelativeLayout> (Resource.Id.BackButton);
-			_SentMessage = view.FindViewById<TextView> (Resource.Id.SentMessage);
-			_CheckMessage = view.FindViewById<TextView> (Resource.Id.CheckMessage);
-			_NoEmail = view.FindViewById<TextView> (Resource.Id.NoEmail);
+			_CancelButton = view.FindViewById<RelativeLayout> (Resource.Id.backButton);
+			_SentMessage = view.FindViewById<TextView> (Resource.Id.sent_message);
+			_CheckMessage = view.FindViewById<TextView> (Resource.Id.check_message);
+			_NoEmail = view.FindViewById<TextView> (Resource.Id.no_email);
             var ph = Catalog.GetString("We've sent an email to {0}", "https://translations.example/translation/2014_June_V1/EmailConfirmHtmlProvider_147.jpg");
 			_SentMessage.Text = Catalog.Format(ph, _EmailAddress);
 			_CheckMessage.TextFormatted = Html.FromHtml (Catalog.GetString("Please <b>Check Your Email</b>"));

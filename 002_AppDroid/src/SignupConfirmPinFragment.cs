@@ -54,17 +54,17 @@ namespace App.Droid
 		{
 			Activity.ActionBar.Title = Catalog.GetString ("Confirm Phone");
 
-			var view = (ViewGroup) inflater.Inflate (Resource.Layout.SignupConfirmPin, null);
+			var view = (ViewGroup) inflater.Inflate (Resource.Layout.signup_confirm_pin, null);
 			_Submit = view.FindViewById<Button> (Resource.Id.SubmitButton);
 			_Back = view.FindViewById<Button> (Resource.Id.SignupNavBack);
 			_Pin = view.FindViewById<EditText> (Resource.Id.PinText);
-			_Help = view.FindViewById<TextView> (Resource.Id.Help);
+			_Help = view.FindViewById<TextView> (Resource.Id.help);
 			view.FindViewById<TextView> (Resource.Id.PinPrompt).Text = ViewModel.LocalizedEnterYourPIN;
 
 			view.FindViewById<TextView> (Resource.Id.PinHeader).Text = Catalog.GetString ("Check your SMS!");
 
             var ph = Catalog.Format(Catalog.GetString("We just sent an SMS with a PIN to you at {0}.", "{0} is the phone number that the user typed in to sign up for omlet; https://translations.example/translation/2014_June_V1/PhoneConfirmHtmlProvider_87.jpg"), _PhoneNumber);
-			view.FindViewById<TextView> (Resource.Id.Description).TextFormatted = Html.FromHtml (ph);
+			view.FindViewById<TextView> (Resource.Id.description).TextFormatted = Html.FromHtml (ph);
 			view.FindViewById<TextView> (Resource.Id.PinPrompt).Text = ViewModel.LocalizedEnterYourPIN;
 
 			view.FindViewById<TextView> (Resource.Id.PinText).Hint = ViewModel.LocalizedEnterYourPIN;

@@ -57,7 +57,7 @@ namespace App.Droid
         {
             Finish();
             // Replaces the default closing transition with a slide to the right.
-            OverridePendingTransition(Resource.Animation.holdfast, Resource.Animation.slide_right_out);
+            OverridePendingTransition(Resource.Animation.holdfast, Resource.Animation.SlideRightOut);
         }
 
         public override bool OnCreateOptionsMenu(IMenu menu)

@@ -65,7 +65,7 @@ namespace App.Droid
 		
 			SetContentView(Resource.Layout.CustomStickerPackContentLayout);
 
-			_InstructionsLabel = FindViewById<TextView> (Resource.Id.EmptyLabel);
+			_InstructionsLabel = FindViewById<TextView> (Resource.Id.emptyLabel);
 			_StickerGrid = FindViewById<GridView> (Resource.Id.CustomStickerGridView);
 			_StickerGrid.ChoiceMode = ChoiceMode.Multiple;
 
@@ -526,7 +526,7 @@ namespace App.Droid
 				switch (_SelectionMode) {
 				case ItemsSelectionMode.None:
 					convertView = LayoutInflater.From (context).Inflate (Resource.Layout.CustomStickerListItem, parent, false);
-					holder.IconContainer = convertView.FindViewById<CheckableFrameLayout> (Resource.Id.IconContainer);
+					holder.IconContainer = convertView.FindViewById<CheckableFrameLayout> (Resource.Id.icon_container);
 					break;
 				case ItemsSelectionMode.Add:
 				case ItemsSelectionMode.Create:

@@ -65,12 +65,12 @@ namespace App.Droid
             this.FindViewById (global::Android.Resource.Id.Content).SetBackgroundColor(global::Android.Graphics.Color.White);
 
             TextView title = FindViewById<TextView>(Resource.Id.stickerName);
-			TextView description = FindViewById<TextView>(Resource.Id.stickerDescription);
+			TextView description = FindViewById<TextView>(Resource.Id.sticker_description);
             ImageView stickerThumb = FindViewById<ImageView>(Resource.Id.stickerThumbImage);
-            downloadButton = FindViewById<Button>(Resource.Id.downloadButton);
+            downloadButton = FindViewById<Button>(Resource.Id.download_button);
             progress = FindViewById<ProgressBar>(Resource.Id.progressBar);
-            thumbLoader = FindViewById<ProgressBar>(Resource.Id.thumbLoader);
-            previewLoader = FindViewById<ProgressBar>(Resource.Id.previewLoader);
+            thumbLoader = FindViewById<ProgressBar>(Resource.Id.thumb_loader);
+            previewLoader = FindViewById<ProgressBar>(Resource.Id.preview_loader);
 
             //Taking into account translations when available
             string contentLanguage = PlatformUtils.OmletUILocale.Language;

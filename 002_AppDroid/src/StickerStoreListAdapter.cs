@@ -47,8 +47,8 @@ namespace App.Droid
 				holder = new ViewHolder();
 
 				holder.Name = convertView.FindViewById<TextView>(Resource.Id.StickerName);
-				holder.Description = convertView.FindViewById<TextView>(Resource.Id.StickerDescription);
-				holder.Thumbnail = convertView.FindViewById<ImageView>(Resource.Id.StickerThumbnail);
+				holder.Description = convertView.FindViewById<TextView>(Resource.Id.sticker_description);
+				holder.Thumbnail = convertView.FindViewById<ImageView>(Resource.Id.sticker_thumbnail);
 				holder.DownloadButton = convertView.FindViewById<Button>(Resource.Id.HolderDownloadStatus);
 				holder.DownloadProgress = convertView.FindViewById<ProgressBar>(Resource.Id.HolderDownloadProgress);
 				holder.ThumbnailLoader = convertView.FindViewById<ProgressBar>(Resource.Id.Loader);

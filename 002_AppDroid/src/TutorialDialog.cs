@@ -108,7 +108,7 @@ namespace App.Droid
             Window.SetBackgroundDrawableResource (global::Android.Resource.Color.Transparent);
             // Zero dim keeps the view being pointed at fully visible behind the bubble.
             Window.Attributes.DimAmount = 0.0f; // We don't want to dim background
-            Window.Attributes.WindowAnimations = Resource.Style.TutorialDialog_Animation;
+            Window.Attributes.WindowAnimations = Resource.Style.TutorialDialogAnimation;
 
             Window.Attributes.Width = ViewGroup.LayoutParams.MatchParent;
 

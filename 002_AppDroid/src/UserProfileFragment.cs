@@ -340,7 +340,7 @@ namespace App.Droid
 				intent.PutExtra ("From.UserProfile", true);
 				intent.PutExtra("gamerid", account.Account);
 				StartActivity(intent);
-				Activity.OverridePendingTransition(Resource.Anim.hold, Resource.Anim.slide_to_left);
+				Activity.OverridePendingTransition(Resource.Animation.hold, Resource.Animation.slide_to_left);
 			}
 			else
 			{
@@ -358,7 +358,7 @@ namespace App.Droid
 						intent.AddFlags(ActivityFlags.ClearTop);
 						intent.AddFlags(ActivityFlags.NewTask);
 						StartActivity(intent);
-						Activity.OverridePendingTransition(Resource.Anim.hold, Resource.Anim.slide_to_left);
+						Activity.OverridePendingTransition(Resource.Animation.hold, Resource.Animation.slide_to_left);
 					}
 				}, TaskScheduler.FromCurrentSynchronizationContext());
 			}
@@ -787,7 +787,7 @@ namespace App.Droid
 			intent.SetDataAndType(OSMContentProvider.UriForFeed(feedId), "vnd.zaldaria/group");
             intent.SetPackage(Activity.PackageName);
 			StartActivity(intent);
-			activity.OverridePendingTransition(Resource.Anim.hold, Resource.Anim.slide_to_left);
+			activity.OverridePendingTransition(Resource.Animation.hold, Resource.Animation.slide_to_left);
 		}
 
 		public string ProfileName
@@ -800,7 +800,7 @@ namespace App.Droid
 			var intent = new Intent(Activity, typeof(FeedActivity));
 			intent.PutExtra("zaldaria.intent.extra.FEED_ID", feedId);
 			StartActivity(intent);
-			Activity.OverridePendingTransition(Resource.Anim.hold, Resource.Anim.slide_to_left);
+			Activity.OverridePendingTransition(Resource.Animation.hold, Resource.Animation.slide_to_left);
 		}
 
 		protected void StartDirectFeed()
@@ -980,7 +980,7 @@ namespace App.Droid
 					holder.Content = v.FindViewById<TextView>(Resource.Id.latest_message);
 					holder.Unread = v.FindViewById<TextView>(Resource.Id.unread_icon);
 					holder.Favorite = v.FindViewById<View>(Resource.Id.favorite_icon);
-					holder.Time = v.FindViewById<TextView>(Resource.Id.time_stamp);
+					holder.Time = v.FindViewById<TextView>(Resource.Id.timestamp);
 					holder.Title = v.FindViewById<TextView>(Resource.Id.title);
 					holder.PeopleCount = v.FindViewById<PeopleCountView>(Resource.Id.num_people);
 					holder.MuteIcon = v.FindViewById<ImageView>(Resource.Id.mute_icon);

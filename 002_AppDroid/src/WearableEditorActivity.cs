@@ -214,7 +214,7 @@ namespace App.Droid
 
 		public override void OnBackPressed ()
 		{
-			OverridePendingTransition (Resource.Animation.fadein, Resource.Animation.slide_down);
+			OverridePendingTransition (Resource.Animation.fade_in, Resource.Animation.slide_down);
 			base.OnBackPressed ();
 		}
 
