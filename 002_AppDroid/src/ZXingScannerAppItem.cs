@@ -44,7 +44,7 @@ namespace App.Droid
 		/// result means the scan was closed; it is turned into OperationCanceledException and ends
 		/// quietly.
 		/// </summary>
-		async override public void OnClick(IOmletAppItemLaunch binding)
+		async override public void OnClick(IElvoraAppItemLaunch binding)
 		{
 			if(!PlatformUtils.HasCameraAccess (binding.Context))
 				return;
