@@ -97,11 +97,11 @@ namespace App.Droid
         {
             // Inflated without a parent, so the container's layout params are not applied to the
             // root.
-            var view = inflater.Inflate(Resource.Layout.account_management, null);
+            var view = inflater.Inflate(Resource.Layout.account_management_fragment, null);
 
             _IdentitiesList = view.FindViewById<LinearLayout>(Resource.Id.linearLayout_identities);
             _OmletIdView = view.FindViewById<TextView>(Resource.Id.textView_omletid);
-            _CreateOmletIdButton = view.FindViewById<Button>(Resource.Id.button_createomletid);
+            _CreateOmletIdButton = view.FindViewById<Button>(Resource.Id.button_create_omlet_id);
             _CreateOmletIdButton.Text = _ViewModel.LocalizedCreateOmletId;
             _CreateOmletIdButton.Click += OnOmletIdClicked;
 
@@ -152,7 +152,7 @@ namespace App.Droid
 
         private ViewGroup CreateAddAccountView(int iconResId, string label)
         {
-            ViewGroup view = (ViewGroup)Activity.LayoutInflater.Inflate(Resource.Layout.item_social_network_plus, null);
+            ViewGroup view = (ViewGroup)Activity.LayoutInflater.Inflate(Resource.Layout.account_management_add_identity, null);
             view.FindViewById<ImageView>(Resource.Id.imageView_icon).SetImageResource(iconResId);
             view.FindViewById<TextView>(Resource.Id.textView_item).Text = label;
             return view;
@@ -295,7 +295,7 @@ namespace App.Droid
                 var separator = CreateSeparatorView();
                 _IdentitiesList.AddView(separator);
 
-                var identityLayout = Activity.LayoutInflater.Inflate(Resource.Layout.item_identity, null);
+                var identityLayout = Activity.LayoutInflater.Inflate(Resource.Layout.account_management_identity, null);
                 var icon = identityLayout.FindViewById<ImageView>(Resource.Id.imageView_icon);
                 var identityName = identityLayout.FindViewById<TextView>(Resource.Id.textView_identity_name);
                 var identityValue = identityLayout.FindViewById<TextView>(Resource.Id.textView_identity_value);

@@ -139,7 +139,7 @@ namespace App.Droid
         {
             _Tracker = new OmletBitmapTracker();
 
-            View contents = inflater.Inflate(Resource.Layout.addfeedmembers, null);
+            View contents = inflater.Inflate(Resource.Layout.add_feed_member_fragment, null);
 
             _Tracker.RegisterDispose(contents);
 

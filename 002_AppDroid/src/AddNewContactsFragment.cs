@@ -718,7 +718,7 @@ namespace App.Droid
 
 				if (v == null)
 				{
-					v = ((Activity) context).LayoutInflater.Inflate (Resource.Layout.list_addnewcontactsitem, null);
+					v = ((Activity) context).LayoutInflater.Inflate (Resource.Layout.add_new_contact_item, null);
 					holder = new ViewHolder ();
 					holder.Adapter = new SafeWeakReference(this);
 					holder.Icon = v.FindViewById<ImageView> (Resource.Id.icon);

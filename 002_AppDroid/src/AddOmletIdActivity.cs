@@ -47,7 +47,7 @@ namespace App.Droid
             var explanatoryMessage = view.FindViewById<TextView>(Resource.Id.explanatoryMessage);
             explanatoryMessage.Text = _ViewModel.LocalizedInputOmletIdMessage;
 
-            var omletId = view.FindViewById<TextView>(Resource.Id.omletId);
+            var omletId = view.FindViewById<TextView>(Resource.Id.omletid);
             omletId.Text = _ViewModel.LocalizedOmletIdLabel + ":";
 
             var alert = new AlertDialog.Builder(this);

@@ -156,7 +156,7 @@ namespace App.Droid
             // group and -2 the full contact list, and any other negative id gets an empty title.
             if (item.Id < 0)
             {
-                resultView = ((Activity)context).LayoutInflater.Inflate(Resource.Layout.ContactListSectionTitleLayout, null);
+                resultView = ((Activity)context).LayoutInflater.Inflate(Resource.Layout.address_book_section_header, null);
 
                 String title = string.Empty;
                 if (item.Id == -1)
@@ -171,7 +171,7 @@ namespace App.Droid
             {
                 if (resultView == null)
                 {
-                    resultView = ((Activity)context).LayoutInflater.Inflate(Resource.Layout.AddressBookContactsListItemLayout, null);
+                    resultView = ((Activity)context).LayoutInflater.Inflate(Resource.Layout.address_book_contact, null);
                     holder = new ViewHolder();
     
                     holder.Icon = resultView.FindViewById<FixedSizeImageView>(Resource.Id.ProfilePictureView);

@@ -107,7 +107,7 @@ namespace App.Droid
         {
             _Tracker = new OmletBitmapTracker();
 
-            View view = inflater.Inflate(Resource.Layout.addressbook, null);
+            View view = inflater.Inflate(Resource.Layout.address_book_invite_fragment, null);
             _SearchBox = view.FindViewById<EditText>(Resource.Id.addressbook_search);
             _ContactListView = view.FindViewById<ListView>(Resource.Id.addressbook_lists);
 

@@ -50,7 +50,7 @@ namespace App.Droid
             if (view == null)
             {
                 // inflate a game item template view if we does not have one from previous workspace to replace
-                view = ((Activity) parent.Context).LayoutInflater.Inflate(Resource.Layout.AllGamesListItem, null);
+                view = ((Activity) parent.Context).LayoutInflater.Inflate(Resource.Layout.GameListItem, null);
 
                 // create a new view holder and initialize it
                 holder = new ViewHolder((Activity)parent.Context, this._ViewModelFragment);
@@ -270,12 +270,12 @@ namespace App.Droid
             // method: initialize set the elements of the holder from the given view
             public void Initialize(View v, ElvoraAppItemFactory factory)
             {
-                this.Icon = v.FindViewById<ImageView>(Resource.Id.GameIcon);
-                this.AppTitle = v.FindViewById<TextView>(Resource.Id.GameTitle);
+                this.Icon = v.FindViewById<ImageView>(Resource.Id.game_icon);
+                this.AppTitle = v.FindViewById<TextView>(Resource.Id.game_title);
                 this.AppPublisher = v.FindViewById<TextView>(Resource.Id.GameDescription);
-                this.PlayButton = v.FindViewById<Button>(Resource.Id.PlayButton);
+                this.PlayButton = v.FindViewById<Button>(Resource.Id.play_button);
                 this.PlayButton.Typeface = this._TypeFace;
-                this.ChallengeButton = v.FindViewById<Button>(Resource.Id.ChallengeButton);
+                this.ChallengeButton = v.FindViewById<Button>(Resource.Id.challenge_button);
                 this.ChallengeButton.Typeface = this._TypeFace;
                 this.AppTitle.Typeface = this._TypeFace;
                 this._Factory = factory;

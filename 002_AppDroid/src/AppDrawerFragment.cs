@@ -260,7 +260,7 @@ namespace App.Droid
                 var app = _Apps[position];
                 bool skipIconReload = false;
                 if (view == null) {  // if it's not recycled, initialize some attributes
-                    view = ((Activity)parent.Context).LayoutInflater.Inflate (Resource.Layout.grid_item, parent, false);
+                    view = ((Activity)parent.Context).LayoutInflater.Inflate (Resource.Layout.drawer_app_item, parent, false);
 
                     // calculate the size of the panel to fit 4 across and in pixels
                     int panelSize = (_SystemFontScale > 1) ? (int)Math.Floor (AppPagerHeight * .46) : (int)Math.Floor (AppPagerHeight * .43);
@@ -385,7 +385,7 @@ namespace App.Droid
             public AppViewHolder(View v)
             {
                 Icon = v.FindViewById<ImageView>(Resource.Id.icon);
-                AppTitle = v.FindViewById<TextView>(Resource.Id.appTitle);
+                AppTitle = v.FindViewById<TextView>(Resource.Id.app_title);
             }
 
             public void LoadData (ElvoraAppItem app)
@@ -527,7 +527,7 @@ namespace App.Droid
         {
             _Tracker = new OmletBitmapTracker ();
             // Inflate the view
-            var appView = inflater.Inflate (Resource.Layout.applications, container, false);
+            var appView = inflater.Inflate (Resource.Layout.drawer_fragment, container, false);
             _Tracker.RegisterDispose (appView);
             _AppViewPager = appView.FindViewById<AppViewPager>(Resource.Id.appPager);
             //This ads a strong reference to the object and the Fragment won't take care of it.
@@ -875,7 +875,7 @@ namespace App.Droid
                 }
                 previewImage = JiffyGifView.FindViewById<PureGifImageView>(Resource.Id.previewImage);
                 _Tracker.RegisterDispose(previewImage);
-                sendButton = JiffyGifView.FindViewById<Button>(Resource.Id.sendButton);
+                sendButton = JiffyGifView.FindViewById<Button>(Resource.Id.send_button);
                 _Tracker.RegisterDispose(sendButton);
                 progressText = JiffyGifView.FindViewById<TextView>(Resource.Id.progressText);
                 _Tracker.RegisterDispose(progressText);

@@ -30,7 +30,7 @@ namespace App.Droid
 			
 			SetContentView(Resource.Layout.more_apps);
 
-			_ViewPager = FindViewById<ViewPager>(Resource.Id.ViewPager);
+			_ViewPager = FindViewById<ViewPager>(Resource.Id.view_pager);
 			_ViewPager.Adapter = new PagerAdapter(this);
 			
 			var indicator = FindViewById<TabPageIndicator>(Resource.Id.tab_indicator);

@@ -42,7 +42,7 @@ namespace App.Droid
 			// "AppKey" and does not read the Intent.
 			bundle.PutString("AppKey",appKey);
 			
-			SetContentView (Resource.Layout.ActivityAppInformation);
+			SetContentView (Resource.Layout.AppInformationActivity);
 			
 			// After a configuration change Android restores the fragment under this tag. Looking
 			// it up first prevents adding a second copy on top of it.
@@ -129,7 +129,7 @@ namespace App.Droid
 
 		public override View OnCreateView (LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
 		{ 
-			View v = inflater.Inflate(Resource.Layout.AppInformationFragment, container, false);
+			View v = inflater.Inflate(Resource.Layout.AppInformation_Fragment, container, false);
 			
 			_AppName = (TextView)v.FindViewById (Resource.Id.AppInformationFragment_AppName);
 			_AppPublisher = (TextView)v.FindViewById (Resource.Id.AppInformationFragment_AppPublisher);

@@ -12,7 +12,7 @@ namespace App.Droid
     {
         public ArcadeBannerContentView(Context context) : base(context)
         {
-            Android.Views.View.Inflate(context, Resource.Layout.arcade_banner, this);
+            Android.Views.View.Inflate(context, Resource.Layout.feedlist_arcade_banner, this);
 
             var bannerTitle = FindViewById<OutlineTextView>(Resource.Id.banner_title);
             bannerTitle.Text = BannerManagerViewModel.LocalizedBannerTitle;

@@ -97,7 +97,7 @@ namespace App.Droid
 			_TypeFace = Typeface.CreateFromAsset (Activity.Assets, "Shared/Fonts/PoetsenOne.ttf");
 
 
-			var rootView = inflater.Inflate (Resource.Layout.ArcadeIntroFragment, null);
+			var rootView = inflater.Inflate (Resource.Layout.arcade_intro_fragment, null);
 			rootView.SetOnTouchListener (this);
 
 			_ArcadeTitle = rootView.FindViewById<TextView> (Resource.Id.arcadeIntroHeaderTitle);

@@ -59,7 +59,7 @@ namespace App.Droid
 			// released in OnDestroyView.
 			_Tracker = new OmletBitmapTracker ();
 
-			View view = inflater.Inflate (Resource.Layout.feed_list_view, null);
+			View view = inflater.Inflate (Resource.Layout.feedlist_fragment, null);
 			_Tracker.RegisterDispose(view);
 
 			_FeedListView = view.FindViewById<ListView> (Resource.Id.list);
@@ -296,7 +296,7 @@ namespace App.Droid
 				bool sameIcon = false;
 
 				if (view == null) {
-					view = activity.LayoutInflater.Inflate (Resource.Layout.feed_item, null);
+					view = activity.LayoutInflater.Inflate (Resource.Layout.FeedListItem, null);
 
 					holder = new ViewHolder ();
 					holder.Icon = view.FindViewById<ImageView> (Resource.Id.icon);
@@ -308,7 +308,7 @@ namespace App.Droid
 					holder.PeopleCount = view.FindViewById<PeopleCountView>(Resource.Id.count_wrapper);
 					holder.MuteIcon = view.FindViewById<ImageView>(Resource.Id.mute);
 					holder.BroadcastIcon = view.FindViewById<ImageView> (Resource.Id.broadcast);
-					holder.IconWrapper = view.FindViewById<RelativeLayout>(Resource.Id.iconwrapper);
+					holder.IconWrapper = view.FindViewById<RelativeLayout>(Resource.Id.icon_wrapper);
 					holder.Fade = new Android.Views.Animations.AlphaAnimation(0.0f, 1.0f);
 					holder.Fade.Duration = 90;
 					holder.Fade.FillAfter = true;

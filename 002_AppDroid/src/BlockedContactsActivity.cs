@@ -21,7 +21,7 @@ namespace App.Droid
 		{
 			base.OnCreate (bundle);
 			Title =  Vernacular.Catalog.GetString("Blocked contacts");
-			SetContentView(Resource.Layout.common_frame);
+			SetContentView(Resource.Layout.content_frame);
 			// Looking the fragment up by tag first stops a second copy being added when the
 			// activity is recreated with saved state.
 			var fragment = FragmentManager.FindFragmentByTag (TagCloudStorage);
@@ -78,10 +78,10 @@ namespace App.Droid
 		{
 			_Tracker = new OmletBitmapTracker ();
 
-			var view = inflater.Inflate (App.Resource.Layout.blockedcontacts_content, null);
+			var view = inflater.Inflate (App.Droid.Resource.Layout.blockedcontacts_fragment, null);
 			_Tracker.RegisterDispose (view);
 
-			_BlockedContactsTitleTextView = view.FindViewById<TextView> (Resource.Id.blockedContactsTitle);
+			_BlockedContactsTitleTextView = view.FindViewById<TextView> (Resource.Id.blockedcontacts_title);
 			_Tracker.RegisterDispose (_BlockedContactsTitleTextView);
 			_BlockedContactsListView = view.FindViewById<ListView> (Resource.Id.blockedContactsListView);
 			_Tracker.RegisterDispose (_BlockedContactsListView);
@@ -92,7 +92,7 @@ namespace App.Droid
 
 			_NoBlockedContactsLayout = view.FindViewById<RelativeLayout> (Resource.Id.NoBlockedContactsSection);
 			_Tracker.RegisterDispose (_NoBlockedContactsLayout);
-			_NoBlockedContactsTitleTextView = view.FindViewById <TextView> (Resource.Id.NoBlockedContactsTitle);
+			_NoBlockedContactsTitleTextView = view.FindViewById <TextView> (Resource.Id.no_blockedcontacts_title);
 			_Tracker.RegisterDispose (_NoBlockedContactsTitleTextView);
 
 			_NoBlockedContactsTitleTextView.Text = _ViewModel.LocalizedBlockText;

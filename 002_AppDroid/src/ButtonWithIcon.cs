@@ -56,7 +56,7 @@ namespace App.Droid
                 var a = Context.ObtainStyledAttributes(attrs, Resource.Styleable.ButtonWithIcon);
                 try
                 {
-                    var iconSpacing = a.GetDimensionPixelOffset(Resource.Styleable.ButtonWithIcon_iconSpacing, defaultSpacing);
+                    var iconSpacing = a.GetDimensionPixelOffset(Resource.Styleable.ButtonWithIcon_android_drawablePadding, defaultSpacing);
                     // The gap is right padding on the icon, so the label keeps zero padding and
                     // sits straight after it.
                     _IconView.SetPadding(0, 0, iconSpacing, 0);

@@ -93,14 +93,14 @@ namespace App.Droid
 				return _Screen;
 			}
 
-			var status = _Screen.FindViewById<TextView> (Resource.Id.ChallengeStatusText);
+			var status = _Screen.FindViewById<TextView> (Resource.Id.challenge_status_text);
 			status.Typeface = _TypeFace;
 
 			_ChallengeStatus = _Screen.FindViewById<OutlineTextView> (Resource.Id.ChallengeStatus);
 			_ChallengeStatus.Typeface = _TypeFace;
 
 			_MeIcon = _Screen.FindViewById<RoundedImageView> (Resource.Id.MeProfileImage);
-			_MeName = _Screen.FindViewById<TextView> (Resource.Id.MeName);
+			_MeName = _Screen.FindViewById<TextView> (Resource.Id.me_name);
 			_MeName.Text = _ViewModel.LocalizedYourScore;
 			_MeName.Typeface = _TypeFace;
 			_MeLayout = _Screen.FindViewById<RelativeLayout> (Resource.Id.MeLayout);
@@ -108,18 +108,18 @@ namespace App.Droid
 			_MeScore = _Screen.FindViewById<TextView> (Resource.Id.MeScore);
 			_MeScore.Typeface = _TypeFace;
 			_MeWinImage = _Screen.FindViewById<ImageView> (Resource.Id.MeWinImage);
-			_MeWinGlow = _Screen.FindViewById<View> (Resource.Id.MeWinGlow);
+			_MeWinGlow = _Screen.FindViewById<View> (Resource.Id.me_win_glow);
 
 
 			_OpponentIcon = _Screen.FindViewById<RoundedImageView> (Resource.Id.OpponentProfileImage);
 			_OpponentLayout = _Screen.FindViewById<RelativeLayout> (Resource.Id.OpponentMedallionLayout);
-			_OpponentName = _Screen.FindViewById<TextView> (Resource.Id.OpponentName);
+			_OpponentName = _Screen.FindViewById<TextView> (Resource.Id.opponent_name);
 			_OpponentName.Typeface = _TypeFace;
 
 			_OpponentScore = _Screen.FindViewById<TextView> (Resource.Id.OpponentScore);
 			_OpponentScore.Typeface = _TypeFace;
 			_OpponentWinImage = _Screen.FindViewById<ImageView> (Resource.Id.OpponentWinImage);
-			_OpponentWinGlow = _Screen.FindViewById<View> (Resource.Id.OpponentWinGlow);
+			_OpponentWinGlow = _Screen.FindViewById<View> (Resource.Id.opponent_win_glow);
 
 			_ChallengeText = _Screen.FindViewById<TextView> (Resource.Id.ChallengeButtonText);
 			_ChallengeText.Text = _ViewModel.LocalizedCHALLENGE;
@@ -132,10 +132,10 @@ namespace App.Droid
 			_MeIconCancellationTokenSource = new CancellationTokenSource ();
 			_OpponentIconCancellationTokenSource = new CancellationTokenSource ();
 
-			_CloseButton = _Screen.FindViewById<ImageButton> (Resource.Id.CloseButton);
+			_CloseButton = _Screen.FindViewById<ImageButton> (Resource.Id.close_button);
 			_CloseButton.Click += OnClose;
 
-			_ChallengeButton = _Screen.FindViewById<Button>(Resource.Id.ChallengeButton);
+			_ChallengeButton = _Screen.FindViewById<Button>(Resource.Id.challenge_button);
 			_ChallengeButton.Click += OnChallenge;
 
 			_MessageButton = _Screen.FindViewById<Button>(Resource.Id.MessageButton);
@@ -145,7 +145,7 @@ namespace App.Droid
 
 			_OpponentIcon.SetOnClickListener(this);
 
-			_GameIconImageView = _Screen.FindViewById<ImageView> (Resource.Id.GameIcon);
+			_GameIconImageView = _Screen.FindViewById<ImageView> (Resource.Id.game_icon);
 
 			_GameIconCancellationTokenSource = new CancellationTokenSource ();
 

@@ -67,7 +67,7 @@ namespace App.Droid
         public void NavigateBack()
         {
             Finish();
-            OverridePendingTransition(Resource.Animation.slideinleft, Resource.Animation.slideoutright);
+            OverridePendingTransition(Resource.Animation.slide_in_left, Resource.Animation.slide_out_right);
         }
 
         public override void OnBackPressed()

@@ -56,15 +56,15 @@ namespace App.Droid
         {
             _Tracker = new OmletBitmapTracker();
             _CancellationSource = new CancellationTokenSource();
-			var layout = inflater.Inflate(Resource.Layout.challengeReceived, null);
+			var layout = inflater.Inflate(Resource.Layout.challenge_received_fragment, null);
            
             _Container = layout.FindViewById<RelativeLayout>(Resource.Id.container);
             _PicturePlaceHolder = layout.FindViewById<RelativeLayout>(Resource.Id.picture_placeholder);
             _Accept = layout.FindViewById<Button>(Resource.Id.accept_button);
             _RunButton = layout.FindViewById<Button>(Resource.Id.pass_button);
-            _PassText = layout.FindViewById<TextView>(Resource.Id.passText);
+            _PassText = layout.FindViewById<TextView>(Resource.Id.pass_text);
 			_PassText.Typeface = _TypeFace;
-			_AcceptText = layout.FindViewById<TextView>(Resource.Id.acceptText);
+			_AcceptText = layout.FindViewById<TextView>(Resource.Id.accept_text);
 			_AcceptText.Typeface = _TypeFace;
             // The gamer row is inflated separately and takes the placeholder's layout parameters,
             // so it occupies the placeholder's slot once added to the container.

@@ -44,11 +44,11 @@ namespace App.Droid
 		public override View OnCreateView (LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
 		{
             _Tracker = new OmletBitmapTracker();
-            screen = inflater.Inflate(Resource.Layout.challenges_history, null);
+            screen = inflater.Inflate(Resource.Layout.challenges_history_fragment, null);
 
 			// The header inflated here sits above the items, so list positions are offset by one;
 			// see OnChallengeItemClick.
-			var headerView = inflater.Inflate(Resource.Layout.challenges_history_listview_section, null);
+			var headerView = inflater.Inflate(Resource.Layout.challenge_history_header, null);
 
 			_ChallengesListView = screen.FindViewById<ListView>(Resource.Id.challenges_result_list_view);
             _ChallengesListView.AddHeaderView(headerView);
@@ -80,7 +80,7 @@ namespace App.Droid
             headerViewConainerParam.Height = heightOfHeaderContainer;
             headerViewConainer.LayoutParameters = headerViewConainerParam;
 
-            _ChallengesListViewFooter = inflater.Inflate(Resource.Layout.challenges_history_listview_footer, null);
+            _ChallengesListViewFooter = inflater.Inflate(Resource.Layout.challenge_history_footer, null);
             _ChallengesListView.AddFooterView(_ChallengesListViewFooter);
 
             _NoRequestLayout = _ChallengesListViewFooter.FindViewById<LinearLayout>(Resource.Id.no_challenges_layout);

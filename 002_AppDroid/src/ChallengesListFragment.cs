@@ -418,7 +418,7 @@ namespace App.Droid
             if (view == null)
             {
                 // Rows inflate from the list's own context, which is assumed to be an Activity.
-                view = ((Activity)parent.Context).LayoutInflater.Inflate(Resource.Layout.ChallengesListItemLayout, null);
+                view = ((Activity)parent.Context).LayoutInflater.Inflate(Resource.Layout.challenges_item, null);
 
                 holder = new ViewHolder();
                 holder.GameIcon = view.FindViewById<ImageView>(Resource.Id.challenges_list_item_game_thumbnail);

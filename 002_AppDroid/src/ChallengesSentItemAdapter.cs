@@ -45,7 +45,7 @@ namespace App.Droid
 			{
 				v = ((Activity)parent.Context).LayoutInflater.Inflate (Resource.Layout.challenge_item, null);
 				holder = new ViewHolder ();
-				holder.GameIcon = v.FindViewById<ImageView> (Resource.Id.appicon);
+				holder.GameIcon = v.FindViewById<ImageView> (Resource.Id.app_icon);
 				holder.ChallengerName = v.FindViewById<TextView> (Resource.Id.notifications_challenger_name);
 				holder.ChallengerIcon = v.FindViewById<ImageView> (Resource.Id.notifications_challenger_icon);
 				holder.GameName = v.FindViewById<TextView> (Resource.Id.challenge_text);

@@ -68,7 +68,7 @@ namespace App.Droid
             protected override void OnCreate(Bundle savedInstanceState)
             {
                 base.OnCreate(savedInstanceState);
-                SetContentView(Resource.Layout.color_picker_dialog);
+                SetContentView(Resource.Layout.color_picker);
 
                 _GridViewColors = FindViewById<GridView>(Resource.Id.ColorGridViewColors);
                 _GridViewColors.Adapter = new ColorPickerAdapter(Context);
@@ -118,7 +118,7 @@ namespace App.Droid
             public ColorPickerAdapter(Context context)
             {
                 _Context = context;
-                _ColorGridColumnWidth = context.Resources.GetInteger(Resource.Integer.color_grid_column_width);
+                _ColorGridColumnWidth = context.Resources.GetInteger(Resource.Integer.colorGridColumnWidth);
 
                 // Each entry is six hex digits without alpha; ParseColor then yields a fully
                 // opaque colour, so alpha is always 255.

@@ -108,11 +108,11 @@ namespace App.Droid
 		public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
 		{
 			_Tracker = new OmletBitmapTracker ();
-			_Screen = inflater.Inflate(Resource.Layout.contact_list, null);
+			_Screen = inflater.Inflate(Resource.Layout.contacts_fragment, null);
 			_Tracker.RegisterDispose (_Screen);
 			_ContactListView = _Screen.FindViewById<ListView>(Resource.Id.contact_list);
 			_Tracker.RegisterDispose (_ContactListView);
-			_SearchBox = _Screen.FindViewById<EditText>(Resource.Id.searchbox);
+			_SearchBox = _Screen.FindViewById<EditText>(Resource.Id.search_box);
 			_Tracker.RegisterDispose (_SearchBox);
 			_SearchBox.HintFormatted = DroidUtil.GetItalicText(Vernacular.Catalog.GetString("Search...", null));
 			_SearchBox.TextChanged += OnSearchTextChanged;

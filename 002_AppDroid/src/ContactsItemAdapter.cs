@@ -127,7 +127,7 @@ namespace App.Droid
             // row is never turned into a header.
             if (contact.IsSection)
             {
-                view = ((Activity)parent.Context).LayoutInflater.Inflate(Resource.Layout.contact_section_row, null);
+                view = ((Activity)parent.Context).LayoutInflater.Inflate(Resource.Layout.contacts_list_section_header, null);
                 holder = new ViewHolder();
                 holder.IsSection = true;
                 holder.Name = view.FindViewById<TextView>(Resource.Id.section_name);
@@ -140,7 +140,7 @@ namespace App.Droid
             // inflated contact row.
             if (view == null || ((ViewHolder)view.Tag).IsSection)
             {
-                view = ((Activity)context).LayoutInflater.Inflate(Resource.Layout.contact_list_row, null);
+                view = ((Activity)context).LayoutInflater.Inflate(Resource.Layout.contact_item, null);
                 holder = new ViewHolder();
                 holder.CheckBox = view.FindViewById<CheckBox>(Resource.Id.check);
                 holder.Icon = view.FindViewById<ImageView>(Resource.Id.icon);

@@ -60,7 +60,7 @@ namespace App.Droid
 
 		public override View OnCreateView (LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
 		{
-			var view = inflater.Inflate (Resource.Layout.ContactsViewPager, null);
+			var view = inflater.Inflate (Resource.Layout.contacts_view_pager, null);
 			_Pager = view.FindViewById<ViewPager> (Resource.Id.ContactsViewPagerPager);
 			_Adapter = new ContactsPagerAdapter (this, _Pager.Id);
 			_Indicator = view.FindViewById<TabPageIndicator> (Resource.Id.ContactsViewPagerIndicator);

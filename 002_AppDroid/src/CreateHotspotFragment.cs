@@ -88,7 +88,7 @@ namespace App.Droid
 			// early on a matching hash; it always begins a real load.
 			_ThumbnailLoadCancellationSource.Cancel();
 
-			var view = inflater.Inflate (App.Resource.Layout.createhotspot_layout, null);
+			var view = inflater.Inflate (App.Droid.Resource.Layout.create_hotspot_fragment, null);
 			_Tracker.RegisterDispose (view);
 
 			_DialogView = view.FindViewById<RelativeLayout> (Resource.Id.createHotspotView);
@@ -125,9 +125,9 @@ namespace App.Droid
 			SetupDurationSpinner ();
 			_Tracker.RegisterDispose (_DurationSpinner);
 
-			_CreateHotspotButton = view.FindViewById <Button>(Resource.Id.buttonCreateHotspot);
+			_CreateHotspotButton = view.FindViewById <Button>(Resource.Id.button_create_hotspot);
 			_Tracker.RegisterDispose (_CreateHotspotButton);
-			_CancelButton = view.FindViewById <Button>(Resource.Id.buttonCancel);
+			_CancelButton = view.FindViewById <Button>(Resource.Id.button_cancel);
 			_Tracker.RegisterDispose (_CancelButton);
 
 			_EditFeedNameText.Text = _ViewModel.FeedName;
@@ -203,7 +203,7 @@ namespace App.Droid
 
 		private void SetupDurationSpinner()
 		{
-			var adapter = new ArrayAdapter<string>(Activity, App.Resource.Layout.createhotspot_spinner_layout, new List<string>(_ViewModel.DurationMap.Keys));
+			var adapter = new ArrayAdapter<string>(Activity, App.Droid.Resource.Layout.create_hotspot_spinner_layout, new List<string>(_ViewModel.DurationMap.Keys));
 #pragma warning disable 618
 			_DurationSpinner.Adapter = adapter;
 #pragma warning restore 618

@@ -70,7 +70,7 @@ namespace App.Droid
 
         private View CreateView (Bundle savedInstanceState)
         {
-            var view = (ViewGroup)LayoutInflater.Inflate (Resource.Layout.CreateProfile, null);
+            var view = (ViewGroup)LayoutInflater.Inflate (Resource.Layout.create_profile, null);
             _ImageView = view.FindViewById<RoundedImageView> (Resource.Id.setProfileImageView);            
             _NameView = view.FindViewById<EditText> (Resource.Id.setNameEditText);
             // This text is replaced below by the initial or restored name; it shows only until
@@ -80,7 +80,7 @@ namespace App.Droid
             _WelcomeView.Text = _ViewModel.LocalizedWelcomeToElvora;
             _SetProfileView = view.FindViewById<TextView> (Resource.Id.createProfileTakePhoto);
             _SetProfileView.Text = _ViewModel.LocalizedSetYourStuff;
-            _SubmitButton = view.FindViewById<Button> (Resource.Id.submitButton);
+            _SubmitButton = view.FindViewById<Button> (Resource.Id.SubmitButton);
             _SubmitButton.Text = _ViewModel.LocalizedNext;
             _EulaText = view.FindViewById<TextView> (Resource.Id.eulaText);
             // The four format arguments open and close the two links; the link URLs are themselves

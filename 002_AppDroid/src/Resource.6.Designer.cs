@@ -15,7 +15,7 @@ namespace App.Droid {
 			}
 		}
 		
-		public class Style {
+		public partial class Style {
 			
 			public const int AppBaseTheme = 2131558539;
 			

@@ -180,7 +180,7 @@ namespace App.Editor
             Title = Catalog.GetString("Omlet Editor");
             _ObjId = this.Intent.GetLongExtra("zaldaria.intent.extra.OBJECT_ID", -1);
 
-            SetContentView (Resource.Layout.EditorHubActivity);
+            SetContentView (Resource.Layout.EditorHub);
 
             _Origin = new Vec2(0, 0);
             CanvasData canvasData;

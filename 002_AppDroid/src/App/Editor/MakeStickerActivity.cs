@@ -246,7 +246,7 @@ namespace App.Editor {
             base.OnCreate(savedInstanceState);
             this.Title = LocalizedSelectTitle;
             ActionBar.Title = LocalizedSelectTitle;
-            SetContentView(Resource.Layout.StickerActivity);
+            SetContentView(Resource.Layout.MakeSticker);
             // The size pickers must exist before setSizePicker(2) at the end of OnCreate.
             drawSizePicker();
             _PenButton = (ImageButton)FindViewById(Resource.Id.pen_button);
@@ -323,7 +323,7 @@ namespace App.Editor {
             _PaintTipFrameLayout.Visibility = ViewStates.Gone;
 
             LayoutInflater inflater = (LayoutInflater) GetSystemService(Context.LayoutInflaterService);
-            View gestureTipView = inflater.Inflate(Resource.Layout.sticker_gesture_tutor, null);
+            View gestureTipView = inflater.Inflate(Resource.Layout.MakeStickerGestureTip, null);
 
             paramsTitleLayout = new FrameLayout.LayoutParams(iconWidth*4/5, iconHeight*4);
             paramsTitleLayout.Gravity = GravityFlags.Center;
