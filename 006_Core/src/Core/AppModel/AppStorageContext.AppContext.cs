@@ -64,6 +64,12 @@ namespace Core.AppModel
 			public long? LatestObjTime { get; set; }
 			public string LatestObjText { get; set; }
 			public string LatestObjAppNoun { get; set; }
+			/// <summary>
+			/// The latest object's app noun in the user's language, and whether that object was
+			/// deleted; the list query does not select them, so they stay unset for rows read from it.
+			/// </summary>
+			public string LatestObjAppLocalizedNoun { get; set; }
+			public bool LatestObjDeleted { get; set; }
 			public string LatestObjPrincipal { get; set; }
 			public string LatestObjEncodedAddedPermissions { get; set; }
 			/// <summary>
