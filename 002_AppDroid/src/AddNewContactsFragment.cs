@@ -308,7 +308,7 @@ namespace App.Droid
 					{
 						try
 						{
-							var task = ActionUtils.GetFeedSharingLinkAsync(feed);
+							var task = ActionUtility.GetFeedSharingLinkAsync(feed);
 							// The dialog is built inside ContinueWith, so it depends on the link
 							// task's result. The try/catch around it only covers starting the
 							// task, not failures inside the continuation.
@@ -328,7 +328,7 @@ namespace App.Droid
 				}
 				else
 				{
-					var task2 = ActionUtils.GetAddMeLinkAsync();
+					var task2 = ActionUtility.GetAddMeLinkAsync();
 					task2.ContinueWith(t =>
 					{
 						var dialog = builder

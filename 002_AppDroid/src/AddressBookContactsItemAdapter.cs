@@ -266,7 +266,7 @@ namespace App.Droid
                 {
                     // The identity is looked up under the storage lock at click time, not when the
                     // row is bound.
-                    Identity identity = StorageContextExtensions.Locked<Identity, AppStorageContext>(Core.App.Shared.Storage, sc => sc.GetObjectById<Identity>(identityId));
+                    Identity identity = StorageContextExtensions.Locked<Identity, Core.AppModel.AppStorageContext>(Core.App.Shared.Storage, sc => sc.GetObjectById<Identity>(identityId));
                     _Context.AddIdentityAsContact(name, identity);
                 };
 
@@ -274,7 +274,7 @@ namespace App.Droid
 
                 holder.OnClickInvite = (sender, e) =>
                 {
-                    Identity identity = StorageContextExtensions.Locked<Identity, AppStorageContext>(Core.App.Shared.Storage, sc => sc.GetObjectById<Identity>(identityId));
+                    Identity identity = StorageContextExtensions.Locked<Identity, Core.AppModel.AppStorageContext>(Core.App.Shared.Storage, sc => sc.GetObjectById<Identity>(identityId));
                     _Context.InviteIdentity(name, identity, suggested);
                 };
 

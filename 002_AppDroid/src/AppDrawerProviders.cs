@@ -15,6 +15,7 @@ using Core.Model;
 using Core.Html;
 
 using Gartevia;
+using Vernacular;
 
 using Xamarin.Media;
 

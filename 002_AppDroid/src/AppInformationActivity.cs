@@ -224,7 +224,7 @@ namespace App.Droid
 			
 			// Liking needs an account ID. Without one an alert is shown, and the heart and count
 			// are left unchanged.
-			if (!Core.AppSupport.Shared.HasElvoraId) {
+			if (!Core.AppSupport.Shared.HasOmletId) {
 				Core.ExceptionSupport.DieOnException (Core.PlatformTasks.AlertDialog (this, Vernacular.Catalog.GetString ("Must have Elvora ID for this feature!", null), Vernacular.Catalog.GetString ("Please set your Elvora ID to like apps!", null), null));
 					                                      
 				return;

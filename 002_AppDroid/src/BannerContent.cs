@@ -147,7 +147,7 @@ namespace App.Droid
                 var request = new LDCreatePlaygroundRequest();
                 request.Type = chatType;
                 var response = await client.Call<LDCreatePlaygroundResponse>(request);
-                Feed feed = await ActionUtils.CreateFeedWithKeyAsync(response.Feed);
+                Feed feed = await ActionUtility.CreateFeedWithKeyAsync(response.Feed);
 
                 // UI work and the feed navigation are posted back to the view's thread.
                 this.Post(() =>

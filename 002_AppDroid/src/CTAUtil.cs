@@ -57,6 +57,39 @@ namespace App.Droid
 			}
 		}
 
+		/// <summary>
+		/// Shows the consent check when it is still owed and returns true; the user then agrees
+		/// (remembered, then onAccepted), declines (onDeclined) or opens the terms from the
+		/// message's link (onLegal). Returns false, showing nothing, once the check is complete.
+		/// </summary>
+		public static bool TryShowCTADialog (Activity activity, Action onDeclined, Action onAccepted, Action onLegal)
+		{
+			if (CTAComplete)
+				return false;
+
+			var link = Vernacular.Catalog.GetString ("user agreement and privacy policy");
+			var text = Vernacular.Catalog.Format (Vernacular.Catalog.GetString ("Omlet uses your network connection to send and receive messages, which may incur data charges. See the {0}."), link);
+			var message = new SpannableString (text);
+			var start = text.IndexOf (link, StringComparison.Ordinal);
+			message.SetSpan (new MyClickableSpan { Click = v => onLegal () }, start, start + link.Length, SpanTypes.ExclusiveExclusive);
+
+			var messageView = new TextView (activity);
+			messageView.TextFormatted = message;
+			messageView.MovementMethod = Android.Text.Method.LinkMovementMethod.Instance;
+
+			new AlertDialog.Builder (activity)
+				.SetTitle (Vernacular.Catalog.GetString ("Network access"))
+				.SetView (messageView)
+				.SetCancelable (false)
+				.SetPositiveButton (Vernacular.Catalog.GetString ("Agree"), (s, e) => {
+					NoLongerShowingCTA = true;
+					onAccepted ();
+				})
+				.SetNegativeButton (Vernacular.Catalog.GetString ("Exit"), (s, e) => onDeclined ())
+				.Show ();
+			return true;
+		}
+
 		private class MyClickableSpan : ClickableSpan {
 			public Action<View> Click;
 			public override void OnClick (View widget)

@@ -162,7 +162,7 @@ namespace App.Droid
                 var profileHash = _ChallengerProfile.ProfileDecryptedHash ?? GarteviaBlobProcessor.HashForGarteviaUrl(url);
                 if (_ChallengerProfile.ProfilePictureLink != null)
                     Core.App.Shared.Storage.Locked(sc => 
-                        ((GarteviaStorageContext)sc).Blob.EnsurePermanentBlobSource(_ChallengerProfile.ProfilePictureLink, _ChallengerProfile.ProfileDecryptedHash));
+                        ((Core.Messaging.YeouijuStorageContext)sc).Blob.EnsurePermanentBlobSource(_ChallengerProfile.ProfilePictureLink, _ChallengerProfile.ProfileDecryptedHash));
                 // The bitmap request uses the token from _CancellationSource, which OnPause
                 // cancels and OnResume replaces.
                 _Tracker.GetProfileBitmapFromHash(profileHash, _PicturePlaceHolder.Width, BlobFilter.None, _CancellationSource.Token, (b, initial) => {
@@ -320,7 +320,7 @@ namespace App.Droid
 						{
 							GA.TrackEvent(GA.Category.Challenges, GA.Action.opengamessettingsbuttonpressed, "Open Settings");
 
-							var intent = new Android.Content.Intent (Activity, ElvoraApp.GetHomeActivityType (Activity));
+							var intent = new Android.Content.Intent (Activity, OmletApp.GetHomeActivityType (Activity));
 							intent.PutExtra ("ShowSettings", true);
 							Activity.StartActivity (intent);
 						} // Cancel just closes the dialog.

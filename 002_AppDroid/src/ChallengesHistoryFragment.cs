@@ -70,7 +70,7 @@ namespace App.Droid
             // of the screen height. For example, a 1080 px wide phone gets 1080 px plus the 52 dip
             // tab indicator.
             var heightOfHeader = dMetrics.WidthPixels;
-            if (ElvoraApp.IsTablet)
+            if (OmletApp.IsTablet)
                 heightOfHeader = (dMetrics.HeightPixels*2)/3;
 
 			_HeightOfTabPageIndicator = PlatformUtils.ConvertDipToPix (52);

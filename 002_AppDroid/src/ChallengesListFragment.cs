@@ -267,7 +267,7 @@ namespace App.Droid
 
         private void UpdateProfileFields()
         {
-            Identity identity = Core.App.Shared.Storage.Locked(delegate (AppStorageContext sc)
+            Identity identity = Core.App.Shared.Storage.Locked(delegate (Core.AppModel.AppStorageContext sc)
             {
                 return sc.App.DefaultIdentity;
             });
@@ -613,7 +613,7 @@ namespace App.Droid
 
         private async Task LoadMeIcon(ViewHolder holder)
         {
-            var defaultIdentity = Core.App.Shared.Storage.Locked(delegate (AppStorageContext sc)
+            var defaultIdentity = Core.App.Shared.Storage.Locked(delegate (Core.AppModel.AppStorageContext sc)
             {
                 return sc.App.DefaultIdentity;
             });

@@ -423,7 +423,7 @@ namespace App.Droid
 			}
 			// The flag is flipped after the message is built, because the message depends on the
 			// state before the toggle.
-			ActionUtils.SetFavoriteIdentity(contact, !contact.Favorite);
+			ActionUtility.SetFavoriteIdentity(contact, !contact.Favorite);
 			PlatformTasks.Toast(this, msg, false);
 		}
 

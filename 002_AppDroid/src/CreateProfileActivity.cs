@@ -77,7 +77,7 @@ namespace App.Droid
             // then.
             _NameView.Text = Catalog.GetString ("Sign up with your Email");
             _WelcomeView = view.FindViewById<TextView> (Resource.Id.createProfileWelcome);
-            _WelcomeView.Text = _ViewModel.LocalizedWelcomeToElvora;
+            _WelcomeView.Text = _ViewModel.LocalizedWelcomeToOmlet;
             _SetProfileView = view.FindViewById<TextView> (Resource.Id.createProfileTakePhoto);
             _SetProfileView.Text = _ViewModel.LocalizedSetYourStuff;
             _SubmitButton = view.FindViewById<Button> (Resource.Id.SubmitButton);
@@ -193,7 +193,7 @@ namespace App.Droid
             AppPreferences.Load ().Edit ().Set<bool> ("FirstIdentityRun", true).Save ();
             if (!Intent.GetBooleanExtra ("QuitAfterFirstIdentity", false)) {
                 CloudNotificationViewModel.UpdateNotificationTimestamp ();
-                StartActivity (ElvoraApp.GetHomeActivityType (this));
+                StartActivity (OmletApp.GetHomeActivityType (this));
             }
             // Cleared so a later SignupCompleted on this same intent opens the home screen.
             Intent.PutExtra ("QuitAfterFirstIdentity", false);

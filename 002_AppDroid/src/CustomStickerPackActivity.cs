@@ -237,7 +237,7 @@ namespace App.Droid
 
 			// The UI language chooses a translated name when the pack provides one; otherwise the
 			// plain name is shown.
-			string currentLocal = PlatformUtils.ElvoraUILocale.Language;
+			string currentLocal = PlatformUtils.OmletUILocale.Language;
 
 			ViewHolder holder;
 

@@ -25,7 +25,7 @@ namespace App.Droid.ContactSyncAdapter {
             base.OnCreate(bundle);
             var prefs = AppPreferences.Load();
             if (!prefs.Get<bool>("FirstIdentityRun", false)) {
-                var qa = new Intent(this, typeof(ElvoraLaunchActivity));
+                var qa = new Intent(this, typeof(OmletLaunchActivity));
                 qa.PutExtra("QuitAfterFirstIdentity", true);
                 StartActivity(qa);
                 Finish();

@@ -7,6 +7,7 @@ using App.Droid;
 using Core;
 using Core.Editor;
 using Vernacular;
+using Resource = App.Droid.Resource;
 
 namespace App.Editor
 {

@@ -1,6 +1,7 @@
 using Android.Graphics;
 using Core.Editor;
 using Color = Android.Graphics.Color;
+using Resource = App.Droid.Resource;
 
 namespace App.Editor
 {

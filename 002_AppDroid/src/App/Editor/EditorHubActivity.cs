@@ -21,6 +21,7 @@ using Java.Lang;
 using Math = System.Math;
 using Object = Java.Lang.Object;
 using Uri = Android.Net.Uri;
+using Resource = App.Droid.Resource;
 
 namespace App.Editor
 {

@@ -17,6 +17,7 @@ using Android.Content.Res;
 using App.Droid;
 using CropImageLib;
 using Uri = Android.Net.Uri;
+using Resource = App.Droid.Resource;
 
 namespace App.Editor {
 

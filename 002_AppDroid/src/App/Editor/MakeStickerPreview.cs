@@ -15,6 +15,7 @@ using Core.Editor;
 using Android.Views;
 using Vernacular;
 using System.Threading.Tasks;
+using Resource = App.Droid.Resource;
 
 namespace App.Editor
 {

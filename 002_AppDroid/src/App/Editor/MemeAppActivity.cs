@@ -12,6 +12,7 @@ using Core.Editor;
 using Android.Util;
 using Android.Content.Res;
 using Android.App;
+using Resource = App.Droid.Resource;
 
 namespace App.Editor
 {

@@ -16,6 +16,7 @@ using Vernacular;
 using Xamarin.Media;
 using App.Droid;
 using Point = Android.Graphics.Point;
+using Resource = App.Droid.Resource;
 
 namespace App.Editor
 {

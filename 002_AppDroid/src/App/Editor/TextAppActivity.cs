@@ -13,6 +13,7 @@ using Xamarin.Media;
 using App.Droid;
 using Android.App;
 using Android.Content.PM;
+using Resource = App.Droid.Resource;
 
 namespace App.Editor
 {
