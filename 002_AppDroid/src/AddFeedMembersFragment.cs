@@ -91,7 +91,7 @@ namespace App.Droid
             }
 
 
-            FragmentManager fm = Activity.FragmentManager;
+            Android.App.FragmentManager fm = Activity.FragmentManager;
             _ContactsViewPagerFragment = fm.FindFragmentByTag("contacts") as ContactsViewPagerFragment;
             if (_ContactsViewPagerFragment == null)
             {

@@ -148,7 +148,7 @@ namespace App.Droid
         {
             GA.TrackEvent (GA.Category.APP_VIEW, GA.Action.INVITE_CLICKED_FROM_LEAF);
 
-            ExceptionSupport.DieOnException (ActionUtility.AddContactAsync (_Identity.Name, IdentityApp.Parse (_Identity.Principal), doNotifyOmlet: true, identityType: DisplayIdentityType.UnofficialPrimary));
+            ExceptionSupport.DieOnException (ActionUtility.AddContactAsync (_Identity.Name, IdentityApp.Parse (_Identity.Principal), autoInvite: true, displayMode: DisplayIdentityType.ExplicitShow));
         }
 
         protected void AddNewContact()

@@ -814,7 +814,7 @@ namespace App.Droid
 				var ctx = v.Context;
 				// The display setting is awaited before the toast and the event are raised, so
 				// listeners see the contact only after the setting has been applied.
-				await ContactManager.Instance.SetContactDisplaySetting(holder.Id, DisplayIdentityType.ShowWhenInteracting);
+				await ContactManager.Instance.SetContactDisplaySetting(holder.Id, DisplayIdentityType.ImplicitShow);
 				PlatformTasks.Toast((Core.Html.IContextProvider) ctx, Vernacular.Catalog.Format(Vernacular.Catalog.GetString("{0} will now show in your contacts list.", "{0} is the name of the contact who is being shown from the contacts list"), name), false);
 				var ident = Core.App.Shared.Storage.Locked(sc => sc.GetObjectById<Identity>(holder.Id));
 				// The adapter is reached through a weak reference, and _Parent is set to null when

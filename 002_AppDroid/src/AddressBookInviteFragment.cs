@@ -222,7 +222,7 @@ namespace App.Droid
         /// </summary>
         public async void AddIdentityAsContact(string name, Core.Model.Identity identity)
         {
-            await ContactManager.Instance.SetContactDisplaySetting(identity.Id, Core.Model.DisplayIdentityType.ProfileAndPicture);
+            await ContactManager.Instance.SetContactDisplaySetting(identity.Id, Core.Model.DisplayIdentityType.ExplicitShow);
             _InvitedFriends.Add(identity.Id);
             GA.TrackEvent(Core.GA.Category.AddressBookScreen, GA.Action.UserTapped_SendRequest);
             string toastInvited = Vernacular.Catalog.Format(Vernacular.Catalog.GetString("Added {0} as a contact."), name);

@@ -418,7 +418,7 @@ namespace App.Droid
 				// in the list.
 				if(!contact.IsShownInContactList) {
 					GA.TrackEvent (GA.Category.Contacts, GA.Action.UserActionEvent, "ShowUserFromFavoriting");
-					ExceptionSupport.IgnoreExceptions(ContactManager.Instance.SetContactDisplaySetting(contact.Id, DisplayIdentityType.Contact), true);
+					ExceptionSupport.IgnoreExceptions(ContactManager.Instance.SetContactDisplaySetting(contact.Id, Core.Model.DisplayIdentityType.ExplicitShow), true);
 				}
 			}
 			// The flag is flipped after the message is built, because the message depends on the
@@ -432,11 +432,11 @@ namespace App.Droid
 			string msg;
 			if(contact.IsShownInContactList) {
 				GA.TrackEvent (GA.Category.Contacts, GA.Action.UserActionEvent, "HideUser");
-				ExceptionSupport.IgnoreExceptions(ContactManager.Instance.SetContactDisplaySetting(contact.Id, DisplayIdentityType.Hidden), true);
+				ExceptionSupport.IgnoreExceptions(ContactManager.Instance.SetContactDisplaySetting(contact.Id, Core.Model.DisplayIdentityType.ExplicitHide), true);
 				msg = Vernacular.Catalog.Format(Vernacular.Catalog.GetString("{0} is now hidden from your contacts list.", "{0} is the name of the contact who is being hidden from the contacts list"), contact.Name);
 			} else {
 				GA.TrackEvent (GA.Category.Contacts, GA.Action.UserActionEvent, "ShowUser");
-				ExceptionSupport.IgnoreExceptions(ContactManager.Instance.SetContactDisplaySetting(contact.Id, DisplayIdentityType.Contact), true);
+				ExceptionSupport.IgnoreExceptions(ContactManager.Instance.SetContactDisplaySetting(contact.Id, Core.Model.DisplayIdentityType.ExplicitShow), true);
 				msg = Vernacular.Catalog.Format(Vernacular.Catalog.GetString("{0} will now show in your contacts list.", "{0} is the name of the contact who is being shown from the contacts list"), contact.Name);
 			}
 

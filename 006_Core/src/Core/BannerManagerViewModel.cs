@@ -9,6 +9,11 @@ namespace Core
 	/// </summary>
 	public class BannerManagerViewModel : ViewModel
 	{
+		/// <summary>The title and text of the fixed banner that invites to the games.</summary>
+		public static string LocalizedBannerTitle { get { return Vernacular.Catalog.GetString("Join Omlet Arcade!"); } }
+
+		public static string LocalizedBannerDesc { get { return Vernacular.Catalog.GetString("Let's join Omlet Arcade and meet people through challenge games!"); } }
+
 		public Task<BannerData> LoadBanner()
 		{
 			return Task.FromResult<BannerData>(null);

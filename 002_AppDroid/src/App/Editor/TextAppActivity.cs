@@ -113,7 +113,7 @@ namespace App.Editor
 				CurrentFont = task.Result;
                 var selectedText = _EditorCanvasView.CanvasBase.SelectedEntity as TextEntity;
                 if (selectedText != null) {
-                    this.UpdateSelectedTextEntity (font: CurrentFont);
+                    this.UpdateSelectedTextEntity (null, CurrentFont, null);
                 }
 			}
 		}
@@ -131,7 +131,7 @@ namespace App.Editor
 				CurrentColor = task.Result;
                 var selectedText = _EditorCanvasView.CanvasBase.SelectedEntity as TextEntity;
                 if (selectedText != null) {
-                    this.UpdateSelectedTextEntity (color: CurrentColor);
+                    this.UpdateSelectedTextEntity (null, null, CurrentColor);
                 }
 			}
 		}
