@@ -108,7 +108,7 @@ namespace App.Droid
             Window.SetBackgroundDrawableResource (global::Android.Resource.Color.Transparent);
             // Zero dim keeps the view being pointed at fully visible behind the bubble.
             Window.Attributes.DimAmount = 0.0f; // We don't want to dim background
-            Window.Attributes.WindowAnimations = Resource.Style.TutorialDialog_Animation;
+            Window.Attributes.WindowAnimations = Resource.Style.TutorialDialogAnimation;
 
             Window.Attributes.Width = ViewGroup.LayoutParams.MatchParent;
 
@@ -393,7 +393,7 @@ namespace App.Droid
             if (forView == null)
             {
                 Core.Logger.WriteLine("Tried to show dialog on a null view! {0}", System.Environment.StackTrace);
-                Core.GA.TrackEvent (Core.GA.Category.UI, Core.GA.Action.BadTutorial,
+                Core.GA.TrackEvent (Core.GA.Category.GUI, Core.GA.Action.OneTimeDialog_Null,
                     dialogTag.ToString ());
                 return null;
             }
