@@ -83,7 +83,7 @@ namespace App.Droid
       // Ideally wouldn't even do that, but that would require making the view invalidate itself
       // based on a meme in the state object, or at least ensuring properly that it checks the
       // status in more than one place.
-      Core.Model.NotificationState.InstanceTask.ContinueWith(t => 
+      NotificationState.InstanceTask.ContinueWith(t => 
       {
         var nstate = t.Result;
         nstate.LastBuzz=new DateTime(1989, 11, 2);
