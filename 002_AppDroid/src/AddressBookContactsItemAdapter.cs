@@ -236,7 +236,7 @@ namespace App.Droid
                 // anyone else gets invite or invited.
                 if (item.HasAppDate != null)
                 {
-                    if (item.Display == DisplayIdentityType.ImplicitShow || item.Display == DisplayIdentityType.ExplicitShow)
+                    if (item.Display == Core.AppModel.DisplayIdentityType.ImplicitShow || item.Display == Core.AppModel.DisplayIdentityType.ExplicitShow)
                     {
                         holder.AddedButton.Visibility = ViewStates.Visible;
                     }
