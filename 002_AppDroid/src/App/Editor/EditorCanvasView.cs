@@ -265,21 +265,41 @@ namespace App.Editor
 
         void DrawText(Canvas canvas, TextEntity entity)
         {
-            var paint = TextPaint(entity.Font, entity.Color);
-            paint.TextAlign = Paint.Align.Center;
-            // The text's size in canvas units is Size * Scale; it is laid out at TextBaseSize.
-            var bounds = new Rect();
-            var text = entity.Text ?? string.Empty;
-            paint.GetTextBounds(text, 0, text.Length, bounds);
-            var scaleX = entity.Size.X * entity.Scale / Math.Max(1, bounds.Width());
-            var scaleY = entity.Size.Y * entity.Scale / Math.Max(1, bounds.Height());
+            var bitmap = TextBitmapOf(entity);
+            if (bitmap == null)
+            {
+                return;
+            }
+            var width = entity.Size.X * entity.Scale;
+            var height = entity.Size.Y * entity.Scale;
+            var topLeft = new Vec2(entity.Position.X - width / 2, entity.Position.Y - height / 2);
+            var scale = new Vec2(width / bitmap.Width, height / bitmap.Height);
+            _Renderer.RenderQuad(canvas, topLeft, scale, Degrees(entity.Rotation), bitmap, entity.Flipped);
+        }
 
-            canvas.Save(SaveFlags.Matrix);
-            canvas.Translate(entity.Position.X, entity.Position.Y);
-            canvas.Rotate(Degrees(entity.Rotation));
-            canvas.Scale(entity.Flipped ? -scaleX : scaleX, scaleY);
-            canvas.DrawText(text, 0, bounds.Height() / 2f - bounds.Bottom, paint);
-            canvas.Restore();
+        /// <summary>
+        /// The entity's text laid out at TextBaseSize in its font and colour, drawn once into a
+        /// bitmap kept on the entity (an edit of the text makes a new entity).
+        /// </summary>
+        Bitmap TextBitmapOf(TextEntity entity)
+        {
+            var cached = entity.CachedEntity as CachedBitmap;
+            if (cached != null)
+            {
+                return cached.Bitmap;
+            }
+            var text = entity.Text ?? string.Empty;
+            if (text.Length == 0)
+            {
+                return null;
+            }
+            var paint = TextPaint(entity.Font, entity.Color);
+            var bounds = new Rect();
+            paint.GetTextBounds(text, 0, text.Length, bounds);
+            var bitmap = Bitmap.CreateBitmap(Math.Max(1, bounds.Width()), Math.Max(1, bounds.Height()), Bitmap.Config.Argb8888);
+            new Canvas(bitmap).DrawText(text, -bounds.Left, -bounds.Top, paint);
+            entity.CachedEntity = new CachedBitmap(bitmap);
+            return bitmap;
         }
 
         static void DrawStroke(Canvas canvas, StrokeEntity stroke)
@@ -372,7 +392,7 @@ namespace App.Editor
 
         #endregion
 
-        /// <summary>The decoded picture kept on an image entity.</summary>
+        /// <summary>The picture kept on an image or text entity.</summary>
         class CachedBitmap : IDisposable
         {
             public CachedBitmap(Bitmap bitmap)
