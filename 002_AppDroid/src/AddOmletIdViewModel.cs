@@ -10,7 +10,7 @@ namespace App.Droid
     /// Supplies the localized texts for the screen where a user picks an Omlet ID; every property
     /// reads the catalog on each access, so the text follows the current language.
     /// </summary>
-    public class AddOmletIdViewModel : ViewModel
+    public partial class AddOmletIdViewModel : ViewModel
     {
         /// <summary>
         /// The second argument is context for translators, not shown to users.
