@@ -13,6 +13,7 @@ using Xamarin.Media;
 using App.Droid;
 using Android.App;
 using Android.Content.PM;
+using Resource = App.Droid.Resource;
 
 namespace App.Editor
 {
@@ -112,7 +113,7 @@ namespace App.Editor
 				CurrentFont = task.Result;
                 var selectedText = _EditorCanvasView.CanvasBase.SelectedEntity as TextEntity;
                 if (selectedText != null) {
-                    this.UpdateSelectedTextEntity (font: CurrentFont);
+                    this.UpdateSelectedTextEntity (null, CurrentFont, null);
                 }
 			}
 		}
@@ -130,7 +131,7 @@ namespace App.Editor
 				CurrentColor = task.Result;
                 var selectedText = _EditorCanvasView.CanvasBase.SelectedEntity as TextEntity;
                 if (selectedText != null) {
-                    this.UpdateSelectedTextEntity (color: CurrentColor);
+                    this.UpdateSelectedTextEntity (null, null, CurrentColor);
                 }
 			}
 		}
