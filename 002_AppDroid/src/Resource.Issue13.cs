@@ -235,8 +235,8 @@ namespace App.Droid {
 			public const int sticker_sheet_pager = 2131432329;
 			public const int sticker_sheet_pager_indicator = 2131432330;
 			public const int StickerListView = 2131432331;
-			public const int StickerName = 2131432332;
-			public const int stickerName = 2131432333;
+			public const int stickerName = 2131432332;
+			public const int StickerName = 2131432333;
 			public const int stickerPreviewImage = 2131432334;
 			public const int stickers = 2131432335;
 			public const int StickerSettingsChevron = 2131432336;
@@ -324,24 +324,23 @@ namespace App.Droid {
 			public const int ProfileActivity = 2130907940;
 			public const int ProgressDialog = 2130907941;
 			public const int sayhi_involved_item = 2130907942;
-			public const int ShareFeedItemLayout = 2130907943;
-			public const int side_swipe_gallery_activity = 2130907944;
-			public const int side_swipe_gallery_page = 2130907945;
-			public const int signup_page1 = 2130907946;
-			public const int signup_page2 = 2130907947;
-			public const int SignupActivity = 2130907948;
-			public const int SignupConfirm = 2130907949;
-			public const int sso_responder = 2130907950;
-			public const int sticker_settings = 2130907951;
-			public const int sticker_settings_header_item = 2130907952;
-			public const int sticker_settings_item = 2130907953;
-			public const int StickerPickerActivity = 2130907954;
-			public const int StickerPreview = 2130907955;
-			public const int wear_editor_activity = 2130907956;
-			public const int wear_text_item = 2130907957;
-			public const int world_item = 2130907958;
-			public const int WorldLeaderboardFragmentLayout = 2130907959;
-			public const int your_games_list_item = 2130907960;
+			public const int side_swipe_gallery_activity = 2130907943;
+			public const int side_swipe_gallery_page = 2130907944;
+			public const int signup_page1 = 2130907945;
+			public const int signup_page2 = 2130907946;
+			public const int SignupActivity = 2130907947;
+			public const int SignupConfirm = 2130907948;
+			public const int sso_responder = 2130907949;
+			public const int sticker_settings = 2130907950;
+			public const int sticker_settings_header_item = 2130907951;
+			public const int sticker_settings_item = 2130907952;
+			public const int StickerPickerActivity = 2130907953;
+			public const int StickerPreview = 2130907954;
+			public const int wear_editor_activity = 2130907955;
+			public const int wear_text_item = 2130907956;
+			public const int world_item = 2130907957;
+			public const int WorldLeaderboardFragmentLayout = 2130907958;
+			public const int your_games_list_item = 2130907959;
 		}
 		
 		public partial class Menu {

@@ -105,7 +105,7 @@ namespace App.Droid {
 				var screenshotUri = Android.Net.Uri.Parse("file://" + screenshotFilePath);
 				_Layout.ScreenshotPath = screenshotFilePath;
 				foreach (var feed in feeds) {
-					ShareFeedItemLayout feedView = layoutInflater.Inflate(Resource.Layout.ShareFeedItemLayout, _Layout.FeedsLayout, false) as ShareFeedItemLayout;
+					ShareFeedItemLayout feedView = layoutInflater.Inflate(Resource.Layout.share_feed_item, _Layout.FeedsLayout, false) as ShareFeedItemLayout;
 					feedView.Click += (object sender, EventArgs e) => {
 						_Layout.FeedSelected(feedView);
 						// The handler is added on every tap, so tapping several chats leaves one
@@ -156,7 +156,7 @@ namespace App.Droid {
 					_Layout.FeedsLayout.AddView(feedView);
 				}
 
-				ShareFeedItemLayout moreFeedView = layoutInflater.Inflate(Resource.Layout.ShareFeedItemLayout, _Layout.FeedsLayout, false) as ShareFeedItemLayout;
+				ShareFeedItemLayout moreFeedView = layoutInflater.Inflate(Resource.Layout.share_feed_item, _Layout.FeedsLayout, false) as ShareFeedItemLayout;
 				moreFeedView.Click += (object sender, EventArgs e) => {
 					// Stops the auto-close so the popup is not removed while the activity is
 					// starting.
