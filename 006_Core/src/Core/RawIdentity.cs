@@ -7,7 +7,7 @@ namespace Core
 	/// An identity as its kind and its value, written as a principal "kind:value" (the kind's wire
 	/// name, then the value), for example "email:someone@example.com".
 	/// </summary>
-	public class RawIdentity
+	public partial class RawIdentity
 	{
 		public enum IdentityType
 		{
