@@ -18,7 +18,7 @@ namespace Core
     /// <summary>
     /// Action utility.
     /// </summary>
-    public static class ActionUtility
+    public static partial class ActionUtility
     {
         public enum FeedSharingLinkType {
             Feed,
@@ -36,7 +36,7 @@ namespace Core
                 var feedKey = TypedFeedKey.GenerateControlFeedKey (defaultIdent.Principal, "stickercollection");
                 ExceptionSupport.IgnoreExceptions (CreateFeedWithKeyAsync((AppModel.AppStorageContext) storage, defaultIdent, feedKey).ContinueWith (t => {
                     var feed = t.Result;
-                    var s = Sendable<IStickerObj>.Create(sticker);
+                    var s = Sendable<Model.IStickerObj>.Create(sticker);
                     ExceptionSupport.IgnoreExceptions (s.SendToFeedAsync(feed.Id), true);
                 }), true);
             });
@@ -53,7 +53,7 @@ namespace Core
                     var feedKey = TypedFeedKey.Explicit (defaultIdent.Principal, "ZmF2b3JpdGV0aGluZ3M=");
                     ExceptionSupport.IgnoreExceptions (CreateFeedWithKeyAsync((AppModel.AppStorageContext) storage, defaultIdent, feedKey).ContinueWith (t => {
                         var feed = t.Result;
-                        var s = Sendable<INotificationReadObj>.Create();
+                        var s = Sendable<Model.INotificationReadObj>.Create();
                         // The read marker is the current time in milliseconds; everything before
                         // it counts as read.
                         s.Obj.LastReadTime = CommonUtils.CurrentTimeMillis();
@@ -78,7 +78,7 @@ namespace Core
             });
         }
 
-        public static void ChangeProfile (string name, byte[] hash)
+        public static Task ChangeProfile (string name, byte[] hash)
         {
             // A blank name is treated as no change, so whitespace cannot overwrite the profile
             // name.
@@ -88,16 +88,16 @@ namespace Core
             // With neither a name nor a picture there is nothing to update and no action is
             // queued.
             if (name == null && hash == null)
-                return;
+                return Task.CompletedTask;
 
-            YeouijuClient client = Pipeline.SharedInstance.Client;
-            client.MessageProcessor.ProcessAction ((storage, commit) => {
+            GarteviaClient client = Pipeline.SharedInstance.Client;
+            return client.MessageProcessor.ProcessActionAsync ((storage, commit) => {
                 var accounts = storage.Messaging.UncachedOwnedIdentities;
 
                 byte[] thumb = null;
                 try {
                     if (hash != null) {
-                        var path = YeouijuBlobProcessor.LocalPathForBlob (hash);
+                        var path = GarteviaBlobProcessor.LocalPathForBlob (hash);
                         thumb = CommonUtils.ReadAsByteArray (new FileStream (path, FileMode.Open, FileAccess.Read, FileShare.Read));
                     }
                 } catch (Exception ex) {
@@ -207,7 +207,7 @@ namespace Core
                 return Vernacular.Catalog.GetString ("You");
 
             // Must run on the message processor thread because it reads storage objects directly.
-            YeouijuMessageProcessor.CheckProcessorThread ();
+            GarteviaMessageProcessor.CheckProcessorThread (storage);
             var identities = storage.App.IdentitiesForFeed (feed);
             var names = new List<string> (identities.Count);
             foreach (var ident in identities) {
@@ -290,7 +290,7 @@ namespace Core
         public static byte[] GenerateThumbnailHashForFeed(AppModel.AppStorageContext storage, Feed feed, bool preferLocal = false)
         {
             // Like GenerateNameForFeed, this reads storage and must run on the processor thread.
-            YeouijuMessageProcessor.CheckProcessorThread ();
+            GarteviaMessageProcessor.CheckProcessorThread (storage);
             
             List<Identity> identities;
             lock (storage) {
@@ -558,7 +558,7 @@ namespace Core
             } else {
                 // The picture blob is fetched first because the request carries the image bytes,
                 // not the hash.
-                ExceptionSupport.IgnoreExceptions (AppSupport.Shared.GetBlob (null, profileHash, internalFetch: true)
+                ExceptionSupport.IgnoreExceptions (AppSupport.Shared.GetBlob (null, profileHash, frontOfQueue: true)
                     .ContinueWith (stream => {
                     if (stream.Exception != null || stream.IsCanceled) {
                         Logger.WriteLine ("Failed getting blob while setting feed details!");
@@ -601,7 +601,7 @@ namespace Core
 
         private static void PrivateSetFeedPicture (long feedId, byte[] profileHash)
         {
-            ExceptionSupport.DieOnException (AppSupport.Shared.GetBlob (null, profileHash, internalFetch: true)
+            ExceptionSupport.DieOnException (AppSupport.Shared.GetBlob (null, profileHash, frontOfQueue: true)
                 .ContinueWith (stream => {
                 if (stream.Exception != null || stream.IsCanceled) {
                     Logger.WriteLine ("Failed getting blob while setting feed picture!");
@@ -852,7 +852,7 @@ namespace Core
                 };
 
                 if (feed.SpecifiedThumbnail != null) {
-                    ExceptionSupport.IgnoreExceptions (AppSupport.Shared.GetBlob (null, feed.SpecifiedThumbnail, internalFetch: true)
+                    ExceptionSupport.IgnoreExceptions (AppSupport.Shared.GetBlob (null, feed.SpecifiedThumbnail, frontOfQueue: true)
                         .ContinueWith (stream => {
                         details.ThumbnailData = CommonUtils.ReadAsByteArray (stream.Result);
                         ExceptionSupport.IgnoreExceptions (Pipeline.SharedInstance.Client.MessageSender.SendControlMessage (
@@ -1072,7 +1072,7 @@ namespace Core
                     };
                 
                     if (feed.ThumbnailHash != null) {
-                        ExceptionSupport.IgnoreExceptions (AppSupport.Shared.GetBlob (null, feed.ThumbnailHash, internalFetch: true)
+                        ExceptionSupport.IgnoreExceptions (AppSupport.Shared.GetBlob (null, feed.ThumbnailHash, frontOfQueue: true)
                             .ContinueWith (stream => {
                             details.ThumbnailData = CommonUtils.ReadAsByteArray (stream.Result);
                             ExceptionSupport.DieOnException (Pipeline.SharedInstance.Client.MessageSender.SendControlMessage (

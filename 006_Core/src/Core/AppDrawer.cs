@@ -381,7 +381,7 @@ namespace Core
                 }
                 GA.TrackEvent(GA.Category.Send, GA.Action.PictureFromAlbum);
             }
-			catch (YeouijuBlobProcessor.FileTooLargeException)
+			catch (GarteviaBlobProcessor.FileTooLargeException)
 			{
 				ExceptionSupport.IgnoreExceptions(PlatformTasks.AlertDialog(context, Catalog.GetString("Uh Oh", "friendly way to say 'Error has occurred'"), Catalog.GetString("File too large.  Maximum size is 4MB.")), warnEx: true);
             }
@@ -399,7 +399,7 @@ namespace Core
                 var pic = Sendable<Core.AppModel.IPictureObj>.Create(file);
                 await pic.SendToFeedAsync(feedId);
             }
-            catch (YeouijuBlobProcessor.FileTooLargeException)
+            catch (GarteviaBlobProcessor.FileTooLargeException)
             {
                 ExceptionSupport.IgnoreExceptions(PlatformTasks.AlertDialog(context, Catalog.GetString("Uh Oh"), Catalog.GetString("File too large.  Maximum size is 4MB.")), warnEx: true);
             }

@@ -516,8 +516,8 @@ namespace Core
                 pusher = push => try_again_evt.Set();
             WsRpcClient<LDDeviceToIdpRequestContainer, LDDeviceToIdpResponseContainer>.DisconnectedDelegate
                 disconer = () => try_again_evt.Set();
-            idpClient.OnPush += pusher;
-            idpClient.OnDisconnect += disconer;
+            idpClient.Push += pusher;
+            idpClient.Disconnected += disconer;
 
             try
             {
@@ -570,8 +570,8 @@ namespace Core
             }
             finally
             {
-                idpClient.OnPush -= pusher;
-                idpClient.OnDisconnect -= disconer;
+                idpClient.Push -= pusher;
+                idpClient.Disconnected -= disconer;
             }
             return initial;
         }

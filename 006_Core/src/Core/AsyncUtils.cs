@@ -69,6 +69,26 @@ namespace Core
             _ThisCycle = _Tcs.Task.ContinueWith(t => t.Result);
         }
 
+        public AsyncManualResetEvent(bool initialState) : this()
+        {
+            if (initialState)
+                Set();
+        }
+
+        /// <summary>
+        /// Ends when the event is set; cancelling the token ends it as cancelled
+        /// (TaskCanceledException when awaited).
+        /// </summary>
+        public Task WaitAsync(CancellationToken cancellationToken)
+        {
+            Task cycle;
+            lock (this)
+            {
+                cycle = _ThisCycle;
+            }
+            return Task.WhenAny(cycle, Task.Delay(Timeout.Infinite, cancellationToken)).Unwrap();
+        }
+
         public Task WaitAsync()
         {
             lock (this)

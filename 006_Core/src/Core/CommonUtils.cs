@@ -16,15 +16,16 @@ namespace Core
 {
     public partial class CommonUtils
     {
-        public static void Overwrite(string src, string dst)
+        public static string Overwrite(string src, string dst)
         {
             if (!File.Exists(dst))
             {
                 File.Move(src, dst);
-                return;
+                return dst;
             }
 
             PlatformUtils.ReplaceFile(src, dst);
+            return dst;
         }
             
         // See StableStringHashCode for more information.  We don't use .net's GetHashCode to ensure

@@ -45,7 +45,7 @@ namespace Core
 			// A null name marks a brand new user; on success, SetProfile then sets the say-hi
 			// flag.
 			if (InitialName == null) {
-				ActionUtility.CreatePlaygroundAsync();
+				ActionUtility.CreatePlayground();
 			}
 
 			// GA data showed that there hardly any messages sent within this mode, hence requested reducing the buzz frequency to 1 min.

@@ -37,7 +37,7 @@ namespace Core
 			}
 		}
 
-		public static void ReportAndExit(Exception exception)
+		public static void ReportAndExit(this Exception exception)
 		{
 			Logger.WriteLine("Task failed: {0}", exception);
 			if (UncaughtTaskExceptionHandler != null)
@@ -77,6 +77,14 @@ namespace Core
 		public static void DieOnException(this Task task)
 		{
 			task.HandleExceptions(ReportAndExit);
+		}
+
+		/// <summary>
+		/// A caught exception that the app cannot go on after: reported as a faulted task is.
+		/// </summary>
+		public static void DieOnException(this Exception exception)
+		{
+			ReportAndExit(exception);
 		}
 	}
 }

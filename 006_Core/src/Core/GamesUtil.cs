@@ -498,7 +498,7 @@ namespace Core
 				}
 			}
 			try {
-				var response = await (await Pipeline.SharedInstance.Client.MsgClient).Call<LDGetElvoraContactProfileResponse> (new LDGetElvoraContactProfileRequest { RequestedAccount = account });
+				var response = await (await Pipeline.SharedInstance.Client.MsgClient).Call<LDGetOmletContactProfileResponse> (new LDGetOmletContactProfileRequest { RequestedAccount = account });
 				var profileResponse = response;
 
 				lock (GamesUtil._CachedProfilesLock) {

@@ -12,6 +12,10 @@ namespace Core {
         /// When true, a blob with no known source fails instead of waiting for one.
         /// </summary>
         public bool FailOnNoSource = false;
+        /// <summary>
+        /// The path the blob was asked for by, when it was asked for by path (logged with the download).
+        /// </summary>
+        public string OriginalPath { get; set; }
         public BlobFilter Filter { get; set; }
         public object[] FilterParameters { get; set; }
         /// <summary>

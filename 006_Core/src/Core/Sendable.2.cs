@@ -16,7 +16,7 @@ namespace Core
     /// Builds one chat message body: every typed view (TObject) is backed by the same DbObj, blobs
     /// are queued per property, and the body is serialized from the DbObj at send time.
     /// </summary>
-    public class Sendable<TObject> : ISendable
+    public partial class Sendable<TObject> : ISendable
         where TObject : IObj
     {
         public Sendable()

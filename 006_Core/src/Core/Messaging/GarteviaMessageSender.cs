@@ -716,6 +716,33 @@ namespace Core.Messaging
 			}).Unwrap();
 		}
 
+		/// <summary>
+		/// The plain HTTP control request from outside the processor thread: handed to the
+		/// processor once the pipeline has started, then sent as SendControlMessageFromProcessor
+		/// sends it; the task ends when the request is sent or refused.
+		/// </summary>
+		public Task SendControlMessage(string endpoint, string method, object data, string failureToast = null)
+		{
+			var tcs = new TaskCompletionSource<object>();
+			Task.Run(async () =>
+			{
+				await Pipeline.SharedInstance.StartupTask;
+				_GarteviaClient.MessageProcessor.ProcessAction((storage, commit) =>
+				{
+					SendControlMessageFromProcessor(storage, commit, endpoint, method, data, failureToast).ContinueWith(t =>
+					{
+						if (t.IsFaulted)
+							tcs.TrySetException(t.Exception.InnerExceptions);
+						else if (t.IsCanceled)
+							tcs.TrySetCanceled();
+						else
+							tcs.TrySetResult(null);
+					});
+				});
+			});
+			return tcs.Task;
+		}
+
 		public async Task SendMessage(Gartevia.LDOverwriteMessageRequest message)
 		{
 			var handle = new MessageOverwriteHandler { Request = message };

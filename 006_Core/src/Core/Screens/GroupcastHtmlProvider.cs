@@ -48,7 +48,7 @@ namespace Core.Screens
 			_FeedPicture = AppSupport.Shared.SaveAndHashBlob(PlatformUtils.GetAssetStream("Shared/DefaultFeedIcons/" + rand + ".jpg"));
 			// Replaces the stored blob with a copy resized to 640, so the default icon is uploaded
 			// at that size.
-			_FeedPicture = AppSupport.Shared.SaveAndHashBlob(PlatformUtils.ResizeImage (new Uri("file://" + YeouijuBlobProcessor.LocalPathForBlob(_FeedPicture)), 640, true, true).Image);
+			_FeedPicture = AppSupport.Shared.SaveAndHashBlob(PlatformUtils.ResizeImage (new Uri("file://" + GarteviaBlobProcessor.LocalPathForBlob(_FeedPicture)), 640, true, true).Image);
 		}
 
 		public override PlatformBinding<INativeBinding> Binding { get; set; }
