@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
+using Core.AppModel;
 using Core.Messaging;
 using Core.Nearby;
 using Gartevia;

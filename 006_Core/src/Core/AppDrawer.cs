@@ -373,10 +373,10 @@ namespace Core
                 {
                     var cg = file.GetStream();
                     // owned: false, so the sendable does not take over the stream it is given.
-                    var gifObj = Sendable<Core.AppModel.IAnimatedGifObj>.CreateAnimatedGif(cg, owned: false);
+                    var gifObj = Sendable<Core.Model.IAnimatedGifObj>.CreateAnimatedGif(cg, owned: false);
                     await gifObj.SendToFeedAsync(feedId);
                 } else {
-                    var pic = Sendable<Core.AppModel.IPictureObj>.Create(file);
+                    var pic = Sendable<Core.Model.IPictureObj>.Create(file);
                     await pic.SendToFeedAsync(feedId);
                 }
                 GA.TrackEvent(GA.Category.Send, GA.Action.PictureFromAlbum);
@@ -396,7 +396,7 @@ namespace Core
         {
             try
             {
-                var pic = Sendable<Core.AppModel.IPictureObj>.Create(file);
+                var pic = Sendable<Core.Model.IPictureObj>.Create(file);
                 await pic.SendToFeedAsync(feedId);
             }
             catch (GarteviaBlobProcessor.FileTooLargeException)
@@ -508,7 +508,7 @@ namespace Core
 					// TrySetResult is harmless if it already ended.
 					spinner.TrySetResult(true);
 
-                    binding.Dispatch(b => {
+                    Binding.Dispatch(b => {
                         b.CheckIn(true, hash, pos);
                     });
                 });
@@ -567,7 +567,7 @@ namespace Core
 				// The blob path is worked out on first use and cached; a null result is looked up
 				// again on each read.
 				if (_Icon == null) {
-					_Icon = AppSupport.Shared.GetBlobPathForExternalUrl(_App.Icon);
+					_Icon = ElvoraBlobLoader.GetBlobPathForExternalUrl(_App.Icon);
 				}
 				return _Icon;
             }

@@ -22,7 +22,7 @@ using Measurement = OmletProfiling.Profile.Empty;
 
 namespace Core
 {
-    public class AppSupport
+    public partial class AppSupport
     {
         /// <summary>
         /// The ID of the most recently selected feed.

@@ -14,7 +14,7 @@ namespace Core
         public static string DefaultFeedImage (string feedIdentifier) {
             // A failing playground check is swallowed so that a default image is still returned.
             try {
-                if(FeedUtility.IsPlaygroundFeed(feedIdentifier)) {
+                if(FeedUtils.IsPlaygroundFeed(feedIdentifier)) {
                     return "Shared/DefaultFeedIcons/playground_default_icon.jpg";
                 }
             }catch(Exception){

@@ -48,7 +48,7 @@ using Math = System.Math;
 
 namespace Core
 {
-    public static class PlatformUtils
+    public static partial class PlatformUtils
     {
         public enum PlatformType
         {

@@ -201,7 +201,7 @@ namespace Core
         {
             return Sendable<TObject>.CreateAnimatedGif(new MemoryStream(data), forceAuxiliaryBlobFolder);
         }
-        public static Sendable<IAnimatedGifObj> CreateAnimatedGif(Stream s, bool forceAuxiliaryBlobFolder = false)
+        public static Sendable<IAnimatedGifObj> CreateAnimatedGif(Stream s, bool forceAuxiliaryBlobFolder = false, bool owned = false)
         {
             var sendable = Sendable<IAnimatedGifObj>.Create();
 
@@ -210,6 +210,9 @@ namespace Core
             sendable._PreSendAction = delegate(Sendable<IAnimatedGifObj> obj)
             {
                 var hash = Pipeline.SharedInstance.Client.BlobProcessor.SaveAndHashBlob(s, false);
+                // An owned stream is the sendable's to close once it is saved.
+                if (owned)
+                    s.Dispose();
                 bool forceAsImageBlob = true;
 
                 // Also save a copy with a gartevia thumbnail.

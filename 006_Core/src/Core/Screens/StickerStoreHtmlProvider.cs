@@ -262,7 +262,7 @@ namespace Core.Screens {
     [System.Runtime.Serialization.DataMember()]
     public string ThumbnailURL {
       get {
-        return Core.AppSupport.Shared.GetBlobPathForExternalUrl (_ThumbnailURL);
+        return Core.ElvoraBlobLoader.GetBlobPathForExternalUrl (_ThumbnailURL);
       }
       set {
         _ThumbnailURL = value;
@@ -273,7 +273,7 @@ namespace Core.Screens {
     [System.Runtime.Serialization.DataMember()]
     public string MasterURL {
       get {
-        return Core.AppSupport.Shared.GetBlobPathForExternalUrl (_MasterURL);
+        return Core.ElvoraBlobLoader.GetBlobPathForExternalUrl (_MasterURL);
       }
       set {
         _MasterURL = value;
