@@ -28,7 +28,7 @@ namespace Core.App
 		/// </summary>
 		public AppModel.AppStorageContext CreateStorageContext(SQLite.SQLiteConnection conn = null)
 		{
-			return AppModel.AppStorageContext.Create(conn ?? AppModel.DatabaseHelpers.Connect(), conn == null);
+			return AppModel.AppStorageContext.Create(conn ?? DatabaseHelpers.Connect(), conn == null);
 		}
 
 		public void OnTrimMemory(int level)

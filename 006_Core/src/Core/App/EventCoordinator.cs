@@ -215,7 +215,7 @@ namespace Core.App
                 }
                 catch (Exception e)
                 {
-                    e.ReportAndExit();
+                    ExceptionSupport.ReportAndExit(e);
                 }
 
                 // Every queued feed raises FeedChanged, one event per entry; a feed queued twice
@@ -228,7 +228,7 @@ namespace Core.App
                     }
                     catch (Exception e)
                     {
-                        e.ReportAndExit();
+                        ExceptionSupport.ReportAndExit(e);
                     }
                 }
             }
@@ -243,7 +243,7 @@ namespace Core.App
                     }
                     catch (Exception e)
                     {
-                        e.ReportAndExit();
+                        ExceptionSupport.ReportAndExit(e);
                     }
                 }
             }
@@ -256,7 +256,7 @@ namespace Core.App
                 }
                 catch (Exception e)
                 {
-                    e.ReportAndExit();
+                    ExceptionSupport.ReportAndExit(e);
                 }
             }
 
@@ -288,7 +288,7 @@ namespace Core.App
                     }
                     catch (Exception e)
                     {
-                        e.ReportAndExit();
+                        ExceptionSupport.ReportAndExit(e);
                     }
                 }
             }
@@ -301,7 +301,7 @@ namespace Core.App
                 }
                 catch (Exception e)
                 {
-                    e.ReportAndExit();
+                    ExceptionSupport.ReportAndExit(e);
                 }
             }
 

@@ -30,7 +30,7 @@ namespace Core.App
 				var hash = picture.ThumbnailHash;
 
 				// background preload thumbnail blob.
-				_Commit.ContinueWith(t => ExceptionSupport.IgnoreExceptions(AppSupport.Shared.GetBlobPath (feed.Identifier, hash),
+				_Commit.ContinueWith(t => ExceptionSupport.IgnoreExceptions(AppSupport.Shared.GetBlobPath (feed.Identifier, hash, false),
 					true));
 			}
 

@@ -18,7 +18,7 @@ namespace Core.App
 					{
 						if (_Storage == null)
 						{
-							_Storage = AppModel.AppStorageContext.Create(AppModel.DatabaseHelpers.Connect(), true);
+							_Storage = AppModel.AppStorageContext.Create(DatabaseHelpers.Connect(), true);
 							// The connection demands the context's own lock, matching the lock
 							// taken by Locked.
 							_Storage.DatabaseConnection.RequiredLock = _Storage;

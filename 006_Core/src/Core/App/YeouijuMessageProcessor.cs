@@ -570,7 +570,7 @@ namespace Core.App
         /// </summary>
         internal static void Refresh(AppStorageContext storage, Task commit, YJFeedDetails details)
         {
-            YeouijuMessageProcessor.CheckProcessorThread();          
+            GarteviaMessageProcessor.CheckProcessorThread(storage);          
 
             YeouijuMessageConsumer.EnsureFeedAndState(storage, details.Feed);
 

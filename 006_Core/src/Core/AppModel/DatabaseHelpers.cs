@@ -247,7 +247,7 @@ namespace Core.AppModel
 				{
 					GA.TrackEvent(GA.Category.Exception, GA.Action.BadFeedsFound, string.Empty + feedIds.Count);
 					Logger.WriteLine("CRITICAL, found {0} feeds with null identifiers!", feedIds.Count);
-				}), ignoreCancel: true);
+				}), true);
 				foreach (var feedId in feedIds)
 				{
 					db.Delete<Feed>(feedId);
