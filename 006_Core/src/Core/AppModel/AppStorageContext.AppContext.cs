@@ -31,6 +31,40 @@ namespace Core.AppModel
 			return new AppStorageContext(conn, ownsConnection);
 		}
 
+		/// <summary>
+		/// Makes the tables of the AppModel and Quadelia classes this context reads, in the
+		/// database Core.Model's DatabaseHelpers makes (the pipeline's and the screens' one). A
+		/// table both generations name (Obj, Identity, FeedMember, Notification, DelayedObj, ...)
+		/// is one table holding the columns of both classes: sqlite-net adds the ones missing.
+		/// </summary>
+		public static void CreateTables(SQLiteConnection db)
+		{
+			db.CreateTable<MDeviceToken>();
+			db.CreateTable<MIdentityState>();
+			db.CreateTable<MFeedState>();
+			db.CreateTable<MPageState>();
+			db.CreateTable<MObjState>();
+			db.CreateTable<MObjHash>();
+			db.CreateTable<MObjToProcess>();
+			db.CreateTable<MObjToSend>();
+			db.CreateTable<MBlob>();
+			db.CreateTable<MBlobSource>();
+			db.CreateTable<MPendingBlobRequest>();
+			db.CreateTable<DbObj>();
+			db.CreateTable<DelayedObj>();
+			db.CreateTable<Identity>();
+			db.CreateTable<Feed>();
+			db.CreateTable<FeedMember>();
+			db.CreateTable<LocationCache>();
+			db.CreateTable<FavoriteThing>();
+			db.CreateTable<FavoriteFeed>();
+			db.CreateTable<FavoriteIdentity>();
+			db.CreateTable<Notification>();
+			db.CreateTable<IdentityLink>();
+			db.CreateTable<OutOfBandFeed>();
+			db.CreateTable<ContactDataVersionCache>();
+		}
+
 		public override void Dispose()
 		{
 			if (_App != null)
@@ -149,12 +183,12 @@ namespace Core.AppModel
 			/// The owned identity listed first by Messaging.OwnedIdentities (the default one), or
 			/// null when the device owns none.
 			/// </summary>
-			public Identity DefaultIdentity
+			public Model.Identity DefaultIdentity
 			{
 				get
 				{
 					var principal = _Context.Messaging.OwnedIdentities.FirstOrDefault();
-					return principal == null ? null : _Context.GetObjectByKey<Identity>(principal);
+					return principal == null ? null : _Context.GetObjectByKey<Model.Identity>(principal);
 				}
 			}
 
@@ -171,7 +205,7 @@ namespace Core.AppModel
 					if (identity != null)
 						return identity;
 				}
-				return OwnedIdentitiesForFeed(feed.Id).FirstOrDefault() ?? DefaultIdentity;
+				return OwnedIdentitiesForFeed(feed.Id).FirstOrDefault() ?? (DefaultIdentity == null ? null : _Context.GetObjectById<Identity>(DefaultIdentity.Id));
 			}
 
 			public List<Identity> OwnedIdentitiesForFeed(long feedId)
@@ -184,7 +218,16 @@ namespace Core.AppModel
 				return Db.Query<Identity>(_SqlGetIdentitiesForFeed, feed.Id);
 			}
 
-			public List<Identity> BlockedIdentitiesInFeed(Feed feed)
+			/// <summary>
+			/// The current members of a feed the Gartevia pipeline stores (FeedMember rows name
+			/// the feed by its Core.Model id).
+			/// </summary>
+			public List<Model.Identity> IdentitiesForFeed(Model.Feed feed)
+			{
+				return Db.Query<Model.Identity>(_SqlGetIdentitiesForFeed, feed.Id);
+			}
+
+			public List<Model.Identity> BlockedIdentitiesInFeed(Model.Feed feed)
 			{
 				return IdentitiesForFeed(feed).Where(x => x.Blocked).ToList();
 			}
@@ -274,7 +317,17 @@ namespace Core.AppModel
 			/// The members of the feed that are the master identity of their link, with the
 			/// principals linked to them.
 			/// </summary>
+			public List<T> MasterIdentitiesForFeed<T>(Model.Feed feed) where T : new()
+			{
+				return MasterIdentitiesForFeed<T>(feed.Id);
+			}
+
 			public List<T> MasterIdentitiesForFeed<T>(Feed feed) where T : new()
+			{
+				return MasterIdentitiesForFeed<T>(feed.Id);
+			}
+
+			private List<T> MasterIdentitiesForFeed<T>(long feedId) where T : new()
 			{
 				var sql = " SELECT Identity.*, IdentityLink.LinkedIdentities " +
 					" FROM Identity" +
@@ -282,25 +335,30 @@ namespace Core.AppModel
 					" JOIN FeedMember ON " + ColumnName<Identity>.QualifiedOf(x => x.Id) + "=" + ColumnName<FeedMember>.QualifiedOf(x => x.IdentityId) +
 					" WHERE " + ColumnName<FeedMember>.QualifiedOf(x => x.FeedId) + "=? AND " + ColumnName<FeedMember>.QualifiedOf(x => x.Expired) + "=0" +
 					" ORDER BY " + ColumnName<Identity>.QualifiedOf(x => x.Name) + " COLLATE NOCASE";
-				return Db.Query<T>(sql, feed.Id);
-			}
-
-			public List<long> GetFeedsWithIdentity(Identity identity)
-			{
-				return ListFeedIdsForContact(identity.Id);
+				return Db.Query<T>(sql, feedId);
 			}
 
 			/// <summary>
-			/// Ids of the unexpired feeds the identity is a current member of.
+			/// Ids of the unexpired AppModel feeds (not lazily created) the identity is a current
+			/// member of.
+			/// </summary>
+			public List<long> GetFeedsWithIdentity(Identity identity)
+			{
+				return Db.QueryScalars<long>(_SqlGetFeedsWithIdentity, identity.Id);
+			}
+
+			/// <summary>
+			/// Ids of the unexpired feeds of the Gartevia pipeline the identity is a current
+			/// member of.
 			/// </summary>
 			public List<long> ListFeedIdsForContact(long identityId)
 			{
-				return Db.QueryScalars<long>(_SqlGetFeedsWithIdentity, identityId);
+				return Db.QueryScalars<long>(_SqlGetModelFeedsWithIdentity, identityId);
 			}
 
-			public List<Feed> ListFeedsForContact(long identityId)
+			public List<Model.Feed> ListFeedsForContact(long identityId)
 			{
-				return ListFeedIdsForContact(identityId).Select(id => _Context.GetObjectById<Feed>(id)).Where(f => f != null).ToList();
+				return ListFeedIdsForContact(identityId).Select(id => _Context.GetObjectById<Model.Feed>(id)).Where(f => f != null).ToList();
 			}
 
 			/// <summary>
@@ -393,24 +451,38 @@ namespace Core.AppModel
 
 			#region feeds
 
+			/// <summary>
+			/// The feed lists read the table of the generation T belongs to: the Gartevia
+			/// pipeline's feeds (Core.Model.Feed, MFeed) for a Core.Model row type, else the
+			/// AppModel feeds the given queries read.
+			/// </summary>
+			private static bool IsModelFeed<T>()
+			{
+				return typeof(Model.Feed).IsAssignableFrom(typeof(T));
+			}
+
 			public List<T> ListAllFeeds<T>() where T : new()
 			{
-				return Db.Query<T>(_SqlListAllFeeds);
+				return Db.Query<T>(IsModelFeed<T>() ? _SqlListAllModelFeeds : _SqlListAllFeeds);
 			}
 
 			public List<T> ListLatestFeeds<T>(int limit) where T : new()
 			{
-				return Db.Query<T>(_SqlListLatestFeeds, limit);
+				return Db.Query<T>(IsModelFeed<T>() ? _SqlListLatestModelFeeds : _SqlListLatestFeeds, limit);
 			}
 
 			public List<T> ListFavoriteFeeds<T>() where T : new()
 			{
-				return Db.Query<T>(_SqlFavoriteFeeds);
+				return Db.Query<T>(IsModelFeed<T>() ? _SqlFavoriteModelFeeds : _SqlFavoriteFeeds);
 			}
 
+			/// <summary>
+			/// The conversation list: the Gartevia pipeline's feeds with their latest renderable,
+			/// its sender and their first picture, newest first.
+			/// </summary>
 			public List<T> ListFeedsWithPictures<T>(int limit) where T : new()
 			{
-				return Db.Query<T>(_SqlListFeedsWithPicture, limit);
+				return Db.Query<T>(_SqlListModelFeedsWithPicture, limit);
 			}
 
 			public List<Feed> FeedsNeedingFetch()
@@ -469,7 +541,7 @@ namespace Core.AppModel
 			/// </summary>
 			public Feed LatestChatWithIdentity(Identity person)
 			{
-				return ListFeedsForContact(person.Id)
+				return GetFeedsWithIdentity(person).Select(id => _Context.GetObjectById<Feed>(id)).Where(f => f != null)
 					.Where(feed => IsDirectChatWith(feed.Id, person.Id))
 					.OrderByDescending(feed => feed.RenderableTime ?? 0)
 					.FirstOrDefault();
@@ -487,9 +559,7 @@ namespace Core.AppModel
 			/// </summary>
 			public Model.Feed GetEmptyChat()
 			{
-				var sql = "SELECT * FROM Feed WHERE " + ColumnName<Feed>.Of(x => x.Expired) + "=0 AND " + ColumnName<Feed>.Of(x => x.LazyCreate) + "=0 AND "
-					+ ColumnName<Feed>.Of(x => x.RenderableObjId) + "=0";
-				return Db.Query<Model.Feed>(sql)
+				return Db.Query<Model.Feed>(_SqlGetEmptyModelFeeds)
 					.FirstOrDefault(feed => Db.Query<Identity>(_SqlGetIdentitiesForFeed, feed.Id).All(m => m.Owned));
 			}
 
@@ -507,7 +577,7 @@ namespace Core.AppModel
 
 			public void SetUnreadCount(long feedId, long lastRead, int count)
 			{
-				var feed = _Context.GetObjectById<Feed>(feedId);
+				var feed = _Context.GetObjectById<Model.Feed>(feedId);
 				if (feed == null)
 					return;
 				feed.LastReadTime = lastRead;
@@ -516,21 +586,28 @@ namespace Core.AppModel
 			}
 
 			/// <summary>
-			/// Recounts the feed's unread objects from the store, less the given number of objects
-			/// being removed in this batch (still stored until it is saved).
+			/// Moves the feed's last read time up to lastRead and recounts its unread objects from
+			/// the store, less the given number of objects being removed in this batch (still
+			/// stored until it is saved). Returns whether the feed's unread state changed.
 			/// </summary>
-			public void ResetUnreadCount(long feedId, long lastRead, int removed)
+			public bool ResetUnreadCount(long feedId, long lastRead, int removed = 0)
 			{
-				var feed = _Context.GetObjectById<Feed>(feedId);
+				var feed = _Context.GetObjectById<Model.Feed>(feedId);
 				if (feed == null)
-					return;
-				feed.NumUnread = Math.Max(0, TotalUnreadCountForFeed(feedId, lastRead) - removed);
+					return false;
+				var readTime = Math.Max(lastRead, feed.LastReadTime ?? lastRead);
+				var count = Math.Max(0, TotalUnreadCountForFeed(feedId, readTime) - removed);
+				if (feed.LastReadTime == readTime && feed.NumUnread == count)
+					return false;
+				feed.LastReadTime = readTime;
+				feed.NumUnread = count;
 				_Context.UpdateObject(feed);
+				return true;
 			}
 
 			public void ResetUnreadPictureCount(long feedId, int removed)
 			{
-				var feed = _Context.GetObjectById<Feed>(feedId);
+				var feed = _Context.GetObjectById<Model.Feed>(feedId);
 				if (feed == null)
 					return;
 				feed.NumUnreadPictures = Math.Max(0, feed.NumUnreadPictures - removed);
@@ -539,7 +616,7 @@ namespace Core.AppModel
 
 			public void ResetUnreadGifCount(long feedId, int removed)
 			{
-				var feed = _Context.GetObjectById<Feed>(feedId);
+				var feed = _Context.GetObjectById<Model.Feed>(feedId);
 				if (feed == null)
 					return;
 				feed.NumUnreadGifs = Math.Max(0, feed.NumUnreadGifs - removed);
@@ -548,7 +625,7 @@ namespace Core.AppModel
 
 			public void ResetUnreadVideoCount(long feedId, int removed)
 			{
-				var feed = _Context.GetObjectById<Feed>(feedId);
+				var feed = _Context.GetObjectById<Model.Feed>(feedId);
 				if (feed == null)
 					return;
 				feed.NumUnreadVideos = Math.Max(0, feed.NumUnreadVideos - removed);
@@ -573,9 +650,9 @@ namespace Core.AppModel
 					" ORDER BY " + ColumnName<DbObj>.Of(x => x.ServerTimestamp) + " ASC", parentId, "comment");
 			}
 
-			public DbObj GetLatestObjInFeed(Feed feed, string type)
+			public Model.DbObj GetLatestObjInFeed(Model.Feed feed, string type)
 			{
-				return Db.Query<DbObj>(_SqlGetLatestObjInFeed, feed.Id, type).FirstOrDefault();
+				return Db.Query<Model.DbObj>(_SqlGetLatestObjInFeed, feed.Id, type).FirstOrDefault();
 			}
 
 			/// <summary>
@@ -587,9 +664,9 @@ namespace Core.AppModel
 				return Db.Query<DbObj>(_SqlLatestRenderable, feed.Id).FirstOrDefault();
 			}
 
-			public DbObj GetLatestRenderable(Model.Feed feed)
+			public Model.DbObj GetLatestRenderable(Model.Feed feed)
 			{
-				return Db.Query<DbObj>(_SqlLatestRenderable, feed.Id).FirstOrDefault();
+				return Db.Query<Model.DbObj>(_SqlLatestRenderable, feed.Id).FirstOrDefault();
 			}
 
 			/// <summary>
@@ -601,9 +678,9 @@ namespace Core.AppModel
 				return Db.Query<DbObj>(_SqlLatestPictures, feed.Id);
 			}
 
-			public List<DbObj> GetLatestPicture(Model.Feed feed)
+			public List<Model.DbObj> GetLatestPicture(Model.Feed feed)
 			{
-				return Db.Query<DbObj>(_SqlLatestPictures, feed.Id).Take(1).ToList();
+				return Db.Query<Model.DbObj>(_SqlLatestPictures, feed.Id).Take(1).ToList();
 			}
 
 			public List<T> PicturesForFeed<T>(long feedId) where T : new()
@@ -632,9 +709,9 @@ namespace Core.AppModel
 			/// <summary>
 			/// Objects that need the given blob (whole hash and its short hash both match).
 			/// </summary>
-			public List<DbObj> GetObjWithBadBlob(byte[] blobHash)
+			public List<Model.DbObj> GetObjWithBadBlob(byte[] blobHash)
 			{
-				return Db.Query<DbObj>(_SqlGetObjWithBadBlob, CommonUtils.SafeHashCode(blobHash), blobHash);
+				return Db.Query<Model.DbObj>(_SqlGetObjWithBadBlob, CommonUtils.SafeHashCode(blobHash), blobHash);
 			}
 
 			#endregion
@@ -716,6 +793,14 @@ namespace Core.AppModel
 				Db.Execute(_SqlMarkNotificationsSeenBefore, updatedBefore);
 			}
 
+			/// <summary>
+			/// Marks seen the notifications about the feed: the likes of its objects.
+			/// </summary>
+			public void MarkFeedNotificationsSeen(long feedId)
+			{
+				Db.Execute(_SqlMarkFeedNotificationsSeen, (int)NotificationType.Like, feedId);
+			}
+
 			public void ClearNotifications()
 			{
 				Db.Execute("DELETE FROM Notification");
@@ -737,6 +822,64 @@ namespace Core.AppModel
 					_Context.UpdateObject(notification);
 				}
 			}
+
+			#endregion
+
+			#region the Gartevia pipeline's feeds (Core.Model.Feed, table MFeed)
+
+			static readonly string _SqlGetModelFeedsWithIdentity = " SELECT fm." + ColumnName<FeedMember>.Of(x => x.FeedId) + " FROM FeedMember fm, " + Model.Feed.TABLE + " f WHERE f." + ColumnName<Model.Feed>.Of(x => x.Id) + " = fm." + ColumnName<FeedMember>.Of(x => x.FeedId)
+				+ " AND fm." + ColumnName<FeedMember>.Of(x => x.IdentityId) + "=? AND fm." + ColumnName<FeedMember>.Of(x => x.Expired) + "=0 AND f." + ColumnName<Model.Feed>.Of(x => x.Expired) + "=0";
+			static readonly string _SqlListAllModelFeeds = " SELECT * FROM " + Model.Feed.TABLE + " WHERE " + ColumnName<Model.Feed>.Of(x => x.Expired) + "=0"
+				+ " ORDER BY " + ColumnName<Model.Feed>.Of(x => x.RenderableTime) + " DESC";
+			static readonly string _SqlListLatestModelFeeds = " SELECT * FROM " + Model.Feed.TABLE + " WHERE " + ColumnName<Model.Feed>.Of(x => x.Expired) + "=0"
+				+ " AND " + ColumnName<Model.Feed>.Of(x => x.MemberCount) + ">0"
+				+ " ORDER BY " + ColumnName<Model.Feed>.Of(x => x.RenderableTime) + " DESC LIMIT ?";
+			static readonly string _SqlFavoriteModelFeeds = " SELECT * FROM " + Model.Feed.TABLE
+				+ " WHERE " + ColumnName<Model.Feed>.Of(x => x.Id) + " IN (SELECT " + ColumnName<Model.FavoriteFeed>.Of(x => x.FeedId) + " FROM FavoriteFeed)"
+				+ " AND " + ColumnName<Model.Feed>.Of(x => x.Name) + " IS NOT NULL"
+				+ " AND " + ColumnName<Model.Feed>.Of(x => x.Expired) + "=0"
+				+ " ORDER BY " + ColumnName<Model.Feed>.Of(x => x.Name) + " COLLATE NOCASE";
+			static readonly string _SqlGetEmptyModelFeeds = " SELECT * FROM " + Model.Feed.TABLE + " WHERE " + ColumnName<Model.Feed>.Of(x => x.Expired) + "=0"
+				+ " AND " + ColumnName<Model.Feed>.Of(x => x.RenderableObjId) + "=0";
+			static readonly string _SqlMarkFeedNotificationsSeen = " UPDATE Notification SET " + ColumnName<Notification>.Of(x => x.Unseen) + "=0"
+				+ " WHERE " + ColumnName<Notification>.Of(x => x.Type) + "=? AND " + ColumnName<Notification>.Of(x => x.ReferenceId)
+				+ " IN (SELECT " + ColumnName<DbObj>.Of(x => x.Id) + " FROM Obj WHERE " + ColumnName<DbObj>.Of(x => x.FeedId) + "=?)";
+
+			/// <summary>
+			/// _SqlListFeedsWithPicture over the pipeline's feeds: one row a visible feed, with its
+			/// latest renderable object, that object's sender and its first picture (null when
+			/// the feed has none), newest first; the parameter is the row limit.
+			/// </summary>
+			static readonly string _SqlListModelFeedsWithPicture = " SELECT "
+				+ ColumnNameAs<Model.Feed, FeedWithPictures>.For("feed", f => f.Id, x => x.FeedId) + ","
+				+ ColumnNameAs<Model.Feed, FeedWithPictures>.For("feed", f => f.ThumbnailHash, x => x.FeedThumbnail) + ","
+				+ ColumnNameAs<Model.Feed, FeedWithPictures>.For("feed", f => f.Name, x => x.FeedName) + ","
+				+ ColumnNameAs<Model.Feed, FeedWithPictures>.For("feed", f => f.NumUnread, x => x.UnreadCount) + ","
+				+ ColumnNameAs<Model.Feed, FeedWithPictures>.For("feed", f => f.MemberCount, x => x.MemberCount) + ","
+				+ ColumnNameAs<Model.Feed, FeedWithPictures>.For("feed", f => f.Favorite, x => x.Favorite) + ","
+				+ ColumnNameAs<Model.Feed, FeedWithPictures>.For("feed", f => f.RenderableTime, x => x.RenderableTime) + ","
+				+ ColumnNameAs<Model.Feed, FeedWithPictures>.For("feed", f => f.Identifier, x => x.Identifier) + ","
+				+ ColumnNameAs<Model.Feed, FeedWithPictures>.For("feed", f => f.NearbyExpiration, x => x.NearbyExpiration) + ","
+				+ ColumnNameAs<Model.Identity, FeedWithPictures>.For("sender", f => f.Id, x => x.LatestSenderId) + ","
+				+ ColumnNameAs<Model.Identity, FeedWithPictures>.For("sender", f => f.ThumbnailHash, x => x.LatestSenderThumbnail) + ","
+				+ ColumnNameAs<Model.Identity, FeedWithPictures>.For("sender", f => f.Name, x => x.LatestSenderName) + ","
+				+ ColumnNameAs<Model.Identity, FeedWithPictures>.For("sender", f => f.Principal, x => x.LatestSenderPrincipal) + ","
+				+ ColumnNameAs<Model.DbObj, FeedWithPictures>.For("obj", f => f.Id, x => x.LatestObjId) + ","
+				+ ColumnNameAs<Model.DbObj, FeedWithPictures>.For("obj", f => f.Type, x => x.LatestObjType) + ","
+				+ ColumnNameAs<Model.DbObj, FeedWithPictures>.For("obj", f => f.ServerTimestamp, x => x.LatestObjTime) + ","
+				+ ColumnNameAs<Model.DbObj, FeedWithPictures>.For("obj", f => f.Text, x => x.LatestObjText) + ","
+				+ ColumnNameAs<Model.DbObj, FeedWithPictures>.For("obj", f => f.Noun, x => x.LatestObjAppNoun) + ","
+				+ ColumnNameAs<Model.DbObj, FeedWithPictures>.For("obj", f => f.LocalizedNoun, x => x.LatestObjAppLocalizedNoun) + ","
+				+ ColumnNameAs<Model.DbObj, FeedWithPictures>.For("obj", f => f.Deleted, x => x.LatestObjDeleted) + ","
+				+ ColumnNameAs<Model.DbObj, FeedWithPictures>.For("obj", f => f.AdderAccount, x => x.LatestObjAdderAccount) + ","
+				+ ColumnNameAs<Model.DbObj, FeedWithPictures>.For("pic1", f => f.Id, x => x.Picture1Id) + ","
+				+ ColumnNameAs<Model.DbObj, FeedWithPictures>.For("pic1", f => f.ThumbnailHash, x => x.Picture1Thumbnail)
+				+ " FROM " + Model.Feed.TABLE + " AS feed"
+				+ " LEFT JOIN Obj AS obj ON " + ColumnName<Model.Feed>.QualifiedOf("feed", f => f.RenderableObjId) + "=" + ColumnName<Model.DbObj>.QualifiedOf("obj", f => f.Id)
+				+ " LEFT JOIN Identity AS sender ON " + ColumnName<Model.DbObj>.QualifiedOf("obj", f => f.SenderId) + "=" + ColumnName<Model.Identity>.QualifiedOf("sender", f => f.Id)
+				+ " LEFT JOIN Obj AS pic1 ON " + ColumnName<Model.Feed>.QualifiedOf("feed", f => f.Picture1Id) + "=" + ColumnName<Model.DbObj>.QualifiedOf("pic1", f => f.Id)
+				+ " WHERE " + ColumnName<Model.Feed>.QualifiedOf("feed", f => f.Expired) + "=0"
+				+ " ORDER BY " + ColumnName<Model.Feed>.QualifiedOf("feed", f => f.RenderableTime) + " DESC LIMIT ?";
 
 			#endregion
 		}

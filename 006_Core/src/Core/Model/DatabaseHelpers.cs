@@ -201,6 +201,8 @@ namespace Core.Model
 						throw;
 					}
 				}
+
+				AppModel.AppStorageContext.CreateTables(db);
 			}
 
 			// Set only after a successful commit or when no upgrade was needed; Connect waits on
