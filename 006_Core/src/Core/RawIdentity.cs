@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
+using PhoneNumbers;
 
 namespace Core
 {
@@ -34,6 +37,53 @@ namespace Core
 		public string Value { get; private set; }
 
 		/// <summary>
+		/// The value under the names the account and sign-up screens give it: the account's
+		/// identifier, the address (email or phone number) a confirmation goes to.
+		/// </summary>
+		public string Identifier
+		{
+			get { return Value; }
+		}
+
+		public string Address
+		{
+			get { return Value; }
+		}
+
+		/// <summary>
+		/// What the value holds besides itself: for a phone number, its region ("region", the
+		/// two-letter code) and its national number ("national"); nothing for other kinds.
+		/// </summary>
+		public Dictionary<string, string> AdditionalData
+		{
+			get
+			{
+				var data = new Dictionary<string, string>();
+				if (Type == IdentityType.PhoneNumber)
+				{
+					var util = PhoneNumberUtil.GetInstance();
+					var number = util.Parse(Value, null);
+					data["region"] = util.GetRegionCodeForNumber(number);
+					data["national"] = number.NationalNumber.ToString();
+				}
+				return data;
+			}
+		}
+
+		/// <summary>
+		/// Whether a person knows the identity by its value and may type it to find a contact:
+		/// an email address, a phone number or a chosen ID, not an account's key, a hash or a
+		/// social network's number.
+		/// </summary>
+		public bool IsPrincipalUserFriendly
+		{
+			get
+			{
+				return Type == IdentityType.Email || Type == IdentityType.PhoneNumber || Type == IdentityType.OmletId || Type == IdentityType.ElvoraId;
+			}
+		}
+
+		/// <summary>
 		/// The kind's name in principals and on the wire.
 		/// </summary>
 		public string WireType
@@ -66,6 +116,11 @@ namespace Core
 		{
 			Type = type;
 			Value = value;
+		}
+
+		public RawIdentity(string value, IdentityType type)
+			: this(type, value)
+		{
 		}
 
 		public static RawIdentity Create(string value, IdentityType type)
@@ -115,6 +170,21 @@ namespace Core
 				return null;
 			var digits = new string(phone.Where(char.IsDigit).ToArray());
 			return phone.TrimStart().StartsWith("+", StringComparison.Ordinal) ? "+" + digits : digits;
+		}
+
+		/// <summary>
+		/// An Omlet ID as it is chosen and looked up: trimmed and in lower case, 6 to 20 letters
+		/// a-z, digits, dots and underscores, starting with a letter or a digit. Throws a
+		/// FormatException whose message tells the user what is wrong.
+		/// </summary>
+		public static string ValidateOmletIdFormat(string omletId)
+		{
+			var id = (omletId ?? string.Empty).Trim().ToLowerInvariant();
+			if (id.Length < 6 || id.Length > 20 || !Regex.IsMatch(id, "^[a-z0-9._]+$"))
+				throw new FormatException(Vernacular.Catalog.GetString("Omlet ID must be 6-20 characters long. (letters a-z, numbers 0-9, dot, and underscore)", "An error message that is shown when a user chooses an Omlet ID, if it includes characters that are not allowed"));
+			if (!char.IsLetterOrDigit(id[0]))
+				throw new FormatException(Vernacular.Catalog.GetString("Omlet ID must start with letter (a-z) or number (0-9)", "An error message that is shown when a user chooses an Omlet ID, if the first character is a special character."));
+			return id;
 		}
 
 		public override string ToString()

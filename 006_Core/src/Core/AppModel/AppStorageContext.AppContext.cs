@@ -117,12 +117,19 @@ namespace Core.AppModel
 
 		/// <summary>
 		/// One contact of the contact lists: the identity's row and, from its IdentityLink, the
-		/// principals linked to it.
+		/// principals linked to it. The contact lists' view models read it as Core.Model's
+		/// identity (its display kind, its parsed principal).
 		/// </summary>
-		public class ContactItemParameters : Identity
+		public class ContactItemParameters : Model.Identity
 		{
 			[Column("LinkedIdentities")]
 			public string EncodedLinkedIdentities { get; set; }
+
+			/// <summary>
+			/// The Identity table's HasApp column (the contact uses the app), which the lists
+			/// filter on.
+			/// </summary>
+			public bool HasApp { get; set; }
 
 			[Ignore]
 			public List<string> LinkedIdentities
@@ -133,6 +140,15 @@ namespace Core.AppModel
 						? JsonUtils.DeserializeObject<List<string>>(EncodedLinkedIdentities)
 						: new List<string>();
 				}
+			}
+
+			/// <summary>
+			/// The linked principals parsed, each as its kind and value.
+			/// </summary>
+			[Ignore]
+			public List<RawIdentity> ParsedLinkedIdentities
+			{
+				get { return LinkedIdentities.Select(RawIdentity.Parse).ToList(); }
 			}
 
 			[Ignore]
@@ -147,15 +163,9 @@ namespace Core.AppModel
 				get { return Principal; }
 			}
 
-			[Ignore]
-			public RawIdentity ParsedPrincipal
-			{
-				get { return ParsePrincipal(); }
-			}
-
 			public RawIdentity ParsePrincipal()
 			{
-				return IdentityApp.Parse(Principal).Identity;
+				return ParsedPrincipal;
 			}
 		}
 

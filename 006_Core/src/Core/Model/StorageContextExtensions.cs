@@ -6,7 +6,7 @@ namespace Core.Model
 	/// Every access to a storage context goes through these helpers, so callers lock the context
 	/// object itself, the same lock the shared connection requires.
 	/// </summary>
-	public static class StorageContextExtensions
+	public static partial class StorageContextExtensions
 	{
 		public static TReturn Locked<TReturn, TContext>(this TContext context, Func<TContext, TReturn> accessor)
 			where TContext : BaseStorageContext
