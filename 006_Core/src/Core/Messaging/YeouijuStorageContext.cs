@@ -801,10 +801,10 @@ namespace Core.Messaging
             /// Records a permanent source given by its blob link, under the blob's decrypted hash
             /// where there is one, else the hash the link names; returns that hash.
             /// </summary>
-            public byte[] EnsurePermanentBlobSource(string link, byte[] decryptedHash = null, string mimeType = null)
+            public byte[] EnsurePermanentBlobSource(string link, byte[] decryptedHash = null, string mimeType = null, long? length = null)
             {
                 var hash = decryptedHash ?? GarteviaBlobProcessor.HashForGarteviaUrl(link);
-                EnsurePermanentBlobSource(hash, link, mimeType);
+                EnsurePermanentBlobSource(hash, link, mimeType, length);
                 return hash;
             }
 
