@@ -172,7 +172,7 @@ namespace Core
 				// covers creating the dialog, not errors in the disable step.
 				confirmTask.ContinueWith (task => {
 					if (task.Result) {
-						var gpsBroadcaster = new Core.Nearby.GpsBroadcaster (ctx, unchanged: false);
+						var gpsBroadcaster = new Core.Nearby.GpsBroadcaster (ctx, createOfficialNearby: false);
 						gpsBroadcaster.DisableFeedNearbyAsync (feed);
 					}});
 

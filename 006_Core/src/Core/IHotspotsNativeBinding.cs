@@ -9,5 +9,9 @@ namespace Core
 	{
 		bool IsDestroyed { get; }
 		void FeedSelected(long Id);
+		/// <summary>
+		/// The list of nearby chats changed (GroupHotspotsViewModel).
+		/// </summary>
+		void UpdateNearbyFeeds();
 	}
 }

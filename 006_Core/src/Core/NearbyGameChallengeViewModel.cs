@@ -52,12 +52,12 @@ namespace Core
 
 		async Task LoadMoreGamers (double lat, double lng)
 		{
-			var resp = await GamesUtil.FindGamers (_GameId, lat, lng);
-			if (resp != null && resp.AccountList != null) {
+			var resp = await GamesUtil.GetNearbyGamers (_GameId, lat, lng);
+			if (resp != null && resp.Candidates != null) {
 				int n = 0;
 				// Accounts are tried in order until one is queued, so each call adds at most one
 				// gamer.
-				foreach (var account in resp.AccountList) {
+				foreach (var account in resp.Candidates) {
 					n++;
 					// Only the first account of a batch passes true. This makes its picture
 					// prefetch awaited before returning.

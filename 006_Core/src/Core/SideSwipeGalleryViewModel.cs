@@ -344,7 +344,7 @@ namespace Core
       string confirmString = Vernacular.Catalog.GetString ("Confirm Deletion");
       string bodyString = Vernacular.Catalog.GetString ("This will delete the photo from the device of everyone in the chat.", "https://translations.example/translation/2014_June_V1/SideSwipeGalleryActivity_525.jpg");
       string cancelString = Vernacular.Catalog.GetString ("Cancel");
-      string okayString = Core.Vernacular.Catalog.GetString ("Delete");
+      string okayString = Vernacular.Catalog.GetString ("Delete");
 
       try {
         var doitp = (await PlatformTasks.ConfirmationDialog (_Context, confirmString, bodyString, cancelString, okayString, true));
