@@ -24,7 +24,7 @@ namespace Core
     /// in memory! On the other hand, we DO want to be able to get the WebView or ViewController
     /// back. The solution is to store it in a Schrödinbox.
     /// </summary>
-    public class PlatformBinding<TNativeBinding>
+    public partial class PlatformBinding<TNativeBinding>
         where TNativeBinding : IContextProvider
     {
         private readonly SafeWeakReference _NativeBinding;

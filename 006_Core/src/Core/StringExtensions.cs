@@ -10,5 +10,13 @@ namespace Core
 		{
 			return string.Format(format, args);
 		}
+
+		/// <summary>
+		/// Whether the string has text other than white space.
+		/// </summary>
+		public static bool IsNotBlank(this string value)
+		{
+			return !string.IsNullOrWhiteSpace(value);
+		}
 	}
 }

@@ -64,7 +64,7 @@ namespace Core.Screens
 
                 ExceptionSupport.DieOnException(
                     Binding
-                    .StringEntry(enterpin, placeholder: null, secure: false, keyboardType: TextInputType.Numeric)
+                    .StringEntry(enterpin, defaultValue: null, strict: false, inputType: TextInputType.Numeric)
                     .ContinueWith(t => {
                         // A cancelled or failed PIN entry ends the attempt quietly, with no retry
                         // prompt.
@@ -109,7 +109,7 @@ namespace Core.Screens
                                         Vernacular.Catalog.GetString ("Do you want to join this chat?", null),
                                         "CancelTitle",
                                         "OKTitle",
-                                        destructiveCancel:false)
+                                        systemCancellable:false)
                     .ContinueWith(t => {
                         // Declining the dialog or cancelling it ends the attempt. Because t.Result
                         // is only read when not cancelled, a faulted dialog task throws here.

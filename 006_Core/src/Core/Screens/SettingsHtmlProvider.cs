@@ -499,7 +499,7 @@ namespace Core.Screens
             // Shows the picker through a DispatchAdapter. Exceptions from the selection are
             // ignored, and a dismissed dialog changes nothing.
             new DispatchAdapter().Invoke (() => {
-                ExceptionSupport.IgnoreExceptions  (Binding.OptionsSelection(title, languageNames.ToArray(), notcancel: null, pairs: null).ContinueWith(t =>
+                ExceptionSupport.IgnoreExceptions  (Binding.OptionsSelection(title, languageNames.ToArray(), titleIconPath: null, optionIconPaths: null).ContinueWith(t =>
                                  {
 
                   //this dialog can be dismissed
@@ -604,7 +604,7 @@ namespace Core.Screens
             };
             // Option 0 grants access and any other choice denies it, so the button order matters.
             // A cancelled dialog leaves the preference as it was.
-            ExceptionSupport.IgnoreExceptions (Binding.OptionsSelection (prompt, buttons, notcancel: null, pairs: null).ContinueWith (t => {        
+            ExceptionSupport.IgnoreExceptions (Binding.OptionsSelection (prompt, buttons, titleIconPath: null, optionIconPaths: null).ContinueWith (t => {        
                 if (!t.IsCanceled)
                 {
                     var b = t.Result == 0;
@@ -612,9 +612,9 @@ namespace Core.Screens
                     // the same key.
                     AppPreferences.Load().Edit().Set ("3pa", b).Save ();
                     if (b)
-                        Binding.Toast (Vernacular.Catalog.GetString ("3rd party apps may access your chat data.", "https://translations.example/translation/2014_June_V1/SettingsHtmlProvider_546.jpg"), long_: false);
+                        Binding.Toast (Vernacular.Catalog.GetString ("3rd party apps may access your chat data.", "https://translations.example/translation/2014_June_V1/SettingsHtmlProvider_546.jpg"), longToast: false);
                     else
-                        Binding.Toast (Vernacular.Catalog.GetString ("3rd party apps cannot access your chat data.", "https://translations.example/translation/2014_June_V1/SettingsHtmlProvider_548.jpg"), long_: false);
+                        Binding.Toast (Vernacular.Catalog.GetString ("3rd party apps cannot access your chat data.", "https://translations.example/translation/2014_June_V1/SettingsHtmlProvider_548.jpg"), longToast: false);
                 } 
             }));
         }
