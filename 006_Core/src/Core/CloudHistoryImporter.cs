@@ -346,7 +346,7 @@ namespace Core
 					// NOTE: In the event of db error this is the core of the message loss bug.
 					// We ignore all the accumulated messages due to some foreignkey exception.
 					try {
-						var record = MigrationUtils.YJPersistedObjectDataToLDMessage (storage, commit, obj);
+						var record = MigrationUtils.YJPersistedObjectDataToLDMessage ((AppModel.AppStorageContext)storage, commit, obj);
 						var result = client.MessageProcessor.ProcessObj(commit, record.Message, client.MessageProcessor.PersistentPipeline);
 						if (result != null && result.Obj != null && record.OriginalSender != null) {
 							// This is filthy. When we wrote legacy history upgrade we

@@ -383,7 +383,7 @@ namespace Core
               // We take the Id so that references in the v1.1 system will work when we migrate the rest of the stuff
               storage.ForceRowId(typeof(Identity), identity.Id);
 
-              var newIdentity = ContactProcessor.AddOrUpdateIdentity(storage, commit, principal, identity.Name, identity.ThumbnailHash, null, linkingToken, true, identity.HasAppDate, identity.Display);
+              var newIdentity = ContactProcessor.AddOrUpdateIdentity((AppModel.AppStorageContext)storage, commit, principal, identity.Name, identity.ThumbnailHash, null, linkingToken, true, identity.HasAppDate, identity.Display);
               newIdentity.DateAdded = identity.DateAdded;
               newIdentity.AddressBookIdentifier = identity.AddressBookIdentifier;
               newIdentity.AddressBookName = identity.AddressBookName;
@@ -414,7 +414,7 @@ namespace Core
                 continue;
 
               var principal = RawIdentity.Create (token, RawIdentity.IdentityType.Gartevia);
-              var identity = ContactProcessor.AddOrUpdateIdentity (storage, commit, principal, account.Name, account.ThumbnailHash, null, null, false, account.HasAppDate);
+              var identity = ContactProcessor.AddOrUpdateIdentity ((AppModel.AppStorageContext)storage, commit, principal, account.Name, account.ThumbnailHash, null, null, false, account.HasAppDate);
 
               // we want this account to always be considered real, even if never messaged
               var myAccount = storage.GetObjectById<MAccount>(identity.AccountId);
