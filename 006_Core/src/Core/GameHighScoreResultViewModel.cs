@@ -147,9 +147,9 @@ namespace Core {
 		/// </summary>
 		public async Task<string> GetStaticImageMapBlobPath(IContextProvider ctx)
 		{
-			var mem = await AndroidSupport.Shared.GetBlob (
+			var mem = await AppSupport.Shared.GetBlob (
 					uri: null,
-					hash: AndroidSupport.Shared.SaveBlob (PlatformUtils.GetAssetStream ("Static/picture_your_pin_on_map.png")),
+					hash: AppSupport.Shared.SaveBlob (PlatformUtils.GetAssetStream ("Static/picture_your_pin_on_map.png")),
 					perpetual: true
 				);
 			var hash = GarteviaBlobProcessor.HashForStream (mem);

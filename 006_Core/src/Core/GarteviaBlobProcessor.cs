@@ -587,6 +587,26 @@ namespace Core
             }
         }
 
+        /// <summary>
+        /// The hash a blob of the stream's bytes is stored under (MD5 of the whole stream, read
+        /// from its start).
+        /// </summary>
+        public static byte[] HashForStream(Stream stream)
+        {
+            if (stream.CanSeek)
+                stream.Seek(0, SeekOrigin.Begin);
+            using (var md5 = MD5.Create())
+                return md5.ComputeHash(stream);
+        }
+
+        /// <summary>
+        /// The blob's local file through the filter, fetched or made when it is not there yet.
+        /// </summary>
+        public static Task<string> LocalPathForBlobAsync(byte[] blobHash, BlobFilter filter, params object[] p)
+        {
+            return Pipeline.SharedInstance.Client.BlobProcessor.PathForHashAsync(null, blobHash, filter, true, CancellationToken.None, p);
+        }
+
         public static string LocalPathForBlob(byte[] blobHash, BlobFilter filter = BlobFilter.None, params object[] p)
         {
             return LocalPathForBlobWithQuery(blobHash, filter, null, p);

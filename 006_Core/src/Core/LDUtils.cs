@@ -11,5 +11,13 @@ namespace Core
             // equal JSON gives equal keys.
             return System.Text.Encoding.UTF8.GetBytes(JsonUtils.SerializeObject(ldItem));
         }
+
+        /// <summary>
+        /// The item id's key, called on the id (gameId.CreateKey()).
+        /// </summary>
+        public static byte[] CreateKey(this Gartevia.LDItemId itemId)
+        {
+            return CreateKey((object)itemId);
+        }
     }
 }

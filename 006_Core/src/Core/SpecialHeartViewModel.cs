@@ -13,7 +13,7 @@ namespace Core
     /// Loads the seasonal heart events and fires one when a heart-tap check value matches an
     /// event's click count.
     /// </summary>
-    public class SpecialHeartViewModel : ViewModel
+    public partial class SpecialHeartViewModel : ViewModel
     {
         /// <summary>
         /// Static, so one download serves every instance. Each new instance still rebuilds its own
