@@ -67,7 +67,7 @@ namespace Core.App
 		/// coordinator unless mute is set. With returnNullIfNoChanges, null is returned when
 		/// nothing changed.
 		/// </summary>
-		public static Model.Identity AddOrUpdateIdentity(AppStorageContext storage, Task commit, RawIdentity identity,
+		public static Model.Identity AddOrUpdateIdentity(Messaging.YeouijuStorageContext storage, Task commit, RawIdentity identity,
 			string name = null, byte[] thumbnailHash = null, long? version = null, string account = null,
 			bool upToDate = false, long? hasAppTime = null, Model.DisplayIdentityType display = Model.DisplayIdentityType.NotSet,
 			bool showImplicitly = true, bool? mute = null, string inviter = null, bool returnNullIfNoChanges = false)
@@ -137,7 +137,7 @@ namespace Core.App
 		/// identities; display replaces the display choice when given. LastModifiedDate moves on
 		/// with each change, or always with force_update_time.
 		/// </summary>
-		public static Identity AddOrUpdateIdentity(AppStorageContext storage, Task commit, string identity,
+		public static Identity AddOrUpdateIdentity(Messaging.YeouijuStorageContext storage, Task commit, string identity,
 			string name = null, byte[] thumbnailHash = null, bool hasCustomName = false, long? profile_time = null,
 			long? app_date = null, bool force_update_time = false, bool owned = false, bool evidently_alive = false,
 			DisplayIdentityType? display = null)
@@ -205,7 +205,7 @@ namespace Core.App
 		/// Links the identity to the account, storing the account on first sight; the account's
 		/// own identity becomes its master. Returns whether the identity changed.
 		/// </summary>
-		private static bool LinkToAccount(AppStorageContext storage, Model.Identity identity, string account, bool upToDate)
+		private static bool LinkToAccount(Messaging.YeouijuStorageContext storage, Model.Identity identity, string account, bool upToDate)
 		{
 			var stored = storage.GetObjectByKey<Model.MAccount>(account);
 			var isNew = stored == null;
