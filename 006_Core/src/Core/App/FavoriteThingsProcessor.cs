@@ -6,7 +6,7 @@ namespace Core.App
 	/// Applies favorite-feed and favorite-person changes; only messages in the user's own "me" feed
 	/// count.
 	/// </summary>
-	public class FavoriteThingsProcessor
+	public partial class FavoriteThingsProcessor
 		: ObjectProcessor
 	{
 		private bool _FavoritesUpdated;
@@ -14,7 +14,7 @@ namespace Core.App
 		/// Static and overwritten by every constructor call, so it refers to the most recently
 		/// created instance.
 		/// </summary>
-		private static FavoriteThingsProcessor Instance { set; get; }
+		internal static FavoriteThingsProcessor Instance { set; get; }
 
 
 

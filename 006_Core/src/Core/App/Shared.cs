@@ -2,7 +2,7 @@ using Core.Model;
 
 namespace Core.App
 {
-	public static class Shared
+	public static partial class Shared
 	{
 		private static AppModel.AppStorageContext _Storage;
 

@@ -780,9 +780,9 @@ namespace Core.AppModel
 				return Db.ExecuteScalar<int>(_SqlLatestNotificationsCount);
 			}
 
-			public int TotalUnseenNotification()
+			public int TotalUnseenNotification
 			{
-				return Db.ExecuteScalar<int>(_SqlTotalUnseenNotification);
+				get { return Db.ExecuteScalar<int>(_SqlTotalUnseenNotification); }
 			}
 
 			/// <summary>

@@ -211,7 +211,7 @@ namespace Core.AppModel
 			await Task.Run(() =>
 			{
 				LibraryImagesCollection.DeleteAllCollections();
-				YeouijuBlobProcessor.DeleteAllBlobs();
+				GarteviaBlobProcessor.DeleteAllBlobs();
 			});
 		}
 		static async Task ClearAllData()
