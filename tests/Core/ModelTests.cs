@@ -8,6 +8,7 @@ using Core.AppModel;
 using Gartevia;
 using SQLite;
 using Xunit;
+using Model = global::Core.Model;
 
 namespace Tests.Core
 {
@@ -25,54 +26,66 @@ namespace Tests.Core
             Directory.Delete(_Folder, true);
         }
 
-        // A database file with the tables of the given model classes.
+        // A database file made as the program makes its one database: the given Core.Model
+        // tables (Core.Model's DatabaseHelpers makes them all), then the AppModel and Quadelia
+        // ones the storage also reads.
         string Database(params Type[] tables)
         {
             var path = Path.Combine(_Folder, Guid.NewGuid().ToString("N") + ".db3");
             using (var db = new SQLiteConnection(path))
+            {
                 db.CreateTables(CreateFlags.None, tables);
+                AppStorageContext.CreateTables(db);
+            }
             return path;
         }
 
         [Fact]
         public void AFeedItsMembersAndAnObjectAreReadBackFromTheFile()
         {
-            var path = Database(typeof(Feed), typeof(Identity), typeof(FeedMember), typeof(DbObj));
+            var path = Database(typeof(Model.Feed), typeof(Model.Identity), typeof(Model.FeedMember), typeof(Model.DbObj));
             using (var storage = AppStorageContext.Create(new SQLiteConnection(path), true))
             {
-                var feed = new Feed { Identifier = "feed-1", Name = "Chat" };
+                // The feed has its picture, so no default one is made for it.
+                var feed = new Model.Feed { Identifier = "feed-1", Name = "Chat", ThumbnailHash = new byte[] { 7 } };
                 storage.InsertObject(feed);
-                var ann = new Identity { Principal = "email:ann@example.com", Name = "Ann" };
-                var bob = new Identity { Principal = "email:bob@example.com", Name = "Bob" };
+                var ann = new Model.Identity { Principal = "email:ann@example.com", Name = "Ann" };
+                var bob = new Model.Identity { Principal = "email:bob@example.com", Name = "Bob" };
                 storage.InsertObject(ann);
                 storage.InsertObject(bob);
                 Assert.True(storage.App.AddIdentityToFeed(ann, feed, 100));
                 Assert.True(storage.App.AddIdentityToFeed(bob, feed, 100));
                 Assert.False(storage.App.AddIdentityToFeed(bob, feed, 100));
-                storage.InsertObject(new DbObj { FeedId = feed.Id, SenderId = ann.Id, Type = "text", Text = "hello", ServerTimestamp = 200, UniversalId = new byte[] { 1, 2, 3 } });
+                var obj = new Model.DbObj { FeedId = feed.Id, SenderId = ann.Id, Type = "text", Text = "hello", ServerTimestamp = 200 };
+                storage.InsertObject(obj);
+                feed.RenderableObjId = obj.Id;
+                feed.RenderableTime = 200;
+                storage.UpdateObject(feed);
             }
 
             using (var storage = AppStorageContext.Create(new SQLiteConnection(path), true))
             {
-                var feed = storage.GetObjectByKey<Feed>("feed-1");
+                var feed = storage.GetObjectByKey<Model.Feed>("feed-1");
                 Assert.Equal("Chat", feed.Name);
                 Assert.Equal(new[] { "Ann", "Bob" }, storage.App.IdentitiesForFeed(feed).Select(i => i.Name).OrderBy(n => n));
-                var obj = Assert.Single(storage.App.ListObjBefore<DbObj>(feed.Id, long.MaxValue, 0));
-                Assert.Equal("hello", obj.Text);
-                Assert.Equal(obj.Id, storage.GetObjectByKey<DbObj>(new byte[] { 1, 2, 3 }).Id);
+                Assert.Equal("hello", Assert.Single(storage.App.ListObjBefore<Model.DbObj>(feed.Id, long.MaxValue, 0)).Text);
+                // The conversation list shows the feed with its latest object and that object's sender.
+                var row = Assert.Single(storage.App.ListFeedsWithPictures<AppStorageContext.FeedWithPictures>(10));
+                Assert.Equal(feed.Id, row.FeedId);
+                Assert.Equal("hello", row.LatestObjText);
+                Assert.Equal("Ann", row.LatestSenderName);
             }
         }
 
         [Fact]
         public void AReceivedTextBecomesItsFeedsLatestObject()
         {
-            // The pipeline's processors keep the Gartevia-side objects (Core.Model).
-            var path = Database(typeof(global::Core.Model.Feed), typeof(global::Core.Model.MMessage), typeof(global::Core.Model.DbObj), typeof(global::Core.Model.Identity));
+            var path = Database(typeof(Model.Feed), typeof(Model.MMessage), typeof(Model.DbObj), typeof(Model.Identity));
             using (var storage = AppStorageContext.Create(new SQLiteConnection(path), true))
             {
-                var feed = new global::Core.Model.Feed { Identifier = "feed-1" };
+                var feed = new Model.Feed { Identifier = "feed-1", ThumbnailHash = new byte[] { 7 } };
                 storage.InsertObject(feed);
-                var reference = new global::Core.Model.MMessage { FeedIdTypedId = new byte[] { 9 }, Timestamp = 5000 };
+                var reference = new Model.MMessage { FeedIdTypedId = new byte[] { 9 }, Timestamp = 5000 };
                 storage.InsertObject(reference);
                 var msg = new LDMessage
                 {
@@ -90,11 +103,11 @@ namespace Tests.Core
                 commit.SetResult(true);
                 processor.PostBatch();
 
-                var obj = storage.GetObjectByKey<global::Core.Model.DbObj>(reference.Id);
+                var obj = storage.GetObjectByKey<Model.DbObj>(reference.Id);
                 Assert.Equal("hi", obj.Text);
                 Assert.Equal(5000, obj.ServerTimestamp);
-                Assert.Equal(obj.Id, storage.GetObjectById<global::Core.Model.Feed>(feed.Id).RenderableObjId);
-                Assert.Equal("gartevia:ann", storage.GetObjectById<global::Core.Model.Identity>(obj.SenderId).Principal);
+                Assert.Equal(obj.Id, storage.GetObjectById<Model.Feed>(feed.Id).RenderableObjId);
+                Assert.Equal("gartevia:ann", storage.GetObjectById<Model.Identity>(obj.SenderId).Principal);
             }
         }
     }
