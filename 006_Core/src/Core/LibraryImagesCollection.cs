@@ -104,7 +104,7 @@ namespace Core
 		/// </summary>
 		public YJLibraryImage AddCustomSticker (byte[] hash, int Width, int Height)
 		{
-			var uri = new Uri (string.Format ("file://{0}", QuadeliaBlobProcessor.LocalPathForBlob (hash)));
+			var uri = new Uri (string.Format ("file://{0}", GarteviaBlobProcessor.LocalPathForBlob (hash)));
 			var customImage = new YJLibraryImage {
 				Name = "Custom Sticker",
 				Uuid = new System.Runtime.Remoting.Metadata.W3cXsd2001.SoapHexBinary(hash).ToString(),
@@ -112,7 +112,7 @@ namespace Core
 					Hash = hash	
 				}
 			};
-			var fullSizePath = QuadeliaBlobProcessor.LocalPathForBlob (hash);
+			var fullSizePath = GarteviaBlobProcessor.LocalPathForBlob (hash);
 			var fullSizeUri = new Uri (fullSizePath);
 			var imageReference = PlatformUtils.ResizeImage (fullSizeUri, 180, false, false);
 			var thumbHash = AppSupport.Shared.SaveAndHashBlob (imageReference.Image);

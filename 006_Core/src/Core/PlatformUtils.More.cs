@@ -1,4 +1,6 @@
+using System;
 using System.IO;
+using System.Threading.Tasks;
 
 namespace Core
 {
@@ -15,6 +17,23 @@ namespace Core
                 return null;
             var hashString = CommonUtils.HashAsString(hash);
             return Path.Combine(hashString.Substring(0, 2), hashString);
+        }
+
+        /// <summary>
+        /// Runs the operation again, waiting longer each time (the pipeline's network backoff),
+        /// until its result meets the condition; gives that result. An exception of the operation
+        /// ends the retries.
+        /// </summary>
+        public static async Task<T> RetryOperationUntilConditionMet<T>(Func<Task<T>> operation, Func<T, bool> condition)
+        {
+            var backoff = Messaging.Pipeline.CreateNetworkBackoff();
+            while (true)
+            {
+                var result = await operation();
+                if (condition(result))
+                    return result;
+                await backoff.DelayAsync();
+            }
         }
     }
 }

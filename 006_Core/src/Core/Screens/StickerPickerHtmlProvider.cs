@@ -106,7 +106,7 @@ namespace Core.Screens
 				if (_LibraryImageCollection.HasCachedImages) {
 					LoadCategories();
 				} else {
-					_LibraryImageCollection.RefreshCollectionAsync(mustSync: true).ContinueWith (
+					_LibraryImageCollection.RefreshCollectionAsync(downloadNew: true).ContinueWith (
                         task => {
                             LoadCategories();
 					}).DieOnException();

@@ -72,8 +72,8 @@ namespace Core.Screens {
     public void UpdateLibraryImages () {
       // Both collections are refreshed; failures are swallowed so the bridged call returns
       // immediately.
-      ExceptionSupport.IgnoreExceptions(LibraryImagesCollection.GetCollectionOfType (LibraryImagesCollection.CollectionType.Chattable).RefreshCollectionAsync(bootstrap: true));
-      ExceptionSupport.IgnoreExceptions(LibraryImagesCollection.GetCollectionOfType (LibraryImagesCollection.CollectionType.Sticker).RefreshCollectionAsync(bootstrap: true));
+      ExceptionSupport.IgnoreExceptions(LibraryImagesCollection.GetCollectionOfType (LibraryImagesCollection.CollectionType.Chattable).RefreshCollectionAsync(downloadNew: true));
+      ExceptionSupport.IgnoreExceptions(LibraryImagesCollection.GetCollectionOfType (LibraryImagesCollection.CollectionType.Sticker).RefreshCollectionAsync(downloadNew: true));
     }
     
     /// <summary>
@@ -142,9 +142,9 @@ namespace Core.Screens {
     /// </summary>
     public Task DownloadStickerPack(YJOmletStickerPack stickerPack, IProgress<DownloadProgress> progress, string mode) {
       LibraryImagesCollection chatUiCollection =  mode == "Drawer" ? LibraryImagesCollection.GetCollectionOfType (LibraryImagesCollection.CollectionType.Chattable) : LibraryImagesCollection.GetCollectionOfType (LibraryImagesCollection.CollectionType.Sticker);
-      ExceptionSupport.IgnoreExceptions(chatUiCollection.RefreshCollectionAsync(bootstrap: false));
+      ExceptionSupport.IgnoreExceptions(chatUiCollection.RefreshCollectionAsync(downloadNew: false));
       LibraryImagesCollection backgroundCollection = mode != "Drawer" ? LibraryImagesCollection.GetCollectionOfType (LibraryImagesCollection.CollectionType.Chattable) : LibraryImagesCollection.GetCollectionOfType (LibraryImagesCollection.CollectionType.Sticker);
-      ExceptionSupport.IgnoreExceptions(backgroundCollection.RefreshCollectionAsync(bootstrap: false));
+      ExceptionSupport.IgnoreExceptions(backgroundCollection.RefreshCollectionAsync(downloadNew: false));
       var iabPurchasableItem = _LoadedProducts.FirstOrDefault(x=>x.ProductId == stickerPack.ProductId);
       // Index is the item's position in the rendered list, used by the page to find the matching
       // button.
