@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Core.Html;
+using Core.Messaging;
+using Gartevia;
 using Core.Model;
 using Vernacular;
 
@@ -35,6 +37,23 @@ namespace Core
             if (!agreed)
                 return null;
             return await ActionUtility.AddContactAsync(displayName, principal);
+        }
+
+        /// <summary>
+        /// Signs this device in to the account the identity provider confirmed (details): the
+        /// device takes the account, the pipeline connects to the account's cluster and the
+        /// account's profile is fetched; a profile still without a name is given defaultName.
+        /// </summary>
+        public async Task ClaimAccountAsync(LDAccountDetailsResponse details, string defaultName)
+        {
+            await UpdateDeviceWithAccountDetails(details);
+            if (details == null || details.AccountDetails == null || details.AccountDetails.Account == null || details.AccountDetails.Cluster == null)
+                return;
+            Pipeline.SharedInstance.Client.AccountCluster = new GarteviaClient.ClientIdentity() { Account = details.AccountDetails.Account, Cluster = details.AccountDetails.Cluster };
+            await RefreshMyProfile();
+            var me = App.Shared.Storage.Locked(sc => sc.App.DefaultIdentity);
+            if (me == null || string.IsNullOrEmpty(me.Name))
+                await ActionUtility.ChangeProfile(defaultName, null);
         }
 
         /// <summary>

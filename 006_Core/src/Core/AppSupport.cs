@@ -453,7 +453,7 @@ namespace Core
             await idpClient.Call(request);
         }
 
-        public async Task ConfirmCodeAsync(RawIdentity rawIdentity, string pin)
+        public async Task<LDAccountDetailsResponse> ConfirmCodeAsync(RawIdentity rawIdentity, string pin)
         {
             var idpClient = await _Client.IdpClient;
             var request = new LDConfirmTokenRequest
@@ -465,8 +465,9 @@ namespace Core
                 },
                 Token = pin,
             };
-            await idpClient.Call<LDAccountDetailsResponse>(request);
+            var details = await idpClient.Call<LDAccountDetailsResponse>(request);
             _ConfirmCodeAsyncTask.TrySetResult(true);
+            return details;
         }
 
         public async Task RegisterOauth2Token(Oauth2Service service, string accessToken)
@@ -712,8 +713,11 @@ namespace Core
                     }
                 }
                 storage.UpdateObject(ddevice);
+                var added = newlyAdded.ToList();
+                var removed = newlyRemoved.ToList();
                 commit.ContinueWith(t =>
                 {
+                    YeouijuStorageContext.MessagingContext.BroadcastIdentityChange(added, removed);
                     OmletItemUtils.GetItemUpdates();  // Kick off item updates for new communities
                 });            
             });

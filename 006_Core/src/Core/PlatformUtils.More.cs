@@ -20,6 +20,14 @@ namespace Core
         }
 
         /// <summary>
+        /// Runs the action on the main (UI) thread later, never inline, even when called there.
+        /// </summary>
+        public static void AsyncExecOnMainThread(Action action)
+        {
+            new Android.OS.Handler(Android.OS.Looper.MainLooper).Post(action);
+        }
+
+        /// <summary>
         /// Runs the operation again, waiting longer each time (the pipeline's network backoff),
         /// until its result meets the condition; gives that result. An exception of the operation
         /// ends the retries.

@@ -37,14 +37,17 @@ namespace Core
 		public string Value { get; private set; }
 
 		/// <summary>
-		/// The value under the names the account and sign-up screens give it: the account's
-		/// identifier, the address (email or phone number) a confirmation goes to.
+		/// The provider the identity comes from, as the account screen names it
+		/// (Gartevia.IdentityProviders): the kind's wire name.
 		/// </summary>
 		public string Identifier
 		{
-			get { return Value; }
+			get { return WireType; }
 		}
 
+		/// <summary>
+		/// The address (email or phone number) a sign-up's confirmation goes to: the value.
+		/// </summary>
 		public string Address
 		{
 			get { return Value; }

@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 
 namespace Core
 {
-	public class SignupViewModel : ViewModel
+	public partial class SignupViewModel : ViewModel
 	{
 		public enum SignupSource
 		{
@@ -323,7 +323,7 @@ namespace Core
 					return null;
 				}
 
-				var apiExMsg = apiEx.Message + "\nError Code: " + apiEx.Code.ToString ();
+				var apiExMsg = apiEx.Message + "\nError Code: " + apiEx.Reason.ToString ();
 				// The API error is wrapped in a plain Exception, so ShowErrorForExceptionAsync
 				// always shows the bad e-mail message for it, never the canned texts.
 				await ShowErrorForExceptionAsync (ctx, new Exception (apiExMsg), LocalizedBadEmail (email));
@@ -407,7 +407,7 @@ namespace Core
 
 
 						return;
-					} catch (GarteviaExceptionWithReason x) {
+					} catch (ApiException x) {
 						var eCode = AndroidRemoteException.FromGarteviaException (x);
 						if (eCode == AndroidRemoteException.Code.BadCredentials) {
 							// The counter is raised before the exception leaves the loop, so the
@@ -422,7 +422,7 @@ namespace Core
             } catch (InvalidPinException x) {
 				// E-mail identities always offer to resend the e-mail, whatever the failure count;
 				// only phone identities use the threshold of three.
-				if (_PendingIdentity.Type == IdentityScheme.Email) {
+				if (_PendingIdentity.Type == RawIdentity.IdentityType.Email) {
 					var response = await ctx.ShowChoiceDialog (Vernacular.Catalog.GetString ("PIN Incorrect"), LocalizedPINIncorrect, Vernacular.Catalog.GetString ("Try Again"), "Resend email");
 					if (response == false)
 						await SubmitEmail (ctx, _PendingIdentity.Address);

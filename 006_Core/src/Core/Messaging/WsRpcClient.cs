@@ -117,6 +117,15 @@ namespace Core.Messaging
             IncrementInterest();
         }
 
+        /// <summary>
+        /// Makes sure the socket is up for the requests that follow (sign-up's): an interest taken
+        /// and let go again, which keeps the connection for DecrementInterest's grace period.
+        /// </summary>
+        public void CreateSession() {
+            IncrementInterest();
+            DecrementInterest();
+        }
+
         public void IncrementInterest() {
             lock (_Pending)
             {

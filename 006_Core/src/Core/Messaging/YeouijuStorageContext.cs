@@ -762,9 +762,15 @@ namespace Core.Messaging
                 }
             }
 
+            /// <summary>
+            /// The device's record changed (its owned identities, BroadcastIdentityChange).
+            /// </summary>
+            public static event Action DeviceUpdated = delegate { };
+
             public static void BroadcastIdentityChange(List<string> added, List<string> removed)
             {
                 _OwnedIdentitiesUpdated(added, removed);
+                DeviceUpdated();
             }
         }
 
