@@ -440,6 +440,16 @@ namespace Gartevia
         public LDAccountDetails AccountDetails;
 
         /// <summary>
+        /// How the request answered by this response went, and why it was refused, as the client
+        /// that waited on it reports them (WsRpcClient.SendRequest); not sent on the wire.
+        /// </summary>
+        [IgnoreDataMember]
+        public LDNotificationStat Stat;
+
+        [IgnoreDataMember]
+        public string ErrorMessage;
+
+        /// <summary>
         /// Nullable, so a missing key stays null and is kept apart from an explicit false.
         /// </summary>
         [DataMember (Name = "l")]

@@ -12,7 +12,7 @@ using Chaos.NaCl.Internal;
 using System.Runtime.CompilerServices;
 namespace Core.Messaging
 {
-    public class WsRpcClient<RequestContainer, ResponseContainer>
+    public partial class WsRpcClient<RequestContainer, ResponseContainer>
         where RequestContainer : Gartevia.LDRequestContainerBase, new()
 		where ResponseContainer : Gartevia.LDResponseContainerBase, new()
     {
