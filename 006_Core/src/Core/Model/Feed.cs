@@ -11,7 +11,7 @@ namespace Core.Model
     /// name, thumbnail and unread counts.
     /// </summary>
     [Table(TABLE)]
-    public class Feed
+    public partial class Feed
     {
         public const string TABLE = "MFeed";
 
