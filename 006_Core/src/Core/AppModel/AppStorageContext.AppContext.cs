@@ -89,7 +89,12 @@ namespace Core.AppModel
 			public string Identifier { get; set; }
 			public bool Muted { get; set; }
 			public long? NearbyExpiration { get; set; }
-			public long? LatestSenderId { get; set; }
+			/// <summary>
+			/// The feed's acceptance (Core.Model.Feed's), which tells whether it pushes; the
+			/// AppModel list query does not select it.
+			/// </summary>
+			public long Acceptance { get; set; }
+			public long LatestSenderId { get; set; }
 			public byte[] LatestSenderThumbnail { get; set; }
 			public string LatestSenderName { get; set; }
 			public string LatestSenderPrincipal { get; set; }
@@ -870,6 +875,7 @@ namespace Core.AppModel
 				+ ColumnNameAs<Model.Feed, FeedWithPictures>.For("feed", f => f.RenderableTime, x => x.RenderableTime) + ","
 				+ ColumnNameAs<Model.Feed, FeedWithPictures>.For("feed", f => f.Identifier, x => x.Identifier) + ","
 				+ ColumnNameAs<Model.Feed, FeedWithPictures>.For("feed", f => f.NearbyExpiration, x => x.NearbyExpiration) + ","
+				+ ColumnNameAs<Model.Feed, FeedWithPictures>.For("feed", f => f.Acceptance, x => x.Acceptance) + ","
 				+ ColumnNameAs<Model.Identity, FeedWithPictures>.For("sender", f => f.Id, x => x.LatestSenderId) + ","
 				+ ColumnNameAs<Model.Identity, FeedWithPictures>.For("sender", f => f.ThumbnailHash, x => x.LatestSenderThumbnail) + ","
 				+ ColumnNameAs<Model.Identity, FeedWithPictures>.For("sender", f => f.Name, x => x.LatestSenderName) + ","
