@@ -98,9 +98,9 @@ namespace Core.AppModel
 			public byte[] LatestSenderThumbnail { get; set; }
 			public string LatestSenderName { get; set; }
 			public string LatestSenderPrincipal { get; set; }
-			public long? LatestObjId { get; set; }
+			public long LatestObjId { get; set; }
 			public string LatestObjType { get; set; }
-			public long? LatestObjTime { get; set; }
+			public long LatestObjTime { get; set; }
 			public string LatestObjText { get; set; }
 			public string LatestObjAppNoun { get; set; }
 			/// <summary>
@@ -116,7 +116,7 @@ namespace Core.AppModel
 			/// select it, so it stays null for rows read from it.
 			/// </summary>
 			public string LatestObjAdderAccount { get; set; }
-			public long? Picture1Id { get; set; }
+			public long Picture1Id { get; set; }
 			public byte[] Picture1Thumbnail { get; set; }
 		}
 
