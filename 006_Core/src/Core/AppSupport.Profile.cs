@@ -57,6 +57,16 @@ namespace Core
         }
 
         /// <summary>
+        /// Links the Facebook user signed in with accessToken to this account (the identity
+        /// provider's OAuth registration); facebookId is the user's, logged with it.
+        /// </summary>
+        public Task ConnectFacebook(string accessToken, string facebookId)
+        {
+            Logger.WriteLine("Connecting Facebook user {0}", facebookId);
+            return RegisterOauth2Token(Oauth2Service.Facebook, accessToken);
+        }
+
+        /// <summary>
         /// As above, for a person known by their account.
         /// </summary>
         public Task<Identity> NavigateProfileFromCreateFeed(IContextProvider ctx, string account)

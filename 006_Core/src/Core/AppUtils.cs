@@ -5,7 +5,7 @@ using C5;
 
 namespace Core
 {
-	public static class AppUtils
+	public static partial class AppUtils
 	{
 		public static byte[] GetSetting(
 			AppModel.AppStorageContext storage, string key,

@@ -7,7 +7,7 @@ using Newtonsoft.Json.Linq;
 
 namespace Core
 {
-	public class FeedSettingsPhotosViewModel : ViewModel
+	public partial class FeedSettingsPhotosViewModel : ViewModel
 	{	
 		public readonly ViewModelList<FeedPhoto> Photos;
 		readonly long _FeedId;
@@ -207,10 +207,10 @@ namespace Core
 						string [] parts = progressUpdate.Split('|');
 						if(parts[0] == "complete")
 						{
-							var title = Feed.FeedTitle.Text;
+							var title = Feed.Name;
 							var description = FeedSharedUtils.SharingDescription(title);
 							
-							var photo_set = await PhotoStorage.SharedFlickrUtil.AddPhotosToSet(Feed.FeedTitle.Text, description, parts[1], all_urls);
+							var photo_set = await PhotoStorage.SharedFlickrUtil.AddPhotosToSet(Feed.Name, description, parts[1], all_urls);
 							new DispatchAdapter().Invoke(() => ctx.ShareAlbumUrl(photo_set.Url));
 							return;
 						}
@@ -302,7 +302,7 @@ namespace Core
 			// lines into the mail body.
 			foreach(FeedPhoto photo in PicturesToUpload)
 			{
-				var photo_url = await AttachmentInterface.SharedInstance.SaveMediaToExterior(ctx, photo.BlobPath) as JObject;
+				var photo_url = await PhotoStorage.AttachmentInterface.SharedInstance.SaveMediaToExterior(ctx, photo.BlobPath) as JObject;
 				string url = ((string)photo_url[".url"]);
 				savedPhotos.Add(url);
 			}
@@ -312,11 +312,16 @@ namespace Core
 		List<FeedPhoto> GetAllPhotosWithSelect ()
 		{
 			lock (App.Shared.Storage) {			
-				return App.Shared.Storage.App.PicturesForFeed<FeedPhoto>(_FeedId).ToList<FeedPhoto>();
+				var photos = App.Shared.Storage.App.PicturesForFeed<FeedPhoto>(_FeedId).ToList<FeedPhoto>();
+				// Each photo's file is its full-size blob's.
+				foreach (var photo in photos)
+					if (photo.FullSizeHash != null)
+						photo.BlobPath = GarteviaBlobProcessor.LocalPathForBlob(photo.FullSizeHash);
+				return photos;
 			}
 		}
 
-		public class FeedPhoto : Core.FeedContentViewModel.FeedItemParameters
+		public partial class FeedPhoto : Core.FeedContentViewModel.FeedItemParameters
 		{
 			public bool Selected;
 			public string BlobPath;

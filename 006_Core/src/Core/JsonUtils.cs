@@ -50,6 +50,14 @@ namespace Core
             }
         }
 
+        /// <summary>
+        /// The stream's JSON read into T (DeserializeObject), called on the stream.
+        /// </summary>
+        public static T Deserialize<T>(this Stream s)
+        {
+            return DeserializeObject<T>(s);
+        }
+
         public static T DeserializeObject<T>(Stream s)
         {
             try

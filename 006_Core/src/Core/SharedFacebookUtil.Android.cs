@@ -17,7 +17,7 @@ using Core.Html;
 
 namespace Core
 {
-	public static class SharedFacebookUtil
+	public static partial class SharedFacebookUtil
 	{
 		[DataContract]
 		public class Profile
@@ -245,8 +245,8 @@ namespace Core
 
 						progress.New(context);
 
-						Logger.WriteLine("[Facebook] Title: {0} Privacy: {1}", feed.Title, privacy);
-						var albumId = await CreateAlbumAsync(feed.Title, privacy);
+						Logger.WriteLine("[Facebook] Title: {0} Privacy: {1}", feed.Name, privacy);
+						var albumId = await CreateAlbumAsync(feed.Name, privacy);
 						Logger.WriteLine("[Facebook] AlbumId: {0}", albumId);
 
 						int upload_index = 0;

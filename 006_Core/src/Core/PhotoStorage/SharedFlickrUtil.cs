@@ -12,7 +12,7 @@ namespace Core.PhotoStorage
     /// <summary>
     /// Process-wide Flickr sign-in state: the current authenticator and the stored credentials.
     /// </summary>
-    public static class SharedFlickrUtil
+    public static partial class SharedFlickrUtil
     {
         public static OAuth1Authenticator FlickrAuthenticator { get; private set; }
         private static FlickrCredentials _Credentials;
