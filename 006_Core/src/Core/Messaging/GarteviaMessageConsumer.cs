@@ -13,7 +13,7 @@ using Core.Nearby;
 using Core.Util;
 
 namespace Core.Messaging {
-    public class GarteviaMessageConsumer {
+    public partial class GarteviaMessageConsumer {
         private TaskCompletionSource<object> _ResyncRequired;
 
         private readonly GarteviaClient _GarteviaClient;
@@ -467,6 +467,7 @@ namespace Core.Messaging {
                     }
                     next_step = PostFetchAction.RemoveFromQueue;
                 } catch(ApiException e) {
+                    NotifyFetchFailure(identifier_copy, e);
                     if(e.Reason == "RequisitePermissionMissing" || e.Reason == "Unauthorized") {
                         Logger.WriteLine("feed no longer accessible {0}", feed.Identifier);
                         next_step = PostFetchAction.MarkInaccessible;

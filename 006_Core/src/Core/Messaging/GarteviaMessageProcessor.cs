@@ -14,7 +14,7 @@ namespace Core.Messaging
     /// Single owner of the processor's database connection: queued actions run one at a time on the
     /// background loop, inside a batch that is committed once.
     /// </summary>
-    public class GarteviaMessageProcessor
+    public partial class GarteviaMessageProcessor
     {
         private readonly Stopwatch _BatchTimer = new Stopwatch();
         private readonly Queue<Action<YeouijuStorageContext, Task>> _DatabaseActions = new Queue<Action<YeouijuStorageContext, Task>>();

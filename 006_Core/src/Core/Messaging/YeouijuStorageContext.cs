@@ -542,6 +542,7 @@ namespace Core.Messaging
 
             public MPageState AddObjToPage(string feed, string page, int slot, string defaultFeedIdentity, long priority, bool isEndMarker)
             {
+                GarteviaMessageProcessor.SawObjOnPage(page);
                 var feedState = _Context.GetObjectByKey<MFeedState>(feed);
                 // Unlike AddPage, an existing feed state's owner is left untouched here.
                 if (feedState == null)
