@@ -10,6 +10,7 @@ using Android.Widget;
 using Com.Github.Clans.Fab;
 using Core;
 using Core.Model;
+using static Core.FeedsViewModelList;
 
 namespace App.Droid
 {
