@@ -306,7 +306,7 @@ namespace App.Droid
                     icon.SetImageResource(Resource.Drawable.emailacct_selector);
                     identityName.Text = _ViewModel.LocalizedEmail;
                 }
-                else if (id.Type == RawIdentity.IdentityType.Phone)
+                else if (id.Type == RawIdentity.IdentityType.PhoneNumber)
                 {
                     icon.SetImageResource(Resource.Drawable.phoneacct_selector);
                     identityName.Text = _ViewModel.LocalizedPhoneNumber;

@@ -542,7 +542,7 @@ namespace App.Droid
                 var raw = RawIdentity.Create(entry);
                 var id = Core.App.Shared.Storage.Locked(sc => sc.GetObjectByKey<Identity>(raw.ToString()));
                 if (id == null) {
-                    if (raw.Type == RawIdentity.IdentityType.Omlet) {
+                    if (raw.Type == RawIdentity.IdentityType.OmletId) {
                         // An unknown Omlet id becomes a chip only after the lookup confirms it.
                         // The continuation runs on the UI thread and is skipped if the lookup
                         // faults or is cancelled.
