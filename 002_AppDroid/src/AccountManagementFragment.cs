@@ -102,7 +102,7 @@ namespace App.Droid
             _IdentitiesList = view.FindViewById<LinearLayout>(Resource.Id.linearLayout_identities);
             _OmletIdView = view.FindViewById<TextView>(Resource.Id.textView_omletid);
             _CreateOmletIdButton = view.FindViewById<Button>(Resource.Id.button_create_omlet_id);
-            _CreateOmletIdButton.Text = _ViewModel.LocalizedCreateOmletId;
+            _CreateOmletIdButton.Text = _ViewModel.LocalizedCreateElvoraId;
             _CreateOmletIdButton.Click += OnOmletIdClicked;
 
             _LogoutButton = view.FindViewById<Button>(Resource.Id.button_logout);
@@ -113,7 +113,7 @@ namespace App.Droid
             _Accountmanagement_Desc.Text = _ViewModel.LocalizedConnectAccount;
 
             _OmletID_Desc = view.FindViewById<TextView>(Resource.Id.textView_omletid_desc);
-            _OmletID_Desc.Text = _ViewModel.LocalizedOmletIdDesc;
+            _OmletID_Desc.Text = _ViewModel.LocalizedElvoraIdDesc;
 
             _AddID_Desc = view.FindViewById<TextView>(Resource.Id.textview_AddID_desc);
             _AddID_Desc.Text = _ViewModel.LocalizedAddAccount;
@@ -249,7 +249,7 @@ namespace App.Droid
             // handlers are removed first so rows do not stack up.
             RemoveIdentityRows();
 
-            if (string.IsNullOrEmpty(_ViewModel.OmletId))
+            if (string.IsNullOrEmpty(_ViewModel.ElvoraId))
             {
                 _OmletIdView.Visibility = ViewStates.Gone;
                 _CreateOmletIdButton.Visibility = ViewStates.Visible;
@@ -257,7 +257,7 @@ namespace App.Droid
             else
             {
                 _OmletIdView.Visibility = ViewStates.Visible;
-                _OmletIdView.Text = _ViewModel.OmletId;
+                _OmletIdView.Text = _ViewModel.ElvoraId;
                 _CreateOmletIdButton.Visibility = ViewStates.Gone;
             }
             _OmletIdView.RequestLayout();

@@ -440,10 +440,10 @@ namespace App.Droid
                 var recipients = SelectedEntities;
                 // REUSE_EXISTING takes priority over PROMPT_REUSE_EXISTING; with both false,
                 // reusing an existing feed is forbidden.
-                var fr = _ReuseExisting ? AddFeedMembersViewModel.FeedReuse.AllowReuse
-                                        : _PrompReuseExisting ? AddFeedMembersViewModel.FeedReuse.PromptForReuse
-                                                              : AddFeedMembersViewModel.FeedReuse.ForbidReuse;
-                var feed = await _ViewModel.FindOrCreateFeed(this, _Feed, recipients, fr);
+                var fr = _ReuseExisting ? AddFeedMembersViewModel.FeedReuse.Reuse
+                                        : _PrompReuseExisting ? AddFeedMembersViewModel.FeedReuse.Prompt
+                                                              : AddFeedMembersViewModel.FeedReuse.Create;
+                var feed = await _ViewModel.GetChatWithIdentities(this, recipients, fr, _Feed);
                 // The flag is cleared once the await completes, so if the call throws, a second
                 // Done press will throw again.
                 _CreatingChat = false;
