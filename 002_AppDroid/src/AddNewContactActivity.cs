@@ -129,7 +129,7 @@ namespace App.Droid
         {
             // Creates the direct chat if there is none. t.Result rethrows if the task faulted, and
             // DieOnException then handles it.
-            var task = ActionUtility.GetDirectFeedAsync (_Identity.Id, create_if_missing: true);
+            var task = ActionUtility.GetDirectFeedAsync (_Identity.Id, autoCreate: true);
             ExceptionSupport.DieOnException (task.ContinueWith ((t) => {
                 var feed = t.Result;
                 if (feed != null) {
