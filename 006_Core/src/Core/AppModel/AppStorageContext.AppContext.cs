@@ -89,13 +89,18 @@ namespace Core.AppModel
 			public string Identifier { get; set; }
 			public bool Muted { get; set; }
 			public long? NearbyExpiration { get; set; }
-			public long? LatestSenderId { get; set; }
+			/// <summary>
+			/// The feed's acceptance (Core.Model.Feed's), which tells whether it pushes; the
+			/// AppModel list query does not select it.
+			/// </summary>
+			public long Acceptance { get; set; }
+			public long LatestSenderId { get; set; }
 			public byte[] LatestSenderThumbnail { get; set; }
 			public string LatestSenderName { get; set; }
 			public string LatestSenderPrincipal { get; set; }
-			public long? LatestObjId { get; set; }
+			public long LatestObjId { get; set; }
 			public string LatestObjType { get; set; }
-			public long? LatestObjTime { get; set; }
+			public long LatestObjTime { get; set; }
 			public string LatestObjText { get; set; }
 			public string LatestObjAppNoun { get; set; }
 			/// <summary>
@@ -111,7 +116,7 @@ namespace Core.AppModel
 			/// select it, so it stays null for rows read from it.
 			/// </summary>
 			public string LatestObjAdderAccount { get; set; }
-			public long? Picture1Id { get; set; }
+			public long Picture1Id { get; set; }
 			public byte[] Picture1Thumbnail { get; set; }
 		}
 
@@ -870,6 +875,7 @@ namespace Core.AppModel
 				+ ColumnNameAs<Model.Feed, FeedWithPictures>.For("feed", f => f.RenderableTime, x => x.RenderableTime) + ","
 				+ ColumnNameAs<Model.Feed, FeedWithPictures>.For("feed", f => f.Identifier, x => x.Identifier) + ","
 				+ ColumnNameAs<Model.Feed, FeedWithPictures>.For("feed", f => f.NearbyExpiration, x => x.NearbyExpiration) + ","
+				+ ColumnNameAs<Model.Feed, FeedWithPictures>.For("feed", f => f.Acceptance, x => x.Acceptance) + ","
 				+ ColumnNameAs<Model.Identity, FeedWithPictures>.For("sender", f => f.Id, x => x.LatestSenderId) + ","
 				+ ColumnNameAs<Model.Identity, FeedWithPictures>.For("sender", f => f.ThumbnailHash, x => x.LatestSenderThumbnail) + ","
 				+ ColumnNameAs<Model.Identity, FeedWithPictures>.For("sender", f => f.Name, x => x.LatestSenderName) + ","

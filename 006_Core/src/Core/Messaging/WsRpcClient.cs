@@ -12,7 +12,7 @@ using Chaos.NaCl.Internal;
 using System.Runtime.CompilerServices;
 namespace Core.Messaging
 {
-    public class WsRpcClient<RequestContainer, ResponseContainer>
+    public partial class WsRpcClient<RequestContainer, ResponseContainer>
         where RequestContainer : Gartevia.LDRequestContainerBase, new()
 		where ResponseContainer : Gartevia.LDResponseContainerBase, new()
     {
@@ -115,6 +115,15 @@ namespace Core.Messaging
             _Abort = true;
             SafeClose(_Socket, 1000, "goodnight");
             IncrementInterest();
+        }
+
+        /// <summary>
+        /// Makes sure the socket is up for the requests that follow (sign-up's): an interest taken
+        /// and let go again, which keeps the connection for DecrementInterest's grace period.
+        /// </summary>
+        public void CreateSession() {
+            IncrementInterest();
+            DecrementInterest();
         }
 
         public void IncrementInterest() {
