@@ -65,6 +65,31 @@ namespace Core.AppModel
 			db.CreateTable<ContactDataVersionCache>();
 		}
 
+		/// <summary>
+		/// Forgets on this device an identity removed from the account: it is no longer one of
+		/// this device's own (the device record's owned identities, its identity state, its Owned
+		/// mark), and the storage contexts and the account screen are told.
+		/// </summary>
+		public void DiscardState(Model.Identity identity)
+		{
+			var principal = identity.Principal;
+			var device = Messaging.Device;
+			var owned = new List<string>(device.OwnedIdentities);
+			if (owned.Remove(principal))
+			{
+				device.OwnedIdentities = owned;
+				UpdateObject(device);
+			}
+			Messaging.RemoveOwnedIdentities(new List<string> { principal });
+			var stored = GetObjectByKey<Model.Identity>(principal);
+			if (stored != null && stored.Owned)
+			{
+				stored.Owned = false;
+				UpdateObject(stored);
+			}
+			MessagingContext.BroadcastIdentityChange(new List<string>(), new List<string> { principal });
+		}
+
 		public override void Dispose()
 		{
 			if (_App != null)

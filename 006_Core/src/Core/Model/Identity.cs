@@ -8,7 +8,7 @@ namespace Core.Model
 	/// resolves to.
 	/// </summary>
 	[Table(TABLE)]
-	public class Identity
+	public partial class Identity
 	{
 		public const string TABLE = "Identity";
 		public const string API_VIEW = "API_" + TABLE;
