@@ -103,6 +103,15 @@ namespace Core
         }
 
         /// <summary>
+        /// The direct chat with the person: the chat whose only other member they are, made when
+        /// there is none (FeedUtils.GetOrCreateChatWithIdentities).
+        /// </summary>
+        public static Task<Model.Feed> CreateDirectFeedAsync(Model.Identity person)
+        {
+            return FeedUtils.GetOrCreateChatWithIdentities(new List<Model.Identity> { person }, reuse: true);
+        }
+
+        /// <summary>
         /// Adds the people as contacts, here and on the service: each is stored and shown; an
         /// account becomes one of this account's contacts, any other identity goes to the
         /// address book for the service to match.

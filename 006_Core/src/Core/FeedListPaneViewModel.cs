@@ -278,7 +278,7 @@ namespace Core
 			if (create)
 			{
 				Core.GA.TrackEvent(GA.Category.Onboarding, GA.Action.FriendChatPromptAccepted);
-				var feed = await Core.ActionUtility.CreateDirectFeedAsync(identity.Id);
+				var feed = await Core.ActionUtility.CreateDirectFeedAsync(identity);
 				return feed;
 			}
 			else

@@ -124,7 +124,7 @@ namespace Core
 					return feed;
 				}
 			}
-			feed = await ActionUtility.CreateFeedAsync ();
+			feed = await ActionUtility.CreateFeedAsync (null, null, null);
 			await AddIdentitiesToFeed (feed, identities);
 			return feed;
 		}
@@ -132,7 +132,7 @@ namespace Core
 		public static async Task<Feed> GetOrCreateEmptyChat()
 		{
 			var empty = App.Shared.Storage.Locked (sc => sc.App.GetEmptyChat ());
-			return empty ?? await ActionUtility.CreateFeedAsync();
+			return empty ?? await ActionUtility.CreateFeedAsync(null, null, null);
 		}
 
 		/// <summary>
