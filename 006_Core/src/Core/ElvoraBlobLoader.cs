@@ -11,7 +11,7 @@ using System.Net.Http;
 
 namespace Core
 {
-    public class ElvoraBlobLoader
+    public partial class ElvoraBlobLoader
     {
         /// <summary>
         /// Returns the cached file for the URL, downloading it on a miss; returns null on a

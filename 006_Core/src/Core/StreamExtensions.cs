@@ -4,7 +4,8 @@ using System.Threading.Tasks;
 namespace Core
 {
     /// <summary>
-    /// Reading a whole stream into memory (GarteviaBlobProcessor.SaveAndHashBlobAsync).
+    /// Reading a whole stream into memory (GarteviaBlobProcessor.SaveAndHashBlobAsync, the voice
+    /// note's recording).
     /// </summary>
     public static class StreamExtensions
     {
@@ -12,6 +13,14 @@ namespace Core
         /// Reads the stream to its end. With a limit, a longer stream is refused with
         /// GarteviaBlobProcessor.FileTooLargeException as soon as it passes the limit.
         /// </summary>
+        /// <summary>
+        /// The stream's bytes to its end (CommonUtils.ReadAsByteArray), called on the stream.
+        /// </summary>
+        public static byte[] ReadAsByteArray(this Stream stream)
+        {
+            return CommonUtils.ReadAsByteArray(stream);
+        }
+
         public static async Task<byte[]> ReadFullyAsync(this Stream stream, int? maxLength)
         {
             using (var memory = new MemoryStream())

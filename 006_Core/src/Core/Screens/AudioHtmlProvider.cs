@@ -32,7 +32,7 @@ namespace Core.Screens
 			Binding = new PlatformBinding<AudioRecorderHtmlProvider.INativeBinding>(binding);
 			_AudioInterface = new AudioRecorderInterface ();
 			_Context = context;
-			var currentFeed = Shared.Storage.Locked (delegate(AppStorageContext sc) { return sc.GetObjectById<Feed>(feedId); });
+			var currentFeed = Shared.Storage.Locked (delegate(AppModel.AppStorageContext sc) { return sc.GetObjectById<Feed>(feedId); });
 			_FeedId = feedId;
 			_FeedKey = currentFeed.Identifier;
 			_FeedIdentity = AppSupport.Shared.MyAccountPrincipal;
