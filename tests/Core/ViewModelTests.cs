@@ -1,0 +1,70 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using Core;
+using Core.App;
+using Core.Model;
+using Xunit;
+
+namespace Tests.Core
+{
+    /// <summary>
+    /// View models and the start-up task on the app's own database, made in a folder of the test's
+    /// (the app's data folder is the home folder on the host).
+    /// </summary>
+    public class ViewModelTests
+    {
+        static ViewModelTests()
+        {
+            var home = Path.Combine(Path.GetTempPath(), "viewmodel-tests-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(home);
+            Environment.SetEnvironmentVariable("HOME", home);
+        }
+
+        static void AddContact(string principal, string name)
+        {
+            Shared.Storage.Locked(sc => ContactProcessor.AddOrUpdateIdentity(sc, Task.CompletedTask, principal, name,
+                hasCustomName: true, display: global::Core.AppModel.DisplayIdentityType.ExplicitShow));
+        }
+
+        // Sets the filter and waits for the list the filter gives (it is worked out off the
+        // caller's thread).
+        static string[] Filter(ContactsViewModel contacts, string text)
+        {
+            var before = contacts.Items;
+            contacts.FilterText = text;
+            var deadline = DateTime.UtcNow.AddSeconds(10);
+            while (ReferenceEquals(contacts.Items, before) && DateTime.UtcNow < deadline)
+                Thread.Sleep(20);
+            return contacts.Items.Select(c => c.ContactName).OrderBy(n => n).ToArray();
+        }
+
+        [Fact]
+        public async Task TheContactsListFiltersStoredContactsByNameAndAddress()
+        {
+            await DatabaseHelpers.DatabaseCreationTask;
+            AddContact("email:ann@example.com", "Ann Lee");
+            AddContact("email:bob@example.com", "Bob Ray");
+            AddContact("phone:+15550100199", "Cy Wu");
+
+            var contacts = new ContactsViewModel();
+            Assert.Equal(new[] { "Ann Lee" }, Filter(contacts, "lee"));
+            Assert.Equal(new[] { "Bob Ray" }, Filter(contacts, "bob@ex"));
+            Assert.Equal(new[] { "Cy Wu" }, Filter(contacts, "+1555"));
+            // One letter matches only where a name or an address begins with it.
+            Assert.Equal(new[] { "Bob Ray" }, Filter(contacts, "b"));
+        }
+
+        [Fact]
+        public async Task TheStartupTaskReachesItsEndOnTheHost()
+        {
+            var startup = AppSupport.StartupApplicationTask;
+            Assert.Same(startup, await Task.WhenAny(startup, Task.Delay(TimeSpan.FromSeconds(30))));
+            await startup;
+            Assert.True(AppSupport.LazyStartupApplicationTask.IsCompleted);
+            Assert.True(DatabaseHelpers.DatabaseExists);
+        }
+    }
+}
