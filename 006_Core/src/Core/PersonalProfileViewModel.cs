@@ -15,7 +15,7 @@ namespace Core
         {
         }
 
-        public AppModel.Identity Identity
+        public Model.Identity Identity
         {
             get { return App.Shared.Storage.Locked(sc => sc.App.DefaultIdentity); }
         }
