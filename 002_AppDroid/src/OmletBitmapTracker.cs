@@ -415,7 +415,7 @@ namespace App.Droid
             {
                 // Copied through a temporary file and then renamed, so a reader never sees a half
                 // written file at the final path.
-                using (var s = Core.Xamarin.LocalAsset(resource))
+                using (var s = Core.PlatformUtils.GetAssetStream(resource))
                 using (var fs = new System.IO.FileStream(path + ".part", System.IO.FileMode.Create))
                 {
                     await s.CopyToAsync(fs);

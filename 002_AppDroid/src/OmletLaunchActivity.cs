@@ -235,7 +235,7 @@ namespace App.Droid
         {
 
             OmletApp.PendingIntentAddContact = null;
-            ExceptionSupport.IgnoreExceptions( ActionUtils.DoMutualAddContactAsync (uri).ContinueWith(OnContactAdded), true);
+            ExceptionSupport.IgnoreExceptions( ActionUtility.DoMutualAddContactAsync (uri).ContinueWith(OnContactAdded), true);
 
         }
 
@@ -264,7 +264,7 @@ namespace App.Droid
             var runtimeError = Task.FromResult<Exception>(null);
             try
             {
-                var feed = await ActionUtils.NewJoinFeedAsync(decoded, pin);
+                var feed = await ActionUtility.NewJoinFeedAsync(decoded, pin);
                 GA.TrackEvent(GA.Category.Sharing, GA.Action.SharingFeedLinkJoin);
                 RunOnUiThread(() =>
                                   {
