@@ -9,7 +9,7 @@ namespace Core
     /// <summary>
     /// Lists a gamer's best scores, with at most 12 games taken from the shared games list.
     /// </summary>
-    public class GamerBestScoresViewModelList : ViewModelList<GameScoreItem>
+    public partial class GamerBestScoresViewModelList : ViewModelList<GameScoreItem>
     {
         string _GamerId;
         /// <summary>
@@ -110,16 +110,16 @@ namespace Core
         {
             var list = new List<GameScoreItem> ();
             int indexCount = 0;
-            // The location is awaited but not used later in this method.
-            var location = await SessionManager.Instance.GetLocation ();
+            // The last stored location goes with each score request.
+            var location = GamesUtil.CurrentLocationIgnoreInvalid;
 
-            foreach (var app in _GamesListViewModel.ListItems) {
+            foreach (var app in _GamesListViewModel.Items) {
                 // Caps the list at the first 12 games in the shared list's order.
                 if (indexCount >= 12) {
                     break;
                 }
                 var gameScoreItem = new GameScoreItem (app);
-                gameScoreItem.HasLocalScore = SessionManager.Instance.HasLocalGameScore (app.ApplicationId);
+                gameScoreItem.HasLocalScore = HasLocalGameScore (app.ItemId);
                 list.Add (gameScoreItem);
                 indexCount++;
             }
@@ -127,11 +127,11 @@ namespace Core
             foreach (var item in list) {
                 // Scores are fetched one at a time, in list order. When opt-in is known to be
                 // false, no request is made and the game is treated as unscored.
-                var gameScoreResponse = (_IsUserOptedIn == null || (bool)_IsUserOptedIn) ? await ProfileManager.GetGameScore (item.ElvoraAppItem.ApplicationId, _GamerId) : null;
+                var gameScoreResponse = (_IsUserOptedIn == null || (bool)_IsUserOptedIn) ? await GamesUtil.GetHighScore (item.ElvoraAppItem.ItemId, location.Lat, location.Lng, _GamerId) : null;
                 //  sum up score
-                if (ListItems.Count == 0) {
+                if (Items.Count == 0) {
                     // Only a response that carries a Rank counts as played.
-                    if (gameScoreResponse != null && gameScoreResponse.Rank != null) {
+                    if (gameScoreResponse != null && gameScoreResponse.GlobalRank != null) {
                         _CountOfGamePlayedItems++;
 
                         item.ScoreResponse = gameScoreResponse;
@@ -139,12 +139,11 @@ namespace Core
                     } else {
                         // Unscored games get a placeholder response, so the list still shows the
                         // game.
-                        item.ScoreResponse = new LDScoreResponse (DateTime.MinValue, 0, 0,
-                            new LDItemId (0, 0, 0), 0, 0);
+                        item.ScoreResponse = new LDScoreResponse ();
                         Add (item);
                     }
                 } else {
-                    if (gameScoreResponse != null && gameScoreResponse.Rank != null) {
+                    if (gameScoreResponse != null && gameScoreResponse.GlobalRank != null) {
                         _CountOfGamePlayedItems++;
 
                         item.ScoreResponse = gameScoreResponse;
@@ -155,8 +154,7 @@ namespace Core
                         // Here the placeholder is assigned to the local variable, not to
                         // item.ScoreResponse. The added item keeps a null response and HasScore
                         // stays false.
-                        gameScoreResponse = new LDScoreResponse (DateTime.MinValue, 2, 2,
-                            new LDItemId (0, 0, 0), 0, 0);
+                        gameScoreResponse = new LDScoreResponse ();
                         Add (item);
                     }
                 }

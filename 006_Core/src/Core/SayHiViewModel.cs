@@ -42,15 +42,15 @@ namespace Core
 			foreach (SayHiContactItem item in identities)
 			{
 
-				Feed sayHiFeed = await App.Shared.Storage.Locked<Feed>(sc => sc.App.GetSayHiFeed(item.Identity));
+				Feed sayHiFeed = await App.Shared.Storage.Locked<Task<Feed>>(sc => sc.App.GetSayHiFeed(item.Identity));
 
-				await ctx.SendTextMessage("Hi", sayHiFeed.LocalId);
+				await ctx.SendTextMessage("Hi", sayHiFeed.Id);
 
 				// The address-book entry is removed only after its message is sent, so an unsent
 				// contact stays in the list.
-				await App.Shared.Storage.Locked((apis) =>
+				await App.Shared.Storage.LockedAsync((apis) =>
 				{
-					apis.App.RemoveAddressBookEntryByIdentityId(item.Identity.LocalId);
+					apis.App.RemoveAddressBookEntryByIdentityId(item.Identity.Id);
 				});
 			}
 

@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 
 namespace Core
 {
@@ -17,6 +18,20 @@ namespace Core
         public static void Locked(this AppModel.AppStorageContext context, Action<AppModel.AppStorageContext> accessor)
         {
             Model.StorageContextExtensions.Locked(context, accessor);
+        }
+
+        /// <summary>
+        /// Locked, run on a pool thread: the caller awaits the accessor's result (or its end)
+        /// instead of waiting for the context's lock.
+        /// </summary>
+        public static Task<TReturn> LockedAsync<TReturn>(this AppModel.AppStorageContext context, Func<AppModel.AppStorageContext, TReturn> accessor)
+        {
+            return Model.StorageContextExtensions.LockedAsync(context, accessor);
+        }
+
+        public static Task LockedAsync(this AppModel.AppStorageContext context, Action<AppModel.AppStorageContext> accessor)
+        {
+            return Task.Run(() => Locked(context, accessor));
         }
     }
 }

@@ -31,5 +31,16 @@ namespace Core
 				});
 			}
 		}
+
+		/// <summary>
+		/// Appends the item: a new list with it at the end takes the place of Items (the screen
+		/// is told as for any new list).
+		/// </summary>
+		public void Add(TModel item)
+		{
+			var items = new List<TModel>(_Items);
+			items.Add(item);
+			Items = items;
+		}
 	}
 }

@@ -439,6 +439,19 @@ namespace Core.AppModel
 				return Db.Query<T>(_SqlListHasAppAddressBookContacts);
 			}
 
+			/// <summary>
+			/// Takes the identity out of the address book's people (the say-hi list), as once it
+			/// has been greeted; the next address book import marks it again.
+			/// </summary>
+			public void RemoveAddressBookEntryByIdentityId(long identityId)
+			{
+				var identity = _Context.GetObjectById<Model.Identity>(identityId);
+				if (identity == null)
+					return;
+				identity.InAddressBook = false;
+				_Context.UpdateObject(identity);
+			}
+
 			public List<T> GetVisibleContacts<T>() where T : new()
 			{
 				return Db.Query<T>(_SqlListVisibleContacts);
@@ -586,6 +599,29 @@ namespace Core.AppModel
 					.OrderByDescending(feed => feed.RenderableTime ?? 0)
 					.FirstOrDefault();
 			}
+
+			/// <summary>
+			/// The chat the say-hi screen greets the person in: the direct chat with them, made
+			/// when there is none (ActionUtility.CreateDirectFeedAsync).
+			/// </summary>
+			public System.Threading.Tasks.Task<Model.Feed> GetSayHiFeed(Model.Identity person)
+			{
+				return ActionUtility.CreateDirectFeedAsync(person);
+			}
+
+			/// <summary>
+			/// Whether the store holds a high score of the game (its encoded id) that one of this
+			/// device's own identities posted.
+			/// </summary>
+			public bool HasOwnHighScore(byte[] encodedGameId)
+			{
+				return Db.ExecuteScalar<int>(_SqlCountOwnHighScores, "highScore", encodedGameId) > 0;
+			}
+
+			static readonly string _SqlCountOwnHighScores = " SELECT COUNT(*) FROM Obj o, Identity i WHERE o." + ColumnName<Model.DbObj>.Of(x => x.Type) + "=?"
+				+ " AND o." + ColumnName<Model.DbObj>.Of(x => x.EncodedGameId) + "=?"
+				+ " AND o." + ColumnName<Model.DbObj>.Of(x => x.SenderId) + "=i." + ColumnName<Identity>.Of(x => x.Id)
+				+ " AND i." + ColumnName<Identity>.Of(x => x.Owned) + "=1";
 
 			private bool IsDirectChatWith(long feedId, long personId)
 			{
