@@ -13,7 +13,6 @@ using Xamarin.Geolocation;
 using Core;
 using Core.Model;
 using Core.Html;
-using Core.Json;
 
 using Gartevia;
 

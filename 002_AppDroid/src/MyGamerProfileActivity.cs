@@ -7,7 +7,6 @@ using Android.Support.V4.App;
 using Android.Support.V4.Content;
 using Android.Views;
 using Android.Widget;
-using App.Droid.Common;
 using Core.Html;
 using Vernacular;
 

@@ -11,9 +11,6 @@ using System.Threading;
 using Android.Graphics;
 using DK.Ostebaronen.Droid.ViewPagerIndicator;
 using Core;
-using Core.Android.BaseActivity;
-using Core.AndroidSupport;
-using Core.Android.CachedImageView;
 
 namespace App.Droid
 {

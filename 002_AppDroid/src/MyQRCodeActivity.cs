@@ -16,7 +16,6 @@ using Core;
 using ZXing;
 using ZXing.Common;
 
-using Core.Integrations;
 using Core.Model;
 using Core.Nearby;
 using Core.Html;

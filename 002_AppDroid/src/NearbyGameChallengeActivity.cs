@@ -2,7 +2,6 @@ using Android.App;
 using Android.Content.PM;
 using Android.Graphics;
 using Android.Content;
-using Core.Games;
 using Android.Graphics.Drawables;
 using Android.OS;
 using Android.Widget;
@@ -11,11 +10,7 @@ using Android.Util;
 using Android.Views;
 using Core.Model;
 using Android.Gms.Analytics;
-using Core.LogicLayer;
-using Core.LogicLayer.Gallery;
 using Android.Media;
-using Core.Android;
-using Core.LogicLayer.Widgets;
 using Gartevia;
 
 namespace App.Droid

@@ -64,7 +64,7 @@ namespace App.Droid
         private NearbyGamerProfile _NextGamer;
 
         // The image loader tracker and configuration
-        private ElvoraBitmapTracker _Tracker;
+        private OmletBitmapTracker _Tracker;
         private TaskCompletionSource<bool> _FindingDialog;
         private View _PreviousGamerView;
         private View _CurrentGamerView;
@@ -136,7 +136,7 @@ namespace App.Droid
         /// <param name="savedInstanceState">Saved instance state.</param>
 		public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
-            _Tracker = new ElvoraBitmapTracker();
+            _Tracker = new OmletBitmapTracker();
             _CancellationSourceNextGamer = new CancellationTokenSource();
             _CancellationSourceCurrentGamer = new CancellationTokenSource();
 
@@ -1399,7 +1399,7 @@ namespace App.Droid
                 var cachedBitmap = await ElvoraBitmapLoader.LoadFromUri(new Uri(app.AppItem.ThumbnailSourceUri), icon.LayoutParameters.Width, icon.LayoutParameters.Height);
                 int centerX, centerY;
                 // The stored scaled centre sets the crop point for the centre-inside scaling.
-                ElvoraBitmapTracker.ComputeScaledCenter(app.AppItem.ThumbnailScaledCenter, out centerX, out centerY);
+                OmletBitmapTracker.ComputeScaledCenter(app.AppItem.ThumbnailScaledCenter, out centerX, out centerY);
                 ElvoraBitmapLoader.Scale(ref cachedBitmap, icon.LayoutParameters.Width, icon.LayoutParameters.Height, ImageView.ScaleType.CenterInside.ToDroid(), centerX, centerY);
                 icon.SetImageBitmap(cachedBitmap.Bitmap);
             }

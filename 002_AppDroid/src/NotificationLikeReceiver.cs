@@ -3,7 +3,6 @@ using Core;
 using Core.App;
 using Core.Model;
 using Core.Messaging;
-using Core.Secret;
 
 
 namespace App.Droid

@@ -379,7 +379,7 @@ namespace App.Droid {
             return Vernacular.Catalog.Format(msgFormat, sender.Name);
         }
 
-        public void SetRefNotificationForFeed(AppStorageContext storage, LDMessage obj, YJBlobReference reference,
+        public void SetRefNotificationForFeed(Core.AppModel.AppStorageContext storage, LDMessage obj, YJBlobReference reference,
                                               long timestamp)
         {
             // Blob references with no push type, or of type "picture", never produce a
@@ -510,7 +510,7 @@ namespace App.Droid {
             
         }
 
-        public void SetObjNotificationForFeed(AppStorageContext storage, DbObj obj, long timestamp)
+        public void SetObjNotificationForFeed(Core.AppModel.AppStorageContext storage, DbObj obj, long timestamp)
         {
             // Objects carrying "smsInfo" are first offered to other receivers through an ordered
             // broadcast. Their notification is decided in OobBroadcastReceiver, not here.
@@ -533,7 +533,7 @@ namespace App.Droid {
             return json != null && json.ContainsKey("smsInfo");
         }
 
-        public void InternalSetObjNotificationForFeed(AppStorageContext storage, DbObj obj, long timestamp)
+        public void InternalSetObjNotificationForFeed(Core.AppModel.AppStorageContext storage, DbObj obj, long timestamp)
         {
             // Messages stamped before the initial install are ignored, so messages dated before
             // the install never produce a notification.

@@ -72,7 +72,7 @@ namespace App.Droid
 			_ViewModel.NotificationTapped(this, notification.NotificationId);
 		}
 
-		public void NotificationSelected(Notification notification)
+		public void NotificationSelected(Core.Model.Notification notification)
 		{
 			// Pop back into post chooser and return the notification.
 			var result = new Intent();
@@ -143,7 +143,7 @@ namespace App.Droid
 		private async void LoadImageAsync(View view, ViewHolder holder, NotificationParams notification)
 		{
 			try {
-				var loaded = await ElvoraBitmapLoader.GetProfileBitmapAsync(
+				var loaded = await OmletBitmapLoader.GetProfileBitmapAsync(
 					view.Context,
 					notification.IconHash,
 					_ImageSize,
@@ -169,7 +169,7 @@ namespace App.Droid
 		{
 			public long Id { get; set; }
 			public RoundedImageView Icon { get; set; }
-			public ElvoraBitmapLoader.CachedBitmap IconCachedBitmap { get; set; }
+			public OmletBitmapLoader.CachedBitmap IconCachedBitmap { get; set; }
 			public CancellationTokenSource CancellationTokenSource { get; set; }
 			public View RootView { get; set; }
 			public TextView Text { get; set; }

@@ -705,7 +705,7 @@ namespace App.Droid {
             }
         }
 
-        private AppStorageContext _Storage {
+        private Core.AppModel.AppStorageContext _Storage {
             get {
                 if (__Storage == null) {
 					Core.Model.DatabaseHelpers.DatabaseCreationTask.Wait();
@@ -848,10 +848,10 @@ namespace App.Droid {
         }
 
         private SQLiteDatabase __Database;
-        private AppStorageContext __Storage;
+        private Core.AppModel.AppStorageContext __Storage;
 		private bool _NetworkInitialized;
 
-        public static Feed FeedForUri(AppStorageContext storage, Android.Net.Uri uri) {
+        public static Feed FeedForUri(Core.AppModel.AppStorageContext storage, Android.Net.Uri uri) {
             var provided = GetProvidedType(uri);
             if (provided == Provided.FeedWithId) {
                 lock (storage) {
@@ -869,7 +869,7 @@ namespace App.Droid {
             return null;
         }
 		
-		public static async Task<Feed> FeedForGroupOrContact(AppStorageContext storage, Android.Net.Uri uri) {
+		public static async Task<Feed> FeedForGroupOrContact(Core.AppModel.AppStorageContext storage, Android.Net.Uri uri) {
 			var provided = GetProvidedType(uri);
 			if (provided == Provided.FeedWithId) {
                 return FeedForUri(storage, uri);

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 
 using Core;
 using Core.App;
-using Core.Data;
 using Core.Html;
 using Core.Model;
 
@@ -19,8 +18,6 @@ using Android.Support.V4.View;
 using Android.Support.V4.App;
 using Java.IO;
 
-using Omlet;
-using Vernacular = Core.Vernacular;
 
 using Object = System.Object;
 using AndroResource = global::Android.Resource;

@@ -2,7 +2,6 @@ using Core;
 using Core.Model;
 using Core.Html;
 using Android.Content;
-using Omlet;
 
 namespace App.Droid
 {

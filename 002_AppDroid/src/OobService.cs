@@ -1,14 +1,9 @@
 using System;
-using LgbBin;
-using Zaldaria.Elvora.Ui;
-using Android.Net.Wifi;
 using Android.Runtime;
 using Android.Telephony;
-using ZXing.Utils;
 using Android.Content;
 using Android.Database;
 using Android.Net;
-using Zaldaria.Elvora.Data.Bindings;
 using Android.App;
 using Android.OS;
 using Core;

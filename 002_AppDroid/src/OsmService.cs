@@ -12,25 +12,13 @@ using SQLite;
 
 using Core;
 using Core.App;
-using Core.Helpers.MDbg;
 using Core.Html;
 using Core.Messaging;
 using Core.Model;
-using Core.Murmur;
 using Core.Nearby;
-using Core.Render;
-using Core.Sets;
-using Core.Widget;
 
-using Zaldaria.Elvora.UI;
-using Zaldaria.Elvora.Util;
 
 using Zaldaria.Osm;
-using Zaldaria.Osm.Chat;
-using Zaldaria.Osm.Chat.Channels;
-using Zaldaria.Osm.Comments;
-using Zaldaria.Osm.PostAction;
-using Zaldaria.Osm.Stream;
 
 using Vernacular;
 

@@ -17,7 +17,6 @@ using Xamarin.Geolocation;
 using System.Runtime.Serialization.Json;
 using Core.Nearby;
 using System.Threading;
-using Javax.Crypto.Spec;
 using ModernHttpClient;
 using Core.Model;
 

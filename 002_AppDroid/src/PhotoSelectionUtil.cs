@@ -8,12 +8,10 @@ using Core;
 using Core.Model;
 using Core.Screens;
 using Core.Html;
-using Android.OS.Storage;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Security.Cryptography;
 using Xamarin.Media;
-using Core.Stickers;
 
 
 namespace App.Droid

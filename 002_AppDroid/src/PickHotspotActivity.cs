@@ -18,7 +18,6 @@ using Core.Html;
 using Core.Protocol;
 using Core.Screens;
 using Core.Nearby;
-using Core.Protocol.Converter;
 
 
 namespace App.Droid

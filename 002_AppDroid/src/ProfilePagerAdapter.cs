@@ -11,7 +11,6 @@ using Android.Support.V4.View;
 using Android.App;
 using Android.Support.V13.App;
 using Android.Runtime;
-using App.Droid.Views;
 using Java.Lang;
 
 namespace App.Droid

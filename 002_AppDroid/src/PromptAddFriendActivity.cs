@@ -10,12 +10,9 @@ using Android.Locations;
 using Android.Gms.Maps;
 using Android.Graphics;
 using System.Threading;
-using HockeyApp;
-using HockeyApp.Android;
 using Android.Views;
 using Core;
 using Core.Model;
-using Core.Model.I;
 using Android.Net;
 
 namespace App.Droid

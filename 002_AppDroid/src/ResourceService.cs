@@ -10,7 +10,6 @@ using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 using Core;
-using Core.Api;
 using Core.Http;
 using Core.Html;
 using Core.Messaging;

@@ -5,15 +5,9 @@ using Gartevia;
 
 using Java.Lang;
 
-using Core.Direct;
-using Core.Store;
-using Core.Api;
 using Xamarin;
 using Android.Content.PM;
 using Core.Model;
-using Core.Logging;
-using Core.ForeignLanguage;
-using Core.Directory;
 
 namespace App.Droid
 {
