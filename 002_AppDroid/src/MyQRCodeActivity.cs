@@ -132,7 +132,7 @@ namespace App.Droid
                 });
 
                 // 1. QR Code
-                string addMeLink = await ActionUtils.GetAddMeLinkAsync ();
+                string addMeLink = await ActionUtility.GetAddMeLinkAsync ();
                 // A null or empty link means no network or service answer; the user is told and
                 // the activity closes before any encoding is tried.
                 if (string.IsNullOrEmpty (addMeLink)) {

@@ -129,7 +129,7 @@ namespace App.Droid
                 // Loaded from preferences once, then cached; every set writes through to storage.
                 if (_PushCount == null)
                 {
-                    _PushCount = AppPreferences.Load().Get<int>("PushCounter");
+                    _PushCount = AppPreferences.Load().Get<int>("PushCounter", 0);
                 }
                 return _PushCount.Value;
             }
@@ -153,16 +153,16 @@ namespace App.Droid
 
         public static async void ReceiveObjectFromPush(Context context, LDMessage obj)
         {
-            AppSupport.LogEvent("Pushes", "Got", obj.Message, 0);
+            GA.TrackEvent("Pushes", "Got", obj.Id.Type, 0);
 
             bool wasKnownConnectionAvailable = KnownConnectionAvailable;
             if (!wasKnownConnectionAvailable)
             {
-                await Pipeline.SharedInstance.Incoming.HandleObject(obj);
+                await GarteviaMessageProcessor.ReceivedFromExternalChannel(obj);
             }
             else
             {
-                await Pipeline.SharedInstance.Incoming.HandleObject(obj);
+                await GarteviaMessageProcessor.ReceivedFromExternalChannel(obj);
             }
         }
         

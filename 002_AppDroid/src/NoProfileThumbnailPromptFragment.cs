@@ -191,7 +191,7 @@ namespace App.Droid
 					// The processed upload bytes are stored as the hash to match, and OnUpdate
 					// compares them with the thumbnail hash it receives.
 					_ToUpdateThumbnailHash = bytes;
-					ActionUtils.ChangeProfile (name, bytes);
+					ActionUtility.ChangeProfile (name, bytes);
 				} catch {
 				}
 			}

@@ -31,7 +31,7 @@ namespace App.Droid
 			context.StartService(startService);
 
 			var feed = Core.App.Shared.Storage.Locked((sc)=>sc.GetObjectById<Feed>(feedId));
-			Pipeline.SharedInstance.Client.MessageSender.ScheduleMessage(new LikeSender(feed, obj));
+			Pipeline.SharedInstance.Client.MessageSender.ScheduleMessage(new LikeSender(feed, obj, false));
 		}
 	}
 }

@@ -148,7 +148,7 @@ namespace App.Droid
                			_NotificationManager.Cancel(notificationId);
 			        }
 
-			        Core.Messaging.Pipeline.SharedInstance.Client.MessageSender.ScheduleMessage(new Core.App.LikeSender(feed, obj));
+			        Core.Messaging.Pipeline.SharedInstance.Client.MessageSender.ScheduleMessage(new Core.App.LikeSender(feed, obj, false));
 		        }
 
 		        if (intent.Action == ActionReplyWithText)

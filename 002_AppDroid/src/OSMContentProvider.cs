@@ -875,7 +875,7 @@ namespace App.Droid {
                 return FeedForUri(storage, uri);
 			} else if (provided == Provided.IdentityWithId) {
                 long identityId = ContentUris.ParseId(uri);
-                return await ActionUtils.GetDirectFeedAsync(identityId);
+                return await ActionUtility.GetDirectFeedAsync(identityId, true);
 			}
 			return null;
 		}

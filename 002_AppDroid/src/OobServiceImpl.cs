@@ -30,7 +30,7 @@ namespace App.Droid
             var recipientIds = new List<RawIdentity>(identifiers.Length);
             foreach (var number in identifiers)
             {
-                var rawIdentity = RawIdentity.Create(number, RawIdentity.IdentityType.Phone);
+                var rawIdentity = RawIdentity.Create(number, RawIdentity.IdentityType.PhoneNumber);
                 recipientIds.Add(rawIdentity);
             }
             return recipientIds;
@@ -40,7 +40,7 @@ namespace App.Droid
         {
             if (senderNumber == null)
             {
-                var myIds = IdentityUtils.OwnedIdentitiesOfType(RawIdentity.IdentityType.Sms);
+                var myIds = IdentityUtils.OwnedIdentitiesOfType(RawIdentity.IdentityType.PhoneNumber);
                 if (myIds.Count > 0)
                 {
                     senderNumber = myIds[0].Value;
@@ -65,7 +65,7 @@ namespace App.Droid
             RawIdentity sender = null;
             try
             {
-                sender = RawIdentity.Create(senderNumber, RawIdentity.IdentityType.Phone);
+                sender = RawIdentity.Create(senderNumber, RawIdentity.IdentityType.PhoneNumber);
             }
             catch { }
             if (sender == null)
@@ -127,7 +127,7 @@ namespace App.Droid
         {
             if (sender == null)
             {
-                var myIds = IdentityUtils.OwnedIdentitiesOfType(RawIdentity.IdentityType.Sms);
+                var myIds = IdentityUtils.OwnedIdentitiesOfType(RawIdentity.IdentityType.PhoneNumber);
                 if (myIds.Count > 0)
                 {
                     sender = myIds[0].Value;
@@ -147,7 +147,7 @@ namespace App.Droid
             RawIdentity senderIdentity;
             try
             {
-                senderIdentity = RawIdentity.Create(sender, RawIdentity.IdentityType.Phone);
+                senderIdentity = RawIdentity.Create(sender, RawIdentity.IdentityType.PhoneNumber);
             }
             catch
             {
@@ -170,7 +170,7 @@ namespace App.Droid
                     RawIdentity recipientIdentity;
                     try
                     {
-                        recipientIdentity = RawIdentity.Create(number, RawIdentity.IdentityType.Phone);
+                        recipientIdentity = RawIdentity.Create(number, RawIdentity.IdentityType.PhoneNumber);
                     }
                     catch
                     {
@@ -271,7 +271,7 @@ namespace App.Droid
                                 {
                                     var accountHash = resp.Accounts[accountIter++];
                                     var recipientIdentity = recipientLdIdentity.ToRawIdentity();
-                                    Core.App.ContactProcessor.AddOrUpdateIdentity((AppStorageContext)storage, commit, recipientIdentity, null, null, null, accountHash, false);
+                                    Core.App.ContactProcessor.AddOrUpdateIdentity((Core.AppModel.AppStorageContext)storage, commit, recipientIdentity, null, null, null, accountHash, false);
                                 }
 
                                 var privateGroupKey = FeedUtils.MakeCanonicalFeedKey(resp.Accounts, "s").Encoded;
@@ -371,7 +371,7 @@ namespace App.Droid
             RawIdentity senderIdentity = null;
             try
             {
-                senderIdentity = RawIdentity.Create(phoneNumber, RawIdentity.IdentityType.Phone);
+                senderIdentity = RawIdentity.Create(phoneNumber, RawIdentity.IdentityType.PhoneNumber);
             }
             catch { }
             if (senderIdentity == null)
@@ -417,7 +417,7 @@ namespace App.Droid
                             commit.ContinueWith(t =>
                             {
                                 lastRead.SendDirectAsync(rawSender, recipients, "s")
-                                        .IgnoreExceptions(reportNet: true);
+                                        .IgnoreExceptions(warnEx: true);
                             });
                         }
                         catch (Exception e)
@@ -426,7 +426,7 @@ namespace App.Droid
                         }
                     }
                 }
-                ((AppStorageContext)storage).App.ResetUnreadCount(localFeed.Id, readTime, 0);
+                ((Core.AppModel.AppStorageContext)storage).App.ResetUnreadCount(localFeed.Id, readTime, 0);
             });
         }
 

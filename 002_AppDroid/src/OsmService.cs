@@ -184,7 +184,7 @@ namespace App.Droid
 
 			ExceptionSupport.IgnoreExceptions(Task.Run(() => {
 				try {
-					ActionUtils.IntitiateLogout(false).Wait();
+					ActionUtility.IntitiateLogout(false).Wait();
 				}
 				catch {
 				}

@@ -245,7 +245,7 @@ namespace App.Droid {
         public override Android.Net.Uri CreateControlFeed() 
         {
             Initialize(true);
-            var newFeed = Core.ActionUtils.CreateFeedWithKeyAsync(null, null).Result;
+            var newFeed = Core.ActionUtility.CreateFeedWithKeyAsync(null, null).Result;
             using (Core.App.AppPipelineProvider.Instance.CreateStorageContext())
             {
                 return OSMContentProvider.UriForFeed(newFeed);
@@ -260,7 +260,7 @@ namespace App.Droid {
         public override Android.Net.Uri CreateControlFeedWithMembers(long[] identityIds) 
         {
             Initialize(true);
-            var newFeed = Core.ActionUtils.CreateFeedWithKeyAsync(null, null).Result;
+            var newFeed = Core.ActionUtility.CreateFeedWithKeyAsync(null, null).Result;
             using (var appContext = Core.App.AppPipelineProvider.Instance.CreateStorageContext())
             {
                 var self = appContext.App.DefaultIdentity;
@@ -287,7 +287,7 @@ namespace App.Droid {
             Initialize(true);
             using (var appContext = Core.App.AppPipelineProvider.Instance.CreateStorageContext())
             {
-                var group = Core.ActionUtils.CreateFeedAsync(null, null, null).Result;
+                var group = Core.ActionUtility.CreateFeedAsync(null, null, null).Result;
                 var idCount = new List<Core.Model.Identity>(identityIds.Length);
                 foreach(var identityId in identityIds)
                 {
@@ -319,7 +319,7 @@ namespace App.Droid {
             }
             using (var appContext = Core.App.AppPipelineProvider.Instance.CreateStorageContext())
             {
-                var group = Core.ActionUtils.CreateFeedAsync(feedName, thumbnail, null).Result;
+                var group = Core.ActionUtility.CreateFeedAsync(feedName, thumbnail, null).Result;
 
                 // A null identityIds argument creates the chat with no added members.
                 if (identityIds != null)
@@ -436,13 +436,13 @@ namespace App.Droid {
                 // first, then the name.
                 if (thumbnailUri == null)
                 {
-                    ActionUtils.SetFeedName(feed.Id, feedName);
+                    ActionUtility.SetFeedName(feed.Id, feedName);
                     return;
                 }
                 var result = PlatformUtils.ResizeImage( new System.Uri(thumbnailUri.ToString()), 640, true, false);
                 var picUri = AppSupport.Shared.SaveAndHashBlob(result.Image);
-                ActionUtils.SetFeedPicture(feed.Id, picUri);
-                ActionUtils.SetFeedName(feed.Id, feedName);
+                ActionUtility.SetFeedPicture(feed.Id, picUri);
+                ActionUtility.SetFeedName(feed.Id, feedName);
             }
         }
 

@@ -334,7 +334,7 @@ namespace App.Droid
                     // upload when an identity arrives whose thumbnail hash equals them.
                     _ToUpdateThumbnailHash = rawData;
                     _IconOverlayLayout.Visibility = ViewStates.Visible;
-                    ActionUtils.ChangeProfile(userName, rawData);
+                    ActionUtility.ChangeProfile(userName, rawData);
                 }
                 catch
                 {

@@ -79,7 +79,7 @@ namespace App.Droid
 
 		public async void AddContact (System.Uri uri)
 		{
-			ExceptionSupport.IgnoreExceptions(ActionUtils.DoMutualAddContactAsync(uri).ContinueWith(t => {
+			ExceptionSupport.IgnoreExceptions(ActionUtility.DoMutualAddContactAsync(uri).ContinueWith(t => {
 				if (!t.IsCanceled && !t.IsFaulted)
 				{
 					if (CallingActivity != null)

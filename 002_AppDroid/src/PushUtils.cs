@@ -38,7 +38,7 @@ public static class PushUtils
 		get
 		{
 			PushProvider provider;
-			if (!System.Enum.TryParse(AppPreferences.Load().Get<string>("pushProvider"), out provider))
+			if (!System.Enum.TryParse(AppPreferences.Load().Get<string>("pushProvider", null), out provider))
 			{
 				return null;
 			}
