@@ -1,5 +1,4 @@
 using System.Dynamic;
-using ApplicationUtils;
 
 using Android.Content;
 using Android.Graphics;

@@ -4,7 +4,6 @@ using Android.Content;
 using Android.OS;
 using Android.Widget;
 using Android.Util;
-using OmletMusic;
 using System.Net.Http;
 using Android.Locations;
 using Android.Gms.Maps;
