@@ -23,7 +23,7 @@ namespace App.Droid
         {
             base.OnCreate(bundle);
 			this.Title = Catalog.GetString ("My Game Profile");
-            SetContentView(Resource.Layout.ActivityFragment);
+            SetContentView(Resource.Layout.Activity_Fragment);
 
 
 			// After a recreate the fragment manager restores the profile fragment under this tag,

@@ -117,7 +117,7 @@ namespace App.Droid
                 };
 
 
-            _ProfileRegion = view.FindViewById<RelativeLayout>(Resource.Id.ProfileRegion);
+            _ProfileRegion = view.FindViewById<RelativeLayout>(Resource.Id.profile_region);
 
 
             DisplayMetrics displaymetrics = new DisplayMetrics();
@@ -133,7 +133,7 @@ namespace App.Droid
             _ProfileRegion.LayoutParameters = regionParams;
 
 
-            var _Shadow = view.FindViewById<CoordinatedHeader>(Resource.Id.Shadow);
+            var _Shadow = view.FindViewById<CoordinatedHeader>(Resource.Id.shadow);
             // The indicator stays hidden until the adapter is attached, so empty tabs never flash
             // on screen.
             _Indicator.Visibility = ViewStates.Gone;

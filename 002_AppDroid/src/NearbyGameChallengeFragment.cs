@@ -167,20 +167,20 @@ namespace App.Droid
                     _ViewModel.ReportGamer(_CurrentGamer.Account);
                 }
             };
-            _Container = view.FindViewById<RelativeLayout>(Resource.Id.imageLayout);
+            _Container = view.FindViewById<RelativeLayout>(Resource.Id.image_layout);
             _Container.SetClipChildren(false);
             _Container.SetClipToPadding(false);
 
-            _PicturePlaceHolder = view.FindViewById<RelativeLayout>(Resource.Id.picturePlaceHolder);
-            _ChallengeButton = view.FindViewById<Button>(Resource.Id.challengeButton);
+            _PicturePlaceHolder = view.FindViewById<RelativeLayout>(Resource.Id.picture_placeholder);
+            _ChallengeButton = view.FindViewById<Button>(Resource.Id.challenge_button);
             _RunButton = view.FindViewById<Button>(Resource.Id.runIcon);
-            _PreviousButton = view.FindViewById<Button>(Resource.Id.previousIcon);
-            _ChallengeImage = view.FindViewById<ImageView>(Resource.Id.challengeImage);
+            _PreviousButton = view.FindViewById<Button>(Resource.Id.previous_icon);
+            _ChallengeImage = view.FindViewById<ImageView>(Resource.Id.challenge_image);
             _PreviousIcon = view.FindViewById<ImageView>(Resource.Id.previousImage);
-            _ChallengeText = view.FindViewById<TextView>(Resource.Id.challengeText);
-            _PreviousText = view.FindViewById<TextView>(Resource.Id.previousText);
+            _ChallengeText = view.FindViewById<TextView>(Resource.Id.challenge_text);
+            _PreviousText = view.FindViewById<TextView>(Resource.Id.previous_text);
             _PreviousText.Text = _ViewModel.LocalizedBack;
-            _PassText = view.FindViewById<TextView>(Resource.Id.passText);
+            _PassText = view.FindViewById<TextView>(Resource.Id.pass_text);
             _PassText.Text = _ViewModel.LocalizedNext;
 
             _ChallengeText.Text = _ViewModel.LocalizedChallenge;
@@ -263,7 +263,7 @@ namespace App.Droid
                 playerImage.ImageBitmap = b;
 
                 var playerName = _CurrentGamerView.FindViewById<TextView>(Resource.Id.gamerNameText);
-                playerName.Text = _TutorialViewModel.LocalizedElvoraAIPlayer;
+                playerName.Text = _TutorialViewModel.LocalizedOmletAIPlayer;
                 playerName.Typeface = _TypeFace;
 
                 var playerLocation = _CurrentGamerView.FindViewById<TextView>(Resource.Id.gamerLocationText);
@@ -303,7 +303,7 @@ namespace App.Droid
                 playerImage.ImageBitmap = b;
 
                 var playerName = _NextGamerView.FindViewById<TextView>(Resource.Id.gamerNameText);
-                playerName.Text = _TutorialViewModel.LocalizedElvoraRobotPlayer;
+                playerName.Text = _TutorialViewModel.LocalizedOmletRobotPlayer;
                 playerName.Typeface = _TypeFace;
 
                 var playerLocation = _NextGamerView.FindViewById<ImageView>(Resource.Id.gameApp2Icon);
@@ -1396,11 +1396,11 @@ namespace App.Droid
             // item id.
             if (!string.IsNullOrEmpty(app.AppItem.ThumbnailSourceUri))
             {
-                var cachedBitmap = await ElvoraBitmapLoader.LoadFromUri(new Uri(app.AppItem.ThumbnailSourceUri), icon.LayoutParameters.Width, icon.LayoutParameters.Height);
+                var cachedBitmap = await OmletBitmapLoader.LoadFromUri(new Uri(app.AppItem.ThumbnailSourceUri), icon.LayoutParameters.Width, icon.LayoutParameters.Height);
                 int centerX, centerY;
                 // The stored scaled centre sets the crop point for the centre-inside scaling.
                 OmletBitmapTracker.ComputeScaledCenter(app.AppItem.ThumbnailScaledCenter, out centerX, out centerY);
-                ElvoraBitmapLoader.Scale(ref cachedBitmap, icon.LayoutParameters.Width, icon.LayoutParameters.Height, ImageView.ScaleType.CenterInside.ToDroid(), centerX, centerY);
+                OmletBitmapLoader.Scale(ref cachedBitmap, icon.LayoutParameters.Width, icon.LayoutParameters.Height, ImageView.ScaleType.CenterInside.ToDroid(), centerX, centerY);
                 icon.SetImageBitmap(cachedBitmap.Bitmap);
             }
             else

@@ -128,7 +128,7 @@ namespace App.Droid
 				holder.RootView.SetBackgroundColor(Color.White);
 			}
 
-			if (notification.Type == NotificationType.FEED_CLOUD_ICON) {
+			if (notification.Type == NotificationType.Cloud) {
 				holder.CloudIcon.Visibility = ViewStates.Visible;
 				holder.Icon.Visibility = ViewStates.Gone;
 			} else {
@@ -191,7 +191,7 @@ namespace App.Droid
 			{
 				var id = 0;
 				if (source.Equals("heart.png")) {
-					id = Resource.Drawable.heart;
+					id = Resource.Drawable.Heart;
 				} else {
 					return null;
 				}

@@ -354,7 +354,7 @@ namespace App.Droid
 						currentCell = (ViewGroup)_Activity.LayoutInflater.Inflate (Resource.Layout.OmletBrand_TitleImageCell, null);
 						titleLbl    = currentCell.FindViewById<TextView> (Resource.Id.SignupTitleLbl);
 						fgImage     = currentCell.FindViewById<ImageView>(Resource.Id.fgImage);
-						bgImage     = currentCell.FindViewById<ImageView>(Resource.Id.bgImage);
+						bgImage     = currentCell.FindViewById<ImageView>(Resource.Id.bg_image);
 						var galvorioLayout = currentCell.FindViewById<RelativeLayout>(Resource.Id.GalvorioLogoLayout);
 						if (_IsHuawel) {
 							galvorioLayout.Visibility = ViewStates.Visible;
@@ -369,35 +369,35 @@ namespace App.Droid
 						titleLbl  	= currentCell.FindViewById<TextView> (Resource.Id.SignupTitleLbl);
 						textLbl   	= currentCell.FindViewById<TextView> (Resource.Id.SignupTextLbl); 
 						fgImage     = currentCell.FindViewById<ImageView>(Resource.Id.fgImage);
-						bgImage     = currentCell.FindViewById<ImageView>(Resource.Id.bgImage);
+						bgImage     = currentCell.FindViewById<ImageView>(Resource.Id.bg_image);
 						progressBar = currentCell.FindViewById<ProgressBar>(Resource.Id.progressBar);
 					break;
 					case OmletBrandViewModel.Panel.PanelType.BackgroundOmletLogo:
 						currentCell = (ViewGroup)_Activity.LayoutInflater.Inflate (Resource.Layout.OmletBrand_FeatureCell, null);
 						titleLbl    = currentCell.FindViewById<TextView> (Resource.Id.SignupTitleLbl);
 						fgImage     = currentCell.FindViewById<ImageView>(Resource.Id.fgImage);
-						bgImage     = currentCell.FindViewById<ImageView>(Resource.Id.bgImage);
+						bgImage     = currentCell.FindViewById<ImageView>(Resource.Id.bg_image);
 						progressBar = currentCell.FindViewById<ProgressBar>(Resource.Id.progressBar);
 						break;
 					case OmletBrandViewModel.Panel.PanelType.FeatureMoments:
 						currentCell = (ViewGroup)_Activity.LayoutInflater.Inflate (Resource.Layout.OmletBrand_FeatureCell, null);
 						titleLbl    = currentCell.FindViewById<TextView> (Resource.Id.SignupTitleLbl);
 						fgImage     = currentCell.FindViewById<ImageView>(Resource.Id.fgImage);
-						bgImage     = currentCell.FindViewById<ImageView>(Resource.Id.bgImage);
+						bgImage     = currentCell.FindViewById<ImageView>(Resource.Id.bg_image);
 						progressBar = currentCell.FindViewById<ProgressBar>(Resource.Id.progressBar);
 						break;
 					case OmletBrandViewModel.Panel.PanelType.FeatureRealtimeVoiceChats:
 						currentCell = (ViewGroup)_Activity.LayoutInflater.Inflate (Resource.Layout.OmletBrand_FeatureCell, null);
 						titleLbl    = currentCell.FindViewById<TextView> (Resource.Id.SignupTitleLbl);
 						fgImage     = currentCell.FindViewById<ImageView>(Resource.Id.fgImage);
-						bgImage     = currentCell.FindViewById<ImageView>(Resource.Id.bgImage);
+						bgImage     = currentCell.FindViewById<ImageView>(Resource.Id.bg_image);
 						progressBar = currentCell.FindViewById<ProgressBar>(Resource.Id.progressBar);
 						break;
 					case OmletBrandViewModel.Panel.PanelType.FeatureScreenStreaming:
 						currentCell = (ViewGroup)_Activity.LayoutInflater.Inflate (Resource.Layout.OmletBrand_FeatureCell, null);
 						titleLbl    = currentCell.FindViewById<TextView> (Resource.Id.SignupTitleLbl);
 						fgImage     = currentCell.FindViewById<ImageView>(Resource.Id.fgImage);
-						bgImage     = currentCell.FindViewById<ImageView>(Resource.Id.bgImage);
+						bgImage     = currentCell.FindViewById<ImageView>(Resource.Id.bg_image);
 						progressBar = currentCell.FindViewById<ProgressBar>(Resource.Id.progressBar);
 						break;
 					}

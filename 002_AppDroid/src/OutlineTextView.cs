@@ -48,10 +48,10 @@ namespace App.Droid
 				var styled = this.Context.ObtainStyledAttributes(attrs, Resource.Styleable.OutlineTextView);
 		    
 				try {
-					OutlineColor   = styled.GetColor (Resource.Styleable.OutlineTextView_OutlineColor, (int)DefaultOutlineColor);
+					OutlineColor   = styled.GetColor (Resource.Styleable.OutlineTextView_outlineColor, (int)DefaultOutlineColor);
           // OutlineSize comes back in pixels, and the default of 30 is used as raw pixels without
           // density scaling.
-          OutlineSize    = styled.GetDimensionPixelSize(Resource.Styleable.OutlineTextView_OutlineSize, DefaultOutlineSize);
+          OutlineSize    = styled.GetDimensionPixelSize(Resource.Styleable.OutlineTextView_outlineSize, DefaultOutlineSize);
 				} finally {
 					styled.Recycle ();
 				}
@@ -66,16 +66,16 @@ namespace App.Droid
       // up with the fill; with a size of 40 the glyphs are drawn at 30.
       this.strokePaint.TextSize = this.TextSize - 10;
       this.strokePaint.SetTypeface(_TypeFace);
-      this.strokePaint.SetStyle(Paint.Style.Stroke);
+      this.strokePaint.SetStyle(Android.Graphics.Paint.Style.Stroke);
       this.strokePaint.StrokeWidth = OutlineSize;
-      this.strokePaint.TextAlign = Paint.Align.Center;
+      this.strokePaint.TextAlign = Android.Graphics.Paint.Align.Center;
 
       this.textPaint = new Paint();
       this.textPaint.AntiAlias = true;
       this.textPaint.Color = new Color(this.CurrentTextColor);
       this.textPaint.TextSize = this.TextSize - 10;
       this.textPaint.SetTypeface(_TypeFace);
-      this.textPaint.TextAlign = Paint.Align.Center;
+      this.textPaint.TextAlign = Android.Graphics.Paint.Align.Center;
     }
     
     private void SetDefaultValues()

@@ -46,7 +46,7 @@ namespace App.Droid
 			_ViewModel = new PromptAddFriendViewModel();
 			SetContentView(Resource.Layout.add_friend);
 
-			_ProfileImage = FindViewById<RoundedImageView>(Resource.Id.profile_image_view); 
+			_ProfileImage = FindViewById<RoundedImageView>(Resource.Id.profileImageView); 
 			_ProfileName = FindViewById<TextView>(Resource.Id.text1);
 			_AddContactButton = FindViewById<Button>(Resource.Id.add_contact);
 			_AddContactButton.Text = _ViewModel.LocalizedAddContact;

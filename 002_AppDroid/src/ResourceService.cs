@@ -35,7 +35,7 @@ namespace App.Droid
         /// </summary>
         public static string UriForActivityIcon(Activity context, Intent intent)
         {
-            var iconRoot = Path.Combine(PlatformUtils.AppDataDirectoryPrivate, "icons");
+            var iconRoot = System.IO.Path.Combine(PlatformUtils.AppDataDirectoryPrivate, "icons");
             if (!Directory.Exists(iconRoot))
             {
                 Directory.CreateDirectory(iconRoot);
@@ -43,7 +43,7 @@ namespace App.Droid
 
             var packageName = intent.Component.PackageName;
             var packageInfo = context.PackageManager.GetPackageInfo(packageName, 0);
-            var filePath = Path.Combine(iconRoot, string.Format("{0}-{1}.png", packageName, packageInfo.VersionCode));
+            var filePath = System.IO.Path.Combine(iconRoot, string.Format("{0}-{1}.png", packageName, packageInfo.VersionCode));
             var url = @"file://"+filePath;
             
             // A cached file is returned without decoding the icon again.
