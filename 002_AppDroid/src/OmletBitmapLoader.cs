@@ -157,7 +157,7 @@ namespace App.Droid {
         public static async Task<Bitmap> GetFeedIconBitmapAsync(Context context, string feedIdentifier, byte[] feedThumbnailHash, int maxSize, CancellationToken ct) {
             // A positive maxSize asks the blob processor for a sized thumbnail. Zero asks for the
             // plain thumbnail.
-            BlobFilter filter = maxSize > 0 ? BlobFilter.ThumbWithSize : BlobFilter.Thumb;
+            BlobFilter filter = maxSize > 0 ? BlobFilter.LongEdge : BlobFilter.None;
 
             // No feed present for user, return default image
             if (feedThumbnailHash == null) {
@@ -184,7 +184,7 @@ namespace App.Droid {
         /// <returns></returns>
         public static async Task<Bitmap> GetImageBitmapAsync(Context context, string feedIdentifier, byte[] thumbnailHash, int maxSize, CancellationToken ct) {
             ct.ThrowIfCancellationRequested();
-            BlobFilter filter = maxSize > 0 ? BlobFilter.ThumbWithSize : BlobFilter.Thumb;
+            BlobFilter filter = maxSize > 0 ? BlobFilter.LongEdge : BlobFilter.None;
             string filePath = await Core.Messaging.Pipeline.SharedInstance.Client.BlobProcessor.PathForHashAsync(feedIdentifier, thumbnailHash, filter, true, ct, maxSize);
             ct.ThrowIfCancellationRequested();
             return await GetReducedBitmapFromFile(context, filePath, maxSize, ct);
@@ -498,7 +498,7 @@ namespace App.Droid {
 
                 ct.ThrowIfCancellationRequested();
 
-                BlobFilter filter = maxSize > 0 ? BlobFilter.ThumbWithSize : BlobFilter.Thumb;
+                BlobFilter filter = maxSize > 0 ? BlobFilter.LongEdge : BlobFilter.None;
 
                 //
                 // Handle no specific size blobs
@@ -620,7 +620,7 @@ namespace App.Droid {
 
                 ct.ThrowIfCancellationRequested();
 
-                BlobFilter filter = maxSize > 0 ? BlobFilter.ThumbWithSize : BlobFilter.Thumb;
+                BlobFilter filter = maxSize > 0 ? BlobFilter.LongEdge : BlobFilter.None;
 
                 //
                 // Handle no specific size blobs
@@ -783,7 +783,7 @@ namespace App.Droid {
 
                 ct.ThrowIfCancellationRequested();
 
-                BlobFilter filter = maxSize > 0 ? BlobFilter.ThumbWithSize : BlobFilter.Thumb;
+                BlobFilter filter = maxSize > 0 ? BlobFilter.LongEdge : BlobFilter.None;
 
                 //
                 // Handle null thumbnail hashes - generally these are for system bitmaps present in the resources
