@@ -19,10 +19,10 @@ namespace App.Droid
 		{
 			// The long-running indicator stays up until the chooser has been started, since
 			// disposing it ends the using block.
-			using (var p = Core.App.Reactivate().ShowLongRunning())
+			using (var p = activity.ShowLongRunning())
 			{
 				var feed = Core.App.Shared.Storage.Locked(sc => sc.GetObjectById<Core.Model.Feed>(feedId));
-				var url = await feed.GetProfileUrl();
+				var url = await ActionUtility.GetFeedSharingLinkAsync(feed);
 
 				var intent = new Android.Content.Intent ();
 				intent.SetAction (Android.Content.Intent.ActionSend);

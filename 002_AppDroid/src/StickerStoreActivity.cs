@@ -8,7 +8,7 @@ using Core;
 using Android.Views;
 using Android.Widget;
 using Android.Views.InputMethods;
-using Core.PlatformUtils;
+using static Core.PlatformUtils;
 using StickerItem = Core.Model.StickerItem;
 using Android.Graphics;
 using Java.Lang;

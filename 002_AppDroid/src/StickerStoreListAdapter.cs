@@ -15,7 +15,7 @@ using Java.IO;
 using static Core.StickerUtils;
 using System.Threading;
 using Android.Graphics;
-using Core.PlatformUtils;
+using static Core.PlatformUtils;
 using Vernacular;
 
 namespace App.Droid
@@ -39,7 +39,7 @@ namespace App.Droid
 		public override View GetView(int position, View convertView, ViewGroup parent)
 		{
 			var item = Items[position];
-			string locale = ElvoraUILocale.Language;
+			string locale = OmletUILocale.Language;
 			ViewHolder holder;
 			if (convertView == null)
 			{
@@ -186,7 +186,7 @@ namespace App.Droid
 		{
                 if (holder.Id == stickerPack.Id)
                 {
-                    void d(object sender, DownloadProgress e)
+                    void d(object sender, StickerUtils.DownloadProgress e)
                     {
                         // A negative value signals a failed download: the button returns to
                         // enabled and the stored progress resets to 0, so a later bind doesn't
