@@ -10,12 +10,9 @@ using Android.Locations;
 using Android.Gms.Maps;
 using Android.Graphics;
 using System.Threading;
-using HockeyApp;
-using HockeyApp.Android;
 using Android.Views;
 using Core;
 using Core.Model;
-using Core.Model.I;
 using Android.Net;
 
 namespace App.Droid
@@ -82,7 +79,7 @@ namespace App.Droid
 
 		public async void AddContact (System.Uri uri)
 		{
-			ExceptionSupport.IgnoreExceptions(ActionUtils.DoMutualAddContactAsync(uri).ContinueWith(t => {
+			ExceptionSupport.IgnoreExceptions(ActionUtility.DoMutualAddContactAsync(uri).ContinueWith(t => {
 				if (!t.IsCanceled && !t.IsFaulted)
 				{
 					if (CallingActivity != null)
