@@ -263,7 +263,7 @@ namespace App.Droid
 				width = PlatformUtils.ConvertDipToPix(120);
 			}
 
-			_Tracker.GetProfileBitmapFromHash(contact.ThumbnailHash, width, BlobFilter.RoundCrop, holder.CancellationSource.Token,
+			_Tracker.GetProfileBitmapFromHash(contact.ThumbnailHash, width, BlobFilter.Circle, holder.CancellationSource.Token,
 			                                  (b, initial) => {
 				// The check is repeated in the callback because the row may have been recycled
 				// while the bitmap loaded.

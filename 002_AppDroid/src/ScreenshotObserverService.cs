@@ -75,10 +75,10 @@ namespace App.Droid {
 			// chat.
 			BindOsmService();
 
-			List<AppStorageContext.FeedWithPictures> feeds = new List<AppStorageContext.FeedWithPictures>();
+			List<Core.AppModel.AppStorageContext.FeedWithPictures> feeds = new List<Core.AppModel.AppStorageContext.FeedWithPictures>();
 			// Storage is shared with other threads, so feeds are read while holding its lock.
 			lock (Core.App.Shared.Storage) {
-				IEnumerable<AppStorageContext.FeedWithPictures> appFeeds = Core.App.Shared.Storage.App.ListFeedsWithPictures<AppStorageContext.FeedWithPictures>(4);
+				IEnumerable<Core.AppModel.AppStorageContext.FeedWithPictures> appFeeds = Core.App.Shared.Storage.App.ListFeedsWithPictures<Core.AppModel.AppStorageContext.FeedWithPictures>(4);
 				foreach (var feed in appFeeds) {
 					LDFeed ldFeed = LDFeed.Decode(feed.Identifier);
 					// Feeds of kind "c" or "s" are skipped, so at most four feeds remain, and

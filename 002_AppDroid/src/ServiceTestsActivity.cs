@@ -60,7 +60,7 @@ namespace App.Droid
                 Console.WriteLine("Not logged in!");
                 return;
             }
-            using (AppStorageContext database = AppPipelineProvider.Instance.CreateStorageContext(null))
+            using (Core.AppModel.AppStorageContext database = AppPipelineProvider.Instance.CreateStorageContext(null))
             {
                 // Picks up to 10 rows starting at a random id. With max(id) = 100, the start is
                 // some id from 0 to 99, so fewer than 10 rows may come back near the top.
@@ -281,7 +281,7 @@ namespace App.Droid
 
         private void TestServiceBinding()
         {
-            using (AppStorageContext database = AppPipelineProvider.Instance.CreateStorageContext(null))
+            using (Core.AppModel.AppStorageContext database = AppPipelineProvider.Instance.CreateStorageContext(null))
             {
                 List<MBlob> h = database.DatabaseConnection.Query<MBlob>("SELECT * FROM MBlob WHERE id >= (abs(random()) % (SELECT max(id) FROM MBlob)) LIMIT 10");
                 int i = 0;

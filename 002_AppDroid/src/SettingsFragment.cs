@@ -854,7 +854,7 @@ namespace App.Droid
             var index                               = 0;
 
             var provider                            = default(MapServiceProvider);
-            if (!MapServiceUtils.TryLoadFromPref(ref provider))
+            if (!MapServiceUtils.TryLoadFromPref(out provider))
                 provider                            = DroidMapServiceUtils.DefaultProvider(Activity);
 
             if (items.ContainsKey(provider))

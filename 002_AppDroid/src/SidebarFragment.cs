@@ -125,7 +125,7 @@ namespace App.Droid {
             _ProfileElvoraId = root.FindViewById<TextView>(Resource.Id.profileNumberTextView);
             _Tracker.RegisterDispose(_ProfileElvoraId);
             _ProfileElvoraIdIndicator = root.FindViewById<TextView>(Resource.Id.profileNumberTextViewIndicator);
-            _ProfileElvoraIdIndicator.Text = _ViewModel.LocalizedAddElvoraID;
+            _ProfileElvoraIdIndicator.Text = _ViewModel.LocalizedAddOmletID;
             _Tracker.RegisterDispose(_ProfileElvoraIdIndicator);
 
             _ProfileImageView = root.FindViewById<ImageView>(Resource.Id.profileImageView);
@@ -135,7 +135,7 @@ namespace App.Droid {
             _ProfileView.Click += OnClickProfile;
 
             _SectionChatTextView = root.FindViewById<TextView>(Resource.Id.sidebar_Section_chat_title);
-            _SectionChatTextView.Text = _ViewModel.LocalizedElvoraChat;
+            _SectionChatTextView.Text = _ViewModel.LocalizedOmletChat;
 
             _ChatsButton = root.FindViewById<RelativeLayout>(Resource.Id.sidebar_chat_layout);
             _Tracker.RegisterDispose(_ChatsButton);
@@ -172,7 +172,7 @@ namespace App.Droid {
             _SectionGameLineView = root.FindViewById<View>(Resource.Id.sidebar_games_line_view);
 
             _SectionGameTextView = root.FindViewById<TextView>(Resource.Id.sidebar_Section_game_title);
-            _SectionGameTextView.Text = _ViewModel.LocalizedElvoraArcade;
+            _SectionGameTextView.Text = _ViewModel.LocalizedOmletArcade;
 
             _GamesButton = root.FindViewById<RelativeLayout>(Resource.Id.sidebar_games_layout);
             _Tracker.RegisterDispose(_GamesButton);
@@ -246,7 +246,7 @@ namespace App.Droid {
                 Identity identity = Core.App.Shared.Storage.Locked(sc => sc.App.DefaultIdentity);
                 // The ID is read before dispatching so the UI closure uses the value seen together
                 // with this identity rather than one read later.
-                string identityElvoraId = _ViewModel.ElvoraId;
+                string identityElvoraId = _ViewModel.OmletId;
                 if (identity != null)
                 {
                     new DispatchAdapter().Invoke(() =>
@@ -340,7 +340,7 @@ namespace App.Droid {
             // change while another screen is shown. Without games the whole section including its
             // header and divider is hidden; without opt-in only the Games entry stays, leading to
             // the intro.
-            if(!ElvoraApp.SupportsGames)
+            if(!OmletApp.SupportsGames)
             {
                 _SectionGameView.Visibility = ViewStates.Gone;
                 _SectionGameLineView.Visibility = ViewStates.Gone;
@@ -424,7 +424,7 @@ namespace App.Droid {
 
             // The success callback sets the bitmap and returns true; the second callback clears
             // the image so no stale photo stays when nothing can be loaded.
-            _Tracker.GetProfileBitmapFromHash(thumbnailHash, width, BlobFilter.AvatarRoundBlue, _ProfilePictureCancelationTokenSource.Token, (b, initial) =>
+            _Tracker.GetProfileBitmapFromHash(thumbnailHash, width, BlobFilter.Circle, _ProfilePictureCancelationTokenSource.Token, (b, initial) =>
             {
                 _ProfileImageView.SetImageBitmap(b);
                 return true;
@@ -461,7 +461,7 @@ namespace App.Droid {
         /// </summary>
         private void HandleGameSettingsChanged(object sender, EventCoordinator.GameSettingsChangedEventArgs e)
         {
-            if(e.SettingsType == GamesUtil.GameSettings.Type.Challenge)
+            if(e.SettingsType == GamesUtil.GameSettings.Type.ACCEPT_CHALLENGE)
                 UpdateChallengeRequestsIndicator();
         }
 
@@ -732,7 +732,7 @@ namespace App.Droid {
                 case ScreenType.Chats: {
                     FeedListFragment chats = new FeedListFragment();
                     // On tablets the chat list gets a "sel" flag in its arguments.
-                    if(ElvoraApp.IsTablet)
+                    if(OmletApp.IsTablet)
                     {
                         Bundle bundle = new Bundle();
                         bundle.PutBoolean("sel", true);

@@ -105,7 +105,7 @@ namespace App.Droid
             // Skips the load when the view has been rebound to another holder.
             if (!holder.ThumbnailUrl.Equals(((ViewHolder)view.Tag).ThumbnailUrl))
                 return;
-			_Tracker.GetBitmapFromUrl (image.ThumbnailUrl, image.ThumbnailReferrerUrl, ImageSearchFragment.THUMBNAIL_HEIGHT, BlobFilter.DetectFrames, holder.CancellationTokenSource.Token, (b, initial) => {
+			_Tracker.GetBitmapFromUrl (image.ThumbnailUrl, image.ThumbnailReferrerUrl, ImageSearchFragment.THUMBNAIL_HEIGHT, BlobFilter.None, holder.CancellationTokenSource.Token, (b, initial) => {
 
 				// Checks the URL again when the bitmap arrives, because the cell may have scrolled
 				// to another item in the meantime. Returning false reports that the bitmap was not

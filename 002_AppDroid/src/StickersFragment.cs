@@ -1242,7 +1242,7 @@ namespace App.Droid
 				}
 			}
 
-			private Feed afe(AppStorageContext sc) 
+			private Feed afe(Core.AppModel.AppStorageContext sc) 
 			{
 				return sc.GetObjectById<Feed>(_Fragment._FeedId);
 			}

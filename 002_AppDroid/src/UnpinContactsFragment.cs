@@ -268,7 +268,7 @@ namespace App.Droid
                 size = PlatformUtils.ConvertDipToPix(120);
             }
 
-            _Tracker.GetProfileBitmapFromHash(contact.ThumbnailHash, size, BlobFilter.SimilarSize, holder.CancellationTokenSource.Token, delegate(Bitmap bitmap, bool initial)
+            _Tracker.GetProfileBitmapFromHash(contact.ThumbnailHash, size, BlobFilter.LongEdge, holder.CancellationTokenSource.Token, delegate(Bitmap bitmap, bool initial)
             {
                 // Drops the bitmap if the row was rebound while loading; false reports it unused.
                 if (tag != ((ViewHolder)view.Tag).Id)

@@ -121,7 +121,7 @@ namespace App.Droid
 			try
 			{
 				url = await Core.Messaging.Pipeline.SharedInstance.Client.BlobProcessor.PathForHashAsync(_FeedKey, hash,
-					Core.BlobFilter.FileWholeHashVerification, true, cancelToken).ConfigureAwait(false);
+					Core.BlobFilter.None, true, cancelToken).ConfigureAwait(false);
 				BlobPath = url;
 			}
 			catch (OperationCanceledException)

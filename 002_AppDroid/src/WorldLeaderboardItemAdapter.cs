@@ -144,7 +144,7 @@ namespace App.Droid
 			if (size <= 0) {
 				size = PlatformUtils.ConvertDipToPix(50);
 			}
-			_Tracker.GetProfileBitmapFromHash(hash, size, BlobFilter.Small, holder.CancellationSource.Token, (b, initial) => 
+			_Tracker.GetProfileBitmapFromHash(hash, size, BlobFilter.LongEdge, holder.CancellationSource.Token, (b, initial) => 
 				{
                     holder.Icon.SetImageBitmap(b);
 					return true;
