@@ -1,5 +1,4 @@
 using System.Dynamic;
-using ApplicationUtils;
 
 using Android.Content;
 using Android.Graphics;
@@ -13,7 +12,6 @@ using Xamarin.Geolocation;
 using Core;
 using Core.Model;
 using Core.Html;
-using Core.Json;
 
 using Gartevia;
 

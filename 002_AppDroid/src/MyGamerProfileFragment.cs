@@ -11,9 +11,6 @@ using System.Threading;
 using Android.Graphics;
 using DK.Ostebaronen.Droid.ViewPagerIndicator;
 using Core;
-using Core.Android.BaseActivity;
-using Core.AndroidSupport;
-using Core.Android.CachedImageView;
 
 namespace App.Droid
 {
@@ -120,7 +117,7 @@ namespace App.Droid
                 };
 
 
-            _ProfileRegion = view.FindViewById<RelativeLayout>(Resource.Id.ProfileRegion);
+            _ProfileRegion = view.FindViewById<RelativeLayout>(Resource.Id.profile_region);
 
 
             DisplayMetrics displaymetrics = new DisplayMetrics();
@@ -136,7 +133,7 @@ namespace App.Droid
             _ProfileRegion.LayoutParameters = regionParams;
 
 
-            var _Shadow = view.FindViewById<CoordinatedHeader>(Resource.Id.Shadow);
+            var _Shadow = view.FindViewById<CoordinatedHeader>(Resource.Id.shadow);
             // The indicator stays hidden until the adapter is attached, so empty tabs never flash
             // on screen.
             _Indicator.Visibility = ViewStates.Gone;

@@ -4,18 +4,14 @@ using Android.Content;
 using Android.OS;
 using Android.Widget;
 using Android.Util;
-using OmletMusic;
 using System.Net.Http;
 using Android.Locations;
 using Android.Gms.Maps;
 using Android.Graphics;
 using System.Threading;
-using HockeyApp;
-using HockeyApp.Android;
 using Android.Views;
 using Core;
 using Core.Model;
-using Core.Model.I;
 using Android.Net;
 
 namespace App.Droid
@@ -50,7 +46,7 @@ namespace App.Droid
 			_ViewModel = new PromptAddFriendViewModel();
 			SetContentView(Resource.Layout.add_friend);
 
-			_ProfileImage = FindViewById<RoundedImageView>(Resource.Id.profile_image_view); 
+			_ProfileImage = FindViewById<RoundedImageView>(Resource.Id.profileImageView); 
 			_ProfileName = FindViewById<TextView>(Resource.Id.text1);
 			_AddContactButton = FindViewById<Button>(Resource.Id.add_contact);
 			_AddContactButton.Text = _ViewModel.LocalizedAddContact;
@@ -82,7 +78,7 @@ namespace App.Droid
 
 		public async void AddContact (System.Uri uri)
 		{
-			ExceptionSupport.IgnoreExceptions(ActionUtils.DoMutualAddContactAsync(uri).ContinueWith(t => {
+			ExceptionSupport.IgnoreExceptions(ActionUtility.DoMutualAddContactAsync(uri).ContinueWith(t => {
 				if (!t.IsCanceled && !t.IsFaulted)
 				{
 					if (CallingActivity != null)
