@@ -43,8 +43,8 @@ namespace App.Droid
         {
 			base.OnCreate (bundle);
 
-            _MainView = new BenchWebView (this);
-            _MainView.SetBackgroundColor (Color.Transparent);
+            _MainView = BenchWebView.Create (this);
+            _MainView.View.SetBackgroundColor (Color.Transparent);
 
             var extraEmail = Intent.GetStringExtra(PARAMETER_EMAIL);
             var extraPhone = Intent.GetStringExtra(PARAMETER_PHONE);
@@ -106,7 +106,7 @@ namespace App.Droid
                 }
 
                 RegisterWebView(_MainView);
-                SetContentView(_MainView);
+                SetContentView(_MainView.View);
             }
             else
             {

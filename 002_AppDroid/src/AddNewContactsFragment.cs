@@ -792,7 +792,7 @@ namespace App.Droid
 				// Before layout the icon's width is still 0. In that case the request falls back
 				// to 120 dip, so the decode always has a nonzero target size.
 				if (targetSize == 0) targetSize = PlatformUtils.ConvertDipToPix(120);
-				_Tracker.GetProfileBitmapFromHash(contact.ThumbnailHash, targetSize, BlobFilter.Thumbnail, holder.CancellationSource.Token, (b, initial) =>
+				_Tracker.GetProfileBitmapFromHash(contact.ThumbnailHash, targetSize, BlobFilter.None, holder.CancellationSource.Token, (b, initial) =>
 				             {
 					if (tag != ((ViewHolder) view.Tag).Id) return false;
 					holder.Icon.SetImageBitmap(b);

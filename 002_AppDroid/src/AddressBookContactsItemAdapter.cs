@@ -236,7 +236,7 @@ namespace App.Droid
                 // anyone else gets invite or invited.
                 if (item.HasAppDate != null)
                 {
-                    if (item.Display == Core.AppModel.DisplayIdentityType.ImplicitShow || item.Display == Core.AppModel.DisplayIdentityType.ExplicitShow)
+                    if (item.Display == DisplayIdentityType.ImplicitShow || item.Display == DisplayIdentityType.ExplicitShow)
                     {
                         holder.AddedButton.Visibility = ViewStates.Visible;
                     }
@@ -302,7 +302,7 @@ namespace App.Droid
             if (displayWidth == 0)
                 displayWidth = PlatformUtils.ConvertDipToPix(120);
 
-            _Tracker.GetProfileBitmapFromHash(contact.ThumbnailHash, displayWidth, BlobFilter.MemCachedIdenticonPng, holder.CancellationSource.Token, (Bitmap b, bool initial) =>
+            _Tracker.GetProfileBitmapFromHash(contact.ThumbnailHash, displayWidth, BlobFilter.None, holder.CancellationSource.Token, (Bitmap b, bool initial) =>
                 {
                     // Checked again inside the callback because the bitmap arrives later;
                     // returning false leaves a recycled row's image untouched.

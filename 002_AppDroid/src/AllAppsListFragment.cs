@@ -260,9 +260,9 @@ namespace App.Droid
 				try
 				{
 
-					if ((app as ElvoraIntentDrawerAppItem) != null)
+					if ((app as OmletIntentDrawerAppItem) != null)
 					{
-						holder.Icon.SetImageDrawable((app as ElvoraIntentDrawerAppItem).DrawableIcon);
+						holder.Icon.SetImageDrawable((app as OmletIntentDrawerAppItem).DrawableIcon);
 
 					} else if (app.IsBundled) {
 						var result = await OmletBitmapLoader.GetAppIconAssetBitmapAsync (view.Context, app.IconBlobLinkString, size, holder.CancellationTokenSource.Token);

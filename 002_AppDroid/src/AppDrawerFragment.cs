@@ -181,7 +181,7 @@ namespace App.Droid
                 // press and this lookup.
                 var _realPosition = ((AppViewHolder)((GridView)sender).GetChildAt(e.Position).Tag).RealPosition;
                 var app = _Apps[_realPosition];
-                var appItem = StorageContextExtensions.Locked<AppItem, AppStorageContext>(Core.App.Shared.Storage, (sc) =>
+                var appItem = StorageContextExtensions.Locked<AppItem, Core.AppModel.AppStorageContext>(Core.App.Shared.Storage, (sc) =>
                 {
                     return sc.GetObjectByKey<AppItem>(app.AppItem.ItemId);
 
@@ -507,7 +507,7 @@ namespace App.Droid
             _Predecessor = Arguments.GetInt ("PredecessorType");
 
 
-            _Feed = StorageContextExtensions.Locked<Core.Model.Feed, AppStorageContext>(Core.App.Shared.Storage, (sc) =>
+            _Feed = StorageContextExtensions.Locked<Core.Model.Feed, Core.AppModel.AppStorageContext>(Core.App.Shared.Storage, (sc) =>
                 {
                     return sc.GetObjectById<Core.Model.Feed> (feedId);
                 });
@@ -700,7 +700,7 @@ namespace App.Droid
                     if (resultCode == Result.Ok) {
                         // The capture is read back from the fixed file that CameraIntent passed as
                         // the output location, not from the result data.
-                        AppPipelineProvider.Instance.EventCoordinator.FeedActivity.ShareFeedActivity (String.Empty, _Feed.Identifier, (int)Gartevia.FeedItemReferenceType.CAMERA_SHARED_IN_FEED);
+                        AppPipelineProvider.Instance.EventCoordinator.FeedActivity.ShareFeedActivity (String.Empty, _Feed.Identifier, 15);
                         Android.Net.Uri contentUri = AndroidCameraCaptureUri;
 
                         Intent intent = new Intent(Intent.ActionSend, contentUri);
@@ -794,7 +794,7 @@ namespace App.Droid
                         try
                         {
                             string identString = data.GetStringExtra("Identity");
-                            var ident = StorageContextExtensions.Locked<Core.Model.Identity, AppStorageContext>(Core.App.Shared.Storage, (sc) =>
+                            var ident = StorageContextExtensions.Locked<Core.Model.Identity, Core.AppModel.AppStorageContext>(Core.App.Shared.Storage, (sc) =>
                                 {
                                     return sc.GetObjectByKey<Core.Model.Identity>(identString);
                                 });

@@ -370,7 +370,7 @@ namespace App.Droid
 			// resourceId 0 means load the profile bitmap from the blob hash; otherwise a bundled
 			// drawable is decoded.
 			if (resourceId == 0) {
-				_Tracker.GetProfileBitmapFromHash (hash, iconSize, BlobFilter.Profile, cancellationSource.Token, delegate (Bitmap b, bool initial) {
+				_Tracker.GetProfileBitmapFromHash (hash, iconSize, BlobFilter.None, cancellationSource.Token, delegate (Bitmap b, bool initial) {
 					icon.ImageBitmap = b;
 					// The animation starts once the avatar arrives, so the intro never plays with
 					// an empty user icon. The flag keeps a repeated callback from restarting it

@@ -409,7 +409,7 @@ namespace App.Droid
 					size = PlatformUtils.ConvertDipToPix (60);
 				}
 				try {
-					_Tracker.GetFeedIconBitmapFromHash(feed.Identifier, feed.FeedThumbnail, size, BlobFilter.Standard, holder.CancellationTokenSource.Token, delegate(Android.Graphics.Bitmap b, bool initial) {
+					_Tracker.GetFeedIconBitmapFromHash(feed.Identifier, feed.FeedThumbnail, size, BlobFilter.None, holder.CancellationTokenSource.Token, delegate(Android.Graphics.Bitmap b, bool initial) {
 						// The callback returns false to skip drawing when the row was rebound to
 						// another feed before the load finished.
 						if (((ViewHolder) v.Tag).Id != tag) {

@@ -236,10 +236,10 @@ namespace App.Droid
 			}
 
 			_Tracker.GetProfileBitmapFromHash (contact.ThumbnailHash,
-				outputSize: outputSize,
-				filter: BlobFilter.GrayscaleAlpha,
-				cancellationToken: holder.CancellationTokenSource.Token,
-				onLayer:(b, initial)=>{
+				maxSize: outputSize,
+				filter: BlobFilter.None,
+				ct: holder.CancellationTokenSource.Token,
+				loaded:(b, initial)=>{
 					if (tag != ((ViewHolder)view.Tag).Id) {
 						return false;
 					}
@@ -247,10 +247,10 @@ namespace App.Droid
 					System.Console.WriteLine ("BLOCKED GOT IT");
 					return true;
 				},
-				onMissingArtifact:()=>{
+				preRecycle:()=>{
 					holder.BlockedContactsIcon.SetImageBitmap (null);
 				},
-				secondary:false
+				useOmletIcon:false
 			);
 		}
 		class ViewHolder : Java.Lang.Object

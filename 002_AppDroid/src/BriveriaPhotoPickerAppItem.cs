@@ -5,6 +5,7 @@ using Gartevia;
 using Core.Model;
 
 using Core;
+using Core.Html;
 
 
 namespace App.Droid

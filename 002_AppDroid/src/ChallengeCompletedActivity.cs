@@ -173,7 +173,7 @@ namespace App.Droid
         public async void UpdateChallenge(double lat, double lng)
         {
             var result = await GamesUtil.UpdateChallenge (_GameScore, _ChallengeData, _Rejected, lat, lng);
-            if (result == GamesUtil.UpdateChallengeResult.Exception || result == GamesUtil.UpdateChallengeResult.ServerError) {
+            if (result == GamesUtil.UpdateChallengeResult.InvalidChallenge || result == GamesUtil.UpdateChallengeResult.ServerError) {
                 try {
                     await PlatformTasks.AlertDialog (this, Vernacular.Catalog.GetString ("Server Error!", null), Vernacular.Catalog.GetString ("There was a problem continuing with this challenge. Please try again later!", "when there is a server problem when user tries to send/respond to a game challenge"));
                     OnBackPressed ();
@@ -183,7 +183,7 @@ namespace App.Droid
                     _UpdatingChallengeProgress.TrySetResult (false);
                 }
                 return;
-            } else if (result == GamesUtil.UpdateChallengeResult.ChallengerOptOut) {
+            } else if (result == GamesUtil.UpdateChallengeResult.UserOptedOut) {
                 try {
                     await PlatformTasks.AlertDialog (this, Vernacular.Catalog.GetString ("Oops!", null), Vernacular.Catalog.GetString ("This user has turned off challenges.", null));
                     OnBackPressed ();
@@ -193,7 +193,7 @@ namespace App.Droid
                     _UpdatingChallengeProgress.TrySetResult (false);
                 }
                 return;
-            } else if (result == GamesUtil.UpdateChallengeResult.Expired) {
+            } else if (result == GamesUtil.UpdateChallengeResult.ExpiredChallenge) {
                 try {
                     await PlatformTasks.AlertDialog (this, Vernacular.Catalog.GetString ("Oops!", null), Vernacular.Catalog.GetString ("This challenge has expired.", null));
                     OnBackPressed ();
@@ -206,7 +206,7 @@ namespace App.Droid
             } 
             _UpdatingChallengeProgress.TrySetResult (true);
 
-            if (result == GamesUtil.UpdateChallengeResult.Sent) {
+            if (result == GamesUtil.UpdateChallengeResult.CreatedNewChallenge) {
                 if (!IsDestroyed)
                     ShowFragment (TagChallengeSent);
             } else {

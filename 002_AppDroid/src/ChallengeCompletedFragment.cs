@@ -212,7 +212,7 @@ namespace App.Droid
 			// Won and Lost enlarge the winner's card to 93 dip with an 85 dip icon inside, leaving
 			// a 4 dip gold ring on each side; Tie, Aborted and Win keep both cards at layout size.
 			switch (_ViewModel._ChallengeStatus) {
-				case ChallengeCompletedViewModel.ChallengeStatus.Won:
+				case ChallengeCompletedViewModel.ChallengeStatus.YouWin:
 					_ChallengeText.Text = _ViewModel.LocalizedREMATCH;
 					_ChallengeStatus.Text = _ViewModel.LocalizedWon;
 					_ChallengeStatus.SetTextColor(Color.ParseColor("#fff000"));
@@ -232,7 +232,7 @@ namespace App.Droid
 					_MeScore.Text = _ViewModel.YouScore;
 					_OpponentScore.Text = _ViewModel.EnemyScore;
 					break;
-				case ChallengeCompletedViewModel.ChallengeStatus.Lost:
+				case ChallengeCompletedViewModel.ChallengeStatus.YouLose:
 					_ChallengeText.Text = _ViewModel.LocalizedREMATCH;
 					_ChallengeStatus.Text = _ViewModel.LocalizedLose;
 
@@ -255,7 +255,7 @@ namespace App.Droid
 					_MessageButtonLayout.Visibility = ViewStates.Visible; 
 					_OpponentWinGlow.Visibility = ViewStates.Visible;
 					break;
-				case ChallengeCompletedViewModel.ChallengeStatus.Tie:
+				case ChallengeCompletedViewModel.ChallengeStatus.InADraw:
 					_ChallengeText.Text = _ViewModel.LocalizedREMATCH;
 					_ChallengeStatus.Text = _ViewModel.LocalizedDraw;
 					_ChallengeStatus.SetTextColor(Color.ParseColor("#00ffc6"));
@@ -266,7 +266,7 @@ namespace App.Droid
 					_OpponentScore.Text = _ViewModel.EnemyScore;
 					break;
 				
-				case ChallengeCompletedViewModel.ChallengeStatus.Aborted:
+				case ChallengeCompletedViewModel.ChallengeStatus.YouRunAway:
 					_ChallengeStatus.Text = _ViewModel.LocalizedYouRanAway;
 					_ChallengeStatus.SetTextColor(Color.ParseColor("#d4ff00"));
 
@@ -278,7 +278,7 @@ namespace App.Droid
 					_OpponentScore.Text = _ViewModel.EnemyScore;
 					break;
 				
-				case ChallengeCompletedViewModel.ChallengeStatus.Win:
+				case ChallengeCompletedViewModel.ChallengeStatus.TheyRunAway:
 					_ChallengeText.Text = _ViewModel.LocalizedCHALLENGEAGAIN;
 					_ChallengeStatus.Text = _ViewModel.LocalizedTheyRanAway;
 					_ChallengeStatus.SetTextColor (Color.ParseColor("#d4ff00"));
@@ -373,7 +373,7 @@ namespace App.Droid
 			_Tracker.GetProfileBitmapFromHash(
 				hash,
 				(int)widthOverride,
-				BlobFilter.FitOrMatch,
+				BlobFilter.None,
 				cancellationSource.Token,
 				(bitmap, initial) => 
 				{
@@ -384,7 +384,7 @@ namespace App.Droid
 				{
 					icon.ImageBitmap = null;
 				},
-				loadFromSourceIfNeeded: false);
+				useOmletIcon: false);
 		}
 
 		public async void ProblemLoadingChallenge() 
@@ -479,7 +479,7 @@ namespace App.Droid
 		/// </summary>
 		public override void OnBackPressed ()
 		{
-			GA.TrackEvent (GA.Category.Games, GA.Action.GameMessageBackButton, GA.BackLabels.Hardware, null);
+			GA.TrackEvent (GA.Category.Games, GA.Action.GameMessageBackButton, GA.BackLabels.ExitWithAndroidBack, null);
 		}
 
 		#endregion
@@ -532,7 +532,7 @@ namespace App.Droid
 					{
 						icon.SetImageBitmap(null);
 					},
-					loadFromSourceIfNeeded: false);
+					useOmletIcon: false);
 			}
 		}
 	}

@@ -57,7 +57,7 @@ namespace App.Droid
             if (id == Android.Resource.Id.Home)
             {
                 // The toolbar home button is tracked as a back click before leaving.
-                GA.TrackEvent(GA.Category.Navigation, GA.Action.ClickBack, GA.BackLabels.DeleteAccountChallengeReceivedBack);
+                GA.TrackEvent(GA.Category.Navigation, GA.Action.ClickBack, GA.BackLabels.ExitWithOmletBack);
                 NavigateBack();
                 return true;
             }

@@ -62,7 +62,7 @@ namespace App.Droid
             if (IsTutorialMode)
             {
                 var f = new ElvoraDroidAppItemFactory();
-                game = f.SuperOmletApp();
+                game = f.SuperElvoraApp();
             }
             else if (challengeId != null)
             {
@@ -274,14 +274,14 @@ namespace App.Droid
             {
                 size = PlatformUtils.ConvertDipToPix(dip);
             }
-            this._Tracker.GetProfileBitmapFromHash(hash, size, BlobFilter.Crop, cancellationSource.Token, (Bitmap b, bool initial) =>
+            this._Tracker.GetProfileBitmapFromHash(hash, size, BlobFilter.None, cancellationSource.Token, (Bitmap b, bool initial) =>
             {
                 icon.ImageBitmap = b;
                 return true;
             }, () =>
             {
                 icon.ImageBitmap = null;
-            }, addDropShadow: false);
+            }, useOmletIcon: false);
         }
 
         private async Task LoadAppThumbnail(ElvoraAppItem app, ImageView icon, CancellationTokenSource cancellationSource)
@@ -316,7 +316,7 @@ namespace App.Droid
                 }, () =>
                 {
                     icon.SetImageBitmap(null);
-                }, addDropShadow: false);
+                }, useOmletIcon: false);
             }
         }
 

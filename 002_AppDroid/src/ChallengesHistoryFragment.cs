@@ -37,7 +37,7 @@ namespace App.Droid
 			base.OnCreate (savedInstanceState);
 			_TypeFace = Typeface.CreateFromAsset (Activity.Assets, "Shared/Fonts/PoetsenOne.ttf");
 
-            _ViewModel = new ChallengesListViewModel(ChallengesFilter.Received);
+            _ViewModel = new ChallengesListViewModel(ChallengesFilter.COMPLETED);
             RegisterViewModel(_ViewModel);
 		}
 

@@ -127,9 +127,9 @@ namespace App.Droid
 			bool winnerIsChallengee = false;
 			// The local user won when they are the receiver and the challengee won, or the sender
 			// and the challenger won; any other non-drawn winner counts as a loss.
-			if (challenge.State == MatchState.Finished)
+			if (challenge.State == MatchState.Completed)
 			{
-				if ((challenge.Winner == MatchWinner.ChallengeeWon && challenge.IsReceiver) || (challenge.Winner == MatchWinner.ChallengerWon && !challenge.IsReceiver))
+				if ((challenge.Winner == MatchWinner.Receiver && challenge.IsReceiver) || (challenge.Winner == MatchWinner.Sender && !challenge.IsReceiver))
 				{
 					holder.Status.Text = ChallengesListViewModel.LocalizedYouWon;
 					holder.MatchResultIcon.SetImageResource(Resource.Drawable.match_win);
@@ -146,7 +146,7 @@ namespace App.Droid
 						winnerIsChallenger = true;
 					}
 				}
-				else if (challenge.Winner == MatchWinner.Drawn)
+				else if (challenge.Winner == MatchWinner.Tie)
 				{
 					holder.Status.Text = ChallengesListViewModel.LocalizedTie;
 					holder.MatchResultIcon.SetImageResource(Resource.Drawable.match_drawn);
@@ -170,7 +170,7 @@ namespace App.Droid
 					}
 				}
 			}
-			else if (challenge.State == MatchState.ChallengerWithdrew || challenge.State == MatchState.ChallengeeExitEarly)
+			else if (challenge.State == MatchState.Rejected || challenge.State == MatchState.NoResponse)
 			{
 				if (challenge.IsReceiver)
 				{
@@ -264,7 +264,7 @@ namespace App.Droid
 
 			// The row's token lets a recycle cancel this request; on failure the picture is
 			// cleared rather than left showing another player.
-			_Tracker.GetProfileBitmapFromHash(thumbnailHash, width, Core.BlobFilter.RoundAndTransparent, cancellationSource.Token, delegate (Bitmap b, bool initial)
+			_Tracker.GetProfileBitmapFromHash(thumbnailHash, width, Core.BlobFilter.Circle, cancellationSource.Token, delegate (Bitmap b, bool initial)
 			{
 				icon.SetImageBitmap(b);
 				return true;

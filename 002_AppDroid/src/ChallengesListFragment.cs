@@ -38,7 +38,7 @@ namespace App.Droid
         public override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
-            _ViewModel = new ChallengesListViewModel(ChallengesFilter.InProgress);
+            _ViewModel = new ChallengesListViewModel(ChallengesFilter.PENDING);
 
             RegisterViewModel(_ViewModel);
         }
@@ -309,7 +309,7 @@ namespace App.Droid
         {
             Core.GA.TrackEvent(Core.GA.Category.GAME_FLOW,
                                Core.GA.Action.BACK_FROM_GAME_SCREEN,
-                               Core.GA.BackLabels.HAMBURGER_BUTTON);
+                               Core.GA.BackLabels.ExitWithOmletHamburger);
         }
     }
 
@@ -595,7 +595,7 @@ namespace App.Droid
             _Tracker.GetProfileBitmapFromHash(
                 newImageHash,
                 widthHint,
-                BlobFilter.ROUND_THUMB,
+                BlobFilter.Circle,
                 holder.CancellationSource.Token,
                 new Func<Bitmap, bool, bool>(
                     delegate (Bitmap b, bool initial)
@@ -630,7 +630,7 @@ namespace App.Droid
             _Tracker.GetProfileBitmapFromHash(
                 newImageHash,
                 widthHint,
-                BlobFilter.ROUND_THUMB,
+                BlobFilter.Circle,
                 holder.CancellationSource.Token,
                 new Func<Bitmap, bool, bool>(
                     delegate (Bitmap b, bool initial)

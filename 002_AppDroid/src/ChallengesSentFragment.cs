@@ -36,7 +36,7 @@ namespace App.Droid
             base.OnCreate(savedInstanceState);
             // The view model is built once per fragment instance, before any view exists, so
             // OnCreateView can hand its Challenges list straight to the adapter.
-            _ViewModel = new ChallengesListViewModel(ChallengesFilter.WAITING);
+            _ViewModel = new ChallengesListViewModel(ChallengesFilter.PENDING_SENT);
             RegisterViewModel(_ViewModel);
         }
 
@@ -170,7 +170,7 @@ namespace App.Droid
 
 		public void OnOmletHamburgerPressed()
 		{
-			GA.TrackEvent(GA.Category.CHALLENGE_MANAGE, GA.Action.BACK, GA.BackLabels.OLD_SENT, null);
+			GA.TrackEvent(GA.Category.CHALLENGE_MANAGE, GA.Action.BACK, GA.BackLabels.ExitWithOmletHamburger, null);
 		}
 	}
 }

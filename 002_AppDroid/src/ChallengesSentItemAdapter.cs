@@ -120,7 +120,7 @@ namespace App.Droid
             _Tracker.GetProfileBitmapFromHash(
                 hash,
                 size,
-                BlobFilter.LowPass,
+                BlobFilter.None,
                 holder.CancellationSource.Token,
                 (b, initial) =>
                 {

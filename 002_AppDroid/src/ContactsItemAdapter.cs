@@ -221,7 +221,7 @@ namespace App.Droid
                 size = PlatformUtils.ConvertDipToPix(120);
             }
 
-            _Tracker.GetProfileBitmapFromHash(contact.ThumbnailHash, size, BlobFilter.BlurSmall, holder.CancellationSource.Token, (b, initial) =>
+            _Tracker.GetProfileBitmapFromHash(contact.ThumbnailHash, size, BlobFilter.None, holder.CancellationSource.Token, (b, initial) =>
             {
                 // Returning false drops a bitmap that arrives after the row was recycled for a
                 // different contact.

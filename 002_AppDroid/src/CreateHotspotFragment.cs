@@ -274,7 +274,7 @@ namespace App.Droid
 			// Skips reloading when the same picture is shown and its load is still live. A
 			// cancelled token means the last load was stopped or never ran, so it reloads even if
 			// the hash matches.
-			if (_ViewModel.FeedPicture.ByteArraysEqual (_ActiveThumbnailHash) && _ThumbnailLoadCancellationSource.Token.IsCancellationRequested != true) {
+			if (CommonUtils.ByteArraysEqual (_ViewModel.FeedPicture, _ActiveThumbnailHash) && _ThumbnailLoadCancellationSource.Token.IsCancellationRequested != true) {
 				return;
 			}
 
@@ -284,14 +284,14 @@ namespace App.Droid
 			_ThumbnailLoadCancellationSource = new CancellationTokenSource();
 
 			_Tracker.GetBitmapFromHash (_ViewModel.FeedPicture,
-				outputSize:0,
+				maxSize:0,
 				filter:BlobFilter.None,
-				cancellationToken:_ThumbnailLoadCancellationSource.Token,
-				onLayer:(b, initial)=>{
+				ct:_ThumbnailLoadCancellationSource.Token,
+				loaded:(b, initial)=>{
 					_ChatPhotoView.SetImageBitmap(b);
 					return true;
 				},
-				onMissingArtifact:()=>{
+				preRecycle:()=>{
 					_ChatPhotoView.SetImageBitmap(null);
 				}
 			);

@@ -205,8 +205,8 @@ namespace App.Droid
             if (requestCode == RequestSetProfilePhoto && resultCode == Result.Ok) {
                 var mediaFile = await Xamarin.Media.MediaFileExtensions.GetMediaFileExtraAsync(data, this);
                 try {
-                    // The picked photo is processed at 640 and the source file deleted afterwards.
-                    var thumbnail = await PhotoSelectionUtil.ProcessMediaFile (mediaFile, 640, deleteOnComplete: true);
+                    // The picked photo is processed to a 640 square.
+                    var thumbnail = await PhotoSelectionUtil.ProcessMediaFile (mediaFile, 640, square: true);
                     SetProfilePicture (thumbnail);
                 } catch (Exception e) {
                     Logger.WriteLine ("Probably tried to use a bad file for the profile picture: on signup {0}", e);
@@ -216,7 +216,7 @@ namespace App.Droid
 
         private void OnClickProfilePhoto (object sender, EventArgs e)
         {
-            PhotoSelectionUtil.GetPicture (this, RequestSetProfilePhoto, galleryOnly: false, title: Catalog.GetString ("Set profile picture")); 
+            PhotoSelectionUtil.GetPicture (this, RequestSetProfilePhoto, transparent: false, title: Catalog.GetString ("Set profile picture")); 
         }
 
         private void NameTextChanged (object sender, TextChangedEventArgs e)

@@ -191,7 +191,7 @@ namespace App.Droid
             {
                 var hash = customPack.DisplayThumbnailHash;
 
-                tracker.GetBitmapFromHash(hash, 0, BlobFilter.Unfiltered, _RecycleCancel, (b, initial) => {
+                tracker.GetBitmapFromHash(hash, 0, BlobFilter.None, _RecycleCancel, (b, initial) => {
                     // Returning false rejects a bitmap that arrives after the view moved to
                     // another post or was recycled, so a stale thumbnail is never shown.
                     if (Post == null || (customPack.Id != Post.LastObject.Id))

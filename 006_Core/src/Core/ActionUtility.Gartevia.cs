@@ -103,6 +103,23 @@ namespace Core
         }
 
         /// <summary>
+        /// The chat the service has made for this account (a playground it created), stored here
+        /// as one this account has joined, and given once stored.
+        /// </summary>
+        public static async Task<Model.Feed> CreateFeedWithKeyAsync(LDFeed ldFeed)
+        {
+            Model.Feed feed = null;
+            await Pipeline.SharedInstance.Client.MessageProcessor.ProcessActionAsync((storage, commit) =>
+            {
+                feed = storage.Messaging.AddFeed(ldFeed.Encoded);
+                feed.Expired = false;
+                feed.Acceptance = Model.Feed.ACCEPTED;
+                storage.UpdateObject(feed);
+            });
+            return feed;
+        }
+
+        /// <summary>
         /// The direct chat with the person: the chat whose only other member they are, made when
         /// there is none (FeedUtils.GetOrCreateChatWithIdentities).
         /// </summary>

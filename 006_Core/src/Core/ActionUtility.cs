@@ -78,6 +78,34 @@ namespace Core
             });
         }
 
+        /// <summary>
+        /// Marks the person a favorite, or no longer one: their stored identity and the favorites
+        /// list here, and the service in the same action (as SetFavoriteFeed does for a feed).
+        /// </summary>
+        public static async Task SetFavoriteIdentity (Model.Identity identity, bool favorite)
+        {
+            await Pipeline.SharedInstance.Client.MessageProcessor.ProcessActionAsync ((YeouijuStorageContext storage, Task commit) => {
+                var stored = storage.GetObjectById<Model.Identity> (identity.Id);
+                if (stored == null)
+                    return;
+                stored.Favorite = favorite;
+                storage.UpdateObject (stored);
+
+                var favoriteIdentity = storage.GetObjectByKey<FavoriteIdentity> (stored.Id);
+                if (favorite && favoriteIdentity == null)
+                    storage.InsertObject (new FavoriteIdentity () { IdentityId = stored.Id });
+                else if (!favorite && favoriteIdentity != null)
+                    storage.DeleteObject (favoriteIdentity);
+
+                var req = new YJIdentityFavoriteUpdateRequest () {
+                    Identity = stored.Principal,
+                    IsFavorite = favorite,
+                };
+                Pipeline.SharedInstance.Client.MessageSender.SendControlMessageFromProcessor(storage, commit, "/a/api/0/identity/favorite", "POST", req);
+                commit.ContinueWith (t => AppPipelineProvider.Instance.EventCoordinator.NotifyFavoritesChanged (), TaskContinuationOptions.OnlyOnRanToCompletion);
+            });
+        }
+
         public static Task ChangeProfile (string name, byte[] hash)
         {
             // A blank name is treated as no change, so whitespace cannot overwrite the profile

@@ -248,6 +248,31 @@ namespace Core
         {
             return;
         }
+
+        /// <summary>
+        /// The app's icon: a bundled app's from the assets its link names (after the
+        /// "file:///android_asset/" prefix), another's from its icon blob; an app with neither
+        /// gets a blank placeholder.
+        /// </summary>
+        public async System.Threading.Tasks.Task<ImageReference> GetIconOrPlaceholder()
+        {
+            if (IsBundled)
+            {
+                using (var asset = PlatformUtils.GetAssetStream(IconBlobLinkString.Substring(22)))
+                {
+                    var bytes = new System.IO.MemoryStream();
+                    asset.CopyTo(bytes);
+                    return PlatformUtils.GetImageReference(bytes.ToArray());
+                }
+            }
+            var hash = ThumbnailHash ?? (string.IsNullOrEmpty(IconBlobLinkString) ? null : GarteviaBlobProcessor.HashForGarteviaUrl(IconBlobLinkString));
+            if (hash != null)
+            {
+                var path = await GarteviaBlobProcessor.LocalPathForBlobAsync(hash, BlobFilter.None);
+                return PlatformUtils.GetImageReference(System.IO.File.ReadAllBytes(path));
+            }
+            return PlatformUtils.GetDirectImageReference(Android.Graphics.Bitmap.CreateBitmap(1, 1, Android.Graphics.Bitmap.Config.Argb8888));
+        }
     }
 
     public abstract class ElvoraAppItemFactory

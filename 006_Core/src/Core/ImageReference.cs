@@ -43,6 +43,34 @@ namespace Core
 			return false;
 		}
 
+		/// <summary>
+		/// The encoded image from its start; a decoded-only image is encoded as PNG first.
+		/// </summary>
+		public Stream GetReadStream()
+		{
+			if (Image == null && DirectImage != null)
+			{
+				Image = new MemoryStream();
+				DirectImage.Compress(Bitmap.CompressFormat.Png, 100, Image);
+				MimeType = "image/png";
+			}
+			Image.Position = 0;
+			return Image;
+		}
+
+		/// <summary>
+		/// Writes the encoded image to a new temporary file and returns its path.
+		/// </summary>
+		public string SaveAsFile()
+		{
+			var path = System.IO.Path.GetTempFileName();
+			using (var file = new System.IO.FileStream(path, FileMode.Create, FileAccess.Write))
+			{
+				GetReadStream().CopyTo(file);
+			}
+			return path;
+		}
+
 		public void Cleanup()
 		{
 			if (Image != null)

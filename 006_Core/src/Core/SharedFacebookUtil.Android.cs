@@ -469,7 +469,7 @@ namespace Core
 			return true;
 		}
 
-		public static async Task<List<FriendProfile>> ImportFriendsAsync(IContextProvider context, CancellationToken cancellationToken)
+		public static async Task<List<FriendProfile>> ImportFriendsAsync(IContextProvider context, CancellationToken cancellationToken = default(CancellationToken))
 		{
 			if (AccessToken == null)
 				throw new Exception("Missing facebook access token");
@@ -570,7 +570,7 @@ namespace Core
 			return Permission.Contains(permission);
 		}
 
-		public static async Task<List<PermissionData.Permission>> UpdatePermissionsAsync(CancellationToken cancellationToken)
+		public static async Task<List<PermissionData.Permission>> UpdatePermissionsAsync(CancellationToken cancellationToken = default(CancellationToken))
 		{
 			if (AccessToken == null)
 				throw new Exception("Missing facebook access token");

@@ -101,16 +101,16 @@ namespace App.Editor
                 // full-size blob is missing is edited at thumbnail resolution.
                 if(AppSupport.Shared.IsBlobAvailable(obj.FullSizeHash))
                 {
-                    toEdit = AppSupport.Shared.GetBlobPath(feed.Identifier, obj.FullSizeHash).Result;
+                    toEdit = AppSupport.Shared.GetBlobPath(feed.Identifier, obj.FullSizeHash, true).Result;
                 }
                 else if (AppSupport.Shared.IsBlobAvailable(obj.ThumbnailHash))
                 {
-                    toEdit = AppSupport.Shared.GetBlobPath(feed.Identifier, obj.ThumbnailHash).Result;    
+                    toEdit = AppSupport.Shared.GetBlobPath(feed.Identifier, obj.ThumbnailHash, true).Result;    
                 }
                 else
                 {
                     var pd = PlatformTasks.ProgressDialog(context, Catalog.GetString("Please wait"), Catalog.GetString("Downloading high-resolution picture"));
-                    var getBlobTask = AppSupport.Shared.GetBlobPath(feed.Identifier, obj.FullSizeHash);
+                    var getBlobTask = AppSupport.Shared.GetBlobPath(feed.Identifier, obj.FullSizeHash, true);
 
                     getBlobTask.ContinueWith(t =>
                                           {
@@ -498,7 +498,7 @@ namespace App.Editor
                 }
             }
 
-            var path = AppSupport.Shared.GetBlobPath(null, imageBlobHash).Result;
+            var path = AppSupport.Shared.GetBlobPath(null, imageBlobHash, true).Result;
             var options = new BitmapFactory.Options();
             options.InJustDecodeBounds = true;
             BitmapFactory.DecodeFile(path, options);

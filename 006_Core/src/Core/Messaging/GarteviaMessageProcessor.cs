@@ -335,6 +335,17 @@ namespace Core.Messaging
         }
 
         /// <summary>
+        /// Starts an asynchronous job with the processor's storage (the app's storage context), on
+        /// its thread between batches; the task completes when the job does.
+        /// </summary>
+        public Task ProcessAction(Func<AppModel.AppStorageContext, Task> action)
+        {
+            var started = new TaskCompletionSource<Task>();
+            ProcessAction((storage, commit) => started.SetResult(action((AppModel.AppStorageContext)storage)));
+            return started.Task.Unwrap();
+        }
+
+        /// <summary>
         /// Reads a value through the processor's storage, on its thread, between batches.
         /// </summary>
         public async Task<T> GetObject<T>(Func<YeouijuStorageContext, T> accessor)

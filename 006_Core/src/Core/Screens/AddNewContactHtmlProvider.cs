@@ -1,4 +1,6 @@
+using System;
 using System.Text;
+using System.Threading.Tasks;
 using Core.AppModel;
 using Core.Html;
 using Core.Protocol;
@@ -62,6 +64,46 @@ namespace Core.Screens
 			}
 		}
 	
+		/// <summary>
+		/// Adds the person the screen was opened for as a contact, by email, else phone number,
+		/// else Omlet ID, then shows what follows: the contact added when they have the app, the
+		/// invite screen when they don't. A failed add is told, and the screen closes.
+		/// </summary>
+		public static async Task AddNewContact(INativeBinding binding, string name, string email, string phone, string omletId)
+		{
+			RawIdentity raw;
+			if (email != null)
+				raw = RawIdentity.Create(email, RawIdentity.IdentityType.Email);
+			else if (phone != null)
+				raw = RawIdentity.Create(phone, RawIdentity.IdentityType.PhoneNumber);
+			else
+				raw = RawIdentity.Create(omletId, RawIdentity.IdentityType.OmletId);
+
+			var platform = new PlatformBinding<INativeBinding>(binding);
+			Identity identity = null;
+			try
+			{
+				identity = await ActionUtility.AddContactAsync(name, new IdentityApp(raw, ""), false, DisplayIdentityType.ExplicitShow);
+			}
+			catch (Exception e)
+			{
+				Logger.WriteLine("Adding a new contact failed: {0}", e);
+			}
+			if (identity == null)
+			{
+				await platform.AlertDialog(Catalog.GetString("Uh Oh"), Catalog.GetString("There was a problem trying to add that contact..."));
+				platform.Dispatch(b => b.FinishActivity());
+			}
+			else if (identity.HasApp)
+			{
+				platform.Dispatch(b => b.ShowContactAdded(identity));
+			}
+			else
+			{
+				platform.Dispatch(b => b.ShowInviteContact(identity));
+			}
+		}
+
 		[DdxBridged]
 		protected void FinishActivity()
 		{
