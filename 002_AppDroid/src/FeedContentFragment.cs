@@ -286,15 +286,15 @@ namespace App.Droid
         {
             switch (state)
             {
-                case FeedContentViewModel.HistorySyncState.Loading:
+                case FeedContentViewModel.HistorySyncState.LoadingMore:
                     ShowContentLoading();
                     break;
-                case FeedContentViewModel.HistorySyncState.SuggestBackup:
+                case FeedContentViewModel.HistorySyncState.NoCloudConnected:
                     ShowConnectCloud();
                     break;
-                case FeedContentViewModel.HistorySyncState.CompleteRetain:
-                case FeedContentViewModel.HistorySyncState.PartialNoConfig:
-                case FeedContentViewModel.HistorySyncState.PartialRetained:
+                case FeedContentViewModel.HistorySyncState.SyncedFullHistory:
+                case FeedContentViewModel.HistorySyncState.FatalErrorSyncing:
+                case FeedContentViewModel.HistorySyncState.None:
                     ShowFeedHeader();
                     break;
             }

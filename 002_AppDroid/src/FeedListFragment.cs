@@ -528,24 +528,24 @@ namespace App.Droid
 						// This dispatches on notification type. A Feed notification opens the chat
 						// scrolled to the referenced object, and returns quietly if that object no
 						// longer exists.
-						if (n.Type == NotificationType.Feed) {
+						if (n.Type == NotificationType.Like) {
 							DbObj o = Core.Model.StorageContextExtensions.Locked (Core.App.Shared.Storage, (sc) => sc.GetObjectById<DbObj>(n.ReferenceId));
 							if (o == null)
 								return;
 							long feedId = o.FeedId;
 							long objId = o.Id;
 							((IFeedListHandler)Activity).FeedSelected(feedId, objId);
-						} else if (n.Type == NotificationType.ViewedProfile) {
+						} else if (n.Type == NotificationType.Friend) {
 							Intent intent = new Intent(Activity, typeof(UserProfileActivity));
 							intent.PutExtra("Contact.Id", n.ReferenceId);
 							Activity.StartActivity(intent);
 							Activity.OverridePendingTransition(Resource.Animation.fade_in, Resource.Animation.fade_out);
-						} else if (n.Type == NotificationType.NewContactProfilePicture) {
+						} else if (n.Type == NotificationType.Cloud) {
 							Intent intent = new Intent(Activity, typeof(CloudStorageActivity));
 							intent.PutExtra("IntentExtra_ShowNotificationSettings", true);
 							Activity.StartActivity(intent);
 							Activity.OverridePendingTransition(Resource.Animation.fade_in, Resource.Animation.fade_out);
-						} else if (n.Type == NotificationType.GameChallenge) {
+						} else if (n.Type == NotificationType.Challenge) {
 							// Game challenge notifications need the arcade beta first. Otherwise
 							// the user is asked to join and nothing opens.
 							if (!GamesUtil.IsGameBetaOptedIn) {

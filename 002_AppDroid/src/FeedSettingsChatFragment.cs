@@ -209,13 +209,13 @@ namespace App.Droid
 
 			// Any status other than STOPED counts as broadcasting, so the switch is on for both
 			// nearby and temporary hotspot states.
-			_BroadcastSwitch.Checked = _ViewModel.FeedCurrentStatus == FeedSettingsChatViewModel.FeedStatus.STOPED ? false : true;
+			_BroadcastSwitch.Checked = _ViewModel.FeedCurrentStatus == FeedSettingsChatViewModel.FeedStatus.CLOSE ? false : true;
 			if (_BroadcastSwitch.Checked) {
 				_Pin.Visibility = ViewStates.Visible;
-				if (_ViewModel.FeedCurrentStatus == FeedSettingsChatViewModel.FeedStatus.FEED_NEARBY) {
+				if (_ViewModel.FeedCurrentStatus == FeedSettingsChatViewModel.FeedStatus.PUBLIC) {
 					_PinSwitch.Checked = false;
 				}
-				else if (_ViewModel.FeedCurrentStatus == FeedSettingsChatViewModel.FeedStatus.HOSTSPOT_TEMPORARY) {
+				else if (_ViewModel.FeedCurrentStatus == FeedSettingsChatViewModel.FeedStatus.PRIVATE) {
 					_PinSwitch.Checked = true;
 					var s = _ViewModel.FeedPin;
 					// Only a PIN of exactly four characters is shown, spaced as "1 2 3 4"; any

@@ -143,21 +143,21 @@ namespace App.Droid.FeedContentViews
 			{
 				switch(item.Alignment)
 				{
-				case Core.FeedContentViewModel.FeedItemAlignment.FeedEnd:
 				case Core.FeedContentViewModel.FeedItemAlignment.Right:
+				case Core.FeedContentViewModel.FeedItemAlignment.RightTransparent:
 					layout = (Android.Views.ViewGroup)((Android.App.Activity)((Android.Views.View)parent).Context).LayoutInflater.Inflate(Resource.Layout.apk_feed_item_right, null);
 					break;
 
-				case Core.FeedContentViewModel.FeedItemAlignment.FeedStart:
 				case Core.FeedContentViewModel.FeedItemAlignment.Left:
+				case Core.FeedContentViewModel.FeedItemAlignment.LeftTransparent:
 					layout = (Android.Views.ViewGroup)((Android.App.Activity)((Android.Views.View)parent).Context).LayoutInflater.Inflate(Resource.Layout.apk_feed_item_named_filler, null);
 					break;
 
-				case Core.FeedContentViewModel.FeedItemAlignment.Top:
+				case Core.FeedContentViewModel.FeedItemAlignment.Center:
 					layout = (Android.Views.ViewGroup)((Android.App.Activity)((Android.Views.View)parent).Context).LayoutInflater.Inflate(Resource.Layout.apk_feed_item_header, null);
 					break;
 					
-				case Core.FeedContentViewModel.FeedItemAlignment.Gameplay:
+				case Core.FeedContentViewModel.FeedItemAlignment.CenterTransparent:
 					layout = (Android.Views.ViewGroup)((Android.App.Activity)((Android.Views.View)parent).Context).LayoutInflater.Inflate(Resource.Layout.apk_feed_item_named, null);
 					break;
 					
@@ -317,18 +317,18 @@ namespace App.Droid.FeedContentViews
 
 				switch(item.Alignment)
 				{
-				case Core.FeedContentViewModel.FeedItemAlignment.FeedEnd:
 				case Core.FeedContentViewModel.FeedItemAlignment.Right:
+				case Core.FeedContentViewModel.FeedItemAlignment.RightTransparent:
 					holder.Content.SetBackgroundResource(Resource.Drawable.red3756_message_right_shadowless);
 					view.SetBackgroundResource(Resource.Drawable.red3756_arrow_right_shadowless);
 					break;
-				case Core.FeedContentViewModel.FeedItemAlignment.FeedStart:
 				case Core.FeedContentViewModel.FeedItemAlignment.Left:
+				case Core.FeedContentViewModel.FeedItemAlignment.LeftTransparent:
 					holder.Content.SetBackgroundResource(Resource.Drawable.grey2636_message_left_shadowless);
 					view.SetBackgroundResource(Resource.Drawable.grey2636_arrow_left_shadowless);
 					break;
-				case Core.FeedContentViewModel.FeedItemAlignment.Top:
-				case Core.FeedContentViewModel.FeedItemAlignment.Gameplay:
+				case Core.FeedContentViewModel.FeedItemAlignment.Center:
+				case Core.FeedContentViewModel.FeedItemAlignment.CenterTransparent:
 					holder.Content.SetBackgroundResource(Resource.Drawable.green1161_message_center_shadowless);
 					break;
 					
@@ -345,21 +345,21 @@ namespace App.Droid.FeedContentViews
 				
 				switch(item.Alignment)
 				{
-				case Core.FeedContentViewModel.FeedItemAlignment.FeedEnd:
+				case Core.FeedContentViewModel.FeedItemAlignment.Right:
 					holder.Content.SetBackgroundResource(Resource.Drawable.red3756_message_right);
 					view.SetBackgroundResource(Resource.Drawable.red3756_arrow_right);
 					break;
-				case Core.FeedContentViewModel.FeedItemAlignment.FeedStart:
+				case Core.FeedContentViewModel.FeedItemAlignment.Left:
 					holder.Content.SetBackgroundResource(Resource.Drawable.grey2636_message_left);
 					view.SetBackgroundResource(Resource.Drawable.grey2636_arrow_left);
 					break;
-				case Core.FeedContentViewModel.FeedItemAlignment.Top:
+				case Core.FeedContentViewModel.FeedItemAlignment.Center:
 					holder.Content.SetBackgroundResource(Resource.Drawable.green1161_message_center);
 					holder.LikeText.Visibility = Android.Views.ViewStates.Gone;
 					break;
-				case Core.FeedContentViewModel.FeedItemAlignment.Left:
-				case Core.FeedContentViewModel.FeedItemAlignment.Right:
-				case Core.FeedContentViewModel.FeedItemAlignment.Gameplay:
+				case Core.FeedContentViewModel.FeedItemAlignment.LeftTransparent:
+				case Core.FeedContentViewModel.FeedItemAlignment.RightTransparent:
+				case Core.FeedContentViewModel.FeedItemAlignment.CenterTransparent:
 					holder.Content.SetBackgroundColor(Android.Graphics.Color.Transparent);
 					view.SetBackgroundColor(Android.Graphics.Color.Transparent);
 					break;
@@ -428,7 +428,7 @@ namespace App.Droid.FeedContentViews
 			}
 
 			// Top rows are headers and get no avatar load.
-			if (item.Alignment != Core.FeedContentViewModel.FeedItemAlignment.Top)
+			if (item.Alignment != Core.FeedContentViewModel.FeedItemAlignment.Center)
 				LoadSenderImage(layout, holder, item);
 			
 			Android.Views.View body = null;
