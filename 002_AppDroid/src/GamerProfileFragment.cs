@@ -229,7 +229,7 @@ namespace App.Droid
 			}
 			else
 			{
-				var identity = await _GamerProfileViewModel.GetOmletIdentity();
+				var identity = await _GamerProfileViewModel.GetElvoraIdentity();
 				if (identity.ParsedPrincipal.AllowsViewProfile(Core.App.Shared.Storage))
 				{
 					var userProfileIntent = new Intent(Activity, typeof(UserProfileActivity));

@@ -475,7 +475,7 @@ namespace App.Droid {
 
         private void HandleGameSettingsChanged(object sender, Core.App.EventCoordinator.GameSettingsChangedEventArgs e) {
             // Only opt-in changes affect banner visibility; other setting types are ignored.
-            if (e.SettingsType == GamesUtil.GameSettings.Type.OPT_IN)
+            if (e.SettingsType == GamesUtil.GameSettings.Type.ACCEPT_CHALLENGE)
                 UpdateChallengeNotification();
         }
 

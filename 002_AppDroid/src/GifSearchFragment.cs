@@ -407,7 +407,7 @@ namespace App.Droid
             gifImageView.LayoutParameters.Width = DIALOG_WIDTH;
             gifImageView.LayoutParameters.Height = (int)(DIALOG_WIDTH * ratio);
             gifImageView.SetScaleType(ImageView.ScaleType.CenterCrop);
-            _Tracker.GetBitmapFromUrl(image.ThumbnailUrl, image.ThumbnailReferrerUrl, THUMBNAIL_HEIGHT, BlobFilter.HqGif, new CancellationToken(),
+            _Tracker.GetBitmapFromUrl(image.ThumbnailUrl, image.ThumbnailReferrerUrl, THUMBNAIL_HEIGHT, BlobFilter.LongEdge, new CancellationToken(),
             (b, initial) =>
             {
                 gifImageView.SetImageBitmap(b);

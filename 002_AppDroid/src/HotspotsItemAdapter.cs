@@ -262,7 +262,7 @@ namespace App.Droid
 				size = PlatformUtils.ConvertDipToPix(60);
 			}
 
-			_Tracker.GetFeedIconBitmapFromHash(feed.Feed.Encoded, feed.FeedMetadata.ThumbnailLink, size, BlobFilter.NearbyFeedsIcon, holder.CancellationTokenSource.Token, (b, initial)=>{
+			_Tracker.GetFeedIconBitmapFromHash(feed.Feed.Encoded, feed.FeedMetadata.ThumbnailLink, size, BlobFilter.LongEdge, holder.CancellationTokenSource.Token, (b, initial)=>{
 				// Checked again on completion, because the row may have been reused for another
 				// feed while the bitmap was loading. Returning false tells the tracker the bitmap
 				// wasn't used.

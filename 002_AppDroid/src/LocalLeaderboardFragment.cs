@@ -203,7 +203,7 @@ namespace App.Droid
             _Tracker.GetProfileBitmapFromHash(
                 thumbnailHash,
                 width,
-                Core.BlobFilter.NormalZoomedFace,
+                Core.BlobFilter.Circle,
                 _ProfilePictureCancelationTokenSource.Token,
                 (b, initial) =>
                 {

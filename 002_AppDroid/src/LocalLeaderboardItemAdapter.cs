@@ -127,7 +127,7 @@ namespace App.Droid
             _Tracker.GetProfileBitmapFromHash(
                 thumbnailHash,
                 w,
-                Core.BlobFilter.NormalZoomedFace,
+                Core.BlobFilter.Circle,
                 holder.CancellationSource.Token,
                 (b, initial) =>
                 {

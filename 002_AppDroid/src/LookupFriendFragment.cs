@@ -135,7 +135,7 @@ namespace App.Droid
                 // The user has scanned the QR code of another user's account. Pretend this was 
                 // sent to the AddAccountActivity
                 String omletId = i.Data.LastPathSegment;
-                _GivenIdentity = RawIdentity.Create(omletId, RawIdentity.IdentityType.App);
+                _GivenIdentity = RawIdentity.Create(omletId, RawIdentity.IdentityType.Gartevia);
             }
 
             if (_GivenIdentity != null)
@@ -457,7 +457,7 @@ namespace App.Droid
                     width = PlatformUtils.ConvertDipToPix(50);
                 }
 
-                _Tracker.GetProfileBitmapFromHash(hash, width, BlobFilter.Avatar, _ProfileCancellationSource.Token,
+                _Tracker.GetProfileBitmapFromHash(hash, width, BlobFilter.Circle, _ProfileCancellationSource.Token,
                     (b, initial) =>
                     {
                         _ProfileImage.ImageBitmap = b;
@@ -475,7 +475,7 @@ namespace App.Droid
             {
                 return Vernacular.Catalog.Format(Vernacular.Catalog.GetString("Omlet ID: {0}"), id.Value);
             }
-            else if (id.Type == RawIdentity.IdentityType.App)
+            else if (id.Type == RawIdentity.IdentityType.Gartevia)
             {
                 return string.Empty;
             }

@@ -158,6 +158,13 @@ namespace Core
 			ExitWithAndroidBack,
 			ExitWithOmletBack,
 			ExitWithOmletHamburger,
+			BACK,
+			BackButton,
+			BackFromGameOverPage,
+			FromProfile,
+			GamerProfile,
+			Hardware,
+			number_of_games,
 		}
 
 		/// <summary>

@@ -38,5 +38,8 @@ namespace Android.Graphics
             Right = right;
             Bottom = bottom;
         }
+
+        // Whether r lies wholly inside this (non-empty) rectangle, edges included.
+        public bool Contains(RectF r) => Left < Right && Top < Bottom && Left <= r.Left && Top <= r.Top && Right >= r.Right && Bottom >= r.Bottom;
     }
 }

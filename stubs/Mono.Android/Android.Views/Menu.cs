@@ -65,5 +65,11 @@ namespace Android.Views
             Icon = icon;
             return this;
         }
+
+        // The action view inflated from a layout resource, as the application's inflater reads it.
+        public IMenuItem SetActionView(int resId)
+        {
+            return SetActionView(LayoutInflater.From(Android.App.Application.Context).Inflate(resId, null));
+        }
     }
 }
