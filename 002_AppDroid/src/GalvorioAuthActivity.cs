@@ -48,7 +48,7 @@ namespace App.Droid
 
 			// The identity count is read before registration starts, so the confirmation wait gets
 			// a baseline taken before any new identity can appear.
-			int identCount = Core.App.Shared.Storage.Locked (sc => ((GarteviaStorageContext) sc).Messaging.Device.OwnedIdentities.Count);
+			int identCount = Core.App.Shared.Storage.Locked (sc => ((Core.Messaging.YeouijuStorageContext) sc).Messaging.Device.OwnedIdentities.Count);
 			// A new source is needed on every resume because OnPause cancels the previous one.
 			_InstanceCancellationSource = new CancellationTokenSource();
 			// Finish runs on the UI thread, and only if the wait completes normally. A pause

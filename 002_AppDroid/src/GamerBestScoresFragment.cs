@@ -82,7 +82,7 @@ namespace App.Droid
 			int widthScreen = metrics.WidthPixels;
 			// On tablets the square's side is two thirds of the screen height instead of the full
 			// width.
-			if (ElvoraApp.IsTablet) {
+			if (OmletApp.IsTablet) {
 				// Integer arithmetic: a 1600 px height gives 1600 * 2 / 3 = 1066 px.
 				widthScreen = metrics.HeightPixels * 2 / 3;
 			}

@@ -119,7 +119,7 @@ namespace App.Droid
 				// The count of owned identities before the update is passed to
 				// IdentityConfirmedAsync, which the call appears to compare against to spot a new
 				// identity.
-				int c = Core.Model.StorageContextExtensions.Locked (AppSupport.Shared.Storage, sc => sc.Messaging.Device.OwnedIdentities.Count);
+				int c = Core.Model.StorageContextExtensions.Locked (Core.App.Shared.Storage, sc => sc.Messaging.Device.OwnedIdentities.Count);
 				_IdentityProgress = Core.PlatformTasks.ProgressDialog (this, String.Empty, _AddOmletIdViewModel.LocalizedUpdateAccount);
 				// The token comes from the source made in OnResume, so pausing the screen cancels
 				// this wait.

@@ -12,6 +12,7 @@ using Android.Support.V4.App;
 using Android.Views.InputMethods;
 using Java.Lang;
 using Core.App;
+using Core;
 using ZXing.Mobile;
 
 namespace App.Droid

@@ -257,7 +257,7 @@ namespace App.Droid {
         public override bool OnCreateOptionsMenu(IMenu menu) {
             // The menu toggle appears only on the chat list with the list pane showing. When a
             // chat is open, the custom bar with the back button is shown instead.
-            if (_ThreePaneLayout.CurrentViewState == ThreePaneLayout.ViewState.Left) {
+            if (_ThreePaneLayout.CurrentViewState == ThreePaneLayout.ViewState.LeftVisible) {
                 if (_ActiveScreen == SidebarFragment.ScreenType.Chats) {
                     MenuInflater.Inflate(2131689488, menu);
                 }
@@ -290,7 +290,7 @@ namespace App.Droid {
                 outState.PutLong(ExtraShowingFeedId, _FeedFragment.Arguments.GetLong(ExtraFeedId, -1L));
             }
             outState.PutInt(ExtraActiveScreen, (int)_ActiveScreen);
-            outState.PutBoolean(ExtraShowingLeft, _ThreePaneLayout.CurrentViewState == ThreePaneLayout.ViewState.Left);
+            outState.PutBoolean(ExtraShowingLeft, _ThreePaneLayout.CurrentViewState == ThreePaneLayout.ViewState.LeftVisible);
         }
 
         protected override void OnResume() {
@@ -396,7 +396,7 @@ namespace App.Droid {
             if (_FeedFragment.HandleBackPressed()) {
                 return;
             }
-            if (_ThreePaneLayout.CurrentViewState != ThreePaneLayout.ViewState.Left) {
+            if (_ThreePaneLayout.CurrentViewState != ThreePaneLayout.ViewState.LeftVisible) {
                 ReturnToFeedList();
             } else if (_ActiveScreen != SidebarFragment.ScreenType.Chats) {
                 ShowScreen(SidebarFragment.ScreenType.Chats);
@@ -410,7 +410,7 @@ namespace App.Droid {
             if (_SlidingMenu.IsMenuShowing) {
                 _SlidingMenu.ShowContent();
             }
-            if (_ThreePaneLayout.CurrentViewState != ThreePaneLayout.ViewState.Left) {
+            if (_ThreePaneLayout.CurrentViewState != ThreePaneLayout.ViewState.LeftVisible) {
                 ReturnToFeedList();
             }
         }
@@ -451,7 +451,7 @@ namespace App.Droid {
         public void FeedSelected(long feedId, long objId = -1L, Bundle bundle = null) {
             // Skip the rebuild only when this exact chat is already open beside the list. Any
             // other case replaces both the chat and its settings drawer.
-            if (_ThreePaneLayout.CurrentViewState != ThreePaneLayout.ViewState.Left
+            if (_ThreePaneLayout.CurrentViewState != ThreePaneLayout.ViewState.LeftVisible
                 && _FeedFragment != null
                 && _FeedFragment._ViewModel != null
                 && _FeedFragment._ViewModel.FeedId == feedId) {
@@ -483,7 +483,7 @@ namespace App.Droid {
 
             // Collapse the list only when it is showing. The tutorial dialog waits for the hide
             // animation to finish, and the list fragment is told it has left the main pane.
-            if (_ThreePaneLayout.CurrentViewState == ThreePaneLayout.ViewState.Left) {
+            if (_ThreePaneLayout.CurrentViewState == ThreePaneLayout.ViewState.LeftVisible) {
                 EventHandler onHidden = (sender, e) => _FeedFragment.ShowOpenAppDrawerTutorialDialog();
                 _ThreePaneLayout.HideLeft(true, onHidden);
                 IPanelFragment panel = FragmentManager.FindFragmentByTag(TagContent) as IPanelFragment;
@@ -520,7 +520,7 @@ namespace App.Droid {
                 return;
             }
 
-            Core.Model.Identity identity = Core.Model.StorageContextExtensions.Locked<Core.Model.Identity, Core.Model.AppStorageContext>(
+            Core.Model.Identity identity = Core.Model.StorageContextExtensions.Locked<Core.Model.Identity, Core.AppModel.AppStorageContext>(
                 Core.App.Shared.Storage,
                 sc => sc.GetObjectById<Core.Model.Identity>(favoriteId));
             // Kept in a field because StartDirectFeed reads the identity after the confirmation
@@ -528,11 +528,11 @@ namespace App.Droid {
             _ViewModel = new Core.UserProfileViewModel(identity);
             RegisterViewModel(_ViewModel);
 
-            Task<Core.Model.Feed> directFeedTask = Core.ActionUtility.GetDirectFeedAsync(identity.Id, true);
+            Task<Core.AppModel.Feed> directFeedTask = Core.ActionUtility.GetDirectFeedAsync(identity.Id, true);
             // The continuation runs on a non-UI thread and starts activities from there. Any fault
             // in the lookup ends the app through DieOnException.
             Core.ExceptionSupport.DieOnException(directFeedTask.ContinueWith(task => {
-                Core.Model.Feed feed = task.Result;
+                Core.AppModel.Feed feed = task.Result;
                 if (feed != null) {
                     StartChat(feed.Id);
                 } else {
@@ -553,9 +553,9 @@ namespace App.Droid {
         }
 
         protected void StartDirectFeed() {
-            Task<Core.Model.Feed> createTask = Core.ActionUtility.CreateDirectFeedAsync(_ViewModel.Identity.Id);
+            Task<Core.AppModel.Feed> createTask = Core.ActionUtility.CreateDirectFeedAsync(_ViewModel.Identity.Id);
             Core.ExceptionSupport.DieOnException(createTask.ContinueWith(task => {
-                Core.Model.Feed feed = task.Result;
+                Core.AppModel.Feed feed = task.Result;
                 // When creation returns no feed, nothing is opened.
                 if (feed != null) {
                     StartChat(feed.Id);
@@ -590,7 +590,7 @@ namespace App.Droid {
             if (_SlidingMenu.IsMenuShowing) {
                 _SlidingMenu.ShowContent();
             }
-            if (_ThreePaneLayout.CurrentViewState != ThreePaneLayout.ViewState.Left) {
+            if (_ThreePaneLayout.CurrentViewState != ThreePaneLayout.ViewState.LeftVisible) {
                 ActionBar.Title = _MainTitle;
                 _ThreePaneLayout.ShowLeft(true);
             }

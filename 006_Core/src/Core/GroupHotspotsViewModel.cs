@@ -68,6 +68,48 @@ namespace Core
 			});
 		}
 
+		/// <summary>
+		/// Asks to join a nearby chat (for its PIN when it needs one) and joins it under the owned
+		/// identity at defaultIndex, or the first ElvoraId one; a failed join asks again.
+		/// </summary>
+		public static void PromptJoinHotspot(IContextProvider ctx, LDNearbyItemContainer feed, int specifiedIndex, int defaultIndex)
+		{
+			var owned_identities = Shared.Storage.Locked(sc => sc.Messaging.IdentityStates);
+			for (int i = 0; i < owned_identities.Count; i++) {
+				if (IdentityApp.Parse(owned_identities[i].Identity).Identity.Type.ToString() == "ElvoraId") {
+					defaultIndex = i;
+					break;
+				}
+			}
+			var name = feed.FeedMetadata == null ? null : feed.FeedMetadata.FeedName;
+			Task<string> pin;
+			if (feed.FeedMetadata != null && feed.FeedMetadata.RequiresPin) {
+				pin = PlatformTasks.StringEntry(ctx, Catalog.Format(Catalog.GetString("Enter the PIN to join '{0}'", "{0} is the name of a chat room"), name), null, false, TextInputType.Numeric);
+			} else {
+				pin = PlatformTasks.ConfirmationDialog(ctx, name, Catalog.GetString("Do you want to join this chat?")).ContinueWith(t => t.Result ? "" : null);
+			}
+			pin.ContinueWith(t => {
+				if (t.IsCanceled || t.IsFaulted || t.Result == null)
+					return;
+				var spinner = PlatformTasks.ProgressDialog(ctx, string.Empty, Catalog.GetString("Trying to join hotspot..."), false);
+				ActionUtility.JoinFeedWithIdentityAsync(feed.Feed.Encoded, owned_identities[defaultIndex].Identity, t.Result).ContinueWith(r => {
+					spinner.SetResult(true);
+					if (r.Exception != null) {
+						if (ActionUtility.IsBlockedByMemberException(r.Exception.InnerException)) {
+							PlatformTasks.Toast(ctx, Catalog.GetString("You can not join this chat because you are blocked by one of the members."));
+						} else if (ActionUtility.IsBlockedByYouException(r.Exception.InnerException)) {
+							PlatformTasks.Toast(ctx, Catalog.GetString("You can not join this chat because you are blocking one of the members."));
+						} else {
+							PromptJoinHotspot(ctx, feed, specifiedIndex, defaultIndex);
+						}
+						return;
+					}
+					GA.TrackEvent(GA.Category.Sharing, GA.Action.JoinHotspot, t.Result == "" ? "Private" : "Public");
+					JoinHotspot(ctx, feed, Shared.Storage.Locked(sc => sc.GetObjectById<Feed>(r.Result.Id)));
+				}).DieOnException();
+			}).DieOnException();
+		}
+
 
 		public string LocalizedCreateBroadcast {
 			get {

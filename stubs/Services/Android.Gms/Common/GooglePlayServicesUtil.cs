@@ -28,6 +28,19 @@ namespace Android.Gms.Common
         {
             return null;
         }
+
+        // The status code's name, as the services spell it.
+        public static string GetErrorString(int errorCode)
+        {
+            switch (errorCode)
+            {
+                case ConnectionResult.Success: return "SUCCESS";
+                case ConnectionResult.ServiceMissing: return "SERVICE_MISSING";
+                case ConnectionResult.ServiceVersionUpdateRequired: return "SERVICE_VERSION_UPDATE_REQUIRED";
+                case ConnectionResult.ServiceDisabled: return "SERVICE_DISABLED";
+                default: return "UNKNOWN_ERROR_CODE";
+            }
+        }
     }
 
     public class ConnectionResult : Java.Lang.Object
@@ -54,5 +67,8 @@ namespace Android.Gms.Common
         {
             get { return ErrorCode == Success; }
         }
+
+        public const int ServiceVersionUpdateRequired = 2;
+        public const int ServiceDisabled = 3;
     }
 }

@@ -1,0 +1,13 @@
+using Android.App;
+
+namespace App.Droid
+{
+	/// <summary>
+	/// The screen the phone's home screen names for the first showing of the chat list (the
+	/// "feedListFirstPreference" preference).
+	/// </summary>
+	[Activity(Label = "")]
+	public class FeedListFirstActivity : Activity
+	{
+	}
+}
