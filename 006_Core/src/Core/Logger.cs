@@ -57,6 +57,14 @@ namespace Core
 		}
 
 		/// <summary>
+		/// A line for debugging, logged as WriteLine logs it.
+		/// </summary>
+		public static void DebugInfo(string format, params object[] args)
+		{
+			WriteLine(format, args);
+		}
+
+		/// <summary>
 		/// Unlike the formatted overload, this one also writes to the console and takes no lock. A
 		/// null o falls into the fallback line.
 		/// </summary>

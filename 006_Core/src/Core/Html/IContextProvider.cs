@@ -59,6 +59,19 @@ namespace Core.Html
             return Task.FromResult(!IsFinishedOrFinishing);
         }
 
+        /// <summary>
+        /// The screen's Java handle (its activity's, fragment's or service's), by which platform code
+        /// finds it again (Java.Lang.Object.GetObject); zero for a screen that is no Java object.
+        /// </summary>
+        System.IntPtr Handle
+        {
+            get
+            {
+                var peer = this as Android.Runtime.IJavaObject;
+                return peer != null ? peer.Handle : System.IntPtr.Zero;
+            }
+        }
+
         private static Activity ScreenActivity(IContextProvider provider)
         {
             object screen = provider;

@@ -14,5 +14,6 @@ namespace Core.MapService
 		OSM = 5,
 		Apple = 6,
 		BaiduWeb = 7,
+		MapBox = 8,
 	}
 }
