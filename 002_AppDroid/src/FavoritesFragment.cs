@@ -319,7 +319,7 @@ namespace App.Droid
             if (favorite.Type == FavoriteGroup.FavoriteType.Feed)
             {
                 _Tracker.GetFeedIconBitmapFromHash(
-                favorite.Identifier, favorite.ThumbnailHash, dimension, BlobFilter.CROP_TO_CIRCLE,
+                favorite.Identifier, favorite.ThumbnailHash, dimension, BlobFilter.Circle,
                 holder.CancellationTokenSource.Token,
                 delegate(Bitmap bitmap, bool initial)
                 {
@@ -344,7 +344,7 @@ namespace App.Droid
             {
                 _Tracker.GetProfileBitmapFromHash(
                 favorite.ThumbnailHash, 
-                dimension, BlobFilter.CROP_TO_CIRCLE, holder.CancellationTokenSource.Token,
+                dimension, BlobFilter.Circle, holder.CancellationTokenSource.Token,
                 delegate(Bitmap bitmap, bool initial)
                 {
                     if (((ViewHolder)v.Tag).Id != tag)

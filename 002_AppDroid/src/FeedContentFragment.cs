@@ -646,7 +646,7 @@ namespace App.Droid
                 return;
             }
 
-            var url = GarteviaBlobProcessor.LocalUrlForBlob(obj.GifHash);
+            var url = GarteviaBlobProcessor.LocalUrlForBlob(obj.GifHash, null, false);
             var uri = Android.Net.Uri.Parse(url.ToString());
 
             try

@@ -722,7 +722,7 @@ namespace App.Droid.FeedContentViews
 			// With no adder account the current account is taken as the adder, so a member whose
 			// principal equals it is shown as having joined rather than been added.
 			var serverAccount = item.AdderAccount ?? Core.AppSupport.Shared.MyAccount;
-			var serverPrincipal = Core.RawIdentity.Create(serverAccount, Core.RawIdentity.IdentityType.Omlet).ToString();
+			var serverPrincipal = Core.RawIdentity.Create(serverAccount, Core.RawIdentity.IdentityType.Gartevia).ToString();
 
 			var identity = item.Sender;
 			string membershipText;

@@ -115,7 +115,7 @@ namespace App.Droid.FeedContentViews
 			}
 			else
 			{
-				dialogSource = PlatformTasks.ProgressDialog(ctx, progressTitle, progressDesc, indefinite: true);
+				dialogSource = PlatformTasks.ProgressDialog(ctx, progressTitle, progressDesc, cancellable: true);
 			}
 
 			ExceptionSupport.IgnoreExceptions(AppSupport.Shared.GetBlobPath(feed.Identifier, fileHash, true)

@@ -47,6 +47,18 @@ namespace Org.Json
         public string OptString(string name) => _Node[name]?.ToString() ?? "";
 
         public override string ToString() => _Node.ToJsonString();
+
+        // A copy of a map: nested maps become objects, strings and numbers stay values, any other
+        // value (a parsed JSON token) is taken from its JSON text.
+        public JSONObject(System.Collections.IDictionary copyFrom)
+        {
+            _Node = new JsonObject();
+            foreach (System.Collections.DictionaryEntry e in copyFrom)
+                _Node[e.Key.ToString()] = e.Value == null ? null
+                    : e.Value is System.Collections.IDictionary d ? new JSONObject(d)._Node
+                    : e.Value is IConvertible ? JsonSerializer.SerializeToNode(e.Value)
+                    : JsonNode.Parse(e.Value.ToString());
+        }
     }
 
     public class JSONArray : Java.Lang.Object
