@@ -2,7 +2,9 @@
 // ActionMain intent, plays each activity's lifecycle on the main-loop thread, follows StartActivity
 // and Finish, prints each screen (the activity's name and the text of the views it shows) and
 // ends when the app is idle: no request waits, nothing is due on the main looper and no pooled
-// work runs, for a quiet second.
+// work runs, for a quiet second. Broadcasts the app sends go to the receivers it registered.
+// Core keeps its files in the user's documents folder (HOME/Documents): HOME points into the app's
+// folder under the data folder, so a run starts clean there and writes nothing outside it.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -27,6 +29,9 @@ namespace Android.Host
         {
             var screens = new List<string[]>();
             var stack = new List<Activity>();
+            var home = AndroidHost.AppDataDir;
+            Directory.CreateDirectory(Path.Combine(home, "Documents"));
+            System.Environment.SetEnvironmentVariable("HOME", home);
             var types = AppTypes();
             Looper.PrepareMainLooper();
             SynchronizationContext.SetSynchronizationContext(new MainLoopContext());
@@ -86,7 +91,12 @@ namespace Android.Host
                 {
                     worked = true;
                     if (r.Kind == HostRequestKind.StartActivity || r.Kind == HostRequestKind.StartActivityForResult)
+                    {
+                        output.WriteLine("-> " + r);
                         Launch(r.Intent.ComponentType ?? types.First(t => t.FullName == r.Intent.Component?.ClassName), r.Intent);
+                    }
+                    else if (r.Kind == HostRequestKind.SendBroadcast)
+                        AndroidHost.DeliverBroadcast(r);
                     else if (r.Kind == HostRequestKind.Finish && r.Sender is Activity a)
                         Finish(a);
                 }
