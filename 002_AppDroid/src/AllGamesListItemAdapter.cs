@@ -158,7 +158,7 @@ namespace App.Droid
                 if (string.IsNullOrEmpty(link))
                     return;
 
-                string hash = GarteviaBlobProcessor.HashForGarteviaUrl(link);
+                byte[] hash = GarteviaBlobProcessor.HashForGarteviaUrl(link);
                 OmletBitmapLoader.CachedBitmap iconBitmap = await OmletBitmapLoader.GetStickerBitmapAsync(view.Context, hash, prefIconWidth, holder.CancellationTokenSource.Token);
 
                 if (itemId != ((ViewHolder)view.Tag).Id)
