@@ -71,7 +71,7 @@ namespace App.Droid
                     });
                     return;
                 }
-                var feed = ActionUtils.CreateFeedWithKeyAsync(feedNameKey).Result;
+                var feed = ActionUtility.CreateFeedWithKeyAsync(feedNameKey).Result;
                 _AppFeedId = feed.Id;
                 intent.PutExtra("zaldaria.intent.extra.FEED_URI", OSMContentProvider.UriForFeed(feed));
             }
@@ -92,7 +92,7 @@ namespace App.Droid
                         var chatName = Intent.GetStringExtra(ExtraChatName);
                         if (chatName != null)
                         {
-                            ActionUtils.SetFeedName(feed.Id, chatName);
+                            ActionUtility.SetFeedName(feed.Id, chatName);
                         }
 
                         if (Intent.HasExtra(ExtraFirstPost))
@@ -135,7 +135,7 @@ namespace App.Droid
                 else if (_AppFeedId != null)
                 {
                     // Cleanup app feed
-                    ActionUtils.DeleteFeedAsync(_AppFeedId.Value).IgnoreExceptions();
+                    ActionUtility.DeleteFeedAsync(_AppFeedId.Value).IgnoreExceptions();
                     if (Intent.Action == "zaldaria.intent.action.CREATE_CHAT")
                     {
                         SetResult(Result.Canceled);

@@ -157,7 +157,7 @@ namespace App.Droid {
             // The sender is notified when a challenge is accepted, and the receiver is notified
             // when one is initialised. Any other state tells the sender the receiver ran away. A
             // missing profile or game item drops the notification.
-            if (challenge.State == MatchState.Accepted)
+            if (challenge.State == MatchState.Completed)
             {
                 if (challenge.IsReceiver)
                     return;
@@ -167,12 +167,12 @@ namespace App.Droid {
                 title = Vernacular.Catalog.GetString("Challenge Completed!");
                 text = string.Format(Vernacular.Catalog.GetString("See if you beat {0}!"), receiver.Name);
             }
-            else if (challenge.State == MatchState.Initialized)
+            else if (challenge.State == MatchState.Pending)
             {
                 if (!challenge.IsReceiver)
                     return;
                 var sender1 = await GamesUtil.GetAccountProfile(challenge.SenderId);
-                var item = OmletDroidAppItemFactory.GetAppItem(challenge.EncodedGameId);
+                var item = ElvoraDroidAppItemFactory.GetAppItem(challenge.EncodedGameId);
                 if (sender1 == null || item == null)
                     return;
                 title = Vernacular.Catalog.GetString("Challenge Received!");
@@ -398,7 +398,7 @@ namespace App.Droid {
                 Logger.WriteLine("Feed not found for ref notification");
                 return;
             }
-            var sender = storage.GetObjectByKey<Core.Model.Identity>(RawIdentity.Create(obj.Owner, RawIdentity.IdentityType.Omlet).ToString());
+            var sender = storage.GetObjectByKey<Core.Model.Identity>(RawIdentity.Create(obj.Owner, RawIdentity.IdentityType.Gartevia).ToString());
             string title = feed.Name;
             string text = MessageForRef(reference, feed, sender);
             if (text == null)
@@ -907,7 +907,7 @@ namespace App.Droid {
                 // Feed id 0 is used for contact-joined and challenge notifications, so those never
                 // open a feed page. Summaries that cover several feeds, or that have no content,
                 // fall through to the generic "View in Omlet" action.
-                if (!OmletApp.IsTablet && feedId != 0 && notificationStyle != NotificationStyleGenerator.NotificationType.MultiFeedMultiMessage && notificationStyle != NotificationStyleGenerator.NotificationType.NoContent)
+                if (!OmletApp.IsTablet && feedId != 0 && notificationStyle != NotificationStyleGenerator.NotificationType.MultiFeedMultiMessage && notificationStyle != NotificationStyleGenerator.NotificationType.None)
                 {
                     // launch the appropriate feed page on phones
                     var feedActivityIntent = new Intent(context, typeof(FeedActivity));
@@ -936,7 +936,7 @@ namespace App.Droid {
                     // A challenge that was just received opens the received screen. Every other
                     // state opens the completed screen, each with the games home screen beneath
                     // it.
-                    if (challenge.State == MatchState.Initialized)
+                    if (challenge.State == MatchState.Pending)
                     {
                         challengeIntent = new Intent(context, typeof(ChallengeReceivedActivity));
                         challengeIntent.PutExtra("challengeid", challenge.EncodedChallengeId);
@@ -958,7 +958,7 @@ namespace App.Droid {
                 else
                 {
                     var shareIntent = new Intent(context, OmletApp.GetHomeActivityType(context));
-                    if (OmletApp.IsTablet && notificationStyle != NotificationStyleGenerator.NotificationType.NoContent && notificationStyle != NotificationStyleGenerator.NotificationType.MultiFeedMultiMessage)
+                    if (OmletApp.IsTablet && notificationStyle != NotificationStyleGenerator.NotificationType.None && notificationStyle != NotificationStyleGenerator.NotificationType.MultiFeedMultiMessage)
                     {
                         shareIntent.PutExtra("zaldaria.intent.extra.FEED_ID", feedId);
                     }
@@ -1237,8 +1237,8 @@ namespace App.Droid {
                     // The reference is cleared before use, so the receiver does not keep the state
                     // object alive after it has handled the broadcast once.
                     _NotificationState = null;
-                    Core.Messaging.Pipeline.SharedInstance.Client.MessageProcessor.ProcessAction((GarteviaStorageContext storage, global::System.Threading.Tasks.Task commit) => {
-                        ns.InternalSetObjNotificationForFeed((AppStorageContext)storage, _Obj, _Timestamp);
+                    Core.Messaging.Pipeline.SharedInstance.Client.MessageProcessor.ProcessAction((Core.Messaging.YeouijuStorageContext storage, global::System.Threading.Tasks.Task commit) => {
+                        ns.InternalSetObjNotificationForFeed((Core.AppModel.AppStorageContext)storage, _Obj, _Timestamp);
                     });
                 } else {
                     // Just an SMS; nothing to do.

@@ -875,7 +875,7 @@ namespace App.Droid {
                 return FeedForUri(storage, uri);
 			} else if (provided == Provided.IdentityWithId) {
                 long identityId = ContentUris.ParseId(uri);
-                return await ActionUtility.GetDirectFeedAsync(identityId, true);
+                return await ActionUtility.CreateDirectFeedAsync(storage.GetObjectById<Identity>(identityId));
 			}
 			return null;
 		}

@@ -350,7 +350,7 @@ namespace App.Droid
 					var progressBar = (ProgressBar)null;
 
 					switch (panel.Type) {
-					case OmletBrandViewModel.Panel.PanelType.WelcomeMsg:
+					case OmletBrandViewModel.Panel.PanelType.Logo:
 						currentCell = (ViewGroup)_Activity.LayoutInflater.Inflate (Resource.Layout.OmletBrand_TitleImageCell, null);
 						titleLbl    = currentCell.FindViewById<TextView> (Resource.Id.SignupTitleLbl);
 						fgImage     = currentCell.FindViewById<ImageView>(Resource.Id.fgImage);
@@ -364,7 +364,7 @@ namespace App.Droid
 							galvorioLayout.Visibility = ViewStates.Gone;
 						}
 						break;
-					case OmletBrandViewModel.Panel.PanelType.PagerItemWithText:
+					case OmletBrandViewModel.Panel.PanelType.Gallery:
 						currentCell = (ViewGroup)_Activity.LayoutInflater.Inflate (Resource.Layout.OmletBrand_TitleTextCell, null);
 						titleLbl  	= currentCell.FindViewById<TextView> (Resource.Id.SignupTitleLbl);
 						textLbl   	= currentCell.FindViewById<TextView> (Resource.Id.SignupTextLbl); 
@@ -372,28 +372,28 @@ namespace App.Droid
 						bgImage     = currentCell.FindViewById<ImageView>(Resource.Id.bg_image);
 						progressBar = currentCell.FindViewById<ProgressBar>(Resource.Id.progressBar);
 					break;
-					case OmletBrandViewModel.Panel.PanelType.BackgroundOmletLogo:
+					case OmletBrandViewModel.Panel.PanelType.Like:
 						currentCell = (ViewGroup)_Activity.LayoutInflater.Inflate (Resource.Layout.OmletBrand_FeatureCell, null);
 						titleLbl    = currentCell.FindViewById<TextView> (Resource.Id.SignupTitleLbl);
 						fgImage     = currentCell.FindViewById<ImageView>(Resource.Id.fgImage);
 						bgImage     = currentCell.FindViewById<ImageView>(Resource.Id.bg_image);
 						progressBar = currentCell.FindViewById<ProgressBar>(Resource.Id.progressBar);
 						break;
-					case OmletBrandViewModel.Panel.PanelType.FeatureMoments:
+					case OmletBrandViewModel.Panel.PanelType.Sticker:
 						currentCell = (ViewGroup)_Activity.LayoutInflater.Inflate (Resource.Layout.OmletBrand_FeatureCell, null);
 						titleLbl    = currentCell.FindViewById<TextView> (Resource.Id.SignupTitleLbl);
 						fgImage     = currentCell.FindViewById<ImageView>(Resource.Id.fgImage);
 						bgImage     = currentCell.FindViewById<ImageView>(Resource.Id.bg_image);
 						progressBar = currentCell.FindViewById<ProgressBar>(Resource.Id.progressBar);
 						break;
-					case OmletBrandViewModel.Panel.PanelType.FeatureRealtimeVoiceChats:
+					case OmletBrandViewModel.Panel.PanelType.Gif:
 						currentCell = (ViewGroup)_Activity.LayoutInflater.Inflate (Resource.Layout.OmletBrand_FeatureCell, null);
 						titleLbl    = currentCell.FindViewById<TextView> (Resource.Id.SignupTitleLbl);
 						fgImage     = currentCell.FindViewById<ImageView>(Resource.Id.fgImage);
 						bgImage     = currentCell.FindViewById<ImageView>(Resource.Id.bg_image);
 						progressBar = currentCell.FindViewById<ProgressBar>(Resource.Id.progressBar);
 						break;
-					case OmletBrandViewModel.Panel.PanelType.FeatureScreenStreaming:
+					case OmletBrandViewModel.Panel.PanelType.Ptt:
 						currentCell = (ViewGroup)_Activity.LayoutInflater.Inflate (Resource.Layout.OmletBrand_FeatureCell, null);
 						titleLbl    = currentCell.FindViewById<TextView> (Resource.Id.SignupTitleLbl);
 						fgImage     = currentCell.FindViewById<ImageView>(Resource.Id.fgImage);

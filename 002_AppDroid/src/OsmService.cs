@@ -23,6 +23,7 @@ using Zaldaria.Osm;
 using Vernacular;
 
 using Uri = Android.Net.Uri;
+using AppStorageContext = Core.AppModel.AppStorageContext;
 
 namespace App.Droid
 {
@@ -199,17 +200,9 @@ namespace App.Droid
 			{
 				Feed feed = OSMContentProvider.FeedForUri(sc, feedUri);
 
-				GpsBroadcaster broadcaster = new GpsBroadcaster(this, PlatformProvider.SharedInstance.Platform, sc);
+				GpsBroadcaster broadcaster = new GpsBroadcaster(this);
 				try {
-					await broadcaster.ReleaseLock();
-					broadcaster.HotspotParams = new LDHotspot()
-					{
-						UrlPostfix = "",
-						FeedName = feed.Name,
-						OmletId = sc.App.CurrentUser.Id.Value,
-						ProfilePictureHash = sc.App.Config.ProfilePictureHash
-					};
-					broadcaster.ShareFeedOnHotspot(null);
+					await broadcaster.DisableFeedNearbyAsync(feed);
 
 					new DispatchAdapter().Invoke(() => {
 						Toast.MakeText(this, Catalog.GetString("This chat is no longer being broadcasted nearby"), ToastLength.Short).Show();
@@ -376,7 +369,7 @@ namespace App.Droid
 				readMsgs = 0;
 			}
 
-			Pipeline.SharedInstance.Client.MessageProcessor.ProcessActionAsync(delegate(GarteviaStorageContext storage, Task commit) {
+			Pipeline.SharedInstance.Client.MessageProcessor.ProcessActionAsync(delegate(YeouijuStorageContext storage, Task commit) {
 				AppStorageContext sc = (AppStorageContext)storage;
 				Feed feed = OSMContentProvider.FeedForUri(sc, feedUri);
 				if(feed == null) {
@@ -410,7 +403,7 @@ namespace App.Droid
 			
 			int read = intent.GetIntExtra(ExtraNumberRead, 0);
 
-			Pipeline.SharedInstance.Client.MessageProcessor.ProcessActionAsync(delegate(GarteviaStorageContext storage, Task commit) {
+			Pipeline.SharedInstance.Client.MessageProcessor.ProcessActionAsync(delegate(YeouijuStorageContext storage, Task commit) {
 				AppStorageContext sc = (AppStorageContext)storage;
 				Feed feed = OSMContentProvider.FeedForUri(sc, feedUri);
 				if(feed == null) {
