@@ -112,7 +112,7 @@ namespace App.Droid
 
 		public void ShareNearbySuccess(Feed feed)
 		{
-			var intent = new Intents();
+			var intent = new Intent();
 			// The caller gets the shared feed's content URI as the result data.
 			intent.SetData(OSMContentProvider.UriForFeed(feed));
 			SetResult(Result.Ok, intent);
