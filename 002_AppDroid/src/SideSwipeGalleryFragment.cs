@@ -778,13 +778,13 @@ namespace App.Droid
             int likeImg = 0;
             switch (likeStatus)
             {
-                case SideSwipeGalleryViewModel.LikeStatus.Liked:
+                case SideSwipeGalleryViewModel.LikeStatus.ILiked:
                     likeImg = Resource.Drawable.star_liked_bg;
                     break;
-                case SideSwipeGalleryViewModel.LikeStatus.Selected:
+                case SideSwipeGalleryViewModel.LikeStatus.OthersLiked:
                     likeImg = Resource.Drawable.star_selected_bg;
                     break;
-                case SideSwipeGalleryViewModel.LikeStatus.Unselected:
+                case SideSwipeGalleryViewModel.LikeStatus.NoLiked:
                 default:
                     likeImg = Resource.Drawable.star_unselected_bg;
                     break;

@@ -93,13 +93,13 @@ namespace App.Droid {
             get {
                 if (Intent != null) {
                     if (Intent.Action == ActionLinkAccount) {
-                        return SignupViewModel.SignupSource.Link;
+                        return SignupViewModel.SignupSource.AccountLink;
                     }
                     if (Intent.Action == "zaldaria.intent.action.SIGNUP") {
-                        return SignupViewModel.SignupSource.Intent;
+                        return SignupViewModel.SignupSource.App;
                     }
                 }
-                return SignupViewModel.SignupSource.User;
+                return SignupViewModel.SignupSource.Launcher;
             }
         }
 
@@ -129,12 +129,12 @@ namespace App.Droid {
                 // When linking, the current identity count is taken as the baseline, so only an
                 // extra linked identity ends the screen. For other sources the baseline is 0, so
                 // any identity ends it.
-                _State.InitialIdentityCount = (Source == SignupViewModel.SignupSource.Link) ? AppSupport.Shared.OwnedIdentitiesUncached.Count : 0;
+                _State.InitialIdentityCount = (Source == SignupViewModel.SignupSource.AccountLink) ? AppSupport.Shared.OwnedIdentitiesUncached.Count : 0;
             }
 
             bool preferGalvorioLogin = PlatformUtils.IsGalvorio;
             if (preferGalvorioLogin) {
-                ViewModel.RequestedSignupVariant = SignupViewModel.SignupVariant.Galvorio;
+                ViewModel.RequestedSignupVariant = SignupViewModel.SignupVariant.GalvorioOnly;
             }
 
             bool preferExternalSso = false;
@@ -163,17 +163,17 @@ namespace App.Droid {
                 linkAccount = Intent.GetStringExtra(ExtraAccountType);
                 switch (linkAccount) {
                     case AccountTypeFacebook:
-                        variant = SignupViewModel.SignupVariant.Facebook;
+                        variant = SignupViewModel.SignupVariant.FacebookOnly;
                         break;
                     case AccountTypeEmail:
-                        variant = SignupViewModel.SignupVariant.Email;
+                        variant = SignupViewModel.SignupVariant.EmailOnly;
                         ActionBar.Show();
                         break;
                     case AccountTypeGoogle:
-                        variant = SignupViewModel.SignupVariant.Google;
+                        variant = SignupViewModel.SignupVariant.GoogleOnly;
                         break;
                     case AccountTypePhone:
-                        variant = SignupViewModel.SignupVariant.Phone;
+                        variant = SignupViewModel.SignupVariant.PhoneExclusive;
                         ActionBar.Show();
                         break;
                     default:
@@ -190,12 +190,12 @@ namespace App.Droid {
                 if (Intent.HasExtra("zaldaria.intent.extra.PHONE_NUMBER")) {
                     variant = SignupViewModel.SignupVariant.SubmitPhone;
                 } else if (preferExternalSso && (preferGalvorioLogin || Feature.Contains(Sso_Galvorio))) {
-                    variant = SignupViewModel.SignupVariant.Galvorio;
+                    variant = SignupViewModel.SignupVariant.GalvorioOnly;
                 } else if (!string.IsNullOrEmpty(Feature)) {
                     if (!PlatformUtils.IsChina) {
-                        variant = SignupViewModel.SignupVariant.Google;
+                        variant = SignupViewModel.SignupVariant.GoogleOnly;
                     } else {
-                        variant = SignupViewModel.SignupVariant.Phone;
+                        variant = SignupViewModel.SignupVariant.PhoneExclusive;
                     }
                 } else {
                     variant = ViewModel.DefaultVariant;
@@ -209,7 +209,7 @@ namespace App.Droid {
             if (bundle == null) {
                 bool prefersBriveriaGallery = PlatformUtils.IsBriveria && OSMContentProvider.IsSystemApp("zaldaria.omlet");
                 bool prefersBriveriaSms = false;
-                bool prefersBraribexGallery = variant == SignupViewModel.SignupVariant.Galvorio;
+                bool prefersBraribexGallery = variant == SignupViewModel.SignupVariant.GalvorioOnly;
 
                 // The brand intro is shown instead of the main screen only outside linking and
                 // outside the FeatureBriveriaSms flow.
@@ -285,7 +285,7 @@ namespace App.Droid {
                     string phoneNumber = Intent.GetStringExtra("zaldaria.intent.extra.PHONE_NUMBER");
                     if (!string.IsNullOrEmpty(phoneNumber)) {
                         try {
-                            accountValue = RawIdentity.Create(phoneNumber, RawIdentity.IdentityType.Phone).ToString();
+                            accountValue = RawIdentity.Create(phoneNumber, RawIdentity.IdentityType.PhoneNumber).ToString();
                         } catch (Exception x) {
                             Logger.WriteLine("Unable to parse the given phone number '{0}'; {1}", phoneNumber, x);
                         }
@@ -350,7 +350,7 @@ namespace App.Droid {
                 // still waiting for identity
             } else {
                 SignupComplete = true;
-                if (Source == SignupViewModel.SignupSource.Intent && Feature != FeatureBriveriaSms) {
+                if (Source == SignupViewModel.SignupSource.App && Feature != FeatureBriveriaSms) {
                     Logger.WriteLine("Signup complete, launching FirstIdentity...");
                     Intent target = new Intent(this, typeof(CreateProfileActivity));
                     target.PutExtra("QuitAfterFirstIdentity", true);
@@ -370,7 +370,7 @@ namespace App.Droid {
                 }
                 else {
                     // if started for a result, Intent will be null, and no need to start OmletLaunchActivity
-                    if (Intent != null && Source != SignupViewModel.SignupSource.Link) {
+                    if (Intent != null && Source != SignupViewModel.SignupSource.AccountLink) {
                         Intent launch = new Intent(this, typeof(OmletLaunchActivity));
                         if (Intent.GetBooleanExtra("QuitAfterFirstIdentity", false)) {
                             launch.PutExtra("QuitAfterFirstIdentity", true);
@@ -479,7 +479,7 @@ namespace App.Droid {
             ViewModel.ResetPinAttempts();
             // A phone signup started by an intent or a link leaves through Back. Direct users are
             // sent to the alternatives screen instead.
-            if (Source != SignupViewModel.SignupSource.User && (Variant == SignupViewModel.SignupVariant.Phone || Variant == SignupViewModel.SignupVariant.SubmitPhone)) {
+            if (Source != SignupViewModel.SignupSource.Launcher && (Variant == SignupViewModel.SignupVariant.PhoneExclusive || Variant == SignupViewModel.SignupVariant.SubmitPhone)) {
                 OnBackPressed();
             } else {
                 // don't allow the user to abort to a state where they don't
@@ -729,7 +729,7 @@ namespace App.Droid {
                     // ConfirmFacebook is deferred through Hop rather than called inline from the
                     // result callback.
                     DispatchExtensions.Hop(new DispatchAdapter(), ConfirmFacebook);
-                } else if(resultCode == Result.Canceled && Source == SignupViewModel.SignupSource.Link) {
+                } else if(resultCode == Result.Canceled && Source == SignupViewModel.SignupSource.AccountLink) {
                     Finish();
                 }
             }
@@ -809,7 +809,7 @@ namespace App.Droid {
         // sideways.
         public override void Finish() {
             base.Finish();
-            if(Source == SignupViewModel.SignupSource.User) {
+            if(Source == SignupViewModel.SignupSource.Launcher) {
                 OverridePendingTransition(Resource.Animation.abc_fade_in, Resource.Animation.anim_slide_out_bottom);
             } else {
                 OverridePendingTransition(Resource.Animation.anim_slide_in_right, Resource.Animation.anim_slide_out_left);

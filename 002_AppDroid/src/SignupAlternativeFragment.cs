@@ -285,7 +285,7 @@ namespace App.Droid
 			var cancel = Catalog.GetString("Cancel");
 			var yes  = Catalog.GetString("I checked","On the pop-up for \"Did you check your spam folder?\" when your having trouble receiving an email to confirm your email address");
 			// The email is composed only when the dialog result is true.
-			PlatformTasks.ConfirmationDialog(Activity, title, message, cancel, yes).ContinueWith(t => {
+			PlatformTasks.ConfirmationDialog(this, title, message, cancel, yes).ContinueWith(t => {
 				if (t.Result) {
 					var subject = Catalog.GetString("Feedback");
 					var to = "contact@feedback.example";
@@ -293,7 +293,7 @@ namespace App.Droid
 					// last submitted.
 					var mailTitle = Catalog.Format(Catalog.GetString("I didn't receive a verification email for {0}", "{0} is an email address. This is a title of an email that the user will send to Elvora when they have not received a sign up email."), _EmailAddress.Text);
 					var body = string.Empty;
-					PlatformTasks.ComposeEmail (Activity, subject, to, mailTitle, body);
+					PlatformTasks.ComposeEmail (this, subject, to, mailTitle, body);
 
 				}
 			});

@@ -177,7 +177,7 @@ namespace App.Droid
 				_FreeSmsEulaText.MovementMethod = LinkMovementMethod.Instance;
 
 				_PowerByOmlet = (TextView)_SignupView.FindViewById(Resource.Id.powerBy);
-				_PowerByOmlet.Text = Signup.ViewModel.LocalizedPowerbyOmlet;
+				_PowerByOmlet.Text = Signup.ViewModel.LocalizedPowerbyElvora;
 				_FreeSmsEulaContainer.Visibility = ViewStates.Visible;
 
 				_SubmitPhoneNumber.Text = Vernacular.Catalog.GetString("Continue");
@@ -339,14 +339,14 @@ namespace App.Droid
 			_GoogleSection.Visibility = ViewStates.Gone;
 			switch (Signup.Variant)
 			{
-			case Core.SignupViewModel.SignupVariant.Small:
+			case Core.SignupViewModel.SignupVariant.PhonePreferred:
 				Activity.ActionBar.Title = Vernacular.Catalog.GetString("Phone Sign Up");
 				Core.GA.TrackEvent(Core.GA.Category.Signup, Core.GA.Action.PhoneSignupFormShown);
 
 				_PhoneSection.Visibility = ViewStates.Visible;
 				break;
 			case Core.SignupViewModel.SignupVariant.SmallAlreadyVerified:
-			case Core.SignupViewModel.SignupVariant.SmallGallery:
+			case Core.SignupViewModel.SignupVariant.SpecificPhoneExclusive:
 				Activity.ActionBar.Title = Vernacular.Catalog.GetString("Phone Sign Up");
 				Core.GA.TrackEvent(Core.GA.Category.Signup, Core.GA.Action.AppendPhoneSignupFormShown);
 
@@ -368,7 +368,7 @@ namespace App.Droid
 				} 
 				else 
 				{
-					if (Signup.Variant == Core.SignupViewModel.SignupVariant.SmallGallery)
+					if (Signup.Variant == Core.SignupViewModel.SignupVariant.SpecificPhoneExclusive)
 					{
 						// The gallery variant locks the prefilled number and country.
 						// ShowPhoneEntry unlocks them again.
@@ -379,7 +379,7 @@ namespace App.Droid
 					}
 				}
 				break;
-			case Core.SignupViewModel.SignupVariant.Email:
+			case Core.SignupViewModel.SignupVariant.EmailOnly:
 				Activity.ActionBar.Title = Vernacular.Catalog.GetString("Email Sign Up");
 				_EmailSection.Visibility = ViewStates.Visible;
 				break;
@@ -390,17 +390,17 @@ namespace App.Droid
 				_PhoneSection.Visibility = ViewStates.Visible;
 				_FacebookSection.Visibility = ViewStates.Visible;
 				break;
-			case Core.SignupViewModel.SignupVariant.Google:
+			case Core.SignupViewModel.SignupVariant.GoogleOnly:
 				Core.GA.TrackEvent(Core.GA.Category.Signup, Core.GA.Action.GooglePanelShown, null, null);
 
 				_GoogleSection.Visibility = ViewStates.Visible;
 				break;
-			case Core.SignupViewModel.SignupVariant.Facebook:
+			case Core.SignupViewModel.SignupVariant.FacebookOnly:
 				_FacebookSection.Visibility = ViewStates.Visible;
 				break;
 			}
 
-			if (Signup.Source == Core.SignupViewModel.SignupSource.AccountWizard) 
+			if (Signup.Source == Core.SignupViewModel.SignupSource.AccountLink) 
 			{
 				var loadingView = _SignupView.FindViewById<View> (Resource.Id.signup_chooser);
 				// The account type comes from the fragment arguments. Any value other than
@@ -663,7 +663,7 @@ namespace App.Droid
 			string message = Vernacular.Catalog.GetString("Have you checked your spam folder for the confirmation email?");
 			string no = Vernacular.Catalog.GetString("Cancel");
 			string yes = Vernacular.Catalog.GetString("I checked", "On the pop-up for \"Did you check your spam folder?\" when your having trouble receiving an email to confirm your email address");
-			Core.PlatformTasks.ConfirmationDialog(Activity, title, message, no, yes, false)
+			Core.PlatformTasks.ConfirmationDialog(this, title, message, no, yes, false)
 				.ContinueWith(t =>
 				{
 					// The continuation runs on whatever scheduler ContinueWith uses by default. It
@@ -674,7 +674,7 @@ namespace App.Droid
 						string email = "contact@support.example";
 						string title1 = Vernacular.Catalog.Format(Vernacular.Catalog.GetString("I didn't receive a verification email for {0}", "{0} is an email address. This is a title of an email that the user will send to Omlet when they have not received a sign up email."), _EmailAddress.Text);
 						string description = string.Empty;
-						Core.PlatformTasks.ComposeEmail(Activity, subject, email, title1, description);
+						Core.PlatformTasks.ComposeEmail(this, subject, email, title1, description);
 					}
 				});
 		}
@@ -693,10 +693,10 @@ namespace App.Droid
 				default:
 					break;
 				case 0:
-					OmletUtil.ShowPrivacy(this);
+					ElvoraUtil.ShowPrivacy(this);
 					break;
 				case 1:
-					OmletUtil.ShowEula(this);
+					ElvoraUtil.ShowEula(this);
 					break;
 				}
 			}, TaskContinuationOptions.OnlyOnRanToCompletion);

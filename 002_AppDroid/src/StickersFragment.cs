@@ -638,7 +638,7 @@ namespace App.Droid
 							StickerUtils.RemoveCustomStickerPack(e.Item.CategoryKey, true);
 							this.RecalculateCategoryState();
 						} else if (shouldDelete) {
-							ElvoraItemUtils.DeleteStickerPack ((byte[])e.Item.CategoryKey);
+							OmletItemUtils.DeleteStickerPack ((byte[])e.Item.CategoryKey);
 							this.RecalculateCategoryState();
 						}
 					} catch {

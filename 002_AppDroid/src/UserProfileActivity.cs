@@ -65,7 +65,7 @@ namespace App.Droid
 							if (_Identity != null && action == "chat") {
 								// Blocks the UI thread until the direct feed is found; on success
 								// the chat opens instead of the profile.
-								var feed = ActionUtils.GetDirectFeedAsync(_Identity.Id, true).Result;
+								var feed = ActionUtility.GetDirectFeedAsync(_Identity.Id, true).Result;
 								if (feed != null) {
 									Intent i = new Intent(Intent.ActionView);
 									i.SetDataAndType(OSMContentProvider.UriForFeed(feed), "vnd.zaldaria/group");

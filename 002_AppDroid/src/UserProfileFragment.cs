@@ -506,7 +506,7 @@ namespace App.Droid
 				var view = Activity.LayoutInflater.Inflate(Resource.Layout.user_profile_identity, null);
 				if (identityRow.Type == RawIdentity.IdentityType.Email)
 					view.FindViewById<ImageView>(Resource.Id.icon).SetBackgroundResource(Resource.Drawable.ic_email_tw);
-				else if (identityRow.Type == RawIdentity.IdentityType.Phone)
+				else if (identityRow.Type == RawIdentity.IdentityType.PhoneNumber)
 					view.FindViewById<ImageView>(Resource.Id.icon).SetBackgroundResource(Resource.Drawable.ic_phone_tw);
 				else if (identityRow.Type == RawIdentity.IdentityType.Facebook)
 					view.FindViewById<ImageView>(Resource.Id.icon).SetBackgroundResource(Resource.Drawable.ic_app_facebook);
@@ -544,7 +544,7 @@ namespace App.Droid
 
 			if (identity.Type == RawIdentity.IdentityType.Email)
 				SendEmail(identity.Value);
-			else if(identity.Type == RawIdentity.IdentityType.Phone)
+			else if(identity.Type == RawIdentity.IdentityType.PhoneNumber)
 				CallPhone(identity.Value);
 			else if (identity.Type == RawIdentity.IdentityType.Facebook)
 				ViewFacebook(identity.Value);
@@ -805,7 +805,7 @@ namespace App.Droid
 
 		protected void StartDirectFeed()
 		{
-			var t = ActionUtils.CreateDirectFeedAsync(_ViewModel.Identity.Id);
+			var t = ActionUtility.CreateDirectFeedAsync(_ViewModel.Identity.Id);
 			// The continuation has no scheduler, so StartChat can run on a background thread. Any
 			// exception from creating the feed is passed to DieOnException.
 			ExceptionSupport.DieOnException(t.ContinueWith(task =>
@@ -913,7 +913,7 @@ namespace App.Droid
 			}
 
 			Identity identity = _ViewModel.Identity;
-			await ActionUtils.SetFavoriteIdentity(identity, true);
+			await ActionUtility.SetFavoriteIdentity(identity, true);
 			_ViewModel.Identity.Favorite = true;
 			if (identity.Display != DisplayIdentityType.Pinned)
 			{
@@ -928,7 +928,7 @@ namespace App.Droid
 		async void Unfavorite()
 		{
 			Identity identity = _ViewModel.Identity;
-			await ActionUtils.SetFavoriteIdentity(identity, false);
+			await ActionUtility.SetFavoriteIdentity(identity, false);
 			_ViewModel.Identity.Favorite = false;
             Activity.InvalidateOptionsMenu();
 		}

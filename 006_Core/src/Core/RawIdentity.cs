@@ -25,11 +25,14 @@ namespace Core
 			Hashed,
 			Server,
 			Raw,
+			Google,
+			Mumble,
+			BaiduChannel,
 		}
 
 		private static readonly string[] _WireTypes =
 		{
-			"unknown", "gartevia", "email", "phone", "fb", "omlet", "elvora", "galvorio", "hashed", "server", "raw",
+			"unknown", "gartevia", "email", "phone", "fb", "omlet", "elvora", "galvorio", "hashed", "server", "raw", "google", "mumble", "baidu",
 		};
 
 		public IdentityType Type { get; private set; }

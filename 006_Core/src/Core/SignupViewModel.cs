@@ -27,7 +27,13 @@ namespace Core
 			GoogleOnly,
 			FacebookOnly,
 			EmailOnly,
-			GalvorioOnly
+			GalvorioOnly,
+			SmallAlreadyVerified,
+			SubmitPhone,
+			Welcome,
+			Variation003,
+			Variation006,
+			EmailRegistration
 		}
 
 		public SignupVariant RequestedSignupVariant { get; set; } = SignupVariant.Default;

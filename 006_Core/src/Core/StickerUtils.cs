@@ -291,7 +291,7 @@ namespace Core
         /// sticker. New stickers are not checked against each other, so duplicates within
         /// newStickers are all added. A null argument yields an empty list and changes nothing.
         /// </summary>
-        public static List<LDSticker> AddNewStickersToList(List<LDSticker> newStickers, List<LDSticker> originalList, bool insertAtBeginning)
+        public static List<LDSticker> AddNewStickersToList(List<LDSticker> newStickers, List<LDSticker> originalList, bool insertAtBeginning = false)
         {
             if (originalList == null || newStickers == null)
             {

@@ -22,7 +22,7 @@ using Java.IO;
 
 namespace Core.Html
 {
-    public class BenchWebView
+    public class BenchWebView : WebView
     {
         public delegate void PageLoadErrorHandler(object sender, PageLoadErrorEventArgs e);
         private int _WebViewId = 31415969;
@@ -31,8 +31,17 @@ namespace Core.Html
         private string _FpsText = "--- fps";
         private NativeDdx _Ddx;
 
-        private BenchWebView()
+        private BenchWebView() : base(null)
         {
+        }
+
+        /// <summary>
+        /// The view itself as the web view, set up as Create sets up the one it wraps.
+        /// </summary>
+        public BenchWebView(Context context) : base(context)
+        {
+            _View = this;
+            DoInit();
         }
 
         private class DdxRouter : WebViewClient

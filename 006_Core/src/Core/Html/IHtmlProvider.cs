@@ -4,12 +4,12 @@ using System.Text;
 namespace Core.Html
 {
 	/// <summary>
-	/// Supplies the HTML for an embedded page and exchanges DdxMessage objects with it; ToUi can
-	/// only be set, never read back.
+	/// Supplies the HTML for an embedded page and exchanges DdxMessage objects with it; ToUi is
+	/// the web view's way to send to the page.
 	/// </summary>
 	public interface IHtmlProvider : IDisposable
 	{
-		DdxMessage.Delegate ToUi { set; }
+		DdxMessage.Delegate ToUi { get; set; }
 		string AbsoluteUrl { get; }
 		string InstanceToken { get; }
 		void CopyBaseHtmlTo(StringBuilder stream);
