@@ -49,7 +49,7 @@ namespace App.Droid
 	/// </summary>
 	public class ImagePagerAdapter : PagerAdapter, Android.Support.V4.View.ViewPager.IOnPageChangeListener
 	{
-		public delegate void PageSelectedHandler(int position, PictureItemParameters item);
+		public delegate void PageSelectedHandler(int position, Core.PictureItemParameters item);
 
 		public event PageSelectedHandler PageSelected = (a, b) => { };
 
@@ -80,7 +80,7 @@ namespace App.Droid
 		{
 			get { return _ParentReference.Target as ISideSwipeGalleryHandler; }
 		}
-		private List<PictureItemParameters> Pictures { get; set; }
+		private List<Core.PictureItemParameters> Pictures { get; set; }
 		public int InitialIndex { get; private set; }
 		public string CurrentImagePath
 		{

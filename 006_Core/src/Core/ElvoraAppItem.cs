@@ -273,6 +273,16 @@ namespace Core
             }
             return PlatformUtils.GetDirectImageReference(Android.Graphics.Bitmap.CreateBitmap(1, 1, Android.Graphics.Bitmap.Config.Argb8888));
         }
+
+        /// <summary>
+        /// The local path of the full-size screenshot at position in ScreenshotsList, once its
+        /// blob is downloaded.
+        /// </summary>
+        public System.Threading.Tasks.Task<string> DownloadScreenshot(int position)
+        {
+            var hash = GarteviaBlobProcessor.HashForGarteviaUrl(ScreenshotsList[position].FullsizeBlobLinkString);
+            return GarteviaBlobProcessor.LocalPathForBlobAsync(hash, BlobFilter.None);
+        }
     }
 
     public abstract class ElvoraAppItemFactory

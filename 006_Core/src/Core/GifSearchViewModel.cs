@@ -74,6 +74,19 @@ namespace Core
 			}
 		}
 
+		/// <summary>
+		/// Sends the picked GIF to the chat: its bytes as an animated GIF, or, while they have not
+		/// arrived yet, its address as text.
+		/// </summary>
+		public void PostGIF (string url, string referrerUrl, byte[] gif)
+		{
+			if (gif == null) {
+				Sendable.SendTextToFeed (url, _FeedId, Binding).IgnoreExceptions (true);
+				return;
+			}
+			Sendable<IAnimatedGifObj>.CreateAnimatedGif (gif).SendToFeedAsync (_FeedId).IgnoreExceptions (true);
+		}
+
 		protected override void OnAttach ()
 		{
 			base.OnAttach ();
