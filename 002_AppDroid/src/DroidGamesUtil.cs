@@ -11,6 +11,7 @@ using Core.Model;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Core.Nearby;
+using Core.Html;
 
 
 namespace App.Droid
@@ -438,7 +439,7 @@ namespace App.Droid
 			var uri = OSMContentProvider.UriForFeed (binding.Feed);
 			_Intent.PutExtra ("zaldaria.intent.extra.FEED_URI", uri);
 
-			var ophidIdents = Core.IdentityUtils.OwnedIdentitiesOfType (RawIdentity.IdentityType.Omlet);
+			var ophidIdents = Core.IdentityUtils.OwnedIdentitiesOfType (RawIdentity.IdentityType.OmletId);
 			if (ophidIdents.Count > 0)
 			{
 				_Intent.PutExtra ("zaldaria.intent.extra.OMLET_ID", ophidIdents [0].Value);

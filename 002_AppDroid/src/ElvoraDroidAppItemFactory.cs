@@ -247,9 +247,8 @@ namespace App.Droid
 			// never reset, so this runs once per process.
 			_Initialized = true;
 
-			// Sent unreliably, so the integrated list may not be stored if this send is lost;
-			// nothing here retries it.
-			await msgSender.ScheduleMessage(new Core.AppItemUtils.AddIntegratedHandler {Apps = appItems}, isReliable:false);
+			// Queued like any scheduled message: the sender keeps it until it is sent.
+			await msgSender.ScheduleMessage(new Core.AppItemUtils.AddIntegratedHandler {Apps = appItems});
 		}
 
         public override List<ElvoraAppItem> ListAllDrawerApps()
@@ -281,7 +280,7 @@ namespace App.Droid
         {
 			// The update request is started and its errors ignored; the list below is read from
 			// storage as it is now, so fresh updates show only on a later call.
-			ExceptionSupport.IgnoreExceptions(ElvoraItemUtils.GetItemUpdates(Gartevia.LDItemId.ITEM_TYPE_APP), true);
+			ExceptionSupport.IgnoreExceptions(OmletItemUtils.GetItemUpdates(Gartevia.LDItemId.ITEM_TYPE_APP), true);
 
             List<ElvoraAppItem> ret = new List<ElvoraAppItem>();
 

@@ -75,13 +75,13 @@ namespace App.Droid {
 				}
 				feedId = obj.FeedId;
 			} else if (Intent.Type == "vnd.zaldaria/group") {
-				var feed = OSMContentProvider.FeedForUri(Core.App.Shared.Storage, intent.Data);
-				if (feed == null) {
+				var groupFeed = OSMContentProvider.FeedForUri(Core.App.Shared.Storage, intent.Data);
+				if (groupFeed == null) {
 					Toast.MakeText(this, Catalog.GetString("Couldn't find this group"), ToastLength.Short).Show();;
 					Finish();
 					return;
 				}
-				feedId = feed.Id;
+				feedId = groupFeed.Id;
 			} else {
 				feedId = intent.GetLongExtra("zaldaria.intent.extra.FEED_ID", -1);
 				objId = intent.GetLongExtra("zaldaria.intent.extra.OBJECT_ID", -1);

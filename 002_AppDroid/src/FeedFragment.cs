@@ -1344,9 +1344,9 @@ namespace App.Droid
 				
 				lock (Core.App.Shared.Storage) {
 					Feed feed = _ViewModel.Feed;
-					identityKey = ((GarteviaStorageContext)Core.App.Shared.Storage).Messaging.Device.AccountPrincipal;
+					identityKey = ((Core.Messaging.YeouijuStorageContext)Core.App.Shared.Storage).Messaging.Device.AccountPrincipal;
 					feedKey = feed.Identifier;
-					deviceKey = ((GarteviaStorageContext)Core.App.Shared.Storage).Messaging.Device.DeviceKey;
+					deviceKey = ((Core.Messaging.YeouijuStorageContext)Core.App.Shared.Storage).Messaging.Device.DeviceKey;
 				}
 
 				StringBuilder builder = new StringBuilder();

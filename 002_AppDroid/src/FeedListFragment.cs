@@ -395,10 +395,10 @@ namespace App.Droid
 			ActionUtility.SyncNotificationReadState();
 			ExceptionSupport.IgnoreExceptions(
 				Pipeline.SharedInstance.Client.MessageProcessor.ProcessActionAsync(
-				new Action<GarteviaStorageContext, Task> (
+				new Action<YeouijuStorageContext, Task> (
 				(storage, commit) =>
 					{
-						var appStorage = (AppStorageContext)storage;
+						var appStorage = (Core.AppModel.AppStorageContext)storage;
 						appStorage.App.MarkAllNotificationsSeen();
 						// This clears the throttle entry so the refresh that follows, and the next
 						// NotificationsChanged, are not held back by the time limit. The key must

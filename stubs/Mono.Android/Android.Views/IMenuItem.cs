@@ -11,5 +11,6 @@ namespace Android.Views
         IMenuItem SetTitle(string title);
         IMenuItem SetVisible(bool visible);
         IMenuItem SetIcon(Android.Graphics.Drawables.Drawable icon);
+        IMenuItem SetActionView(int resId);
     }
 }

@@ -65,5 +65,11 @@ namespace Android.Views
             Icon = icon;
             return this;
         }
+
+        // The action view from a layout resource, inflated in the application's context.
+        public IMenuItem SetActionView(int resId)
+        {
+            return SetActionView(LayoutInflater.From(Android.App.Application.Context).Inflate(resId, null));
+        }
     }
 }

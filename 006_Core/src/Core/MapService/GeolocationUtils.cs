@@ -45,6 +45,16 @@ namespace Core.MapService
             gcjLongitude = longitude + dLng;
         }
 
+        /// <summary>
+        /// A location fix on the GCJ-02 grid, taken at the same time.
+        /// </summary>
+        public static Core.Nearby.Location ConvertCoordinate_FromWgs84ToGcj02(Core.Nearby.Location location)
+        {
+            var result = new Core.Nearby.Location { Time = location.Time };
+            ConvertCoordinate_FromWgs84ToGcj02(location.Lat, location.Lng, out result.Lat, out result.Lng);
+            return result;
+        }
+
         public static void ConvertCoordinate_FromWgs84ToBd09ll(double latitude, double longitude, out double bdLatitude, out double bdLongitude)
         {
             double gcjLatitude, gcjLongitude;
