@@ -58,6 +58,15 @@ namespace Tests.Core
         }
 
         [Fact]
+        public async Task AChatWithoutAPictureShowsADefaultPictureFromTheAssets()
+        {
+            await DatabaseHelpers.DatabaseCreationTask;
+            var hash = new Feed { Identifier = "chat-without-picture" }.ThumbnailHash;
+            Assert.NotNull(hash);
+            Assert.True(File.Exists(GarteviaBlobProcessor.LocalPathForBlob(hash)));
+        }
+
+        [Fact]
         public async Task TheStartupTaskReachesItsEndOnTheHost()
         {
             var startup = AppSupport.StartupApplicationTask;

@@ -813,6 +813,8 @@ namespace Core
             // ending in 0x3A give a name built from the single byte 0x3A.
             var tempFile = await Task.Run(() => 
                 GarteviaBlobProcessor.LocalPathForTempBlob(new byte[]{(byte)DateTime.Now.Ticks})).ConfigureAwait(false);
+            // The temp and blob folders are made on first use, as the transform path makes them.
+            Directory.CreateDirectory(Path.GetDirectoryName(tempFile));
 
             // Save this stream to a temp file
             byte[] hash = null;
@@ -842,6 +844,7 @@ namespace Core
             try
             {
                 var blobHandlePath = GarteviaBlobProcessor.LocalPathForBlob(hash);
+                Directory.CreateDirectory(Path.GetDirectoryName(blobHandlePath));
                 blobHandlePath = await Task.Run(() => 
                     CommonUtils.Overwrite(tempFile, blobHandlePath)).ConfigureAwait(false);
             }
