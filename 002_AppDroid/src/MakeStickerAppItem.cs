@@ -45,7 +45,7 @@ namespace App.Droid
 		/// The drawer is dismissed before the picker opens. The chosen photo comes back through the
 		/// activity result for the custom-sticker source.
 		/// </summary>
-		override public void OnClick(IOmletAppItemLaunch binding)
+		override public void OnClick(IElvoraAppItemLaunch binding)
 		{
 			binding.DismissAppDrawer ();
 				

@@ -1392,30 +1392,12 @@ namespace App.Droid
         /// <returns></returns>
         private async Task LoadThumbnail(ElvoraAppItem app, ImageView icon)
         {
-            // Uses the item's own thumbnail address when present, otherwise asks the server by
-            // item id.
-            if (!string.IsNullOrEmpty(app.AppItem.ThumbnailSourceUri))
+            // The item's own thumbnail (its icon blob), at the icon's size; with none the icon is
+            // left as it is.
+            if (app.ThumbnailHash != null)
             {
-                var cachedBitmap = await OmletBitmapLoader.LoadFromUri(new Uri(app.AppItem.ThumbnailSourceUri), icon.LayoutParameters.Width, icon.LayoutParameters.Height);
-                int centerX, centerY;
-                // The stored scaled centre sets the crop point for the centre-inside scaling.
-                OmletBitmapTracker.ComputeScaledCenter(app.AppItem.ThumbnailScaledCenter, out centerX, out centerY);
-                OmletBitmapLoader.Scale(ref cachedBitmap, icon.LayoutParameters.Width, icon.LayoutParameters.Height, ImageView.ScaleType.CenterInside.ToDroid(), centerX, centerY);
+                var cachedBitmap = await OmletBitmapLoader.GetAppIconBitmapAsync(icon.Context, app.ThumbnailHash, icon.LayoutParameters.Width, CancellationToken.None);
                 icon.SetImageBitmap(cachedBitmap.Bitmap);
-            }
-            else
-            {
-                // Look up thumbnail from server.
-                using (var stream = await app.OwnerApplication.Gartevia.GetThumbnailAsync(app.AppItem.ItemId))
-                {
-                    // A null stream means no thumbnail, and the icon is left as it is.
-                    if (stream != null)
-                    {
-                        var bitmap = BitmapFactory.DecodeStream(stream);
-                        var scaledBitmap = Bitmap.CreateScaledBitmap(bitmap, icon.LayoutParameters.Width, icon.LayoutParameters.Height, false);
-                        icon.SetImageBitmap(scaledBitmap);
-                    }
-                }
             }
         }
 

@@ -48,12 +48,12 @@ namespace App.Droid
 
 			IconBlobLinkString = Core.PlatformUtils.GetAssetUrl("Shared/AppDrawer/Icons/camera.png");
 		}
-		public override void OnClick (Core.IOmletAppItemLaunch binding)
+		public override void OnClick (Core.IElvoraAppItemLaunch binding)
 		{
 			binding.DismissAppDrawer ();
 			// The camera activity is shared with the chat before the permission check, so it is
 			// sent even when the camera cannot be opened.
-			AppPipelineProvider.Instance.EventCoordinator.FeedActivity.ShareFeedActivity ("taking a picture", binding.Feed.Identifier, Core.ActivityAlert.Category.CameraActivity);
+			AppPipelineProvider.Instance.EventCoordinator.FeedActivity.ShareFeedActivity ("taking a picture", binding.Feed.Identifier);
 			if (!PlatformUtils.HasCameraAccess (binding.Context)) {
 				return;
 			}
@@ -85,13 +85,13 @@ namespace App.Droid
 			IconBlobLinkString = Core.PlatformUtils.GetAssetUrl("Shared/AppDrawer/Icons/editphoto.png");
 		}
 			
-		public override void OnClick (Core.IOmletAppItemLaunch binding)
+		public override void OnClick (Core.IElvoraAppItemLaunch binding)
 		{
 			binding.DismissAppDrawer();
-			var prompt = Core.Vernacular.Catalog.GetString ("Select the picture you want to edit", "https://translations.example/translation/2014_June_V1/AppDrawerHtmlProvider_841.jpg");
-			var camera = Core.Vernacular.Catalog.GetString ("Camera");
-			var photo = Core.Vernacular.Catalog.GetString ("Photo Library", "https://translations.example/translation/2014_June_V1/AppDrawerHtmlProvider_727.jpg");
-			var imagewebsearch = Core.Vernacular.Catalog.GetString ("Search for image");
+			var prompt = Vernacular.Catalog.GetString ("Select the picture you want to edit", "https://translations.example/translation/2014_June_V1/AppDrawerHtmlProvider_841.jpg");
+			var camera = Vernacular.Catalog.GetString ("Camera");
+			var photo = Vernacular.Catalog.GetString ("Photo Library", "https://translations.example/translation/2014_June_V1/AppDrawerHtmlProvider_727.jpg");
+			var imagewebsearch = Vernacular.Catalog.GetString ("Search for image");
 			var options = new List<string>();
 			options.Add (camera);
 			options.Add (photo);
@@ -116,7 +116,7 @@ namespace App.Droid
 			}, TaskContinuationOptions.OnlyOnRanToCompletion).IgnoreExceptions();
 		}
 		
-		private void ImageWebSearch(IOmletAppItemLaunch binding) {
+		private void ImageWebSearch(IElvoraAppItemLaunch binding) {
 			Intent intent = new Intent(binding.Context.GetContext(), typeof(ImageSearchActivity));
 			intent.PutExtra("zaldaria.intent.extra.FEED_ID", binding.Feed.Id);
 			// Request code 18 is the code under which the host expects the image search result.
@@ -125,7 +125,7 @@ namespace App.Droid
 		}
 		
 
-		private void CapturePicture (IOmletAppItemLaunch binding)
+		private void CapturePicture (IElvoraAppItemLaunch binding)
 		{
 			var picker = new Xamarin.Media.MediaPicker (binding.Context.GetContext ());
 			if (!picker.IsCameraAvailable) {
@@ -157,7 +157,7 @@ namespace App.Droid
 					// closes it again on failure, and TrySetCanceled makes the second call
 					// harmless.
 					progress.TrySetCanceled();
-					global::App.Editor.EditorHubActivity.StartLocalPicEditorActivity (binding.Context, pichUri, binding.Feed.Id, Core.ActivityAlert.Category.EditPhotoActivity);
+					global::App.Editor.EditorHubActivity.StartLocalPicEditorActivity (binding.Context, pichUri, binding.Feed.Id, 9);
 				} catch (Exception) {}
 				finally {
 					progress.TrySetCanceled();
@@ -165,7 +165,7 @@ namespace App.Droid
 			}));
 		}
 		
-		private void ChoosePicture (IOmletAppItemLaunch binding)
+		private void ChoosePicture (IElvoraAppItemLaunch binding)
 		{
 			var picker = new Xamarin.Media.MediaPicker (binding.Context.GetContext ());
 			if (!picker.PhotosSupported) {
@@ -182,9 +182,9 @@ namespace App.Droid
 					var mediaFile = _.Result;
 					var pichUri = PlatformUtils.ResizeImage (new Uri (string.Format ("file://{0}", mediaFile.Path)), 1920, false, false).SaveAsFile ();
 					progress.TrySetCanceled ();
-					global::App.Editor.EditorHubActivity.StartLocalPicEditorActivity (binding.Context, pichUri, binding.Feed.Id, Core.ActivityAlert.Category.EditPhotoActivity);
+					global::App.Editor.EditorHubActivity.StartLocalPicEditorActivity (binding.Context, pichUri, binding.Feed.Id, 9);
 				} catch (GarteviaBlobProcessor.FileTooLargeException) {
-					PlatformTasks.AlertDialog (binding.Context, Core.Vernacular.Catalog.GetString ("Uh Oh"), Core.Vernacular.Catalog.GetString ("File too large.  Maximum size is 4MB.")).IgnoreExceptions ();
+					PlatformTasks.AlertDialog (binding.Context, Vernacular.Catalog.GetString ("Uh Oh"), Vernacular.Catalog.GetString ("File too large.  Maximum size is 4MB.")).IgnoreExceptions ();
 				} catch (Exception e) {
 					Logger.WriteLine("Picture import error: {0}", e);
 					PlatformTasks.AlertDialog (binding.Context, Vernacular.Catalog.GetString ("Uh Oh"), Vernacular.Catalog.GetString ("Picture import error.")).IgnoreExceptions ();
@@ -219,7 +219,7 @@ namespace App.Droid
 			IconBlobLinkString = Core.PlatformUtils.GetAssetUrl("Shared/AppDrawer/Icons/gifsearch.png");
 		}
 			
-		public override void OnClick (Core.IOmletAppItemLaunch binding)
+		public override void OnClick (Core.IElvoraAppItemLaunch binding)
 		{
 			binding.DismissAppDrawer();
 			Intent intent = new Intent (binding.Context.GetContext (), typeof(GifSearchActivity));
@@ -252,7 +252,7 @@ namespace App.Droid
 			IconBlobLinkString = Core.PlatformUtils.GetAssetUrl("Shared/AppDrawer/Icons/imagewebsearch.png");
 		}
 			
-		public override void OnClick (Core.IOmletAppItemLaunch binding)
+		public override void OnClick (Core.IElvoraAppItemLaunch binding)
 		{
 			binding.DismissAppDrawer ();
 			var activity = binding.Context;

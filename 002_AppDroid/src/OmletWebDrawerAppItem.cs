@@ -14,7 +14,7 @@ namespace App.Droid
 		/// Passes the web app address, its name and the current chat id to WebAppActivity under the
 		/// keys it reads.
 		/// </summary>
-		public override void OnClick (IOmletAppItemLaunch binding)
+		public override void OnClick (IElvoraAppItemLaunch binding)
 		{
 			
 			Intent intent = new Intent(binding.Context.GetContext(), typeof(WebAppActivity));

@@ -245,7 +245,7 @@ namespace App.Droid {
         public override Android.Net.Uri CreateControlFeed() 
         {
             Initialize(true);
-            var newFeed = Core.ActionUtility.CreateFeedWithKeyAsync(null, null).Result;
+            var newFeed = Core.ActionUtility.CreateFeedAsync(null, null, null).Result;
             using (Core.App.AppPipelineProvider.Instance.CreateStorageContext())
             {
                 return OSMContentProvider.UriForFeed(newFeed);
@@ -260,7 +260,7 @@ namespace App.Droid {
         public override Android.Net.Uri CreateControlFeedWithMembers(long[] identityIds) 
         {
             Initialize(true);
-            var newFeed = Core.ActionUtility.CreateFeedWithKeyAsync(null, null).Result;
+            var newFeed = Core.ActionUtility.CreateFeedAsync(null, null, null).Result;
             using (var appContext = Core.App.AppPipelineProvider.Instance.CreateStorageContext())
             {
                 var self = appContext.App.DefaultIdentity;

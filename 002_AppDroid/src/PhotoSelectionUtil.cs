@@ -20,7 +20,7 @@ namespace App.Droid
 	/// Helpers that start camera, gallery or image search picks and turn a picked file into a
 	/// stored blob.
 	/// </summary>
-	public static class PhotoSelectionUtil
+	public static partial class PhotoSelectionUtil
     {
 		/// <summary>
 		/// A marker value: when the caller passes no title, the localized default is used.

@@ -716,5 +716,8 @@ namespace Android.Views
 
             public static int MakeMeasureSpec(int size, MeasureSpecMode mode) => (size & ~ModeMask) | ((int)mode & ModeMask);
         }
+
+        // Whether drawing is clipped to the view's outline (nothing is drawn here).
+        public bool ClipToOutline { get; set; }
     }
 }

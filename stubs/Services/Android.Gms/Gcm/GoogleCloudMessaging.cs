@@ -40,5 +40,11 @@ namespace Android.Gms.Gcm
         public void Unregister()
         {
         }
+
+        // The kind of a received message: the intent's "message_type" extra, a plain message when absent.
+        public string GetMessageType(Intent intent)
+        {
+            return intent.GetStringExtra("message_type") ?? MessageTypeMessage;
+        }
     }
 }
