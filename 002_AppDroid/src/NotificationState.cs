@@ -27,7 +27,7 @@ using Vernacular;
 using Wear;
 
 namespace App.Droid {
-    public class NotificationState
+    public partial class NotificationState
     {
 
         /// <summary>
