@@ -151,11 +151,11 @@ namespace App.Droid
 
 			// The shared progress table must already have an entry for this pack id, or this
 			// lookup fails.
-			progress.Progress = StickerStoreViewModel.StickerProgress[_StickerPack.Id].ProgressValue;
+			progress.Progress = ((StickerUtils.StickerDownloadProgress)StickerStoreViewModel.StickerProgress[_StickerPack.Id]).ProgressValue;
 
             // IF ALREADY DOWNLOADING
-            if (StickerStoreViewModel.StickerProgress[_StickerPack.Id].ProgressValue > 0
-                && StickerStoreViewModel.StickerProgress[_StickerPack.Id].ProgressValue < 100)
+            if (((StickerUtils.StickerDownloadProgress)StickerStoreViewModel.StickerProgress[_StickerPack.Id]).ProgressValue > 0
+                && ((StickerUtils.StickerDownloadProgress)StickerStoreViewModel.StickerProgress[_StickerPack.Id]).ProgressValue < 100)
             {
                 ToggleDownloadStatus(_StickerPack, DownloadInProgress);
 
@@ -206,18 +206,18 @@ namespace App.Droid
 
                     // A negative value signals a failed or cancelled download. The button is
                     // re-enabled and the value is reset to 0, so the next tap starts clean.
-                    if (StickerStoreViewModel.StickerProgress[stickerPack.Id].ProgressValue < 0)
+                    if (((StickerUtils.StickerDownloadProgress)StickerStoreViewModel.StickerProgress[stickerPack.Id]).ProgressValue < 0)
                     {
                         ToggleDownloadStatus(stickerPack, StickerPreviewActivity.DownloadEnabled);
-                        StickerStoreViewModel.StickerProgress[stickerPack.Id].ProgressValue = 0;
+                        ((StickerUtils.StickerDownloadProgress)StickerStoreViewModel.StickerProgress[stickerPack.Id]).ProgressValue = 0;
                         return;
                     }
                     ToggleDownloadStatus(stickerPack, StickerPreviewActivity.DownloadInProgress);
                     
                     // if the download is less than 100%
-					if (StickerStoreViewModel.StickerProgress[stickerPack.Id].ProgressValue < 100)
+					if (((StickerUtils.StickerDownloadProgress)StickerStoreViewModel.StickerProgress[stickerPack.Id]).ProgressValue < 100)
                     {
-						progress.Progress = StickerStoreViewModel.StickerProgress[stickerPack.Id].ProgressValue;
+						progress.Progress = ((StickerUtils.StickerDownloadProgress)StickerStoreViewModel.StickerProgress[stickerPack.Id]).ProgressValue;
                     }
                     else
                     {
@@ -228,10 +228,10 @@ namespace App.Droid
                     }
                 };
 
-            StickerStoreViewModel.StickerProgress[stickerPack.Id].Progress.ProgressChanged += downloadProgressUpdateHandler;
+            ((StickerUtils.StickerDownloadProgress)StickerStoreViewModel.StickerProgress[stickerPack.Id]).Progress.ProgressChanged += downloadProgressUpdateHandler;
 
             StickerUtils.LaunchFreePurchaseFlow(this, alreadyDownloading,
-                stickerPack, StickerStoreViewModel.StickerProgress[stickerPack.Id].Progress, StickerStoreViewModel.StickerProgress).IgnoreExceptions();
+                stickerPack, ((StickerUtils.StickerDownloadProgress)StickerStoreViewModel.StickerProgress[stickerPack.Id]).Progress, StickerStoreViewModel.StickerProgress).IgnoreExceptions();
         }
 
         /// <summary>
@@ -259,7 +259,7 @@ namespace App.Droid
             {
                 downloadButton.Visibility = ViewStates.Gone;
                 progress.Visibility = ViewStates.Visible;
-                progress.Progress = StickerStoreViewModel.StickerProgress[item.Id].ProgressValue;
+                progress.Progress = ((StickerUtils.StickerDownloadProgress)StickerStoreViewModel.StickerProgress[item.Id]).ProgressValue;
             }
             else if (downloadState == StickerPreviewActivity.DownloadDone)
             {

@@ -123,7 +123,7 @@ namespace App.Droid
 			}
 
 			int collectionType = Arguments.GetInt("CollectionType");
-			var type = collectionType == 1 ? StickerTrayViewModel.StickerType.Default : StickerTrayViewModel.StickerType.Pack;
+			var type = collectionType == 1 ? StickerTrayViewModel.StickerType.Placeable : StickerTrayViewModel.StickerType.Chattable;
 			_ViewModel = new StickerTrayViewModel (type);
 
 			int showCustomStickers = Arguments.GetInt("ShowCustomStickers");

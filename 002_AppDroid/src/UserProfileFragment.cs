@@ -915,10 +915,10 @@ namespace App.Droid
 			Identity identity = _ViewModel.Identity;
 			await ActionUtility.SetFavoriteIdentity(identity, true);
 			_ViewModel.Identity.Favorite = true;
-			if (identity.Display != DisplayIdentityType.Pinned)
+			if (identity.Display != DisplayIdentityType.ExplicitShow)
 			{
 				GA.TrackEvent(GA.Category.UserProfile, GA.Action.PinIdentity, "ShowUserFromFavoritingProfile");
-				ExceptionSupport.IgnoreExceptions(ContactManager.Instance.SetContactDisplaySetting(identity.Id, DisplayIdentityType.Pinned));
+				ExceptionSupport.IgnoreExceptions(ContactManager.Instance.SetContactDisplaySetting(identity.Id, DisplayIdentityType.ExplicitShow));
 			}
 			Activity.InvalidateOptionsMenu();
 			var toast = string.Format(Catalog.GetString("Added {0} to favorites"), _ViewModel.ProfileName);
@@ -1089,7 +1089,7 @@ namespace App.Droid
 					width = PlatformUtils.ConvertDipToPix(60);
 				try
 				{
-					_Tracker.GetFeedIconBitmapFromHash(feed.Identifier, feed.ThumbnailHash, width, BlobFilter.ThumbnailSmall, holder.CancellationTokenSource.Token, (b, initial) =>
+					_Tracker.GetFeedIconBitmapFromHash(feed.Identifier, feed.ThumbnailHash, width, BlobFilter.LongEdge, holder.CancellationTokenSource.Token, (b, initial) =>
 						{
 							// The row may have been rebound to another feed while the bitmap
 							// loaded. Returning false rejects a bitmap that belongs to the old

@@ -716,5 +716,17 @@ namespace Android.Views
 
             public static int MakeMeasureSpec(int size, MeasureSpecMode mode) => (size & ~ModeMask) | ((int)mode & ModeMask);
         }
+
+        // The visible rectangle in window coordinates, and the offset of the view's own origin.
+        public bool GetGlobalVisibleRect(Rect r, Point globalOffset)
+        {
+            var visible = GetGlobalVisibleRect(r);
+            if (globalOffset != null)
+            {
+                globalOffset.X = r.Left;
+                globalOffset.Y = r.Top;
+            }
+            return visible;
+        }
     }
 }

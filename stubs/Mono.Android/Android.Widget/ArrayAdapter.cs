@@ -45,6 +45,14 @@ namespace Android.Widget
                 return new TextView(Context) { Id = Android.Resource.Id.Text1 };
             return LayoutInflater.From(Context).Inflate(_Resource, parent, false);
         }
+
+        // The layout of the items in the spinner's open list: kept, the list is not drawn here.
+        public int DropDownViewResource { get; private set; }
+
+        public void SetDropDownViewResource(int resource)
+        {
+            DropDownViewResource = resource;
+        }
     }
 
     public class ArrayAdapter<T> : ArrayAdapter

@@ -54,6 +54,7 @@ namespace Android
             public const int SelectDialogItem = 17367057;
             public const int SimpleListItem1 = 17367043;
             public const int SimpleSpinnerDropDownItem = 17367049;
+            public const int SimpleSpinnerItem = 17367048;
         }
     }
 }
