@@ -96,8 +96,8 @@ namespace App.Droid
             var blockedMask = _Float_leaderboard_item.FindViewById<View>(Resource.Id.userIcon_DarkMask);
             blockedMask.Visibility = ViewStates.Gone;
             // Get Owner information
-            userName.Text = Core.App.Shared.Storage.Locked((AppStorageContext sc) => sc.App.DefaultIdentity.Name);
-            var thumbnailHash = Core.App.Shared.Storage.Locked((AppStorageContext sc) => sc.App.DefaultIdentity.ThumbnailHash);
+            userName.Text = Core.App.Shared.Storage.Locked((Core.AppModel.AppStorageContext sc) => sc.App.DefaultIdentity.Name);
+            var thumbnailHash = Core.App.Shared.Storage.Locked((Core.AppModel.AppStorageContext sc) => sc.App.DefaultIdentity.ThumbnailHash);
             LoadProfilePicture(thumbnailHash, icon);
 
             _ListView.ItemClick += OnItemClick;
@@ -186,7 +186,7 @@ namespace App.Droid
                 reqWidth = Core.PlatformUtils.ConvertDipToPix(44);
 
             // Updating the list item UI
-            _Tracker.GetProfileBitmapFromHash(thumbnailHash, reqWidth, BlobFilter.OriginUtilized, _ProfilePictureCancelationTokenSource.Token,
+            _Tracker.GetProfileBitmapFromHash(thumbnailHash, reqWidth, BlobFilter.None, _ProfilePictureCancelationTokenSource.Token,
                                               (Bitmap b, bool initial) =>
             {
                 icon.SetImageBitmap(b);
