@@ -5,8 +5,8 @@ using Android.Widget;
 namespace App.Droid
 {
 	/// <summary>
-	/// A spinner's adapter over a list of strings, each shown in the given item layout (the
-	/// platform's spinner item when none is given).
+	/// The adapter of a spinner that offers a list of strings, one item view a string (the
+	/// platform's spinner item unless a layout is given).
 	/// </summary>
 	public static class StringArraySpinnerAdapter
 	{
@@ -15,9 +15,9 @@ namespace App.Droid
 			return Create(context, Android.Resource.Layout.SimpleSpinnerItem, items);
 		}
 
-		public static ArrayAdapter<string> Create(Context context, int itemLayout, IList<string> items)
+		public static ArrayAdapter<string> Create(Context context, int layout, IList<string> items)
 		{
-			return new ArrayAdapter<string>(context, itemLayout, items);
+			return new ArrayAdapter<string>(context, layout, items);
 		}
 	}
 }
