@@ -728,5 +728,8 @@ namespace Android.Views
             }
             return visible;
         }
+
+        // Whether drawing is clipped to the view's outline (nothing is drawn here).
+        public bool ClipToOutline { get; set; }
     }
 }
