@@ -376,7 +376,7 @@ namespace App.Droid
             _ThumbnailLoadCancellationSource.Cancel();
             _ThumbnailLoadCancellationSource = new CancellationTokenSource();
             _ActiveThumbnailHash = _ViewModel.Feed.ThumbnailHash;
-            _Tracker.GetFeedIconBitmapFromHash(_ViewModel.Feed.Identifier, _ViewModel.Feed.ThumbnailHash, 0, BlobFilter.AvatarProfile, _ThumbnailLoadCancellationSource.Token, (Bitmap b, bool initial) => {
+            _Tracker.GetFeedIconBitmapFromHash(_ViewModel.Feed.Identifier, _ViewModel.Feed.ThumbnailHash, 0, BlobFilter.Circle, _ThumbnailLoadCancellationSource.Token, (Bitmap b, bool initial) => {
                 _FeedPictureView.SetImageBitmap(b);
                 return true;
             }, () => {

@@ -664,7 +664,7 @@ namespace App.Droid
                 // The first callback returns false when the holder has since been rebound to
                 // another photo, so a late bitmap is not shown in the wrong cell. The second
                 // callback blanks the cell and hides the icons.
-                _Tracker.GetBitmapFromHash(pic.ThumbnailHash, _ImageSize, Core.BlobFilter.TYPE_FIXED_HEIGHT_FTL, holder.CancellationTokenSource.Token, (b, initial) =>
+                _Tracker.GetBitmapFromHash(pic.ThumbnailHash, _ImageSize, Core.BlobFilter.LongEdge, holder.CancellationTokenSource.Token, (b, initial) =>
                 {
                     // Ensure the view still corresponds to the right photo
                     if (pic.Id != holder.Id)

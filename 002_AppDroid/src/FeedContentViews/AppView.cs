@@ -419,7 +419,7 @@ namespace App.Droid.FeedContentViews
 
 				// Width is clamped to 0 because WrapContent and MatchParent are negative layout
 				// sizes.
-				tracker.GetBitmapFromHash(thumbnailHash, Math.Max(picParams.Width, 0), BlobFilter.Scaled, _RecycleCancel,
+				tracker.GetBitmapFromHash(thumbnailHash, Math.Max(picParams.Width, 0), BlobFilter.LongEdge, _RecycleCancel,
 					(b, initial) => {
 						// Drops the bitmap if the view was recycled or now shows a different
 						// object, so a slow load cannot land on the wrong post.

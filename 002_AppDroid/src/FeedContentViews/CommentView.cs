@@ -114,7 +114,7 @@ namespace App.Droid.FeedContentViews
                 // Requests the thumbnail at 60 dp in pixels. The second callback clears the image;
                 // with no hash, the stub drawable is shown instead.
                 tracker.GetBitmapFromHash(last.DisplayThumbnailHash, PlatformUtils.ConvertDipToPix(60)
-                    , BlobFilter.Thumbnail, _RecycleCancel, (Bitmap b, bool initial) => { 
+                    , BlobFilter.LongEdge, _RecycleCancel, (Bitmap b, bool initial) => { 
                     _Thumbnail.SetImageBitmap(b);
                     return true;
                 }, () => { _Thumbnail.SetImageBitmap(null); });

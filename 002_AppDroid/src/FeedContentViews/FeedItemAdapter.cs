@@ -588,7 +588,7 @@ namespace App.Droid.FeedContentViews
 			if(bitmapWidth <= 0)
 				bitmapWidth = Core.PlatformUtils.ConvertDipToPix(42);
 			
-			_Tracker.GetProfileBitmapFromHash(post.SenderThumbnailHash, bitmapWidth, Core.BlobFilter.V_256_BY_256_POST, holder.CancellationTokenSource.Token, (b, initial) => {
+			_Tracker.GetProfileBitmapFromHash(post.SenderThumbnailHash, bitmapWidth, Core.BlobFilter.Circle, holder.CancellationTokenSource.Token, (b, initial) => {
 				// The holder may have been bound to another post by the time the bitmap arrives;
 				// returning false drops the result for the wrong row.
 				if (tag != ((ViewHolder)view.Tag).PostId) return false;

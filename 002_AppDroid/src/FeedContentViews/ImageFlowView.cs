@@ -283,7 +283,7 @@ namespace App.Droid.FeedContentViews
 			AddView(parentView);
 
 			if (!sameId) {
-				_Tracker.GetBitmapFromHash(pic.ThumbnailHash, im.LongEdge, BlobFilter.IfSameType, im.CancellationTokenSource.Token, delegate(Bitmap b, bool initial) {
+				_Tracker.GetBitmapFromHash(pic.ThumbnailHash, im.LongEdge, BlobFilter.LongEdge, im.CancellationTokenSource.Token, delegate(Bitmap b, bool initial) {
 					// A late bitmap is dropped if the view has since been reassigned to another
 					// object.
 					if (im.ObjId != objId)

@@ -80,7 +80,7 @@ namespace App.Droid.FeedContentViews
 			layoutParams.Height = h;
 			LayoutParameters = layoutParams;
 		
-			tracker.GetBitmapFromHash(bytes, Math.Max(w, h), BlobFilter.IfSameType, _RecycleCancel, delegate(Bitmap b, bool initial){
+			tracker.GetBitmapFromHash(bytes, Math.Max(w, h), BlobFilter.LongEdge, _RecycleCancel, delegate(Bitmap b, bool initial){
 				// Drops the bitmap if the cell was recycled or now shows a different sticker.
 				if (Post == null || sticker.Id != Post.LastObject.Id)
 					return false;
