@@ -66,7 +66,7 @@ namespace Android.Views
             return this;
         }
 
-        // The action view inflated from a layout resource, as the application's inflater reads it.
+        // The action view from a layout resource, inflated in the application's context.
         public IMenuItem SetActionView(int resId)
         {
             return SetActionView(LayoutInflater.From(Android.App.Application.Context).Inflate(resId, null));
