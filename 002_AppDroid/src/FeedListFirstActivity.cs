@@ -6,7 +6,7 @@ namespace App.Droid
 	/// The screen the phone's home screen names for the first showing of the chat list (the
 	/// "feedListFirstPreference" preference).
 	/// </summary>
-	[Activity(Label = "")]
+	[Activity(Label = "FeedListFirstActivity")]
 	public class FeedListFirstActivity : Activity
 	{
 	}
