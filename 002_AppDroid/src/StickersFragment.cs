@@ -1232,7 +1232,7 @@ namespace App.Droid
 			}
 
 			public void MakeSticker() {
-				PhotoSelectionUtil.GetPicture (_Fragment, _RequestPickPictureForCustomSticker, useCache: true, title: "PhotoPickerTitle", useContinuousCamera: true);
+				PhotoSelectionUtil.GetPicture (_Fragment, _RequestPickPictureForCustomSticker, transparent: true, title: "PhotoPickerTitle", ShowImageSearch: true);
 			}
 
 			public override void UnregisterDataSetObserver (Android.Database.DataSetObserver observer)
