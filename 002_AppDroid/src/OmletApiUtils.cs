@@ -1,10 +1,12 @@
 using Android.App;
+using Android.Content;
+using Android.Net;
 using Core.MapService;
 
 namespace App.Droid
 {
 	/// <summary>
-	/// What the app asks of the service's web side for a feature that needs a picture made for it.
+	/// Addresses of the pictures the app makes for a feature: the check-in's map and its bytes in memory.
 	/// </summary>
 	public static class OmletApiUtils
 	{
@@ -19,7 +21,8 @@ namespace App.Droid
 		/// </summary>
 		public static string GetMapUrl(Activity activity, double latitude, double longitude)
 		{
-			if (!DroidUtil.CheckIfNetworkAvailable(activity))
+			var network = ((ConnectivityManager)activity.GetSystemService(Context.ConnectivityService)).ActiveNetworkInfo;
+			if (network == null || !network.IsConnected)
 				return null;
 			return MapWebServiceUtils.GetCheckinStaticImageUrl(latitude, longitude);
 		}
