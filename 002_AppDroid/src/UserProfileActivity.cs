@@ -68,7 +68,7 @@ namespace App.Droid
 								var feed = ActionUtility.GetDirectFeedAsync(_Identity.Id, true).Result;
 								if (feed != null) {
 									Intent i = new Intent(Intent.ActionView);
-									i.SetDataAndType(OSMContentProvider.UriForFeed(feed), "vnd.zaldaria/group");
+									i.SetDataAndType(OSMContentProvider.UriForFeed(feed.Id), "vnd.zaldaria/group");
 									this.StartActivity(i);
 									Finish();
 									return;
