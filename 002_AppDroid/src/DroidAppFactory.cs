@@ -50,7 +50,7 @@ namespace App.Droid {
             var installedApps = ListInstalledNativeDrawerApps();
             apps.AddRange(installedApps);
 
-			var listedApps = AppListManager.Instance.GetApps (AppListManager.AppType.BuiltIn);
+			var listedApps = AppListManager.Instance.GetApps (AppListManager.AppType.Drawer);
 			foreach(var entry in listedApps)
 			{
 				if (entry.Callback != null && (entry.Callback.StartsWith ("http://", StringComparison.Ordinal) || entry.Callback.StartsWith ("https://", StringComparison.Ordinal)))
@@ -145,7 +145,7 @@ namespace App.Droid {
             }
 
             public override void OnClick(BaseAppFactory.IPlatformAppBinding binding) {
-                var uri = OSMContentProvider.UriForFeed(binding.Feed);
+                var uri = OSMContentProvider.UriForFeed(binding.Feed.Id);
                 // The same stored intent is reused on every click. The feed extra is overwritten
                 // each time, so it always names the feed of the latest click.
                 _Intent.PutExtra("zaldaria.intent.extra.FEED_URI", uri);
@@ -313,7 +313,7 @@ namespace App.Droid {
             public override void OnClick(BaseAppFactory.IPlatformAppBinding binding)
             {
                 binding.DismissAppDrawer();
-                AppPipelineProvider.Instance.EventCoordinator.FeedActivity.ShareFeedActivity("taking a picture", binding.Feed.Identifier, null, 15);
+                AppPipelineProvider.Instance.EventCoordinator.FeedActivity.ShareFeedActivity("taking a picture", binding.Feed.Identifier, 15);
                 // The camera result comes back under request code 16.
                 binding.Context.StartActivityForResult(AppDrawerFragment.CameraIntent, 16);
             }
@@ -399,16 +399,16 @@ namespace App.Droid {
 					// still picture.
 					if (System.IO.Path.GetExtension(file.Path).ToLower () == ".gif") {
 						var stream = file.GetStream();
-						var animObj = Sendable<IAnimatedGifObj>.CreateAnimatedGif(stream, false);
+						var animObj = Sendable<Core.Model.IAnimatedGifObj>.CreateAnimatedGif(stream, false);
 						await animObj.SendToFeedAsync(feedId);
 					} else {
-						var obj = Sendable<IPictureObj>.Create (file);
+						var obj = Sendable<Core.Model.IPictureObj>.Create (file);
 						await obj.SendToFeedAsync(feedId);
 					}
 					// Tracked only after the send completes without an exception.
 					GA.TrackEvent(GA.Category.OTHER_EVENTS, GA.Action.PHOTO_CHOSEN);
 				}
-				catch (YeouijuBlobProcessor.FileTooLargeException) {
+				catch (GarteviaBlobProcessor.FileTooLargeException) {
 					ExceptionSupport.IgnoreExceptions (PlatformTasks.AlertDialog (context,
 						Catalog.GetString("Uh Oh"),
 						Catalog.GetString("File too large.  Maximum size is 4MB.")));
@@ -427,10 +427,10 @@ namespace App.Droid {
 			/// </summary>
 			public static async void SendWebPicture(Core.Html.IContextProvider context, Xamarin.Media.MediaFile file, long feedId) {
 				try {
-					var obj = Sendable<IPictureObj>.Create (file);
+					var obj = Sendable<Core.Model.IPictureObj>.Create (file);
 					await obj.SendToFeedAsync(feedId);
 				}
-				catch (YeouijuBlobProcessor.FileTooLargeException) {
+				catch (GarteviaBlobProcessor.FileTooLargeException) {
 					ExceptionSupport.IgnoreExceptions (PlatformTasks.AlertDialog (context,
 						Catalog.GetString("Uh Oh"),
 						Catalog.GetString("File too large.  Maximum size is 4MB.")));
@@ -721,7 +721,7 @@ namespace App.Droid {
 							System.IO.File.WriteAllText(tempPath, vcard);
 							var tempUri = new Uri(string.Format("file://{0}", tempPath));
 							var fileStream = PlatformUtils.GetReadableStream(tempUri);
-							var file = Sendable<IFileObj>.CreateFile(name, fileStream, "text/x-vcard");
+							var file = Sendable<Core.Model.IFileObj>.CreateFile(name, fileStream, "text/x-vcard");
 							ExceptionSupport.IgnoreExceptions(
 								file.SendToFeedAsync(binding.Feed.Id)
 							);
@@ -733,7 +733,7 @@ namespace App.Droid {
 					}
 
 					ExceptionSupport.IgnoreExceptions(
-						Sendable.SendTextToFeed(result.Text, binding.Feed.Id, binding.Context, null, false, false)
+						Sendable.SendTextToFeed(result.Text, binding.Feed.Id, binding.Context, null)
 					);
 					GA.TrackEvent(GA.Category.OTHER_EVENTS, GA.Action.BARCODE_SCANNED);
 				}
@@ -898,7 +898,7 @@ namespace App.Droid {
 								}
 								);
 							}
-							catch (YeouijuBlobProcessor.FileTooLargeException) {
+							catch (GarteviaBlobProcessor.FileTooLargeException) {
 								ExceptionSupport.IgnoreExceptions (PlatformTasks.AlertDialog (binding.Context,
 									Catalog.GetString("Uh Oh"),
 									Catalog.GetString("File too large.  Maximum size is 4MB.")));
@@ -1092,7 +1092,7 @@ namespace App.Droid {
 								progressTask.TrySetCanceled();
 								App.Editor.EditorHubActivity.StartLocalPicEditorActivity(binding.Context, path, binding.Feed.Id, 9);
 							}
-							catch (YeouijuBlobProcessor.FileTooLargeException) {
+							catch (GarteviaBlobProcessor.FileTooLargeException) {
 								ExceptionSupport.IgnoreExceptions (PlatformTasks.AlertDialog (binding.Context,
 									Catalog.GetString("Uh Oh"),
 									Catalog.GetString("File too large.  Maximum size is 4MB.")));
@@ -1167,7 +1167,7 @@ namespace App.Droid {
 				// The current orientation is saved and then locked for the whole check-in. CheckIn
 				// restores the saved value when the location is sent or the check-in is dropped.
 				_PreviousOrientation = _Activity.RequestedOrientation;
-				_Activity.RequestedOrientation = _Activity.GetScreenOrientation();
+				_Activity.RequestedOrientation = PlatformUtils.GetScreenOrientation(_Activity);
 
 				System.Threading.Tasks.TaskCompletionSource<bool> spinner;
 				Xamarin.Geolocation.Position pos = null;
@@ -1295,7 +1295,7 @@ namespace App.Droid {
 					bool finishedLoading = false;
 					sendButton.Click += (s, e) => {
 						if(finishedLoading) {
-							Core.Sendable<ILocationObj> obj = Core.Sendable<ILocationObj>.Create ();
+							Core.Sendable<Core.Model.ILocationObj> obj = Core.Sendable<Core.Model.ILocationObj>.Create ();
 							obj.Obj.CustomName = addressName.Text;
 							obj.Obj.PlaceName = addressText.Text;
 							obj.Obj.Latitude = pos.Latitude;
@@ -1310,7 +1310,7 @@ namespace App.Droid {
 							ExceptionSupport.DieOnException(
 								AppSupport.Shared.GetBlob(binding.Feed.Identifier, mapBlobHash, true).ContinueWith (loadTask => {
 									obj.AttachBlob(loadTask.Result, t => t.ThumbnailHash,
-										"image/png", "location", YeouijuBlobProcessor.THUMBNAIL_CATEGORY);
+										"image/png", "location", GarteviaBlobProcessor.THUMBNAIL_CATEGORY);
 
 									try {
 										// Waiting inside the try means a send failure is logged
@@ -1327,7 +1327,7 @@ namespace App.Droid {
 
 						}
 					};
-					feedFragment.PresentViewInDrawer (view);
+					feedFragment.PresentViewInDrawer (view, 1);
 
 					var stream = await AppSupport.Shared.GetBlob(binding.Feed.Identifier, mapBlobHash, true);
 					var staticMapImage = Android.Graphics.BitmapFactory.DecodeStream (stream);
