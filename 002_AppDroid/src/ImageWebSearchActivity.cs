@@ -37,7 +37,7 @@ namespace App.Droid
 		{
 			base.OnCreate(bundle);
 			_Transparent = this.Intent.GetBooleanExtra("transparent", false);
-			SupportActionBar.Title = Vernacular.Catalog.GetString("Image Search");
+			ActionBar.Title = Vernacular.Catalog.GetString("Image Search");
 		
 			_Provider = new ImageWebSearchHtmlProvider(this, _Transparent);
 			var webview = new BenchWebView(this) { Screen = _Provider };
