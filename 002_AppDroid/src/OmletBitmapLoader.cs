@@ -15,7 +15,7 @@ namespace App.Droid {
     /// Static class responsible for managing a thread pool that will provides cached and sampled versions of bitmaps
     /// efficiently
     /// </summary>
-    public static class OmletBitmapLoader {
+    public static partial class OmletBitmapLoader {
         // A task queue responsible for loading bitmaps in the background
         private static readonly TaskPool _LoaderPool = new TaskPool(1);
 

@@ -6,6 +6,7 @@ namespace App.Droid
     public enum PushProvider
     {
         Google,
-        Baidu
+        Baidu,
+        Amazon
     }
 }
