@@ -342,24 +342,15 @@ namespace App.Droid
 
 			private async Task LoadAppThumbnail(ElvoraAppItem app, ImageView icon, CancellationTokenSource cancellationSource)
 	        {
-				// A custom image takes precedence over the default image. Without either source,
-				// the row keeps its current image.
-				var source = StoreRepository.ToThumbnailPreviewSource(app.AppItem.CustomImageGuid ?? app.AppItem.ImageGuid);
+				// The game's icon as the app keeps it (its icon asset or blob, else a blank
+				// placeholder).
+				var source = await app.GetIconOrPlaceholder();
 				if (source == null)
 					return;
 
-				string url = StoreRepository.ToThumbnailPreviewDataSource(source);
 				var stream = new MemoryStream();
-				// The thumbnail request carries the anonymous client id and bearer token as
-				// headers.
-				var keyHeaders = new KeyValuePair<string, string>[]
-				{
-					new KeyValuePair<string,string>("X-Elvora-ClientId", UserAuthUtil.AnonymousClientId),
-					new KeyValuePair<string,string>("X-Elvora-Authorization", "Bearer " + UserAuthUtil.AnonymousAuthorization.AccessToken),
-				};
 
-				// The bitmap is decoded at the size of the icon's layout parameters.
-				var bitmap = await OmletBitmapLoader.LoadBitmap(url, icon.LayoutParameters.Width, icon.LayoutParameters.Height, keyHeaders, System.Threading.CancellationToken.None);
+				var bitmap = await BitmapFactory.DecodeStreamAsync(source.GetReadStream());
 				icon.SetImageDrawable(new BitmapDrawable(icon.Resources, bitmap));
 				
 		    }
@@ -583,19 +574,13 @@ namespace App.Droid
 
 			private async Task LoadAppThumbnail(ElvoraAppItem app, ImageView icon, CancellationTokenSource cancellationSource)
 			{
-				var source = StoreRepository.ToThumbnailPreviewSource(app.AppItem.CustomImageGuid ?? app.AppItem.ImageGuid);
+				var source = await app.GetIconOrPlaceholder();
 				if (source == null)
 					return;
 
-				string url = StoreRepository.ToThumbnailPreviewDataSource(source);
 				var stream = new MemoryStream();
-				var keyHeaders = new KeyValuePair<string, string>[]
-						{
-							new KeyValuePair<string,string>("X-Elvora-ClientId", UserAuthUtil.AnonymousClientId),
-							new KeyValuePair<string,string>("X-Elvora-Authorization", "Bearer " + UserAuthUtil.AnonymousAuthorization.AccessToken),
-						};
 					
-				var bitmap = await OmletBitmapLoader.LoadBitmap(url, icon.LayoutParameters.Width, icon.LayoutParameters.Height, keyHeaders, System.Threading.CancellationToken.None);
+				var bitmap = await BitmapFactory.DecodeStreamAsync(source.GetReadStream());
 				icon.SetImageDrawable(new BitmapDrawable(icon.Resources, bitmap));
 						
 			}
