@@ -33,6 +33,30 @@ namespace App.Droid
 				FragmentManager.BeginTransaction ().Add (Resource.Id.frame, fragment, TagCloudStorage).Commit ();
 			}
 		}
+
+		public override void OnBackPressed ()
+		{
+			// Opened from the cloud notification and still without a cloud: leaving is asked
+			// first, and the notification can be turned off there.
+			if (!Intent.GetBooleanExtra ("IntentExtra_ShowNotificationSettings", false) || CloudProvider.Configuration.Provider != null) {
+				base.OnBackPressed ();
+				return;
+			}
+			var view = new LinearLayout (this) { Orientation = Orientation.Vertical };
+			view.AddView (new TextView (this) { Id = Resource.Id.cloud_dialog_text, Text = CloudNotificationViewModel.LocalizedDialogText });
+			var checkbox = new CheckBox (this) { Id = Resource.Id.cloud_dialog_checkbox, Text = CloudNotificationViewModel.LocalizedDialogDisableNotiText };
+			view.AddView (checkbox);
+			new AlertDialog.Builder (this)
+				.SetTitle (CloudNotificationViewModel.LocalizedDialogTitle)
+				.SetView (view)
+				.SetPositiveButton (CloudNotificationViewModel.LocalizedDialogYes, (sender, e) => {
+					if (checkbox.Checked)
+						CloudNotificationViewModel.IsEnableNotification = false;
+					Finish ();
+				})
+				.SetNegativeButton (CloudNotificationViewModel.LocalizedDialogNo, (sender, e) => { })
+				.Show ();
+		}
 	}
 
 	public class CloudStorageFragment : ViewModelFragment, CloudStorageViewModel.ICloudStorageHandler
