@@ -84,15 +84,15 @@ namespace Core
 			// (either because there were changes to the group or because they want
 			// to start a new one).
 			if ((existingFeed == null) || (reuse == FeedReuse.Create)) {
-				var feed = await ActionUtility.CreateFeedAsync(identities);
+				var feed = await FeedUtils.GetOrCreateChatWithIdentities(identities);
 				return feed;
 			}
 
-			// Admin participants are left out so they never count as a difference in membership.
-			var existingFeedNonControl = existingFeed.Participants.Where(sc => !sc.IsOmletAdmin).ToList();
+			// Owned members (this account) are left out so they never count as a difference in membership.
+			var existingFeedNonControl = App.Shared.Storage.Locked(sc => sc.App.IdentitiesForFeed(existingFeed)).Where(sc => !sc.Owned).ToList();
 			// Symmetric difference; for existing {A,B} and chosen {B,C} it is {A,C}, so the chat
 			// is not treated as the same group.
-			var difference = existingFeedNonControl.Except(identities).Concat(identities.Except(existingFeedNonControl)).ToList();
+			var difference = existingFeedNonControl.Select(i => i.Id).Except(identities.Select(i => i.Id)).Concat(identities.Select(i => i.Id).Except(existingFeedNonControl.Select(i => i.Id))).ToList();
 
 			// the same members are present but in a different order
 			if (existingFeedNonControl.Count() == identities.Count() && difference.Count() == 0)
@@ -107,14 +107,14 @@ namespace Core
 					
 					// A reused chat that had gone inactive is reactivated and saved before it is
 					// returned.
-					if (!existingFeed.Active) {
-						existingFeed.Status = Feed.StatusActive;
-						App.Shared.Storage.Locked(sc => sc.Update(existingFeed));
+					if (existingFeed.Expired) {
+						existingFeed.Expired = false;
+						App.Shared.Storage.Locked(sc => sc.UpdateObject(existingFeed));
 					}
 					GA.TrackEvent(GA.Category.UI, GA.Action.NewChatMembersOptionsAccepted, "NewChatMembersOptionsAccepted_ReusedFeed");
 					return existingFeed;
 				case FeedReuse.Create:
-					return (await ActionUtility.CreateFeedAsync(identities));
+					return (await FeedUtils.GetOrCreateChatWithIdentities(identities));
 				case FeedReuse.Prompt:
 					break;
 			}
@@ -133,7 +133,7 @@ namespace Core
 
 			if (recruits.Keys.Count > 0) {
 				var names = new List<string>();
-				foreach (var r in identities.Concat(from r in recruits.Keys select Identity.MockIdentityFromIdentifier(Guid.NewGuid(), r.ToString())))
+				foreach (var r in identities.Concat(from r in recruits.Keys select new TransientIdentity(r)))
 					names.Add(
 						r.Name.Trim().Length == 0 ?
 						Vernacular.Catalog.GetString("A friend", "Name of a person if the user hasn't specified their real name") :
@@ -152,11 +152,11 @@ namespace Core
 					//reuse old feed
 					return existingFeed;
 				} else {
-					return (await ActionUtility.CreateFeedAsync(identities));
+					return (await FeedUtils.GetOrCreateChatWithIdentities(identities));
 				}
 
 			} else {
-				var feed = (await ActionUtility.CreateFeedAsync(identities));
+				var feed = (await ActionUtility.CreateFeedAsync(null, null, null));
 				// A null result from creation is reported to the caller as a cancellation.
 				if (feed == null)
 					throw new OperationCanceledException();
@@ -173,35 +173,14 @@ namespace Core
 						identities.Add(member);
 					}
 				}
-				var newForeground = new Dictionary<long, OutgoingMessageItem>();
 				//Sbuscribe the recruited identities and advertise them
-				foreach (var p in feed.Participants) {
-					if (!identities.Contains(p.Identity))
-						identities.Add(p.Identity);
-				}
-				foreach (Identity id in identities) {
-					// The "You added" message is stored only after sharing succeeds, and it runs
-					// on the captured UI context.
-					App.Shared.Share.ShareObject(id.ToObject()).OnSuccess(t1 => {
-
-							var xmlText = new XMLBuilder();
-							xmlText.Append(Vernacular.Catalog.GetString("You added ", "Text display after you add a user to a chat"))
-								.Append("$contact:" + id.Id + "$")
-								.Append(Vernacular.Catalog.GetString(" to the chat", "Text displayed after you add a user to a chat"));
-
-							var newOutgoingMessage = new OutgoingMessageItem(feed.Id, Vernacular.Catalog.GetString("You added a friend to the chat"), ItemBase.KindSecondPartyInvited, AppSupport.Shared.IdentitySelf, xmlText.ToString())
-							{
-								ServerReceivedTime = SilverlightSupport.CurrentTimeMillis(),
-							};
-							newForeground.Add(newOutgoingMessage.Id, newOutgoingMessage);
-							App.Shared.Storage.Locked(sc => { sc.Add(newOutgoingMessage); });
-						},
-						TaskScheduler.FromCurrentSynchronizationContext());
+				foreach (var p in App.Shared.Storage.Locked(sc => sc.App.IdentitiesForFeed(feed))) {
+					if (!identities.Contains(p))
+						identities.Add(p);
 				}
 
-				// This is awaited without waiting for the share callbacks, so announcement
-				// messages can land after the chat is returned.
-				await App.Shared.Crypto.AdvertiseGroup(feed, identities);
+				// Adding them to the chat tells the service, which announces each one to the chat's members.
+				await FeedUtils.AddIdentitiesToFeed(feed, identities);
 				return feed;
 			}
 		}
