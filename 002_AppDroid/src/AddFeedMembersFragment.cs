@@ -451,10 +451,10 @@ namespace App.Droid
                 if (feed != null)
                 {
                     var i = new Android.Content.Intent();
-                    i.PutExtra("FeedUri", feed.Uri.ToString());
-                    // The result is marked as many-to-many if the feed renders that way or if more
+                    i.PutExtra("FeedUri", OSMContentProvider.UriForFeed(feed).ToString());
+                    // The result is marked as many-to-many if the feed has more than one other member or if more
                     // than one recipient was chosen.
-                    var m2m = feed.RenderType == Feed.FeedRenderType.MultiPersonable || recipients.Count > 1;
+                    var m2m = Core.App.Shared.Storage.Locked(sc => sc.App.IdentitiesForFeed(feed)).Count(m => !m.Owned) > 1 || recipients.Count > 1;
                     i.PutExtra("fromM2M", m2m);
                     Activity.SetResult(Android.App.Result.Ok, i);
                     Activity.Finish();

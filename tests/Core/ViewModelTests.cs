@@ -41,6 +41,62 @@ namespace Tests.Core
             return contacts.Items.Select(c => c.ContactName).OrderBy(n => n).ToArray();
         }
 
+        // A person with an account of the service (a real one, as a synced account is), known by
+        // the account's own identity.
+        static Task<Identity> AddPerson(string account, string name)
+        {
+            Identity person = null;
+            return global::Core.Messaging.Pipeline.SharedInstance.Client.MessageProcessor.ProcessActionAsync((storage, commit) =>
+            {
+                storage.InsertObject(new MAccount { Account = account, Real = true });
+                person = ContactProcessor.AddOrUpdateIdentity(storage, commit, RawIdentity.Create(account, RawIdentity.IdentityType.Gartevia), name, account: account);
+            }).ContinueWith(t => { t.Wait(); return person; });
+        }
+
+        static long[] MemberIds(Feed feed)
+        {
+            return Shared.Storage.Locked(sc => sc.App.IdentitiesForFeed(feed)).Where(i => !i.Owned).Select(i => i.Id).OrderBy(id => id).ToArray();
+        }
+
+        static System.Collections.Generic.List<AddFeedMembersViewModel.SelectedEntity> Chosen(params Identity[] people)
+        {
+            return people.Select(p => new AddFeedMembersViewModel.SelectedEntity { Identity = p }).ToList();
+        }
+
+        [Fact]
+        public async Task ChoosingMembersMakesAChatOfThemAndTheSameMembersGiveThatChatBack()
+        {
+            await AppSupport.StartupApplicationTask;
+            var ann = await AddPerson("member-ann", "Ann");
+            var bob = await AddPerson("member-bob", "Bob");
+            var viewModel = new AddFeedMembersViewModel();
+
+            // A new chat (the start-chat screen, no chat yet) has the chosen people as members.
+            var chat = await viewModel.GetChatWithIdentities(null, Chosen(ann, bob), AddFeedMembersViewModel.FeedReuse.Prompt);
+            Assert.Equal(new[] { ann.Id, bob.Id }.OrderBy(id => id), MemberIds(chat));
+
+            // The same people, in another order and read again, are that chat's members: it comes back.
+            var again = Chosen(Shared.Storage.Locked(sc => sc.GetObjectById<Identity>(bob.Id)), ann);
+            var reused = await viewModel.GetChatWithIdentities(null, again, AddFeedMembersViewModel.FeedReuse.Prompt, chat);
+            Assert.Equal(chat.Id, reused.Id);
+        }
+
+        [Fact]
+        public async Task AnotherSetOfMembersThanTheChatsMakesANewChatOfThem()
+        {
+            await AppSupport.StartupApplicationTask;
+            var ann = await AddPerson("other-ann", "Ann");
+            var bob = await AddPerson("other-bob", "Bob");
+            var cy = await AddPerson("other-cy", "Cy");
+            var viewModel = new AddFeedMembersViewModel();
+            var chat = await viewModel.GetChatWithIdentities(null, Chosen(ann, bob), AddFeedMembersViewModel.FeedReuse.Create);
+
+            var other = await viewModel.GetChatWithIdentities(null, Chosen(ann, cy), AddFeedMembersViewModel.FeedReuse.Prompt, chat);
+            Assert.NotEqual(chat.Id, other.Id);
+            Assert.Equal(new[] { ann.Id, cy.Id }.OrderBy(id => id), MemberIds(other));
+            Assert.Equal(new[] { ann.Id, bob.Id }.OrderBy(id => id), MemberIds(chat));
+        }
+
         [Fact]
         public async Task TheContactsListFiltersStoredContactsByNameAndAddress()
         {
