@@ -281,7 +281,7 @@ namespace App.Droid
 		private async Task LoadAppThumbnail(ElvoraAppItem app, ImageView icon, CancellationTokenSource cancellationSource)
 		{
 			Bitmap bitmap = await BitmapFactory.DecodeStreamAsync((await app.GetIconOrPlaceholder()).GetReadStream());
-			OmletBitmapLoader.CachedBitmap loadedBitmap = new OmletBitmapLoader.CachedBitmap(bitmap, "ChallengesHistoryItemAdapter", false);
+			OmletBitmapLoader.CachedBitmap loadedBitmap = new OmletBitmapLoader.CachedBitmap(bitmap);
 			icon.SetImageBitmap(loadedBitmap.Bitmap);
 		}
 
