@@ -259,7 +259,11 @@ namespace Android.Content.PM
         public virtual IList<ResolveInfo> QueryIntentActivities(Intent intent, PackageInfoFlags flags) =>
             intent == null ? new List<ResolveInfo>() : Components.Where(c => Matches(c, intent, flags)).Select(c => new ResolveInfo { ActivityInfo = Info(c) }).ToList();
 
-        public virtual ResolveInfo ResolveActivity(Intent intent, PackageInfoFlags flags) => QueryIntentActivities(intent, flags).FirstOrDefault();
+        // A home intent that none of the app's activities takes goes to the system's home screen;
+        // with no default launcher chosen, the system answers its own chooser (package "android").
+        public virtual ResolveInfo ResolveActivity(Intent intent, PackageInfoFlags flags) =>
+            QueryIntentActivities(intent, flags).FirstOrDefault() ?? (intent != null && intent.Categories.Contains(Intent.CategoryHome) ?
+                new ResolveInfo { ActivityInfo = new ActivityInfo { PackageName = "android", Name = "com.android.internal.app.ResolverActivity" } } : null);
 
         public virtual Intent GetLaunchIntentForPackage(string packageName)
         {

@@ -69,7 +69,10 @@ namespace Android.Views
         {
             if (name == null)
                 return null;
+            // The package holds resource files under lower-case names; the Resource class keeps the casing.
             var path = Path.Combine(Folder, folder, name + ".xml");
+            if (!File.Exists(path))
+                path = Path.Combine(Folder, folder, name.ToLowerInvariant() + ".xml");
             return File.Exists(path) ? XDocument.Load(path) : null;
         }
 

@@ -29,6 +29,9 @@ namespace Java.Util
             get
             {
                 var c = CultureInfo.CurrentCulture;
+                // A device always has a locale: with none set (the invariant culture), the system's own, en_US.
+                if (c.Name.Length == 0)
+                    return Us;
                 var parts = c.Name.Split('-');
                 return new Locale(parts[0], parts.Length > 1 ? parts[parts.Length - 1] : "");
             }
