@@ -218,7 +218,7 @@ namespace Android.Content.PM
                 if (!f.Actions.Contains(intent.Action))
                     continue;
                 var categories = f.Categories ?? new string[0];
-                if (intent.Categories.Any(x => !categories.Contains(x)))
+                if ((intent.Categories ?? new string[0]).Any(x => !categories.Contains(x)))
                     continue;
                 if ((flags & PackageInfoFlags.MatchDefaultOnly) != 0 && !categories.Contains(Intent.CategoryDefault) && !categories.Contains(Intent.CategoryLauncher))
                     continue;
@@ -262,7 +262,7 @@ namespace Android.Content.PM
         // A home intent that none of the app's activities takes goes to the system's home screen;
         // with no default launcher chosen, the system answers its own chooser (package "android").
         public virtual ResolveInfo ResolveActivity(Intent intent, PackageInfoFlags flags) =>
-            QueryIntentActivities(intent, flags).FirstOrDefault() ?? (intent != null && intent.Categories.Contains(Intent.CategoryHome) ?
+            QueryIntentActivities(intent, flags).FirstOrDefault() ?? (intent != null && intent.HasCategory(Intent.CategoryHome) ?
                 new ResolveInfo { ActivityInfo = new ActivityInfo { PackageName = "android", Name = "com.android.internal.app.ResolverActivity" } } : null);
 
         public virtual Intent GetLaunchIntentForPackage(string packageName)

@@ -100,7 +100,8 @@ namespace Android.Content
 
         public ActivityFlags Flags { get; set; }
 
-        public ICollection<string> Categories => _Categories;
+        // As on Android: null when the intent has no category.
+        public ICollection<string> Categories => _Categories.Count == 0 ? null : _Categories;
 
         public Bundle Extras => _Extras == null ? null : new Bundle(_Extras);
 
