@@ -117,7 +117,7 @@ namespace App.Droid
                 Toast.MakeText (this, "Import completed", ToastLength.Short).Show ();
 
                 var feed = global::Core.App.Shared.Storage.Locked(sc => sc.GetObjectByKey<Feed>(feedIdentifier));
-                var uri = OSMContentProvider.UriForFeed(feed);
+                var uri = OSMContentProvider.UriForFeed(feed.Id);
                 var intent = new Intent(Intent.ActionView);
                 intent.SetDataAndType(uri, "vnd.zaldaria/group");
                 intent.SetPackage(PackageName);
@@ -186,7 +186,7 @@ namespace App.Droid
                 intent.SetDataAndType(global::Android.Net.Uri.FromFile(new Java.IO.File(omzs[result])), "application/octet-stream");
                 intent.SetPackage(((Activity)context).PackageName);
                 intent.SetComponent(new Android.Content.ComponentName((Android.Content.Context)context, Java.Lang.Class.FromType(typeof(ImportActivity))));
-                intent.PutExtra("zaldaria.intent.extra.FEED_URI", OSMContentProvider.UriForFeed(feed).ToString());
+                intent.PutExtra("zaldaria.intent.extra.FEED_URI", OSMContentProvider.UriForFeed(feed.Id).ToString());
                 ((Activity)context).StartActivity(intent);
             });
         }
