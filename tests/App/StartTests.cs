@@ -37,6 +37,7 @@ namespace Tests.App
             }
             // Core's database, made by the start-up, lies in the data folder.
             Assert.NotEmpty(Directory.GetFiles(data, "omlet.db3", SearchOption.AllDirectories));
+            Directory.Delete(data, true);
         }
     }
 }
