@@ -401,20 +401,20 @@ namespace App.Droid {
 			public const int textView_feedcount = 2131431933;
 			public const int thumbnail = 2131431934;
 			public const int time_left = 2131431935;
-			public const int time_text = 2131431936;
-			public const int toolbar_container = 2131431937;
-			public const int toolbar_container_select = 2131431938;
-			public const int tv_no_photo_recv = 2131431939;
-			public const int tv_no_photo_title = 2131431940;
-			public const int txt_sender_name = 2131431941;
-			public const int txt_timestamp = 2131431942;
-			public const int unread_count = 2131431943;
-			public const int upload_button = 2131431944;
-			public const int v_name = 2131431945;
-			public const int viewholder_item = 2131431946;
-			public const int WarningTopText = 2131431947;
-			public const int white_card = 2131431948;
-			public const int worldView = 2131431949;
+			public const int time_text = 2131434112;
+			public const int toolbar_container = 2131434113;
+			public const int toolbar_container_select = 2131434114;
+			public const int tv_no_photo_recv = 2131434115;
+			public const int tv_no_photo_title = 2131434116;
+			public const int txt_sender_name = 2131434117;
+			public const int txt_timestamp = 2131434118;
+			public const int unread_count = 2131434119;
+			public const int upload_button = 2131434120;
+			public const int v_name = 2131434121;
+			public const int viewholder_item = 2131434122;
+			public const int WarningTopText = 2131434123;
+			public const int white_card = 2131434124;
+			public const int worldView = 2131434125;
 		}
 		
 		public partial class Layout {
