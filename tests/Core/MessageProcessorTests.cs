@@ -8,6 +8,7 @@ using Xunit;
 
 namespace Tests.Core
 {
+    [Collection("AppHome")]
     public class MessageProcessorTests
     {
         // Hands the processor a messaging store and a pipeline that counts what reaches it.
@@ -30,11 +31,10 @@ namespace Tests.Core
         [Fact]
         public async Task AReceivedMessageIsRecordedInItsFeedAndAppliedOnce()
         {
-            // The database lives in the app's private folder (here the user's documents): a
-            // fresh one for this run.
-            var home = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(Path.Combine(home, "Documents"));
-            Environment.SetEnvironmentVariable("HOME", home);
+            // The database lives in the app's private folder (here the user's documents), the
+            // one the app's other tests use.
+            Assert.NotNull(ViewModelTests.Home);
+            await global::Core.Model.DatabaseHelpers.DatabaseCreationTask;
 
             var provider = new CountingProvider();
             var processor = new GarteviaMessageProcessor(null);

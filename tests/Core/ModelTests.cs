@@ -12,6 +12,7 @@ using Model = global::Core.Model;
 
 namespace Tests.Core
 {
+    [Collection("AppHome")]
     public class ModelTests : IDisposable
     {
         readonly string _Folder = Path.Combine(Path.GetTempPath(), "model-tests-" + Guid.NewGuid().ToString("N"));

@@ -14,13 +14,18 @@ namespace Tests.Core
     /// View models and the start-up task on the app's own database, made in a folder of the test's
     /// (the app's data folder is the home folder on the host).
     /// </summary>
-    public class ViewModelTests
+    [Collection("AppHome")]
+    public partial class ViewModelTests
     {
+        // The app's data folder is read from HOME at each connection, and the app runs on in the
+        // background once started: one folder serves every test of the process that uses it.
+        internal static readonly string Home;
+
         static ViewModelTests()
         {
-            var home = Path.Combine(Path.GetTempPath(), "viewmodel-tests-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(home);
-            Environment.SetEnvironmentVariable("HOME", home);
+            Home = Path.Combine(Path.GetTempPath(), "viewmodel-tests-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(Home, "Documents"));
+            Environment.SetEnvironmentVariable("HOME", Home);
         }
 
         static void AddContact(string principal, string name)

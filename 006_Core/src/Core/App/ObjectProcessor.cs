@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 using Core.AppModel;
@@ -77,7 +78,15 @@ namespace Core.App
 			if (msg.Owner != null)
 				obj.SenderId = SenderFor(storage, msg.Owner).Id;
 
-			return ProcessObject(storage, feed, msg, reference, obj, existing);
+			var result = ProcessObject(storage, feed, msg, reference, obj, existing);
+			// Messages that waited for this object (a like, a comment) go through the pipeline now.
+			if (storage.GetObjectByKey<Model.DbObj>(reference.Id) != null)
+				foreach (var delayed in storage.App.TakeDelayedObjects(msg.Id.Encoded).Where(d => d.Message != null))
+				{
+					var waiting = JsonUtils.DeserializeObject<LDMessage>(delayed.Message);
+					AppPipelineProvider.Instance.PersistentProcessor.ProcessMessage(storage, feed, waiting, storage.GetObjectByKey<Model.MMessage>(waiting.GetEncodeFeedIdTypedId(feed)));
+				}
+			return result;
 		}
 
 		public virtual void ProcessDeleteMessage(AppStorageContext storage, Model.Feed feed, LDMessage msg, Model.MMessage reference)

@@ -277,6 +277,16 @@ namespace Core.AppModel
 				return Db.Query<FeedMember>(_SqlGetMembersForFeed, feed.Id);
 			}
 
+			/// <summary>
+			/// The messages kept until the object with the given id arrived; they are kept no longer.
+			/// </summary>
+			public List<DelayedObj> TakeDelayedObjects(byte[] dependency)
+			{
+				var delayed = Db.Query<DelayedObj>(_SqlGetObjectDependencies, CommonUtils.SafeHashCode(dependency), dependency);
+				Db.Execute(_SqlDeleteDelayedByDependency, CommonUtils.SafeHashCode(dependency), dependency);
+				return delayed;
+			}
+
 			public List<FeedMember> MembersForFeedIncludingExpired(Feed feed)
 			{
 				return Db.Query<FeedMember>(_SqlGetMembersForFeedIncludingExpired, feed.Id);

@@ -1,0 +1,164 @@
+using System;
+using System.Linq;
+using System.Text;
+using System.Threading.Tasks;
+using Core;
+using Core.App;
+using Core.Messaging;
+using Core.Model;
+using Gartevia;
+using Xunit;
+
+namespace Tests.Core
+{
+    /// <summary>
+    /// Messages received into the app's pipeline (as a push or a sync hands them in), each to
+    /// the processor of its type, read back from the app's store.
+    /// </summary>
+    public partial class ViewModelTests
+    {
+        static GarteviaMessageProcessor Processor
+        {
+            get { return Pipeline.SharedInstance.Client.MessageProcessor; }
+        }
+
+        // A chat known from an earlier sync (with its picture, so none is made for it).
+        static async Task<LDFeed> KnownChat(string key)
+        {
+            await AppSupport.StartupApplicationTask;
+            var ld = new LDFeed { Account = "ann", Kind = "chat", Key = Encoding.UTF8.GetBytes(key) };
+            var encoded = new LDMessage { Feed = ld }.EncodedFeed;
+            await Processor.ProcessActionAsync((storage, commit) =>
+                storage.InsertObject(new Feed { Identifier = encoded, ThumbnailHash = new byte[] { 7 } }));
+            return ld;
+        }
+
+        static LDMessage Message(LDFeed feed, string type, byte[] id, string owner, string json, long millis = 0)
+        {
+            return new LDMessage
+            {
+                Feed = feed,
+                Id = new LDTypedId { Type = type, Id = id },
+                Timestamp = (millis == 0 ? JavaMilliTime.Now : millis) * 1000,
+                Owner = owner,
+                Body = Encoding.UTF8.GetBytes(json),
+            };
+        }
+
+        static DbObj ObjFor(LDMessage msg)
+        {
+            return Shared.Storage.Locked(sc =>
+            {
+                var feed = sc.GetObjectByKey<Feed>(msg.EncodedFeed);
+                var reference = sc.GetObjectByKey<MMessage>(LDMessage.EncodeFeedIdTypedId(feed.DecodedFeed, msg.Id));
+                return reference == null ? null : sc.GetObjectByKey<DbObj>(reference.Id);
+            });
+        }
+
+        [Fact]
+        public async Task LikesOnAMessageAreTalliedPerPersonAndAWithdrawnLikeIsTakenOff()
+        {
+            var chat = await KnownChat("likes");
+            var text = Message(chat, "text", new byte[] { 1 }, "ann", "{\"text\":\"hi\"}");
+            await Processor.ProcessLiveReceived(text);
+
+            // A like's id is made by the sender from the liked message and the liker's account.
+            var fromBob = Message(chat, "like", LikeSender.MakeLikeKey(text.Id, "bob").Id, "bob", "{\"Tally\":2}");
+            var fromCy = Message(chat, "like", LikeSender.MakeLikeKey(text.Id, "cy").Id, "cy", "{\"Tally\":1}");
+            await Processor.ProcessLiveReceived(fromBob);
+            await Processor.ProcessLiveReceived(fromCy);
+            Assert.Equal(3, ObjFor(text).LikeCount);
+
+            var withdrawn = Message(chat, "like", fromBob.Id.Id, "bob", "{\"Tally\":0}");
+            await Processor.ProcessLiveReceived(withdrawn);
+            Assert.Equal(1, ObjFor(text).LikeCount);
+        }
+
+        [Fact]
+        public async Task ACommentIsTiedToItsMessageAndCountedOnce()
+        {
+            var chat = await KnownChat("comments");
+            var text = Message(chat, "text", new byte[] { 2 }, "ann", "{\"text\":\"hi\"}");
+            await Processor.ProcessLiveReceived(text);
+
+            var json = "{\"text\":\"nice\",\"referenceId\":\"" + Convert.ToBase64String(text.Id.Encoded) + "\"}";
+            var comment = Message(chat, "comment", new byte[] { 3 }, "bob", json);
+            await Processor.ProcessLiveReceived(comment);
+            // The same comment edited comes again: it is not counted twice.
+            await Processor.ProcessLiveReceived(Message(chat, "comment", new byte[] { 3 }, "bob", json.Replace("nice", "nicer")));
+
+            var parent = ObjFor(text);
+            Assert.Equal(1, parent.CommentCount);
+            var stored = ObjFor(comment);
+            Assert.Equal(parent.Id, stored.ParentId);
+            Assert.Equal("nicer", stored.Text);
+        }
+
+        [Fact]
+        public async Task ALikeAndACommentThatArriveBeforeTheirMessageAreAppliedWhenItArrives()
+        {
+            var chat = await KnownChat("early");
+            var text = Message(chat, "text", new byte[] { 8 }, "ann", "{\"text\":\"hi\"}");
+            await Processor.ProcessLiveReceived(Message(chat, "like", LikeSender.MakeLikeKey(text.Id, "bob").Id, "bob", "{\"Tally\":1}"));
+            var comment = Message(chat, "comment", new byte[] { 9 }, "bob",
+                "{\"text\":\"first\",\"referenceId\":\"" + Convert.ToBase64String(text.Id.Encoded) + "\"}");
+            await Processor.ProcessLiveReceived(comment);
+            Assert.Null(ObjFor(comment));
+
+            await Processor.ProcessLiveReceived(text);
+            var parent = ObjFor(text);
+            Assert.Equal(1, parent.LikeCount);
+            Assert.Equal(1, parent.CommentCount);
+            Assert.Equal(parent.Id, ObjFor(comment).ParentId);
+        }
+
+        [Fact]
+        public async Task AGameChallengeIsAnnouncedPendingAndItsFirstResultDecidesTheWinner()
+        {
+            var chat = await KnownChat("challenges");
+            // Opted out of challenge notices, so no notice looks the other player's profile up.
+            await GamesUtil.OptInToGaming(false, notifyServer: false);
+            var id = Encoding.UTF8.GetBytes(JsonUtils.SerializeObject(new LDGameChallengeId { Account = "ann", Id = new byte[] { 4 } }));
+            var game = "\"gameId\":{\"it\":\"App\",\"c\":\"maker\"}";
+            var updates = new System.Collections.Generic.List<GameChallenge>();
+            AppPipelineProvider.Instance.EventCoordinator.ChallengeUpdated += (s, e) => updates.Add(e.Challenge);
+
+            await Processor.ProcessLiveReceived(Message(chat, "challenge", id, "ann",
+                "{\"state\":\"Pending\",\"initiator\":\"ann\",\"receiver\":\"bob\"," + game + "}"));
+            await Processor.ProcessLiveReceived(Message(chat, "challenge", id, "ann",
+                "{\"state\":\"Complete\",\"initiator\":\"ann\",\"receiver\":\"bob\",\"initiatorScore\":3,\"receiverScore\":5," + game + "}"));
+            // A later result for a decided match changes nothing.
+            await Processor.ProcessLiveReceived(Message(chat, "challenge", id, "ann",
+                "{\"state\":\"Complete\",\"initiator\":\"ann\",\"receiver\":\"bob\",\"initiatorScore\":9,\"receiverScore\":0," + game + "}"));
+
+            var key = JsonUtils.SerializeObject(JsonUtils.DeserializeObject<LDGameChallengeId>(id));
+            var challenge = Shared.Storage.Locked(sc => sc.GetObjectByKey<GameChallenge>(key));
+            Assert.Equal(MatchState.Completed, challenge.State);
+            Assert.Equal(MatchWinner.Receiver, challenge.Winner);
+            Assert.Equal(5, challenge.ReceiverScore);
+            Assert.Single(updates, c => c.EncodedChallengeId == key);
+        }
+
+        [Fact]
+        public async Task ASyncedPreferenceIsSavedUnderItsKeyAndALaterOneReplacesIt()
+        {
+            var chat = await KnownChat("preferences");
+            await Processor.ProcessLiveReceived(Message(chat, "preference", new byte[] { 5 }, "ann", "{\"key\":\"sound\",\"value\":\"off\"}"));
+            await Processor.ProcessLiveReceived(Message(chat, "preference", new byte[] { 6 }, "ann", "{\"key\":\"sound\",\"value\":\"on\"}"));
+            Assert.Equal("on", AppPreferences.Load("SynchronizedPreferences").Get<string>("sound", null));
+        }
+
+        [Fact]
+        public async Task NearbySharingSettingsAreStoredAndTheChangeIsAnnounced()
+        {
+            var chat = await KnownChat("nearby");
+            var changed = new TaskCompletionSource<bool>();
+            AppPipelineProvider.Instance.EventCoordinator.NearbyChanged += (s, e) => changed.TrySetResult(true);
+            var settings = Message(chat, "!broadcastsettings", new byte[] { 7 }, "ann", "{\"broadcastSettings\":{},\"latitude\":47.6,\"longitude\":-122.3}");
+            await Processor.ProcessLiveReceived(settings);
+
+            Assert.Same(changed.Task, await Task.WhenAny(changed.Task, Task.Delay(10000)));
+            Assert.Equal(47.6, ObjFor(settings).Latitude);
+        }
+    }
+}
