@@ -140,11 +140,36 @@ namespace Tests.Core
         }
 
         [Fact]
+        public async Task AContactsProfileNamesThePersonAndLinksTheirAddressesUnlessItIsOlder()
+        {
+            var chat = await KnownChat("contacts");
+            await Processor.ProcessLiveReceived(Message(chat, "!contact", new byte[] { 10 }, "dan",
+                "{\"c\":{\"a\":\"contact-dan\",\"n\":\"Dan\",\"v\":2,\"b\":false,\"i\":[{\"t\":\"email\",\"p\":\"dan@example.com\"}]}}"));
+            // An older profile that comes late changes nothing; a newer one renames and blocks.
+            await Processor.ProcessLiveReceived(Message(chat, "!contact", new byte[] { 11 }, "dan",
+                "{\"c\":{\"a\":\"contact-dan\",\"n\":\"Old Dan\",\"v\":1,\"b\":false}}"));
+            var dan = Shared.Storage.Locked(sc => sc.GetObjectByKey<Identity>("gartevia:contact-dan"));
+            Assert.Equal("Dan", dan.Name);
+            await Processor.ProcessLiveReceived(Message(chat, "!contact", new byte[] { 12 }, "dan",
+                "{\"c\":{\"a\":\"contact-dan\",\"n\":\"Daniel\",\"v\":3,\"b\":true}}"));
+
+            dan = Shared.Storage.Locked(sc => sc.GetObjectByKey<Identity>("gartevia:contact-dan"));
+            Assert.Equal("Daniel", dan.Name);
+            Assert.True(dan.Blocked);
+            var account = Shared.Storage.Locked(sc => sc.GetObjectByKey<MAccount>("contact-dan"));
+            Assert.Equal(dan.Id, account.MasterIdentity);
+            Assert.Contains("email:dan@example.com", account.LinkedIdentities);
+        }
+
+        [Fact]
         public async Task ASyncedPreferenceIsSavedUnderItsKeyAndALaterOneReplacesIt()
         {
             var chat = await KnownChat("preferences");
             await Processor.ProcessLiveReceived(Message(chat, "preference", new byte[] { 5 }, "ann", "{\"key\":\"sound\",\"value\":\"off\"}"));
             await Processor.ProcessLiveReceived(Message(chat, "preference", new byte[] { 6 }, "ann", "{\"key\":\"sound\",\"value\":\"on\"}"));
+            Assert.Equal("on", AppPreferences.Load("SynchronizedPreferences").Get<string>("sound", null));
+            // It is in the preferences' file: read again from there, it is the same.
+            AppPreferences.ClearCache();
             Assert.Equal("on", AppPreferences.Load("SynchronizedPreferences").Get<string>("sound", null));
         }
 
