@@ -162,6 +162,31 @@ namespace Tests.Core
         }
 
         [Fact]
+        public async Task SomeoneTypingInAChatIsShownByNameWhileTheirActivityLasts()
+        {
+            var chat = await KnownChat("typing");
+            await AddPerson("typing-eve", "Eve");
+            await AddPerson("typing-fay", "Fay");
+            var feedId = Shared.Storage.Locked(sc => sc.GetObjectByKey<Feed>(chat.Encoded)).Id;
+            var activity = AppPipelineProvider.Instance.EventCoordinator.FeedActivity;
+            var seen = new System.Collections.Concurrent.BlockingCollection<EventCoordinator.UserActivityEventArgs>();
+            activity.AddWatcherForFeedActivity(feedId, (s, e) => seen.Add(e));
+
+            Processor.ProcessLiveReceived(new LDRealtimeMessage { Type = "feedActivity", Feed = chat, Sender = "typing-eve",
+                Timestamp = JavaMilliTime.Now * 1000, Body = Encoding.UTF8.GetBytes("{\"a\":\"typing\",\"d\":30}") });
+            // Fay's activity lapsed a minute ago: it is told, but it is not current.
+            Processor.ProcessLiveReceived(new LDRealtimeMessage { Type = "feedActivity", Feed = chat, Sender = "typing-fay",
+                Timestamp = (JavaMilliTime.Now - 60000) * 1000, Body = Encoding.UTF8.GetBytes("{\"a\":\"typing\",\"d\":5}") });
+
+            EventCoordinator.UserActivityEventArgs eve, fay;
+            Assert.True(seen.TryTake(out eve, 10000));
+            Assert.True(seen.TryTake(out fay, 10000));
+            Assert.Equal("Eve", eve.SenderName);
+            Assert.Equal("typing", eve.State);
+            Assert.Equal(new[] { "typing-eve" }, activity.CurrentActivityForFeed(feedId).Keys);
+        }
+
+        [Fact]
         public async Task ASyncedPreferenceIsSavedUnderItsKeyAndALaterOneReplacesIt()
         {
             var chat = await KnownChat("preferences");
