@@ -56,7 +56,7 @@ namespace Tests.Core
         }
 
         [Fact]
-        public async Task LikesOnAMessageAreTalliedPerPersonAndAWithdrawnLikeIsTakenOff()
+        public async Task LikesOnAMessageAreTalliedPerPersonAndAWithdrawnOrDeletedLikeIsTakenOff()
         {
             var chat = await KnownChat("likes");
             var text = Message(chat, "text", new byte[] { 1 }, "ann", "{\"text\":\"hi\"}");
@@ -72,6 +72,12 @@ namespace Tests.Core
             var withdrawn = Message(chat, "like", fromBob.Id.Id, "bob", "{\"Tally\":0}");
             await Processor.ProcessLiveReceived(withdrawn);
             Assert.Equal(1, ObjFor(text).LikeCount);
+
+            // A like deleted by its sender is taken off too.
+            var deleted = Message(chat, "like", fromCy.Id.Id, "cy", "{}");
+            deleted.Deleted = true;
+            await Processor.ProcessLiveReceived(deleted);
+            Assert.Equal(0, ObjFor(text).LikeCount);
         }
 
         [Fact]

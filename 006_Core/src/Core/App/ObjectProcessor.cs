@@ -91,9 +91,10 @@ namespace Core.App
 
 		public virtual void ProcessDeleteMessage(AppStorageContext storage, Model.Feed feed, LDMessage msg, Model.MMessage reference)
 		{
+			// A processor that keeps no object of its own (a like, a favorite) undoes its work from
+			// the message, so it is called with no stored object too.
 			var existing = storage.GetObjectByKey<Model.DbObj>(reference.Id);
-			if (existing != null)
-				ProcessDeleteObject(storage, feed, msg, reference, existing);
+			ProcessDeleteObject(storage, feed, msg, reference, existing);
 		}
 
 		/// <summary>
@@ -126,7 +127,8 @@ namespace Core.App
 
 		public virtual void ProcessDeleteObject(AppStorageContext storage, Model.Feed feed, LDMessage msg, Model.MMessage reference, Model.DbObj deleted)
 		{
-			storage.DeleteObject(deleted, typeof(Model.DbObj));
+			if (deleted != null)
+				storage.DeleteObject(deleted, typeof(Model.DbObj));
 		}
 
 		/// <summary>
