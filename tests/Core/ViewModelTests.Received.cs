@@ -56,6 +56,31 @@ namespace Tests.Core
         }
 
         [Fact]
+        public async Task AChatsMembersAndNameFollowWhatTheServiceSends()
+        {
+            var chat = await KnownChat("members");
+            await AddPerson("member-gil", "Gil");
+            await AddPerson("member-hal", "Hal");
+            Func<Feed> stored = () => Shared.Storage.Locked(sc => { sc.ClearCache(); return sc.GetObjectByKey<Feed>(chat.Encoded); });
+            Func<string[]> members = () => Shared.Storage.Locked(sc => sc.App.IdentitiesForFeed(stored())).Select(i => i.Name).OrderBy(n => n).ToArray();
+            var now = JavaMilliTime.Now;
+
+            await Processor.ProcessLiveReceived(Message(chat, "!member", Encoding.UTF8.GetBytes("member-gil"), "ann", "{\"adderAccount\":\"ann\"}", now));
+            await Processor.ProcessLiveReceived(Message(chat, "!member", Encoding.UTF8.GetBytes("member-hal"), "ann", "{\"adderAccount\":\"ann\"}", now));
+            await Processor.ProcessLiveReceived(Message(chat, "!feed_details", new byte[] { 20 }, "ann", "{\"name\":\"Trip\"}", now + 1));
+            Assert.Equal(new[] { "Gil", "Hal" }, members());
+            Assert.Equal("Trip", stored().Name);
+
+            var removal = Message(chat, "!member", Encoding.UTF8.GetBytes("member-hal"), "ann", "{}", now + 2);
+            removal.Deleted = true;
+            await Processor.ProcessLiveReceived(removal);
+            // With its name cleared, the chat is named after its members.
+            await Processor.ProcessLiveReceived(Message(chat, "!feed_details", new byte[] { 20 }, "ann", "{\"name\":\"\"}", now + 3));
+            Assert.Equal(new[] { "Gil" }, members());
+            Assert.Equal("Gil", stored().Name);
+        }
+
+        [Fact]
         public async Task LikesOnAMessageAreTalliedPerPersonAndAWithdrawnOrDeletedLikeIsTakenOff()
         {
             var chat = await KnownChat("likes");
