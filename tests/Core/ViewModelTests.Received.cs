@@ -56,6 +56,22 @@ namespace Tests.Core
         }
 
         [Fact]
+        public async Task ASentTextShowsInItsChatAtOnceAndWaitsInTheOutboxForTheService()
+        {
+            // With no account signed in, the service's channel never opens: the text stays queued.
+            var chat = await KnownChat("sending");
+            var request = new LDOverwriteMessageRequest { Feed = chat, Id = new LDTypedId { Type = "text", Id = new byte[] { 30 } }, Body = Encoding.UTF8.GetBytes("{\"text\":\"on my way\"}") };
+            await Pipeline.SharedInstance.Client.MessageSender.SendMessage(request);
+
+            var shown = ObjFor(new LDMessage { Feed = chat, Id = request.Id });
+            Assert.Equal("on my way", shown.Text);
+            var outgoing = Shared.Storage.Locked(sc => sc.GetObjectById<MOutgoing>(shown.OutgoingId));
+            var queued = JsonUtils.DeserializeObject<MessageOverwriteHandler>(outgoing.Data);
+            Assert.Equal(request.Body, queued.Request.Body);
+            Assert.Equal(chat.Encoded, queued.Request.Feed.Encoded);
+        }
+
+        [Fact]
         public async Task AChatsMembersAndNameFollowWhatTheServiceSends()
         {
             var chat = await KnownChat("members");
