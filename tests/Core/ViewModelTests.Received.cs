@@ -33,13 +33,17 @@ namespace Tests.Core
             return ld;
         }
 
+        static long _LastMillis;
+
+        // Each message is newer than the one before (a message no newer than its record is taken
+        // as one processed already).
         static LDMessage Message(LDFeed feed, string type, byte[] id, string owner, string json, long millis = 0)
         {
             return new LDMessage
             {
                 Feed = feed,
                 Id = new LDTypedId { Type = type, Id = id },
-                Timestamp = (millis == 0 ? JavaMilliTime.Now : millis) * 1000,
+                Timestamp = (millis == 0 ? (_LastMillis = Math.Max(JavaMilliTime.Now, _LastMillis + 1)) : millis) * 1000,
                 Owner = owner,
                 Body = Encoding.UTF8.GetBytes(json),
             };
@@ -56,7 +60,7 @@ namespace Tests.Core
         }
 
         [Fact]
-        public async Task ASentTextShowsInItsChatAtOnceAndWaitsInTheOutboxForTheService()
+        public async Task ASentTextShowsInItsChatAtOnceAndWaitsInTheOutboxWithItsCopyFromTheServiceLeftToTheSend()
         {
             // With no account signed in, the service's channel never opens: the text stays queued.
             var chat = await KnownChat("sending");
@@ -69,6 +73,10 @@ namespace Tests.Core
             var queued = JsonUtils.DeserializeObject<MessageOverwriteHandler>(outgoing.Data);
             Assert.Equal(request.Body, queued.Request.Body);
             Assert.Equal(chat.Encoded, queued.Request.Feed.Encoded);
+
+            // The service's copy that comes back while the send is pending is left to the send.
+            await Processor.ProcessLiveReceived(Message(chat, "text", request.Id.Id, null, "{\"text\":\"on my way\"}"));
+            Assert.Equal(outgoing.Id, ObjFor(new LDMessage { Feed = chat, Id = request.Id }).OutgoingId);
         }
 
         [Fact]
