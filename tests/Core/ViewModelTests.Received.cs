@@ -168,6 +168,32 @@ namespace Tests.Core
         }
 
         [Fact]
+        public async Task MessagesTheirSendersDeleteLeaveTheChatWhichShowsTheOneBefore()
+        {
+            var chat = await KnownChat("deletes");
+            var first = Message(chat, "text", new byte[] { 40 }, "ann", "{\"text\":\"first\"}");
+            var second = Message(chat, "text", new byte[] { 41 }, "ann", "{\"text\":\"second\"}");
+            var comment = Message(chat, "comment", new byte[] { 42 }, "bob",
+                "{\"text\":\"oops\",\"referenceId\":\"" + Convert.ToBase64String(first.Id.Encoded) + "\"}");
+            await Processor.ProcessLiveReceived(first);
+            await Processor.ProcessLiveReceived(second);
+            await Processor.ProcessLiveReceived(comment);
+            Func<Feed> stored = () => Shared.Storage.Locked(sc => { sc.ClearCache(); return sc.GetObjectByKey<Feed>(chat.Encoded); });
+            Assert.Equal(ObjFor(comment).Id, stored().RenderableObjId);
+
+            await Processor.ProcessLiveReceived(Message(chat, "delete", new byte[] { 43 }, "bob",
+                "{\"referenceId\":\"" + Convert.ToBase64String(comment.Id.Encoded) + "\"}"));
+            Assert.Equal(ObjFor(second).Id, stored().RenderableObjId);
+            await Processor.ProcessLiveReceived(Message(chat, "delete", new byte[] { 44 }, "ann",
+                "{\"referenceId\":\"" + Convert.ToBase64String(second.Id.Encoded) + "\"}"));
+
+            Assert.Null(ObjFor(comment));
+            Assert.Null(ObjFor(second));
+            Assert.Equal(0, ObjFor(first).CommentCount);
+            Assert.Equal(ObjFor(first).Id, stored().RenderableObjId);
+        }
+
+        [Fact]
         public async Task AGameChallengeIsAnnouncedPendingAndItsFirstResultDecidesTheWinner()
         {
             var chat = await KnownChat("challenges");
