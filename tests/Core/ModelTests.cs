@@ -81,7 +81,7 @@ namespace Tests.Core
         [Fact]
         public void AReceivedTextBecomesItsFeedsLatestObject()
         {
-            var path = Database(typeof(Model.Feed), typeof(Model.MMessage), typeof(Model.DbObj), typeof(Model.Identity));
+            var path = Database(typeof(Model.Feed), typeof(Model.MMessage), typeof(Model.DbObj), typeof(Model.Identity), typeof(Model.MDevice));
             using (var storage = AppStorageContext.Create(new SQLiteConnection(path), true))
             {
                 var feed = new Model.Feed { Identifier = "feed-1", ThumbnailHash = new byte[] { 7 } };

@@ -105,6 +105,23 @@ namespace Tests.Core
         }
 
         [Fact]
+        public async Task NewMessagesFromOthersCountAsUnreadInTheChatList()
+        {
+            var chat = await KnownChat("unread");
+            // Signing in marks what the service sent before as read (here: before a minute ago).
+            AppSupport.InitialInstall = JavaMilliTime.Now - 60000;
+            var hi = Message(chat, "text", new byte[] { 50 }, "ann", "{\"text\":\"hi\"}");
+            await Processor.ProcessLiveReceived(hi);
+            await Processor.ProcessLiveReceived(Message(chat, "text", new byte[] { 51 }, "ann", "{\"text\":\"are you there?\"}"));
+            // An edit of a message already counted is not a new one.
+            await Processor.ProcessLiveReceived(Message(chat, "text", new byte[] { 50 }, "ann", "{\"text\":\"hello\"}"));
+
+            var feedId = ObjFor(hi).FeedId;
+            var row = Shared.Storage.Locked(sc => sc.App.ListFeedsWithPictures<global::Core.AppModel.AppStorageContext.FeedWithPictures>(1000)).Single(r => r.FeedId == feedId);
+            Assert.Equal(2, row.UnreadCount);
+        }
+
+        [Fact]
         public async Task LikesOnAMessageAreTalliedPerPersonAndAWithdrawnOrDeletedLikeIsTakenOff()
         {
             var chat = await KnownChat("likes");

@@ -116,6 +116,19 @@ namespace Core.App
 			if (obj.Renderable)
 				_RenderablesUpdated = true;
 
+			// A new object from someone else, not blocked, newer than the feed was read, counts as
+			// unread there (as PictureProcessor counts pictures).
+			if (existing == null && storage.Messaging.Device.Account != msg.Owner && feed.Id != AppSupport.CurrentFeedId
+				&& obj.ServerTimestamp > (feed.LastReadTime ?? AppSupport.InitialInstall) && IsInterestingUpdate(obj))
+			{
+				var sender = storage.GetObjectById<Model.Identity>(obj.SenderId);
+				if (sender != null && !sender.Blocked)
+				{
+					feed.NumUnread++;
+					storage.UpdateObject(feed);
+				}
+			}
+
 			if (obj.Renderable && (feed.RenderableTime ?? 0) < obj.ServerTimestamp && IsInterestingUpdate(obj))
 			{
 				feed.RenderableTime = obj.ServerTimestamp;
