@@ -105,6 +105,25 @@ namespace Tests.Core
         }
 
         [Fact]
+        public async Task AMembersReadReceiptMovesHowFarTheyHaveReadForwardOnly()
+        {
+            var chat = await KnownChat("receipts");
+            await AddPerson("reader-ida", "Ida");
+            await Processor.ProcessLiveReceived(Message(chat, "!member", Encoding.UTF8.GetBytes("reader-ida"), "ann", "{\"adderAccount\":\"ann\"}"));
+            await Processor.ProcessLiveReceived(Message(chat, "lastRead", new byte[] { 60 }, "reader-ida", "{\"lastReadTime\":5000}"));
+            await Processor.ProcessLiveReceived(Message(chat, "lastRead", new byte[] { 60 }, "reader-ida", "{\"lastReadTime\":4000}"));
+
+            var lastRead = Shared.Storage.Locked(sc =>
+            {
+                sc.ClearCache();
+                var feed = sc.GetObjectByKey<Feed>(chat.Encoded);
+                var ida = sc.GetObjectByKey<Identity>("gartevia:reader-ida");
+                return sc.GetObjectByKey<FeedMember>(new FeedMember { FeedId = feed.Id, IdentityId = ida.Id }.IdentityFeed).LastRead;
+            });
+            Assert.Equal(5000, lastRead);
+        }
+
+        [Fact]
         public async Task NewMessagesFromOthersCountAsUnreadInTheChatList()
         {
             var chat = await KnownChat("unread");

@@ -39,7 +39,7 @@ namespace Core.AppModel {
             set { }
         }
 
-        [SecondaryKeyQuickIndex]
+        [SecondaryKeyQuickIndex, Column("IdentityIdFeedHash")]
         public long IdentityFeedHash { get; set; }
 
         public long AddedAt { get; set; }
