@@ -106,6 +106,25 @@ namespace App.Droid
 
         #endregion
 
+        public override void RegisterDataSetObserver(DataSetObserver observer)
+        {
+            lock (_Observers)
+            {
+                if (_Observers.Count == 0)
+                    ViewModel.OnUpdate += OnUpdate;
+                _Observers.Add(observer);
+            }
+        }
+
+        public override void UnregisterDataSetObserver(DataSetObserver observer)
+        {
+            lock (_Observers)
+            {
+                if (_Observers.Remove(observer) && _Observers.Count == 0)
+                    ViewModel.OnUpdate -= OnUpdate;
+            }
+        }
+
         #region Private Operations
 
         /// <summary>

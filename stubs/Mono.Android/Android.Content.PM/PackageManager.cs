@@ -1,5 +1,5 @@
 // Stand-in for Android.Content.PM.PackageManager and its records: what the device has installed.
-// Only this app is installed. Its components are what its manifest attributes declare: the
+// Only this app is installed, beside the system's home screen. Its components are what its manifest attributes declare: the
 // activities ([Activity], with their [IntentFilter]s; a MainLauncher one answers MAIN/LAUNCHER),
 // found in the loaded assemblies. No other package or activity answers.
 using System;
@@ -259,7 +259,11 @@ namespace Android.Content.PM
         public virtual IList<ResolveInfo> QueryIntentActivities(Intent intent, PackageInfoFlags flags) =>
             intent == null ? new List<ResolveInfo>() : Components.Where(c => Matches(c, intent, flags)).Select(c => new ResolveInfo { ActivityInfo = Info(c) }).ToList();
 
-        public virtual ResolveInfo ResolveActivity(Intent intent, PackageInfoFlags flags) => QueryIntentActivities(intent, flags).FirstOrDefault();
+        // The device's home screen (the stock launcher) answers MAIN/HOME when the app has none.
+        public virtual ResolveInfo ResolveActivity(Intent intent, PackageInfoFlags flags) =>
+            QueryIntentActivities(intent, flags).FirstOrDefault()
+            ?? (intent != null && intent.Action == Intent.ActionMain && intent.HasCategory(Intent.CategoryHome)
+                ? new ResolveInfo { ActivityInfo = new ActivityInfo { PackageName = "com.android.launcher3", Name = "com.android.launcher3.Launcher" } } : null);
 
         public virtual Intent GetLaunchIntentForPackage(string packageName)
         {

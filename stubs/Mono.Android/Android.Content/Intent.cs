@@ -28,6 +28,7 @@ namespace Android.Content
         public const string ActionView = "android.intent.action.VIEW";
         public const string CategoryBrowsable = "android.intent.category.BROWSABLE";
         public const string CategoryDefault = "android.intent.category.DEFAULT";
+        public const string CategoryHome = "android.intent.category.HOME";
         public const string CategoryLauncher = "android.intent.category.LAUNCHER";
         public const string CategoryOpenable = "android.intent.category.OPENABLE";
         public const string ExtraAllowMultiple = "android.intent.extra.ALLOW_MULTIPLE";

@@ -160,6 +160,8 @@ namespace Core.Messaging
             void OnOwnedIdentitiesUpdated(List<string> added, List<string> removed)
             {
                 InvalidateOwnedIdentities();
+                lock (_SyncLock)
+                    _Device = null;
             }
 
             public void InvalidateOwnedIdentities()
@@ -216,7 +218,7 @@ namespace Core.Messaging
 
             /// <summary>
             /// This device's state (its private key, account, cluster and feed-sync marks), read
-            /// once for the life of this context.
+            /// once and again after the device's identities change (BroadcastIdentityChange).
             /// </summary>
             public Model.MDevice Device
             {

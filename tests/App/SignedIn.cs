@@ -1,0 +1,40 @@
+using System.Collections.Generic;
+using Core;
+using Core.Model;
+using Gartevia;
+
+namespace Tests.App
+{
+    /// <summary>
+    /// The app's state after a sign-up: the device holds the account the identity provider
+    /// confirmed (stored the way the app stores the provider's answer) and the first profile is
+    /// made. Chats are made the way the app makes them.
+    /// </summary>
+    static class SignedIn
+    {
+        public const string Account = "tester-account";
+        public const string Email = "tester@example.com";
+
+        public static void Ensure(AppHost host)
+        {
+            host.Wait(AppSupport.StartupApplicationTask);
+            if (AppSupport.Shared.HasIdentifiedUserUncached)
+                return;
+            host.Wait(AppSupport.UpdateDeviceWithAccountDetails(new LDAccountDetailsResponse
+            {
+                AccountDetails = new LDAccountDetails
+                {
+                    Account = Account,
+                    Cluster = "ONE",
+                    Identities = new List<LDIdentity> { new LDIdentity { Type = "email", Principal = Email } },
+                },
+            }));
+            AppPreferences.Load().Edit().Set<bool>("FirstIdentityRun", true).Save();
+        }
+
+        public static Feed StoreChat(AppHost host, string name)
+        {
+            return host.Wait(ActionUtility.CreateFeedAsync(name, null, null));
+        }
+    }
+}
