@@ -715,6 +715,9 @@ namespace Core
                 storage.UpdateObject(ddevice);
                 var added = newlyAdded.ToList();
                 var removed = newlyRemoved.ToList();
+                // The device's own identities are read from their identity states (Messaging.OwnedIdentities).
+                storage.Messaging.EnsureOwnedIdentities(new_owned);
+                storage.Messaging.RemoveOwnedIdentities(removed);
                 commit.ContinueWith(t =>
                 {
                     YeouijuStorageContext.MessagingContext.BroadcastIdentityChange(added, removed);

@@ -218,7 +218,7 @@ namespace Android.Content.PM
                 if (!f.Actions.Contains(intent.Action))
                     continue;
                 var categories = f.Categories ?? new string[0];
-                if (intent.Categories.Any(x => !categories.Contains(x)))
+                if ((intent.Categories ?? new string[0]).Any(x => !categories.Contains(x)))
                     continue;
                 if ((flags & PackageInfoFlags.MatchDefaultOnly) != 0 && !categories.Contains(Intent.CategoryDefault) && !categories.Contains(Intent.CategoryLauncher))
                     continue;

@@ -99,7 +99,8 @@ namespace Android.Content
 
         public ActivityFlags Flags { get; set; }
 
-        public ICollection<string> Categories => _Categories;
+        // Null when the intent has no category, as on Android.
+        public ICollection<string> Categories => _Categories.Count == 0 ? null : _Categories;
 
         public Bundle Extras => _Extras == null ? null : new Bundle(_Extras);
 

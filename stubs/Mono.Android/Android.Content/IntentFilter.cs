@@ -52,7 +52,7 @@ namespace Android.Content
         {
             if (intent == null || !_Actions.Contains(intent.Action))
                 return false;
-            foreach (var c in intent.Categories)
+            foreach (var c in intent.Categories ?? new string[0])
                 if (!_Categories.Contains(c))
                     return false;
             return true;

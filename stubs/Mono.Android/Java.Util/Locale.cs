@@ -24,11 +24,15 @@ namespace Java.Util
             Variant = variant ?? "";
         }
 
+        // The default locale comes from the environment (LANG…); with none (the C locale, .NET's
+        // invariant culture) it is en-US, as a device without a chosen locale has.
         public static Locale Default
         {
             get
             {
                 var c = CultureInfo.CurrentCulture;
+                if (c.Name.Length == 0)
+                    return Us;
                 var parts = c.Name.Split('-');
                 return new Locale(parts[0], parts.Length > 1 ? parts[parts.Length - 1] : "");
             }
