@@ -1,5 +1,5 @@
 // Stand-in for Android.Views.Window: the top-level window of an activity or dialog. Its decor view
-// holds the content view (id android.R.id.content), which SetContentView fills from a layout or a
+// holds the title view (android.R.id.title, hidden) and the content view (id android.R.id.content), which SetContentView fills from a layout or a
 // view; it keeps its attributes, flags and soft input mode.
 using System;
 using Android.Content;
@@ -36,6 +36,8 @@ namespace Android.Views
             Context = context;
             _Decor = new FrameLayoutRoot(context);
             _Content = new Widget.FrameLayout(context) { Id = Android.Resource.Id.Content };
+            // The title view (android.R.id.title) a window's title bar has; no bar is drawn here.
+            _Decor.AddView(new Widget.TextView(context) { Id = Android.Resource.Id.Title, Visibility = ViewStates.Gone });
             _Decor.AddView(_Content);
         }
 

@@ -9,7 +9,12 @@ namespace Java.Lang.Ref
     {
         readonly System.WeakReference<Java.Lang.Object> _Target;
 
-        public WeakReference(Java.Lang.Object referent) { _Target = new System.WeakReference<Java.Lang.Object>(referent); }
+        // Made in .NET, it has its Java peer (a handle) at once, as on Android.
+        public WeakReference(Java.Lang.Object referent)
+        {
+            _Target = new System.WeakReference<Java.Lang.Object>(referent);
+            EnsureHandle();
+        }
 
         protected WeakReference(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
         {
