@@ -30,7 +30,6 @@ namespace Android.Content
         public const string CategoryDefault = "android.intent.category.DEFAULT";
         public const string CategoryHome = "android.intent.category.HOME";
         public const string CategoryLauncher = "android.intent.category.LAUNCHER";
-        public const string CategoryHome = "android.intent.category.HOME";
         public const string CategoryOpenable = "android.intent.category.OPENABLE";
         public const string ExtraAllowMultiple = "android.intent.extra.ALLOW_MULTIPLE";
         public const string ExtraEmail = "android.intent.extra.EMAIL";
