@@ -28,8 +28,8 @@ namespace Android.Content
         public const string ActionView = "android.intent.action.VIEW";
         public const string CategoryBrowsable = "android.intent.category.BROWSABLE";
         public const string CategoryDefault = "android.intent.category.DEFAULT";
-        public const string CategoryLauncher = "android.intent.category.LAUNCHER";
         public const string CategoryHome = "android.intent.category.HOME";
+        public const string CategoryLauncher = "android.intent.category.LAUNCHER";
         public const string CategoryOpenable = "android.intent.category.OPENABLE";
         public const string ExtraAllowMultiple = "android.intent.extra.ALLOW_MULTIPLE";
         public const string ExtraEmail = "android.intent.extra.EMAIL";
@@ -100,7 +100,7 @@ namespace Android.Content
 
         public ActivityFlags Flags { get; set; }
 
-        // As on Android: null when the intent has no category.
+        // Null when the intent has no category, as on Android.
         public ICollection<string> Categories => _Categories.Count == 0 ? null : _Categories;
 
         public Bundle Extras => _Extras == null ? null : new Bundle(_Extras);

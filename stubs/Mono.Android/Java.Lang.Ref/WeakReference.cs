@@ -9,7 +9,7 @@ namespace Java.Lang.Ref
     {
         readonly System.WeakReference<Java.Lang.Object> _Target;
 
-        // Made in .NET, it is a Java object at once: it has its handle.
+        // Made in .NET, it has its Java peer (a handle) at once, as on Android.
         public WeakReference(Java.Lang.Object referent)
         {
             _Target = new System.WeakReference<Java.Lang.Object>(referent);

@@ -24,12 +24,13 @@ namespace Java.Util
             Variant = variant ?? "";
         }
 
+        // The default locale comes from the environment (LANG…); with none (the C locale, .NET's
+        // invariant culture) it is en-US, as a device without a chosen locale has.
         public static Locale Default
         {
             get
             {
                 var c = CultureInfo.CurrentCulture;
-                // A device always has a locale: with none set (the invariant culture), the system's own, en_US.
                 if (c.Name.Length == 0)
                     return Us;
                 var parts = c.Name.Split('-');

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 using Core.AppModel;
@@ -77,14 +78,23 @@ namespace Core.App
 			if (msg.Owner != null)
 				obj.SenderId = SenderFor(storage, msg.Owner).Id;
 
-			return ProcessObject(storage, feed, msg, reference, obj, existing);
+			var result = ProcessObject(storage, feed, msg, reference, obj, existing);
+			// Messages that waited for this object (a like, a comment) go through the pipeline now.
+			if (storage.GetObjectByKey<Model.DbObj>(reference.Id) != null)
+				foreach (var delayed in storage.App.TakeDelayedObjects(msg.Id.Encoded).Where(d => d.Message != null))
+				{
+					var waiting = JsonUtils.DeserializeObject<LDMessage>(delayed.Message);
+					AppPipelineProvider.Instance.PersistentProcessor.ProcessMessage(storage, feed, waiting, storage.GetObjectByKey<Model.MMessage>(waiting.GetEncodeFeedIdTypedId(feed)));
+				}
+			return result;
 		}
 
 		public virtual void ProcessDeleteMessage(AppStorageContext storage, Model.Feed feed, LDMessage msg, Model.MMessage reference)
 		{
+			// A processor that keeps no object of its own (a like, a favorite) undoes its work from
+			// the message, so it is called with no stored object too.
 			var existing = storage.GetObjectByKey<Model.DbObj>(reference.Id);
-			if (existing != null)
-				ProcessDeleteObject(storage, feed, msg, reference, existing);
+			ProcessDeleteObject(storage, feed, msg, reference, existing);
 		}
 
 		/// <summary>
@@ -106,6 +116,19 @@ namespace Core.App
 			if (obj.Renderable)
 				_RenderablesUpdated = true;
 
+			// A new object from someone else, not blocked, newer than the feed was read, counts as
+			// unread there (as PictureProcessor counts pictures).
+			if (existing == null && storage.Messaging.Device.Account != msg.Owner && feed.Id != AppSupport.CurrentFeedId
+				&& obj.ServerTimestamp > (feed.LastReadTime ?? AppSupport.InitialInstall) && IsInterestingUpdate(obj))
+			{
+				var sender = storage.GetObjectById<Model.Identity>(obj.SenderId);
+				if (sender != null && !sender.Blocked)
+				{
+					feed.NumUnread++;
+					storage.UpdateObject(feed);
+				}
+			}
+
 			if (obj.Renderable && (feed.RenderableTime ?? 0) < obj.ServerTimestamp && IsInterestingUpdate(obj))
 			{
 				feed.RenderableTime = obj.ServerTimestamp;
@@ -117,7 +140,8 @@ namespace Core.App
 
 		public virtual void ProcessDeleteObject(AppStorageContext storage, Model.Feed feed, LDMessage msg, Model.MMessage reference, Model.DbObj deleted)
 		{
-			storage.DeleteObject(deleted, typeof(Model.DbObj));
+			if (deleted != null)
+				storage.DeleteObject(deleted, typeof(Model.DbObj));
 		}
 
 		/// <summary>
