@@ -38,7 +38,9 @@ namespace Android.OS
         // A transaction from another process; none come here.
         protected virtual bool OnTransact(int code, Parcel data, Parcel reply, int flags) => false;
 
-        public static int CallingUid => 0;
+        // Outside a transaction from another process (none come here), Android answers the
+        // caller's own uid: this app's.
+        public static int CallingUid => Process.MyUid();
 
         public static int CallingPid => System.Environment.ProcessId;
     }
