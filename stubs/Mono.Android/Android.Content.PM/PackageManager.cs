@@ -262,7 +262,7 @@ namespace Android.Content.PM
         // A home intent that none of the app's activities takes goes to the system's home screen;
         // with no default launcher chosen, the system answers its own chooser (package "android").
         public virtual ResolveInfo ResolveActivity(Intent intent, PackageInfoFlags flags) =>
-            QueryIntentActivities(intent, flags).FirstOrDefault() ?? (intent != null && intent.Categories.Contains(Intent.CategoryHome) ?
+            QueryIntentActivities(intent, flags).FirstOrDefault() ?? (intent != null && intent.HasCategory(Intent.CategoryHome) ?
                 new ResolveInfo { ActivityInfo = new ActivityInfo { PackageName = "android", Name = "com.android.internal.app.ResolverActivity" } } : null);
 
         public virtual Intent GetLaunchIntentForPackage(string packageName)
