@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Core;
 using Core.Model;
+using Core.Messaging;
 using Gartevia;
 
 namespace Tests.App
@@ -20,7 +21,9 @@ namespace Tests.App
             host.Wait(AppSupport.StartupApplicationTask);
             if (AppSupport.Shared.HasIdentifiedUserUncached)
                 return;
-            host.Wait(AppSupport.UpdateDeviceWithAccountDetails(new LDAccountDetailsResponse
+            // The sign-up claims the account the provider confirmed; the account's profile is then
+            // asked of the service, which no test reaches: the claim is played up to there.
+            AppSupport.Shared.ClaimAccountAsync(new LDAccountDetailsResponse
             {
                 AccountDetails = new LDAccountDetails
                 {
@@ -28,7 +31,9 @@ namespace Tests.App
                     Cluster = "ONE",
                     Identities = new List<LDIdentity> { new LDIdentity { Type = "email", Principal = Email } },
                 },
-            }));
+            }, "Tester");
+            host.Wait(Pipeline.SharedInstance.Client.MsgClient);
+            host.RunUntil(() => AppSupport.Shared.HasIdentifiedUser);
             AppPreferences.Load().Edit().Set<bool>("FirstIdentityRun", true).Save();
         }
 

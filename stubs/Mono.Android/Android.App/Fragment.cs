@@ -27,6 +27,8 @@ namespace Android.App
 
         public FragmentManager ChildFragmentManager => _ChildFragmentManager ?? (_ChildFragmentManager = new FragmentManager(Activity, this));
 
+        internal FragmentManager Children => _ChildFragmentManager;
+
         public Fragment ParentFragment { get; internal set; }
 
         public Fragment TargetFragment { get; private set; }

@@ -89,7 +89,17 @@ namespace Android.App
             f.OnAttach(_Activity);
             _Activity?.OnAttachFragment(f);
             f.OnCreate(null);
-            FragmentViews.Create(f, containerId);
+            // A child added while its parent makes its view (from OnCreateView) is brought up once
+            // the parent's view is made (MakeViews).
+            if (_Parent != null && _Parent.View == null)
+                _Pending.Add(f);
+            else
+                BringUp(f);
+        }
+
+        void BringUp(Fragment f)
+        {
+            FragmentViews.Create(f, f.Id);
             f.OnActivityCreated(null);
             f.OnViewStateRestored(null);
             var state = HostState;
@@ -122,7 +132,18 @@ namespace Android.App
             f.Activity = null;
         }
 
-        internal void DispatchStart() { foreach (var f in Added.ToList()) f.OnStart(); }
+        readonly List<Fragment> _Pending = new List<Fragment>();
+
+        internal void MakeViews()
+        {
+            var pending = _Pending.ToList();
+            _Pending.Clear();
+            foreach (var f in pending)
+                BringUp(f);
+        }
+
+        // Each fragment's children follow it through the host's lifecycle.
+        internal void DispatchStart() { foreach (var f in Added.ToList()) { f.OnStart(); f.Children?.DispatchStart(); } }
 
         internal void DispatchResume()
         {
@@ -130,6 +151,7 @@ namespace Android.App
             {
                 f.IsResumed = true;
                 f.OnResume();
+                f.Children?.DispatchResume();
             }
         }
 
@@ -137,17 +159,19 @@ namespace Android.App
         {
             foreach (var f in Added.ToList())
             {
+                f.Children?.DispatchPause();
                 f.IsResumed = false;
                 f.OnPause();
             }
         }
 
-        internal void DispatchStop() { foreach (var f in Added.ToList()) f.OnStop(); }
+        internal void DispatchStop() { foreach (var f in Added.ToList()) { f.Children?.DispatchStop(); f.OnStop(); } }
 
         internal void DispatchDestroy()
         {
             foreach (var f in Added.ToList())
             {
+                f.Children?.DispatchDestroy();
                 f.OnDestroyView();
                 f.OnDestroy();
                 f.OnDetach();
@@ -309,6 +333,7 @@ namespace Android.App
             if (container != null && view.Parent == null)
                 container.AddView(view);
             f.OnViewCreated(view, null);
+            f.Children?.MakeViews();
         }
 
         public static void Remove(Fragment f)
