@@ -79,11 +79,13 @@ namespace App.Droid
             return intent;
         }
 
-        public static void UpdateUnreadBadgeCount(Context context)
+        public static async void UpdateUnreadBadgeCount(Context context)
         {
             if (!Core.Model.DatabaseHelpers.DatabaseExists)
                 return;
-            var unread = Core.App.Shared.Storage.Locked(sc => sc.App.ListAllFeeds<Core.Model.Feed>().Sum(f => f.NumUnread));
+            // Counted on the message processor's connection after its queued batches (a chat marked
+            // read as its screen closes), not on the shared one while the processor writes the feeds.
+            var unread = await Core.Messaging.Pipeline.SharedInstance.Client.MessageProcessor.GetObject(sc => ((Core.AppModel.AppStorageContext)sc).App.ListAllFeeds<Core.Model.Feed>().Sum(f => f.NumUnread));
             try
             {
                 ShortcutBadger.SetBadge(context, unread);

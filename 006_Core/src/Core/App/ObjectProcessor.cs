@@ -32,6 +32,14 @@ namespace Core.App
 		protected bool _RenderablesUpdated;
 
 		/// <summary>
+		/// Set when the batch queued changes of stored objects or feeds with the event coordinator,
+		/// which gives them out once the batch is stored.
+		/// </summary>
+		private bool _EventsQueued;
+
+		static readonly Model.IObj[] NoObjs = new Model.IObj[0];
+
+		/// <summary>
 		/// The storage of the batch or object being processed, where delayed messages are kept.
 		/// </summary>
 		private AppStorageContext _Storage;
@@ -60,7 +68,10 @@ namespace Core.App
 		{
 			if (_RenderablesUpdated)
 				AppPipelineProvider.Instance.EventCoordinator.NotifyNewRenderables();
+			if (_EventsQueued)
+				AppPipelineProvider.Instance.EventCoordinator.ReleaseEvents();
 			_RenderablesUpdated = false;
+			_EventsQueued = false;
 			_Commit = null;
 		}
 
@@ -74,7 +85,9 @@ namespace Core.App
 			obj.MessageId = reference.Id;
 			obj.FeedId = feed.Id;
 			obj.Type = msg.Id.Type;
-			obj.ServerTimestamp = msg.MilliTimestamp;
+			// A message still being sent has no server time yet: it stands at the time its sender
+			// stamped in its body until the service's copy comes back.
+			obj.ServerTimestamp = msg.Timestamp != 0 ? msg.MilliTimestamp : obj.Timestamp;
 			if (msg.Owner != null)
 				obj.SenderId = SenderFor(storage, msg.Owner).Id;
 
@@ -115,6 +128,9 @@ namespace Core.App
 			}
 			if (obj.Renderable)
 				_RenderablesUpdated = true;
+			var changed = new Model.IObj[] { obj };
+			AppPipelineProvider.Instance.EventCoordinator.QueueObjInFeedEvent(existing == null ? changed : NoObjs, existing == null ? NoObjs : changed, NoObjs);
+			_EventsQueued = true;
 
 			// A new object from someone else, not blocked, newer than the feed was read, counts as
 			// unread there (as PictureProcessor counts pictures).
@@ -134,6 +150,7 @@ namespace Core.App
 				feed.RenderableTime = obj.ServerTimestamp;
 				feed.RenderableObjId = obj.Id;
 				storage.UpdateObject(feed);
+				AppPipelineProvider.Instance.EventCoordinator.QueueFeedChangedEvent(feed);
 			}
 			return obj;
 		}
@@ -141,7 +158,11 @@ namespace Core.App
 		public virtual void ProcessDeleteObject(AppStorageContext storage, Model.Feed feed, LDMessage msg, Model.MMessage reference, Model.DbObj deleted)
 		{
 			if (deleted != null)
+			{
 				storage.DeleteObject(deleted, typeof(Model.DbObj));
+				AppPipelineProvider.Instance.EventCoordinator.QueueObjInFeedEvent(NoObjs, NoObjs, new Model.IObj[] { deleted });
+				_EventsQueued = true;
+			}
 		}
 
 		/// <summary>
