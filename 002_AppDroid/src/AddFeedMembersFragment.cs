@@ -451,7 +451,7 @@ namespace App.Droid
                 if (feed != null)
                 {
                     var i = new Android.Content.Intent();
-                    i.PutExtra("FeedUri", OSMContentProvider.UriForFeed(feed).ToString());
+                    i.SetData(OSMContentProvider.UriForFeed(feed));
                     // The result is marked as many-to-many if the feed has more than one other member or if more
                     // than one recipient was chosen.
                     var m2m = Core.App.Shared.Storage.Locked(sc => sc.App.IdentitiesForFeed(feed)).Count(m => !m.Owned) > 1 || recipients.Count > 1;

@@ -23,13 +23,17 @@ namespace Tests.App
     /// <summary>
     /// Plays the Android host's part in the test's own thread, as the host's runner does
     /// (stubs/Mono.Android/Host/Runner.cs): it makes an activity, runs its lifecycle, follows the
-    /// app's StartActivity and Finish requests and pumps the main looper.
+    /// app's StartActivity and Finish requests (an intent with no class goes to the activity whose
+    /// intent filter takes its action; a result goes back to whoever asked for it) and pumps the main looper.
     /// </summary>
     sealed class AppHost : IDisposable
     {
         static Application _App;
 
         public readonly List<Activity> Stack = new List<Activity>();
+
+        // Who asked for each activity started for a result: the result goes back there when it finishes.
+        readonly Dictionary<Activity, HostRequest> _Callers = new Dictionary<Activity, HostRequest>();
 
         public AppHost()
         {
@@ -75,6 +79,13 @@ namespace Tests.App
                 AndroidHost.Pause(a);
             AndroidHost.Stop(a);
             AndroidHost.Destroy(a);
+            if (_Callers.Remove(a, out var asked) && asked.Sender is Activity caller && Stack.Contains(caller))
+            {
+                if (asked.Fragment != null)
+                    AndroidHost.ActivityResult(asked.Fragment, asked.RequestCode, a.ResultCode, a.ResultData);
+                else
+                    AndroidHost.ActivityResult(caller, asked.RequestCode, a.ResultCode, a.ResultData);
+            }
             var top = Top;
             if (top != null && top.State != ActivityState.Resumed)
             {
@@ -94,7 +105,11 @@ namespace Tests.App
                 while (AndroidHost.TryTake(out var r))
                 {
                     if (r.Kind == HostRequestKind.StartActivity || r.Kind == HostRequestKind.StartActivityForResult)
-                        Start(r.Intent.ComponentType ?? Type.GetType(r.Intent.Component.ClassName + ", AppDroid"), r.Intent);
+                    {
+                        var a = Start(Resolve(r.Intent), r.Intent);
+                        if (r.Kind == HostRequestKind.StartActivityForResult)
+                            _Callers[a] = r;
+                    }
                     else if (r.Kind == HostRequestKind.SendBroadcast)
                         AndroidHost.DeliverBroadcast(r);
                     else if (r.Kind == HostRequestKind.Finish && r.Sender is Activity a)
@@ -103,6 +118,12 @@ namespace Tests.App
                 Looper.MainLooper.RunOne(TimeSpan.FromMilliseconds(20));
             }
         }
+
+        // The activity an intent names, or else the app's one whose intent filter takes its action.
+        static Type Resolve(Intent intent) =>
+            intent.ComponentType ?? (intent.Component != null ? Type.GetType(intent.Component.ClassName + ", AppDroid")
+                : typeof(global::App.Droid.NewChatActivity).Assembly.GetTypes().First(t => t.GetCustomAttributes(typeof(IntentFilterAttribute), false)
+                    .Cast<IntentFilterAttribute>().Any(f => f.Actions.Contains(intent.Action))));
 
         public void Wait(Task task, int seconds = 30) => RunUntil(() => task.IsCompleted, seconds);
 

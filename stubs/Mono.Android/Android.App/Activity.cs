@@ -2,7 +2,8 @@
 // its base context and intent and drives its lifecycle; starting another activity, setting a
 // result and finishing go to the host's queue. RunOnUiThread runs the action at once on the main
 // thread, else queues it on the main looper. The content view goes into the activity's Window,
-// which FindViewById searches; the options menu is made on first ask (OptionsMenu).
+// which FindViewById searches; the options menu is made on first ask (OptionsMenu), with the items
+// of the fragments that have one, and a chosen item goes to the activity, then to those fragments.
 using System;
 using Android.Content;
 using Android.Content.PM;
@@ -158,7 +159,7 @@ namespace Android.App
 
         public virtual ActionBar ActionBar => _ActionBar ?? (_ActionBar = new ActionBar(this));
 
-        // The options menu, made and filled (OnCreateOptionsMenu, OnPrepareOptionsMenu) on first ask.
+        // The options menu, made and filled (OnCreateOptionsMenu, the fragments' too, OnPrepareOptionsMenu) on first ask.
         public IMenu OptionsMenu
         {
             get
@@ -167,6 +168,7 @@ namespace Android.App
                 {
                     _OptionsMenu = new Menu();
                     OnCreateOptionsMenu(_OptionsMenu);
+                    _FragmentManager?.DispatchCreateOptionsMenu(_OptionsMenu, MenuInflater);
                     OnPrepareOptionsMenu(_OptionsMenu);
                 }
                 return _OptionsMenu;
@@ -178,6 +180,10 @@ namespace Android.App
         public virtual bool OnPrepareOptionsMenu(IMenu menu) => true;
 
         public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
+
+        // A chosen menu item: the activity's OnOptionsItemSelected first, then its fragments'.
+        public virtual bool OnMenuItemSelected(int featureId, IMenuItem item) =>
+            OnOptionsItemSelected(item) || (_FragmentManager?.DispatchOptionsItemSelected(item) ?? false);
 
         public virtual void OnOptionsMenuClosed(IMenu menu) { }
 

@@ -142,6 +142,18 @@ namespace Android.App
                 BringUp(f);
         }
 
+        // The options menu is offered to the shown fragments that have one, and so is a chosen item
+        // until one takes it.
+        IEnumerable<Fragment> MenuFragments => Added.Where(f => f.HasOptionsMenu && f.MenuVisibility && !f.IsHidden).ToList();
+
+        internal void DispatchCreateOptionsMenu(IMenu menu, MenuInflater inflater)
+        {
+            foreach (var f in MenuFragments)
+                f.OnCreateOptionsMenu(menu, inflater);
+        }
+
+        internal bool DispatchOptionsItemSelected(IMenuItem item) => MenuFragments.Any(f => f.OnOptionsItemSelected(item));
+
         // Each fragment's children follow it through the host's lifecycle.
         internal void DispatchStart() { foreach (var f in Added.ToList()) { f.OnStart(); f.Children?.DispatchStart(); } }
 
