@@ -39,30 +39,8 @@ namespace Core.AppModel
 		/// </summary>
 		public static void CreateTables(SQLiteConnection db)
 		{
-			db.CreateTable<MDeviceToken>();
-			db.CreateTable<MIdentityState>();
-			db.CreateTable<MFeedState>();
-			db.CreateTable<MPageState>();
-			db.CreateTable<MObjState>();
-			db.CreateTable<MObjHash>();
-			db.CreateTable<MObjToProcess>();
-			db.CreateTable<MObjToSend>();
-			db.CreateTable<MBlob>();
-			db.CreateTable<MBlobSource>();
-			db.CreateTable<MPendingBlobRequest>();
-			db.CreateTable<DbObj>();
-			db.CreateTable<DelayedObj>();
-			db.CreateTable<Identity>();
-			db.CreateTable<Feed>();
-			db.CreateTable<FeedMember>();
-			db.CreateTable<LocationCache>();
-			db.CreateTable<FavoriteThing>();
-			db.CreateTable<FavoriteFeed>();
-			db.CreateTable<FavoriteIdentity>();
-			db.CreateTable<Notification>();
-			db.CreateTable<IdentityLink>();
-			db.CreateTable<OutOfBandFeed>();
-			db.CreateTable<ContactDataVersionCache>();
+			// The first version's tables, made whatever this database's version says.
+			DatabaseHelpers.EnsureV0(db, new Versions());
 		}
 
 		/// <summary>

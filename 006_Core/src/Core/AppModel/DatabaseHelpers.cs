@@ -258,7 +258,7 @@ namespace Core.AppModel
         /// Returns early for databases already at version 3 or later; creating tables again would
         /// have no effect on them.
         /// </summary>
-        static void EnsureV0(SQLiteConnection db, Versions version)
+        internal static void EnsureV0(SQLiteConnection db, Versions version)
         {
 			// Table creation methods are Idempotent, no harm in rerunning this
 			if (version.AppModelVersion >= 3)
