@@ -133,21 +133,11 @@ namespace Tests.App
             return task.Result;
         }
 
-        // The texts the view shows (a text view's text, else its hint), in order.
-        public static List<string> Texts(View v, List<string> lines = null)
+        // The texts the view shows, as the runner prints them.
+        public static List<string> Texts(View v)
         {
-            lines = lines ?? new List<string>();
-            if (v == null || v.Visibility != ViewStates.Visible)
-                return lines;
-            if (v is TextView t)
-            {
-                var s = string.IsNullOrEmpty(t.Text) ? t.Hint : t.Text;
-                if (!string.IsNullOrEmpty(s))
-                    lines.Add(s);
-            }
-            if (v is ViewGroup g)
-                for (var i = 0; i < g.ChildCount; i++)
-                    Texts(g.GetChildAt(i), lines);
+            var lines = new List<string>();
+            Android.Host.Runner.Texts(v, lines);
             return lines;
         }
 

@@ -130,7 +130,8 @@ namespace Android.Host
             return ThreadPool.PendingWorkItemCount > 0 || max - free > mine;
         }
 
-        static void Texts(View v, List<string> lines)
+        // The texts the view shows (a text view's text, else its hint), in order.
+        public static void Texts(View v, List<string> lines)
         {
             if (v == null || v.Visibility != ViewStates.Visible)
                 return;
