@@ -222,11 +222,11 @@ namespace App.Editor
                 var sketch = entity as SketchEntity;
                 if (image != null)
                 {
-                    DrawImage(canvas, image);
+                    DrawQuad(canvas, image, BitmapOf(image));
                 }
                 else if (text != null)
                 {
-                    DrawText(canvas, text);
+                    DrawQuad(canvas, text, TextBitmapOf(text));
                 }
                 else if (stroke != null)
                 {
@@ -249,23 +249,10 @@ namespace App.Editor
             }
         }
 
-        void DrawImage(Canvas canvas, ImageEntity entity)
+        // An image or a text is drawn as its bitmap, stretched over the entity's scaled extent
+        // around its centre.
+        void DrawQuad(Canvas canvas, Entity entity, Bitmap bitmap)
         {
-            var bitmap = BitmapOf(entity);
-            if (bitmap == null)
-            {
-                return;
-            }
-            var width = entity.Size.X * entity.Scale;
-            var height = entity.Size.Y * entity.Scale;
-            var topLeft = new Vec2(entity.Position.X - width / 2, entity.Position.Y - height / 2);
-            var scale = new Vec2(width / bitmap.Width, height / bitmap.Height);
-            _Renderer.RenderQuad(canvas, topLeft, scale, Degrees(entity.Rotation), bitmap, entity.Flipped);
-        }
-
-        void DrawText(Canvas canvas, TextEntity entity)
-        {
-            var bitmap = TextBitmapOf(entity);
             if (bitmap == null)
             {
                 return;
