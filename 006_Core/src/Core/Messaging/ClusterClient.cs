@@ -151,6 +151,11 @@ namespace Core.Messaging
 
         public static Gartevia.ClusterIdentities LoadServiceConfiguration()
         {
+            // A service on another machine (or a local stand-in) is named by a file of the same
+            // shape, given in APP_SERVICE_CONFIG.
+            var path = Environment.GetEnvironmentVariable("APP_SERVICE_CONFIG");
+            if (!String.IsNullOrEmpty(path))
+                return new Gartevia.ClusterIdentities(System.IO.File.OpenRead(path));
             // Single throws unless exactly one embedded resource name contains "pk.json". The
             // stream is disposed on return, so ClusterIdentities must read it inside its
             // constructor.
