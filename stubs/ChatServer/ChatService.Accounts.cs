@@ -1,0 +1,307 @@
+// Sign-in on the identity provider (a PIN printed on the console stands in for the SMS or e-mail
+// that would carry it), accounts and their devices, profiles, and each account's contacts,
+// written as "!contact" records in its contacts feed.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
+using Core;
+using Core.Protocol;
+using Gartevia;
+
+namespace ChatServer
+{
+    public partial class ChatService
+    {
+        // PINs given and not yet confirmed, by identity.
+        readonly Dictionary<string, string> _Pins = new Dictionary<string, string>();
+
+        void RegisterAccountHandlers()
+        {
+            On<LDRegisterWithTokenRequest>((session, request) =>
+            {
+                var identity = request.Identity;
+                if (identity == null || String.IsNullOrEmpty(identity.Principal) || (identity.Type != "phone" && identity.Type != "email"))
+                    throw new Refusal("NotSupported", "sign-in by phone number or e-mail address only");
+                var pin = RandomNumberGenerator.GetInt32(10000).ToString("D4");
+                _Pins[identity.Type + ":" + identity.Principal] = pin;
+                Print("PIN for " + identity.Principal + ": " + pin);
+                return null;
+            });
+            On<LDConfirmTokenRequest>((session, request) =>
+            {
+                var identity = request.Identity;
+                string pin;
+                if (identity == null || !_Pins.TryGetValue(identity.Type + ":" + identity.Principal, out pin) || pin != request.Token)
+                    throw new Refusal("TokenInvalid", "not the PIN given for this identity");
+                if (session.DeviceKey == null)
+                    throw new Refusal("Unauthorized", "no device key (handshake) on this session");
+                _Pins.Remove(identity.Type + ":" + identity.Principal);
+                // The identity's account (signing in again), else the device's (adding an
+                // identity to it), else a new one.
+                var account = _Store.AccountByIdentity(identity.Type, identity.Principal);
+                if (account == null)
+                {
+                    var current = AccountOf(session);
+                    account = current != null ? State.Accounts[current] : NewAccount();
+                    account.Identities.Add(new LDIdentity { Type = identity.Type, Principal = identity.Principal });
+                    IdentityAdded(account);
+                }
+                State.Devices[Convert.ToBase64String(session.DeviceKey)] = account.Id;
+                Changed();
+                foreach (var device in SessionsOfDevice(session.DeviceKey))
+                    device.Push(new LDDeviceRegistrationStateChangedPush());
+                return new LDAccountDetailsResponse { AccountDetails = Details(account) };
+            });
+            On<LDCheckIdentityLinkedRequest>((session, request) =>
+            {
+                var account = AccountOf(session);
+                return new LDAccountDetailsResponse { AccountDetails = account == null ? null : Details(State.Accounts[account]) };
+            });
+            On<LDUnlinkIdentityRequest>((session, request) =>
+            {
+                var account = AccountOf(session);
+                if (account == null || request.Identity == null)
+                    throw new Refusal("Unauthorized");
+                State.Accounts[account].Identities.RemoveAll(i => i.Type == request.Identity.Type && i.Principal == request.Identity.Principal);
+                Changed();
+                return null;
+            });
+            // Another device of the account, by its public key.
+            On<LDAddDeviceRequest>((session, request) =>
+            {
+                State.Devices[Convert.ToBase64String(request.PublicKey)] = Me(session).Id;
+                Changed();
+                return null;
+            });
+
+            On<LDGetProfileDetailsRequest>((session, request) =>
+            {
+                var me = Me(session);
+                return new LDGetProfileDetailsResponse
+                {
+                    ProfileDetails = new LDProfileDetails { Name = me.Name, ProfilePictureLink = me.PictureLink, ProfileDecryptedHash = me.PictureHash, Version = me.Version, HasAppTime = me.Created },
+                };
+            });
+            On<LDGetOmletContactProfileRequest>((session, request) =>
+            {
+                Account account;
+                var me = Me(session);
+                if (request.RequestedAccount == null || !State.Accounts.TryGetValue(request.RequestedAccount, out account))
+                    return new LDGetOmletContactProfileResponse();
+                return new LDGetOmletContactProfileResponse { ContactProfile = Profile(account, Known(me, account.Id)) };
+            });
+            On<LDGetContactProfileRequest>((session, request) =>
+            {
+                var me = Me(session);
+                var key = Store.HashKey(request.IdentityHash);
+                var account = _Store.AccountByHash(key);
+                if (account == null)
+                    return new LDGetContactProfileResponse();
+                var known = Known(me, account.Id);
+                var identity = IdentityFor(account, key);
+                if (identity != null && !known.Any(i => i.Type == identity.Type && i.Principal == identity.Principal))
+                    known.Add(identity);
+                return new LDGetContactProfileResponse { Account = account.Id, ContactProfile = Profile(account, known) };
+            });
+
+            On<LDOverwriteContactRequest>((session, request) =>
+            {
+                if (request.ContactAccount != null && State.Accounts.ContainsKey(request.ContactAccount))
+                    AddContact(Me(session), request.ContactAccount, null);
+                return null;
+            });
+            // Each entry is a contact once it names an account, now or when one takes it.
+            On<LDUploadAddressBookEntriesRequest>((session, request) =>
+            {
+                var me = Me(session);
+                foreach (var hash in request.IdentityHashes ?? new List<LDIdentityHash>())
+                {
+                    if (hash == null || hash.Hash == null)
+                        continue;
+                    var key = Store.HashKey(hash);
+                    var account = _Store.AccountByHash(key);
+                    if (account != null)
+                        AddContact(me, account.Id, IdentityFor(account, key));
+                    else if (!me.AddressBook.Contains(key))
+                        me.AddressBook.Add(key);
+                }
+                Changed();
+                return null;
+            });
+            On<LDBlockContactRequest>((session, request) => SetBlocked(Me(session), request.ContactDetails == null ? null : request.ContactDetails.Account, true));
+            On<LDUnblockContactRequest>((session, request) => SetBlocked(Me(session), request.ContactAccount, false));
+            On<LDGetAddMeLinkRequest>((session, request) =>
+            {
+                var me = Me(session);
+                if (me.AddMeToken == null)
+                {
+                    me.AddMeToken = CommonUtils.ToWebSafeBase64(RandomNumberGenerator.GetBytes(12));
+                    Changed();
+                }
+                return Value(String.Format("omlet://addMe?t={0}&a={1}", Uri.EscapeDataString(me.AddMeToken), me.Id));
+            });
+            On<LDMutualAddContactByTokenRequest>((session, request) =>
+            {
+                var me = Me(session);
+                var other = State.Accounts.Values.FirstOrDefault(a => a.AddMeToken != null && a.AddMeToken == request.Token && (request.Account == null || a.Id == request.Account));
+                if (other == null)
+                    throw new Refusal("TokenInvalid", "no account gave this link");
+                AddContact(me, other.Id, null);
+                AddContact(other, me.Id, null);
+                return null;
+            });
+        }
+
+        Account NewAccount()
+        {
+            const string letters = "abcdefghijklmnopqrstuvwxyz0123456789";
+            var id = new string(Enumerable.Range(0, 12).Select(i => letters[RandomNumberGenerator.GetInt32(letters.Length)]).ToArray());
+            var account = new Account { Id = id, Version = 1, Created = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() };
+            State.Accounts[id] = account;
+            Changed();
+            return account;
+        }
+
+        static LDAccountDetails Details(Account account)
+        {
+            return new LDAccountDetails { Account = account.Id, Cluster = ClusterName, Identities = account.Identities.ToList(), CreationTime = account.Created };
+        }
+
+        static LDContactProfile Profile(Account account, List<LDIdentity> identities)
+        {
+            return new LDContactProfile
+            {
+                Name = account.Name,
+                ProfilePictureLink = account.PictureLink,
+                ProfileDecryptedHash = account.PictureHash,
+                Version = account.Version,
+                Identities = identities,
+                HasAppTime = account.Created,
+            };
+        }
+
+        // The identities of an account that another knows it by.
+        static List<LDIdentity> Known(Account me, string account)
+        {
+            Contact contact;
+            return me.Contacts.TryGetValue(account, out contact) ? contact.Identities.ToList() : new List<LDIdentity>();
+        }
+
+        static LDIdentity IdentityFor(Account account, string hashKey)
+        {
+            return account.Identities.FirstOrDefault(i => Store.HashKey(i.Type, i.Principal) == hashKey);
+        }
+
+        // An identity came to the account: the invitations and address-book entries that name it
+        // now name the account.
+        void IdentityAdded(Account account)
+        {
+            var keys = new HashSet<string>(account.HashKeys());
+            foreach (var other in State.Accounts.Values.Where(a => a != account).ToList())
+            {
+                foreach (var key in other.AddressBook.Where(keys.Contains).ToList())
+                {
+                    other.AddressBook.Remove(key);
+                    AddContact(other, account.Id, IdentityFor(account, key));
+                }
+            }
+            foreach (var feed in State.Feeds.Values.ToList())
+            {
+                foreach (var invitation in feed.Pending.Where(i => keys.Contains(i.Hash)).ToList())
+                {
+                    feed.Pending.Remove(invitation);
+                    AddMember(feed, account.Id, invitation.Adder);
+                }
+            }
+            Changed();
+        }
+
+        void AddContact(Account owner, string account, LDIdentity identity)
+        {
+            if (account == owner.Id)
+                return;
+            Contact contact;
+            if (!owner.Contacts.TryGetValue(account, out contact))
+                owner.Contacts[account] = contact = new Contact();
+            if (identity != null && !contact.Identities.Any(i => i.Type == identity.Type && i.Principal == identity.Principal))
+                contact.Identities.Add(identity);
+            WriteContact(owner, account);
+        }
+
+        object SetBlocked(Account owner, string account, bool blocked)
+        {
+            if (account == null || !State.Accounts.ContainsKey(account))
+                throw new Refusal("AccountNotFound");
+            AddContact(owner, account, null);
+            owner.Contacts[account].Blocked = blocked;
+            WriteContact(owner, account);
+            return null;
+        }
+
+        // The contact's record in the owner's contacts feed, which the owner's devices read the
+        // contact's name, picture, identities and blocked state from.
+        void WriteContact(Account owner, string account)
+        {
+            var other = State.Accounts[account];
+            var contact = owner.Contacts[account];
+            var details = new LDContactDetails
+            {
+                Account = other.Id,
+                Name = other.Name,
+                ProfilePictureLink = other.PictureLink,
+                ProfileDecryptedHash = other.PictureHash,
+                Version = other.Version,
+                Blocked = contact.Blocked,
+                HasAppTime = other.Created,
+                Identities = contact.Identities,
+            };
+            var contacts = ControlFeed(owner.Id, LDFeed.CONTACTS);
+            Write(contacts, new LDMessage
+            {
+                Id = new LDTypedId { Type = "!contact", Id = Encoding.UTF8.GetBytes(account) },
+                Owner = owner.Id,
+                Body = Encoding.UTF8.GetBytes(JsonUtils.SerializeObject(new { c = details })),
+            });
+        }
+
+        // A new name or picture: the account's version moves on, and each record of it in
+        // another's contacts is written again.
+        void ProfileChanged(Account account)
+        {
+            account.Version++;
+            foreach (var owner in State.Accounts.Values.Where(a => a.Contacts.ContainsKey(account.Id)).ToList())
+                WriteContact(owner, account.Id);
+            Changed();
+        }
+
+        // POST profile/update {Requester, Name, ThumbnailData}: the name and picture of the
+        // requester's account (an account, or an identity of one). Like every post, answered 200:
+        // the client's queue stops on a refusal.
+        void UpdateProfile(byte[] body)
+        {
+            var update = JsonUtils.DeserializeObject<YJProfileUpdate>(body);
+            Account account = null;
+            if (update.Requester != null && !State.Accounts.TryGetValue(update.Requester, out account))
+            {
+                var split = update.Requester.IndexOf(':');
+                if (split > 0)
+                    account = _Store.AccountByHash(Store.HashKey(update.Requester.Substring(0, split), update.Requester.Substring(split + 1)));
+            }
+            if (account == null)
+            {
+                Print("profile/update names no account (Requester " + (update.Requester ?? "unset") + ")");
+                return;
+            }
+            if (update.Name != null)
+                account.Name = update.Name;
+            if (update.Thumbnail != null)
+            {
+                account.PictureHash = _Store.WriteBlob(update.Thumbnail, "image/jpeg");
+                account.PictureLink = BlobLink(account.PictureHash);
+            }
+            ProfileChanged(account);
+        }
+    }
+}
