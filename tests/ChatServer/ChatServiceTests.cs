@@ -1,0 +1,139 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using ChatServer;
+using Core;
+using Core.Messaging;
+using Gartevia;
+using Xunit;
+
+namespace Tests.ChatServer
+{
+    // The chat service stand-in in this process, and the client's own socket client
+    // (WsRpcClient, with the configuration the stand-in writes) on both of its endpoints.
+    public class ChatServiceTests : IDisposable
+    {
+        static readonly TimeSpan Timeout = TimeSpan.FromSeconds(30);
+        readonly string _Folder = Path.Combine(Path.GetTempPath(), "chat-service-" + Guid.NewGuid().ToString("N"));
+        readonly ChatService _Service;
+        readonly List<string> _Printed = new List<string>();
+
+        public ChatServiceTests()
+        {
+            _Service = new ChatService(_Folder);
+            _Service.Print = line => { lock (_Printed) _Printed.Add(line); };
+            _Service.Start();
+        }
+
+        public void Dispose()
+        {
+            _Service.Dispose();
+            Directory.Delete(_Folder, true);
+        }
+
+        class Device
+        {
+            public WsRpcClient<LDDeviceToIdpRequestContainer, LDDeviceToIdpResponseContainer> Idp;
+            public WsRpcClient<LDDeviceToClusterRequestContainer, LDDeviceToClusterResponseContainer> Cluster;
+            public string Account;
+        }
+
+        Device NewDevice()
+        {
+            var configuration = new ClusterIdentities(File.OpenRead(_Service.ConfigurationPath));
+            var key = RandomNumberGenerator.GetBytes(32);
+            var device = new Device
+            {
+                Idp = new WsRpcClient<LDDeviceToIdpRequestContainer, LDDeviceToIdpResponseContainer>("idp", "/device", configuration, key,
+                    new WsRpcEncoder<LDDeviceToIdpRequestContainer, LDDeviceToIdpResponseContainer>()),
+                Cluster = new WsRpcClient<LDDeviceToClusterRequestContainer, LDDeviceToClusterResponseContainer>(ChatService.ClusterName, "/device", configuration, key,
+                    new WsRpcEncoder<LDDeviceToClusterRequestContainer, LDDeviceToClusterResponseContainer>()),
+            };
+            device.Idp.IncrementInterest();
+            return device;
+        }
+
+        string PrintedPin(string phone)
+        {
+            lock (_Printed)
+                return _Printed.Select(line => Regex.Match(line, "^PIN for " + Regex.Escape(phone) + ": (\\d{4})$")).Last(m => m.Success).Groups[1].Value;
+        }
+
+        async Task<Device> SignUp(string phone)
+        {
+            var device = NewDevice();
+            var identity = new LDIdentity { Type = "phone", Principal = phone };
+            await device.Idp.Call(new LDRegisterWithTokenRequest { Identity = identity }).WaitAsync(Timeout);
+            var details = await device.Idp.Call<LDAccountDetailsResponse>(new LDConfirmTokenRequest { Identity = identity, Token = PrintedPin(phone) }).WaitAsync(Timeout);
+            device.Account = details.AccountDetails.Account;
+            device.Cluster.IncrementInterest();
+            return device;
+        }
+
+        [Fact]
+        public async Task SigningUpByPhoneTakesThePrintedPinAndGivesAnAccountOnTheCluster()
+        {
+            var device = NewDevice();
+            var identity = new LDIdentity { Type = "phone", Principal = "+12065550123" };
+            await device.Idp.Call(new LDRegisterWithTokenRequest { Identity = identity }).WaitAsync(Timeout);
+            var pin = PrintedPin("+12065550123");
+
+            var wrong = await Assert.ThrowsAsync<ApiException>(() => device.Idp.Call<LDAccountDetailsResponse>(
+                new LDConfirmTokenRequest { Identity = identity, Token = pin == "0000" ? "0001" : "0000" }).WaitAsync(Timeout));
+            var details = await device.Idp.Call<LDAccountDetailsResponse>(new LDConfirmTokenRequest { Identity = identity, Token = pin }).WaitAsync(Timeout);
+            device.Cluster.IncrementInterest();
+            var profile = await device.Cluster.Call<LDGetProfileDetailsResponse>(new LDGetProfileDetailsRequest()).WaitAsync(Timeout);
+            device.Idp.Abort();
+            device.Cluster.Abort();
+
+            Assert.StartsWith("Token", wrong.Reason);
+            Assert.Equal(ChatService.ClusterName, details.AccountDetails.Cluster);
+            Assert.Contains(details.AccountDetails.Identities, i => i.Type == "phone" && i.Principal == "+12065550123");
+            Assert.NotNull(profile.ProfileDetails);
+        }
+
+        [Fact]
+        public async Task ATextInANewChatReachesTheInvitedPhoneNumbersAccount()
+        {
+            var a = await SignUp("+12065550101");
+            var b = await SignUp("+12065550102");
+            var pushed = new TaskCompletionSource<LDMessage>();
+            await b.Cluster.CallForServices(null, new Dictionary<string, Action<object>>
+            {
+                { LDInboxDeliveryMessagePush.JsonTypeName, push => { var m = ((LDInboxDeliveryMessagePush)push).Message; if (m.Id.Type == "text") pushed.TrySetResult(m); } },
+            }).WaitAsync(Timeout);
+            // B's first request on the cluster: from then on the stand-in pushes to this session.
+            await b.Cluster.Call<LDDirtyFeedsResponse>(new LDGetDirtyFeedsRequest()).WaitAsync(Timeout);
+
+            var chat = LDFeed.Random(a.Account);
+            await a.Cluster.Call(new LDCreateFeedRequest { Feed = chat }).WaitAsync(Timeout);
+            await a.Cluster.Call(new LDAddPendingInvitationRequest { Feed = chat, IdentityHash = LDIdentityHash.Create(RawIdentity.Create("+12065550102", RawIdentity.IdentityType.PhoneNumber)) }).WaitAsync(Timeout);
+            var sent = (long)await a.Cluster.Call(new LDOverwriteMessageRequest
+            {
+                Feed = chat,
+                Id = new LDTypedId { Type = "text", Id = RandomNumberGenerator.GetBytes(32) },
+                Body = Encoding.UTF8.GetBytes("{\"text\":\"hello\"}"),
+            }).WaitAsync(Timeout);
+            var received = await pushed.Task.WaitAsync(Timeout);
+            var dirty = await b.Cluster.Call<LDDirtyFeedsResponse>(new LDGetDirtyFeedsRequest()).WaitAsync(Timeout);
+            var fetched = await b.Cluster.Call<LDGetMessagesResponse>(new LDGetMessagesSinceRequest { Feed = chat }).WaitAsync(Timeout);
+            foreach (var device in new[] { a, b })
+            {
+                device.Idp.Abort();
+                device.Cluster.Abort();
+            }
+
+            Assert.Equal("{\"text\":\"hello\"}", Encoding.UTF8.GetString(received.Body));
+            Assert.Equal(a.Account, received.Owner);
+            Assert.Equal(sent, received.Timestamp);
+            Assert.Contains(dirty.Dirty, d => d.Feed.Encoded == chat.Encoded);
+            Assert.Contains(fetched.Messages, m => m.Id.Type == "!member" && Encoding.UTF8.GetString(m.Id.Id) == b.Account);
+            Assert.Contains(fetched.Messages, m => m.Id.Type == "text" && m.Timestamp == sent);
+        }
+    }
+}
