@@ -191,17 +191,17 @@ namespace ChatServer
 
         static LDIdentity IdentityFor(Account account, string hashKey)
         {
-            return account.Identities.FirstOrDefault(i => Store.HashKey(i.Type, i.Principal) == hashKey);
+            return account.Identities.FirstOrDefault(i => Store.SameHash(Store.HashKey(i.Type, i.Principal), hashKey));
         }
 
         // An identity came to the account: the invitations and address-book entries that name it
         // now name the account.
         void IdentityAdded(Account account)
         {
-            var keys = new HashSet<string>(account.HashKeys());
+            var keys = account.HashKeys().ToList();
             foreach (var other in State.Accounts.Values.Where(a => a != account).ToList())
             {
-                foreach (var key in other.AddressBook.Where(keys.Contains).ToList())
+                foreach (var key in other.AddressBook.Where(k => keys.Any(mine => Store.SameHash(mine, k))).ToList())
                 {
                     other.AddressBook.Remove(key);
                     AddContact(other, account.Id, IdentityFor(account, key));
@@ -209,7 +209,7 @@ namespace ChatServer
             }
             foreach (var feed in State.Feeds.Values.ToList())
             {
-                foreach (var invitation in feed.Pending.Where(i => keys.Contains(i.Hash)).ToList())
+                foreach (var invitation in feed.Pending.Where(i => keys.Any(mine => Store.SameHash(mine, i.Hash))).ToList())
                 {
                     feed.Pending.Remove(invitation);
                     AddMember(feed, account.Id, invitation.Adder);

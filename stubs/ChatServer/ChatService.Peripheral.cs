@@ -368,15 +368,10 @@ namespace ChatServer
         }
 
         // The packs of the StickerPacks folder beside the program (a folder a pack, a PNG file a
-        // sticker), published by the stand-in's own account the first time it sees them.
+        // sticker), published under the stand-in's own (feedback) account the first time it sees
+        // them.
         void LoadStickerPacks()
         {
-            if (State.FeedbackAccount == null)
-            {
-                var feedback = NewAccount();
-                feedback.Name = "Feedback";
-                State.FeedbackAccount = feedback.Id;
-            }
             var folder = Path.Combine(AppContext.BaseDirectory, "StickerPacks");
             foreach (var pack in Directory.Exists(folder) ? Directory.GetDirectories(folder) : new string[0])
             {
@@ -406,10 +401,7 @@ namespace ChatServer
                 };
                 Mutable(item).PublishedState = Published;
                 Mutable(item).LastModifiedTimestamp = now;
-                Changed();
             }
-            if (_Changed)
-                _Store.Save();
         }
 
         Dictionary<string, double> Scores(LDItemId game, string scoreboard)

@@ -80,7 +80,17 @@ namespace ChatServer
         public void Start()
         {
             lock (_Store)
+            {
+                // The account feedback goes to, made once.
+                if (State.FeedbackAccount == null)
+                {
+                    var feedback = NewAccount();
+                    feedback.Name = "Feedback";
+                    State.FeedbackAccount = feedback.Id;
+                }
                 LoadStickerPacks();
+                _Store.Save();
+            }
             _Listener.Start();
             Task.Run(Serve);
         }

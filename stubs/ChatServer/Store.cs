@@ -132,9 +132,16 @@ namespace ChatServer
             return hash.Type + ":" + Convert.ToBase64String(hash.Hash);
         }
 
+        // Whether an identity hash (type:hash) names the identity of another: the same, or one of
+        // unknown kind with the same hash.
+        public static bool SameHash(string identity, string key)
+        {
+            return identity == key || (key.StartsWith("unknown:") && identity.EndsWith(key.Substring(7)));
+        }
+
         public Account AccountByHash(string key)
         {
-            return State.Accounts.Values.FirstOrDefault(a => a.HashKeys().Contains(key));
+            return State.Accounts.Values.FirstOrDefault(a => a.HashKeys().Any(k => SameHash(k, key)));
         }
 
         public Account AccountByIdentity(string type, string principal)
