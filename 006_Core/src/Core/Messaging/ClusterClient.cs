@@ -155,7 +155,8 @@ namespace Core.Messaging
             // shape, given in APP_SERVICE_CONFIG.
             var path = Environment.GetEnvironmentVariable("APP_SERVICE_CONFIG");
             if (!String.IsNullOrEmpty(path))
-                return new Gartevia.ClusterIdentities(System.IO.File.OpenRead(path));
+                using (var f = System.IO.File.OpenRead(path))
+                    return new Gartevia.ClusterIdentities(f);
             // Single throws unless exactly one embedded resource name contains "pk.json". The
             // stream is disposed on return, so ClusterIdentities must read it inside its
             // constructor.
