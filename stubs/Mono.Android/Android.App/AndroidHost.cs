@@ -15,6 +15,9 @@
 // - Broadcasts: receivers registered with Context.RegisterReceiver are kept in Receivers;
 //   DeliverBroadcast(intent) calls OnReceive on those whose filter matches; DeliverBroadcast(request)
 //   also plays an ordered broadcast (SendOrderedBroadcast) through to its result receiver.
+// - What the app shows outside its screens' views: a dialog, a toast or a notification, when shown,
+//   is told to Shown (the runner prints it); the runner (the Host assembly) sees this assembly's
+//   internals, as the system sees its own side of each of these.
 // - The main thread: Handler.Post and Activity.RunOnUiThread queue their action on
 //   Android.OS.Looper.MainLooper; the runner calls Looper.PrepareMainLooper() on the thread that
 //   plays the UI thread (RunOnUiThread then runs at once there) and pumps the queue
@@ -27,6 +30,8 @@ using System.Collections.Generic;
 using System.IO;
 using Android.Content;
 using Android.OS;
+
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Host")]
 
 namespace Android.App
 {
@@ -118,6 +123,11 @@ namespace Android.App
         public static bool TryTake(out HostRequest request) => Queue.TryDequeue(out request);
 
         public static int PendingRequests => Queue.Count;
+
+        // A dialog, toast or notification the app shows (Dialog.Show, Toast.Show, NotificationManagerCompat.Notify).
+        public static event Action<Java.Lang.Object> Shown;
+
+        internal static void Show(Java.Lang.Object what) => Shown?.Invoke(what);
 
         // Receivers registered at run time, with their filters.
         public static readonly List<KeyValuePair<BroadcastReceiver, IntentFilter>> Receivers = new List<KeyValuePair<BroadcastReceiver, IntentFilter>>();

@@ -1,6 +1,6 @@
 // Stand-in for Android.App.Dialog: a small window over an activity. Showing and dismissing only
-// keep the state and tell the listeners; the content view goes into the dialog's Window, which
-// FindViewById searches.
+// keep the state and tell the listeners (and a shown dialog is told to the host, which prints it);
+// the content view goes into the dialog's Window, which FindViewById searches.
 using System;
 using Android.Content;
 using Android.OS;
@@ -103,6 +103,7 @@ namespace Android.App
             OnStart();
             ShowEvent?.Invoke(this, EventArgs.Empty);
             _OnShow?.OnShow(this);
+            AndroidHost.Show(this);
         }
 
         public void Hide() => IsShowing = false;

@@ -6,6 +6,9 @@ namespace Android.App
 {
     public class Notification : Java.Lang.Object
     {
+        public const string ExtraTitle = "android.title";
+        public const string ExtraText = "android.text";
+
         public Notification() { }
 
         public Notification(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
@@ -25,6 +28,9 @@ namespace Android.App
         public NotificationDefaults Defaults { get; set; }
 
         public int Number { get; set; }
+
+        // The texts it shows (ExtraTitle, ExtraText), as its builder set them.
+        public Android.OS.Bundle Extras { get; set; } = new Android.OS.Bundle();
     }
 
     [Flags]

@@ -71,7 +71,7 @@ namespace Android.Support.V4.App
 
             public Notification Build()
             {
-                return new Notification
+                var n = new Notification
                 {
                     When = JavaSystem.CurrentTimeMillis(),
                     Icon = _SmallIcon,
@@ -80,6 +80,9 @@ namespace Android.Support.V4.App
                     DeleteIntent = _DeleteIntent,
                     Flags = _AutoCancel ? NotificationFlags.AutoCancel : 0,
                 };
+                n.Extras.PutString(Notification.ExtraTitle, ContentTitle);
+                n.Extras.PutString(Notification.ExtraText, ContentText);
+                return n;
             }
         }
 

@@ -1,6 +1,6 @@
 // Stand-in for the Android support library's Android.Support.V4.App.NotificationManagerCompat: posts
 // and cancels the app's notifications. There is no status bar here: the posted notifications are
-// kept by id, and each posting is written to standard error.
+// kept by id (where the host looks for them), and each posting is told to the host, which prints it.
 using System;
 using System.Collections.Generic;
 using Android.App;
@@ -10,9 +10,9 @@ namespace Android.Support.V4.App
 {
     public sealed class NotificationManagerCompat : Java.Lang.Object
     {
-        static readonly NotificationManagerCompat Instance = new NotificationManagerCompat();
+        internal static readonly NotificationManagerCompat Instance = new NotificationManagerCompat();
 
-        readonly Dictionary<int, Notification> _Posted = new Dictionary<int, Notification>();
+        internal readonly Dictionary<int, Notification> Posted = new Dictionary<int, Notification>();
 
         NotificationManagerCompat()
         {
@@ -22,21 +22,21 @@ namespace Android.Support.V4.App
 
         public void Notify(int id, Notification notification)
         {
-            lock (_Posted)
-                _Posted[id] = notification;
-            Console.Error.WriteLine("Notification " + id + ": " + notification?.TickerText);
+            lock (Posted)
+                Posted[id] = notification;
+            AndroidHost.Show(notification);
         }
 
         public void Cancel(int id)
         {
-            lock (_Posted)
-                _Posted.Remove(id);
+            lock (Posted)
+                Posted.Remove(id);
         }
 
         public void CancelAll()
         {
-            lock (_Posted)
-                _Posted.Clear();
+            lock (Posted)
+                Posted.Clear();
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Android.Widget.Toast: a short message shown over the app; shown here on standard error.
+// Stand-in for Android.Widget.Toast: a short message shown over the app; told to the host, which prints it.
 using System;
 using Android.Content;
 
@@ -32,7 +32,7 @@ namespace Android.Widget
 
         public virtual void Show()
         {
-            Console.Error.WriteLine("Toast: " + Text);
+            Android.App.AndroidHost.Show(this);
         }
     }
 }
