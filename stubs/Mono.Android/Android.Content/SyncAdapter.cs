@@ -1,6 +1,7 @@
 // Stand-in for Android.Content.AbstractThreadedSyncAdapter, ContentProviderClient and SyncResult:
 // what the system's sync manager runs for an account (a sync the app requests goes to the host's
-// queue, see ContentResolver.RequestSync).
+// queue, see ContentResolver.RequestSync; the host binds the sync adapter's service and runs the
+// adapter its binder stands for).
 using System;
 using Android.Accounts;
 using Android.OS;
@@ -22,7 +23,12 @@ namespace Android.Content
 
         public bool AutoInitialize { get; }
 
-        public IBinder SyncAdapterBinder => new Binder();
+        public IBinder SyncAdapterBinder => new SyncBinder { Adapter = this };
+
+        internal sealed class SyncBinder : Binder
+        {
+            internal AbstractThreadedSyncAdapter Adapter;
+        }
 
         public abstract void OnPerformSync(Account account, Bundle extras, string authority, ContentProviderClient provider, SyncResult syncResult);
 
