@@ -13,8 +13,9 @@
 //   lifecycle helpers below (Create, Start, Resume, Pause, Stop, Destroy, NewIntent,
 //   ActivityResult), which call the activity's protected On… methods.
 // - Broadcasts: receivers registered with Context.RegisterReceiver are kept in Receivers;
-//   DeliverBroadcast(intent) calls OnReceive on those whose filter matches; DeliverBroadcast(request)
-//   also plays an ordered broadcast (SendOrderedBroadcast) through to its result receiver.
+//   DeliverBroadcast(request, declared) calls OnReceive on those whose filter matches and on the
+//   receivers the app's manifest declares for it, and plays an ordered broadcast
+//   (SendOrderedBroadcast) through to its result receiver.
 // - What the app shows outside its screens' views: a dialog, a toast or a notification, when shown,
 //   is told to Shown (the runner prints it); the runner (the Host assembly) sees this assembly's
 //   internals, as the system sees its own side of each of these.
@@ -28,6 +29,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Android.Content;
 using Android.OS;
 
@@ -136,56 +138,41 @@ namespace Android.App
         // (a class with [ContentProvider]) when first asked.
         public static readonly Dictionary<string, ContentProvider> Providers = new Dictionary<string, ContentProvider>();
 
-        public static int DeliverBroadcast(Context context, Intent intent)
+        // Delivers a SendBroadcast request to the matching receivers registered at run time (unless
+        // it names its receiver's class) and to those the manifest declares for it (declared, with
+        // their priority), higher priority first. An ordered one goes to them one after another,
+        // passing the result on (an aborted one goes no further), then to its result receiver.
+        public static int DeliverBroadcast(HostRequest request, IEnumerable<KeyValuePair<BroadcastReceiver, int>> declared)
         {
-            List<KeyValuePair<BroadcastReceiver, IntentFilter>> all;
-            lock (Receivers)
-                all = new List<KeyValuePair<BroadcastReceiver, IntentFilter>>(Receivers);
-            var n = 0;
-            foreach (var kv in all)
-                if (kv.Value == null || kv.Value.Matches(intent))
-                {
-                    kv.Key.OnReceive(context, intent);
-                    n++;
-                }
-            return n;
-        }
-
-        // Delivers a SendBroadcast request: to the matching receivers, in order and passing the result
-        // on when it is ordered (an aborted one goes no further), then to its result receiver.
-        public static int DeliverBroadcast(HostRequest request)
-        {
-            if (!request.Ordered)
-                return DeliverBroadcast(request.Sender, request.Intent);
-            List<KeyValuePair<BroadcastReceiver, IntentFilter>> all;
-            lock (Receivers)
-                all = new List<KeyValuePair<BroadcastReceiver, IntentFilter>>(Receivers);
+            var all = new List<KeyValuePair<BroadcastReceiver, int>>();
+            if (request.Intent.Component == null)
+                lock (Receivers)
+                    all.AddRange(Receivers.Where(kv => kv.Value == null || kv.Value.Matches(request.Intent))
+                        .Select(kv => new KeyValuePair<BroadcastReceiver, int>(kv.Key, kv.Value?.Priority ?? 0)));
+            all.AddRange(declared ?? new KeyValuePair<BroadcastReceiver, int>[0]);
             var code = request.ResultCode;
             var data = request.ResultData;
             var extras = request.ResultExtras;
-            var n = 0;
-            foreach (var kv in all)
+            foreach (var r in all.OrderByDescending(kv => kv.Value).Select(kv => kv.Key))
             {
-                if (kv.Value != null && !kv.Value.Matches(request.Intent))
-                    continue;
-                var r = kv.Key;
-                r.IsOrderedBroadcast = true;
+                r.IsOrderedBroadcast = request.Ordered;
                 r.SetResult(code, data, extras);
                 r.OnReceive(request.Sender, request.Intent);
-                n++;
+                if (!request.Ordered)
+                    continue;
                 code = r.ResultCode;
                 data = r.ResultData;
                 extras = r.ResultExtras;
                 if (r.AbortBroadcastRequested)
                     break;
             }
-            if (request.ResultReceiver != null)
+            if (request.Ordered && request.ResultReceiver != null)
             {
                 request.ResultReceiver.IsOrderedBroadcast = true;
                 request.ResultReceiver.SetResult(code, data, extras);
                 request.ResultReceiver.OnReceive(request.Sender, request.Intent);
             }
-            return n;
+            return all.Count;
         }
 
         // Gives a component made by the runner its base context (and an activity its intent).

@@ -1,5 +1,6 @@
 // Stands in for the Android host: the runner that starts the app the way the system would.
-// Usage: Host [data folder]   (else APP_DATA_ROOT, else <temp>/app-data)
+// Usage: Host [data folder]   (else APP_DATA_ROOT, else <temp>/app-data); input on stdin, one
+// command a line (see Input.cs).
 namespace Android.Host
 {
     public static class Program
@@ -8,7 +9,7 @@ namespace Android.Host
         {
             if (args.Length > 0)
                 Android.App.AndroidHost.DataRoot = args[0];
-            Runner.Run(System.Console.Out);
+            Runner.Run(System.Console.Out, System.Console.In);
             return 0;
         }
     }

@@ -1,11 +1,20 @@
-// Stands in for the Android host: starts the app's launcher activity (MainLauncher = true) with an
-// ActionMain intent, plays each activity's lifecycle on the main-loop thread, follows StartActivity
-// and Finish, prints each screen (the activity's name and the text of the views it shows) and
-// ends when the app is idle: no request waits, nothing is due on the main looper and no pooled
-// work runs, for a quiet second. Broadcasts the app sends go to the receivers it registered.
+// Stands in for the Android host: plays the system's part for the app in this process. It starts
+// the app's launcher activity (MainLauncher = true) with an ActionMain intent and, on the main-loop
+// thread, takes the app's requests (AndroidHost's queue) as the system does: activities are made,
+// run through their lifecycle (launch modes and the ClearTop/ClearTask flags kept) and finished, and
+// a result goes back to whoever asked for it (activity or fragment); services run (Services.cs);
+// broadcasts go to the receivers registered and to those the manifest declares (see Manifest for
+// how an intent finds its component). An intent no component of the app takes goes to another app:
+// it is printed, the app's screen waits behind it until the next input, and one asked for a result
+// is then answered Canceled, unless the input answers it (pick).
+// It prints each screen (the activity's name and the text of the views it shows) and each dialog,
+// toast and notification shown, and takes a user's input, one command a line (Input.cs). The app
+// is idle when no request waits, nothing is due on the main looper and no pooled work runs, for a
+// quiet second.
 // Core keeps its files in the user's documents folder (HOME/Documents): HOME points into the app's
 // folder under the data folder, so a run starts clean there and writes nothing outside it.
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -13,6 +22,7 @@ using System.Reflection;
 using System.Threading;
 using Android.App;
 using Android.Content;
+using Android.Content.PM;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
@@ -20,105 +30,272 @@ using Stopwatch = System.Diagnostics.Stopwatch;
 
 namespace Android.Host
 {
-    public static class Runner
+    public sealed partial class Runner
     {
         static readonly TimeSpan Quiet = TimeSpan.FromSeconds(1);
 
-        // Answers the screens printed, in order, each as its lines.
-        public static List<string[]> Run(TextWriter output)
+        // How long the runner waits for the app to become idle before it takes the next input anyway.
+        static readonly TimeSpan MostSettle = TimeSpan.FromSeconds(30);
+
+        readonly TextWriter _Output;
+        readonly Manifest _Manifest;
+
+        // The activities, bottom to top.
+        public readonly List<Activity> Stack = new List<Activity>();
+
+        // Who asked for each activity started for a result: the result goes back there when it finishes.
+        readonly Dictionary<Activity, HostRequest> _Callers = new Dictionary<Activity, HostRequest>();
+
+        // What went to another app, over the app's screen until the next input.
+        readonly List<HostRequest> _Away = new List<HostRequest>();
+
+        // The screens printed, in order, each as its lines.
+        public readonly List<string[]> Screens = new List<string[]>();
+
+        public Runner(TextWriter output)
         {
-            var screens = new List<string[]>();
-            var stack = new List<Activity>();
+            _Output = TextWriter.Synchronized(output);
+            Looper.PrepareMainLooper();
+            if (AndroidHost.Application == null)
+                new Application().OnCreate();
+            _Manifest = new Manifest(Assembly.Load("AppDroid"));
+            AndroidHost.Shown += Shown;
+        }
+
+        public Context App => AndroidHost.Application;
+
+        public Activity Top => Stack.LastOrDefault();
+
+        // The program: starts the app on the data folder, then plays each line of input once the
+        // app is idle, printing the screen after each; it ends when the input has ended and the app
+        // is idle, or when the app has no screen left.
+        public static List<string[]> Run(TextWriter output, TextReader input)
+        {
             var home = AndroidHost.AppDataDir;
             Directory.CreateDirectory(Path.Combine(home, "Documents"));
             System.Environment.SetEnvironmentVariable("HOME", home);
-            var types = AppTypes();
-            Looper.PrepareMainLooper();
-            SynchronizationContext.SetSynchronizationContext(new MainLoopContext());
-            var app = new Application();
-            app.OnCreate();
-
-            void Show(Activity a)
+            var runner = new Runner(output);
+            var lines = new BlockingCollection<string>();
+            new Thread(() =>
             {
-                var lines = new List<string> { a.GetType().Name };
-                Texts(a.Window.DecorView, lines);
-                screens.Add(lines.ToArray());
-                output.WriteLine("== " + string.Join(System.Environment.NewLine + "   ", lines));
-            }
+                string line;
+                while ((line = input.ReadLine()) != null)
+                    lines.Add(line);
+                lines.CompleteAdding();
+            }) { IsBackground = true }.Start();
 
-            void Launch(Type type, Intent intent)
+            runner.Launch(runner._Manifest.Launcher, new Intent(Intent.ActionMain).SetClass(runner.App, runner._Manifest.Launcher));
+            runner.Settle();
+            runner.ShowScreen();
+            while (runner.Stack.Count > 0)
             {
-                var top = stack.LastOrDefault();
-                if (top != null)
-                {
-                    Show(top);
-                    AndroidHost.Pause(top);
-                }
-                var a = (Activity)Activator.CreateInstance(type);
-                AndroidHost.Attach(a, app, intent);
-                stack.Add(a);
-                AndroidHost.Create(a);
-                AndroidHost.Start(a);
-                AndroidHost.Resume(a);
-                if (top != null && !top.IsFinishing)
-                    AndroidHost.Stop(top);
+                string line;
+                while (!lines.TryTake(out line) && !lines.IsCompleted)
+                    runner.Step();
+                if (line == null)
+                    break;
+                if (line.Trim().Length == 0)
+                    continue;
+                runner._Output.WriteLine("> " + line.Trim());
+                runner.Input(line.Trim());
+                runner.Settle();
+                runner.ShowScreen();
             }
-
-            void Finish(Activity a)
-            {
-                if (!stack.Remove(a))
-                    return;
-                if (a.State == ActivityState.Resumed)
-                    AndroidHost.Pause(a);
-                AndroidHost.Stop(a);
-                AndroidHost.Destroy(a);
-                var top = stack.LastOrDefault();
-                if (top != null && top.State != ActivityState.Resumed)
-                {
-                    AndroidHost.Start(top);
-                    AndroidHost.Resume(top);
-                }
-            }
-
-            var launcher = types.First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
-            Launch(launcher, new Intent(Intent.ActionMain).SetClass(app, launcher));
-
-            var quiet = Stopwatch.StartNew();
-            while (stack.Count > 0 && quiet.Elapsed < Quiet)
-            {
-                var worked = false;
-                while (AndroidHost.TryTake(out var r))
-                {
-                    worked = true;
-                    if (r.Kind == HostRequestKind.StartActivity || r.Kind == HostRequestKind.StartActivityForResult)
-                    {
-                        output.WriteLine("-> " + r);
-                        Launch(r.Intent.ComponentType ?? types.First(t => t.FullName == r.Intent.Component?.ClassName), r.Intent);
-                    }
-                    else if (r.Kind == HostRequestKind.SendBroadcast)
-                        AndroidHost.DeliverBroadcast(r);
-                    else if (r.Kind == HostRequestKind.Finish && r.Sender is Activity a)
-                        Finish(a);
-                }
-                worked |= Looper.MainLooper.RunOne(TimeSpan.FromMilliseconds(50));
-                if (worked || Busy())
-                    quiet.Restart();
-            }
-            if (stack.Count > 0)
-                Show(stack.Last());
-            return screens;
+            return runner.Screens;
         }
 
-        // The app's assembly (the one that holds the launcher) and its types.
-        static Type[] AppTypes()
+        // Plays the app until it is idle (or the time is up).
+        public void Settle()
         {
-            try
+            var quiet = Stopwatch.StartNew();
+            var all = Stopwatch.StartNew();
+            while (Stack.Count > 0 && quiet.Elapsed < Quiet && all.Elapsed < MostSettle)
+                if (Step() || Busy())
+                    quiet.Restart();
+        }
+
+        // Takes the app's requests, then runs what is due on the main looper (waiting a little for it);
+        // answers whether anything ran.
+        public bool Step()
+        {
+            var worked = false;
+            while (AndroidHost.TryTake(out var r))
             {
-                return Assembly.Load("AppDroid").GetTypes();
+                worked = true;
+                Handle(r);
             }
-            catch (ReflectionTypeLoadException e)
+            return Looper.MainLooper.RunOne(TimeSpan.FromMilliseconds(50)) || worked;
+        }
+
+        void Handle(HostRequest r)
+        {
+            switch (r.Kind)
             {
-                return e.Types.Where(t => t != null).ToArray();
+                case HostRequestKind.StartActivity:
+                case HostRequestKind.StartActivityForResult:
+                    StartActivity(r);
+                    break;
+                case HostRequestKind.Finish:
+                    if (r.Sender is Activity a)
+                        Finish(a);
+                    break;
+                case HostRequestKind.SendBroadcast:
+                    AndroidHost.DeliverBroadcast(r, Declared(r.Intent));
+                    break;
+                case HostRequestKind.StartService:
+                    StartService(r);
+                    break;
+                case HostRequestKind.StopService:
+                    StopService(r);
+                    break;
+                case HostRequestKind.BindService:
+                    BindService(r);
+                    break;
+                case HostRequestKind.UnbindService:
+                    Unbind(b => b.Connection == r.Connection);
+                    break;
+                case HostRequestKind.RequestSync:
+                    Sync(r);
+                    break;
+            }
+        }
+
+        // The receivers the manifest declares for a broadcast, each made for it, with its priority.
+        IEnumerable<KeyValuePair<BroadcastReceiver, int>> Declared(Intent intent) =>
+            _Manifest.Resolve(_Manifest.Receivers, intent).Select(c => new KeyValuePair<BroadcastReceiver, int>(
+                (BroadcastReceiver)Activator.CreateInstance(c.Type, true), c.Filters.Select(f => f.Priority).DefaultIfEmpty().Max())).ToList();
+
+        void StartActivity(HostRequest r)
+        {
+            var type = r.Intent.Action == "android.intent.action.CHOOSER" ? null : _Manifest.Resolve(_Manifest.Activities, r.Intent).FirstOrDefault()?.Type;
+            if (type == null)
+            {
+                ToAnotherApp(r);
+                return;
+            }
+            _Output.WriteLine("-> " + r);
+            var a = Launch(type, r.Intent);
+            if (r.Kind == HostRequestKind.StartActivityForResult)
+            {
+                if (a != null)
+                    _Callers[a] = r;
+                else
+                    GiveResult(r, Result.Canceled, null);
+            }
+        }
+
+        // Makes the activity and brings it up over the others; an activity that is already there
+        // and whose launch mode or the intent's flags say so gets the intent instead, the ones over
+        // it finishing (answers null then).
+        public Activity Launch(Type type, Intent intent)
+        {
+            var mode = type.GetCustomAttribute<ActivityAttribute>(false)?.LaunchMode ?? LaunchMode.Multiple;
+            var existing = Stack.LastOrDefault(x => x.GetType() == type && !x.IsFinishing);
+            if (existing != null && (mode == LaunchMode.SingleTask || mode == LaunchMode.SingleInstance || (intent.Flags & ActivityFlags.ClearTop) != 0
+                || (existing == Top && (mode == LaunchMode.SingleTop || (intent.Flags & ActivityFlags.SingleTop) != 0))))
+            {
+                foreach (var above in Stack.Skip(Stack.IndexOf(existing) + 1).Reverse().ToList())
+                    Finish(above, false);
+                if (existing.State == ActivityState.Resumed)
+                    AndroidHost.Pause(existing);
+                AndroidHost.NewIntent(existing, intent);
+                Resume(existing);
+                return null;
+            }
+            if ((intent.Flags & ActivityFlags.NewTask) != 0 && (intent.Flags & ActivityFlags.ClearTask) != 0)
+                foreach (var old in Stack.AsEnumerable().Reverse().ToList())
+                    Finish(old, false);
+            var top = Top;
+            if (top != null && top.State == ActivityState.Resumed)
+            {
+                Show(top);
+                AndroidHost.Pause(top);
+            }
+            var a = (Activity)Activator.CreateInstance(type);
+            AndroidHost.Attach(a, App, intent);
+            Stack.Add(a);
+            AndroidHost.Create(a);
+            AndroidHost.Start(a);
+            AndroidHost.Resume(a);
+            if (top != null && top.State == ActivityState.Paused)
+                AndroidHost.Stop(top);
+            return a;
+        }
+
+        static void Resume(Activity a)
+        {
+            if (a.State == ActivityState.Resumed)
+                return;
+            if (a.State != ActivityState.Paused)
+                AndroidHost.Start(a);
+            AndroidHost.Resume(a);
+        }
+
+        // Ends the activity: it pauses, its caller gets its result, the one under it comes back
+        // (unless another app covers it), then it stops and is destroyed, and its bindings end.
+        void Finish(Activity a, bool resumeTop = true)
+        {
+            if (!Stack.Remove(a))
+                return;
+            if (a.State == ActivityState.Resumed)
+                AndroidHost.Pause(a);
+            if (_Callers.Remove(a, out var asked))
+                GiveResult(asked, a.ResultCode, a.ResultData);
+            if (resumeTop && Top != null && _Away.Count == 0)
+                Resume(Top);
+            if (a.State != ActivityState.Stopped)
+                AndroidHost.Stop(a);
+            AndroidHost.Destroy(a);
+            Unbind(b => b.Sender == a);
+        }
+
+        void GiveResult(HostRequest asked, Result code, Intent data)
+        {
+            if (!(asked.Sender is Activity caller) || !Stack.Contains(caller))
+                return;
+            if (asked.Fragment != null)
+                AndroidHost.ActivityResult(asked.Fragment, asked.RequestCode, code, data);
+            else
+                AndroidHost.ActivityResult(caller, asked.RequestCode, code, data);
+        }
+
+        void ToAnotherApp(HostRequest r)
+        {
+            var target = r.Intent.GetParcelableExtra("android.intent.extra.INTENT");
+            _Output.WriteLine("-> another app: " + r.Intent + (target == null ? "" : " for " + target));
+            var top = Top;
+            if (top != null && top.State == ActivityState.Resumed)
+            {
+                AndroidHost.Pause(top);
+                AndroidHost.Stop(top);
+            }
+            _Away.Add(r);
+        }
+
+        // The user comes back from the other apps: the last one asked for a result gives this one
+        // (the others Canceled), and the app's screen comes back.
+        void ComeBack(Result code, Intent data)
+        {
+            var away = _Away.AsEnumerable().Reverse().ToList();
+            _Away.Clear();
+            foreach (var r in away.Where(r => r.Kind == HostRequestKind.StartActivityForResult))
+            {
+                GiveResult(r, code, data);
+                code = Result.Canceled;
+                data = null;
+            }
+            if (Top != null)
+                Resume(Top);
+        }
+
+        // The app's screens close, as when the system ends it.
+        public void Close()
+        {
+            foreach (var a in Stack.AsEnumerable().Reverse().ToList())
+                Finish(a, false);
+            _Away.Clear();
+            while (AndroidHost.TryTake(out _))
+            {
             }
         }
 
@@ -129,6 +306,29 @@ namespace Android.Host
             var mine = Thread.CurrentThread.IsThreadPoolThread ? 1 : 0;
             return ThreadPool.PendingWorkItemCount > 0 || max - free > mine;
         }
+
+        void Show(Activity a)
+        {
+            var lines = new List<string> { a.GetType().Name };
+            Texts(a.Window.DecorView, lines);
+            Screens.Add(lines.ToArray());
+            Print("==", lines);
+        }
+
+        // The top screen, and the dialogs over it unless printed as they show; or the other app over it.
+        void ShowScreen()
+        {
+            if (_Away.Count > 0)
+                _Output.WriteLine("== another app: " + _Away.Last().Intent);
+            if (Top == null || _Away.Count > 0)
+                return;
+            Show(Top);
+            foreach (var d in Dialogs())
+                PrintDialog(d);
+        }
+
+        void Print(string mark, List<string> lines) =>
+            _Output.WriteLine(mark + " " + string.Join(System.Environment.NewLine + "   ", lines));
 
         // The texts the view shows (a text view's text, else its hint), in order.
         public static void Texts(View v, List<string> lines)
@@ -144,30 +344,6 @@ namespace Android.Host
             if (v is ViewGroup g)
                 for (var i = 0; i < g.ChildCount; i++)
                     Texts(g.GetChildAt(i), lines);
-        }
-
-        // Await continuations of the main thread come back to the main looper, as on the device.
-        sealed class MainLoopContext : SynchronizationContext
-        {
-            readonly Handler _Handler = new Handler(Looper.MainLooper);
-
-            public override void Post(SendOrPostCallback d, object state) => _Handler.Post(() => d(state));
-
-            public override void Send(SendOrPostCallback d, object state)
-            {
-                if (Looper.MainLooper.IsCurrentThread)
-                    d(state);
-                else
-                {
-                    using (var done = new ManualResetEventSlim())
-                    {
-                        _Handler.Post(() => { d(state); done.Set(); });
-                        done.Wait();
-                    }
-                }
-            }
-
-            public override SynchronizationContext CreateCopy() => this;
         }
     }
 }

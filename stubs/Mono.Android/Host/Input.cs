@@ -1,0 +1,355 @@
+// Stands in for the Android host: a user's input, one command a line, each played once the app is
+// idle (the screen is printed after each), and what the app shows outside its screens' views
+// (dialogs, toasts and notifications, printed when shown).
+//   tap KEY          a click on what shows KEY: a shown text or a view's id name (Resource.Id). A
+//                    dialog over the screen takes it (its buttons, items and views); else the
+//                    screen, a row of a list getting its item click; else a notification (its
+//                    content intent).
+//   long KEY         a long press on it
+//   type KEY TEXT    TEXT typed into the text field KEY (a KEY with spaces goes in quotes)
+//   enter [KEY]      the keyboard's action key (Done) in the text field KEY, else the focused one
+//   menu [KEY]       the options menu: listed, or its item KEY chosen (home: the action bar's up)
+//   back             the back key
+//   wait SECONDS     the app runs on that long (to receive messages, say)
+//   pick PATH        the other app asked for a result answers with the file (Result.Ok and the
+//                    file's uri; a camera asked for a picture writes it where the app said)
+//   share TEXT|PATH  another app sends the text, or the file, to the app (ACTION_SEND)
+// Any input brings the user back from another app that was started; one that was asked for a
+// result and not answered by pick answers Canceled.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using Android.App;
+using Android.Content;
+using Android.Support.V4.App;
+using Android.Views;
+using Android.Views.InputMethods;
+using Android.Widget;
+using Stopwatch = System.Diagnostics.Stopwatch;
+
+namespace Android.Host
+{
+    public sealed partial class Runner
+    {
+        const string Commands = "tap KEY, long KEY, type KEY TEXT, enter [KEY], menu [KEY], back, wait SECONDS, pick PATH, share TEXT|PATH";
+
+        readonly List<Dialog> _Dialogs = new List<Dialog>();
+
+        // What each dialog showed when last printed.
+        readonly Dictionary<Dialog, string> _Printed = new Dictionary<Dialog, string>();
+
+        void Shown(Java.Lang.Object what)
+        {
+            switch (what)
+            {
+                case Dialog d:
+                    lock (_Dialogs)
+                    {
+                        _Dialogs.Remove(d);
+                        _Dialogs.Add(d);
+                        _Printed.Remove(d);
+                    }
+                    PrintDialog(d);
+                    break;
+                case Toast t:
+                    _Output.WriteLine("-- Toast: " + t.Text);
+                    break;
+                case Notification n:
+                    Print("-- Notification:", NotificationTexts(n));
+                    break;
+            }
+        }
+
+        // The dialogs showing over the top screen, the last shown last.
+        List<Dialog> Dialogs()
+        {
+            lock (_Dialogs)
+            {
+                foreach (var gone in _Dialogs.Where(d => !d.IsShowing).ToList())
+                {
+                    _Dialogs.Remove(gone);
+                    _Printed.Remove(gone);
+                }
+                return _Dialogs.Where(d => !((d.OwnerActivity ?? d.Context) is Activity a) || a == Top).ToList();
+            }
+        }
+
+        // Prints the dialog; one printed showing the same is named by its first line.
+        void PrintDialog(Dialog d)
+        {
+            var texts = DialogTexts(d);
+            lock (_Dialogs)
+            {
+                if (_Printed.TryGetValue(d, out var was) && was == string.Join("\n", texts))
+                    texts = texts.Take(1).Append("(as above)").ToList();
+                else
+                    _Printed[d] = string.Join("\n", texts);
+            }
+            Print("-- Dialog:", texts);
+        }
+
+        static List<string> DialogTexts(Dialog d)
+        {
+            var lines = new List<string>();
+            var alert = d as AlertDialog;
+            foreach (var s in new[] { d.TitleFormatted?.ToString(), alert?.Message?.ToString() })
+                if (!string.IsNullOrEmpty(s))
+                    lines.Add(s);
+            Texts(alert?.View, lines);
+            Texts(d.Window.DecorView, lines);
+            if (alert != null)
+            {
+                lines.AddRange(Items(alert));
+                var buttons = Buttons(alert).Select(b => "[" + b.Text + "]").ToList();
+                if (buttons.Count > 0)
+                    lines.Add(string.Join(" ", buttons));
+            }
+            return lines;
+        }
+
+        static List<string> Items(AlertDialog d)
+        {
+            if (d.Items != null)
+                return d.Items.ToList();
+            var rows = new List<string>();
+            for (var i = 0; i < (d.ListAdapter?.Count ?? 0); i++)
+            {
+                var texts = new List<string>();
+                Texts(d.ListAdapter.GetView(i, null, null), texts);
+                rows.Add(string.Join(" ", texts));
+            }
+            return rows;
+        }
+
+        static IEnumerable<Button> Buttons(AlertDialog d) =>
+            new[] { DialogButtonType.Positive, DialogButtonType.Neutral, DialogButtonType.Negative }.Select(w => d.GetButton((int)w)).Where(b => !string.IsNullOrEmpty(b?.Text));
+
+        static List<string> NotificationTexts(Notification n) =>
+            new[] { n.Extras?.GetString(Notification.ExtraTitle), n.Extras?.GetString(Notification.ExtraText), n.TickerText?.ToString() }
+                .Where(s => !string.IsNullOrEmpty(s)).Distinct().ToList();
+
+        public void Input(string line)
+        {
+            var space = line.IndexOf(' ');
+            var command = space < 0 ? line : line.Substring(0, space);
+            var rest = space < 0 ? "" : line.Substring(space + 1).Trim();
+            if (_Away.Count > 0 && command != "pick")
+            {
+                ComeBack(Result.Canceled, null);
+                if (command == "back")
+                    return;
+            }
+            switch (command)
+            {
+                case "tap":
+                case "long":
+                    Tap(rest.Trim('"'), command == "long");
+                    break;
+                case "type":
+                    var (key, text) = Split(rest);
+                    if (Find(key) is TextView field)
+                    {
+                        field.RequestFocus();
+                        field.Text = text;
+                    }
+                    else
+                        _Output.WriteLine("-- nothing to type into shows " + key);
+                    break;
+                case "enter":
+                    if ((rest.Length == 0 ? Top?.CurrentFocus : Find(rest.Trim('"'))) is TextView editor)
+                        editor.OnEditorAction(ImeAction.Done);
+                    else
+                        _Output.WriteLine("-- no text field " + rest);
+                    break;
+                case "menu":
+                    Menu(rest.Trim('"'));
+                    break;
+                case "back":
+                    var dialog = Dialogs().LastOrDefault();
+                    if (dialog != null)
+                        dialog.OnBackPressed();
+                    else if (Top != null)
+                        AndroidHost.BackPressed(Top);
+                    break;
+                case "wait":
+                    var clock = Stopwatch.StartNew();
+                    var seconds = double.TryParse(rest, NumberStyles.Float, CultureInfo.InvariantCulture, out var s) ? s : 1;
+                    while (Stack.Count > 0 && clock.Elapsed.TotalSeconds < seconds)
+                        Step();
+                    break;
+                case "pick":
+                    Pick(rest.Trim('"'));
+                    break;
+                case "share":
+                    Share(rest);
+                    break;
+                default:
+                    _Output.WriteLine("-- commands: " + Commands);
+                    break;
+            }
+        }
+
+        static (string, string) Split(string rest)
+        {
+            var end = rest.StartsWith("\"") ? rest.IndexOf('"', 1) : -1;
+            if (end > 0)
+                return (rest.Substring(1, end - 1), rest.Substring(end + 1).TrimStart());
+            var space = rest.IndexOf(' ');
+            return space < 0 ? (rest, "") : (rest.Substring(0, space), rest.Substring(space + 1));
+        }
+
+        // The view that shows KEY in the dialog over the screen, else on the screen.
+        View Find(string key)
+        {
+            var dialog = Dialogs().LastOrDefault();
+            if (dialog != null)
+                return Find((dialog as AlertDialog)?.View, key) ?? Find(dialog.Window.DecorView, key);
+            return Top == null ? null : Find(Top.Window.DecorView, key);
+        }
+
+        // A view whose id has the name KEY, else one that shows KEY (its text or hint), else one whose text holds it.
+        View Find(View root, string key)
+        {
+            var id = App.Resources.GetIdentifier(key, "id", null);
+            var views = Walk(root).ToList();
+            return views.FirstOrDefault(v => id != 0 && v.Id == id)
+                ?? views.FirstOrDefault(v => v is TextView t && (Same(t.Text, key) || Same(t.Hint, key)))
+                ?? views.FirstOrDefault(v => v is TextView t && t.Text.IndexOf(key, StringComparison.OrdinalIgnoreCase) >= 0);
+        }
+
+        static IEnumerable<View> Walk(View v)
+        {
+            if (v == null || v.Visibility != ViewStates.Visible)
+                yield break;
+            yield return v;
+            if (v is ViewGroup g)
+                for (var i = 0; i < g.ChildCount; i++)
+                    foreach (var x in Walk(g.GetChildAt(i)))
+                        yield return x;
+        }
+
+        static bool Same(string a, string b) => string.Equals(a, b, StringComparison.OrdinalIgnoreCase);
+
+        void Tap(string key, bool longPress)
+        {
+            if (Dialogs().LastOrDefault() is AlertDialog alert)
+            {
+                var button = Buttons(alert).FirstOrDefault(b => Same(b.Text, key));
+                var item = Items(alert).FindIndex(x => Same(x, key));
+                if (button != null)
+                {
+                    button.PerformClick();
+                    return;
+                }
+                if (item >= 0)
+                {
+                    alert.ClickItem(item);
+                    return;
+                }
+            }
+            var view = Find(key);
+            if (view != null)
+            {
+                Click(view, longPress);
+                return;
+            }
+            var posted = NotificationManagerCompat.Instance.Posted;
+            KeyValuePair<int, Notification> shown;
+            lock (posted)
+                shown = posted.FirstOrDefault(kv => NotificationTexts(kv.Value).Any(t => t.IndexOf(key, StringComparison.OrdinalIgnoreCase) >= 0));
+            if (shown.Value == null)
+            {
+                _Output.WriteLine("-- nothing shows " + key);
+                return;
+            }
+            if ((shown.Value.Flags & NotificationFlags.AutoCancel) != 0)
+                NotificationManagerCompat.Instance.Cancel(shown.Key);
+            shown.Value.ContentIntent?.Send();
+        }
+
+        // The touch goes to the view, else to the nearest one around it that takes it; a row of a list gets its item click.
+        static void Click(View view, bool longPress)
+        {
+            for (var v = view; v != null; v = v.Parent as View)
+            {
+                if (v.Parent is AdapterView list)
+                {
+                    var position = list.IndexOfChild(v);
+                    if (list is AbsSpinner)
+                        list.SetSelection(position);
+                    else if (longPress)
+                        list.PerformItemLongClick(v, position, list.GetItemIdAtPosition(position));
+                    else
+                        list.PerformItemClick(v, position, list.GetItemIdAtPosition(position));
+                    return;
+                }
+                if ((longPress ? v.PerformLongClick() : v.PerformClick()) || v.Clickable || v is CompoundButton)
+                    return;
+            }
+        }
+
+        void Menu(string key)
+        {
+            var top = Top;
+            if (top == null)
+                return;
+            var menu = top.OptionsMenu;
+            top.OnPrepareOptionsMenu(menu);
+            var items = Enumerable.Range(0, menu.Size()).Select(menu.GetItem).OfType<Android.Views.MenuItem>().Where(i => i.Visible).ToList();
+            if (key.Length == 0)
+            {
+                _Output.WriteLine("-- Menu: " + string.Join(" | ", items.Select(i => i.Title)));
+                return;
+            }
+            var id = App.Resources.GetIdentifier(key, "id", null);
+            var item = items.FirstOrDefault(i => Same(i.Title, key) || (id != 0 && i.ItemId == id))
+                ?? (key == "home" ? new Android.Views.MenuItem(Android.Resource.Id.Home, key) : null);
+            if (item == null)
+                _Output.WriteLine("-- no menu item " + key);
+            else
+                top.OnMenuItemSelected(0, item);
+        }
+
+        void Pick(string path)
+        {
+            var asked = _Away.LastOrDefault(r => r.Kind == HostRequestKind.StartActivityForResult);
+            if (asked == null || !File.Exists(path))
+            {
+                _Output.WriteLine(asked == null ? "-- no other app was asked for a file" : "-- no file " + path);
+                return;
+            }
+            var uri = Android.Net.Uri.FromFile(new Java.IO.File(Path.GetFullPath(path)));
+            Intent data = null;
+            if (asked.Intent.GetParcelableExtra(Android.Provider.MediaStore.ExtraOutput) is Android.Net.Uri output)
+                File.Copy(path, output.Path, true);
+            else
+                data = new Intent().SetData(uri);
+            ComeBack(Result.Ok, data);
+        }
+
+        void Share(string what)
+        {
+            var intent = new Intent(Intent.ActionSend).AddFlags(ActivityFlags.NewTask);
+            if (File.Exists(what))
+                intent.SetType(Mime(what)).PutExtra(Intent.ExtraStream, Android.Net.Uri.FromFile(new Java.IO.File(Path.GetFullPath(what))));
+            else
+                intent.SetType("text/plain").PutExtra(Intent.ExtraText, what);
+            StartActivity(new HostRequest { Kind = HostRequestKind.StartActivity, Intent = intent, Sender = App });
+        }
+
+        static string Mime(string path)
+        {
+            switch (Path.GetExtension(path).ToLowerInvariant())
+            {
+                case ".png": return "image/png";
+                case ".jpg":
+                case ".jpeg": return "image/jpeg";
+                case ".gif": return "image/gif";
+                case ".txt": return "text/plain";
+                default: return "application/octet-stream";
+            }
+        }
+    }
+}
