@@ -458,7 +458,7 @@ namespace App.Droid
             // For picture and canvas posts, the image the user last touched decides which object
             // the options apply to. -1 means the whole post.
             if(post.Type == "picture" || post.Type == "canvas") {
-                var g = e.View.FindViewById<ViewGroup>(Resource.Id.viewholder_item);
+                var g = e.View.FindViewById<ViewGroup>(Resource.Id.feed_item_body);
                 var feedView = g.GetChildAt(0) as ImageFlowView;
                 if(feedView != null) {
                     var lastTouchedImageView = feedView.LastTouchedImageView;
@@ -472,7 +472,7 @@ namespace App.Droid
         private void OnFeedPostClick(object sender, Android.Widget.AdapterView.ItemClickEventArgs e)
         {
             PlatformTasks.HideKeyboard(this);
-            var g = e.View.FindViewById<ViewGroup>(Resource.Id.viewholder_item);
+            var g = e.View.FindViewById<ViewGroup>(Resource.Id.feed_item_body);
             if (g == null)
                 return;
             var feedView = g.GetChildAt(0) as IClickable;
