@@ -503,7 +503,7 @@ namespace App.Droid
 			var appItem = new AppItem();
 			// The key must match the GivenId checked in GetAppItem, or lookups for this game will
 			// return null.
-			appItem.ItemId = LDUtils.CreateKey(new LDItemId{ItemType = LDItemId.ITEM_TYPE_APP, Creator = "elvora", GivenId = "elvora.flytrap"});
+			appItem.ItemId = LDUtils.CreateKey(new LDItemId{ItemType = LDItemId.ITEM_TYPE_APP, Creator = "omlet", GivenId = "omlet.flytrap"});
 			var app = new FlyTrapAppItem(appItem);
 			return app;
 		}
@@ -511,7 +511,7 @@ namespace App.Droid
 		public RiseOfTheBlobAppItem RiseOfTheBlobApp()
 		{
 			var appItem = new AppItem();
-			appItem.ItemId = LDUtils.CreateKey(new LDItemId{ItemType = LDItemId.ITEM_TYPE_APP, Creator = "elvora", GivenId = "elvora.riseofblob"});
+			appItem.ItemId = LDUtils.CreateKey(new LDItemId{ItemType = LDItemId.ITEM_TYPE_APP, Creator = "omlet", GivenId = "omlet.riseofblob"});
 			var app = new RiseOfTheBlobAppItem(appItem);
 			return app;
 		}
@@ -519,7 +519,7 @@ namespace App.Droid
 		public SuperOmletAppItem SuperElvoraApp()
 		{
 			var appItem = new AppItem();
-			appItem.ItemId = LDUtils.CreateKey(new LDItemId{ItemType = LDItemId.ITEM_TYPE_APP, Creator = "elvora", GivenId = "elvora.superomlet"});
+			appItem.ItemId = LDUtils.CreateKey(new LDItemId{ItemType = LDItemId.ITEM_TYPE_APP, Creator = "omlet", GivenId = "omlet.superomlet"});
 			var app = new SuperOmletAppItem(appItem);
 			return app;
 		}
@@ -530,57 +530,57 @@ namespace App.Droid
             // A new factory is built on every lookup, which runs Initialization; after the first
             // time this returns at once because of the static flag.
             var us = new ElvoraDroidAppItemFactory();
-            // Items created by "elvora" are always rebuilt from code and never read from
+            // Items created by "omlet" are always rebuilt from code and never read from
             // storage; an unknown GivenId under that creator returns null.
-            if (decodedId.Creator == "elvora")
+            if (decodedId.Creator == "omlet")
             {
-                if (decodedId.GivenId == "elvora.flytrap")
+                if (decodedId.GivenId == "omlet.flytrap")
                 {
                     return us.FlyTrapApp();
                 }
-                if (decodedId.GivenId == "elvora.riseofblob")
+                if (decodedId.GivenId == "omlet.riseofblob")
                 {
                     return us.RiseOfTheBlobApp();
                 }
-                if (decodedId.GivenId == "elvora.superomlet")
+                if (decodedId.GivenId == "omlet.superomlet")
                 {
                     return us.SuperElvoraApp();
                 }
-                if (decodedId.GivenId == "elvora.camera")
+                if (decodedId.GivenId == "omlet.camera")
                 {
                     return us.CameraApp();
                 }
-                if (decodedId.GivenId == "elvora.photopicker")
+                if (decodedId.GivenId == "omlet.photopicker")
                 {
                     // The photo picker variant depends on the device, so the same id can give
                     // different item types on different phones.
                     return us.PhotoPickerApp();
                 }
-                if (decodedId.GivenId == "elvora.gifsearch")
+                if (decodedId.GivenId == "omlet.gifsearch")
                 {
                     return us.GifSearchApp();
                 }
-                if (decodedId.GivenId == "elvora.imagewebsearch")
+                if (decodedId.GivenId == "omlet.imagewebsearch")
                 {
                     return us.ImageWebSearchApp();
                 }
-                if (decodedId.GivenId == "elvora.makesticker")
+                if (decodedId.GivenId == "omlet.makesticker")
                 {
                     return us.MakeStickerApp();
                 }
-                if (decodedId.GivenId == "elvora.editphoto")
+                if (decodedId.GivenId == "omlet.editphoto")
                 {
                     return us.EditPhotoApp();
                 }
-                if (decodedId.GivenId == "elvora.checkin")
+                if (decodedId.GivenId == "omlet.checkin")
                 {
                     return us.CheckInApp();
                 }
-                if (decodedId.GivenId == "elvora.jiffygif")
+                if (decodedId.GivenId == "omlet.jiffygif")
                 {
                     return us.JiffyGIFApp();
                 }
-                if (decodedId.GivenId == "elvora.zxscanner")
+                if (decodedId.GivenId == "omlet.zxscanner")
                 {
                     return us.ZXingScannerApp();
                 }
