@@ -345,7 +345,7 @@ namespace App.Droid
                     }
                     else
                     {
-                        ActionUtility.SetFeedName(_ViewModel.Feed.Id, feedName);
+                        ActionUtility.SetFeedNameNoBackgrounding(_ViewModel.Feed.Id, feedName).IgnoreExceptions();
                     }
                 }
                 // The keyboard is hidden whether the entry was accepted, cancelled or failed.
@@ -787,7 +787,7 @@ namespace App.Droid
                         ExceptionSupport.IgnoreExceptions(PhotoSelectionUtil.ProcessMediaFile(t.Result, 640, true).ContinueWith(t2 => {
                             if (t2.IsCanceled || t2.IsFaulted)
                                 return;
-                            ActionUtility.SetFeedPicture(_ViewModel.Feed.Id, t2.Result);
+                            ActionUtility.SetFeedPictureNoBackgrounding(_ViewModel.Feed.Id, t2.Result).IgnoreExceptions();
                         }), true);
                     }, TaskScheduler.FromCurrentSynchronizationContext()), true);
                     break;

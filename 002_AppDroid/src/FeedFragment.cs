@@ -691,7 +691,7 @@ namespace App.Droid
 						ExceptionSupport.DieOnException(PlatformTasks.AlertDialog(this, _ViewModel.LocalizedCannotSetChatName, _ViewModel.LocalizedCannotSetChatNameMsg, null));
 					}
 					else {
-						ActionUtility.SetFeedName (_ViewModel.Feed.Id, name);					
+						ActionUtility.SetFeedNameNoBackgrounding (_ViewModel.Feed.Id, name).IgnoreExceptions ();					
 					}
 				}
 				PlatformTasks.HideKeyboard(this);
@@ -723,7 +723,7 @@ namespace App.Droid
 					    if (t2.IsCanceled || t2.IsFaulted) {
 						    return;
 					    }
-					    ActionUtility.SetFeedPicture (_ViewModel.Feed.Id, t2.Result);
+					    ActionUtility.SetFeedPictureNoBackgrounding (_ViewModel.Feed.Id, t2.Result).IgnoreExceptions ();
 				    }), true);
 			    }, TaskScheduler.FromCurrentSynchronizationContext()), true);
 				break;

@@ -222,7 +222,7 @@ namespace App.Droid
 								{
 									if (t2.IsCanceled || t2.IsFaulted)
 										return;
-									ActionUtility.SetFeedPicture(_ViewModel.Feed.Id, t2.Result);
+									ActionUtility.SetFeedPictureNoBackgrounding(_ViewModel.Feed.Id, t2.Result).IgnoreExceptions();
 								}), true);
 						}, TaskScheduler.FromCurrentSynchronizationContext()), true);
 					return;

@@ -92,7 +92,7 @@ namespace App.Droid
                         var chatName = Intent.GetStringExtra(ExtraChatName);
                         if (chatName != null)
                         {
-                            ActionUtility.SetFeedName(feed.Id, chatName);
+                            ActionUtility.SetFeedNameNoBackgrounding(feed.Id, chatName).IgnoreExceptions();
                         }
 
                         if (Intent.HasExtra(ExtraFirstPost))

@@ -98,7 +98,7 @@ namespace Core
                                 PlatformTasks.AlertDialog (ctx, LocalizedCannotSetChatName, LocalizedCannotSetChatNameMsg)
                             );
                         } else {                            
-                            ActionUtility.SetFeedName(Feed.Id, foo);;
+                            ActionUtility.SetFeedNameNoBackgrounding(Feed.Id, foo).IgnoreExceptions();;
                         }
                     }
                     PlatformTasks.HideKeyboard (ctx);
