@@ -222,7 +222,7 @@ namespace Core
 					GA.TrackEvent (GA.Category.UI, GA.Action.FeedListOptionsSelected, "Leave");
 					var spinner = PlatformTasks.ProgressDialog (ctx, string.Empty, Vernacular.Catalog.GetString("Just a moment..."));
 					ExceptionSupport.IgnoreExceptions (
-						Core.ActionUtility.DeleteFeedAsync (feedId).ContinueWith (t => {
+						FeedUtils.RemoveMemberFromFeed (feed, App.Shared.Storage.Locked (sc => sc.App.DefaultIdentity).Id).ContinueWith (t => {
 							// Marshalled back to the dispatcher because the continuation may run
 							// on a pool thread.
 							new DispatchAdapter ().Invoke (() => {

@@ -179,10 +179,10 @@ namespace Core
 				var message = Catalog.Format (Catalog.GetString ("Are you sure you want to leave the chat '{0}'?  You will not receive future messages for this chat.", "{0}' is the name of the chat you want to leave.; https://translations.example/translation/2014_June_V1/FeedListHtmlProvider_186.jpg"), feed.Name);
 				if (await PlatformTasks.ConfirmationDialog (ctx, title, message, "Cancel", "OK", false, null)) {
 					GA.TrackEvent (GA.Category.UI, GA.Action.FeedListOptionsSelected, "Leave");
-					// The progress dialog is completed only after DeleteFeedAsync succeeds.
+					// The progress dialog is completed only after this account's removal from the chat succeeds.
 					var completionSource = PlatformTasks.ProgressDialog (ctx, String.Empty, Catalog.GetString ("Just a moment..."), false);
 
-					await ActionUtility.DeleteFeedAsync (_FeedId);
+					await FeedUtils.RemoveMemberFromFeed (feed, Shared.Storage.Locked (sc => sc.App.DefaultIdentity).Id);
 					completionSource.TrySetResult (true);
 					ctx.LeaveChatRoom (); 
 
