@@ -156,8 +156,9 @@ namespace Core
 				}
 
 			} else {
-				var feed = (await ActionUtility.CreateFeedAsync(null, null, null));
-				// A null result from creation is reported to the caller as a cancellation.
+				// The chosen people join the chat they were picked for.
+				var feed = existingFeed;
+				// A null feed is reported to the caller as a cancellation.
 				if (feed == null)
 					throw new OperationCanceledException();
 				lock (App.Shared.Storage) {
