@@ -586,7 +586,7 @@ namespace App.Droid
 				string sharingText;
 				bool success = false;
 				try {
-					ExceptionSupport.IgnoreExceptions(SendContentFromIntent(this, Intent, feedId));
+					await SendContentFromIntent(this, Intent, feedId);
 					success = true;
 				} catch (Exception) {
 				}
