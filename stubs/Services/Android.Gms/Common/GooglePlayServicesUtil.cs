@@ -1,6 +1,6 @@
 // Stand-in for Google Play services' Android.Gms.Common: GooglePlayServicesUtil and
 // ConnectionResult. This machine has no Google Play services and no store to install them
-// from: every check answers SERVICE_MISSING, with no dialog or intent that could fix it.
+// from: every check answers SERVICE_MISSING; the error dialog says so, and no intent can fix it.
 using Android.App;
 using Android.Content;
 
@@ -21,12 +21,18 @@ namespace Android.Gms.Common
 
         public static Dialog GetErrorDialog(int errorCode, Activity activity, int requestCode)
         {
-            return null;
+            return GetErrorDialog(errorCode, activity, requestCode, null);
         }
 
+        // A dialog that tells the person what is wrong with the services (none when nothing is).
         public static Dialog GetErrorDialog(int errorCode, Activity activity, int requestCode, IDialogInterfaceOnCancelListener cancelListener)
         {
-            return null;
+            if (errorCode == ConnectionResult.Success)
+                return null;
+            var message = errorCode == ConnectionResult.ServiceMissing ? "Google Play services are missing from this device."
+                : "Google Play services are not available (" + GetErrorString(errorCode) + ").";
+            return new AlertDialog.Builder(activity).SetTitle("Google Play services").SetMessage(message)
+                .SetPositiveButton("OK", (System.EventHandler<DialogClickEventArgs>)null).SetOnCancelListener(cancelListener).Create();
         }
 
         // The status code's name, as the services spell it.
