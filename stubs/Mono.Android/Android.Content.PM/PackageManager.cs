@@ -1,7 +1,8 @@
 // Stand-in for Android.Content.PM.PackageManager and its records: what the device has installed.
 // Only this app is installed. Its components are what its manifest attributes declare: the
 // activities ([Activity], with their [IntentFilter]s; a MainLauncher one answers MAIN/LAUNCHER),
-// found in the loaded assemblies. No other package or activity answers.
+// found in the loaded assemblies; a disabled one (Enabled = false, unless turned on by
+// SetComponentEnabledSetting, or turned off there) is not found. No other package or activity answers.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -207,8 +208,17 @@ namespace Android.Content.PM
             return slash < 0 ? 0 : Application.Context.Resources.GetIdentifier(value.Substring(slash + 1), value.Substring(1, slash - 1), null);
         }
 
-        static bool Matches(Component c, Intent intent, PackageInfoFlags flags)
+        // A component is found when enabled: by SetComponentEnabledSetting, else by its manifest.
+        bool IsEnabled(Component c)
         {
+            var state = GetComponentEnabledSetting(new ComponentName(AndroidHost.PackageName, c.Type.FullName));
+            return state == ComponentEnabledState.Default ? c.Activity.Enabled : state == ComponentEnabledState.Enabled;
+        }
+
+        bool Matches(Component c, Intent intent, PackageInfoFlags flags)
+        {
+            if (!IsEnabled(c))
+                return false;
             if (intent.Component != null)
                 return intent.Component.ClassName == c.Type.FullName && (intent.Component.PackageName == null || Own(intent.Component.PackageName));
             if (intent.Package != null && !Own(intent.Package))
@@ -241,7 +251,7 @@ namespace Android.Content.PM
                 VersionName = version == null ? "1.0" : version.ToString(),
                 VersionCode = version == null ? 1 : version.Major,
                 ApplicationInfo = GetApplicationInfo(packageName, flags),
-                Activities = (flags & PackageInfoFlags.Activities) != 0 ? Components.Select(Info).ToList() : null,
+                Activities = (flags & PackageInfoFlags.Activities) != 0 ? Components.Where(IsEnabled).Select(Info).ToList() : null,
             };
         }
 
