@@ -1,6 +1,7 @@
 // Stand-in for Android.App.AlertDialog and its Builder: a dialog with a title, a message or a
-// view, a list of items and up to three buttons. A button (GetButton) dismisses the dialog and
-// calls its handler when clicked; ClickItem plays a click on a list item.
+// view, a list of items and up to three buttons. A button (GetButton) calls its handler and
+// dismisses the dialog when clicked, unless the app has given the button a click of its own;
+// ClickItem plays a click on a list item.
 using System;
 using System.Collections.Generic;
 using Android.Content;
@@ -62,15 +63,24 @@ namespace Android.App
             if (!_Buttons.TryGetValue(whichButton, out var b))
             {
                 b = new Button(Context) { Text = _ButtonTexts[whichButton] };
-                b.Click += (s, e) =>
+                b.SetOnClickListener(new ButtonClick(() =>
                 {
                     _Handlers.TryGetValue(whichButton, out var h);
                     h?.Invoke(this, new DialogClickEventArgs(whichButton));
                     Dismiss();
-                };
+                }));
                 _Buttons[whichButton] = b;
             }
             return b;
+        }
+
+        sealed class ButtonClick : Java.Lang.Object, View.IOnClickListener
+        {
+            readonly Action _Click;
+
+            public ButtonClick(Action click) { _Click = click; }
+
+            public void OnClick(View v) => _Click();
         }
 
         public void ClickItem(int which)

@@ -551,7 +551,18 @@ namespace Android.Views
         }
 
         // Clicks: the Click event and the listener, both called by PerformClick.
-        public event EventHandler Click;
+        EventHandler _Click;
+
+        public event EventHandler Click
+        {
+            add
+            {
+                _OnClickListener = null;
+                _Click += value;
+                Clickable = true;
+            }
+            remove { _Click -= value; }
+        }
 
         public event EventHandler<LongClickEventArgs> LongClick;
 
@@ -561,9 +572,12 @@ namespace Android.Views
 
         public event EventHandler<FocusChangeEventArgs> FocusChange;
 
+        // As in Xamarin.Android, the Click event is the view's click listener: setting a listener
+        // drops the Click handlers, and adding a handler replaces the listener.
         public void SetOnClickListener(IOnClickListener l)
         {
             _OnClickListener = l;
+            _Click = null;
             Clickable = true;
         }
 
@@ -585,7 +599,7 @@ namespace Android.Views
                 _OnClickListener.OnClick(this);
                 handled = true;
             }
-            var click = Click;
+            var click = _Click;
             if (click != null)
             {
                 click(this, EventArgs.Empty);
