@@ -227,8 +227,11 @@ namespace Android.App
 
         public virtual void StartActivityForResult(Intent intent, int requestCode) => StartActivityForResult(intent, requestCode, null);
 
-        public virtual void StartActivityForResult(Intent intent, int requestCode, Bundle options) =>
+        public virtual void StartActivityForResult(Intent intent, int requestCode, Bundle options)
+        {
+            intent?.MigrateExtraStreamToClipData();
             AndroidHost.Send(new HostRequest { Kind = HostRequestKind.StartActivityForResult, Intent = intent, Sender = this, RequestCode = requestCode, Options = options });
+        }
 
         public void StartActivityForResult(Type activityType, int requestCode) => StartActivityForResult(new Intent(this, activityType), requestCode);
 

@@ -84,8 +84,11 @@ namespace Android.App
         public void StartActivity(Intent intent, Bundle options) => Activity?.StartActivity(intent, options);
 
         // A result comes back to this fragment's OnActivityResult (through the host, as for activities).
-        public void StartActivityForResult(Intent intent, int requestCode) =>
+        public void StartActivityForResult(Intent intent, int requestCode)
+        {
+            intent?.MigrateExtraStreamToClipData();
             AndroidHost.Send(new HostRequest { Kind = HostRequestKind.StartActivityForResult, Intent = intent, Sender = Activity, RequestCode = requestCode, Fragment = this });
+        }
 
         // The fragment's view, made by OnCreateView when the fragment is added.
         public View View { get; internal set; }

@@ -67,6 +67,8 @@ namespace Android.Content
 
             public Item(Intent intent) { Intent = intent; }
 
+            internal Item(string text, Android.Net.Uri uri) : this(text) { Uri = uri; }
+
             public Java.Lang.ICharSequence TextFormatted { get; }
 
             public string Text => TextFormatted?.ToString();

@@ -95,8 +95,11 @@ namespace Android.Content
 
         public virtual void StartActivity(Intent intent) => StartActivity(intent, null);
 
-        public virtual void StartActivity(Intent intent, Bundle options) =>
+        public virtual void StartActivity(Intent intent, Bundle options)
+        {
+            intent?.MigrateExtraStreamToClipData();
             AndroidHost.Send(new HostRequest { Kind = HostRequestKind.StartActivity, Intent = intent, Sender = this, Options = options });
+        }
 
         public virtual ComponentName StartService(Intent service)
         {

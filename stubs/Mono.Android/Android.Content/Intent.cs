@@ -79,6 +79,7 @@ namespace Android.Content
             _Categories.AddRange(o._Categories);
             if (o._Extras != null)
                 _Extras = new Bundle(o._Extras);
+            ClipData = o.ClipData;
         }
 
         public Intent(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
@@ -213,6 +214,35 @@ namespace Android.Content
         public IParcelable[] GetParcelableArrayExtra(string name) => _Extras?.GetParcelableArray(name);
 
         public ClipData ClipData { get; set; }
+
+        // What Android does to an intent on its way to an activity: a share's text and streams
+        // (EXTRA_TEXT, EXTRA_STREAM) become its ClipData too, unless it has one.
+        internal void MigrateExtraStreamToClipData()
+        {
+            if (ClipData != null)
+                return;
+            if (Action == ActionSend)
+            {
+                var stream = GetParcelableExtra(ExtraStream) as Android.Net.Uri;
+                var text = GetCharSequenceExtra(ExtraText);
+                if (stream != null || text != null)
+                    ClipData = new ClipData(null, new[] { Type }, new ClipData.Item(text, stream));
+            }
+            else if (Action == ActionSendMultiple)
+            {
+                var streams = GetParcelableArrayListExtra(ExtraStream);
+                var texts = GetStringArrayListExtra(ExtraText);
+                var count = Math.Max(streams?.Count ?? 0, texts?.Count ?? 0);
+                for (var i = 0; i < count; i++)
+                {
+                    var item = new ClipData.Item(texts != null && i < texts.Count ? texts[i] : null, streams != null && i < streams.Count ? streams[i] as Android.Net.Uri : null);
+                    if (ClipData == null)
+                        ClipData = new ClipData(null, new[] { Type }, item);
+                    else
+                        ClipData.AddItem(item);
+                }
+            }
+        }
 
         public void SetExtrasClassLoader(Java.Lang.ClassLoader loader) { }
 
