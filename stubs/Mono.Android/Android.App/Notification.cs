@@ -25,6 +25,29 @@ namespace Android.App
         public NotificationDefaults Defaults { get; set; }
 
         public int Number { get; set; }
+
+        public const string ExtraTitle = "android.title";
+        public const string ExtraText = "android.text";
+
+        // What the notification shows (its title and text, under ExtraTitle and ExtraText).
+        public Android.OS.Bundle Extras { get; set; } = new Android.OS.Bundle();
+
+        // The buttons under the notification.
+        public Action[] Actions { get; set; }
+
+        public class Action : Java.Lang.Object
+        {
+            public Action(int icon, string title, PendingIntent intent)
+            {
+                Icon = icon;
+                Title = title;
+                ActionIntent = intent;
+            }
+
+            public int Icon { get; }
+            public string Title { get; }
+            public PendingIntent ActionIntent { get; }
+        }
     }
 
     [Flags]

@@ -1,7 +1,8 @@
 // Stand-in for the Android support library's Android.Support.V4.App.NotificationCompat: builds a
 // notification. The builder keeps what it is given (title, text, style, actions, wearable
-// extensions...) and Build makes the Android.App.Notification of it.
+// extensions...) and Build makes the Android.App.Notification of it, with its title, text and actions.
 using System.Collections.Generic;
+using System.Linq;
 using Android.App;
 using Android.Content;
 using Android.Graphics;
@@ -71,8 +72,13 @@ namespace Android.Support.V4.App
 
             public Notification Build()
             {
+                var extras = new Android.OS.Bundle();
+                extras.PutString(Notification.ExtraTitle, ContentTitle);
+                extras.PutString(Notification.ExtraText, ContentText);
                 return new Notification
                 {
+                    Extras = extras,
+                    Actions = Actions.Select(a => new Notification.Action(a.Icon, a.Title, a.ActionIntent)).ToArray(),
                     When = JavaSystem.CurrentTimeMillis(),
                     Icon = _SmallIcon,
                     TickerText = _Ticker,
