@@ -1,5 +1,6 @@
 // Stand-in for Android.OS.IBinder and Binder: what a bound service hands its clients. In one
-// process a binder is only the object itself.
+// process a binder is only the object itself; the caller's identity (CallingUid) is another app's
+// only while its transaction runs (RestoreCallingIdentity), else this app's.
 using System;
 using Android.Runtime;
 
@@ -38,9 +39,24 @@ namespace Android.OS
         // A transaction from another process; none come here.
         protected virtual bool OnTransact(int code, Parcel data, Parcel reply, int flags) => false;
 
-        // Outside a transaction from another process (none come here), Android answers the
-        // caller's own uid: this app's.
-        public static int CallingUid => Process.MyUid();
+        // The identity of the process whose transaction this thread runs: the uid in the high 32
+        // bits, as Android packs it. Outside one (0), it is this app's own.
+        [ThreadStatic]
+        static long _CallingIdentity;
+
+        public static int CallingUid => _CallingIdentity == 0 ? Process.MyUid() : (int)(_CallingIdentity >> 32);
+
+        // Ends the caller's identity on this thread (its own calls are the app's), answering it.
+        public static long ClearCallingIdentity()
+        {
+            var token = _CallingIdentity;
+            _CallingIdentity = 0;
+            return token;
+        }
+
+        // Puts back an identity: ClearCallingIdentity's answer, or another app's ((long)uid << 32)
+        // as its transaction comes in.
+        public static void RestoreCallingIdentity(long token) => _CallingIdentity = token;
 
         public static int CallingPid => System.Environment.ProcessId;
     }
