@@ -1,6 +1,7 @@
 // Stand-in for Android.App.Application: the app's one process-wide context. Made by the host (it
 // becomes AndroidHost.Application when created); making it brings the app's resource ids into the
-// libraries' Resource classes (ResourceIdManager.UpdateIdValues), as the app's start does.
+// libraries' Resource classes (ResourceIdManager.UpdateIdValues) and makes the app's content
+// providers (before its OnCreate), as the app's start does.
 using System;
 using Android.Content;
 using Android.Content.Res;
@@ -13,6 +14,7 @@ namespace Android.App
         public Application()
         {
             ResourceIdManager.UpdateIdValues();
+            ContentResolver.InstallProviders(this);
         }
 
         protected Application(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)

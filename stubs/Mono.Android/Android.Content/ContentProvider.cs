@@ -1,6 +1,6 @@
 // Stand-in for Android.Content.ContentProvider: data an app offers others by content URI. The
-// ContentResolver finds the provider by authority (its [ContentProvider] attribute) and makes it
-// on first use.
+// ContentResolver finds the provider by authority (its [ContentProvider] attribute); it is made at
+// the app's start (or on first use).
 using System;
 using Android.Content.Res;
 using Android.Database;

@@ -1,6 +1,7 @@
 // Stand-in for Android.Content.ContentResolver: the way to data by content URI. A "content:" URI
 // goes to the provider of its authority: one the host put in AndroidHost.Providers, else the
-// app's own class marked [ContentProvider] with that authority (made and attached on first use).
+// app's own class marked [ContentProvider] with that authority (made and attached when the app's
+// Application is made, or on first use).
 // No other app's provider exists here: a query of another authority gives no cursor and a change
 // touches no row. "file:" URIs open local files. Sync settings are kept; a sync request goes to
 // the host's queue.
@@ -34,6 +35,12 @@ namespace Android.Content
 
         protected ContentResolver() { }
 
+        // The classes marked [ContentProvider] in the loaded assemblies.
+        static IEnumerable<Type> ProviderTypes() => AppDomain.CurrentDomain.GetAssemblies()
+            .Where(a => !a.IsDynamic)
+            .SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); } })
+            .Where(t => typeof(ContentProvider).IsAssignableFrom(t) && !t.IsAbstract && t.GetCustomAttribute<ContentProviderAttribute>() != null);
+
         static ContentProvider Provider(string authority)
         {
             if (authority == null)
@@ -42,22 +49,33 @@ namespace Android.Content
             lock (AndroidHost.Providers)
                 if (AndroidHost.Providers.TryGetValue(authority, out p))
                     return p;
-            var type = AppDomain.CurrentDomain.GetAssemblies()
-                .Where(a => !a.IsDynamic)
-                .SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); } })
-                .FirstOrDefault(t => typeof(ContentProvider).IsAssignableFrom(t) && !t.IsAbstract &&
-                    t.GetCustomAttribute<ContentProviderAttribute>()?.Authorities.Contains(authority) == true);
-            if (type == null)
-                return null;
-            p = (ContentProvider)Activator.CreateInstance(type, true);
+            var type = ProviderTypes().FirstOrDefault(t => t.GetCustomAttribute<ContentProviderAttribute>().Authorities.Contains(authority));
+            return type == null ? null : Install(type, Application.Context);
+        }
+
+        static ContentProvider Install(Type type, Context context)
+        {
+            var p = (ContentProvider)Activator.CreateInstance(type, true);
             lock (AndroidHost.Providers)
             {
-                if (AndroidHost.Providers.TryGetValue(authority, out var other))
-                    return other;
-                AndroidHost.Providers[authority] = p;
+                foreach (var authority in type.GetCustomAttribute<ContentProviderAttribute>().Authorities)
+                {
+                    if (AndroidHost.Providers.TryGetValue(authority, out var other))
+                        return other;
+                    AndroidHost.Providers[authority] = p;
+                }
             }
-            p.Attach(Application.Context);
+            p.Attach(context);
             return p;
+        }
+
+        // The app's start makes each of its providers, before its Application's OnCreate, as Android does.
+        internal static void InstallProviders(Context context)
+        {
+            foreach (var type in ProviderTypes().ToList())
+                lock (AndroidHost.Providers)
+                    if (!type.GetCustomAttribute<ContentProviderAttribute>().Authorities.Any(AndroidHost.Providers.ContainsKey))
+                        Install(type, context);
         }
 
         static ContentProvider ProviderFor(Android.Net.Uri uri) => uri?.Scheme == SchemeContent ? Provider(uri.Authority) : null;
