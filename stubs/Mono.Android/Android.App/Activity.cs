@@ -321,6 +321,7 @@ namespace Android.App
 
         internal void PerformStart()
         {
+            _FragmentManager?.ExecutePendingTransactions();
             if (State == ActivityState.Stopped)
                 OnRestart();
             State = ActivityState.Started;
@@ -333,6 +334,7 @@ namespace Android.App
             State = ActivityState.Resumed;
             OnResume();
             _FragmentManager?.DispatchResume();
+            _FragmentManager?.ExecutePendingTransactions();
             OnPostResume();
         }
 

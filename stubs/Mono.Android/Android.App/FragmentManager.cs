@@ -1,6 +1,7 @@
 // Stand-in for Android.App.FragmentManager and FragmentTransaction: the fragments of an activity
-// (or of a parent fragment), with a back stack of committed transactions. A transaction runs its
-// steps when committed, bringing each added fragment up to the activity's state.
+// (or of a parent fragment), with a back stack of committed transactions. A committed transaction
+// runs its steps on the main loop after the current step (or at ExecutePendingTransactions, and
+// as the activity starts and resumes), bringing each added fragment up to the activity's state.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -33,24 +34,53 @@ namespace Android.App
 
         public Fragment FindFragmentById(int id) => Added.LastOrDefault(f => f.Id == id);
 
-        public bool ExecutePendingTransactions() => false;
+        // Committed transactions and back stack pops wait for the main loop (after the current
+        // step), or for ExecutePendingTransactions, and run in order.
+        readonly Queue<Action> _PendingActions = new Queue<Action>();
+        bool _Scheduled;
 
-        public void PopBackStack() => PopBackStackImmediate();
-
-        public void PopBackStack(string name, PopBackStackFlags flags) => PopBackStackImmediate(name, flags);
-
-        public bool PopBackStackImmediate()
+        internal void Enqueue(Action action)
         {
-            if (_BackStack.Count == 0)
-                return false;
-            _BackStack.Pop().Reverse();
-            return true;
+            _PendingActions.Enqueue(action);
+            if (_Scheduled)
+                return;
+            _Scheduled = true;
+            new Handler(Looper.MainLooper).Post(() => ExecutePendingTransactions());
         }
+
+        public bool ExecutePendingTransactions()
+        {
+            _Scheduled = false;
+            var ran = false;
+            while (_PendingActions.Count > 0)
+            {
+                _PendingActions.Dequeue()();
+                ran = true;
+            }
+            return ran;
+        }
+
+        public void PopBackStack() => Enqueue(() => Pop(null, PopBackStackFlags.None));
+
+        public void PopBackStack(string name, PopBackStackFlags flags) => Enqueue(() => Pop(name, flags));
+
+        public bool PopBackStackImmediate() => PopBackStackImmediate(null, PopBackStackFlags.None);
 
         public bool PopBackStackImmediate(string name, PopBackStackFlags flags)
         {
+            ExecutePendingTransactions();
+            return Pop(name, flags);
+        }
+
+        bool Pop(string name, PopBackStackFlags flags)
+        {
             if (name == null)
-                return PopBackStackImmediate();
+            {
+                if (_BackStack.Count == 0)
+                    return false;
+                _BackStack.Pop().Reverse();
+                return true;
+            }
             if (!_BackStack.Any(t => t.Name == name))
                 return false;
             while (_BackStack.Count > 0)
@@ -213,8 +243,11 @@ namespace Android.App
 
         public FragmentTransaction Add(int containerViewId, Fragment fragment) => Add(containerViewId, fragment, null);
 
+        // The fragment knows its manager from here on, as on Android (before the commit runs).
         public FragmentTransaction Add(int containerViewId, Fragment fragment, string tag)
         {
+            if (fragment != null)
+                fragment.FragmentManager = _Manager;
             _Do.Add(() => _Manager.AddFragment(fragment, containerViewId, tag));
             _Undo.Add(() => _Manager.RemoveFragment(fragment));
             return this;
@@ -224,6 +257,8 @@ namespace Android.App
 
         public FragmentTransaction Replace(int containerViewId, Fragment fragment, string tag)
         {
+            if (fragment != null)
+                fragment.FragmentManager = _Manager;
             var removed = new List<Fragment>();
             _Do.Add(() =>
             {
@@ -297,11 +332,14 @@ namespace Android.App
 
         public int Commit()
         {
-            foreach (var a in _Do)
-                a();
-            if (_AddToBackStack)
-                _Manager.PushBackStack(this);
-            return _AddToBackStack ? _Manager.BackStackEntryCount - 1 : -1;
+            _Manager.Enqueue(() =>
+            {
+                foreach (var a in _Do)
+                    a();
+                if (_AddToBackStack)
+                    _Manager.PushBackStack(this);
+            });
+            return _AddToBackStack ? _Manager.BackStackEntryCount : -1;
         }
 
         public int CommitAllowingStateLoss() => Commit();

@@ -65,6 +65,7 @@ namespace Android.Support.V13.App
             var transaction = _Transaction;
             _Transaction = null;
             transaction.CommitAllowingStateLoss();
+            _FragmentManager.ExecutePendingTransactions();
         }
 
         public override bool IsViewFromObject(Android.Views.View view, Java.Lang.Object @object)
