@@ -1,6 +1,8 @@
 // Stand-in for Android.Views.View: a rectangle of the screen. It keeps what is set on it (id, tag,
-// visibility, layout params, padding, bounds...), its listeners and event handlers, and calls them
-// when asked to (PerformClick, DispatchTouchEvent...); it draws nothing visible.
+// visibility, layout params, padding...), its listeners and event handlers, and calls them when
+// asked to (PerformClick, DispatchTouchEvent...); it draws nothing visible. Its window measures
+// and lays it out (Measure/Layout, calling OnMeasure, OnSizeChanged and OnLayout) when its tree
+// changes (RequestLayout).
 using System;
 using System.Collections.Generic;
 using Android.Content;
@@ -102,6 +104,7 @@ namespace Android.Views
                     return;
                 _Visibility = value;
                 OnVisibilityChanged(this, value);
+                RequestLayout();
             }
         }
 
@@ -186,7 +189,17 @@ namespace Android.Views
                 OnScrollChanged(x, y, oldX, oldY);
         }
 
-        public virtual ViewGroup.LayoutParams LayoutParameters { get; set; }
+        ViewGroup.LayoutParams _LayoutParameters;
+
+        public virtual ViewGroup.LayoutParams LayoutParameters
+        {
+            get { return _LayoutParameters; }
+            set
+            {
+                _LayoutParameters = value;
+                RequestLayout();
+            }
+        }
 
         public IViewParent Parent { get; internal set; }
 
@@ -219,6 +232,15 @@ namespace Android.Views
         }
 
         public ViewTreeObserver ViewTreeObserver => RootView._ViewTreeObserver ?? (RootView._ViewTreeObserver = new ViewTreeObserver());
+
+        // A tree put into another: the observer asked of it before joins its new root's, as on Android.
+        internal void JoinObserver()
+        {
+            var own = _ViewTreeObserver;
+            _ViewTreeObserver = null;
+            if (own != null)
+                ViewTreeObserver.Merge(own);
+        }
 
         public Drawable Background { get; set; }
 
@@ -291,10 +313,14 @@ namespace Android.Views
             OnMeasure(widthMeasureSpec, heightMeasureSpec);
         }
 
+        // Android's default: the size the parent offers, else (unspecified) the view's least size.
         protected virtual void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
         {
-            SetMeasuredDimension(MeasureSpec.GetSize(widthMeasureSpec), MeasureSpec.GetSize(heightMeasureSpec));
+            SetMeasuredDimension(DefaultSize(SuggestedMinimumWidth, widthMeasureSpec), DefaultSize(SuggestedMinimumHeight, heightMeasureSpec));
         }
+
+        static int DefaultSize(int size, int measureSpec) =>
+            MeasureSpec.GetMode(measureSpec) == MeasureSpecMode.Unspecified ? size : MeasureSpec.GetSize(measureSpec);
 
         protected void SetMeasuredDimension(int measuredWidth, int measuredHeight)
         {
@@ -372,8 +398,10 @@ namespace Android.Views
         {
         }
 
+        // A change of size or place: the window the view is in lays itself out again on the main loop.
         public virtual void RequestLayout()
         {
+            (RootView as Window.Decor)?.ScheduleLayout();
         }
 
         public bool RequestFocus()

@@ -1,4 +1,5 @@
-// Stand-in for Android.Views.ViewGroup: a view that holds child views, each with its layout params.
+// Stand-in for Android.Views.ViewGroup: a view that holds child views, each with its layout params,
+// and measures and lays them out (by default as a frame does).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -61,8 +62,82 @@ namespace Android.Views
             foreach (var child in _Children.ToArray())
             {
                 if (child.Visibility != ViewStates.Gone)
-                    child.Measure(widthMeasureSpec, heightMeasureSpec);
+                    MeasureChild(child, widthMeasureSpec, heightMeasureSpec);
             }
+        }
+
+        // Android's rule for what a child is offered: its own size when fixed, else the parent's
+        // room less padding (all of it for match_parent, at most that for wrap_content).
+        public static int GetChildMeasureSpec(int spec, int padding, int childDimension)
+        {
+            var mode = MeasureSpec.GetMode(spec);
+            var size = Math.Max(0, MeasureSpec.GetSize(spec) - padding);
+            if (childDimension >= 0)
+                return MeasureSpec.MakeMeasureSpec(childDimension, MeasureSpecMode.Exactly);
+            if (mode == MeasureSpecMode.Unspecified)
+                return MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+            return MeasureSpec.MakeMeasureSpec(size, childDimension == LayoutParams.MatchParent ? mode : MeasureSpecMode.AtMost);
+        }
+
+        protected virtual void MeasureChild(View child, int parentWidthMeasureSpec, int parentHeightMeasureSpec)
+        {
+            var lp = child.LayoutParameters ?? GenerateDefaultLayoutParams();
+            child.Measure(GetChildMeasureSpec(parentWidthMeasureSpec, PaddingLeft + PaddingRight, lp.Width),
+                GetChildMeasureSpec(parentHeightMeasureSpec, PaddingTop + PaddingBottom, lp.Height));
+        }
+
+        protected virtual void MeasureChildWithMargins(View child, int parentWidthMeasureSpec, int widthUsed, int parentHeightMeasureSpec, int heightUsed)
+        {
+            var lp = child.LayoutParameters ?? GenerateDefaultLayoutParams();
+            var m = lp as MarginLayoutParams;
+            child.Measure(GetChildMeasureSpec(parentWidthMeasureSpec, PaddingLeft + PaddingRight + (m?.LeftMargin + m?.RightMargin ?? 0) + widthUsed, lp.Width),
+                GetChildMeasureSpec(parentHeightMeasureSpec, PaddingTop + PaddingBottom + (m?.TopMargin + m?.BottomMargin ?? 0) + heightUsed, lp.Height));
+        }
+
+        // A group lays its children out as a frame does: each at its gravity (top left unless it
+        // has one) within the padding; the group wraps the largest. A match_parent child of a
+        // group that was not given an exact size is measured again at the group's size.
+        protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
+        {
+            int width = 0, height = 0;
+            var shown = _Children.Where(c => c.Visibility != ViewStates.Gone).ToList();
+            foreach (var child in shown)
+            {
+                MeasureChildWithMargins(child, widthMeasureSpec, 0, heightMeasureSpec, 0);
+                var m = child.LayoutParameters as MarginLayoutParams;
+                width = Math.Max(width, child.MeasuredWidth + (m?.LeftMargin + m?.RightMargin ?? 0));
+                height = Math.Max(height, child.MeasuredHeight + (m?.TopMargin + m?.BottomMargin ?? 0));
+            }
+            width = ResolveSize(Math.Max(width + PaddingLeft + PaddingRight, SuggestedMinimumWidth), widthMeasureSpec);
+            height = ResolveSize(Math.Max(height + PaddingTop + PaddingBottom, SuggestedMinimumHeight), heightMeasureSpec);
+            SetMeasuredDimension(width, height);
+            if (MeasureSpec.GetMode(widthMeasureSpec) == MeasureSpecMode.Exactly && MeasureSpec.GetMode(heightMeasureSpec) == MeasureSpecMode.Exactly)
+                return;
+            foreach (var child in shown.Where(c => c.LayoutParameters?.Width == LayoutParams.MatchParent || c.LayoutParameters?.Height == LayoutParams.MatchParent))
+                MeasureChildWithMargins(child, MeasureSpec.MakeMeasureSpec(width, MeasureSpecMode.Exactly), 0, MeasureSpec.MakeMeasureSpec(height, MeasureSpecMode.Exactly), 0);
+        }
+
+        protected override void OnLayout(bool changed, int l, int t, int r, int b)
+        {
+            foreach (var child in _Children.ToArray())
+            {
+                if (child.Visibility == ViewStates.Gone)
+                    continue;
+                var m = child.LayoutParameters as MarginLayoutParams;
+                var gravity = (child.LayoutParameters as Android.Widget.FrameLayout.LayoutParams)?.Gravity ?? (GravityFlags)(-1);
+                var x = Place(PaddingLeft + (m?.LeftMargin ?? 0), r - l - PaddingRight - (m?.RightMargin ?? 0), child.MeasuredWidth, gravity, true);
+                var y = Place(PaddingTop + (m?.TopMargin ?? 0), b - t - PaddingBottom - (m?.BottomMargin ?? 0), child.MeasuredHeight, gravity, false);
+                child.Layout(x, y, x + child.MeasuredWidth, y + child.MeasuredHeight);
+            }
+        }
+
+        // Where a size goes between start and end under a gravity: at the end (right, bottom),
+        // centred, or else at the start.
+        internal static int Place(int start, int end, int size, GravityFlags gravity, bool horizontal)
+        {
+            var g = (int)gravity;
+            var axis = g == -1 ? 0 : horizontal ? g & 7 : (g >> 4) & 7;
+            return axis == 5 ? end - size : axis == 1 ? start + (end - start - size) / 2 : start;
         }
 
         public View GetChildAt(int index)
@@ -93,6 +168,8 @@ namespace Android.Views
             else
                 _Children.Insert(index, child);
             child.Parent = this;
+            child.JoinObserver();
+            RequestLayout();
         }
 
         public virtual LayoutParams GenerateLayoutParams(IAttributeSet attrs)
@@ -128,7 +205,10 @@ namespace Android.Views
         public virtual void RemoveView(View view)
         {
             if (view != null && _Children.Remove(view))
+            {
                 view.Parent = null;
+                RequestLayout();
+            }
         }
 
         public virtual void RemoveViewAt(int index)
@@ -141,6 +221,7 @@ namespace Android.Views
             foreach (var child in _Children)
                 child.Parent = null;
             _Children.Clear();
+            RequestLayout();
         }
 
         internal override View FindViewTraversal(int id)

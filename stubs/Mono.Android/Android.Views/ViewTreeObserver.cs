@@ -23,6 +23,13 @@ namespace Android.Views
 
         public void RemoveGlobalOnLayoutListener(IOnGlobalLayoutListener victim) => _Listeners.Remove(victim);
 
+        // Takes over another tree's listeners (that tree joined this one).
+        internal void Merge(ViewTreeObserver other)
+        {
+            _Listeners.AddRange(other._Listeners);
+            GlobalLayout += other.GlobalLayout;
+        }
+
         // What a layout pass tells the listeners.
         internal void DispatchOnGlobalLayout()
         {

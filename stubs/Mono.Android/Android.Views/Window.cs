@@ -1,6 +1,7 @@
 // Stand-in for Android.Views.Window: the top-level window of an activity or dialog. Its decor view
 // holds the title view (android.R.id.title, hidden) and the content view (id android.R.id.content), which SetContentView fills from a layout or a
-// view; it keeps its attributes, flags and soft input mode.
+// view; it keeps its attributes, flags and soft input mode, and lays its views out at the size of
+// the screen (see Decor).
 using System;
 using Android.Content;
 using Android.Graphics.Drawables;
@@ -28,13 +29,13 @@ namespace Android.Views
 
     public class Window : Java.Lang.Object
     {
-        readonly FrameLayoutRoot _Decor;
+        readonly Decor _Decor;
         readonly Widget.FrameLayout _Content;
 
         public Window(Context context)
         {
             Context = context;
-            _Decor = new FrameLayoutRoot(context);
+            _Decor = new Decor(context);
             _Content = new Widget.FrameLayout(context) { Id = Android.Resource.Id.Content };
             // The title view (android.R.id.title) a window's title bar has; no bar is drawn here.
             _Decor.AddView(new Widget.TextView(context) { Id = Android.Resource.Id.Title, Visibility = ViewStates.Gone });
@@ -107,11 +108,42 @@ namespace Android.Views
 
         public T FindViewById<T>(int id) where T : View => _Decor.FindViewById<T>(id);
 
-        // The decor view: the root of the window's view tree.
-        sealed class FrameLayoutRoot : Widget.FrameLayout
+        // The decor view: the root of the window's view tree. A change in the tree lays it out
+        // again on the main loop, as Android's view root does: measured at the size of the screen,
+        // laid out, and the tree's layout listeners told. What the views ask for during that pass
+        // is left to the next change.
+        internal sealed class Decor : Widget.FrameLayout
         {
-            public FrameLayoutRoot(Context context) : base(context)
+            bool _Scheduled;
+            bool _InPass;
+
+            public Decor(Context context) : base(context)
             {
+            }
+
+            internal void ScheduleLayout()
+            {
+                if (_Scheduled || _InPass)
+                    return;
+                _Scheduled = true;
+                new Android.OS.Handler(Android.OS.Looper.MainLooper).Post(PerformLayout);
+            }
+
+            void PerformLayout()
+            {
+                _Scheduled = false;
+                var screen = (Context?.Resources ?? Android.Content.Res.Resources.System).DisplayMetrics;
+                _InPass = true;
+                try
+                {
+                    Measure(MeasureSpec.MakeMeasureSpec(screen.WidthPixels, MeasureSpecMode.Exactly), MeasureSpec.MakeMeasureSpec(screen.HeightPixels, MeasureSpecMode.Exactly));
+                    Layout(0, 0, MeasuredWidth, MeasuredHeight);
+                }
+                finally
+                {
+                    _InPass = false;
+                }
+                ViewTreeObserver.DispatchOnGlobalLayout();
             }
         }
     }

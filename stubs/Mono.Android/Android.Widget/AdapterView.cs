@@ -1,5 +1,5 @@
 // Stand-in for Android.Widget.AdapterView and AdapterView<T>: a view group whose children are the
-// views its adapter gives for its items; it asks again whenever the adapter's data changes. Item
+// views its adapter gives for its items, in rows; it asks again whenever the adapter's data changes. Item
 // clicks and long clicks go to the listener and the handlers; the selection keeps its position.
 using System;
 using Android.Content;
@@ -143,6 +143,53 @@ namespace Android.Widget
                 }
             }
             UpdateEmptyView();
+        }
+
+        // The item views in rows down the list (a grid puts Columns of them in a row), each as wide
+        // as its column lets it and as tall as it wants.
+        internal virtual int Columns(int width) => 1;
+
+        protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
+        {
+            var room = MeasureSpec.GetSize(widthMeasureSpec) - PaddingLeft - PaddingRight;
+            var columns = Columns(room);
+            var cell = MeasureSpec.MakeMeasureSpec(Math.Max(0, room / columns), MeasureSpec.GetMode(widthMeasureSpec));
+            int width = 0, height = 0, row = 0;
+            for (var i = 0; i < ChildCount; i++)
+            {
+                var child = GetChildAt(i);
+                var lp = child.LayoutParameters;
+                child.Measure(GetChildMeasureSpec(cell, 0, columns == 1 ? lp.Width : LayoutParams.MatchParent),
+                    lp.Height >= 0 ? MeasureSpec.MakeMeasureSpec(lp.Height, MeasureSpecMode.Exactly) : MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified));
+                width = Math.Max(width, child.MeasuredWidth * columns);
+                row = Math.Max(row, child.MeasuredHeight);
+                if (i % columns == columns - 1 || i == ChildCount - 1)
+                {
+                    height += row;
+                    row = 0;
+                }
+            }
+            SetMeasuredDimension(ResolveSize(Math.Max(width + PaddingLeft + PaddingRight, SuggestedMinimumWidth), widthMeasureSpec),
+                ResolveSize(Math.Max(height + PaddingTop + PaddingBottom, SuggestedMinimumHeight), heightMeasureSpec));
+        }
+
+        protected override void OnLayout(bool changed, int l, int t, int r, int b)
+        {
+            var columns = Columns(r - l - PaddingLeft - PaddingRight);
+            var cell = (r - l - PaddingLeft - PaddingRight) / columns;
+            int y = PaddingTop, row = 0;
+            for (var i = 0; i < ChildCount; i++)
+            {
+                var child = GetChildAt(i);
+                var x = PaddingLeft + i % columns * cell;
+                child.Layout(x, y, x + child.MeasuredWidth, y + child.MeasuredHeight);
+                row = Math.Max(row, child.MeasuredHeight);
+                if (i % columns == columns - 1)
+                {
+                    y += row;
+                    row = 0;
+                }
+            }
         }
 
         void UpdateEmptyView()

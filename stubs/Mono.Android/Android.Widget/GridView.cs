@@ -38,6 +38,9 @@ namespace Android.Widget
 
         public virtual int NumColumns { get; set; } = -1;
 
+        // As many columns as asked, else (auto fit) as many of ColumnWidth as fit.
+        internal override int Columns(int width) => NumColumns > 0 ? NumColumns : ColumnWidth > 0 ? Math.Max(1, width / ColumnWidth) : 1;
+
         public virtual int ColumnWidth { get; private set; }
 
         public void SetColumnWidth(int columnWidth) => ColumnWidth = columnWidth;

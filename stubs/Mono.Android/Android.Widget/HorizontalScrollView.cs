@@ -26,6 +26,10 @@ namespace Android.Widget
         {
         }
 
+        // The child is as wide as it wants: it scrolls.
+        protected override void MeasureChildWithMargins(View child, int parentWidthMeasureSpec, int widthUsed, int parentHeightMeasureSpec, int heightUsed) =>
+            base.MeasureChildWithMargins(child, MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified), widthUsed, parentHeightMeasureSpec, heightUsed);
+
         public void SmoothScrollTo(int x, int y)
         {
             ScrollTo(x, y);

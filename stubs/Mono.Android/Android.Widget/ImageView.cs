@@ -1,5 +1,5 @@
 // Stand-in for Android.Widget.ImageView: a view that shows a picture; it keeps what it is given to
-// show and how (scale type, matrix, bounds).
+// show and how (scale type, matrix, bounds), and is as large as the picture.
 using System;
 using Android.Content;
 using Android.Graphics;
@@ -35,6 +35,15 @@ namespace Android.Widget
         public virtual void SetImageDrawable(Drawable drawable)
         {
             Drawable = drawable;
+            RequestLayout();
+        }
+
+        // The picture's own size (none without one), within what the parent offers.
+        protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
+        {
+            var width = Math.Max(0, Drawable?.IntrinsicWidth ?? 0) + PaddingLeft + PaddingRight;
+            var height = Math.Max(0, Drawable?.IntrinsicHeight ?? 0) + PaddingTop + PaddingBottom;
+            SetMeasuredDimension(ResolveSize(Math.Max(width, SuggestedMinimumWidth), widthMeasureSpec), ResolveSize(Math.Max(height, SuggestedMinimumHeight), heightMeasureSpec));
         }
 
         public virtual void SetImageBitmap(Bitmap bm)

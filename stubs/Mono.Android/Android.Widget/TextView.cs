@@ -1,7 +1,8 @@
 // Stand-in for Android.Widget.TextView: a view that shows a text. It keeps the text and its
 // settings, and tells its TextChanged handlers when the text changes; an editor action is
-// told to the listener and the EditorAction handlers.
+// told to the listener and the EditorAction handlers. Its size is the text's, measured plainly.
 using System;
+using System.Linq;
 using Android.Content;
 using Android.Graphics;
 using Android.Graphics.Drawables;
@@ -52,7 +53,21 @@ namespace Android.Widget
                 var before = _Text.Length();
                 _Text = value ?? new Java.Lang.String("");
                 OnTextSet(before);
+                RequestLayout();
             }
+        }
+
+        // Text measured plainly: a glyph half as wide as the text size, a line 1.2 times as high;
+        // the lines wrap at the width the parent offers (the hint stands in for no text).
+        protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
+        {
+            var paragraphs = (_Text.Length() > 0 ? _Text.ToString() : Hint ?? "").Split('\n');
+            var glyph = TextSize / 2;
+            var width = ResolveSize(System.Math.Max((int)System.Math.Ceiling(paragraphs.Max(p => p.Length) * glyph) + PaddingLeft + PaddingRight, SuggestedMinimumWidth), widthMeasureSpec);
+            var room = System.Math.Max(1, width - PaddingLeft - PaddingRight);
+            var lines = System.Math.Min(MaxLines, paragraphs.Sum(p => System.Math.Max(1, (int)System.Math.Ceiling(p.Length * glyph / room))));
+            var height = lines * (int)System.Math.Ceiling(TextSize * 1.2f) + PaddingTop + PaddingBottom;
+            SetMeasuredDimension(width, ResolveSize(System.Math.Max(height, System.Math.Max(MinHeight, SuggestedMinimumHeight)), heightMeasureSpec));
         }
 
         public void SetText(string text, BufferType type)
