@@ -1,7 +1,9 @@
 // Stand-in for Android.Locations.Location, LocationManager, Geocoder and Address: where the device
-// is and what is there. The stand-in device has no location provider on and no geocoding service.
+// is and what is there. The stand-in device's location providers are on, at the position the
+// setting APP_LOCATION gives ("latitude,longitude"), when it is set, else off; there is no geocoding service.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Android.Content;
 using Android.Runtime;
 
@@ -41,15 +43,32 @@ namespace Android.Locations
         public const string NetworkProvider = "network";
         public const string PassiveProvider = "passive";
 
+        // The setting that gives the device's position: "latitude,longitude" in degrees.
+        public const string PositionVariable = "APP_LOCATION";
+
         internal LocationManager() { }
 
         protected LocationManager(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
-        public bool IsProviderEnabled(string provider) => false;
+        // The position the setting gives, or none.
+        static double[] Position()
+        {
+            var parts = (System.Environment.GetEnvironmentVariable(PositionVariable) ?? "").Split(',');
+            return parts.Length == 2 && double.TryParse(parts[0], NumberStyles.Float, CultureInfo.InvariantCulture, out var lat)
+                && double.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out var lon) ? new[] { lat, lon } : null;
+        }
 
-        public IList<string> AllProviders => new List<string> { PassiveProvider };
+        public bool IsProviderEnabled(string provider) => Position() != null && AllProviders.Contains(provider);
 
-        public Location GetLastKnownLocation(string provider) => null;
+        public IList<string> AllProviders => Position() == null ? new List<string> { PassiveProvider } : new List<string> { GpsProvider, NetworkProvider, PassiveProvider };
+
+        public Location GetLastKnownLocation(string provider)
+        {
+            var position = Position();
+            if (position == null || !AllProviders.Contains(provider))
+                return null;
+            return new Location(provider) { Latitude = position[0], Longitude = position[1], Accuracy = 10, Time = Java.Lang.JavaSystem.CurrentTimeMillis() };
+        }
     }
 
     public sealed class Geocoder : Java.Lang.Object
