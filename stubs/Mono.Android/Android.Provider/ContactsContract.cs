@@ -1,6 +1,6 @@
 // Stand-in for Android.Provider.ContactsContract: the names (authority, URIs, columns, item types)
-// of the device's contacts provider, with Android's values. No contacts provider runs here, so a
-// query of these URIs finds nothing (see ContentResolver).
+// of the device's contacts provider, with Android's values. That provider (ContactsProvider)
+// answers from the address book a setting names, else with no cursor.
 using Android.Content;
 
 namespace Android.Provider
