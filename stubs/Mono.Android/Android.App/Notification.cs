@@ -29,8 +29,25 @@ namespace Android.App
 
         public int Number { get; set; }
 
-        // The texts it shows (ExtraTitle, ExtraText), as its builder set them.
+        // What the notification shows (its title and text, under ExtraTitle and ExtraText).
         public Android.OS.Bundle Extras { get; set; } = new Android.OS.Bundle();
+
+        // The buttons under the notification.
+        public Action[] Actions { get; set; }
+
+        public class Action : Java.Lang.Object
+        {
+            public Action(int icon, string title, PendingIntent intent)
+            {
+                Icon = icon;
+                Title = title;
+                ActionIntent = intent;
+            }
+
+            public int Icon { get; }
+            public string Title { get; }
+            public PendingIntent ActionIntent { get; }
+        }
     }
 
     [Flags]

@@ -57,7 +57,8 @@ namespace Android.Host
                     _Output.WriteLine("-- Toast: " + t.Text);
                     break;
                 case Notification n:
-                    Print("-- Notification:", NotificationTexts(n));
+                    var actions = (n.Actions ?? new Notification.Action[0]).Select(a => "[" + a.Title + "]").ToList();
+                    Print("-- Notification:", actions.Count == 0 ? NotificationTexts(n) : NotificationTexts(n).Append(string.Join(" ", actions)).ToList());
                     break;
             }
         }
@@ -257,8 +258,17 @@ namespace Android.Host
             }
             var posted = NotificationManagerCompat.Instance.Posted;
             KeyValuePair<int, Notification> shown;
+            Notification.Action action;
             lock (posted)
+            {
+                action = posted.Values.SelectMany(n => n.Actions ?? new Notification.Action[0]).LastOrDefault(a => string.Equals(a.Title, key, StringComparison.OrdinalIgnoreCase));
                 shown = posted.FirstOrDefault(kv => NotificationTexts(kv.Value).Any(t => t.IndexOf(key, StringComparison.OrdinalIgnoreCase) >= 0));
+            }
+            if (action != null)
+            {
+                action.ActionIntent?.Send();
+                return;
+            }
             if (shown.Value == null)
             {
                 _Output.WriteLine("-- nothing shows " + key);
