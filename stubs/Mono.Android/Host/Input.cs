@@ -12,7 +12,8 @@
 //   back             the back key
 //   wait SECONDS     the app runs on that long (to receive messages, say)
 //   pick PATH        the other app asked for a result answers with the file (Result.Ok and the
-//                    file's uri; a camera asked for a picture writes it where the app said)
+//                    file's uri, as clip data too where several were asked for; a camera asked for
+//                    a picture writes it where the app said)
 //   share TEXT|PATH  another app sends the text, or the file, to the app (ACTION_SEND)
 // Any input brings the user back from another app that was started; one that was asked for a
 // result and not answered by pick answers Canceled.
@@ -335,7 +336,13 @@ namespace Android.Host
             if (asked.Intent.GetParcelableExtra(Android.Provider.MediaStore.ExtraOutput) is Android.Net.Uri output)
                 File.Copy(path, output.Path, true);
             else
+            {
                 data = new Intent().SetData(uri);
+                // A gallery asked for several pictures gives the one picked as clip data too.
+                var wanted = asked.Intent.GetParcelableExtra("android.intent.extra.INTENT") as Intent ?? asked.Intent;
+                if (wanted.GetBooleanExtra(Intent.ExtraAllowMultiple, false))
+                    data.ClipData = new ClipData(null, new[] { Mime(path) }, new ClipData.Item(uri));
+            }
             ComeBack(Result.Ok, data);
         }
 
