@@ -30,8 +30,8 @@ namespace Tests.Core
 
         static void AddContact(string principal, string name)
         {
-            Shared.Storage.Locked(sc => ContactProcessor.AddOrUpdateIdentity(sc, Task.CompletedTask, principal, name,
-                hasCustomName: true, display: global::Core.AppModel.DisplayIdentityType.ExplicitShow));
+            global::Core.Messaging.Pipeline.SharedInstance.Client.MessageProcessor.ProcessActionAsync((sc, commit) => ContactProcessor.AddOrUpdateIdentity(sc, commit, principal, name,
+                hasCustomName: true, display: global::Core.AppModel.DisplayIdentityType.ExplicitShow)).Wait();
         }
 
         // Sets the filter and waits for the list the filter gives (it is worked out off the

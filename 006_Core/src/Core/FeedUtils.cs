@@ -255,6 +255,7 @@ namespace Core
 				}
 				// We can't use the generic "remove identity from feed" methods because this is a request to "remove identity from feed ON ALL DEVICES". We don't actually want the feed list to change until the request returns.
 				if (storage.App.RemoveIdentityFromFeed (extraIdentity, feed)) {
+					App.AppPipelineProvider.Instance.EventCoordinator.QueueFeedMembershipChangedEvent (storage.GetObjectByKey<FeedMember> (new FeedMember { FeedId = feed.Id, IdentityId = extraIdentity.Id }.IdentityFeed));
 					UpdateFeedAutoProperties (storage, feed, extraIdentity);
 				}
 			});
@@ -333,6 +334,7 @@ namespace Core
 					feed.ThumbnailHash = ActionUtility.GenerateThumbnailHashForFeed (storage, feed);
 					storage.UpdateObject (feed);
 				}
+				App.AppPipelineProvider.Instance.EventCoordinator.QueueFeedChangedEvent (feed);
 			}
 		}
 

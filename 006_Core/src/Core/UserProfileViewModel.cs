@@ -312,6 +312,7 @@ namespace Core
                     identity.Blocked = true;
 
                     storage.UpdateObject(identity);
+                    AppPipelineProvider.Instance.EventCoordinator.QueueIdentityChangedEvent(identity);
                 }
 
                 var msg = new LDBlockContactRequest 
@@ -377,6 +378,7 @@ namespace Core
                     identity.Blocked = false;
 
                     storage.UpdateObject(identity);
+                    AppPipelineProvider.Instance.EventCoordinator.QueueIdentityChangedEvent(identity);
                 }
 
                 var msg = new LDUnblockContactRequest { ContactAccount = account.Account };

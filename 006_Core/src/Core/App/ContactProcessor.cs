@@ -198,6 +198,10 @@ namespace Core.App
 			{
 				storage.UpdateObject(stored);
 			}
+			// Told as the pipeline's identity, the form the watchers read, once the change is stored.
+			if (changed)
+				commit.ContinueWith(t => Messaging.Pipeline.SharedInstance.Client.MessageProcessor.ProcessAction((s, c) =>
+					AppPipelineProvider.Instance.EventCoordinator.QueueIdentityChangedEvent(s.GetObjectById<Model.Identity>(stored.Id))));
 			return stored;
 		}
 

@@ -190,7 +190,10 @@ namespace Core.App
             // The pending batch is swapped for a fresh one before scheduling, so events queued
             // while this batch is being delivered go into the next batch instead of mutating the
             // one being read. The Queue* methods take no lock, so queuing and this swap are
-            // expected to run on one thread.
+            // expected to run on one thread. With nothing queued since the last release there is
+            // nothing to tell.
+            if (_PendingEvents.IsEmpty)
+                return;
             var releasing = _PendingEvents;
             _PendingEvents = new QueuedEvents();
 
@@ -530,6 +533,11 @@ namespace Core.App
             public List<Notification> NotificationsWithChange { get; set; }
 
             public Dictionary<long, ObjChangedEventArgs> ObjInFeedEvents { get; set; }
+
+            public bool IsEmpty
+            {
+                get { return FeedsWithChange.Count + FeedMembersWithChange.Count + IdentitiesWithChange.Count + NotificationsWithChange.Count + ObjInFeedEvents.Count == 0; }
+            }
         }
 
 

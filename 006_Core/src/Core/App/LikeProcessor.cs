@@ -67,6 +67,7 @@ namespace Core.App
 			target.InvalidateCombinedLikes ();
 
 			storage.UpdateObject (target, typeof(DbObj));
+			AppPipelineProvider.Instance.EventCoordinator.QueueObjInFeedEvent (NoObjs, new IObj[] { target }, NoObjs);
 
 			var target_identity = storage.GetObjectById<Identity> (target.SenderId);
 			if (target_identity.Owned)
@@ -121,6 +122,7 @@ namespace Core.App
 
 			target.InvalidateCombinedLikes ();
 			storage.UpdateObject (target, typeof(DbObj));
+			AppPipelineProvider.Instance.EventCoordinator.QueueObjInFeedEvent (NoObjs, new IObj[] { target }, NoObjs);
 
 			var target_identity = storage.GetObjectById<Identity> (target.SenderId);
 			if (target_identity.Owned)

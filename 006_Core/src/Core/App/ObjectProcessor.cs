@@ -31,13 +31,7 @@ namespace Core.App
 		/// </summary>
 		protected bool _RenderablesUpdated;
 
-		/// <summary>
-		/// Set when the batch queued changes of stored objects or feeds with the event coordinator,
-		/// which gives them out once the batch is stored.
-		/// </summary>
-		private bool _EventsQueued;
-
-		static readonly Model.IObj[] NoObjs = new Model.IObj[0];
+		protected static readonly Model.IObj[] NoObjs = new Model.IObj[0];
 
 		/// <summary>
 		/// The storage of the batch or object being processed, where delayed messages are kept.
@@ -68,10 +62,7 @@ namespace Core.App
 		{
 			if (_RenderablesUpdated)
 				AppPipelineProvider.Instance.EventCoordinator.NotifyNewRenderables();
-			if (_EventsQueued)
-				AppPipelineProvider.Instance.EventCoordinator.ReleaseEvents();
 			_RenderablesUpdated = false;
-			_EventsQueued = false;
 			_Commit = null;
 		}
 
@@ -130,7 +121,6 @@ namespace Core.App
 				_RenderablesUpdated = true;
 			var changed = new Model.IObj[] { obj };
 			AppPipelineProvider.Instance.EventCoordinator.QueueObjInFeedEvent(existing == null ? changed : NoObjs, existing == null ? NoObjs : changed, NoObjs);
-			_EventsQueued = true;
 
 			// A new object from someone else, not blocked, newer than the feed was read, counts as
 			// unread there (as PictureProcessor counts pictures).
@@ -161,7 +151,6 @@ namespace Core.App
 			{
 				storage.DeleteObject(deleted, typeof(Model.DbObj));
 				AppPipelineProvider.Instance.EventCoordinator.QueueObjInFeedEvent(NoObjs, NoObjs, new Model.IObj[] { deleted });
-				_EventsQueued = true;
 			}
 		}
 

@@ -189,6 +189,9 @@ namespace Core.Messaging
                     // PostBatch runs only after a successful commit, so processors announce work
                     // such as blob fetches only for data that was saved.
                     persistentProc.PostBatch();
+                    // What the batch's actions changed and queued with the event coordinator is
+                    // told now that it is stored.
+                    App.AppPipelineProvider.Instance.EventCoordinator.ReleaseEvents();
                     tcs.SetResult(null);
                 } catch (Exception ex)
                 {

@@ -1,0 +1,47 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Core;
+using Core.App;
+using Core.Messaging;
+using Core.Model;
+using Gartevia;
+using Xunit;
+
+namespace Tests.Core
+{
+    /// <summary>
+    /// What the user does as themselves: their profile.
+    /// </summary>
+    public partial class ViewModelTests
+    {
+        // An identity this device owns, as a sign-up leaves it, without the account (the
+        // service's channel stays closed, and the tests that need no account keep theirs); made
+        // once for the tests that need it.
+        static readonly Lazy<Task> Owned = new Lazy<Task>(async () =>
+        {
+            await AppSupport.StartupApplicationTask;
+            var phone = new List<string> { "phone:+15550100100" };
+            await Processor.ProcessActionAsync((storage, commit) =>
+            {
+                var identity = ContactProcessor.AddOrUpdateIdentity(storage, commit, RawIdentity.Parse(phone[0]));
+                identity.Owned = true;
+                storage.UpdateObject(identity);
+                storage.Messaging.EnsureOwnedIdentities(phone);
+            });
+            YeouijuStorageContext.MessagingContext.BroadcastIdentityChange(phone, new List<string>());
+        });
+
+        [Fact]
+        public async Task TheUsersNewNameIsToldToTheSignUpWaitingForIt()
+        {
+            await Owned.Value;
+            var changed = new TaskCompletionSource<SignupViewModel.Account.ChangeFlags>();
+            SignupViewModel.Account.SharedInstance.ProfileChanged += (s, e) => changed.TrySetResult(e.changeFlags);
+
+            await ActionUtility.ChangeProfile("Pat Doe", null);
+            Assert.Same(changed.Task, await Task.WhenAny(changed.Task, Task.Delay(10000)));
+            Assert.True(changed.Task.Result.HasFlag(SignupViewModel.Account.ChangeFlags.FullName));
+        }
+    }
+}
