@@ -135,6 +135,8 @@ namespace Core.Messaging {
         }
 
         private async Task ConsumeLoop() {
+            // The account the fetches ask for its own records (its last-read marker) with.
+            _Account = (await _GarteviaClient.GetAccountClusterAsync()).Account;
             var method_list = new Dictionary<string, Action<object>>();
 
             // One handler serves every push type and dispatches on the runtime type. Types not
