@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -24,13 +25,16 @@ namespace Tests.Core
             [DataMember(Name = "r")] public LDDeviceToClusterResponseContainer Response;
         }
 
-        // A cluster on a local socket: answers keep-alive pings, and a dirty-feeds request with a
-        // 30 window, or refuses it when it asks from before time.
-        class LocalCluster : IDisposable
+        // A cluster on a local socket: answers keep-alive pings, a dirty-feeds request with a
+        // 30 window (or refuses it when it asks from before time), and blob tickets: a blob is
+        // put to and got from the cluster's own address, where it keeps the blobs put to it.
+        internal class LocalCluster : IDisposable
         {
             readonly HttpListener _Listener = new HttpListener();
             public readonly int Port;
             public long? Since;
+            public readonly System.Collections.Concurrent.ConcurrentDictionary<string, byte[]> Blobs = new System.Collections.Concurrent.ConcurrentDictionary<string, byte[]>();
+            public int Verified;
 
             public LocalCluster()
             {
@@ -52,9 +56,39 @@ namespace Tests.Core
                 }
             }
 
+            string BlobUrl(byte[] hash)
+            {
+                return String.Format("http://localhost:{0}/blob/{1}", Port, CommonUtils.HashAsString(hash));
+            }
+
             async Task Serve()
             {
-                var context = await _Listener.GetContextAsync();
+                while (_Listener.IsListening)
+                {
+                    HttpListenerContext context;
+                    try { context = await _Listener.GetContextAsync(); } catch (Exception) { return; }
+                    if (context.Request.IsWebSocketRequest)
+                    {
+                        var ignored = Task.Run(() => Socket(context));
+                        continue;
+                    }
+                    var path = context.Request.Url.AbsolutePath;
+                    if (context.Request.HttpMethod == "PUT")
+                    {
+                        var body = new MemoryStream();
+                        await context.Request.InputStream.CopyToAsync(body);
+                        Blobs[path] = body.ToArray();
+                    }
+                    else if (Blobs.ContainsKey(path))
+                        await context.Response.OutputStream.WriteAsync(Blobs[path], 0, Blobs[path].Length);
+                    else
+                        context.Response.StatusCode = 404;
+                    context.Response.Close();
+                }
+            }
+
+            async Task Socket(HttpListenerContext context)
+            {
                 var socket = (await context.AcceptWebSocketAsync(null)).WebSocket;
                 var buffer = new byte[65536];
                 while (socket.State == WebSocketState.Open)
@@ -66,9 +100,27 @@ namespace Tests.Core
                     Array.Copy(buffer, bytes, received.Count);
                     var request = ((Frame)JsonUtils.DeserializeSmile(bytes, typeof(Frame))).Request;
                     var response = new LDDeviceToClusterResponseContainer { SequenceNumber = request.SequenceNumber };
+                    var blob = request.Blob;
                     if (request.Ping != null)
                     {
                         response.Ping = new LDPingResponse { UtcMillis = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() };
+                    }
+                    else if (blob != null && blob.GetUploadTicket != null)
+                    {
+                        var hash = blob.GetUploadTicket.Metadata.Hash;
+                        response.Blob = new LDClusterOrDeviceToClusterBlobResponseProtocol { GetUploadTicketResponse = new LDGetUploadTicketResponse { BlobUploadTicket = new LDBlobUploadTicket {
+                            UploadUrl = BlobUrl(hash), UploadHeaders = new Dictionary<string, string> { { "Content-Type", blob.GetUploadTicket.Metadata.MimeType } },
+                            BlobLinkString = "gartevia://TEST/blob/" + CommonUtils.ToWebSafeBase64(hash) } } };
+                    }
+                    else if (blob != null && blob.VerifyUploadCompleted != null)
+                    {
+                        Verified++;
+                        response.Simple = new LDSimpleResponse();
+                    }
+                    else if (blob != null && blob.GetDownloadTicket != null)
+                    {
+                        var hash = GarteviaBlobProcessor.HashForGarteviaUrl(blob.GetDownloadTicket.BlobLinkString);
+                        response.Blob = new LDClusterOrDeviceToClusterBlobResponseProtocol { GetDownloadTicketResponse = new LDGetDownloadTicketResponse { BlobDownloadTicket = new LDBlobDownloadTicket { Url = BlobUrl(hash) } } };
                     }
                     else if (request.Inbox.GetDirtyFeeds.Since < 0)
                     {

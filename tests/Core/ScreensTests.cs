@@ -15,9 +15,10 @@ namespace Tests.Core
 {
     /// <summary>
     /// The Box client's requests, answered by a handler in the test that records them.
-    /// StallableHttp's handler is process-wide, so these run one at a time.
+    /// StallableHttp's handler is process-wide, and the app's own requests go through it too, so
+    /// these run one at a time with the app's tests.
     /// </summary>
-    [Collection("StallableHttp")]
+    [Collection("AppHome")]
     public partial class ScreensTests
     {
         class RecordingHandler : HttpMessageHandler

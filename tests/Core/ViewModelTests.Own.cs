@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Threading.Tasks;
 using Core;
 using Core.App;
@@ -11,7 +12,7 @@ using Xunit;
 namespace Tests.Core
 {
     /// <summary>
-    /// What the user does as themselves: their profile.
+    /// What the user does as themselves: their profile, the pictures they send.
     /// </summary>
     public partial class ViewModelTests
     {
@@ -42,6 +43,22 @@ namespace Tests.Core
             await ActionUtility.ChangeProfile("Pat Doe", null);
             Assert.Same(changed.Task, await Task.WhenAny(changed.Task, Task.Delay(10000)));
             Assert.True(changed.Task.Result.HasFlag(SignupViewModel.Account.ChangeFlags.FullName));
+        }
+
+        [Fact]
+        public async Task APictureSentToAChatShowsThereAtOnceWithItsBlobsKeptUnderTheirHashes()
+        {
+            await Owned.Value;
+            var chat = await KnownChat("picture");
+            var feedId = Shared.Storage.Locked(sc => sc.GetObjectByKey<Feed>(chat.Encoded)).Id;
+            byte[] image;
+            using (var asset = PlatformUtils.GetAssetStream("Shared/DefaultFeedIcons/0.jpg"))
+                image = CommonUtils.ReadAsByteArray(asset);
+
+            await Sendable<IPictureObj>.Create(image).SendToFeedAsync(feedId);
+            var shown = Assert.Single(Shared.Storage.Locked(sc => sc.DatabaseConnection.Query<DbObj>("SELECT * FROM Obj WHERE FeedId=? AND Type='picture'", feedId)));
+            Assert.True(File.Exists(GarteviaBlobProcessor.LocalPathForBlob(shown.FullSizeHash)));
+            Assert.True(File.Exists(GarteviaBlobProcessor.LocalPathForBlob(shown.ThumbnailHash)));
         }
     }
 }

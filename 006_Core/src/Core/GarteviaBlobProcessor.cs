@@ -540,7 +540,22 @@ namespace Core
          * */
         public async Task<BlobUploadRecord> PerformUploadTask(PendingBlobUploadRequest blob_request)
         {
-            return null;
+            try
+            {
+                var remote = await HandleBlobUpload(blob_request);
+                SuccessfulUpload(blob_request, remote);
+                return remote;
+            }
+            catch (GarteviaException e) when (e.IsPermanent)
+            {
+                PermanentUploadFailure(blob_request, e);
+                throw;
+            }
+            catch (Exception e)
+            {
+                TemporaryUploadFailure(blob_request, e);
+                throw;
+            }
         }
 
         public static string LocalHttpUrlForBlob(byte[] blobHash, int? longEdge = null) {
@@ -863,9 +878,42 @@ namespace Core
             return hash;
         }
 
+        /// <summary>
+        /// Asks the cluster for an upload ticket for the blob, puts the blob's file to the ticket's
+        /// url with its headers (unless the service already holds it) and has the cluster verify
+        /// the upload. The record carries the ticket's link to the blob.
+        /// </summary>
         private async Task<BlobUploadRecord> HandleBlobUpload(PendingBlobUploadRequest request)
         {
-            return null;
+            var client = await _GarteviaClient.MsgClient;
+            var file = LocalPathForBlob(request.BlobHash);
+            var ticket = (await client.Call<LDGetUploadTicketResponse>(new LDGetUploadTicketRequest
+            {
+                Metadata = new LDBlobMetadata { Hash = request.BlobHash, Size = new FileInfo(file).Length, MimeType = request.MimeType },
+            })).BlobUploadTicket;
+            if (!ticket.AlreadyUploaded)
+            {
+                using (var stream = File.OpenRead(file))
+                {
+                    var put = new HttpRequestMessage(HttpMethod.Put, ticket.UploadUrl) { Content = new StreamContent(stream) };
+                    foreach (var header in ticket.UploadHeaders ?? new Dictionary<string, string>())
+                        if (!put.Headers.TryAddWithoutValidation(header.Key, header.Value))
+                            put.Content.Headers.TryAddWithoutValidation(header.Key, header.Value);
+                    HttpResponseMessage response;
+                    try
+                    {
+                        response = await StallableHttp.Client.SendAsync(put);
+                    }
+                    catch (HttpRequestException e)
+                    {
+                        throw new GarteviaNetworkException(e);
+                    }
+                    if (!response.IsSuccessStatusCode)
+                        throw new UnkownServerException(String.Format("Blob upload to {0} answered {1}", ticket.UploadUrl, (int)response.StatusCode));
+                }
+                await client.Call(new LDVerifyUploadCompletedRequest { BlobUploadTicket = ticket });
+            }
+            return new BlobUploadRecord { BlobLinkString = ticket.BlobLinkString };
         }
 
         private Dictionary<byte[], long> _InitialFailure = new Dictionary<byte[], long>(new ByteArrayComparer());
@@ -890,13 +938,6 @@ namespace Core
         private async Task SuccessfulDownload(PendingBlobDownloadRequest blob_request, string local_copy)
         {
             Logger.WriteLine("Downloaded successfully blobhash={0} request.originalPath={1} request.filter={2} request.parameters={3}", Util.Encode.Base64(blob_request.BlobHash), blob_request.OriginalPath, blob_request.Filter, blob_request.FilterParameters);
-            // An unfiltered request is satisfied by the raw downloaded file itself.
-            if (blob_request.Filter == BlobFilter.None)
-            {
-                blob_request.TaskCompletionSource.TrySetResult(local_copy);
-                return;
-            }
-
             try
             {
                 var handled = new HashSet<PendingBlobDownloadRequest>();
@@ -923,6 +964,12 @@ namespace Core
                         Logger.WriteLine("TBN{0}", request.GetHashCode());
 
                         handled.Add(request);
+                        // An unfiltered request is satisfied by the raw downloaded file itself.
+                        if (request.Filter == BlobFilter.None)
+                        {
+                            request.TaskCompletionSource.TrySetResult(local_copy);
+                            continue;
+                        }
                         // Each request may ask for a different filter or size, so each one gets
                         // its own derived file path.
                         var processed_path = GarteviaBlobProcessor.LocalPathForBlob(request.BlobHash, request.Filter, request.FilterParameters);
@@ -1048,7 +1095,41 @@ namespace Core
         /// </summary>
         private async Task<string> HandleBlobDownload(PendingBlobDownloadRequest request)
         {
-            throw new MissingBlobSourceException();
+            // The newest source first; a link of the service is fetched through a download ticket.
+            var source = App.Shared.Storage.Locked(sc => sc.Blob.GetBlobSources(request.BlobHash).OrderByDescending(x => x.Timestamp).Select(x => x.Source).FirstOrDefault());
+            if (source == null)
+                throw new MissingBlobSourceException();
+            var get = new HttpRequestMessage(HttpMethod.Get, source);
+            if (!source.StartsWith("http", StringComparison.Ordinal))
+            {
+                LDBlobDownloadTicket ticket;
+                try
+                {
+                    var client = await _GarteviaClient.MsgClient;
+                    ticket = (await client.Call<LDGetDownloadTicketResponse>(new LDGetDownloadTicketRequest { BlobLinkString = source })).BlobDownloadTicket;
+                }
+                catch (GarteviaNetworkException e)
+                {
+                    // A lost connection is tried again later; only the service's refusal fails the
+                    // download for good.
+                    throw new IOException(e.Message, e);
+                }
+                get = new HttpRequestMessage(HttpMethod.Get, ticket.Url);
+                foreach (var header in ticket.Headers ?? new Dictionary<string, string>())
+                    get.Headers.TryAddWithoutValidation(header.Key, header.Value);
+            }
+            using (var response = await StallableHttp.Client.SendAsync(get))
+            {
+                response.EnsureSuccessStatusCode();
+                // Kept where every blob is kept: written to a temporary file, then moved under its hash.
+                var tempFile = LocalPathForTempBlob(request.BlobHash);
+                Directory.CreateDirectory(Path.GetDirectoryName(tempFile));
+                using (var file = new FileStream(tempFile, FileMode.Create, FileAccess.Write))
+                    await response.Content.CopyToAsync(file);
+                var path = LocalPathForBlob(request.BlobHash);
+                Directory.CreateDirectory(Path.GetDirectoryName(path));
+                return CommonUtils.Overwrite(tempFile, path);
+            }
         }
 
         public void BlobSourcesAvailable(IEnumerable<byte[]> hashes)

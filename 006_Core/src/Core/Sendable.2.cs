@@ -797,6 +797,7 @@ namespace Core
                 // SaveAndHashBlob reads the attached stream here; a stream that was already read
                 // would produce a different hash.
                 var data = storage.SaveAndHashBlob(dataContainer.Stream);
+                property.SetValue(_RealObj, data);
 
                 blobUploader(
                     data,
