@@ -119,6 +119,24 @@ namespace Tests.Core
         }
 
         [Fact]
+        public async Task AContactTheServiceLinksIsListedOnceAndFoundByEachOfTheirAddresses()
+        {
+            var chat = await KnownChat("linked-contacts");
+            await Processor.ProcessLiveReceived(Message(chat, "!contact", new byte[] { 13 }, "eva",
+                "{\"c\":{\"a\":\"contact-eva\",\"n\":\"Eva Moss\",\"v\":1,\"b\":false,\"i\":[{\"t\":\"email\",\"p\":\"eva@example.com\"}]}}"));
+
+            var contacts = new ContactsViewModel();
+            // One row, the person's, which names both of their identities.
+            Assert.Equal("Eva Moss", Assert.Single(contacts.InitialVisibleItems, c => c.LinkedIdentities.Contains("email:eva@example.com")).ContactName);
+            Assert.Equal(new[] { "Eva Moss" }, Filter(contacts, "eva@ex"));
+            Assert.Equal(new[] { "Eva Moss" }, Filter(contacts, "eva mo"));
+
+            // An address added as a contact is looked up for a chat with it (there is none yet).
+            var ola = await ActionUtility.AddContactAsync("Ola", RawIdentity.Create("ola@example.com"));
+            Assert.Null(await ActionUtility.GetFeedForIdentities(new System.Collections.Generic.List<Identity> { ola }));
+        }
+
+        [Fact]
         public async Task AChatWithoutAPictureShowsADefaultPictureFromTheAssets()
         {
             await DatabaseHelpers.DatabaseCreationTask;

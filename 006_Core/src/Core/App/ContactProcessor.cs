@@ -115,13 +115,18 @@ namespace Core.App
 				changed = true;
 			}
 
+			// A new identity is written at once, so that its place in the contact lists (columns of
+			// the app model's Identity, below) is written on its row.
 			if (isNew)
-				storage.InsertObject(stored);
+				storage.InsertDirect(stored);
 			var linkTo = account ?? inviter;
-			if (linkTo != null && LinkToAccount(storage, stored, linkTo, upToDate))
+			var linked = linkTo != null && LinkToAccount(storage, stored, linkTo, upToDate);
+			if (linked)
 				changed = true;
-			if (changed && !isNew)
+			if (changed)
 				storage.UpdateObject(stored);
+			if (isNew || linked)
+				ListAsContact(storage, stored, linkTo, identity.Type == RawIdentity.IdentityType.Gartevia || stored.HasAppDate != null);
 
 			if (changed && mute != true)
 				AppPipelineProvider.Instance.EventCoordinator.QueueIdentityChangedEvent(stored);
@@ -206,8 +211,37 @@ namespace Core.App
 		}
 
 		/// <summary>
-		/// Links the identity to the account, storing the account on first sight; the account's
-		/// own identity becomes its master. Returns whether the identity changed.
+		/// The contact lists list a person once, through the link their own identity leads, which
+		/// names all of their identities: an identity of an account goes in the link of the
+		/// account's identity (leaving a link of its own), any other in a link of its own. hasApp
+		/// marks an account's identity, or one known to use the app.
+		/// </summary>
+		private static void ListAsContact(Messaging.YeouijuStorageContext storage, Model.Identity identity, string account, bool hasApp)
+		{
+			var token = account == null ? identity.Principal : RawIdentity.Create(account, RawIdentity.IdentityType.Gartevia).ToString();
+			var own = storage.GetObjectByKey<IdentityLink>(identity.Principal);
+			if (own != null && token != identity.Principal)
+				storage.DeleteObject(own);
+			var link = storage.GetObjectByKey<IdentityLink>(token);
+			if (link == null)
+			{
+				link = new IdentityLink { LinkingToken = token };
+				storage.InsertObject(link);
+			}
+			if (token == identity.Principal)
+				link.MasterIdentity = identity.Id;
+			var linked = link.LinkedIdentities;
+			if (!linked.Contains(identity.Principal))
+				linked.Add(identity.Principal);
+			link.LinkedIdentities = linked;
+			storage.UpdateObject(link);
+			storage.DatabaseConnection.Execute("UPDATE Identity SET LinkingTokenId=?, HasApp=MAX(IFNULL(HasApp, 0), ?) WHERE Id=?", link.Id, hasApp, identity.Id);
+		}
+
+		/// <summary>
+		/// Links the identity to the account, storing the account (one of the service's) on first
+		/// sight; the account's own identity becomes its master. Returns whether the identity
+		/// changed.
 		/// </summary>
 		private static bool LinkToAccount(Messaging.YeouijuStorageContext storage, Model.Identity identity, string account, bool upToDate)
 		{
@@ -215,7 +249,7 @@ namespace Core.App
 			var isNew = stored == null;
 			var accountChanged = false;
 			if (isNew)
-				stored = new Model.MAccount { Account = account };
+				stored = new Model.MAccount { Account = account, Real = true };
 
 			var linked = stored.LinkedIdentities;
 			if (!linked.Contains(identity.Principal))

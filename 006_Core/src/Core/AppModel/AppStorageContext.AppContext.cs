@@ -162,7 +162,7 @@ namespace Core.AppModel
 			[Ignore]
 			public string ContactName
 			{
-				get { return Name; }
+				get { return Name ?? ParsedPrincipal.FakeName; }
 			}
 
 			[Ignore]
