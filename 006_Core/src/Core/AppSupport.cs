@@ -496,7 +496,7 @@ namespace Core
                 RequestedCluster = RequestedCluster,
             };
 
-            await idpClient.Call<LDAccountDetailsResponse>(request);
+            await ClaimAccountAsync(await idpClient.Call<LDAccountDetailsResponse>(request), null);
         }
 
 
@@ -513,8 +513,10 @@ namespace Core
             List<Identity> initial = null;
             var try_again_evt = new AsyncManualResetEvent(false);
 
+            // A push of the identity provider (the device's registration changed, as when an
+            // e-mail link is followed) has the device take the account it is now linked to.
             WsRpcClient<LDDeviceToIdpRequestContainer, LDDeviceToIdpResponseContainer>.PushDelegate
-                pusher = push => try_again_evt.Set();
+                pusher = push => TryUpdateDevice(true).ContinueWith(t => try_again_evt.Set());
             WsRpcClient<LDDeviceToIdpRequestContainer, LDDeviceToIdpResponseContainer>.DisconnectedDelegate
                 disconer = () => try_again_evt.Set();
             idpClient.Push += pusher;
