@@ -147,6 +147,7 @@ namespace Core
                 storage.UpdateObject (identity);
 
                 var update = new YJProfileUpdate () {
+                    Requester = principal,
                     Name = name,
                     Thumbnail = thumb,
                 };
