@@ -47,6 +47,7 @@ namespace App.Droid
         public static void OnCreate(Context context)
         {
             BaseActivityCore.RegisterCrashHandlerIfNecessary(context);
+            AppSupport.ObjNotificationHandler = (storage, obj, timestamp) => NotificationState.InstanceTask.Result.SetObjNotificationForFeed(storage, obj, timestamp);
         }
 
         public static void OnTrimMemory(TrimMemory level)

@@ -141,6 +141,24 @@ namespace Tests.Core
         }
 
         [Fact]
+        public async Task ANewMessageFromSomeoneElseIsNotified()
+        {
+            var chat = await KnownChat("notified");
+            AppSupport.InitialInstall = JavaMilliTime.Now - 60000;
+            var notified = new System.Collections.Generic.List<DbObj>();
+            AppSupport.ObjNotificationHandler = (storage, obj, timestamp) => notified.Add(obj);
+            try
+            {
+                await Processor.ProcessLiveReceived(Message(chat, "text", new byte[] { 70 }, "ann", "{\"text\":\"ping\"}"));
+            }
+            finally
+            {
+                AppSupport.ObjNotificationHandler = null;
+            }
+            Assert.Equal("ping", Assert.Single(notified).Text);
+        }
+
+        [Fact]
         public async Task LikesOnAMessageAreTalliedPerPersonAndAWithdrawnOrDeletedLikeIsTakenOff()
         {
             var chat = await KnownChat("likes");

@@ -123,7 +123,7 @@ namespace Core.App
 			AppPipelineProvider.Instance.EventCoordinator.QueueObjInFeedEvent(existing == null ? changed : NoObjs, existing == null ? NoObjs : changed, NoObjs);
 
 			// A new object from someone else, not blocked, newer than the feed was read, counts as
-			// unread there (as PictureProcessor counts pictures).
+			// unread there (as PictureProcessor counts pictures) and is notified.
 			if (existing == null && storage.Messaging.Device.Account != msg.Owner && feed.Id != AppSupport.CurrentFeedId
 				&& obj.ServerTimestamp > (feed.LastReadTime ?? AppSupport.InitialInstall) && IsInterestingUpdate(obj))
 			{
@@ -132,6 +132,7 @@ namespace Core.App
 				{
 					feed.NumUnread++;
 					storage.UpdateObject(feed);
+					AppSupport.Shared.SetObjNotification(storage, obj, obj.ServerTimestamp);
 				}
 			}
 
