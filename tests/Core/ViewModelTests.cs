@@ -103,6 +103,43 @@ namespace Tests.Core
         }
 
         [Fact]
+        public async Task ANewChatInvitesATypedAddressIsNamedAfterItsMembersAndItsScreensAreToldOfEachChange()
+        {
+            await AppSupport.StartupApplicationTask;
+            var gil = await AddPerson("newchat-gil", "Gil Ray");
+            var feeds = new System.Collections.Concurrent.BlockingCollection<long>();
+            var members = new System.Collections.Concurrent.BlockingCollection<long>();
+            AppPipelineProvider.Instance.EventCoordinator.FeedChanged += (s, e) => feeds.Add(e.Feed.Id);
+            AppPipelineProvider.Instance.EventCoordinator.FeedMemberChanged += (s, e) => members.Add(e.Member.FeedId);
+            Func<long, System.Collections.Concurrent.BlockingCollection<long>, bool> told = (id, seen) =>
+            {
+                long next;
+                while (seen.TryTake(out next, 10000))
+                    if (next == id)
+                        return true;
+                return false;
+            };
+            var typed = new AddFeedMembersViewModel.SelectedEntity { Text = "kim@example.com" };
+
+            var chat = await new AddFeedMembersViewModel().GetChatWithIdentities(null, Chosen(gil).Append(typed).ToList(), AddFeedMembersViewModel.FeedReuse.Prompt);
+            Func<Feed> stored = () => Shared.Storage.Locked(sc => sc.GetObjectById<Feed>(chat.Id));
+            Assert.Equal("Gil", stored().Name);
+            Assert.Equal(1, stored().MemberCount);
+            Assert.True(told(chat.Id, feeds));
+            // The typed address is a contact now, invited to the chat by its hash.
+            var kim = Shared.Storage.Locked(sc => sc.GetObjectByKey<Identity>("email:kim@example.com"));
+            var invited = Shared.Storage.Locked(sc => sc.DatabaseConnection.Table<MOutgoing>().ToList())
+                .Where(o => o.DataType == global::Core.Messaging.ControlMessageHandler.HANDLER_TYPE)
+                .Select(o => JsonUtils.DeserializeObject<global::Core.Messaging.ControlMessageHandler>(o.Data).Request.Message?.AddPendingInvitation)
+                .Where(i => i != null && i.Feed.Encoded == chat.Identifier);
+            Assert.Equal(Gartevia.LDIdentityHash.Create(kim.ParsedPrincipal).Hash, Assert.Single(invited).IdentityHash.Hash);
+
+            await FeedUtils.RemoveMemberFromFeed(chat, gil.Id);
+            Assert.True(told(chat.Id, members));
+            Assert.Equal(0, stored().MemberCount);
+        }
+
+        [Fact]
         public async Task TheContactsListFiltersStoredContactsByNameAndAddress()
         {
             await DatabaseHelpers.DatabaseCreationTask;

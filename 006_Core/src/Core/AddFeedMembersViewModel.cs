@@ -76,7 +76,11 @@ namespace Core
 			var recruits = new Dictionary<RawIdentity, string>();
 			var identities = new List<Identity>();
 			foreach (var idName in entities) {
-				// Safe unwrapping since initially we don't allow users to pick to-be-invited contacts
+				// A typed address has no identity yet: it is a contact to recruit.
+				if (idName.Identity == null) {
+					recruits[RawIdentity.Create(idName.Text)] = idName.Text;
+					continue;
+				}
 				var identity = idName.Identity;
 				identities.Add(identity);
 			}
@@ -84,7 +88,7 @@ namespace Core
 			// (either because there were changes to the group or because they want
 			// to start a new one).
 			if ((existingFeed == null) || (reuse == FeedReuse.Create)) {
-				var feed = await FeedUtils.GetOrCreateChatWithIdentities(identities);
+				var feed = await FeedUtils.GetOrCreateChatWithIdentities(identities, recruits.Values.ToList());
 				return feed;
 			}
 

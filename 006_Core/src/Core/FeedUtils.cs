@@ -77,7 +77,7 @@ namespace Core
 			lock (storage) {
 				foreach (var recruit in recruits) {
 					try {
-						var recruitRawIdentity = RawIdentity.Create (recruit, RawIdentity.IdentityType.Unknown);
+						var recruitRawIdentity = RawIdentity.Create (recruit);
 						var toRecruit = storage.GetObjectByKey<Identity> (recruitRawIdentity.ToString ());
 						if (toRecruit == null) {
 							// Unknown recruits must be inserted as contacts first and then reread;
@@ -165,9 +165,10 @@ namespace Core
 					var mContact = storage.GetObjectByKey<Identity> (contact.Principal);
 					var account = storage.GetObjectById<MAccount> (mContact.AccountId);
 					nonOwnedContacts.Add (mContact);
-					// Identities behind a real account are added as members. All others become
-					// pending invitations sent by identity hash.
-					if (account.Real) {
+					// Identities behind a real account are added as members. All others (an address
+					// no account is known for yet among them) become pending invitations sent by
+					// identity hash.
+					if (account != null && account.Real) {
 						accounts.Add (account);
 					} else {
 						identities.Add (mContact);
@@ -322,6 +323,11 @@ namespace Core
 			GarteviaMessageProcessor.CheckProcessorThread (storage);
 
 			if (!feed.IsControl) {
+				// The queries below read the members from the database: the batch's changes (a
+				// member it added) are written first.
+				storage.FlushChanges ();
+				feed.MemberCount = storage.App.IdentitiesForFeed (feed).Count;
+				storage.UpdateObject (feed);
 				if (string.IsNullOrEmpty (feed.SpecifiedName)) {
 					// The idea being if the name specified is YOU for a 1:1 conversation, and your name's not filled in yet, we'll skip short-circuit.
 					if (person == null || !string.IsNullOrEmpty (person.Name)) {
