@@ -40,6 +40,7 @@ namespace Core.App
 			}
 
 			storage.UpdateObject (feed);
+			AppPipelineProvider.Instance.EventCoordinator.QueueFeedChangedEvent (feed);
 
 			// defer updates as much as possible, they fire off other things
 			if (feed.Favorite)
