@@ -121,7 +121,7 @@ namespace App.Droid.FeedContentViews
 			Task.Run (async delegate {
 				await AppSupport.Shared.GarteviaClient.GetBlobPathAndRelease(
 					feedKey,
-					obj.FileHash,
+					obj.AudioHash,
 					id => {},
 					path => PlayAudio (path, obj.MimeType, instanceCancellationSource.Token, msOffset),
 					e1 => {}
