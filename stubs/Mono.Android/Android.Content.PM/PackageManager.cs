@@ -292,7 +292,9 @@ namespace Android.Content.PM
             return info.LoadIcon(this);
         }
 
-        public virtual bool HasSystemFeature(string name) => false;
+        // The device has a microphone where the setting names what it records (AudioRecord).
+        public virtual bool HasSystemFeature(string name) =>
+            name == FeatureMicrophone && Environment.GetEnvironmentVariable(Android.Media.AudioRecord.RecordingVariable) != null;
 
         public virtual void SetComponentEnabledSetting(ComponentName componentName, ComponentEnabledState newState, ComponentEnableOption flags)
         {
