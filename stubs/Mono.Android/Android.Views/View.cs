@@ -651,17 +651,20 @@ namespace Android.Views
         {
             if (!Enabled)
                 return false;
+            return TouchListened(e) || OnTouchEvent(e);
+        }
+
+        // Whether the touch listener or a Touch handler took the touch.
+        internal bool TouchListened(MotionEvent e)
+        {
             if (_OnTouchListener != null && _OnTouchListener.OnTouch(this, e))
                 return true;
             var touch = Touch;
-            if (touch != null)
-            {
-                var args = new TouchEventArgs(true, e);
-                touch(this, args);
-                if (args.Handled)
-                    return true;
-            }
-            return OnTouchEvent(e);
+            if (touch == null)
+                return false;
+            var args = new TouchEventArgs(true, e);
+            touch(this, args);
+            return args.Handled;
         }
 
         public virtual bool OnTouchEvent(MotionEvent e)

@@ -4,8 +4,9 @@
 //   tap KEY          a click on what shows KEY: a shown text or a view's id name (Resource.Id). A
 //                    dialog over the screen takes it (its buttons, items and views); else the
 //                    screen, a row of a list getting its item click; else a notification (its
-//                    content intent).
-//   long KEY         a long press on it
+//                    content intent). KEY may be "ID in TEXT": the view of that id nearest
+//                    around what shows TEXT (the like button in a message's row, say).
+//   long KEY         a long press on it (a view that takes the touch itself is held two seconds)
 //   type KEY TEXT    TEXT typed into the text field KEY (a KEY with spaces goes in quotes)
 //   enter [KEY]      the keyboard's action key (Done) in the text field KEY, else the focused one
 //   menu [KEY]       the options menu: listed, or its item KEY chosen (home: the action bar's up)
@@ -212,8 +213,18 @@ namespace Android.Host
         }
 
         // A view whose id has the name KEY, else one that shows KEY (its text or hint), else one whose text holds it.
+        // ID in TEXT: the view of that id nearest around the one that shows TEXT (in its row of a list, say).
         View Find(View root, string key)
         {
+            var split = key.IndexOf(" in ", StringComparison.Ordinal);
+            if (split > 0 && App.Resources.GetIdentifier(key.Substring(0, split), "id", null) != 0)
+            {
+                var near = Find(root, key.Substring(split + 4).Trim('"'));
+                for (var around = near?.Parent as View; around != null; around = around.Parent as View)
+                    if (Find(around, key.Substring(0, split)) is View inside)
+                        return inside;
+                return null;
+            }
             var id = App.Resources.GetIdentifier(key, "id", null);
             var views = Walk(root).ToList();
             return views.FirstOrDefault(v => id != 0 && v.Id == id)
@@ -281,8 +292,10 @@ namespace Android.Host
         }
 
         // The touch goes to the view, else to the nearest one around it that takes it; a row of a list gets its item click.
-        static void Click(View view, bool longPress)
+        void Click(View view, bool longPress)
         {
+            if (Press(view, longPress))
+                return;
             for (var v = view; v != null; v = v.Parent as View)
             {
                 if (v.Parent is AdapterView list)
@@ -299,6 +312,57 @@ namespace Android.Host
                 if ((longPress ? v.PerformLongClick() : v.PerformClick()) || v.Clickable || v is CompoundButton)
                     return;
             }
+        }
+
+        // The finger comes down on the middle of the view, then lifts: the groups it lies in, from
+        // the window in, see it first (OnInterceptTouchEvent), then the views under it, the
+        // innermost first, through their touch listeners. One that takes the touch sees the lift
+        // too, at once for a tap, after two seconds for a long press, and the press is its alone
+        // (true).
+        bool Press(View view, bool longPress)
+        {
+            var path = new List<(View, float, float)>();
+            float x = view.Width / 2f, y = view.Height / 2f;
+            for (var v = view; v != null; )
+            {
+                path.Add((v, x, y));
+                View inner = null;
+                if (v is ViewGroup g)
+                    for (var i = g.ChildCount - 1; i >= 0 && inner == null; i--)
+                    {
+                        var c = g.GetChildAt(i);
+                        if (c.Visibility == ViewStates.Visible && x >= c.Left && x < c.Right && y >= c.Top && y < c.Bottom)
+                        {
+                            inner = c;
+                            x -= c.Left - g.ScrollX;
+                            y -= c.Top - g.ScrollY;
+                        }
+                    }
+                v = inner;
+            }
+            (x, y) = (view.Width / 2f, view.Height / 2f);
+            for (var v = view; v.Parent is ViewGroup around; v = around)
+            {
+                x += v.Left - around.ScrollX;
+                y += v.Top - around.ScrollY;
+                path.Insert(0, (around, x, y));
+            }
+            var taker = -1;
+            foreach (var action in new[] { MotionEventActions.Down, MotionEventActions.Up })
+            {
+                var clock = Stopwatch.StartNew();
+                while (action == MotionEventActions.Up && longPress && taker >= 0 && clock.Elapsed.TotalSeconds < 2)
+                    Step();
+                foreach (var (v, vx, vy) in path)
+                    (v as ViewGroup)?.OnInterceptTouchEvent(MotionEvent.Obtain(0, 0, action, vx, vy, 0));
+                if (action == MotionEventActions.Down)
+                    for (var k = path.Count - 1; k >= 0 && taker < 0; k--)
+                        if (path[k].Item1.TouchListened(MotionEvent.Obtain(0, 0, action, path[k].Item2, path[k].Item3, 0)))
+                            taker = k;
+                if (action == MotionEventActions.Up && taker >= 0)
+                    path[taker].Item1.TouchListened(MotionEvent.Obtain(0, 0, action, path[taker].Item2, path[taker].Item3, 0));
+            }
+            return taker >= 0;
         }
 
         void Menu(string key)
