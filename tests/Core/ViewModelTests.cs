@@ -87,7 +87,7 @@ namespace Tests.Core
         }
 
         [Fact]
-        public async Task AnotherSetOfMembersThanTheChatsMakesANewChatOfThem()
+        public async Task PeoplePickedForAChatJoinIt()
         {
             await AppSupport.StartupApplicationTask;
             var ann = await AddPerson("other-ann", "Ann");
@@ -96,10 +96,10 @@ namespace Tests.Core
             var viewModel = new AddFeedMembersViewModel();
             var chat = await viewModel.GetChatWithIdentities(null, Chosen(ann, bob), AddFeedMembersViewModel.FeedReuse.Create);
 
-            var other = await viewModel.GetChatWithIdentities(null, Chosen(ann, cy), AddFeedMembersViewModel.FeedReuse.Prompt, chat);
-            Assert.NotEqual(chat.Id, other.Id);
-            Assert.Equal(new[] { ann.Id, cy.Id }.OrderBy(id => id), MemberIds(other));
-            Assert.Equal(new[] { ann.Id, bob.Id }.OrderBy(id => id), MemberIds(chat));
+            // The chat's settings pick Cy to add to it.
+            var joined = await viewModel.GetChatWithIdentities(null, Chosen(cy), AddFeedMembersViewModel.FeedReuse.Prompt, chat);
+            Assert.Equal(chat.Id, joined.Id);
+            Assert.Equal(new[] { ann.Id, bob.Id, cy.Id }.OrderBy(id => id), MemberIds(chat));
         }
 
         [Fact]
