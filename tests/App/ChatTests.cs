@@ -1,0 +1,72 @@
+using System.Linq;
+using Android.App;
+using Android.Content;
+using Android.Views;
+using Android.Widget;
+using App.Droid;
+using Xunit;
+
+namespace Tests.App
+{
+    [Collection("App")]
+    public class ChatTests
+    {
+        static Activity OpenChat(AppHost host, string name)
+        {
+            SignedIn.Ensure(host);
+            var chat = SignedIn.StoreChat(host, name);
+            return host.Start(typeof(FeedActivity), new Intent(host.Context, typeof(FeedActivity)).PutExtra("zaldaria.intent.extra.FEED_ID", chat.Id));
+        }
+
+        [Fact]
+        public void TheChatScreensAppDrawerListsItsBuiltInApps()
+        {
+            using (var host = new AppHost())
+            {
+                var screen = OpenChat(host, "Drawer chat");
+                host.RunUntil(() => screen.FindViewById(Resource.Id.button_drawer) != null);
+
+                screen.FindViewById(Resource.Id.button_drawer).PerformClick();
+                host.RunUntil(() => AppHost.Texts(screen.Window.DecorView).Contains("Add Picture"));
+                var texts = AppHost.Texts(screen.Window.DecorView);
+                Assert.Contains("Camera", texts);
+                Assert.Contains("Check-In", texts);
+            }
+        }
+
+        [Fact]
+        public void AMessagesLikeButtonTakesALikeAndALongPressOffersTheMessagesActions()
+        {
+            using (var host = new AppHost())
+            {
+                var screen = OpenChat(host, "Row chat");
+                var chatId = screen.Intent.GetLongExtra("zaldaria.intent.extra.FEED_ID", -1);
+                host.Wait(global::Core.Sendable.SendTextToFeed("see you there", chatId));
+                TextView text = null;
+                host.RunUntil(() => (text = Views(screen.Window.DecorView).OfType<TextView>().FirstOrDefault(t => t.Text == "see you there")) != null);
+                View row = text;
+                while (!(row.Parent is ListView))
+                    row = (View)row.Parent;
+
+                // The like button finds its row's holder: a tap sends a like, a long press offers
+                // the message's actions.
+                var like = row.FindViewById(Resource.Id.foc_like_image);
+                like.PerformClick();
+                like.PerformLongClick();
+                host.RunUntil(() => screen.FragmentManager.Fragments.OfType<DialogFragment>().Any(f => f.Dialog != null && f.Dialog.IsShowing));
+                var options = (AlertDialog)screen.FragmentManager.Fragments.OfType<DialogFragment>().First(f => f.Dialog.IsShowing).Dialog;
+                var items = Enumerable.Range(0, options.ListAdapter.Count).SelectMany(i => AppHost.Texts(options.ListAdapter.GetView(i, null, null)));
+                Assert.Contains("Delete", items);
+            }
+        }
+
+        static System.Collections.Generic.IEnumerable<View> Views(View v)
+        {
+            yield return v;
+            if (v is ViewGroup g)
+                for (var i = 0; i < g.ChildCount; i++)
+                    foreach (var x in Views(g.GetChildAt(i)))
+                        yield return x;
+        }
+    }
+}
