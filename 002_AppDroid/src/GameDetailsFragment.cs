@@ -147,6 +147,13 @@ namespace App.Droid
             _CloseButton = screen.FindViewById<ImageButton>(Resource.Id.backButton);
             _CloseButton.Click += OnClose;
 
+            var playButton = screen.FindViewById<Button>(Resource.Id.play_button);
+            playButton.Text = GamesListViewModel.LocalizedPlay;
+            playButton.Click += PlayGame;
+            var challengeButton = screen.FindViewById<Button>(Resource.Id.challenge_button);
+            challengeButton.Text = GamesListViewModel.LocalizedChallenge;
+            challengeButton.Click += StartChallenge;
+
             _BriefIntro = screen.FindViewById<View>(Resource.Id.gdBriefIntro);
             var gameName = _BriefIntro.FindViewById<TextView>(Resource.Id.gdbiName);
             gameName.Text = _App.Name;

@@ -99,6 +99,7 @@ namespace App.Droid {
 
             _GamesListView.Adapter = new AllGamesListItemAdapter(_ViewModel, _ViewModel.Factory, _Tracker, this);
             _GamesListView.ItemClick += OnGameItemClicked;
+            _GamesListView.ItemLongClick += OnGameItemLongClicked;
             // make sure we are opted into games feature
             if (!GamesUtil.IsGameBetaOptedIn) {
                 GamesUtil.OptInToGamesBeta();

@@ -624,8 +624,10 @@ namespace App.Droid
             // Challenges the restored previous gamer when that card is on top.
             if(_PreviousGamerView != null && _PreviousGamerView.Visibility == ViewStates.Visible && _PreviousGamer != null){
                 challengedAccount = _PreviousGamer.Account;
-            }else{
+            }else if(_CurrentGamer != null){
                 challengedAccount = _CurrentGamer.Account;
+            }else{
+                return;
             }
             String token = GamesUtil.TokenForNewChallenge(challengedAccount, _App.AppItem.ItemId);;
 
