@@ -90,6 +90,7 @@ namespace App.Droid
 			_SearchBox.Hint = Catalog.GetString("Search apps...", "Helper instructions to inform user what the text entry box at the top is for");
 			_SearchBox.TextChanged += SearchTextChanged;
 			_AllAppsListView.ItemClick += OnAppListItemClick;
+			_AllAppsListView.ItemLongClick += OnAppListItemLongClick;
 			_AllAppsListView.FastScrollEnabled = true;
 			_AllAppsListView.Adapter = new AllAppsListItemAdapter (_ViewModel, _ViewModel.Factory);			
 
