@@ -35,7 +35,7 @@ namespace App.Droid.ContactSyncAdapter
 			};
 
 			string selection = ContactsContract.RawContacts.InterfaceConsts.AccountType + "=?";
-			string[] selectionArgs = new string[]{ "us.zaldaria.omlet.contacts" };
+			string[] selectionArgs = new string[]{ "us.zaldaria.elvora.contacts" };
 
 			ICursor c = global::Android.App.Application.Context.ContentResolver.Query (ContactsContract.RawContacts.ContentUri, 
 				projection, selection, selectionArgs, null);

@@ -15,6 +15,7 @@ namespace Android.Accounts
         public const string KeyAccountName = "authAccount";
         public const string KeyAccountType = "accountType";
         public const string KeyAuthtoken = "authtoken";
+        public const string KeyIntent = "intent";
         public const string KeyAccountAuthenticatorResponse = "accountAuthenticatorResponse";
 
         static readonly AccountManager Shared = new AccountManager();
