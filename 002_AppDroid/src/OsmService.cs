@@ -130,7 +130,13 @@ namespace App.Droid
 			var action = intent.Action;
 			if(action == ActionDeliverContent || action == ActionDeliverMultiple) {
 				try {
-					SendContentActivity.SendContentFromIntent(this, intent, -1, null).Wait();
+					var feedUri = intent.GetParcelableExtra("zaldaria.intent.extra.FEED_URI") as Uri;
+					Feed feed = null;
+					if(feedUri != null) {
+						using(AppStorageContext sc = AppPipelineProvider.Instance.CreateStorageContext(null))
+							feed = OSMContentProvider.FeedForUri(sc, feedUri);
+					}
+					SendContentActivity.SendContentFromIntent(this, intent, feed != null ? feed.Id : -1, null).Wait();
 				} 
 				catch (Exception ex) {
 					Logger.WriteLine("Content delivery failed: {0}", ex);
