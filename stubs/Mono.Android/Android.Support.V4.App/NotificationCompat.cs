@@ -1,7 +1,8 @@
 // Stand-in for the Android support library's Android.Support.V4.App.NotificationCompat: builds a
 // notification. The builder keeps what it is given (title, text, style, actions, wearable
-// extensions...) and Build makes the Android.App.Notification of it.
+// extensions...) and Build makes the Android.App.Notification of it, with its title, text and actions.
 using System.Collections.Generic;
+using System.Linq;
 using Android.App;
 using Android.Content;
 using Android.Graphics;
@@ -73,6 +74,7 @@ namespace Android.Support.V4.App
             {
                 var n = new Notification
                 {
+                    Actions = Actions.Select(a => new Notification.Action(a.Icon, a.Title, a.ActionIntent)).ToArray(),
                     When = JavaSystem.CurrentTimeMillis(),
                     Icon = _SmallIcon,
                     TickerText = _Ticker,
