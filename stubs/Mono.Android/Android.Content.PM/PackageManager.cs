@@ -2,7 +2,8 @@
 // Only this app is installed. Its components are what its manifest attributes declare: the
 // activities ([Activity], with their [IntentFilter]s; a MainLauncher one answers MAIN/LAUNCHER),
 // found in the loaded assemblies; a disabled one (Enabled = false, unless turned on by
-// SetComponentEnabledSetting, or turned off there) is not found. No other package or activity answers.
+// SetComponentEnabledSetting, or turned off there) is not found. No other package or activity
+// answers; another app that calls in is known by its uid only (OtherApps, which the host fills).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -264,7 +265,10 @@ namespace Android.Content.PM
 
         public virtual IList<PackageInfo> GetInstalledPackages(PackageInfoFlags flags) => new List<PackageInfo> { GetPackageInfo(AndroidHost.PackageName, flags) };
 
-        public virtual string GetNameForUid(int uid) => uid == Android.OS.Process.MyUid() ? AndroidHost.PackageName : null;
+        // The other apps that have called into this one, by uid.
+        internal static readonly Dictionary<int, string> OtherApps = new Dictionary<int, string>();
+
+        public virtual string GetNameForUid(int uid) => uid == Android.OS.Process.MyUid() ? AndroidHost.PackageName : OtherApps.TryGetValue(uid, out var name) ? name : null;
 
         public virtual IList<ResolveInfo> QueryIntentActivities(Intent intent, PackageInfoFlags flags) =>
             intent == null ? new List<ResolveInfo>() : Components.Where(c => Matches(c, intent, flags)).Select(c => new ResolveInfo { ActivityInfo = Info(c) }).ToList();

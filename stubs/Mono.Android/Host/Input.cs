@@ -14,6 +14,7 @@
 //   pick PATH        the other app asked for a result answers with the file (Result.Ok and the
 //                    file's uri; a camera asked for a picture writes it where the app said)
 //   share TEXT|PATH  another app sends the text, or the file, to the app (ACTION_SEND)
+//   script, bind, call  a web page's script, or another app, calls into the app (see Calls.cs)
 // Any input brings the user back from another app that was started; one that was asked for a
 // result and not answered by pick answers Canceled.
 using System;
@@ -33,7 +34,7 @@ namespace Android.Host
 {
     public sealed partial class Runner
     {
-        const string Commands = "tap KEY, long KEY, type KEY TEXT, enter [KEY], menu [KEY], back, wait SECONDS, pick PATH, share TEXT|PATH";
+        const string Commands = "tap KEY, long KEY, type KEY TEXT, enter [KEY], menu [KEY], back, wait SECONDS, pick PATH, share TEXT|PATH, script BRIDGE.METHOD [ARG...], bind PACKAGE ACTION, call METHOD [ARG...]";
 
         readonly List<Dialog> _Dialogs = new List<Dialog>();
 
@@ -185,6 +186,15 @@ namespace Android.Host
                     break;
                 case "share":
                     Share(rest);
+                    break;
+                case "script":
+                    Script(rest);
+                    break;
+                case "bind":
+                    BindAs(rest);
+                    break;
+                case "call":
+                    Call(rest);
                     break;
                 default:
                     _Output.WriteLine("-- commands: " + Commands);
