@@ -59,6 +59,15 @@ namespace Tests.App
             }
         }
 
+        // A line of the runner's input (see Input.cs), then what it set going on the main loop.
+        public void Input(string line)
+        {
+            _Runner.Input(line);
+            while (_Runner.Step())
+            {
+            }
+        }
+
         public void Wait(Task task, int seconds = 30) => RunUntil(() => task.IsCompleted, seconds);
 
         public T Wait<T>(Task<T> task, int seconds = 30)

@@ -1,0 +1,26 @@
+using System.Linq;
+using Core.Model;
+using Xunit;
+
+namespace Tests.App
+{
+    [Collection("App")]
+    public class OsmServiceTests
+    {
+        [Fact]
+        public void AnotherAppBoundToTheServiceSendsATextToAChatAsItself()
+        {
+            using (var host = new AppHost())
+            {
+                SignedIn.Ensure(host);
+                var chat = SignedIn.StoreChat(host, "Notes");
+
+                host.Input("bind com.example.notes zaldaria.intent.action.BIND_SERVICE");
+                host.Input("call sendText content://zaldaria.osm/feeds/" + chat.Id + " \"hello from notes\"");
+
+                var sent = global::Core.App.Shared.Storage.Locked(sc => sc.App.ListObjBefore<DbObj>(chat.Id, long.MaxValue, 0));
+                Assert.Equal("com.example.notes", sent.Single(o => o.Text == "hello from notes").AppIdentifier);
+            }
+        }
+    }
+}
