@@ -30,8 +30,8 @@ namespace Tests.Core
 
         static void AddContact(string principal, string name)
         {
-            Shared.Storage.Locked(sc => ContactProcessor.AddOrUpdateIdentity(sc, Task.CompletedTask, principal, name,
-                hasCustomName: true, display: global::Core.AppModel.DisplayIdentityType.ExplicitShow));
+            global::Core.Messaging.Pipeline.SharedInstance.Client.MessageProcessor.ProcessActionAsync((sc, commit) => ContactProcessor.AddOrUpdateIdentity(sc, commit, principal, name,
+                hasCustomName: true, display: global::Core.AppModel.DisplayIdentityType.ExplicitShow)).Wait();
         }
 
         // Sets the filter and waits for the list the filter gives (it is worked out off the
@@ -103,6 +103,43 @@ namespace Tests.Core
         }
 
         [Fact]
+        public async Task ANewChatInvitesATypedAddressIsNamedAfterItsMembersAndItsScreensAreToldOfEachChange()
+        {
+            await AppSupport.StartupApplicationTask;
+            var gil = await AddPerson("newchat-gil", "Gil Ray");
+            var feeds = new System.Collections.Concurrent.BlockingCollection<long>();
+            var members = new System.Collections.Concurrent.BlockingCollection<long>();
+            AppPipelineProvider.Instance.EventCoordinator.FeedChanged += (s, e) => feeds.Add(e.Feed.Id);
+            AppPipelineProvider.Instance.EventCoordinator.FeedMemberChanged += (s, e) => members.Add(e.Member.FeedId);
+            Func<long, System.Collections.Concurrent.BlockingCollection<long>, bool> told = (id, seen) =>
+            {
+                long next;
+                while (seen.TryTake(out next, 10000))
+                    if (next == id)
+                        return true;
+                return false;
+            };
+            var typed = new AddFeedMembersViewModel.SelectedEntity { Text = "kim@example.com" };
+
+            var chat = await new AddFeedMembersViewModel().GetChatWithIdentities(null, Chosen(gil).Append(typed).ToList(), AddFeedMembersViewModel.FeedReuse.Prompt);
+            Func<Feed> stored = () => Shared.Storage.Locked(sc => sc.GetObjectById<Feed>(chat.Id));
+            Assert.Equal("Gil", stored().Name);
+            Assert.Equal(1, stored().MemberCount);
+            Assert.True(told(chat.Id, feeds));
+            // The typed address is a contact now, invited to the chat by its hash.
+            var kim = Shared.Storage.Locked(sc => sc.GetObjectByKey<Identity>("email:kim@example.com"));
+            var invited = Shared.Storage.Locked(sc => sc.DatabaseConnection.Table<MOutgoing>().ToList())
+                .Where(o => o.DataType == global::Core.Messaging.ControlMessageHandler.HANDLER_TYPE)
+                .Select(o => JsonUtils.DeserializeObject<global::Core.Messaging.ControlMessageHandler>(o.Data).Request.Message?.AddPendingInvitation)
+                .Where(i => i != null && i.Feed.Encoded == chat.Identifier);
+            Assert.Equal(Gartevia.LDIdentityHash.Create(kim.ParsedPrincipal).Hash, Assert.Single(invited).IdentityHash.Hash);
+
+            await FeedUtils.RemoveMemberFromFeed(chat, gil.Id);
+            Assert.True(told(chat.Id, members));
+            Assert.Equal(0, stored().MemberCount);
+        }
+
+        [Fact]
         public async Task TheContactsListFiltersStoredContactsByNameAndAddress()
         {
             await DatabaseHelpers.DatabaseCreationTask;
@@ -116,6 +153,24 @@ namespace Tests.Core
             Assert.Equal(new[] { "Cy Wu" }, Filter(contacts, "+1555"));
             // One letter matches only where a name or an address begins with it.
             Assert.Equal(new[] { "Bob Ray" }, Filter(contacts, "b"));
+        }
+
+        [Fact]
+        public async Task AContactTheServiceLinksIsListedOnceAndFoundByEachOfTheirAddresses()
+        {
+            var chat = await KnownChat("linked-contacts");
+            await Processor.ProcessLiveReceived(Message(chat, "!contact", new byte[] { 13 }, "eva",
+                "{\"c\":{\"a\":\"contact-eva\",\"n\":\"Eva Moss\",\"v\":1,\"b\":false,\"i\":[{\"t\":\"email\",\"p\":\"eva@example.com\"}]}}"));
+
+            var contacts = new ContactsViewModel();
+            // One row, the person's, which names both of their identities.
+            Assert.Equal("Eva Moss", Assert.Single(contacts.InitialVisibleItems, c => c.LinkedIdentities.Contains("email:eva@example.com")).ContactName);
+            Assert.Equal(new[] { "Eva Moss" }, Filter(contacts, "eva@ex"));
+            Assert.Equal(new[] { "Eva Moss" }, Filter(contacts, "eva mo"));
+
+            // An address added as a contact is looked up for a chat with it (there is none yet).
+            var ola = await ActionUtility.AddContactAsync("Ola", RawIdentity.Create("ola@example.com"));
+            Assert.Null(await ActionUtility.GetFeedForIdentities(new System.Collections.Generic.List<Identity> { ola }));
         }
 
         [Fact]
