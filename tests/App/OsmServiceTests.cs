@@ -1,4 +1,5 @@
 using System.Linq;
+using Android.Content;
 using Core.Model;
 using Xunit;
 
@@ -20,6 +21,22 @@ namespace Tests.App
 
                 var sent = global::Core.App.Shared.Storage.Locked(sc => sc.App.ListObjBefore<DbObj>(chat.Id, long.MaxValue, 0));
                 Assert.Equal("com.example.notes", sent.Single(o => o.Text == "hello from notes").AppIdentifier);
+            }
+        }
+
+        [Fact]
+        public void ContentDeliveredToTheServiceGoesToTheChatItsIntentNames()
+        {
+            using (var host = new AppHost())
+            {
+                SignedIn.Ensure(host);
+                var chat = SignedIn.StoreChat(host, "Deliveries");
+
+                var delivery = new Intent("zaldaria.intent.action.DELIVER_CONTENT").PutExtra("zaldaria.intent.extra.FEED_URI", Android.Net.Uri.Parse("content://zaldaria.osm/feeds/" + chat.Id));
+                delivery.ClipData = ClipData.NewPlainText("text", "delivered");
+                host.Context.StartService(delivery);
+
+                host.RunUntil(() => global::Core.App.Shared.Storage.Locked(sc => sc.App.ListObjBefore<DbObj>(chat.Id, long.MaxValue, 0)).Any(o => o.Text == "delivered"));
             }
         }
     }
