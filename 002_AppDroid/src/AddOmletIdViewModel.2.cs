@@ -25,17 +25,24 @@ namespace App.Droid
                 return new OmletIdResult (false, LocalizedOmletIdMsg_FirstWordInvalid);
 
             var identity = RawIdentity.Create (omletId, RawIdentity.IdentityType.OmletId);
+            // The identity provider's socket connects only while someone holds interest in it.
+            var idpClient = await Core.Messaging.Pipeline.SharedInstance.Client.IdpClient;
+            idpClient.IncrementInterest ();
             try {
-                var idpClient = await Core.Messaging.Pipeline.SharedInstance.Client.IdpClient;
-                await idpClient.Call<Gartevia.LDAccountDetailsResponse> (new Gartevia.LDLinkOmletIdentityRequest {
+                var details = await idpClient.Call<Gartevia.LDAccountDetailsResponse> (new Gartevia.LDLinkOmletIdentityRequest {
                     Account = AppSupport.Shared.MyAccount,
                     Identity = new Gartevia.LDIdentity { Principal = identity.Value, Type = identity.WireType },
                 });
+                // The account's identities, the new ID among them, become the device's owned ones.
+                if (details != null)
+                    await AppSupport.UpdateDeviceWithAccountDetails (details);
                 return new OmletIdResult (true, null);
             } catch (Core.Messaging.ApiException) {
                 return new OmletIdResult (false, LocalizedOmletIdMsg_Exist);
             } catch (Exception) {
                 return new OmletIdResult (false, LocalizedOmletIdMsg_SomethingWrong);
+            } finally {
+                idpClient.DecrementInterest ();
             }
         }
     }

@@ -68,6 +68,24 @@ namespace ChatServer
                 Changed();
                 return null;
             });
+            // An ID the user chose, linked to the device's account unless another account has it.
+            On<LDLinkOmletIdentityRequest>((session, request) =>
+            {
+                var account = AccountOf(session);
+                var identity = request.Identity;
+                if (account == null || identity == null || String.IsNullOrEmpty(identity.Principal))
+                    throw new Refusal("Unauthorized");
+                var holder = _Store.AccountByIdentity(identity.Type, identity.Principal);
+                if (holder != null && holder.Id != account)
+                    throw new Refusal("IdentityAlreadyExists", "another account has this ID");
+                if (holder == null)
+                {
+                    State.Accounts[account].Identities.Add(new LDIdentity { Type = identity.Type, Principal = identity.Principal });
+                    IdentityAdded(State.Accounts[account]);
+                    Changed();
+                }
+                return new LDAccountDetailsResponse { AccountDetails = Details(State.Accounts[account]) };
+            });
             // Another device of the account, by its public key.
             On<LDAddDeviceRequest>((session, request) =>
             {
