@@ -25,7 +25,7 @@ namespace App.Droid
         Theme = "@style/Theme.Styled.Actionbar.OverlayTransparent"
     )]
 
-    public class HomeActivityPhone : BaseSherlockActivity, FeedListFragment.IFeedListHandler, FavoritesFragment.IFavoritesHandler, SidebarFragment.ISidebarHandler, GroupHotspotsFragment.IHotspotHandler, Core.IUserProfileContext, IOmletHamburgerBack
+    public class HomeActivityPhone : BaseSherlockActivity, FeedListFragment.IFeedListHandler, FavoritesFragment.IFavoritesHandler, SidebarFragment.ISidebarHandler, GroupHotspotsFragment.IHotspotHandler, Core.IUserProfileContext, IOmletHamburgerBack, Core.Screens.BadgesHtmlProvider.INativeBinding
     {
         private View _MenuButton;
         private Com.Jeremyfeinstein.Slidingmenu.Lib.SlidingMenu _SlidingMenu;
@@ -495,6 +495,12 @@ namespace App.Droid
         }
 
         //FeedListFragment.IFeedListHandler
+        // The badges screen (BadgesFragment) opens in this activity; a badge of the user's own,
+        // tapped there, opens nothing further.
+        public void MyBadgeSelected(Core.BadgeManager.BadgeType badgeType)
+        {
+        }
+
         public void FeedSelected(long feedId, long objId = -1, Android.OS.Bundle bundle = null)
         {
             // Any open menu is closed before leaving, so the activity comes back showing content.

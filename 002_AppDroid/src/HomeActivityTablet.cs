@@ -10,7 +10,7 @@ using Com.Jeremyfeinstein.Slidingmenu.Lib;
 
 namespace App.Droid {
     [Activity(Label = "@string/app_name", LaunchMode = LaunchMode.SingleTask, Exported = true, WindowSoftInputMode = SoftInput.StateUnchanged)]
-    public class HomeActivityTablet : BaseSherlockActivity, FeedListFragment.IFeedListHandler, FavoritesFragment.IFavoritesHandler, SidebarFragment.ISidebarHandler, ISlidingMenuActivity, StickersFragment.StickerSelectedListener, GroupHotspotsFragment.IHotspotHandler, IFeedFragmentOwner, Core.IUserProfileContext, IOmletHamburgerBack {
+    public class HomeActivityTablet : BaseSherlockActivity, FeedListFragment.IFeedListHandler, FavoritesFragment.IFavoritesHandler, SidebarFragment.ISidebarHandler, ISlidingMenuActivity, StickersFragment.StickerSelectedListener, GroupHotspotsFragment.IHotspotHandler, IFeedFragmentOwner, Core.IUserProfileContext, IOmletHamburgerBack, Core.Screens.BadgesHtmlProvider.INativeBinding {
         private const string TagMenu = "1";
         private const string TagContent = "2";
         private const string TagSecondaryMenu = "3";
@@ -446,6 +446,12 @@ namespace App.Droid {
             intent.PutExtra(ExtraFeedId, feedId);
             StartActivity(intent);
             OverridePendingTransition(2130968603, 2130968604);
+        }
+
+        // The badges screen (BadgesFragment) opens in this activity; a badge of the user's own,
+        // tapped there, opens nothing further.
+        public void MyBadgeSelected(Core.BadgeManager.BadgeType badgeType)
+        {
         }
 
         public void FeedSelected(long feedId, long objId = -1L, Bundle bundle = null) {
