@@ -64,28 +64,25 @@ namespace Core
 				if (completeLogout != null)
 					completeLogout ();
 
-				// A custom exit action replaces the exit alert and app shutdown, and it runs on
-				// the thread pool. In that case the progress dialog is not closed on the success
-				// path.
+				// A custom exit action runs on the thread pool before the exit alert and app
+				// shutdown.
 				if (CustomExitAction != null) 
 				{
 					await Task.Run (CustomExitAction);
 				}
-				else
-				{
-					// Close the progress dialog first so the exit alert is not hidden behind it.
-					prog.TrySetResult (false);
 
-					ExceptionSupport.DieOnException(PlatformTasks.AlertDialog (
-					ctx, 
-					Vernacular.Catalog.GetString("Exiting"), 
-					Vernacular.Catalog.GetString("Elvora will now exit.", "https://translations.example/translation/2014_June_V1/AccountManagementHtmlProvider_214.jpg"))
-					.ContinueWith(t2  =>
-					{
-						PlatformUtils.Exit();
-					},
-					TaskScheduler.FromCurrentSynchronizationContext()));
-				}
+				// Close the progress dialog first so the exit alert is not hidden behind it.
+				prog.TrySetResult (false);
+
+				ExceptionSupport.DieOnException(PlatformTasks.AlertDialog (
+				ctx, 
+				Vernacular.Catalog.GetString("Exiting"), 
+				Vernacular.Catalog.GetString("Elvora will now exit.", "https://translations.example/translation/2014_June_V1/AccountManagementHtmlProvider_214.jpg"))
+				.ContinueWith(t2  =>
+				{
+					PlatformUtils.Exit();
+				},
+				TaskScheduler.FromCurrentSynchronizationContext()));
 			} catch (Exception e) {
 				prog.TrySetResult (false);
 				Logger.WriteLine ("failed to disable the push on logout: {0}", e);
