@@ -45,18 +45,22 @@ namespace Core.Html
         }
 
         /// <summary>
-        /// Whether the screen is in the foreground (resumed) now.
+        /// Completes once the screen is in the foreground (resumed): true; or once it is gone
+        /// (finished or destroyed) before that: false.
         /// </summary>
-        Task<bool> ForegroundActive()
+        async Task<bool> ForegroundActive()
         {
             object screen = this;
             var lifecycle = screen as IManagedLifecycle;
-            if (lifecycle != null)
-                return Task.FromResult(lifecycle.IsResumed && !lifecycle.IsDestroyed);
             var fragment = screen as Fragment;
-            if (fragment != null)
-                return Task.FromResult(fragment.IsResumed);
-            return Task.FromResult(!IsFinishedOrFinishing);
+            while (true)
+            {
+                if (lifecycle != null ? lifecycle.IsDestroyed : IsFinishedOrFinishing)
+                    return false;
+                if (lifecycle != null ? lifecycle.IsResumed : fragment != null ? fragment.IsResumed : true)
+                    return true;
+                await Task.Delay(100);
+            }
         }
 
         /// <summary>
