@@ -250,7 +250,7 @@ namespace Core
             else
             {
                 // first find out if a DF exists
-                var getDF = ActionUtility.GetDirectFeedAsync(Identity.Id, false);
+                var getDF = ActionUtility.GetFeedForIdentities(new List<Identity> { Identity });
                 // Reuses an existing direct feed when there is one. A new feed is created only
                 // after the user confirms the prompt.
                 ExceptionSupport.DieOnException(getDF.ContinueWith(task =>
@@ -271,7 +271,7 @@ namespace Core
 
         protected void StartDirectFeed(IUserProfileContext ctx)
         {
-            var createDF = ActionUtility.CreateDirectFeedAsync(Identity.Id);
+            var createDF = FeedUtils.GetOrCreateChatWithIdentities(new List<Identity> { Identity }, reuse: true);
             ExceptionSupport.DieOnException(createDF.ContinueWith(task =>
             {
                 var df = task.Result;
