@@ -504,6 +504,7 @@ namespace App.Droid
 			// The key must match the GivenId checked in GetAppItem, or lookups for this game will
 			// return null.
 			appItem.ItemId = LDUtils.CreateKey(new LDItemId{ItemType = LDItemId.ITEM_TYPE_APP, Creator = "elvora", GivenId = "elvora.flytrap"});
+			appItem.Json = JsonUtils.SerializeObject(new LDAppInfo{ UserMutableContainer = new LDItemInfoUserMutableContainer(){ AppInfoUserMutable = new LDAppInfoUserMutable() } });
 			var app = new FlyTrapAppItem(appItem);
 			return app;
 		}
@@ -512,6 +513,7 @@ namespace App.Droid
 		{
 			var appItem = new AppItem();
 			appItem.ItemId = LDUtils.CreateKey(new LDItemId{ItemType = LDItemId.ITEM_TYPE_APP, Creator = "elvora", GivenId = "elvora.riseofblob"});
+			appItem.Json = JsonUtils.SerializeObject(new LDAppInfo{ UserMutableContainer = new LDItemInfoUserMutableContainer(){ AppInfoUserMutable = new LDAppInfoUserMutable() } });
 			var app = new RiseOfTheBlobAppItem(appItem);
 			return app;
 		}
@@ -520,6 +522,7 @@ namespace App.Droid
 		{
 			var appItem = new AppItem();
 			appItem.ItemId = LDUtils.CreateKey(new LDItemId{ItemType = LDItemId.ITEM_TYPE_APP, Creator = "elvora", GivenId = "elvora.superomlet"});
+			appItem.Json = JsonUtils.SerializeObject(new LDAppInfo{ UserMutableContainer = new LDItemInfoUserMutableContainer(){ AppInfoUserMutable = new LDAppInfoUserMutable() } });
 			var app = new SuperOmletAppItem(appItem);
 			return app;
 		}
