@@ -43,6 +43,28 @@ namespace App.Droid
             get { return Items.Count; }
         }
 
+        // The view model's updates are followed while anyone observes the adapter.
+        public override void RegisterAdapterDataObserver(RecyclerView.AdapterDataObserver observer)
+        {
+            base.RegisterAdapterDataObserver(observer);
+            lock (_Observers)
+            {
+                if (_Observers.Count == 0)
+                    ViewModel.OnUpdate += OnUpdate;
+                _Observers.Add(observer);
+            }
+        }
+
+        public override void UnregisterAdapterDataObserver(RecyclerView.AdapterDataObserver observer)
+        {
+            base.UnregisterAdapterDataObserver(observer);
+            lock (_Observers)
+            {
+                if (_Observers.Remove(observer) && _Observers.Count == 0)
+                    ViewModel.OnUpdate -= OnUpdate;
+            }
+        }
+
         private void OnUpdate(object sender, EventArgs e)
         {
             // The observer set is locked, so registration on another thread can't change it
