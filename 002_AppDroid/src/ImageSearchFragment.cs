@@ -477,6 +477,9 @@ namespace App.Droid
             {
                 loadingLayout.Visibility = ViewStates.Gone;
                 _ImageGridView.SmoothScrollToPosition(0);
+                // The view model's word on an empty result (none found, or no connection).
+                if (message != null)
+                    Toast.MakeText(Activity, message, ToastLength.Long).Show();
             });
 
 			_imageItems.Clear ();

@@ -353,6 +353,9 @@ namespace App.Droid
                 {
                     _LoadingLayout.Visibility = ViewStates.Gone;
                     _ImageGridView.SmoothScrollToPosition(0);
+                    // The view model's word on an empty result (none found, or no connection).
+                    if (message != null)
+                        Toast.MakeText(Activity, message, ToastLength.Long).Show();
                 });
 
             
