@@ -271,7 +271,7 @@ namespace Core
 
         protected void StartDirectFeed(IUserProfileContext ctx)
         {
-            var createDF = FeedUtils.GetOrCreateChatWithIdentities(new List<Identity> { Identity }, reuse: true);
+            var createDF = ActionUtility.CreateDirectFeedAsync(Identity);
             ExceptionSupport.DieOnException(createDF.ContinueWith(task =>
             {
                 var df = task.Result;
