@@ -14,6 +14,8 @@
 //   pick PATH        the other app asked for a result answers with the file (Result.Ok and the
 //                    file's uri; a camera asked for a picture writes it where the app said)
 //   share TEXT|PATH  another app sends the text, or the file, to the app (ACTION_SEND)
+//   open URI         another app opens the link (ACTION_VIEW), as a browser or a phone's camera
+//                    reading a QR code does
 // Any input brings the user back from another app that was started; one that was asked for a
 // result and not answered by pick answers Canceled.
 using System;
@@ -33,7 +35,7 @@ namespace Android.Host
 {
     public sealed partial class Runner
     {
-        const string Commands = "tap KEY, long KEY, type KEY TEXT, enter [KEY], menu [KEY], back, wait SECONDS, pick PATH, share TEXT|PATH";
+        const string Commands = "tap KEY, long KEY, type KEY TEXT, enter [KEY], menu [KEY], back, wait SECONDS, pick PATH, share TEXT|PATH, open URI";
 
         readonly List<Dialog> _Dialogs = new List<Dialog>();
 
@@ -185,6 +187,9 @@ namespace Android.Host
                     break;
                 case "share":
                     Share(rest);
+                    break;
+                case "open":
+                    StartActivity(new HostRequest { Kind = HostRequestKind.StartActivity, Intent = new Intent(Intent.ActionView, Android.Net.Uri.Parse(rest.Trim('"'))).AddFlags(ActivityFlags.NewTask), Sender = App });
                     break;
                 default:
                     _Output.WriteLine("-- commands: " + Commands);

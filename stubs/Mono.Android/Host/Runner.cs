@@ -341,9 +341,35 @@ namespace Android.Host
                 if (!string.IsNullOrEmpty(s))
                     lines.Add(s);
             }
+            else if (v is ImageView image && (image.Drawable as Android.Graphics.Drawables.BitmapDrawable)?.Bitmap is Android.Graphics.Bitmap picture && QrCodeText(picture) is string link)
+                lines.Add("[QR code: " + link + "]");
             if (v is ViewGroup g)
                 for (var i = 0; i < g.ChildCount; i++)
                     Texts(g.GetChildAt(i), lines);
+        }
+
+        // What a QR code the picture shows says, as a phone's camera reads it (ZXing.Net's
+        // reader); null when it shows none.
+        static string QrCodeText(Android.Graphics.Bitmap picture)
+        {
+            if (picture.Width < 21 || picture.Height < 21)
+                return null;
+            var gray = new byte[picture.Width * picture.Height];
+            for (var y = 0; y < picture.Height; y++)
+                for (var x = 0; x < picture.Width; x++)
+                {
+                    var c = picture.GetPixel(x, y);
+                    gray[y * picture.Width + x] = (byte)((((c >> 16) & 255) * 30 + ((c >> 8) & 255) * 59 + (c & 255) * 11) / 100);
+                }
+            try
+            {
+                var source = new ZXing.RGBLuminanceSource(gray, picture.Width, picture.Height, ZXing.RGBLuminanceSource.BitmapFormat.Gray8);
+                return new ZXing.QrCode.QRCodeReader().decode(new ZXing.BinaryBitmap(new ZXing.Common.HybridBinarizer(source)))?.Text;
+            }
+            catch (ZXing.ReaderException)
+            {
+                return null;
+            }
         }
     }
 }
