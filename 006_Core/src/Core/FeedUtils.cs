@@ -77,7 +77,7 @@ namespace Core
 			lock (storage) {
 				foreach (var recruit in recruits) {
 					try {
-						var recruitRawIdentity = RawIdentity.Create (recruit, RawIdentity.IdentityType.Unknown);
+						var recruitRawIdentity = RawIdentity.Create (recruit);
 						var toRecruit = storage.GetObjectByKey<Identity> (recruitRawIdentity.ToString ());
 						if (toRecruit == null) {
 							// Unknown recruits must be inserted as contacts first and then reread;
@@ -165,9 +165,10 @@ namespace Core
 					var mContact = storage.GetObjectByKey<Identity> (contact.Principal);
 					var account = storage.GetObjectById<MAccount> (mContact.AccountId);
 					nonOwnedContacts.Add (mContact);
-					// Identities behind a real account are added as members. All others become
-					// pending invitations sent by identity hash.
-					if (account.Real) {
+					// Identities behind a real account are added as members. All others (an address
+					// no account is known for yet among them) become pending invitations sent by
+					// identity hash.
+					if (account != null && account.Real) {
 						accounts.Add (account);
 					} else {
 						identities.Add (mContact);
@@ -255,6 +256,7 @@ namespace Core
 				}
 				// We can't use the generic "remove identity from feed" methods because this is a request to "remove identity from feed ON ALL DEVICES". We don't actually want the feed list to change until the request returns.
 				if (storage.App.RemoveIdentityFromFeed (extraIdentity, feed)) {
+					App.AppPipelineProvider.Instance.EventCoordinator.QueueFeedMembershipChangedEvent (storage.GetObjectByKey<FeedMember> (new FeedMember { FeedId = feed.Id, IdentityId = extraIdentity.Id }.IdentityFeed));
 					UpdateFeedAutoProperties (storage, feed, extraIdentity);
 				}
 			});
@@ -321,6 +323,11 @@ namespace Core
 			GarteviaMessageProcessor.CheckProcessorThread (storage);
 
 			if (!feed.IsControl) {
+				// The queries below read the members from the database: the batch's changes (a
+				// member it added) are written first.
+				storage.FlushChanges ();
+				feed.MemberCount = storage.App.IdentitiesForFeed (feed).Count;
+				storage.UpdateObject (feed);
 				if (string.IsNullOrEmpty (feed.SpecifiedName)) {
 					// The idea being if the name specified is YOU for a 1:1 conversation, and your name's not filled in yet, we'll skip short-circuit.
 					if (person == null || !string.IsNullOrEmpty (person.Name)) {
@@ -333,6 +340,7 @@ namespace Core
 					feed.ThumbnailHash = ActionUtility.GenerateThumbnailHashForFeed (storage, feed);
 					storage.UpdateObject (feed);
 				}
+				App.AppPipelineProvider.Instance.EventCoordinator.QueueFeedChangedEvent (feed);
 			}
 		}
 
