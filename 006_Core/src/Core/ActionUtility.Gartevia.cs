@@ -55,8 +55,10 @@ namespace Core
         public static async Task<Model.Feed> GetFeedForIdentities(List<Model.Identity> identities, bool autocreate = false)
         {
             var members = Shared.Storage.Locked(sc => identities.Select(i => sc.GetObjectById<Identity>(i.Id)).ToList());
-            var feed = await GetFeedForIdentities(members, autocreate);
-            return feed == null ? null : Shared.Storage.Locked(sc => sc.GetObjectByKey<Model.Feed>(feed.Identifier));
+            var feed = await GetFeedForIdentities(members, false);
+            var found = feed == null ? null : Shared.Storage.Locked(sc => sc.GetObjectByKey<Model.Feed>(feed.Identifier));
+            // One made is made in the current model, which the chat screen reads.
+            return found == null && autocreate ? await FeedUtils.GetOrCreateChatWithIdentities(identities) : found;
         }
 
         /// <summary>
