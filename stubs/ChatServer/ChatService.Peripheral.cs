@@ -362,7 +362,7 @@ namespace ChatServer
                 StickerPackInfo = new LDStickerPackInfo
                 {
                     ImmutableContainer = new LDItemInfoImmutableContainer { StickerPackInfoImmutable = new LDStickerPackInfoImmutable { ItemId = id } },
-                    SystemMutableContainer = new LDItemInfoSystemMutableContainer { StickerPackInfoSystemMutable = new LDStickerPackInfoSystemMutable { CreationTimestamp = now } },
+                    SystemMutableContainer = new LDItemInfoSystemMutableContainer { StickerPackInfoSystemMutable = new LDStickerPackInfoSystemMutable { CreationTimestamp = now, Price = new LDPrice { Free = true } } },
                 },
             };
         }

@@ -769,6 +769,10 @@ namespace Core
                 progress.Report(new DownloadProgress (1f));
                 StickerProgress[stickerPack.Id] = new StickerDownloadProgress(progress, 100);
                 stickerPack.Pinned = true;
+                // Stored and told, so the sticker picker lists the pack.
+                lock (App.Shared.Storage)
+                    App.Shared.Storage.UpdateObject(stickerPack, null);
+                App.AppPipelineProvider.Instance.EventCoordinator.NotifyStickerItemUpdated(stickerPack);
             }  
         }
 
