@@ -284,7 +284,8 @@ namespace Android.Host
             shown.Value.ContentIntent?.Send();
         }
 
-        // The touch goes to the view, else to the nearest one around it that takes it; a row of a list gets its item click.
+        // The touch goes to the view, else to the nearest one around it that takes it (its touch
+        // handlers first, as a finger's down and up do); a row of a list gets its item click.
         static void Click(View view, bool longPress)
         {
             for (var v = view; v != null; v = v.Parent as View)
@@ -300,9 +301,17 @@ namespace Android.Host
                         list.PerformItemClick(v, position, list.GetItemIdAtPosition(position));
                     return;
                 }
+                if (!longPress && Touched(v))
+                    return;
                 if ((longPress ? v.PerformLongClick() : v.PerformClick()) || v.Clickable || v is CompoundButton)
                     return;
             }
+        }
+
+        static bool Touched(View v)
+        {
+            var down = v.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Down, 0, 0, 0));
+            return v.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Up, 0, 0, 0)) || down;
         }
 
         void Menu(string key)
