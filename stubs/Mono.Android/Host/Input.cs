@@ -15,6 +15,8 @@
 //                    file's uri; a camera asked for a picture writes it where the app said)
 //   share TEXT|PATH  another app sends the text, or the file, to the app (ACTION_SEND)
 //   script, bind, call  a web page's script, or another app, calls into the app (see Calls.cs)
+//   open URI         another app opens the link (ACTION_VIEW), as a browser or a phone's camera
+//                    reading a QR code does
 // Any input brings the user back from another app that was started; one that was asked for a
 // result and not answered by pick answers Canceled.
 using System;
@@ -34,7 +36,7 @@ namespace Android.Host
 {
     public sealed partial class Runner
     {
-        const string Commands = "tap KEY, long KEY, type KEY TEXT, enter [KEY], menu [KEY], back, wait SECONDS, pick PATH, share TEXT|PATH, script BRIDGE.METHOD [ARG...], bind PACKAGE ACTION, call METHOD [ARG...]";
+        const string Commands = "tap KEY, long KEY, type KEY TEXT, enter [KEY], menu [KEY], back, wait SECONDS, pick PATH, share TEXT|PATH, script BRIDGE.METHOD [ARG...], bind PACKAGE ACTION, call METHOD [ARG...], open URI";
 
         readonly List<Dialog> _Dialogs = new List<Dialog>();
 
@@ -196,6 +198,9 @@ namespace Android.Host
                 case "call":
                     Call(rest);
                     break;
+                case "open":
+                    StartActivity(new HostRequest { Kind = HostRequestKind.StartActivity, Intent = new Intent(Intent.ActionView, Android.Net.Uri.Parse(rest.Trim('"'))).AddFlags(ActivityFlags.NewTask), Sender = App });
+                    break;
                 default:
                     _Output.WriteLine("-- commands: " + Commands);
                     break;
@@ -289,7 +294,8 @@ namespace Android.Host
             shown.Value.ContentIntent?.Send();
         }
 
-        // The touch goes to the view, else to the nearest one around it that takes it; a row of a list gets its item click.
+        // The touch goes to the view, else to the nearest one around it that takes it (its touch
+        // handlers first, as a finger's down and up do); a row of a list gets its item click.
         static void Click(View view, bool longPress)
         {
             for (var v = view; v != null; v = v.Parent as View)
@@ -305,9 +311,17 @@ namespace Android.Host
                         list.PerformItemClick(v, position, list.GetItemIdAtPosition(position));
                     return;
                 }
+                if (!longPress && Touched(v))
+                    return;
                 if ((longPress ? v.PerformLongClick() : v.PerformClick()) || v.Clickable || v is CompoundButton)
                     return;
             }
+        }
+
+        static bool Touched(View v)
+        {
+            var down = v.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Down, 0, 0, 0));
+            return v.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Up, 0, 0, 0)) || down;
         }
 
         void Menu(string key)
