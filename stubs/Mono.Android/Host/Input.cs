@@ -12,7 +12,8 @@
 //   back             the back key
 //   wait SECONDS     the app runs on that long (to receive messages, say)
 //   pick PATH        the other app asked for a result answers with the file (Result.Ok and the
-//                    file's uri; a camera asked for a picture writes it where the app said)
+//                    file's uri, as clip data too where several were asked for; a camera asked for
+//                    a picture writes it where the app said)
 //   share TEXT|PATH  another app sends the text, or the file, to the app (ACTION_SEND)
 //   script, bind, call  a web page's script, or another app, calls into the app (see Calls.cs)
 //   open URI         another app opens the link (ACTION_VIEW), as a browser or a phone's camera
@@ -359,7 +360,13 @@ namespace Android.Host
             if (asked.Intent.GetParcelableExtra(Android.Provider.MediaStore.ExtraOutput) is Android.Net.Uri output)
                 File.Copy(path, output.Path, true);
             else
+            {
                 data = new Intent().SetData(uri);
+                // A gallery asked for several pictures gives the one picked as clip data too.
+                var wanted = asked.Intent.GetParcelableExtra("android.intent.extra.INTENT") as Intent ?? asked.Intent;
+                if (wanted.GetBooleanExtra(Intent.ExtraAllowMultiple, false))
+                    data.ClipData = new ClipData(null, new[] { Mime(path) }, new ClipData.Item(uri));
+            }
             ComeBack(Result.Ok, data);
         }
 
