@@ -1,7 +1,7 @@
 // Stand-in for Android.Content.Res.Resources: the app's resources by id. A value the host has put
 // (Put) is answered first; a string comes from the app's resource files (values/*.xml, read by
 // Android.Views.AppResourceFiles), else it is the entry name the app's Resource class gives the id;
-// a number without a value is its type's zero.
+// a dimension comes from those files too (in pixels); a number without a value is its type's zero.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -106,7 +106,18 @@ namespace Android.Content.Res
 
         public bool GetBoolean(int id) => Value(id, false);
 
-        public float GetDimension(int id) => Value(id, 0f);
+        public float GetDimension(int id) => Value(id, Dimension(Android.Views.AppResourceFiles.GetString("dimen/" + Android.Views.AppResourceFiles.NameOf("Dimension", id))));
+
+        // A dimension of the app's values files ("48dp", "14sp", "2px") in pixels; 0 without one.
+        float Dimension(string value)
+        {
+            if (value == null)
+                return 0f;
+            var unit = new string(value.Reverse().TakeWhile(char.IsLetter).Reverse().ToArray());
+            if (!float.TryParse(value.Substring(0, value.Length - unit.Length), NumberStyles.Float, CultureInfo.InvariantCulture, out var number))
+                return 0f;
+            return unit == "dp" || unit == "dip" ? number * DisplayMetrics.Density : unit == "sp" ? number * DisplayMetrics.ScaledDensity : number;
+        }
 
         public int GetDimensionPixelSize(int id) => (int)Math.Round(GetDimension(id));
 

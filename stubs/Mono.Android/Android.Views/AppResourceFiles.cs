@@ -113,11 +113,12 @@ namespace Android.Views
                     {
                         foreach (var file in Directory.GetFiles(values, "*.xml"))
                         {
-                            foreach (var s in XDocument.Load(file).Root.Elements("string"))
+                            // A dimension is kept as "dimen/<name>".
+                            foreach (var s in XDocument.Load(file).Root.Elements().Where(e => e.Name == "string" || e.Name == "dimen"))
                             {
                                 var key = (string)s.Attribute("name");
                                 if (key != null)
-                                    _Strings[key] = Unescape(s.Value);
+                                    _Strings[(s.Name == "dimen" ? "dimen/" : "") + key] = Unescape(s.Value);
                             }
                         }
                     }
