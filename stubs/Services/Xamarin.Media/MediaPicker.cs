@@ -1,7 +1,7 @@
 // Stand-in for Xamarin.Mobile's Xamarin.Media.MediaPicker: taking a photo or video with the
-// camera, or picking one from the gallery. This machine has no camera and no gallery app, so
-// each request ends as if the person backed out: the tasks are cancelled, and the screens
-// (MediaPickerActivity) finish with Result.Canceled.
+// camera, or picking one from the gallery. This machine has no camera: taking ends as if the
+// person backed out. The picking screen (MediaPickerActivity) asks the gallery app; the tasks
+// here are cancelled.
 using System;
 using System.Threading.Tasks;
 using Android.Content;
