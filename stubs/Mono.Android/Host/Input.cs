@@ -1,7 +1,8 @@
 // Stands in for the Android host: a user's input, one command a line, each played once the app is
 // idle (the screen is printed after each), and what the app shows outside its screens' views
 // (dialogs, toasts and notifications, printed when shown).
-//   tap KEY          a click on what shows KEY: a shown text or a view's id name (Resource.Id). A
+//   tap KEY          a click on what shows KEY: a shown text or a view's id name (Resource.Id), or
+//                    KEY:N, the Nth shown child of what KEY names (an icon in a row or a list). A
 //                    dialog over the screen takes it (its buttons, items and views); else the
 //                    screen, a row of a list getting its item click; else a notification (its
 //                    content intent).
@@ -227,8 +228,12 @@ namespace Android.Host
         }
 
         // A view whose id has the name KEY, else one that shows KEY (its text or hint), else one whose text holds it.
+        // KEY:N is the Nth shown child (from 1) of what KEY names: a picture with no text, in a list or a row.
         View Find(View root, string key)
         {
+            var colon = key.LastIndexOf(':');
+            if (colon > 0 && int.TryParse(key.Substring(colon + 1), out var n) && Find(root, key.Substring(0, colon)) is ViewGroup parent)
+                return Enumerable.Range(0, parent.ChildCount).Select(parent.GetChildAt).Where(c => c.Visibility == ViewStates.Visible).ElementAtOrDefault(n - 1);
             var id = App.Resources.GetIdentifier(key, "id", null);
             var views = Walk(root).ToList();
             return views.FirstOrDefault(v => id != 0 && v.Id == id)
