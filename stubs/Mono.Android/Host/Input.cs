@@ -1,7 +1,8 @@
 // Stands in for the Android host: a user's input, one command a line, each played once the app is
 // idle (the screen is printed after each), and what the app shows outside its screens' views
 // (dialogs, toasts and notifications, printed when shown).
-//   tap KEY          a click on what shows KEY: a shown text or a view's id name (Resource.Id). A
+//   tap KEY          a click on what shows KEY: a shown text or a view's id name (Resource.Id), or
+//                    KEY:N, the Nth shown child of what KEY names (an icon in a row or a list). A
 //                    dialog over the screen takes it (its buttons, items and views); else the
 //                    screen, a row of a list getting its item click; else a notification (its
 //                    content intent). KEY may be "ID in TEXT": the view of that id nearest
@@ -16,6 +17,9 @@
 //                    file's uri, as clip data too where several were asked for; a camera asked for
 //                    a picture writes it where the app said)
 //   share TEXT|PATH  another app sends the text, or the file, to the app (ACTION_SEND)
+//   script, bind, call  a web page's script, or another app, calls into the app (see Calls.cs)
+//   open URI         another app opens the link (ACTION_VIEW), as a browser or a phone's camera
+//                    reading a QR code does
 // Any input brings the user back from another app that was started; one that was asked for a
 // result and not answered by pick answers Canceled.
 using System;
@@ -35,7 +39,7 @@ namespace Android.Host
 {
     public sealed partial class Runner
     {
-        const string Commands = "tap KEY, long KEY, type KEY TEXT, enter [KEY], menu [KEY], back, wait SECONDS, pick PATH, share TEXT|PATH";
+        const string Commands = "tap KEY, long KEY, type KEY TEXT, enter [KEY], menu [KEY], back, wait SECONDS, pick PATH, share TEXT|PATH, script BRIDGE.METHOD [ARG...], bind PACKAGE ACTION, call METHOD [ARG...], open URI";
 
         readonly List<Dialog> _Dialogs = new List<Dialog>();
 
@@ -188,6 +192,18 @@ namespace Android.Host
                 case "share":
                     Share(rest);
                     break;
+                case "script":
+                    Script(rest);
+                    break;
+                case "bind":
+                    BindAs(rest);
+                    break;
+                case "call":
+                    Call(rest);
+                    break;
+                case "open":
+                    StartActivity(new HostRequest { Kind = HostRequestKind.StartActivity, Intent = new Intent(Intent.ActionView, Android.Net.Uri.Parse(rest.Trim('"'))).AddFlags(ActivityFlags.NewTask), Sender = App });
+                    break;
                 default:
                     _Output.WriteLine("-- commands: " + Commands);
                     break;
@@ -213,9 +229,13 @@ namespace Android.Host
         }
 
         // A view whose id has the name KEY, else one that shows KEY (its text or hint), else one whose text holds it.
+        // KEY:N is the Nth shown child (from 1) of what KEY names: a picture with no text, in a list or a row.
         // ID in TEXT: the view of that id nearest around the one that shows TEXT (in its row of a list, say).
         View Find(View root, string key)
         {
+            var colon = key.LastIndexOf(':');
+            if (colon > 0 && int.TryParse(key.Substring(colon + 1), out var n) && Find(root, key.Substring(0, colon)) is ViewGroup parent)
+                return Enumerable.Range(0, parent.ChildCount).Select(parent.GetChildAt).Where(c => c.Visibility == ViewStates.Visible).ElementAtOrDefault(n - 1);
             var split = key.IndexOf(" in ", StringComparison.Ordinal);
             if (split > 0 && App.Resources.GetIdentifier(key.Substring(0, split), "id", null) != 0)
             {
@@ -291,7 +311,8 @@ namespace Android.Host
             shown.Value.ContentIntent?.Send();
         }
 
-        // The touch goes to the view, else to the nearest one around it that takes it; a row of a list gets its item click.
+        // The touch goes to the view, else to the nearest one around it that takes it (its touch
+        // handlers first, as a finger's down and up do); a row of a list gets its item click.
         void Click(View view, bool longPress)
         {
             if (Press(view, longPress))
@@ -309,6 +330,8 @@ namespace Android.Host
                         list.PerformItemClick(v, position, list.GetItemIdAtPosition(position));
                     return;
                 }
+                if (!longPress && Touched(v))
+                    return;
                 if ((longPress ? v.PerformLongClick() : v.PerformClick()) || v.Clickable || v is CompoundButton)
                     return;
             }
@@ -363,6 +386,14 @@ namespace Android.Host
                     path[taker].Item1.TouchListened(MotionEvent.Obtain(0, 0, action, path[taker].Item2, path[taker].Item3, 0));
             }
             return taker >= 0;
+        }
+
+        // A view and those around it that none of the views under the finger took see a touch
+        // of their own, down then up (their OnTouchEvent too).
+        static bool Touched(View v)
+        {
+            var down = v.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Down, 0, 0, 0));
+            return v.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Up, 0, 0, 0)) || down;
         }
 
         void Menu(string key)
