@@ -88,12 +88,20 @@ namespace Tests.Core
             Func<Feed> stored = () => Shared.Storage.Locked(sc => { sc.ClearCache(); return sc.GetObjectByKey<Feed>(chat.Encoded); });
             Func<string[]> members = () => Shared.Storage.Locked(sc => sc.App.IdentitiesForFeed(stored())).Select(i => i.Name).OrderBy(n => n).ToArray();
             var now = JavaMilliTime.Now;
+            // The chat's screens are told of its new name.
+            var names = new System.Collections.Concurrent.BlockingCollection<string>();
+            EventCoordinator.FeedChangedHandler told = (s, e) => { if (e.Feed.Identifier == chat.Encoded) names.Add(e.Feed.Name); };
+            AppPipelineProvider.Instance.EventCoordinator.FeedChanged += told;
 
             await Processor.ProcessLiveReceived(Message(chat, "!member", Encoding.UTF8.GetBytes("member-gil"), "ann", "{\"adderAccount\":\"ann\"}", now));
             await Processor.ProcessLiveReceived(Message(chat, "!member", Encoding.UTF8.GetBytes("member-hal"), "ann", "{\"adderAccount\":\"ann\"}", now));
             await Processor.ProcessLiveReceived(Message(chat, "!feed_details", new byte[] { 20 }, "ann", "{\"name\":\"Trip\"}", now + 1));
             Assert.Equal(new[] { "Gil", "Hal" }, members());
             Assert.Equal("Trip", stored().Name);
+            string name = null;
+            while (name != "Trip" && names.TryTake(out name, 10000)) { }
+            AppPipelineProvider.Instance.EventCoordinator.FeedChanged -= told;
+            Assert.Equal("Trip", name);
 
             var removal = Message(chat, "!member", Encoding.UTF8.GetBytes("member-hal"), "ann", "{}", now + 2);
             removal.Deleted = true;
