@@ -1,6 +1,7 @@
 // Stand-in for Android.Widget.TextView: a view that shows a text. It keeps the text and its
 // settings, and tells its TextChanged handlers when the text changes; an editor action is
-// told to the listener and the EditorAction handlers. Its size is the text's, measured plainly.
+// told to the listener and the EditorAction handlers, else it is an Enter key. Its size is the
+// text's, measured plainly.
 using System;
 using System.Linq;
 using Android.Content;
@@ -198,8 +199,16 @@ namespace Android.Widget
             _OnEditorActionListener = l;
         }
 
+        // A field that takes no editor actions gets the action key as an Enter key press, as Android
+        // sends it.
         public void OnEditorAction(ImeAction actionCode)
         {
+            if (_OnEditorActionListener == null && EditorAction == null)
+            {
+                DispatchKeyEvent(new KeyEvent(KeyEventActions.Down, Keycode.Enter));
+                DispatchKeyEvent(new KeyEvent(KeyEventActions.Up, Keycode.Enter));
+                return;
+            }
             if (_OnEditorActionListener != null && _OnEditorActionListener.OnEditorAction(this, actionCode, null))
                 return;
             EditorAction?.Invoke(this, new EditorActionEventArgs(true, actionCode, null));
