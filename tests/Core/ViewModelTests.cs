@@ -159,8 +159,11 @@ namespace Tests.Core
         public async Task AContactTheServiceLinksIsListedOnceAndFoundByEachOfTheirAddresses()
         {
             var chat = await KnownChat("linked-contacts");
+            ContactManager.Instance.ImportContacts(new[] { new BasicContact { DisplayName = "Eva", Raw = RawIdentity.Create("eva@example.com"), AddressBookIdentifier = "book-eva" } });
             await Processor.ProcessLiveReceived(Message(chat, "!contact", new byte[] { 13 }, "eva",
-                "{\"c\":{\"a\":\"contact-eva\",\"n\":\"Eva Moss\",\"v\":1,\"b\":false,\"i\":[{\"t\":\"email\",\"p\":\"eva@example.com\"}]}}"));
+                "{\"c\":{\"a\":\"contact-eva\",\"n\":\"Eva Moss\",\"v\":1,\"b\":false,\"t\":1,\"i\":[{\"t\":\"email\",\"p\":\"eva@example.com\"}]}}"));
+            // The address-book entry is now known to have the app: the address book's sync takes it.
+            Assert.Contains("email:eva@example.com", Shared.Storage.Locked(sc => sc.App.ListContactsToSync<Identity>(-1)).Select(i => i.Principal));
 
             var contacts = new ContactsViewModel();
             // One row, the person's, which names both of their identities.

@@ -39,7 +39,7 @@ namespace Core.App
 			if (details.Identities != null)
 			{
 				foreach (var linked in details.Identities)
-					AddOrUpdateIdentity(storage, _Commit, linked.ToRawIdentity(), account: details.Account);
+					AddOrUpdateIdentity(storage, _Commit, linked.ToRawIdentity(), account: details.Account, hasAppTime: details.HasAppTime);
 			}
 			return null;
 		}
@@ -214,7 +214,8 @@ namespace Core.App
 		/// The contact lists list a person once, through the link their own identity leads, which
 		/// names all of their identities: an identity of an account goes in the link of the
 		/// account's identity (leaving a link of its own), any other in a link of its own. hasApp
-		/// marks an account's identity, or one known to use the app.
+		/// marks an account's identity, or one known to use the app. The change moves the
+		/// identity's LastModifiedDate on, so the address book's sync takes it.
 		/// </summary>
 		private static void ListAsContact(Messaging.YeouijuStorageContext storage, Model.Identity identity, string account, bool hasApp)
 		{
@@ -235,7 +236,7 @@ namespace Core.App
 				linked.Add(identity.Principal);
 			link.LinkedIdentities = linked;
 			storage.UpdateObject(link);
-			storage.DatabaseConnection.Execute("UPDATE Identity SET LinkingTokenId=?, HasApp=MAX(IFNULL(HasApp, 0), ?) WHERE Id=?", link.Id, hasApp, identity.Id);
+			storage.DatabaseConnection.Execute("UPDATE Identity SET LinkingTokenId=?, HasApp=MAX(IFNULL(HasApp, 0), ?), LastModifiedDate=? WHERE Id=?", link.Id, hasApp, JavaMilliTime.Now, identity.Id);
 		}
 
 		/// <summary>
