@@ -42,6 +42,22 @@ namespace Tests.Core
         }
 
         [Fact]
+        public async Task AWriteOnOneConnectionGoesThroughWhileAnotherReadsTheSameTable()
+        {
+            // The message processor and the screens each have their own connection to the one
+            // database: the processor's write to the chats goes through while a screen reads them.
+            await Model.DatabaseHelpers.DatabaseCreationTask;
+            using (var reader = Model.DatabaseHelpers.Connect())
+            using (var writer = Model.DatabaseHelpers.Connect())
+            {
+                reader.BeginTransaction();
+                reader.Query<Model.Feed>("SELECT * FROM " + Model.Feed.TABLE + " LIMIT 1");
+                writer.Execute("UPDATE " + Model.Feed.TABLE + " SET Name = Name WHERE Id = ?", -1);
+                reader.Rollback();
+            }
+        }
+
+        [Fact]
         public void AFeedItsMembersAndAnObjectAreReadBackFromTheFile()
         {
             var path = Database(typeof(Model.Feed), typeof(Model.Identity), typeof(Model.FeedMember), typeof(Model.DbObj));

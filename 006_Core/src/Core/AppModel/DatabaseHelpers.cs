@@ -17,7 +17,7 @@ namespace Core.AppModel
         public class PooledSQLiteConnection : SQLiteConnection
         {
             static bool _Evacuating = false;
-			public PooledSQLiteConnection(string path) : base(path, SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create | SQLiteOpenFlags.NoMutex | SQLiteOpenFlags.SharedCache, false)
+			public PooledSQLiteConnection(string path) : base(path, SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create | SQLiteOpenFlags.NoMutex, false)
             {
 
             }

@@ -704,8 +704,7 @@ namespace Core.Model
 				: base(path,
 					SQLiteOpenFlags.ReadWrite |
 					SQLiteOpenFlags.Create |
-					SQLiteOpenFlags.NoMutex |
-					SQLiteOpenFlags.SharedCache)
+					SQLiteOpenFlags.NoMutex)
 			{
 			}
 
