@@ -27,6 +27,8 @@ namespace ChatServer
         readonly List<Session> _Sessions = new List<Session>();
         readonly Store _Store;
         readonly int _IdpPort, _ClusterPort;
+        // The map web service's stand-in (ChatService.Maps.cs), reached as the client's web proxy.
+        public readonly int MapPort = FreePort();
         bool _Changed;
 
         // Where the console lines go (the PINs among them).
@@ -63,6 +65,8 @@ namespace ChatServer
             _ClusterPort = Configuration.ClusterEndpoints[ClusterName][0].Port;
             _Listener.Prefixes.Add(String.Format("http://127.0.0.1:{0}/", _IdpPort));
             _Listener.Prefixes.Add(String.Format("http://127.0.0.1:{0}/", _ClusterPort));
+            // A proxied request names the host it is for, so only a prefix for any host takes it.
+            _Listener.Prefixes.Add(String.Format("http://*:{0}/", MapPort));
             RegisterAccountHandlers();
             RegisterFeedHandlers();
             RegisterPeripheralHandlers();
@@ -141,6 +145,8 @@ namespace ChatServer
                         status = Blob(context.Request.HttpMethod, path.Substring(6), body.ToArray(), context.Request.ContentType, out answer, out type);
                     else if (cluster && path.StartsWith("/a/api/0/"))
                         status = Rest(context.Request.HttpMethod, path.Substring(9), body.ToArray(), out answer, out type);
+                    else if (context.Request.LocalEndPoint.Port == MapPort)
+                        status = StaticMap(path, context.Request.QueryString, out answer, out type);
                     else
                         status = NotFound(out answer, out type);
                     if (_Changed)
