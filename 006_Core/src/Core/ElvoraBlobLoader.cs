@@ -49,6 +49,7 @@ namespace Core
                     // Writing to a temporary file first means a partial download never sits under
                     // the final name that File.Exists treats as a cache hit.
                     var tempPath = blobPath + ".tmp";
+                    Directory.CreateDirectory(Path.GetDirectoryName(blobPath));
                     using (var fs = new FileStream(tempPath, FileMode.Create))
                     {
                         using (var stream = await httpResponse.Content.ReadAsStreamAsync().ConfigureAwait(false))
@@ -99,6 +100,7 @@ namespace Core
                         return null;
                     }
                     var tempPath = blobPath + ".tmp";
+                    Directory.CreateDirectory(Path.GetDirectoryName(blobPath));
                     using (var fs = new FileStream(tempPath, FileMode.Create))
                     {
                         using (var stream = await httpResponse.Content.ReadAsStreamAsync().ConfigureAwait(false))
