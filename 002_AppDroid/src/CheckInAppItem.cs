@@ -178,6 +178,7 @@ namespace App.Droid
 							throw new Exception("Hash is null can't check in to server");
 					}
 																			
+					spinner.TrySetResult(true);
 					new DispatchAdapter().Invoke( () => {
 						CheckIn (true, hash, pos, binding);
 						_Activity.RequestedOrientation = _PreviousOrientation;
