@@ -60,6 +60,21 @@ namespace Tests.App
             }
         }
 
+        [Fact]
+        public void TheCheckInsMapPictureIsDownloadedIntoTheBlobCache()
+        {
+            using (var host = new AppHost())
+            using (var maps = new global::ChatServer.ChatService(System.IO.Path.Combine(Android.App.AndroidHost.DataRoot, "maps")))
+            {
+                SignedIn.Ensure(host);
+                maps.Start();
+                // The map service's stand-in, asked directly (the runner reaches it as a proxy).
+                var url = "http://127.0.0.1:" + maps.MapPort + "/maps/api/staticmap?size=4x2&scale=2";
+                using (var picture = host.Wait(BlobCacheManager.Shared.OpenStream(url)))
+                    Assert.Equal(8, Android.Graphics.BitmapFactory.DecodeStream(picture).Width);
+            }
+        }
+
         static System.Collections.Generic.IEnumerable<View> Views(View v)
         {
             yield return v;
