@@ -113,6 +113,17 @@ namespace Tests.Core
         }
 
         [Fact]
+        public async Task APersonsChatIsFoundByThemSoTheirProfileOpensItRatherThanANewOne()
+        {
+            var chat = await KnownChat("direct");
+            var kit = await AddPerson("direct-kit", "Kit");
+            await Processor.ProcessLiveReceived(Message(chat, "!member", Encoding.UTF8.GetBytes("direct-kit"), "ann", "{\"adderAccount\":\"ann\"}"));
+
+            var found = await ActionUtility.GetFeedForIdentities(new System.Collections.Generic.List<Identity> { kit });
+            Assert.Equal(chat.Encoded, found.Identifier);
+        }
+
+        [Fact]
         public async Task AMembersReadReceiptMovesHowFarTheyHaveReadForwardOnly()
         {
             var chat = await KnownChat("receipts");

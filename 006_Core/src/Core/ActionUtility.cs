@@ -406,7 +406,7 @@ namespace Core
                 var appToken = App.Shared.Storage.GetObjectById<IdentityLink> (appTokens[0]);
                 foreach (var m in appToken.LinkedIdentities) {
                     var id = App.Shared.Storage.GetObjectByKey<Identity> (m);
-                    var feedsWithId = App.Shared.Storage.App.GetFeedsWithIdentity (id);
+                    var feedsWithId = App.Shared.Storage.App.ListFeedIdsForContact (id.Id);
                     var f = new Feed ();
                     foreach (var f_id in feedsWithId) {
                         f.Id = f_id;
@@ -430,7 +430,8 @@ namespace Core
                         }
                         // See if we checked off all the tokens
                         if (complete && remainingAppTokens.Count == 0) {
-                            var fullFeed = App.Shared.Storage.GetObjectById<Feed> (f_id);
+                            var modelFeed = App.Shared.Storage.GetObjectById<Model.Feed> (f_id);
+                            var fullFeed = new Feed { Id = f_id, Identifier = modelFeed.Identifier, RenderableTime = modelFeed.RenderableTime };
                             if (latest == null) {
                                 latest = fullFeed;
                             } else if (latest.RenderableTime == null && fullFeed.RenderableTime != null) {

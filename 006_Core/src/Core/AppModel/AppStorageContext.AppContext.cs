@@ -582,7 +582,7 @@ namespace Core.AppModel
 			/// </summary>
 			public Feed LatestChatWithIdentity(Identity person)
 			{
-				return GetFeedsWithIdentity(person).Select(id => _Context.GetObjectById<Feed>(id)).Where(f => f != null)
+				return ListFeedsForContact(person.Id).Select(f => new Feed { Id = f.Id, Identifier = f.Identifier, RenderableTime = f.RenderableTime })
 					.Where(feed => IsDirectChatWith(feed.Id, person.Id))
 					.OrderByDescending(feed => feed.RenderableTime ?? 0)
 					.FirstOrDefault();
