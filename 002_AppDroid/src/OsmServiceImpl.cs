@@ -436,13 +436,13 @@ namespace App.Droid {
                 // first, then the name.
                 if (thumbnailUri == null)
                 {
-                    ActionUtility.SetFeedName(feed.Id, feedName);
+                    ActionUtility.SetFeedNameNoBackgrounding(feed.Id, feedName).IgnoreExceptions();
                     return;
                 }
                 var result = PlatformUtils.ResizeImage( new System.Uri(thumbnailUri.ToString()), 640, true, false);
                 var picUri = AppSupport.Shared.SaveAndHashBlob(result.Image);
-                ActionUtility.SetFeedPicture(feed.Id, picUri);
-                ActionUtility.SetFeedName(feed.Id, feedName);
+                ActionUtility.SetFeedPictureNoBackgrounding(feed.Id, picUri).IgnoreExceptions();
+                ActionUtility.SetFeedNameNoBackgrounding(feed.Id, feedName).IgnoreExceptions();
             }
         }
 
