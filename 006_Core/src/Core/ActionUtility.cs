@@ -476,24 +476,19 @@ namespace Core
                 return comp.Task;
             }
 
-            var t = CreateFeedAsync ();
-            ExceptionSupport.DieOnException (t.ContinueWith (t2 => {
-                // The returned task finishes when the feed is created, before the members are
-                // added.
-                return AddMembersToFeedAsync (t2.Result, person);
-            }));
-            return t;
+            return CreateDirectFeedAsync (personId);
         }
 
+        /// <summary>
+        /// The direct chat with the person, made in the current model where the chats live
+        /// (CreateDirectFeedAsync(Model.Identity)).
+        /// </summary>
         public static Task<Feed> CreateDirectFeedAsync (long personId)
         {
-            var person = App.Shared.Storage.Locked (sc => sc.GetObjectById<Identity> (personId));
+            var person = App.Shared.Storage.Locked (sc => sc.GetObjectById<Model.Identity> (personId));
 
-            var t = CreateFeedAsync ();
-            ExceptionSupport.DieOnException (t.ContinueWith (t2 => {
-                return AddMembersToFeedAsync (t2.Result, person);
-            }));
-            return t;
+            return CreateDirectFeedAsync (person).ContinueWith (t => t.Result == null ? null :
+                new Feed { Id = t.Result.Id, Identifier = t.Result.Identifier, RenderableTime = t.Result.RenderableTime });
         }
 
         public static Task AddMembersToFeedAsync (Feed feed, params Identity [] identities)
