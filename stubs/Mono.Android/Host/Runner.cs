@@ -56,9 +56,10 @@ namespace Android.Host
         {
             _Output = TextWriter.Synchronized(output);
             Looper.PrepareMainLooper();
+            // The app is loaded first: making the Application makes the app's providers.
+            _Manifest = new Manifest(Assembly.Load("AppDroid"));
             if (AndroidHost.Application == null)
                 new Application().OnCreate();
-            _Manifest = new Manifest(Assembly.Load("AppDroid"));
             AndroidHost.Shown += Shown;
         }
 
