@@ -305,6 +305,17 @@ namespace Tests.Core
         }
 
         [Fact]
+        public async Task AnUnnamedChatTakesItsMembersNameWhenTheirContactDetailsArrive()
+        {
+            var chat = await KnownChat("named-later");
+            await Processor.ProcessLiveReceived(Message(chat, "!member", Encoding.UTF8.GetBytes("member-ivy"), "ann", "{\"adderAccount\":\"ann\"}"));
+            await Processor.ProcessLiveReceived(Message(chat, "!contact", new byte[] { 14 }, "ivy", "{\"c\":{\"a\":\"member-ivy\",\"n\":\"Ivy\",\"v\":1,\"b\":false}}"));
+            // The chat is renamed in an action of its own, after the contact's.
+            await Processor.ProcessActionAsync((storage, commit) => { });
+            Assert.Equal("Ivy", Shared.Storage.Locked(sc => { sc.ClearCache(); return sc.GetObjectByKey<Feed>(chat.Encoded); }).Name);
+        }
+
+        [Fact]
         public async Task SomeoneTypingInAChatIsShownByNameWhileTheirActivityLasts()
         {
             var chat = await KnownChat("typing");

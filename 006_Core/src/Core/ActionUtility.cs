@@ -289,9 +289,8 @@ namespace Core
             Pipeline.SharedInstance.Client.MessageProcessor.ProcessAction ((pStorage, commit) => {
                 var storage = (AppModel.AppStorageContext)pStorage;
                 var feedsWithUnnamed = storage.App.GetUnnamedFeedsWithMember(identity);
-                foreach (var pair in feedsWithUnnamed) {
+                foreach (var feed in feedsWithUnnamed) {
                     try {
-                        var feed = storage.GetObjectById<Feed>(pair.Id);
                         // Control feeds keep their names and are never renamed from membership.
                         if (feed.IsControl) continue;
                         feed.Name = GenerateNameForFeed(storage, feed);

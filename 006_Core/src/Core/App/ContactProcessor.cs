@@ -41,6 +41,7 @@ namespace Core.App
 				foreach (var linked in details.Identities)
 					AddOrUpdateIdentity(storage, _Commit, linked.ToRawIdentity(), account: details.Account, hasAppTime: details.HasAppTime);
 			}
+			ActionUtility.UpdateFeedNamesWithMember(identity);
 			return null;
 		}
 

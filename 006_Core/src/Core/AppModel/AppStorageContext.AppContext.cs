@@ -390,12 +390,11 @@ namespace Core.AppModel
 			}
 
 			/// <summary>
-			/// The feeds without a name of their own that have the identity as a member; only each
-			/// feed's Id is read.
+			/// The chats without a name of their own that have the identity as a member.
 			/// </summary>
-			public List<Feed> GetUnnamedFeedsWithMember(Identity identity)
+			public List<Model.Feed> GetUnnamedFeedsWithMember(Identity identity)
 			{
-				return Db.Query<Feed>(_SqlGetUnnamedFeedsWithIdentity, identity.Id);
+				return ListFeedsForContact(identity.Id).Where(f => string.IsNullOrEmpty(f.SpecifiedName)).ToList();
 			}
 
 			#endregion
