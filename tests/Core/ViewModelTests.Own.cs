@@ -46,6 +46,19 @@ namespace Tests.Core
         }
 
         [Fact]
+        public async Task TheUsersNewNameNamesTheAccountsIdentityTheChatsList()
+        {
+            await Owned.Value;
+            // The device's account, for this change only (the service's channel stays closed).
+            await Processor.ProcessActionAsync((storage, commit) => storage.Messaging.Device.Account = "own-account");
+            var changed = ActionUtility.ChangeProfile("Kim Day", null);
+            var restored = Processor.ProcessActionAsync((storage, commit) => storage.Messaging.Device.Account = null);
+            await changed;
+            await restored;
+            Assert.Equal("Kim Day", Shared.Storage.Locked(sc => sc.GetObjectByKey<Identity>("gartevia:own-account")).Name);
+        }
+
+        [Fact]
         public async Task APictureSentToAChatShowsThereAtOnceWithItsBlobsKeptUnderTheirHashes()
         {
             await Owned.Value;

@@ -134,7 +134,8 @@ namespace Core
                     // not pointed at a blob whose thumbnail was not sent.
                     hash = null;
                 }
-                // The first uncached owned identity is taken as the user's own account.
+                // The first uncached owned identity is the user's default one (an address of the
+                // account; the chats list the account's own identity, named below too).
                 var principal = accounts[0];
                 var identity = ContactProcessor.AddOrUpdateIdentity (
                     storage as AppModel.AppStorageContext, commit, 
@@ -145,6 +146,9 @@ namespace Core
 
                 // Update
                 storage.UpdateObject (identity);
+                if (storage.Messaging.Device.Account != null)
+                    ContactProcessor.AddOrUpdateIdentity (storage as AppModel.AppStorageContext, commit,
+                        storage.Messaging.Device.AccountPrincipal, name, hash, (name != null), JavaMilliTime.Now, null, false, true, true, null);
 
                 var update = new YJProfileUpdate () {
                     Requester = principal,
