@@ -561,6 +561,9 @@ namespace Core.Messaging {
             await _GarteviaClient.MessageProcessor.ProcessActionAsync((storage, commit) => {
                 feed = storage.GetObjectById<Feed>(feed.Id);
                 if(feed == null) return;
+                // Marked changed first, as the state and details fetches do: the processors then
+                // find this copy of the feed, and its write below keeps what they changed.
+                storage.UpdateObject(feed);
                 foreach(var mem in mems) {
                     _GarteviaClient.MessageProcessor.ProcessObj(commit, mem, _GarteviaClient.MessageProcessor.PersistentPipeline, null);
                 }
@@ -636,6 +639,7 @@ namespace Core.Messaging {
             await _GarteviaClient.MessageProcessor.ProcessActionAsync((storage, commit) => {
                 feed = storage.GetObjectById<Feed>(feed.Id);
                 if(feed == null) return;
+                storage.UpdateObject(feed);
 
                 foreach(var chunk in chunks) {
                     foreach(var msg in chunk.Messages) {
@@ -738,6 +742,7 @@ namespace Core.Messaging {
             await _GarteviaClient.MessageProcessor.ProcessActionAsync((storage, commit) => {
                 feed = storage.GetObjectById<Feed>(feed.Id);
                 if(feed == null) return;
+                storage.UpdateObject(feed);
 
                 foreach(var chunk in chunks) {
                     foreach(var msg in chunk.Messages) {
