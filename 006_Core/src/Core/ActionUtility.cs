@@ -292,6 +292,9 @@ namespace Core
         {
             Pipeline.SharedInstance.Client.MessageProcessor.ProcessAction ((pStorage, commit) => {
                 var storage = (AppModel.AppStorageContext)pStorage;
+                // The names are read from the database: the batch's changes (the member's new
+                // name) are written first.
+                storage.FlushChanges ();
                 var feedsWithUnnamed = storage.App.GetUnnamedFeedsWithMember(identity);
                 foreach (var feed in feedsWithUnnamed) {
                     try {
