@@ -142,7 +142,7 @@ namespace Tests.Core
         [Fact]
         public async Task TheContactsListFiltersStoredContactsByNameAndAddress()
         {
-            await DatabaseHelpers.DatabaseCreationTask;
+            await AppSupport.StartupApplicationTask;
             AddContact("email:ann@example.com", "Ann Lee");
             AddContact("email:bob@example.com", "Bob Ray");
             AddContact("phone:+15550100199", "Cy Wu");
