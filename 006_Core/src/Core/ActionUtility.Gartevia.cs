@@ -16,12 +16,13 @@ namespace Core
     public static partial class ActionUtility
     {
         /// <summary>
-        /// The feed as the Yeouiju-generation helpers read it: its id and identifier, which is
-        /// all the name and picture generation reads of it.
+        /// The feed as the Yeouiju-generation helpers read it: its id, identifier and last
+        /// activity time, which is all the name and picture generation and the chat look-ups read
+        /// of it.
         /// </summary>
-        static Feed AsReadFeed(Model.Feed feed)
+        internal static Feed AsReadFeed(Model.Feed feed)
         {
-            return feed == null ? null : new Feed { Id = feed.Id, Identifier = feed.Identifier };
+            return feed == null ? null : new Feed { Id = feed.Id, Identifier = feed.Identifier, RenderableTime = feed.RenderableTime };
         }
 
         public static Task<Feed> CreateFeedWithKeyAsync(AppModel.AppStorageContext ctx, Model.Identity requester, TypedFeedKey typedFeedKey = null, string feedName = null)

@@ -436,8 +436,7 @@ namespace Core
                         }
                         // See if we checked off all the tokens
                         if (complete && remainingAppTokens.Count == 0) {
-                            var modelFeed = App.Shared.Storage.GetObjectById<Model.Feed> (f_id);
-                            var fullFeed = new Feed { Id = f_id, Identifier = modelFeed.Identifier, RenderableTime = modelFeed.RenderableTime };
+                            var fullFeed = AsReadFeed (App.Shared.Storage.GetObjectById<Model.Feed> (f_id));
                             if (latest == null) {
                                 latest = fullFeed;
                             } else if (latest.RenderableTime == null && fullFeed.RenderableTime != null) {
@@ -493,8 +492,7 @@ namespace Core
         {
             var person = App.Shared.Storage.Locked (sc => sc.GetObjectById<Model.Identity> (personId));
 
-            return CreateDirectFeedAsync (person).ContinueWith (t => t.Result == null ? null :
-                new Feed { Id = t.Result.Id, Identifier = t.Result.Identifier, RenderableTime = t.Result.RenderableTime });
+            return CreateDirectFeedAsync (person).ContinueWith (t => AsReadFeed (t.Result));
         }
 
         public static Task AddMembersToFeedAsync (Feed feed, params Identity [] identities)

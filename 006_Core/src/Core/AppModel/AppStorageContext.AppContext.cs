@@ -581,7 +581,7 @@ namespace Core.AppModel
 			/// </summary>
 			public Feed LatestChatWithIdentity(Identity person)
 			{
-				return ListFeedsForContact(person.Id).Select(f => new Feed { Id = f.Id, Identifier = f.Identifier, RenderableTime = f.RenderableTime })
+				return ListFeedsForContact(person.Id).Select(ActionUtility.AsReadFeed)
 					.Where(feed => IsDirectChatWith(feed.Id, person.Id))
 					.OrderByDescending(feed => feed.RenderableTime ?? 0)
 					.FirstOrDefault();
