@@ -3,9 +3,10 @@
 // the app's assembly and the libraries it references, and the system's resolution of an intent
 // against it. An intent that names its component finds it by its .NET name or its Java name
 // ([Register], the attribute's Name); one that names none goes to a component whose intent filter
-// takes its action, categories, data scheme and host and MIME type (an activity's filter holds the
-// DEFAULT category). A component declared Enabled = false takes nothing unless the app enables it
-// (PackageManager.SetComponentEnabledSetting); one of another package is another app's.
+// takes its action, categories, data scheme and host (one of "*.host" takes its subdomains) and
+// MIME type (an activity's filter holds the DEFAULT category). A component declared Enabled = false
+// takes nothing unless the app enables it (PackageManager.SetComponentEnabledSetting); one of
+// another package is another app's.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -117,13 +118,17 @@ namespace Android.Host
             var scheme = intent.Data?.Scheme;
             if (schemes.Length > 0)
             {
-                if (!schemes.Contains(scheme) || (hosts.Length > 0 && !hosts.Any(h => h == "*" || h == intent.Data.Host)))
+                if (!schemes.Contains(scheme) || (hosts.Length > 0 && !hosts.Any(h => HostMatches(h, intent.Data.Host))))
                     return false;
             }
             else if (scheme != null && !(types.Length > 0 && (scheme == ContentResolver.SchemeContent || scheme == "file")))
                 return false;
             return types.Length == 0 ? type == null : type != null && types.Any(t => MimeMatches(t, type) || MimeMatches(type, t));
         }
+
+        // A host "*" takes any host; one that starts with "*." any subdomain of the rest, as Android's filters do.
+        static bool HostMatches(string pattern, string host) => pattern == "*" || pattern == host
+            || (pattern.StartsWith("*.") && host != null && host.EndsWith(pattern.Substring(1), StringComparison.Ordinal));
 
         static string[] Both(string one, string[] many) => (many ?? new string[0]).Concat(one == null ? new string[0] : new[] { one }).ToArray();
 
