@@ -5,8 +5,9 @@
 //                    KEY:N, the Nth shown child of what KEY names (an icon in a row or a list). A
 //                    dialog over the screen takes it (its buttons, items and views); else the
 //                    screen, a row of a list getting its item click; else a notification (its
-//                    content intent). KEY may be "ID in TEXT": the view of that id nearest
-//                    around what shows TEXT (the like button in a message's row, say).
+//                    content intent, or the action KEY names, with or without its brackets).
+//                    KEY may be "ID in TEXT": the view of that id nearest around what shows
+//                    TEXT (the like button in a message's row, say).
 //   long KEY         a long press on it (a view that takes the touch itself is held two seconds)
 //   type KEY TEXT    TEXT typed into the text field KEY (a KEY with spaces goes in quotes)
 //   enter [KEY]      the keyboard's action key (Done) in the text field KEY, else the focused one
@@ -293,7 +294,7 @@ namespace Android.Host
             Notification.Action action;
             lock (posted)
             {
-                action = posted.Values.SelectMany(n => n.Actions ?? new Notification.Action[0]).LastOrDefault(a => string.Equals(a.Title, key, StringComparison.OrdinalIgnoreCase));
+                action = posted.Values.SelectMany(n => n.Actions ?? new Notification.Action[0]).LastOrDefault(a => string.Equals(a.Title, key.Trim('[', ']'), StringComparison.OrdinalIgnoreCase));
                 shown = posted.FirstOrDefault(kv => NotificationTexts(kv.Value).Any(t => t.IndexOf(key, StringComparison.OrdinalIgnoreCase) >= 0));
             }
             if (action != null)
