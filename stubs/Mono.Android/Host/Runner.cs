@@ -264,6 +264,12 @@ namespace Android.Host
         {
             var target = r.Intent.GetParcelableExtra("android.intent.extra.INTENT");
             _Output.WriteLine("-> another app: " + r.Intent + (target == null ? "" : " for " + target));
+            // What the other app receives: the texts and the streams of the intent a chooser wraps, else of the intent.
+            var given = target as Intent ?? r.Intent;
+            var streams = given.GetParcelableExtra(Intent.ExtraStream) is Java.Lang.Object stream ? new object[] { stream } : given.GetParcelableArrayListExtra(Intent.ExtraStream)?.Cast<object>();
+            foreach (var (name, value) in new[] { ("subject", given.GetCharSequenceExtra(Intent.ExtraSubject)), ("text", given.GetCharSequenceExtra(Intent.ExtraText)) }
+                .Concat((streams ?? new object[0]).Select(x => ("stream", x?.ToString()))).Where(x => x.Item2 != null))
+                _Output.WriteLine("   " + name + ": " + value);
             var top = Top;
             if (top != null && top.State == ActivityState.Resumed)
             {
