@@ -181,6 +181,14 @@ namespace Android.Content
                 return AutoSync.TryGetValue(SyncKey(account, authority), out var v) && v;
         }
 
+        // The authorities the account syncs automatically (what the system's periodic sync runs).
+        internal static List<string> AuthoritiesSyncedAutomatically(Account account)
+        {
+            var prefix = SyncKey(account, "");
+            lock (AutoSync)
+                return AutoSync.Where(kv => kv.Value && kv.Key.StartsWith(prefix, StringComparison.Ordinal)).Select(kv => kv.Key.Substring(prefix.Length)).ToList();
+        }
+
         public static void RequestSync(Account account, string authority, Bundle extras) =>
             AndroidHost.Send(new HostRequest { Kind = HostRequestKind.RequestSync, Account = account, Authority = authority, Options = extras });
 

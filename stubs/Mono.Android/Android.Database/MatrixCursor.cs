@@ -19,6 +19,9 @@ namespace Android.Database
         public abstract string[] GetColumnNames();
         protected abstract object Value(int columnIndex);
 
+        // The value as kept (a blob as its bytes), for the host's printing.
+        internal object RawValue(int columnIndex) => Value(columnIndex);
+
         public int Position { get; private set; }
         public int ColumnCount => GetColumnNames().Length;
         public bool IsClosed { get; private set; }

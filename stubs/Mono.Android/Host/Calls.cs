@@ -6,9 +6,14 @@
 //   call METHOD [ARG...]           that app calls METHOD (its Java name) of the interface the
 //                                  service's binder implements, as that app: in its transaction
 //                                  Binder.CallingUid is its uid, whose name PackageManager answers
+//   query URI                      that app (else this one) queries the provider of URI: its rows,
+//                                  a line each (a blob in hex)
 // An argument is a word (in quotes when it holds spaces): text, a number, true or false, a uri, or
-// a list of them separated by commas. Each call runs on a thread of its own, as a page's bridge or
-// a binder call does, while the main loop runs on; what it answers is printed.
+// a list of them separated by commas. An Intent is one as share sends it (its ClipData too), of a
+// file path or text; a Messenger (any word) has a handler that prints each message sent to it; a
+// Bundle, or another object (an Rdl), holds the key=value pairs of its fields, separated by &.
+// Each call runs on a thread of its own, as a page's bridge or a binder call does, while the main
+// loop runs on; what it answers is printed.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -19,6 +24,7 @@ using System.Threading;
 using Android.App;
 using Android.Content;
 using Android.Content.PM;
+using Android.Database;
 using Android.OS;
 using Android.Runtime;
 using Android.Webkit;
@@ -96,6 +102,30 @@ namespace Android.Host
                 _Output.WriteLine("-- nothing to call " + name + " with " + args.Count + " arguments");
                 return;
             }
+            RunAs(uid, name, () => method.Invoke(target, method.GetParameters().Select((p, i) => Arg(args[i], p.ParameterType)).ToArray()),
+                answer => answer is Array list ? ": " + string.Join(",", list.Cast<object>()) : answer != null ? ": " + answer : "");
+        }
+
+        // The bound app (else this one) queries the provider of the URI; each row is printed, a line each.
+        void Query(string uri)
+        {
+            RunAs(_OtherApp?.Uid ?? 0, "query", () => App.ContentResolver.Query(Android.Net.Uri.Parse(uri), null, null, null, null), answer =>
+            {
+                if (!(answer is ICursor cursor))
+                    return ": no cursor";
+                var rows = new List<string>();
+                while (cursor.MoveToNext())
+                    rows.Add(string.Join(" | ", Enumerable.Range(0, cursor.ColumnCount).Select(i => cursor.GetColumnName(i) + "="
+                        + ((cursor as AbstractCursor)?.RawValue(i) is byte[] blob ? Convert.ToHexString(blob) : cursor.GetString(i)))));
+                cursor.Close();
+                return ": " + rows.Count + " rows" + string.Concat(rows.Select(r => System.Environment.NewLine + "   " + r));
+            });
+        }
+
+        // Runs the call on a thread of its own as the app with that uid (0: this app), the main loop
+        // running on, then prints its name and what it answered (as told) or threw.
+        void RunAs(int uid, string name, Func<object> call, Func<object, string> told)
+        {
             object answer = null;
             Exception error = null;
             var thread = new Thread(() =>
@@ -104,7 +134,7 @@ namespace Android.Host
                     Android.OS.Binder.RestoreCallingIdentity((long)uid << 32);
                 try
                 {
-                    answer = method.Invoke(target, method.GetParameters().Select((p, i) => Arg(args[i], p.ParameterType)).ToArray());
+                    answer = call();
                 }
                 catch (Exception e)
                 {
@@ -114,19 +144,47 @@ namespace Android.Host
             thread.Start();
             while (!thread.Join(0))
                 Step();
-            _Output.WriteLine("-- " + name + (error != null ? " threw " + error.Message
-                : answer is Array list ? ": " + string.Join(",", list.Cast<object>()) : answer != null ? ": " + answer : ""));
+            _Output.WriteLine("-- " + name + (error != null ? " threw " + error.Message : told(answer)));
         }
 
         static List<string> Words(string rest) =>
             Regex.Matches(rest, "\"([^\"]*)\"|(\\S+)").Select(m => m.Groups[1].Success ? m.Groups[1].Value : m.Groups[2].Value).ToList();
 
-        static object Arg(string word, Type type)
+        object Arg(string word, Type type)
         {
             if (type == typeof(string))
                 return word;
             if (type == typeof(Android.Net.Uri))
                 return Android.Net.Uri.Parse(word);
+            if (type == typeof(Intent))
+            {
+                var intent = Sent(word);
+                intent.MigrateExtraStreamToClipData();
+                return intent;
+            }
+            if (type == typeof(Messenger))
+                return new Messenger(new Handler(m => _Output.WriteLine("-- message: what=" + m.What + " arg1=" + m.Arg1 + (m.Obj == null ? "" : " obj=" + m.Obj)
+                    + string.Concat(m.Data.KeySet().Select(k => " " + k + "=" + m.Data.Get(k))))));
+            var pairs = word.Split('&', StringSplitOptions.RemoveEmptyEntries).Select(p => p.Split('=', 2)).Where(p => p.Length == 2);
+            if (type == typeof(Bundle))
+            {
+                var bundle = new Bundle();
+                foreach (var p in pairs)
+                    bundle.PutString(p[0], p[1]);
+                return bundle;
+            }
+            if (type.GetConstructor(new[] { typeof(string) }) is ConstructorInfo parse && !type.IsPrimitive)
+                return parse.Invoke(new object[] { word });
+            if (typeof(Java.Lang.Object).IsAssignableFrom(type))
+            {
+                var fields = Activator.CreateInstance(type);
+                foreach (var p in pairs)
+                {
+                    var field = type.GetProperties().FirstOrDefault(f => f.CanWrite && ((f.GetCustomAttribute<RegisterAttribute>()?.Name ?? f.Name) == p[0]));
+                    field?.SetValue(fields, Arg(p[1], field.PropertyType));
+                }
+                return fields;
+            }
             if (!type.IsArray)
                 return Convert.ChangeType(word, type, CultureInfo.InvariantCulture);
             var items = word.Split(',', StringSplitOptions.RemoveEmptyEntries);

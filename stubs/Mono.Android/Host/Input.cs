@@ -18,7 +18,8 @@
 //                    file's uri, as clip data too where several were asked for; a camera asked for
 //                    a picture writes it where the app said)
 //   share TEXT|PATH  another app sends the text, or the file, to the app (ACTION_SEND)
-//   script, bind, call  a web page's script, or another app, calls into the app (see Calls.cs)
+//   script, bind, call, query  a web page's script, or another app, calls into the app (see Calls.cs)
+//   sync             the system's periodic sync runs now (see Services.cs)
 //   open URI         another app opens the link (ACTION_VIEW), as a browser or a phone's camera
 //                    reading a QR code does
 // Any input brings the user back from another app that was started; one that was asked for a
@@ -40,7 +41,7 @@ namespace Android.Host
 {
     public sealed partial class Runner
     {
-        const string Commands = "tap KEY, long KEY, type KEY TEXT, enter [KEY], menu [KEY], back, wait SECONDS, pick PATH, share TEXT|PATH, script BRIDGE.METHOD [ARG...], bind PACKAGE ACTION, call METHOD [ARG...], open URI";
+        const string Commands = "tap KEY, long KEY, type KEY TEXT, enter [KEY], menu [KEY], back, wait SECONDS, pick PATH, share TEXT|PATH, script BRIDGE.METHOD [ARG...], bind PACKAGE ACTION, call METHOD [ARG...], query URI, sync, open URI";
 
         readonly List<Dialog> _Dialogs = new List<Dialog>();
 
@@ -201,6 +202,12 @@ namespace Android.Host
                     break;
                 case "call":
                     Call(rest);
+                    break;
+                case "query":
+                    Query(rest.Trim('"'));
+                    break;
+                case "sync":
+                    SyncAutomatic();
                     break;
                 case "open":
                     StartActivity(new HostRequest { Kind = HostRequestKind.StartActivity, Intent = new Intent(Intent.ActionView, Android.Net.Uri.Parse(rest.Trim('"'))).AddFlags(ActivityFlags.NewTask), Sender = App });
@@ -442,14 +449,16 @@ namespace Android.Host
             ComeBack(Result.Ok, data);
         }
 
-        void Share(string what)
+        void Share(string what) =>
+            StartActivity(new HostRequest { Kind = HostRequestKind.StartActivity, Intent = Sent(what).AddFlags(ActivityFlags.NewTask), Sender = App });
+
+        // What another app sends: the file, or the text (ACTION_SEND).
+        static Intent Sent(string what)
         {
-            var intent = new Intent(Intent.ActionSend).AddFlags(ActivityFlags.NewTask);
+            var intent = new Intent(Intent.ActionSend);
             if (File.Exists(what))
-                intent.SetType(Mime(what)).PutExtra(Intent.ExtraStream, Android.Net.Uri.FromFile(new Java.IO.File(Path.GetFullPath(what))));
-            else
-                intent.SetType("text/plain").PutExtra(Intent.ExtraText, what);
-            StartActivity(new HostRequest { Kind = HostRequestKind.StartActivity, Intent = intent, Sender = App });
+                return intent.SetType(Mime(what)).PutExtra(Intent.ExtraStream, Android.Net.Uri.FromFile(new Java.IO.File(Path.GetFullPath(what))));
+            return intent.SetType("text/plain").PutExtra(Intent.ExtraText, what);
         }
 
         static string Mime(string path)

@@ -5,7 +5,8 @@
 // when it is neither started (StopService, StopSelf) nor bound (UnbindService; an activity's
 // bindings end with it). RequestSync binds the service whose sync-adapter filter and meta-data
 // (@xml resource: contentAuthority, accountType) take the account and authority, and runs its
-// adapter's OnPerformSync on a thread of its own, then unbinds.
+// adapter's OnPerformSync on a thread of its own, then unbinds. The periodic sync (the input's
+// sync) requests one so for each account and authority set to sync automatically.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -131,6 +132,15 @@ namespace Android.Host
                 Sender = App,
                 Connection = new SyncConnection { Request = r },
             });
+        }
+
+        void SyncAutomatic()
+        {
+            var synced = Android.Accounts.AccountManager.Get(App).GetAccounts().SelectMany(a => ContentResolver.AuthoritiesSyncedAutomatically(a).Select(authority => (a, authority))).ToList();
+            if (synced.Count == 0)
+                _Output.WriteLine("-- no account syncs automatically");
+            foreach (var (account, authority) in synced)
+                Sync(new HostRequest { Kind = HostRequestKind.RequestSync, Account = account, Authority = authority, Options = new Bundle() });
         }
 
         // The sync manager's connection to a sync adapter's service: runs one sync, then unbinds.
