@@ -1,6 +1,7 @@
 // Stand-in for Android.Widget.AbsListView: the base of the list and grid views. Nothing scrolls
 // here: a scroll moves the selection and tells the scroll listener and handlers; the settings
-// (choice mode, checked items, fast scroll, selector...) are kept.
+// (choice mode, checked items, fast scroll, selector...) are kept, and an item click in
+// multiple-choice mode checks or unchecks the item.
 using System;
 using System.Collections.Generic;
 using Android.Content;
@@ -70,6 +71,14 @@ namespace Android.Widget
                 _Checked.Add(position);
             else
                 _Checked.Remove(position);
+        }
+
+        // A click on an item in multiple-choice mode toggles its checked state first, as on Android.
+        public override bool PerformItemClick(View view, int position, long id)
+        {
+            if (ChoiceMode == ChoiceMode.Multiple)
+                SetItemChecked(position, !_Checked.Contains(position));
+            return base.PerformItemClick(view, position, id);
         }
 
         public Android.Util.SparseBooleanArray CheckedItemPositions
