@@ -1,8 +1,9 @@
 // Stand-in for Xamarin.Mobile's Xamarin.Media.MediaPicker: taking a photo or video with the
 // camera, or picking one from the gallery. This machine has no camera: taking ends as if the
-// person backed out. The picking screen (MediaPickerActivity) asks the gallery app; the tasks
-// here are cancelled.
+// person backed out. The picking screen (MediaPickerActivity) asks the gallery app, and
+// PickPhotoAsync ends with what it picked.
 using System;
+using System.Threading;
 using System.Threading.Tasks;
 using Android.Content;
 
@@ -53,10 +54,28 @@ namespace Xamarin.Media
             return CreateIntent("android.media.action.VIDEO_CAPTURE", options);
         }
 
+        // The picking screen asks the gallery app; the task ends with the file picked, else cancelled.
         public Task<MediaFile> PickPhotoAsync()
         {
-            return Cancelled();
+            var id = Interlocked.Increment(ref _LastId);
+            var picked = new TaskCompletionSource<MediaFile>();
+            Action<int, string> done = null;
+            done = (which, path) =>
+            {
+                if (which != id)
+                    return;
+                MediaPickerActivity.Picked -= done;
+                if (path == null)
+                    picked.TrySetCanceled();
+                else
+                    picked.TrySetResult(new MediaFile(path));
+            };
+            MediaPickerActivity.Picked += done;
+            _Context.StartActivity(GetPickPhotoUI().PutExtra(MediaPickerActivity.ExtraId, id).AddFlags(ActivityFlags.NewTask));
+            return picked.Task;
         }
+
+        static int _LastId;
 
         public Task<MediaFile> TakePhotoAsync(StoreCameraMediaOptions options)
         {

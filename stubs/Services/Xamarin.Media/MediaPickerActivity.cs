@@ -1,7 +1,9 @@
 // Stand-in for Xamarin.Mobile's Xamarin.Media.MediaPickerActivity, the screen that runs the
 // camera or the gallery for MediaPicker. Picking asks the gallery app for a picture, as the
-// library does, and hands back its file's path; there is no camera on this machine, so taking a
-// picture finishes at once with Result.Canceled, as when the person backs out.
+// library does, and hands back its file's path (to MediaPicker's task too); there is no camera on
+// this machine, so taking a picture finishes at once with Result.Canceled, as when the person
+// backs out.
+using System;
 using Android.App;
 using Android.Content;
 using Android.OS;
@@ -16,6 +18,9 @@ namespace Xamarin.Media
         internal const string ExtraName = "name";
         // Set on a result that carries a media file: the file's path.
         internal const string ExtraPath = "path";
+        // The request (MediaPicker's) that Picked tells of the file's path, null when none was picked.
+        internal const string ExtraId = "id";
+        internal static event Action<int, string> Picked;
 
         protected override void OnCreate(Bundle savedInstanceState)
         {
@@ -25,17 +30,22 @@ namespace Xamarin.Media
                 StartActivityForResult(new Intent(Intent.ActionGetContent).SetType("image/*"), 1);
                 return;
             }
-            SetResult(Result.Canceled);
-            Finish();
+            Done(null);
         }
 
         protected override void OnActivityResult(int requestCode, Result resultCode, Intent data)
         {
             base.OnActivityResult(requestCode, resultCode, data);
-            if (resultCode == Result.Ok && data != null && data.Data != null)
-                SetResult(Result.Ok, new Intent().PutExtra(ExtraPath, data.Data.Path));
+            Done(resultCode == Result.Ok && data != null && data.Data != null ? data.Data.Path : null);
+        }
+
+        void Done(string path)
+        {
+            if (path != null)
+                SetResult(Result.Ok, new Intent().PutExtra(ExtraPath, path));
             else
                 SetResult(Result.Canceled);
+            Picked?.Invoke(Intent.GetIntExtra(ExtraId, 0), path);
             Finish();
         }
     }
