@@ -173,11 +173,14 @@ namespace App.Droid {
             // The extras class loader is set before any extra is read or added, so that Rdl
             // parcelables in the intent can be unmarshalled.
             content.SetExtrasClassLoader(new Rdl().Class.ClassLoader);
-            // The target feed travels inside the intent, and -1 is passed in place of a feed id.
+            // The target feed travels inside the intent too; its id is what the send takes.
             content.PutExtra("zaldaria.intent.extra.FEED_URI", groupUri);
             try
             {
-                SendContentActivity.SendContentFromIntent(Android.App.Application.Context, content, -1, _CallingPackageId).Wait();
+                Core.Model.Feed group;
+                using (var appContext = Core.App.AppPipelineProvider.Instance.CreateStorageContext())
+                    group = OSMContentProvider.FeedForUri(appContext, groupUri);
+                SendContentActivity.SendContentFromIntent(Android.App.Application.Context, content, group != null ? group.Id : -1, _CallingPackageId).Wait();
             }
             catch (Exception ex)
             {
