@@ -8,7 +8,8 @@ namespace Core
 {
 	/// <summary>
 	/// An identity as its kind and its value, written as a principal "kind:value" (the kind's wire
-	/// name, then the value), for example "email:someone@example.com".
+	/// name, then the value), for example "email:someone@example.com"; a raw identity is the
+	/// principal as given.
 	/// </summary>
 	public partial class RawIdentity
 	{
@@ -195,7 +196,7 @@ namespace Core
 
 		public override string ToString()
 		{
-			return Type == IdentityType.Unknown ? Value : WireType + ":" + Value;
+			return Type == IdentityType.Unknown || Type == IdentityType.Raw ? Value : WireType + ":" + Value;
 		}
 	}
 }
