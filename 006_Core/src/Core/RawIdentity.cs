@@ -21,7 +21,6 @@ namespace Core
 			PhoneNumber,
 			Facebook,
 			OmletId,
-			ElvoraId,
 			Galvorio,
 			Hashed,
 			Server,
@@ -29,11 +28,13 @@ namespace Core
 			Google,
 			Mumble,
 			BaiduChannel,
+			// The user's chosen ID under its other name: one kind.
+			ElvoraId = OmletId,
 		}
 
 		private static readonly string[] _WireTypes =
 		{
-			"unknown", "gartevia", "email", "phone", "fb", "omlet", "elvora", "galvorio", "hashed", "server", "raw", "google", "mumble", "baidu",
+			"unknown", "gartevia", "email", "phone", "fb", "omlet", "galvorio", "hashed", "server", "raw", "google", "mumble", "baidu",
 		};
 
 		public IdentityType Type { get; private set; }
