@@ -15,7 +15,8 @@ namespace Core
         /// <summary>
         /// Joins the chat of a join link: joinInfo is the link's chat (an LDJoinFeedInfo in JSON),
         /// pin the one the link came with, else the chat's own. Once the service has let this
-        /// account in, the chat is stored here and given.
+        /// account in, the chat is stored here (the stored one, when there is one), fetched as a
+        /// received chat is, and given once its messages are in.
         /// </summary>
         public static async Task<Model.Feed> NewJoinFeedAsync(string joinInfo, string pin)
         {
@@ -26,13 +27,17 @@ namespace Core
             Model.Feed feed = null;
             await Pipeline.SharedInstance.Client.MessageProcessor.ProcessActionAsync((storage, commit) =>
             {
-                feed = storage.Messaging.AddFeed(info.Feed.Encoded);
+                feed = storage.GetObjectByKey<Model.Feed>(info.Feed.Encoded) ?? storage.Messaging.AddFeed(info.Feed.Encoded);
                 feed.Expired = false;
                 feed.Acceptance = Model.Feed.ACCEPTED;
+                feed.FetchMask |= Model.Feed.FETCH_NEED_NEWER | Model.Feed.FETCH_NEED_MEMBERS;
                 if (string.IsNullOrEmpty(feed.Name))
                     feed.Name = info.FeedName;
                 storage.UpdateObject(feed);
+                commit.ContinueWith(t => Pipeline.SharedInstance.Client.MessageConsumer.EnqueueFeedForFetch(feed));
             });
+            // Its messages are in before it is given, so that its screen opens on them.
+            await Pipeline.SharedInstance.Client.MessageConsumer.FetchFeedMessages(feed);
             return feed;
         }
 
