@@ -42,7 +42,8 @@ namespace Core
         /// <summary>
         /// Signs this device in to the account the identity provider confirmed (details): the
         /// device takes the account, the pipeline connects to the account's cluster and the
-        /// account's profile is fetched; a profile still without a name is given defaultName.
+        /// account's profile is fetched; the user's identities take the account's name on the
+        /// service, or defaultName when it has none.
         /// </summary>
         public async Task ClaimAccountAsync(LDAccountDetailsResponse details, string defaultName)
         {
@@ -51,9 +52,8 @@ namespace Core
                 return;
             Pipeline.SharedInstance.Client.AccountCluster = new GarteviaClient.ClientIdentity() { Account = details.AccountDetails.Account, Cluster = details.AccountDetails.Cluster };
             await RefreshMyProfile();
-            var me = App.Shared.Storage.Locked(sc => sc.App.DefaultIdentity);
-            if (me == null || string.IsNullOrEmpty(me.Name))
-                await ActionUtility.ChangeProfile(defaultName, null);
+            var me = App.Shared.Storage.Locked(sc => sc.GetObjectByKey<Identity>(sc.Messaging.Device.AccountPrincipal));
+            await ActionUtility.ChangeProfile(me == null || string.IsNullOrEmpty(me.Name) ? defaultName : me.Name, null);
         }
 
         /// <summary>
