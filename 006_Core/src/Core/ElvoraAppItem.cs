@@ -276,11 +276,15 @@ namespace Core
 
         /// <summary>
         /// The local path of the full-size screenshot at position in ScreenshotsList, once its
-        /// blob is downloaded.
+        /// blob is downloaded; a bundled app's asset link gives the asset, kept as a blob.
         /// </summary>
         public System.Threading.Tasks.Task<string> DownloadScreenshot(int position)
         {
-            var hash = GarteviaBlobProcessor.HashForGarteviaUrl(ScreenshotsList[position].FullsizeBlobLinkString);
+            var link = ScreenshotsList[position].FullsizeBlobLinkString;
+            if (link.StartsWith("file:///android_asset/", StringComparison.Ordinal))
+                using (var asset = PlatformUtils.GetAssetStream(link.Substring(22)))
+                    return System.Threading.Tasks.Task.FromResult(GarteviaBlobProcessor.LocalPathForBlob(AppSupport.Shared.SaveAndHashBlob(asset)));
+            var hash = GarteviaBlobProcessor.HashForGarteviaUrl(link);
             return GarteviaBlobProcessor.LocalPathForBlobAsync(hash, BlobFilter.None);
         }
     }
