@@ -8,7 +8,8 @@ namespace Core
 {
 	/// <summary>
 	/// An identity as its kind and its value, written as a principal "kind:value" (the kind's wire
-	/// name, then the value), for example "email:someone@example.com".
+	/// name, then the value), for example "email:someone@example.com"; a raw identity is the
+	/// principal as given.
 	/// </summary>
 	public partial class RawIdentity
 	{
@@ -20,7 +21,6 @@ namespace Core
 			PhoneNumber,
 			Facebook,
 			OmletId,
-			ElvoraId,
 			Galvorio,
 			Hashed,
 			Server,
@@ -28,11 +28,13 @@ namespace Core
 			Google,
 			Mumble,
 			BaiduChannel,
+			// The user's chosen ID under its other name: one kind.
+			ElvoraId = OmletId,
 		}
 
 		private static readonly string[] _WireTypes =
 		{
-			"unknown", "gartevia", "email", "phone", "fb", "omlet", "elvora", "galvorio", "hashed", "server", "raw", "google", "mumble", "baidu",
+			"unknown", "gartevia", "email", "phone", "fb", "omlet", "galvorio", "hashed", "server", "raw", "google", "mumble", "baidu",
 		};
 
 		public IdentityType Type { get; private set; }
@@ -195,7 +197,7 @@ namespace Core
 
 		public override string ToString()
 		{
-			return Type == IdentityType.Unknown ? Value : WireType + ":" + Value;
+			return Type == IdentityType.Unknown || Type == IdentityType.Raw ? Value : WireType + ":" + Value;
 		}
 	}
 }
