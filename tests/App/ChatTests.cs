@@ -61,6 +61,28 @@ namespace Tests.App
         }
 
         [Fact]
+        public void EditPhotosPhotoLibraryOpensTheEditorOnThePicturePickedInTheGallery()
+        {
+            using (var host = new AppHost())
+            {
+                var screen = OpenChat(host, "Edited photo chat");
+                host.RunUntil(() => screen.FindViewById(Resource.Id.button_drawer) != null);
+                var picture = System.IO.Path.Combine(AndroidHost.DataRoot, "gallery.png");
+                using (var file = System.IO.File.Create(picture))
+                    Android.Graphics.Bitmap.CreateBitmap(8, 6, Android.Graphics.Bitmap.Config.Argb8888).Compress(Android.Graphics.Bitmap.CompressFormat.Png, 100, file);
+
+                screen.FindViewById(Resource.Id.button_drawer).PerformClick();
+                host.RunUntil(() => AppHost.Texts(screen.Window.DecorView).Contains("Edit Photo"));
+                host.Input("tap Edit Photo");
+                host.Input("tap Photo Library");
+                host.RunUntil(() => host.Top is Xamarin.Media.MediaPickerActivity);
+                host.Input("pick " + picture);
+
+                host.RunUntil(() => host.Top is global::App.Editor.EditorHubActivity);
+            }
+        }
+
+        [Fact]
         public void TheCheckInsMapPictureIsDownloadedIntoTheBlobCache()
         {
             using (var host = new AppHost())

@@ -20,5 +20,21 @@ namespace Tests.App
                 host.RunUntil(() => AppPreferences.Load("contactsync").Get("lastSyncTime", -1L) >= before);
             }
         }
+
+        [Fact]
+        public void TheSystemsPeriodicSyncRunsTheContactSyncAdapterOfTheAccountSetToSyncAutomatically()
+        {
+            using (var host = new AppHost())
+            {
+                SignedIn.Ensure(host);
+                AuthenticationService.EnableAccountSync(host.Context);
+                host.RunUntil(() => AppPreferences.Load("contactsync").Get("lastSyncTime", -1L) > 0);
+                var before = CommonUtils.CurrentTimeMillis();
+
+                host.Input("sync");
+
+                host.RunUntil(() => AppPreferences.Load("contactsync").Get("lastSyncTime", -1L) >= before);
+            }
+        }
     }
 }

@@ -25,6 +25,24 @@ namespace Tests.App
         }
 
         [Fact]
+        public void APictureAnotherAppSendsFromAnIntentGoesToTheChatItsUriNames()
+        {
+            using (var host = new AppHost())
+            {
+                SignedIn.Ensure(host);
+                var chat = SignedIn.StoreChat(host, "Pictures from notes");
+                var picture = System.IO.Path.Combine(Android.App.AndroidHost.DataRoot, "from-notes.png");
+                using (var file = System.IO.File.Create(picture))
+                    Android.Graphics.Bitmap.CreateBitmap(8, 6, Android.Graphics.Bitmap.Config.Argb8888).Compress(Android.Graphics.Bitmap.CompressFormat.Png, 100, file);
+
+                host.Input("bind com.example.notes zaldaria.intent.action.BIND_SERVICE");
+                host.Input("call sendContentFromIntent content://zaldaria.osm/feeds/" + chat.Id + " " + picture);
+
+                host.RunUntil(() => global::Core.App.Shared.Storage.Locked(sc => sc.App.ListObjBefore<DbObj>(chat.Id, long.MaxValue, 0)).Any(o => o.Type == "picture"));
+            }
+        }
+
+        [Fact]
         public void ContentDeliveredToTheServiceGoesToTheChatItsIntentNames()
         {
             using (var host = new AppHost())

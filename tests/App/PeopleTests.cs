@@ -1,13 +1,17 @@
+using System;
 using System.Linq;
+using Android.App;
 using Android.Content;
 using Android.Support.V7.Widget;
 using App.Droid;
+using Core.AppModel;
+using Gartevia;
 using Xunit;
 
 namespace Tests.App
 {
     // The sidebar's Badges and the profile's Omlet ID row, tapped as a user taps them through the
-    // runner's input, and the sticker picker.
+    // runner's input, an add-me link opened, the sticker picker and the custom pack creator.
     [Collection("App")]
     public class PeopleTests
     {
@@ -36,6 +40,58 @@ namespace Tests.App
 
                 host.Input("tap Tap to set your Omlet ID");
                 host.RunUntil(() => host.Top is AddOmletIdActivity);
+            }
+        }
+
+        [Fact]
+        public void AnAddMeLinkOnAnySubdomainOfTheFriendLinkHostOpensTheAddFriendPrompt()
+        {
+            using (var host = new AppHost())
+            {
+                SignedIn.Ensure(host);
+                // The prompt finishes at once when no service knows the link's account.
+                PromptAddFriendActivity prompt = null;
+                Action<HostRequest> requested = r => prompt = prompt ?? r.Sender as PromptAddFriendActivity;
+                AndroidHost.Requested += requested;
+
+                host.Input("open https://www.friendlink.example/addMe?t=token&a=someone");
+
+                AndroidHost.Requested -= requested;
+                Assert.True(host.Top is PromptAddFriendActivity || prompt != null);
+            }
+        }
+
+        [Fact]
+        public void TwoStickersTickedInTheCustomPackCreatorMakeAPackOfThem()
+        {
+            using (var host = new AppHost())
+            {
+                SignedIn.Ensure(host);
+                // Two custom stickers, stored as a made one is (the sticker maker's drawing can't be done here).
+                foreach (var id in new[] { "5743", "5744" })
+                    global::Core.StickerUtils.AddStickerToLocalPack(global::Core.StickerUtils.ItemKeyCustomStickers,
+                        new LDSticker { Id = id, Name = "Custom Sticker", ThumbnailBlobLinkString = "hosted://stickers#" + Convert.ToBase64String(System.Text.Encoding.ASCII.GetBytes(id)) });
+                var shown = new System.Collections.Generic.List<Dialog>();
+                Action<Java.Lang.Object> show = w => { if (w is Dialog d) shown.Add(d); };
+                AndroidHost.Shown += show;
+                var creator = host.Start(typeof(StickerPackContentActivity), new Intent(host.Context, typeof(StickerPackContentActivity))
+                    .PutExtra(StickerPackContentActivity.CurrentSelectionMode, StickerPackContentActivity.CreateMode).PutExtra("CreatePackFromTray", "CreatePackFromTray"));
+
+                var grid = creator.FindViewById<Android.Widget.GridView>(Resource.Id.CustomStickerGridView);
+                // The dialog the screen shows first, a wait, is over before the grid takes taps.
+                host.RunUntil(() => Enumerable.Range(0, grid.ChildCount).Count(i => grid.GetChildAt(i).Visibility == Android.Views.ViewStates.Visible) == 2
+                    && shown.All(d => !d.IsShowing));
+                AndroidHost.Shown -= show;
+                host.Input("tap CustomStickerGridView:1");
+                host.Input("tap CustomStickerGridView:2");
+                host.Input("menu Create");
+                // The name is asked in a dialog whose field is empty.
+                host.Input("type \"\" Ticked pair");
+                host.Input("tap OK");
+
+                host.RunUntil(() => creator.IsFinishing);
+                var packs = global::Core.App.Shared.Storage.Locked(sc => sc.DatabaseConnection.Table<global::Core.Model.StickerItem>().ToList());
+                Assert.Contains(packs, p => p.Json.Contains("\"n\":\"Ticked pair\"") && p.Json.Contains("\"i\":\"5743\"") && p.Json.Contains("\"i\":\"5744\""));
             }
         }
 
