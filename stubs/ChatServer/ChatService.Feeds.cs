@@ -36,10 +36,15 @@ namespace ChatServer
                 var feed = Readable(session, request.Feed);
                 return new LDFeedStateResponse { LastWriteTime = feed.LastWrite, AcceptanceState = "Push" };
             });
+            // Any player's game tallies are open to every account (an opponent's are shown).
             On<LDGetMessageByIdRequest>((session, request) =>
             {
-                var feed = Readable(session, request.Feed);
-                return new LDGetMessageResponse { Message = feed.Messages.FirstOrDefault(m => SameId(m.Id, request.Id)) };
+                FeedData feed = null;
+                if (request.Feed == null || !request.Feed.IsControlFeed || !CommonUtils.ByteArraysEqual(request.Feed.Key, LDFeed.GAME_ACHIEVEMENTS))
+                    feed = Readable(session, request.Feed);
+                else if (Me(session) != null)
+                    State.Feeds.TryGetValue(request.Feed.Encoded, out feed);
+                return new LDGetMessageResponse { Message = feed == null ? null : feed.Messages.FirstOrDefault(m => SameId(m.Id, request.Id)) };
             });
             On<LDGetMessagesByTypeRequest>((session, request) =>
             {

@@ -70,6 +70,7 @@ namespace ChatServer
             RegisterAccountHandlers();
             RegisterFeedHandlers();
             RegisterPeripheralHandlers();
+            RegisterChallengeHandlers();
         }
 
         static int FreePort()

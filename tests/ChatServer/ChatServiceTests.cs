@@ -8,6 +8,7 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using ChatServer;
 using Core;
+using Core.App;
 using Core.Messaging;
 using Gartevia;
 using Xunit;
@@ -134,6 +135,43 @@ namespace Tests.ChatServer
             Assert.Contains(dirty.Dirty, d => d.Feed.Encoded == chat.Encoded);
             Assert.Contains(fetched.Messages, m => m.Id.Type == "!member" && Encoding.UTF8.GetString(m.Id.Id) == b.Account);
             Assert.Contains(fetched.Messages, m => m.Id.Type == "text" && m.Timestamp == sent);
+        }
+
+        [Fact]
+        public async Task AChallengeReachesTheOpponentWhoseAnswerGivesBothTheResultAndTheTallies()
+        {
+            var a = await SignUp("+12065550101");
+            var b = await SignUp("+12065550102");
+            var game = new LDItemId { ItemType = LDItemId.ITEM_TYPE_APP, Creator = "omlet", GivenId = "omlet.superomlet" };
+            var id = new LDGameChallengeId { Account = a.Account, Id = RandomNumberGenerator.GetBytes(8) };
+            var extend = new LDExtendChallengeRequest { Id = id, ReceiverAccount = b.Account, GameId = game, Score = 180 };
+            var optedOut = await Assert.ThrowsAsync<ApiException>(() => a.Cluster.Call(extend).WaitAsync(Timeout));
+            await b.Cluster.Call(new LDOptInForAllGamesChallengesRequest { OptIn = true }).WaitAsync(Timeout);
+            await a.Cluster.Call(extend).WaitAsync(Timeout);
+            var received = await b.Cluster.Call<LDGetMessagesResponse>(new LDGetMessagesSinceRequest { Feed = LDFeed.SpecificControlFeed(b.Account, LDFeed.GAME_CHALLENGES) }).WaitAsync(Timeout);
+            await b.Cluster.Call(new LDGameChallengeCompleteRequest { Id = id, Score = 150 }).WaitAsync(Timeout);
+            var answeredAgain = await Assert.ThrowsAsync<ApiException>(() => b.Cluster.Call(new LDGameChallengeCompleteRequest { Id = id, Score = 200 }).WaitAsync(Timeout));
+            var result = await a.Cluster.Call<LDGetMessagesResponse>(new LDGetMessagesSinceRequest { Feed = LDFeed.SpecificControlFeed(a.Account, LDFeed.GAME_CHALLENGES) }).WaitAsync(Timeout);
+            // B reads A's tallies against B in this game, as an opponent's are shown.
+            var key = game.CreateKey().Concat(Encoding.UTF8.GetBytes("^" + b.Account)).ToArray();
+            var tally = await b.Cluster.Call<LDGetMessageResponse>(new LDGetMessageByIdRequest { Feed = LDFeed.SpecificControlFeed(a.Account, LDFeed.GAME_ACHIEVEMENTS), Id = new LDTypedId { Type = "!vsStats", Id = key } }).WaitAsync(Timeout);
+            foreach (var device in new[] { a, b })
+            {
+                device.Idp.Abort();
+                device.Cluster.Abort();
+            }
+
+            Assert.Equal("GameChallengeService_UserNotOptedIn", optedOut.Reason);
+            Assert.Equal("GameChallengeService_ChallengeExpired", answeredAgain.Reason);
+            var challenge = received.Messages.Single(m => m.Id.Type == "challenge");
+            Assert.Equal(JsonUtils.SerializeObject(id), JsonUtils.SerializeObject(JsonUtils.DeserializeObject<LDGameChallengeId>(challenge.Id.Id)));
+            var sent = JsonUtils.DeserializeObject<ChallengeProcessor.GameChallengeMessage>(challenge.Body);
+            Assert.Equal(new object[] { "Pending", a.Account, b.Account, 180L }, new object[] { sent.State, sent.Initiator, sent.Receiver, sent.InitiatorScore });
+            Assert.Equal(game.CreateKey(), sent.EncodedGameId);
+            var answered = JsonUtils.DeserializeObject<ChallengeProcessor.GameChallengeMessage>(result.Messages.Last(m => m.Id.Type == "challenge").Body);
+            Assert.Equal(new object[] { "Complete", 180L, 150L }, new object[] { answered.State, answered.InitiatorScore, answered.ReceiverScore });
+            var stats = JsonUtils.DeserializeObject<GamesUtil.GameChallengeStatsObj>(tally.Message.Body);
+            Assert.Equal(new[] { 1L, 0L, 1L }, new[] { stats.Won, stats.Lost, stats.Initiated });
         }
     }
 }
