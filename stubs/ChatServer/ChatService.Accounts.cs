@@ -1,5 +1,6 @@
-// Sign-in on the identity provider (a PIN printed on the console stands in for the SMS or e-mail
-// that would carry it), accounts and their devices, profiles, and each account's contacts,
+// Sign-in on the identity provider (a PIN printed on the console stands in for the SMS that would
+// carry it, and for an e-mail address the confirmation link the e-mail would carry, on the
+// identity provider's port), accounts and their devices, profiles, and each account's contacts,
 // written as "!contact" records in its contacts feed.
 using System;
 using System.Collections.Generic;
@@ -16,6 +17,9 @@ namespace ChatServer
     {
         // PINs given and not yet confirmed, by identity.
         readonly Dictionary<string, string> _Pins = new Dictionary<string, string>();
+        // Confirmation links sent and not yet opened, by their token: the e-mail address, and the
+        // key of the device that asked.
+        readonly Dictionary<string, Tuple<LDIdentity, byte[]>> _EmailLinks = new Dictionary<string, Tuple<LDIdentity, byte[]>>();
 
         void RegisterAccountHandlers()
         {
@@ -24,6 +28,15 @@ namespace ChatServer
                 var identity = request.Identity;
                 if (identity == null || String.IsNullOrEmpty(identity.Principal) || (identity.Type != "phone" && identity.Type != "email"))
                     throw new Refusal("NotSupported", "sign-in by phone number or e-mail address only");
+                if (identity.Type == "email")
+                {
+                    if (session.DeviceKey == null)
+                        throw new Refusal("Unauthorized", "no device key (handshake) on this session");
+                    var token = CommonUtils.ToWebSafeBase64(RandomNumberGenerator.GetBytes(12));
+                    _EmailLinks[token] = Tuple.Create(new LDIdentity { Type = identity.Type, Principal = identity.Principal }, session.DeviceKey);
+                    Print(String.Format("Confirmation link for {0}: http://127.0.0.1:{1}/confirm/{2}", identity.Principal, _IdpPort, token));
+                    return null;
+                }
                 var pin = RandomNumberGenerator.GetInt32(10000).ToString("D4");
                 _Pins[identity.Type + ":" + identity.Principal] = pin;
                 Print("PIN for " + identity.Principal + ": " + pin);
@@ -38,21 +51,7 @@ namespace ChatServer
                 if (session.DeviceKey == null)
                     throw new Refusal("Unauthorized", "no device key (handshake) on this session");
                 _Pins.Remove(identity.Type + ":" + identity.Principal);
-                // The identity's account (signing in again), else the device's (adding an
-                // identity to it), else a new one.
-                var account = _Store.AccountByIdentity(identity.Type, identity.Principal);
-                if (account == null)
-                {
-                    var current = AccountOf(session);
-                    account = current != null ? State.Accounts[current] : NewAccount();
-                    account.Identities.Add(new LDIdentity { Type = identity.Type, Principal = identity.Principal });
-                    IdentityAdded(account);
-                }
-                State.Devices[Convert.ToBase64String(session.DeviceKey)] = account.Id;
-                Changed();
-                foreach (var device in SessionsOfDevice(session.DeviceKey))
-                    device.Push(new LDDeviceRegistrationStateChangedPush());
-                return new LDAccountDetailsResponse { AccountDetails = Details(account) };
+                return new LDAccountDetailsResponse { AccountDetails = Details(Confirm(session.DeviceKey, identity)) };
             });
             On<LDCheckIdentityLinkedRequest>((session, request) =>
             {
@@ -170,6 +169,44 @@ namespace ChatServer
                 AddContact(other, me.Id, null);
                 return null;
             });
+        }
+
+        // The identity's account (signing in again), else the device's (adding an identity to
+        // it), else a new one: the device is bound to it, and its sessions on the identity
+        // provider are told.
+        Account Confirm(byte[] deviceKey, LDIdentity identity)
+        {
+            var account = _Store.AccountByIdentity(identity.Type, identity.Principal);
+            if (account == null)
+            {
+                string current;
+                account = State.Devices.TryGetValue(Convert.ToBase64String(deviceKey), out current) ? State.Accounts[current] : NewAccount();
+                account.Identities.Add(new LDIdentity { Type = identity.Type, Principal = identity.Principal });
+                IdentityAdded(account);
+            }
+            State.Devices[Convert.ToBase64String(deviceKey)] = account.Id;
+            Changed();
+            foreach (var device in SessionsOfDevice(deviceKey))
+                device.Push(new LDDeviceRegistrationStateChangedPush());
+            return account;
+        }
+
+        // GET /confirm/<token> on the identity provider's port: the link of a confirmation
+        // e-mail, opened. The address is confirmed for the device that asked, as a PIN confirms
+        // a phone number.
+        int ConfirmEmail(string token, out byte[] answer, out string type)
+        {
+            Tuple<LDIdentity, byte[]> link;
+            type = "text/plain";
+            if (!_EmailLinks.TryGetValue(token, out link))
+            {
+                answer = Encoding.UTF8.GetBytes("This link was used already, or never given.\n");
+                return 404;
+            }
+            _EmailLinks.Remove(token);
+            Confirm(link.Item2, link.Item1);
+            answer = Encoding.UTF8.GetBytes(link.Item1.Principal + " is confirmed.\n");
+            return 200;
         }
 
         Account NewAccount()

@@ -1,7 +1,8 @@
 // The chat service stand-in's listeners and dispatch: the identity provider's and the cluster's
-// WebSocket endpoint ("/device" on a port each), the cluster's REST calls (/a/api/0/…) and the
-// blobs (/blob/<hash>) on the cluster's port, the configuration file that points the client at
-// them, and each request handed to the handler of its type.
+// WebSocket endpoint ("/device" on a port each), the e-mails' confirmation links (/confirm/<token>)
+// on the identity provider's port, the cluster's REST calls (/a/api/0/…) and the blobs
+// (/blob/<hash>) on the cluster's port, the configuration file that points the client at them,
+// and each request handed to the handler of its type.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -146,6 +147,8 @@ namespace ChatServer
                         status = Blob(context.Request.HttpMethod, path.Substring(6), body.ToArray(), context.Request.ContentType, out answer, out type);
                     else if (cluster && path.StartsWith("/a/api/0/"))
                         status = Rest(context.Request.HttpMethod, path.Substring(9), body.ToArray(), out answer, out type);
+                    else if (context.Request.LocalEndPoint.Port == _IdpPort && path.StartsWith("/confirm/"))
+                        status = ConfirmEmail(path.Substring(9), out answer, out type);
                     else if (context.Request.LocalEndPoint.Port == MapPort)
                         status = StaticMap(path, context.Request.QueryString, out answer, out type);
                     else

@@ -2,8 +2,8 @@
 // which can't be had here: one program on this machine that does the real work of each request
 // the client sends, keeping its data in the folder it is given. It writes the client's service
 // configuration (pk.json's shape, pointing at its own listeners) into that folder and prints its
-// path: set APP_SERVICE_CONFIG to it for each client. Sign-in PINs are printed here, in place of
-// the SMS or e-mail that would carry them.
+// path: set APP_SERVICE_CONFIG to it for each client. Sign-in PINs and e-mail confirmation links
+// are printed here, in place of the SMS or e-mail that would carry them.
 // Usage: ChatServer <data folder>
 using System;
 using System.Threading;

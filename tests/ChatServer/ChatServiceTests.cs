@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Http;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -57,6 +59,12 @@ namespace Tests.ChatServer
             };
             device.Idp.IncrementInterest();
             return device;
+        }
+
+        string PrintedLink(string email)
+        {
+            lock (_Printed)
+                return _Printed.Select(line => Regex.Match(line, "^Confirmation link for " + Regex.Escape(email) + ": (http://\\S+)$")).Last(m => m.Success).Groups[1].Value;
         }
 
         string PrintedPin(string phone)
@@ -135,6 +143,39 @@ namespace Tests.ChatServer
             Assert.Contains(dirty.Dirty, d => d.Feed.Encoded == chat.Encoded);
             Assert.Contains(fetched.Messages, m => m.Id.Type == "!member" && Encoding.UTF8.GetString(m.Id.Id) == b.Account);
             Assert.Contains(fetched.Messages, m => m.Id.Type == "text" && m.Timestamp == sent);
+        }
+
+        [Fact]
+        public async Task AnEmailAddressIsConfirmedByItsPrintedLinkForANewAccountAndForAnAccountThatAddsIt()
+        {
+            var http = new HttpClient();
+            var c = NewDevice();
+            var told = new TaskCompletionSource<object>();
+            c.Idp.Push += push => told.TrySetResult(push);
+            await c.Idp.Call(new LDRegisterWithTokenRequest { Identity = new LDIdentity { Type = "email", Principal = "carol@example.org" } }).WaitAsync(Timeout);
+            var opened = await http.GetAsync(PrintedLink("carol@example.org")).WaitAsync(Timeout);
+            await told.Task.WaitAsync(Timeout);
+            var signedUp = await c.Idp.Call<LDAccountDetailsResponse>(new LDCheckIdentityLinkedRequest()).WaitAsync(Timeout);
+            var openedAgain = await http.GetAsync(PrintedLink("carol@example.org")).WaitAsync(Timeout);
+
+            // A, signed in by phone, adds an e-mail address to A's account (Account Management).
+            var a = NewDevice();
+            var phone = new LDIdentity { Type = "phone", Principal = "+12065550101" };
+            await a.Idp.Call(new LDRegisterWithTokenRequest { Identity = phone }).WaitAsync(Timeout);
+            var account = (await a.Idp.Call<LDAccountDetailsResponse>(new LDConfirmTokenRequest { Identity = phone, Token = PrintedPin(phone.Principal) }).WaitAsync(Timeout)).AccountDetails.Account;
+            await a.Idp.Call(new LDRegisterWithTokenRequest { Account = account, Identity = new LDIdentity { Type = "email", Principal = "alice@example.org" } }).WaitAsync(Timeout);
+            await http.GetAsync(PrintedLink("alice@example.org")).WaitAsync(Timeout);
+            var linked = await a.Idp.Call<LDAccountDetailsResponse>(new LDCheckIdentityLinkedRequest()).WaitAsync(Timeout);
+            a.Idp.Abort();
+            c.Idp.Abort();
+
+            Assert.Equal(HttpStatusCode.OK, opened.StatusCode);
+            Assert.Equal(HttpStatusCode.NotFound, openedAgain.StatusCode);
+            Assert.Equal(ChatService.ClusterName, signedUp.AccountDetails.Cluster);
+            Assert.Contains(signedUp.AccountDetails.Identities, i => i.Type == "email" && i.Principal == "carol@example.org");
+            Assert.Equal(account, linked.AccountDetails.Account);
+            Assert.Contains(linked.AccountDetails.Identities, i => i.Type == "email" && i.Principal == "alice@example.org");
+            Assert.Contains(linked.AccountDetails.Identities, i => i.Type == "phone" && i.Principal == "+12065550101");
         }
 
         [Fact]
