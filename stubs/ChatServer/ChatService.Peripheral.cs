@@ -1,6 +1,7 @@
 // The chat service stand-in's other work: blobs by hash with upload and download tickets on its
 // own HTTP port, the REST posts, published items (sticker packs and apps: those of the
-// StickerPacks folder, and those users make), item grants, scores kept per game, nearby items by
+// StickerPacks and Apps folders, the apps' pages served on the cluster's port, and those users
+// make), item grants, scores kept per game, nearby items by
 // distance, the feedback account, and the acknowledgements of what only tells the service
 // something (push keys, cloud configuration, flags).
 using System;
@@ -393,15 +394,52 @@ namespace ChatServer
                         FullsizeBlobLinkString = link,
                     });
                 }
-                var now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
-                var item = State.Items[id.ToString()] = NewItem(id, now);
-                item.StickerPackInfo.UserMutableContainer = new LDItemInfoUserMutableContainer
+                Publish(id, new LDItemInfoUserMutableContainer
                 {
                     StickerPackInfoUserMutable = new LDStickerPackInfoUserMutable { Name = id.GivenId, Stickers = stickers },
-                };
-                Mutable(item).PublishedState = Published;
-                Mutable(item).LastModifiedTimestamp = now;
+                });
             }
+        }
+
+        // The apps of the Apps folder beside the program (a folder an app: app.json, its listing
+        // as the client reads it, with its pages' addresses relative to the folder; icon.png; the
+        // pages), published under the stand-in's own account the first time it sees them.
+        void LoadApps()
+        {
+            foreach (var app in Directory.Exists(AppsFolder) ? Directory.GetDirectories(AppsFolder) : new string[0])
+            {
+                var id = new LDItemId { ItemType = LDItemId.ITEM_TYPE_APP, Creator = State.FeedbackAccount, GivenId = Path.GetFileName(app) };
+                if (State.Items.ContainsKey(id.ToString()))
+                    continue;
+                var info = JsonUtils.DeserializeObject<LDAppInfoUserMutable>(File.ReadAllText(Path.Combine(app, "app.json")));
+                var folder = new Uri(String.Format("http://127.0.0.1:{0}/apps/{1}/", _ClusterPort, Uri.EscapeDataString(id.GivenId)));
+                info.WebUrl = info.WebUrl == null ? null : new Uri(folder, info.WebUrl).ToString();
+                info.WebDrawer = info.WebDrawer == null ? null : new Uri(folder, info.WebDrawer).ToString();
+                info.IconBlobLinkString = BlobLink(_Store.WriteBlob(File.ReadAllBytes(Path.Combine(app, "icon.png")), "image/png"));
+                Publish(id, new LDItemInfoUserMutableContainer { AppInfoUserMutable = info });
+            }
+        }
+
+        static string AppsFolder { get { return Path.Combine(AppContext.BaseDirectory, "Apps"); } }
+
+        void Publish(LDItemId id, LDItemInfoUserMutableContainer user)
+        {
+            var now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+            var item = State.Items[id.ToString()] = NewItem(id, now);
+            ((LDItemInfo)item.AppInfo ?? item.StickerPackInfo).UserMutableContainer = user;
+            Mutable(item).PublishedState = Published;
+            Mutable(item).LastModifiedTimestamp = now;
+        }
+
+        // GET /apps/<app>/<file>: a file of an app of the Apps folder (its pages).
+        int AppFile(string name, out byte[] answer, out string type)
+        {
+            var file = Path.GetFullPath(Path.Combine(AppsFolder, Uri.UnescapeDataString(name)));
+            if (!file.StartsWith(AppsFolder + Path.DirectorySeparatorChar) || !File.Exists(file))
+                return NotFound(out answer, out type);
+            answer = File.ReadAllBytes(file);
+            type = file.EndsWith(".html") ? "text/html" : file.EndsWith(".png") ? "image/png" : "application/octet-stream";
+            return 200;
         }
 
         Dictionary<string, double> Scores(LDItemId game, string scoreboard)

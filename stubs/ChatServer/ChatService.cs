@@ -1,8 +1,9 @@
 // The chat service stand-in's listeners and dispatch: the identity provider's and the cluster's
 // WebSocket endpoint ("/device" on a port each), the e-mails' confirmation links (/confirm/<token>)
-// on the identity provider's port, the cluster's REST calls (/a/api/0/…) and the blobs
-// (/blob/<hash>) on the cluster's port, the configuration file that points the client at them,
-// and each request handed to the handler of its type.
+// on the identity provider's port, the cluster's REST calls (/a/api/0/…), the blobs
+// (/blob/<hash>) and the published apps' pages (/apps/<app>/…) on the cluster's port, the
+// configuration file that points the client at them, and each request handed to the handler of
+// its type.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -95,6 +96,7 @@ namespace ChatServer
                     State.FeedbackAccount = feedback.Id;
                 }
                 LoadStickerPacks();
+                LoadApps();
                 _Store.Save();
             }
             _Listener.Start();
@@ -145,6 +147,8 @@ namespace ChatServer
                     _Changed = false;
                     if (cluster && path.StartsWith("/blob/"))
                         status = Blob(context.Request.HttpMethod, path.Substring(6), body.ToArray(), context.Request.ContentType, out answer, out type);
+                    else if (cluster && path.StartsWith("/apps/"))
+                        status = AppFile(path.Substring(6), out answer, out type);
                     else if (cluster && path.StartsWith("/a/api/0/"))
                         status = Rest(context.Request.HttpMethod, path.Substring(9), body.ToArray(), out answer, out type);
                     else if (context.Request.LocalEndPoint.Port == _IdpPort && path.StartsWith("/confirm/"))

@@ -214,5 +214,22 @@ namespace Tests.ChatServer
             var stats = JsonUtils.DeserializeObject<GamesUtil.GameChallengeStatsObj>(tally.Message.Body);
             Assert.Equal(new[] { 1L, 0L, 1L }, new[] { stats.Won, stats.Lost, stats.Initiated });
         }
+
+        [Fact]
+        public async Task TheAppsFolderIsPublishedWithItsPageServed()
+        {
+            var a = await SignUp("+12065550101");
+            var listed = await a.Cluster.Call<LDListItemsResponse>(new LDListPublishedItemsRequest { ItemType = LDItemId.ITEM_TYPE_APP }).WaitAsync(Timeout);
+            a.Idp.Abort();
+            a.Cluster.Abort();
+            var app = listed.ItemInfoListingContainer.AppInfoList.Items.Single(i => i.ImmutableContainer.AppInfoImmutable.ItemId.GivenId == "Notes");
+            var page = await new HttpClient().GetAsync(app.UserMutableContainer.AppInfoUserMutable.WebUrl).WaitAsync(Timeout);
+
+            Assert.True(OmletItemUtils.filterAndroidApp(app));
+            Assert.Equal("Published", app.SystemMutableContainer.AppInfoSystemMutable.PublishedState);
+            Assert.StartsWith("gartevia://", app.UserMutableContainer.AppInfoUserMutable.IconBlobLinkString);
+            Assert.Equal("text/html", page.Content.Headers.ContentType.MediaType);
+            Assert.Contains("<title>Notes</title>", await page.Content.ReadAsStringAsync());
+        }
     }
 }
