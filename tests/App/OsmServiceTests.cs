@@ -1,5 +1,7 @@
 using System.Linq;
 using Android.Content;
+using Android.OS;
+using Core;
 using Core.Model;
 using Xunit;
 
@@ -21,6 +23,31 @@ namespace Tests.App
 
                 var sent = global::Core.App.Shared.Storage.Locked(sc => sc.App.ListObjBefore<DbObj>(chat.Id, long.MaxValue, 0));
                 Assert.Equal("com.example.notes", sent.Single(o => o.Text == "hello from notes").AppIdentifier);
+            }
+        }
+
+        sealed class Connection : Java.Lang.Object, IServiceConnection
+        {
+            public Zaldaria.Osm.IOsmService Service;
+            public void OnServiceConnected(ComponentName name, IBinder service) => Service = service as Zaldaria.Osm.IOsmService;
+            public void OnServiceDisconnected(ComponentName name) => Service = null;
+        }
+
+        [Fact]
+        public void AnotherAppsLookUpOfPeopleAnswersTheStoredPersonOfEachPrincipalAndMinusOneForAnUnknownOne()
+        {
+            using (var host = new AppHost())
+            {
+                SignedIn.Ensure(host);
+                Identity friend = null;
+                host.Wait(global::Core.Messaging.Pipeline.SharedInstance.Client.MessageProcessor.ProcessActionAsync((storage, commit) =>
+                    friend = global::Core.App.ContactProcessor.AddOrUpdateIdentity(storage, commit, RawIdentity.Create("+12065550142", RawIdentity.IdentityType.PhoneNumber), "Lookup Friend")));
+                var connection = new Connection();
+                host.Context.BindService(new Intent("zaldaria.intent.action.BIND_SERVICE"), connection, Bind.AutoCreate);
+                host.RunUntil(() => connection.Service != null);
+
+                Assert.Equal(new[] { friend.Id, -1L }, connection.Service.LookupIdentities(new[] { "phone:+12065550142", "phone:+12065550199" }, false));
+                host.Context.UnbindService(connection);
             }
         }
 
