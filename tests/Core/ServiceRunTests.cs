@@ -1,0 +1,214 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Security.Cryptography;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading;
+using System.Threading.Tasks;
+using ChatServer;
+using Core;
+using Core.Messaging;
+using Core.Protocol;
+using Gartevia;
+using Xunit;
+
+namespace Tests.Core
+{
+    /// <summary>
+    /// Jobs that reach the chat service, run as a user runs them: the host's runner in its own
+    /// process (as the command line runs it) on a clean data folder, against the chat service
+    /// stand-in in this process, with typed input. The other users are devices of the stand-in's
+    /// protocol, on the client's socket client.
+    /// </summary>
+    public class ServiceRunTests : IClassFixture<ServiceRunTests.SignedInAgain>
+    {
+        static readonly TimeSpan Timeout = TimeSpan.FromSeconds(120);
+
+        // A user's runner: what it prints is kept, a line at a time.
+        public sealed class User : IDisposable
+        {
+            readonly Process _Process;
+            readonly List<string> _Lines = new List<string>();
+            public readonly string Data;
+
+            public User(string data, string configuration)
+            {
+                Data = data;
+                var run = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
+                run.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Host.dll"));
+                run.ArgumentList.Add(data);
+                run.Environment["APP_SERVICE_CONFIG"] = configuration;
+                _Process = Process.Start(run);
+                _Process.OutputDataReceived += (sender, e) => { if (e.Data != null) lock (_Lines) _Lines.Add(e.Data); };
+                _Process.ErrorDataReceived += (sender, e) => { };
+                _Process.BeginOutputReadLine();
+                _Process.BeginErrorReadLine();
+            }
+
+            public void Input(string line)
+            {
+                _Process.StandardInput.WriteLine(line);
+                _Process.StandardInput.Flush();
+            }
+
+            // What it printed from the last echo of the input line on, once that holds the text.
+            public string WaitFor(string input, string text)
+            {
+                var clock = Stopwatch.StartNew();
+                while (true)
+                {
+                    string printed;
+                    lock (_Lines)
+                    {
+                        var echo = _Lines.LastIndexOf("> " + input);
+                        printed = echo < 0 ? "" : string.Join("\n", _Lines.Skip(echo));
+                    }
+                    if (printed.Contains(text))
+                        return printed;
+                    Assert.True(clock.Elapsed < Timeout, "no '" + text + "' after '" + input + "'; printed:\n" + printed);
+                    Thread.Sleep(100);
+                }
+            }
+
+            public void Dispose()
+            {
+                _Process.Kill(true);
+                _Process.WaitForExit();
+            }
+        }
+
+        /// <summary>
+        /// The stand-in with two accounts: Kim Day's, named on the service from a device of its own,
+        /// and the owner's, with a chat of one text and its join link. A user signs in again to
+        /// Kim Day's account on the runner (the sign-in on the PIN screen takes a minute: one for
+        /// the jobs that follow it).
+        /// </summary>
+        public sealed class SignedInAgain : IDisposable
+        {
+            public const string Text = "hello by the link";
+            readonly string _Folder = Path.Combine(Path.GetTempPath(), "service-run-tests-" + Guid.NewGuid().ToString("N"));
+            readonly ChatService _Service;
+            readonly List<string> _Printed = new List<string>();
+            public readonly User User;
+            public readonly WsRpcClient<LDDeviceToClusterRequestContainer, LDDeviceToClusterResponseContainer> Kim;
+            public readonly LDFeed Chat;
+            public readonly string Link;
+            // The profile screen once the sign-in has settled.
+            public readonly string ProfileScreen;
+
+            public SignedInAgain()
+            {
+                _Service = new ChatService(Path.Combine(_Folder, "service"));
+                _Service.Print = line => { lock (_Printed) _Printed.Add(line); };
+                _Service.Start();
+
+                var kim = Device("+12065550177").Result;
+                Kim = kim.Cluster;
+                using (var http = new HttpClient())
+                    http.PostAsync(new Uri(_Service.Configuration.ClusterEndpoints[ChatService.ClusterName][0], "/a/api/0/profile/update"),
+                        new StringContent(JsonUtils.SerializeObject(new YJProfileUpdate { Requester = kim.Account, Name = "Kim Day" }))).Result.EnsureSuccessStatusCode();
+
+                var owner = Device("+12065550181").Result;
+                Chat = LDFeed.Random(owner.Account);
+                owner.Cluster.Call(new LDCreateFeedRequest { Feed = Chat }).WaitAsync(Timeout).Wait();
+                owner.Cluster.Call(new LDOverwriteMessageRequest
+                {
+                    Feed = Chat,
+                    Id = new LDTypedId { Type = "text", Id = RandomNumberGenerator.GetBytes(32) },
+                    Body = Encoding.UTF8.GetBytes("{\"text\":\"" + Text + "\"}"),
+                }).WaitAsync(Timeout).Wait();
+                Link = owner.Cluster.Call<string>(new LDGetJoinFeedLinkRequest { Feed = Chat }).WaitAsync(Timeout).Result;
+                owner.Cluster.Abort();
+
+                User = new User(Path.Combine(_Folder, "user"), _Service.ConfigurationPath);
+                var earlier = PrintedPins("+12065550177").Count;
+                User.Input("type phone_number 2065550177");
+                User.Input("tap Next");
+                User.Input("type PinText " + PrintedPin("+12065550177", earlier));
+                User.Input("enter PinText");
+                User.WaitFor("enter PinText", "== CreateProfileActivity");
+                User.Input("wait 2");
+                ProfileScreen = User.WaitFor("wait 2", "== CreateProfileActivity");
+                User.Input("tap Next");
+                User.WaitFor("tap Next", "== HomeActivityPhone");
+            }
+
+            // The PINs the stand-in printed for the phone number, the latest last.
+            List<string> PrintedPins(string phone)
+            {
+                lock (_Printed)
+                    return _Printed.Select(line => Regex.Match(line, "^PIN for " + Regex.Escape(phone) + ": (\\d{4})$")).Where(m => m.Success).Select(m => m.Groups[1].Value).ToList();
+            }
+
+            // The PIN printed for the phone number after the earlier ones.
+            string PrintedPin(string phone, int earlier)
+            {
+                var clock = Stopwatch.StartNew();
+                while (PrintedPins(phone).Count <= earlier)
+                {
+                    Assert.True(clock.Elapsed < Timeout, "no PIN for " + phone);
+                    Thread.Sleep(100);
+                }
+                return PrintedPins(phone).Last();
+            }
+
+            // A device of another user, signed up by phone, on the cluster.
+            async Task<(WsRpcClient<LDDeviceToClusterRequestContainer, LDDeviceToClusterResponseContainer> Cluster, string Account)> Device(string phone)
+            {
+                var key = RandomNumberGenerator.GetBytes(32);
+                var idp = new WsRpcClient<LDDeviceToIdpRequestContainer, LDDeviceToIdpResponseContainer>("idp", "/device", _Service.Configuration, key,
+                    new WsRpcEncoder<LDDeviceToIdpRequestContainer, LDDeviceToIdpResponseContainer>());
+                idp.IncrementInterest();
+                var identity = new LDIdentity { Type = "phone", Principal = phone };
+                await idp.Call(new LDRegisterWithTokenRequest { Identity = identity }).WaitAsync(Timeout);
+                var details = await idp.Call<LDAccountDetailsResponse>(new LDConfirmTokenRequest { Identity = identity, Token = PrintedPin(phone, 0) }).WaitAsync(Timeout);
+                idp.Abort();
+                var cluster = new WsRpcClient<LDDeviceToClusterRequestContainer, LDDeviceToClusterResponseContainer>(ChatService.ClusterName, "/device", _Service.Configuration, key,
+                    new WsRpcEncoder<LDDeviceToClusterRequestContainer, LDDeviceToClusterResponseContainer>());
+                cluster.IncrementInterest();
+                return (cluster, details.AccountDetails.Account);
+            }
+
+            public void Dispose()
+            {
+                User.Dispose();
+                Kim.Abort();
+                _Service.Dispose();
+                try { Directory.Delete(_Folder, true); } catch (IOException) { }
+            }
+        }
+
+        readonly SignedInAgain _Run;
+
+        public ServiceRunTests(SignedInAgain run)
+        {
+            _Run = run;
+        }
+
+        [Fact]
+        public async Task SigningInAgainKeepsTheNameTheAccountHasOnTheService()
+        {
+            Assert.Contains("\n   Kim Day\n", _Run.ProfileScreen);
+            var profile = await _Run.Kim.Call<LDGetProfileDetailsResponse>(new LDGetProfileDetailsRequest()).WaitAsync(Timeout);
+            Assert.Equal("Kim Day", profile.ProfileDetails.Name);
+        }
+
+        [Fact]
+        public void AChatsJoinLinkOpensTheChatOnItsMessagesAndOpenedAgainTakesTheStoredChat()
+        {
+            _Run.User.Input("open " + _Run.Link);
+            _Run.User.WaitFor("open " + _Run.Link, SignedInAgain.Text);
+            _Run.User.Input("back");
+            _Run.User.WaitFor("back", "== HomeActivityPhone");
+            _Run.User.Input("open " + _Run.Link);
+            _Run.User.WaitFor("open " + _Run.Link, SignedInAgain.Text);
+
+            using (var db = new SQLite.SQLiteConnection(Path.Combine(_Run.User.Data, "app", "Documents", "omlet.db3"), SQLite.SQLiteOpenFlags.ReadOnly))
+                Assert.Equal(1, db.ExecuteScalar<int>("SELECT COUNT(*) FROM MFeed WHERE Identifier = ?", _Run.Chat.Encoded));
+        }
+    }
+}
