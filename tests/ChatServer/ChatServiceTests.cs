@@ -2,12 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Http;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using ChatServer;
 using Core;
+using Core.App;
 using Core.Messaging;
 using Gartevia;
 using Xunit;
@@ -56,6 +59,12 @@ namespace Tests.ChatServer
             };
             device.Idp.IncrementInterest();
             return device;
+        }
+
+        string PrintedLink(string email)
+        {
+            lock (_Printed)
+                return _Printed.Select(line => Regex.Match(line, "^Confirmation link for " + Regex.Escape(email) + ": (http://\\S+)$")).Last(m => m.Success).Groups[1].Value;
         }
 
         string PrintedPin(string phone)
@@ -134,6 +143,93 @@ namespace Tests.ChatServer
             Assert.Contains(dirty.Dirty, d => d.Feed.Encoded == chat.Encoded);
             Assert.Contains(fetched.Messages, m => m.Id.Type == "!member" && Encoding.UTF8.GetString(m.Id.Id) == b.Account);
             Assert.Contains(fetched.Messages, m => m.Id.Type == "text" && m.Timestamp == sent);
+        }
+
+        [Fact]
+        public async Task AnEmailAddressIsConfirmedByItsPrintedLinkForANewAccountAndForAnAccountThatAddsIt()
+        {
+            var http = new HttpClient();
+            var c = NewDevice();
+            var told = new TaskCompletionSource<object>();
+            c.Idp.Push += push => told.TrySetResult(push);
+            await c.Idp.Call(new LDRegisterWithTokenRequest { Identity = new LDIdentity { Type = "email", Principal = "carol@example.org" } }).WaitAsync(Timeout);
+            var opened = await http.GetAsync(PrintedLink("carol@example.org")).WaitAsync(Timeout);
+            await told.Task.WaitAsync(Timeout);
+            var signedUp = await c.Idp.Call<LDAccountDetailsResponse>(new LDCheckIdentityLinkedRequest()).WaitAsync(Timeout);
+            var openedAgain = await http.GetAsync(PrintedLink("carol@example.org")).WaitAsync(Timeout);
+
+            // A, signed in by phone, adds an e-mail address to A's account (Account Management).
+            var a = NewDevice();
+            var phone = new LDIdentity { Type = "phone", Principal = "+12065550101" };
+            await a.Idp.Call(new LDRegisterWithTokenRequest { Identity = phone }).WaitAsync(Timeout);
+            var account = (await a.Idp.Call<LDAccountDetailsResponse>(new LDConfirmTokenRequest { Identity = phone, Token = PrintedPin(phone.Principal) }).WaitAsync(Timeout)).AccountDetails.Account;
+            await a.Idp.Call(new LDRegisterWithTokenRequest { Account = account, Identity = new LDIdentity { Type = "email", Principal = "alice@example.org" } }).WaitAsync(Timeout);
+            await http.GetAsync(PrintedLink("alice@example.org")).WaitAsync(Timeout);
+            var linked = await a.Idp.Call<LDAccountDetailsResponse>(new LDCheckIdentityLinkedRequest()).WaitAsync(Timeout);
+            a.Idp.Abort();
+            c.Idp.Abort();
+
+            Assert.Equal(HttpStatusCode.OK, opened.StatusCode);
+            Assert.Equal(HttpStatusCode.NotFound, openedAgain.StatusCode);
+            Assert.Equal(ChatService.ClusterName, signedUp.AccountDetails.Cluster);
+            Assert.Contains(signedUp.AccountDetails.Identities, i => i.Type == "email" && i.Principal == "carol@example.org");
+            Assert.Equal(account, linked.AccountDetails.Account);
+            Assert.Contains(linked.AccountDetails.Identities, i => i.Type == "email" && i.Principal == "alice@example.org");
+            Assert.Contains(linked.AccountDetails.Identities, i => i.Type == "phone" && i.Principal == "+12065550101");
+        }
+
+        [Fact]
+        public async Task AChallengeReachesTheOpponentWhoseAnswerGivesBothTheResultAndTheTallies()
+        {
+            var a = await SignUp("+12065550101");
+            var b = await SignUp("+12065550102");
+            var game = new LDItemId { ItemType = LDItemId.ITEM_TYPE_APP, Creator = "omlet", GivenId = "omlet.superomlet" };
+            var id = new LDGameChallengeId { Account = a.Account, Id = RandomNumberGenerator.GetBytes(8) };
+            var extend = new LDExtendChallengeRequest { Id = id, ReceiverAccount = b.Account, GameId = game, Score = 180 };
+            var optedOut = await Assert.ThrowsAsync<ApiException>(() => a.Cluster.Call(extend).WaitAsync(Timeout));
+            await b.Cluster.Call(new LDOptInForAllGamesChallengesRequest { OptIn = true }).WaitAsync(Timeout);
+            await a.Cluster.Call(extend).WaitAsync(Timeout);
+            var received = await b.Cluster.Call<LDGetMessagesResponse>(new LDGetMessagesSinceRequest { Feed = LDFeed.SpecificControlFeed(b.Account, LDFeed.GAME_CHALLENGES) }).WaitAsync(Timeout);
+            await b.Cluster.Call(new LDGameChallengeCompleteRequest { Id = id, Score = 150 }).WaitAsync(Timeout);
+            var answeredAgain = await Assert.ThrowsAsync<ApiException>(() => b.Cluster.Call(new LDGameChallengeCompleteRequest { Id = id, Score = 200 }).WaitAsync(Timeout));
+            var result = await a.Cluster.Call<LDGetMessagesResponse>(new LDGetMessagesSinceRequest { Feed = LDFeed.SpecificControlFeed(a.Account, LDFeed.GAME_CHALLENGES) }).WaitAsync(Timeout);
+            // B reads A's tallies against B in this game, as an opponent's are shown.
+            var key = game.CreateKey().Concat(Encoding.UTF8.GetBytes("^" + b.Account)).ToArray();
+            var tally = await b.Cluster.Call<LDGetMessageResponse>(new LDGetMessageByIdRequest { Feed = LDFeed.SpecificControlFeed(a.Account, LDFeed.GAME_ACHIEVEMENTS), Id = new LDTypedId { Type = "!vsStats", Id = key } }).WaitAsync(Timeout);
+            foreach (var device in new[] { a, b })
+            {
+                device.Idp.Abort();
+                device.Cluster.Abort();
+            }
+
+            Assert.Equal("GameChallengeService_UserNotOptedIn", optedOut.Reason);
+            Assert.Equal("GameChallengeService_ChallengeExpired", answeredAgain.Reason);
+            var challenge = received.Messages.Single(m => m.Id.Type == "challenge");
+            Assert.Equal(JsonUtils.SerializeObject(id), JsonUtils.SerializeObject(JsonUtils.DeserializeObject<LDGameChallengeId>(challenge.Id.Id)));
+            var sent = JsonUtils.DeserializeObject<ChallengeProcessor.GameChallengeMessage>(challenge.Body);
+            Assert.Equal(new object[] { "Pending", a.Account, b.Account, 180L }, new object[] { sent.State, sent.Initiator, sent.Receiver, sent.InitiatorScore });
+            Assert.Equal(game.CreateKey(), sent.EncodedGameId);
+            var answered = JsonUtils.DeserializeObject<ChallengeProcessor.GameChallengeMessage>(result.Messages.Last(m => m.Id.Type == "challenge").Body);
+            Assert.Equal(new object[] { "Complete", 180L, 150L }, new object[] { answered.State, answered.InitiatorScore, answered.ReceiverScore });
+            var stats = JsonUtils.DeserializeObject<GamesUtil.GameChallengeStatsObj>(tally.Message.Body);
+            Assert.Equal(new[] { 1L, 0L, 1L }, new[] { stats.Won, stats.Lost, stats.Initiated });
+        }
+
+        [Fact]
+        public async Task TheAppsFolderIsPublishedWithItsPageServed()
+        {
+            var a = await SignUp("+12065550101");
+            var listed = await a.Cluster.Call<LDListItemsResponse>(new LDListPublishedItemsRequest { ItemType = LDItemId.ITEM_TYPE_APP }).WaitAsync(Timeout);
+            a.Idp.Abort();
+            a.Cluster.Abort();
+            var app = listed.ItemInfoListingContainer.AppInfoList.Items.Single(i => i.ImmutableContainer.AppInfoImmutable.ItemId.GivenId == "Notes");
+            var page = await new HttpClient().GetAsync(app.UserMutableContainer.AppInfoUserMutable.WebUrl).WaitAsync(Timeout);
+
+            Assert.True(OmletItemUtils.filterAndroidApp(app));
+            Assert.Equal("Published", app.SystemMutableContainer.AppInfoSystemMutable.PublishedState);
+            Assert.StartsWith("gartevia://", app.UserMutableContainer.AppInfoUserMutable.IconBlobLinkString);
+            Assert.Equal("text/html", page.Content.Headers.ContentType.MediaType);
+            Assert.Contains("<title>Notes</title>", await page.Content.ReadAsStringAsync());
         }
     }
 }
