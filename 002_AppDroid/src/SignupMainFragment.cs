@@ -347,6 +347,7 @@ namespace App.Droid
 				break;
 			case Core.SignupViewModel.SignupVariant.SmallAlreadyVerified:
 			case Core.SignupViewModel.SignupVariant.SpecificPhoneExclusive:
+			case Core.SignupViewModel.SignupVariant.PhoneExclusive:
 				Activity.ActionBar.Title = Vernacular.Catalog.GetString("Phone Sign Up");
 				Core.GA.TrackEvent(Core.GA.Category.Signup, Core.GA.Action.AppendPhoneSignupFormShown);
 
@@ -400,7 +401,7 @@ namespace App.Droid
 				break;
 			}
 
-			if (Signup.Source == Core.SignupViewModel.SignupSource.AccountLink) 
+			if (Signup.Source == Core.SignupViewModel.SignupSource.AccountWizard) 
 			{
 				var loadingView = _SignupView.FindViewById<View> (Resource.Id.signup_chooser);
 				// The account type comes from the fragment arguments. Any value other than

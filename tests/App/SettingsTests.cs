@@ -25,5 +25,25 @@ namespace Tests.App
                 Assert.Contains("Log out", texts);
             }
         }
+
+        [Fact]
+        public void AccountManagementsEmailAndPhoneOpenTheFormsThatLinkThem()
+        {
+            using (var host = new AppHost())
+            {
+                SignedIn.Ensure(host);
+                var accounts = host.Start(typeof(AccountManagementActivity));
+                host.RunUntil(() => accounts.FindViewById(Resource.Id.linearLayout_addidentities) != null);
+                var add = accounts.FindViewById<Android.Widget.LinearLayout>(Resource.Id.linearLayout_addidentities);
+                foreach (var (type, form, other) in new[] { ("Email", "Enter your email", "Enter your phone number"), ("Phone number", "Enter your phone number", "Enter your email") })
+                {
+                    Enumerable.Range(0, add.ChildCount).Select(add.GetChildAt).First(v => AppHost.Texts(v).Contains(type)).PerformClick();
+                    host.RunUntil(() => host.Top is SignupActivity && AppHost.Texts(host.Top.Window.DecorView).Contains(form));
+                    Assert.DoesNotContain(other, AppHost.Texts(host.Top.Window.DecorView));
+                    host.Top.Finish();
+                    host.RunUntil(() => host.Top == accounts);
+                }
+            }
+        }
     }
 }

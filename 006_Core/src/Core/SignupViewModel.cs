@@ -14,7 +14,8 @@ namespace Core
 			Unknown,
 			Launcher,
 			App,
-			AccountLink
+			AccountLink,
+			AccountWizard
 		}
 
 		public enum SignupVariant
