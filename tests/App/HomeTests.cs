@@ -1,6 +1,7 @@
 using System.Linq;
 using Android.Content;
 using App.Droid;
+using Core.Model;
 using Xunit;
 
 namespace Tests.App
@@ -18,6 +19,24 @@ namespace Tests.App
 
                 host.Start(typeof(OmletLaunchActivity), new Intent(Intent.ActionMain).SetClass(host.Context, typeof(OmletLaunchActivity)));
                 host.RunUntil(() => host.Top is HomeActivityPhone && AppHost.Texts(host.Top.Window.DecorView).Contains("Climbing club"));
+            }
+        }
+
+        [Fact]
+        public void ALongPressOnAChatOffersItsOptionsAndFavoriteMarksIt()
+        {
+            using (var host = new AppHost())
+            {
+                SignedIn.Ensure(host);
+                var chat = SignedIn.StoreChat(host, "Pressed chat");
+
+                var home = host.Start(typeof(HomeActivityPhone), new Intent(host.Context, typeof(HomeActivityPhone)));
+                host.RunUntil(() => AppHost.Texts(home.Window.DecorView).Contains("Pressed chat") && global::Core.MigrationUtils.MigrationTask.IsCompleted);
+                // The start-up's "Just a moment..." over the first screen closes once the migration is done.
+                host.Input("wait 1");
+                host.Input("long Pressed chat");
+                host.Input("tap Favorite");
+                host.RunUntil(() => global::Core.App.Shared.Storage.Locked(sc => sc.GetObjectById<global::Core.Model.Feed>(chat.Id)).Favorite);
             }
         }
     }
