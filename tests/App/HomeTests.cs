@@ -23,6 +23,26 @@ namespace Tests.App
         }
 
         [Fact]
+        public void AFavouriteContactIsListedInTheFavouritesPanelAndItsEmptyTextsAreGone()
+        {
+            using (var host = new AppHost())
+            {
+                SignedIn.Ensure(host);
+                global::Core.Model.Identity fay = null;
+                host.Wait(global::Core.Messaging.Pipeline.SharedInstance.Client.MessageProcessor.ProcessActionAsync((storage, commit) =>
+                    fay = global::Core.App.ContactProcessor.AddOrUpdateIdentity(storage, commit, global::Core.RawIdentity.Create("favourite-fay", global::Core.RawIdentity.IdentityType.Gartevia), "Fay", account: "favourite-fay")));
+                host.Wait(global::Core.ActionUtility.SetFavoriteIdentity(fay, true));
+
+                var home = host.Start(typeof(HomeActivityPhone), new Intent(host.Context, typeof(HomeActivityPhone)));
+                host.RunUntil(() => home.FragmentManager.Fragments.OfType<FavoritesFragment>().Any(f => f.View != null));
+                host.Input("menu Settings");
+                var panel = home.FragmentManager.Fragments.OfType<FavoritesFragment>().Single().View;
+                host.RunUntil(() => AppHost.Texts(panel).Contains("Fay"));
+                Assert.DoesNotContain("No favorites yet", AppHost.Texts(panel));
+            }
+        }
+
+        [Fact]
         public void ALongPressOnAChatOffersItsOptionsAndFavoriteMarksIt()
         {
             using (var host = new AppHost())
