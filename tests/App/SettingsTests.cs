@@ -45,5 +45,20 @@ namespace Tests.App
                 }
             }
         }
+
+        [Fact]
+        public void TheHiddenContactsListsAHiddenContactWithoutItsEmptyText()
+        {
+            using (var host = new AppHost())
+            {
+                SignedIn.Ensure(host);
+                host.Wait(global::Core.Messaging.Pipeline.SharedInstance.Client.MessageProcessor.ProcessActionAsync((storage, commit) =>
+                    global::Core.App.ContactProcessor.AddOrUpdateIdentity(storage, commit, "email:hidden-hal@example.com", "Hal", hasCustomName: true, display: global::Core.AppModel.DisplayIdentityType.ExplicitHide)));
+
+                var hidden = host.Start(typeof(UnpinContactsActivity));
+                host.RunUntil(() => AppHost.Texts(hidden.Window.DecorView).Contains("Hal"));
+                Assert.DoesNotContain("You haven't hidden anyone.", AppHost.Texts(hidden.Window.DecorView));
+            }
+        }
     }
 }
