@@ -79,17 +79,17 @@ namespace Tests.App
                 host.Wait(global::Core.Messaging.Pipeline.SharedInstance.Client.MessageProcessor.ProcessActionAsync((storage, commit) =>
                 {
                     pat = global::Core.App.ContactProcessor.AddOrUpdateIdentity(storage, commit, global::Core.RawIdentity.Create("profile-pat", global::Core.RawIdentity.IdentityType.Gartevia), "Pat", account: "profile-pat");
-                    global::Core.App.ContactProcessor.AddOrUpdateIdentity(storage, commit, global::Core.RawIdentity.Create("+12065550199", global::Core.RawIdentity.IdentityType.PhoneNumber), account: "profile-pat");
+                    global::Core.App.ContactProcessor.AddOrUpdateIdentity(storage, commit, global::Core.RawIdentity.Create("+12065550163", global::Core.RawIdentity.IdentityType.PhoneNumber), account: "profile-pat");
                 }));
                 var profile = host.Start(typeof(UserProfileActivity), new Intent(Intent.ActionView)
                     .SetDataAndType(Android.Net.Uri.Parse("content://zaldaria.osm/identities/" + pat.Id), "vnd.zaldaria/identity").SetClass(host.Context, typeof(UserProfileActivity)));
-                host.RunUntil(() => AppHost.Texts(profile.Window.DecorView).Contains("+12065550199"));
+                host.RunUntil(() => AppHost.Texts(profile.Window.DecorView).Contains("+12065550163"));
 
                 // Shown again (another screen over it, then back): its rows are made anew.
                 host.Start(typeof(BlockedContactsActivity)).Finish();
                 host.RunUntil(() => host.Top == profile);
                 var texts = AppHost.Texts(profile.Window.DecorView);
-                Assert.Single(texts, t => t == "+12065550199");
+                Assert.Single(texts, t => t == "+12065550163");
                 Assert.DoesNotContain(texts, t => t.StartsWith("Omlet ID"));
             }
         }
