@@ -131,8 +131,14 @@ namespace Tests.Core
                 User.Input("type PinText " + PrintedPin("+12065550177", earlier));
                 User.Input("enter PinText");
                 User.WaitFor("enter PinText", "== CreateProfileActivity");
-                User.Input("wait 2");
-                ProfileScreen = User.WaitFor("wait 2", "== CreateProfileActivity");
+                // The screen shows the account's name once the profile fetch has settled: the app
+                // runs on a second at a time until it does, or a minute has passed.
+                for (var second = 1; second <= 60 && (ProfileScreen == null || !ProfileScreen.Contains("\n   Kim Day\n")); second++)
+                {
+                    var wait = "wait 1." + second.ToString("00");
+                    User.Input(wait);
+                    ProfileScreen = User.WaitFor(wait, "== CreateProfileActivity");
+                }
                 User.Input("tap Next");
                 User.WaitFor("tap Next", "== HomeActivityPhone");
             }

@@ -86,7 +86,9 @@ namespace Core
 
 			void OnIdentityChanged(object sender, EventCoordinator.IdentityChangedEventArgs e)
 			{
-				var own = e.Identities.FirstOrDefault(i => i.Owned);
+				// The profile is the owned address the profile screen shows (the default identity),
+				// not the account's own identity, which the profile fetch names first.
+				var own = e.Identities.FirstOrDefault(i => i.Owned && i.ParsedPrincipal.Type != RawIdentity.IdentityType.Gartevia);
 				if (own == null)
 					return;
 				var flags = ChangeFlags.None;
