@@ -1,6 +1,7 @@
 using System.Linq;
 using Android.Content;
 using App.Droid;
+using Core.Model;
 using Xunit;
 
 namespace Tests.App
@@ -18,6 +19,44 @@ namespace Tests.App
 
                 host.Start(typeof(OmletLaunchActivity), new Intent(Intent.ActionMain).SetClass(host.Context, typeof(OmletLaunchActivity)));
                 host.RunUntil(() => host.Top is HomeActivityPhone && AppHost.Texts(host.Top.Window.DecorView).Contains("Climbing club"));
+            }
+        }
+
+        [Fact]
+        public void AFavouriteContactIsListedInTheFavouritesPanelAndItsEmptyTextsAreGone()
+        {
+            using (var host = new AppHost())
+            {
+                SignedIn.Ensure(host);
+                global::Core.Model.Identity fay = null;
+                host.Wait(global::Core.Messaging.Pipeline.SharedInstance.Client.MessageProcessor.ProcessActionAsync((storage, commit) =>
+                    fay = global::Core.App.ContactProcessor.AddOrUpdateIdentity(storage, commit, global::Core.RawIdentity.Create("favourite-fay", global::Core.RawIdentity.IdentityType.Gartevia), "Fay", account: "favourite-fay")));
+                host.Wait(global::Core.ActionUtility.SetFavoriteIdentity(fay, true));
+
+                var home = host.Start(typeof(HomeActivityPhone), new Intent(host.Context, typeof(HomeActivityPhone)));
+                host.RunUntil(() => home.FragmentManager.Fragments.OfType<FavoritesFragment>().Any(f => f.View != null));
+                host.Input("menu Settings");
+                var panel = home.FragmentManager.Fragments.OfType<FavoritesFragment>().Single().View;
+                host.RunUntil(() => AppHost.Texts(panel).Contains("Fay"));
+                Assert.DoesNotContain("No favorites yet", AppHost.Texts(panel));
+            }
+        }
+
+        [Fact]
+        public void ALongPressOnAChatOffersItsOptionsAndFavoriteMarksIt()
+        {
+            using (var host = new AppHost())
+            {
+                SignedIn.Ensure(host);
+                var chat = SignedIn.StoreChat(host, "Pressed chat");
+
+                var home = host.Start(typeof(HomeActivityPhone), new Intent(host.Context, typeof(HomeActivityPhone)));
+                host.RunUntil(() => AppHost.Texts(home.Window.DecorView).Contains("Pressed chat") && global::Core.MigrationUtils.MigrationTask.IsCompleted);
+                // The start-up's "Just a moment..." over the first screen closes once the migration is done.
+                host.Input("wait 1");
+                host.Input("long Pressed chat");
+                host.Input("tap Favorite");
+                host.RunUntil(() => global::Core.App.Shared.Storage.Locked(sc => sc.GetObjectById<global::Core.Model.Feed>(chat.Id)).Favorite);
             }
         }
     }
