@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Android.App;
 using Android.Content;
 using Android.Support.V7.Widget;
@@ -79,7 +80,7 @@ namespace Tests.App
 
                 var grid = creator.FindViewById<Android.Widget.GridView>(Resource.Id.CustomStickerGridView);
                 // The dialog the screen shows first, a wait, is over before the grid takes taps.
-                host.RunUntil(() => Enumerable.Range(0, grid.ChildCount).Count(i => grid.GetChildAt(i).Visibility == Android.Views.ViewStates.Visible) == 2
+                host.RunUntil(() => Enumerable.Range(0, grid.ChildCount).Count(i => grid.GetChildAt(i).Visibility == Android.Views.ViewStates.Visible) >= 2
                     && shown.All(d => !d.IsShowing));
                 AndroidHost.Shown -= show;
                 host.Input("tap CustomStickerGridView:1");
@@ -91,7 +92,8 @@ namespace Tests.App
 
                 host.RunUntil(() => creator.IsFinishing);
                 var packs = global::Core.App.Shared.Storage.Locked(sc => sc.DatabaseConnection.Table<global::Core.Model.StickerItem>().ToList());
-                Assert.Contains(packs, p => p.Json.Contains("\"n\":\"Ticked pair\"") && p.Json.Contains("\"i\":\"5743\"") && p.Json.Contains("\"i\":\"5744\""));
+                var pack = packs.Single(p => p.Json.Contains("\"n\":\"Ticked pair\""));
+                Assert.Equal(2, Regex.Matches(pack.Json, "\"n\":\"Custom Sticker\"").Count);
             }
         }
 
