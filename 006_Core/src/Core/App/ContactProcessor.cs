@@ -19,7 +19,8 @@ namespace Core.App
 
 		/// <summary>
 		/// Stores the contact's account identity with its profile, its blocked state and the
-		/// identities linked to the account. The contact object itself is not kept.
+		/// identities linked to the account, named as the account is. The contact object itself is
+		/// not kept.
 		/// </summary>
 		public override object ProcessObject(AppStorageContext storage, Model.Feed feed, LDMessage msg, Model.MMessage reference, Model.DbObj obj, Model.DbObj existing)
 		{
@@ -39,7 +40,7 @@ namespace Core.App
 			if (details.Identities != null)
 			{
 				foreach (var linked in details.Identities)
-					AddOrUpdateIdentity(storage, _Commit, linked.ToRawIdentity(), account: details.Account, hasAppTime: details.HasAppTime);
+					AddOrUpdateIdentity(storage, _Commit, linked.ToRawIdentity(), details.Name, account: details.Account, hasAppTime: details.HasAppTime);
 			}
 			ActionUtility.UpdateFeedNamesWithMember(identity);
 			return null;
