@@ -177,6 +177,29 @@ namespace Tests.Core
         }
 
         [Fact]
+        public async Task AnAddressBookEntryOfAUserIsListedAmongTheAddressBookFriendsWhicheverTheServiceOrTheBookNamedFirst()
+        {
+            var chat = await KnownChat("address-book-friends");
+            ContactManager.Instance.ImportContacts(new[]
+            {
+                new BasicContact { DisplayName = "Hal Book", Raw = RawIdentity.Create("+12065550142"), AddressBookIdentifier = "book-hal" },
+                new BasicContact { DisplayName = "Ivy Book", Raw = RawIdentity.Create("+12065550143"), AddressBookIdentifier = "book-ivy" },
+            });
+            await Processor.ProcessLiveReceived(Message(chat, "!contact", new byte[] { 14 }, "hal",
+                "{\"c\":{\"a\":\"contact-hal\",\"n\":\"Hal Moss\",\"v\":1,\"b\":false,\"t\":1,\"i\":[{\"t\":\"phone\",\"p\":\"+12065550142\"}]}}"));
+            // Jo's account is linked before the address book names Jo.
+            await Processor.ProcessLiveReceived(Message(chat, "!contact", new byte[] { 15 }, "jo",
+                "{\"c\":{\"a\":\"contact-jo\",\"n\":\"Jo Moss\",\"v\":1,\"b\":false,\"t\":1,\"i\":[{\"t\":\"phone\",\"p\":\"+12065550144\"}]}}"));
+            ContactManager.Instance.ImportContacts(new[] { new BasicContact { DisplayName = "Jo Book", Raw = RawIdentity.Create("+12065550144"), AddressBookIdentifier = "book-jo" } });
+
+            // A user (one with an app time: already a friend) and one to invite.
+            var listed = new AddressBookInviteViewModel(null).AllItems.Where(c => c.Id > 0).ToList();
+            Assert.NotNull(Assert.Single(listed, c => c.AddressBookName == "Hal Book").HasAppDate);
+            Assert.NotNull(Assert.Single(listed, c => c.AddressBookName == "Jo Book").HasAppDate);
+            Assert.Null(Assert.Single(listed, c => c.AddressBookName == "Ivy Book").HasAppDate);
+        }
+
+        [Fact]
         public async Task AChatWithoutAPictureShowsADefaultPictureFromTheAssets()
         {
             await DatabaseHelpers.DatabaseCreationTask;

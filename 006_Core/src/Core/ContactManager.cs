@@ -83,6 +83,9 @@ namespace Core
 					identity.AddressBookIdentifier = contact.AddressBookIdentifier;
 					identity.AddressBookPhoto = contact.AddressBookPhoto;
 					storage.UpdateObject(identity);
+					// The entry leads the link it is in, also one the service linked to an account
+					// before the book named it (the address book's lists read the person there).
+					storage.DatabaseConnection.Execute("UPDATE IdentityLink SET MasterIdentity=? WHERE Id=(SELECT LinkingTokenId FROM Identity WHERE Id=?)", identity.Id, identity.Id);
 					if (!seen.Contains(identity.Principal))
 						unseen.Add(contact.Raw);
 				}

@@ -215,9 +215,11 @@ namespace Core.App
 		/// <summary>
 		/// The contact lists list a person once, through the link their own identity leads, which
 		/// names all of their identities: an identity of an account goes in the link of the
-		/// account's identity (leaving a link of its own), any other in a link of its own. hasApp
-		/// marks an account's identity, or one known to use the app. The change moves the
-		/// identity's LastModifiedDate on, so the address book's sync takes it.
+		/// account's identity (leaving a link of its own), any other in a link of its own. An
+		/// address-book entry leads its link (the address book's lists read the person there), and,
+		/// known to use the app, shows as the account's identity does. hasApp marks an account's
+		/// identity, or one known to use the app. The change moves the identity's LastModifiedDate
+		/// on, so the address book's sync takes it.
 		/// </summary>
 		private static void ListAsContact(Messaging.YeouijuStorageContext storage, Model.Identity identity, string account, bool hasApp)
 		{
@@ -231,8 +233,13 @@ namespace Core.App
 				link = new IdentityLink { LinkingToken = token };
 				storage.InsertObject(link);
 			}
-			if (token == identity.Principal)
+			if (token == identity.Principal && link.MasterIdentity == 0 || identity.InAddressBook)
 				link.MasterIdentity = identity.Id;
+			if (identity.InAddressBook && hasApp && identity.Display == Model.DisplayIdentityType.ImplicitHide)
+			{
+				identity.Display = Model.DisplayIdentityType.ImplicitShow;
+				storage.UpdateObject(identity);
+			}
 			var linked = link.LinkedIdentities;
 			if (!linked.Contains(identity.Principal))
 				linked.Add(identity.Principal);
