@@ -48,6 +48,8 @@ namespace App.Droid
         {
             BaseActivityCore.RegisterCrashHandlerIfNecessary(context);
             AppSupport.ObjNotificationHandler = (storage, obj, timestamp) => NotificationState.InstanceTask.Result.SetObjNotificationForFeed(storage, obj, timestamp);
+            // The notification state listens from then on for the challenges and joined contacts it posts.
+            AppSupport.LazyStartupApplicationTask.ContinueWith(t => NotificationState.InstanceTask);
         }
 
         public static void OnTrimMemory(TrimMemory level)

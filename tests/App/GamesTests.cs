@@ -1,7 +1,14 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using Android.App;
 using Android.Content;
 using App.Droid;
+using Core.App;
+using Core.AppModel;
+using Gartevia;
 using Xunit;
+using Notification = Android.App.Notification;
 
 namespace Tests.App
 {
@@ -25,6 +32,40 @@ namespace Tests.App
                 host.RunUntil(() => host.Top is GameLeaderboardActivity);
                 var board = host.Top.FragmentManager.Fragments.OfType<GameLeaderboardFragment>().Single();
                 Assert.Equal(120, board.Arguments.GetLong(GameLeaderboardFragment.ArgGameScore));
+            }
+        }
+
+        [Fact]
+        public void AChallengeReceivedIsNotifiedAndItsNotificationOpensIt()
+        {
+            using (var host = new AppHost())
+            {
+                SignedIn.Ensure(host);
+                // The challenger's profile, as the games' look-up keeps it once the service answered.
+                var profiles = (Lucene.Net.Util.Cache.SimpleLruCache<string, LDContactProfile>)typeof(global::Core.GamesUtil).GetField("_CachedProfiles", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+                profiles.Put("challenger-account", new LDContactProfile { Name = "Challenger" });
+                var posted = new List<Notification>();
+                System.Action<Java.Lang.Object> show = w => { if (w is Notification n) lock (posted) posted.Add(n); };
+                AndroidHost.Shown += show;
+
+                // A new challenge, stored and raised as the challenge processor does.
+                var challenge = new global::Core.Model.GameChallenge
+                {
+                    EncodedChallengeId = "{\"a\":\"challenger-account\",\"i\":\"AQ==\"}",
+                    EncodedGameId = new ElvoraDroidAppItemFactory().SuperElvoraApp().AppItem.ItemId,
+                    State = global::Core.Model.MatchState.Pending,
+                    Winner = global::Core.Model.MatchWinner.None,
+                    SenderId = "challenger-account",
+                    ReceiverId = SignedIn.Account,
+                    IsReceiver = true,
+                };
+                global::Core.App.Shared.Storage.Locked(sc => sc.InsertObject(challenge));
+                AppPipelineProvider.Instance.EventCoordinator.NotifyChallengeUpdated(challenge);
+                host.RunUntil(() => { lock (posted) return posted.Any(n => n.Extras.GetString(Notification.ExtraTitle) == "Challenge Received!"); });
+                AndroidHost.Shown -= show;
+
+                host.Input("tap Challenge Received!");
+                Assert.IsType<ChallengeReceivedActivity>(host.Top);
             }
         }
     }
