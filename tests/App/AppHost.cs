@@ -29,6 +29,8 @@ namespace Tests.App
 
         public AppHost()
         {
+            // The test's thread is the main thread while the test runs.
+            Android.OS.Looper.PrepareMainLooper();
             if (_Runner != null)
                 return;
             AndroidHost.DataRoot = Path.Combine(Path.GetTempPath(), "app-tests-" + Guid.NewGuid().ToString("N"));
@@ -85,6 +87,15 @@ namespace Tests.App
         }
 
         // The app goes to the background and its screens close, as when the system ends it.
-        public void Dispose() => _Runner.Close();
+        // The test's thread then goes back to the pool: until the next test takes the main looper,
+        // a thread of its own holds it, so the app's work still under way posts to it rather than
+        // running on that pool thread as if on the main thread.
+        public void Dispose()
+        {
+            _Runner.Close();
+            var main = new System.Threading.Thread(Android.OS.Looper.PrepareMainLooper);
+            main.Start();
+            main.Join();
+        }
     }
 }
