@@ -19,6 +19,7 @@ namespace Core.App
 			}
 			feed.Favorite = favorite;
 			storage.UpdateObject(feed);
+			AppPipelineProvider.Instance.EventCoordinator.QueueFeedChangedEvent(feed);
 
 			Model.FavoriteFeed favoriteFeed = storage.GetObjectByKey<Model.FavoriteFeed>(feed.Id);
 			if (favorite && favoriteFeed == null)
