@@ -8,6 +8,8 @@ namespace Android.App
     {
         public const string ExtraTitle = "android.title";
         public const string ExtraText = "android.text";
+        public const string ExtraTitleBig = "android.title.big";
+        public const string ExtraBigText = "android.bigText";
 
         public Notification() { }
 
@@ -29,7 +31,8 @@ namespace Android.App
 
         public int Number { get; set; }
 
-        // What the notification shows (its title and text, under ExtraTitle and ExtraText).
+        // What the notification shows (its title and text, under ExtraTitle and ExtraText; expanded,
+        // under ExtraTitleBig and ExtraBigText).
         public Android.OS.Bundle Extras { get; set; } = new Android.OS.Bundle();
 
         // The buttons under the notification.

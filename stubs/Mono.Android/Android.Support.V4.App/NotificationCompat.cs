@@ -1,6 +1,7 @@
 // Stand-in for the Android support library's Android.Support.V4.App.NotificationCompat: builds a
 // notification. The builder keeps what it is given (title, text, style, actions, wearable
-// extensions...) and Build makes the Android.App.Notification of it, with its title, text and actions.
+// extensions...) and Build makes the Android.App.Notification of it, with its title, text, the
+// style's big title and text, and actions.
 using System.Collections.Generic;
 using System.Linq;
 using Android.App;
@@ -84,6 +85,8 @@ namespace Android.Support.V4.App
                 };
                 n.Extras.PutString(Notification.ExtraTitle, ContentTitle);
                 n.Extras.PutString(Notification.ExtraText, ContentText);
+                n.Extras.PutString(Notification.ExtraTitleBig, Style?.BigContentTitle);
+                n.Extras.PutString(Notification.ExtraBigText, (Style as BigTextStyle)?.Text);
                 return n;
             }
         }

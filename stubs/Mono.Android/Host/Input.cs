@@ -135,8 +135,10 @@ namespace Android.Host
         static IEnumerable<Button> Buttons(AlertDialog d) =>
             new[] { DialogButtonType.Positive, DialogButtonType.Neutral, DialogButtonType.Negative }.Select(w => d.GetButton((int)w)).Where(b => !string.IsNullOrEmpty(b?.Text));
 
-        static List<string> NotificationTexts(Notification n) =>
-            new[] { n.Extras?.GetString(Notification.ExtraTitle), n.Extras?.GetString(Notification.ExtraText), n.TickerText?.ToString() }
+        // A notification's texts, collapsed (as the phone's list shows it) and else expanded too.
+        static List<string> NotificationTexts(Notification n, bool expanded = true) =>
+            new[] { Notification.ExtraTitle, Notification.ExtraText }.Concat(expanded ? new[] { Notification.ExtraTitleBig, Notification.ExtraBigText } : new string[0])
+                .Select(k => n.Extras?.GetString(k)).Append(n.TickerText?.ToString())
                 .Where(s => !string.IsNullOrEmpty(s)).Distinct().ToList();
 
         public void Input(string line)
@@ -302,7 +304,7 @@ namespace Android.Host
             lock (posted)
             {
                 action = posted.Values.SelectMany(n => n.Actions ?? new Notification.Action[0]).LastOrDefault(a => string.Equals(a.Title, key.Trim('[', ']'), StringComparison.OrdinalIgnoreCase));
-                shown = posted.FirstOrDefault(kv => NotificationTexts(kv.Value).Any(t => t.IndexOf(key, StringComparison.OrdinalIgnoreCase) >= 0));
+                shown = posted.FirstOrDefault(kv => NotificationTexts(kv.Value, false).Any(t => t.IndexOf(key, StringComparison.OrdinalIgnoreCase) >= 0));
             }
             if (action != null)
             {
