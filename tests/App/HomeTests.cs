@@ -28,9 +28,7 @@ namespace Tests.App
             using (var host = new AppHost())
             {
                 SignedIn.Ensure(host);
-                global::Core.Model.Identity fay = null;
-                host.Wait(global::Core.Messaging.Pipeline.SharedInstance.Client.MessageProcessor.ProcessActionAsync((storage, commit) =>
-                    fay = global::Core.App.ContactProcessor.AddOrUpdateIdentity(storage, commit, global::Core.RawIdentity.Create("favourite-fay", global::Core.RawIdentity.IdentityType.Gartevia), "Fay", account: "favourite-fay")));
+                var fay = SignedIn.StoreFriend(host, "favourite-fay", "Fay");
                 host.Wait(global::Core.ActionUtility.SetFavoriteIdentity(fay, true));
 
                 var home = host.Start(typeof(HomeActivityPhone), new Intent(host.Context, typeof(HomeActivityPhone)));

@@ -133,12 +133,7 @@ namespace Tests.App
             using (var host = new AppHost())
             {
                 SignedIn.Ensure(host);
-                global::Core.Model.Identity pat = null;
-                host.Wait(global::Core.Messaging.Pipeline.SharedInstance.Client.MessageProcessor.ProcessActionAsync((storage, commit) =>
-                {
-                    pat = global::Core.App.ContactProcessor.AddOrUpdateIdentity(storage, commit, global::Core.RawIdentity.Create("profile-pat", global::Core.RawIdentity.IdentityType.Gartevia), "Pat", account: "profile-pat");
-                    global::Core.App.ContactProcessor.AddOrUpdateIdentity(storage, commit, global::Core.RawIdentity.Create("+12065550163", global::Core.RawIdentity.IdentityType.PhoneNumber), account: "profile-pat");
-                }));
+                var pat = SignedIn.StoreFriend(host, "profile-pat", "Pat", global::Core.RawIdentity.Create("+12065550163", global::Core.RawIdentity.IdentityType.PhoneNumber));
                 var profile = host.Start(typeof(UserProfileActivity), new Intent(Intent.ActionView)
                     .SetDataAndType(Android.Net.Uri.Parse("content://zaldaria.osm/identities/" + pat.Id), "vnd.zaldaria/identity").SetClass(host.Context, typeof(UserProfileActivity)));
                 host.RunUntil(() => AppHost.Texts(profile.Window.DecorView).Contains("+12065550163"));

@@ -41,5 +41,19 @@ namespace Tests.App
         {
             return host.Wait(ActionUtility.CreateFeedAsync(name, null, null));
         }
+
+        // A friend as the service's contact record stores them: their account's identity, named,
+        // and the other identities of the account.
+        public static Identity StoreFriend(AppHost host, string account, string name, params RawIdentity[] others)
+        {
+            Identity friend = null;
+            host.Wait(Pipeline.SharedInstance.Client.MessageProcessor.ProcessActionAsync((storage, commit) =>
+            {
+                friend = global::Core.App.ContactProcessor.AddOrUpdateIdentity(storage, commit, RawIdentity.Create(account, RawIdentity.IdentityType.Gartevia), name, account: account);
+                foreach (var other in others)
+                    global::Core.App.ContactProcessor.AddOrUpdateIdentity(storage, commit, other, account: account);
+            }));
+            return friend;
+        }
     }
 }
