@@ -74,6 +74,22 @@ namespace Tests.Core
                 }
             }
 
+            // What it printed from the input on, once that holds the text: a screen the app opens
+            // by itself shows with the next input, so the app runs on a second at a time until it
+            // does, for a minute at most.
+            public string Settled(string input, string text)
+            {
+                var printed = WaitFor(input, "== ");
+                for (var second = 1; second <= 60 && !printed.Contains(text); second++)
+                {
+                    var wait = "wait 1." + second.ToString("00");
+                    Input(wait);
+                    WaitFor(wait, "== ");
+                    printed = WaitFor(input, "== ");
+                }
+                return printed;
+            }
+
             public void Dispose()
             {
                 _Process.Kill(true);
@@ -131,14 +147,8 @@ namespace Tests.Core
                 User.Input("type PinText " + PrintedPin("+12065550177", earlier));
                 User.Input("enter PinText");
                 User.WaitFor("enter PinText", "== CreateProfileActivity");
-                // The screen shows the account's name once the profile fetch has settled: the app
-                // runs on a second at a time until it does, or a minute has passed.
-                for (var second = 1; second <= 60 && (ProfileScreen == null || !ProfileScreen.Contains("\n   Kim Day\n")); second++)
-                {
-                    var wait = "wait 1." + second.ToString("00");
-                    User.Input(wait);
-                    ProfileScreen = User.WaitFor(wait, "== CreateProfileActivity");
-                }
+                // The screen shows the account's name once the profile fetch has settled.
+                ProfileScreen = User.Settled("enter PinText", "\n   Kim Day\n");
                 User.Input("tap Next");
                 User.WaitFor("tap Next", "== HomeActivityPhone");
             }
@@ -207,11 +217,11 @@ namespace Tests.Core
         public void AChatsJoinLinkOpensTheChatOnItsMessagesAndOpenedAgainTakesTheStoredChat()
         {
             _Run.User.Input("open " + _Run.Link);
-            _Run.User.WaitFor("open " + _Run.Link, SignedInAgain.Text);
+            Assert.Contains(SignedInAgain.Text, _Run.User.Settled("open " + _Run.Link, SignedInAgain.Text));
             _Run.User.Input("back");
             _Run.User.WaitFor("back", "== HomeActivityPhone");
             _Run.User.Input("open " + _Run.Link);
-            _Run.User.WaitFor("open " + _Run.Link, SignedInAgain.Text);
+            Assert.Contains(SignedInAgain.Text, _Run.User.Settled("open " + _Run.Link, SignedInAgain.Text));
 
             using (var db = new SQLite.SQLiteConnection(Path.Combine(_Run.User.Data, "app", "Documents", "omlet.db3"), SQLite.SQLiteOpenFlags.ReadOnly))
                 Assert.Equal(1, db.ExecuteScalar<int>("SELECT COUNT(*) FROM MFeed WHERE Identifier = ?", _Run.Chat.Encoded));
