@@ -128,7 +128,9 @@ namespace Android.Views
             }
         }
 
-        // "@+id/name" or "@id/name" to the value of Resource.Id.name (0 when the app has none).
+        // "@+id/name" or "@id/name" to the value of Resource.Id.name (0 when the app has none);
+        // "@android:id/name" to the platform's id, Android.Resource.Id's field of that name
+        // (android:id/text1 is Android.Resource.Id.Text1).
         internal static int ResolveId(string value)
         {
             if (value == null)
@@ -136,7 +138,10 @@ namespace Android.Views
             var slash = value.IndexOf('/');
             if (slash < 0 || !value.StartsWith("@", StringComparison.Ordinal))
                 return 0;
-            return IdOf("Id", value.Substring(slash + 1));
+            var name = value.Substring(slash + 1);
+            if (value.StartsWith("@android:", StringComparison.Ordinal))
+                return (int?)typeof(global::Android.Resource.Id).GetField(char.ToUpperInvariant(name[0]) + name.Substring(1))?.GetValue(null) ?? 0;
+            return IdOf("Id", name);
         }
 
         static string Unescape(string text)
