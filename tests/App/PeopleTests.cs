@@ -12,7 +12,8 @@ using Xunit;
 namespace Tests.App
 {
     // The sidebar's Badges and the profile's Omlet ID row, tapped as a user taps them through the
-    // runner's input, an add-me link opened, the sticker picker and the custom pack creator.
+    // runner's input, an add-me link opened, the sticker picker and the custom pack creator, the
+    // address book's friends searched.
     [Collection("App")]
     public class PeopleTests
     {
@@ -124,6 +125,37 @@ namespace Tests.App
                 var grid = creator.FindViewById<Android.Widget.GridView>(Resource.Id.CustomStickerGridView);
                 host.RunUntil(() => grid.ChildCount > 0);
                 Assert.NotNull(grid.GetChildAt(0).FindViewById<CheckableFrameLayout>(Resource.Id.AddIconContainer).Icon);
+            }
+        }
+
+        [Fact]
+        public void AddressBookFriendsShowsNoMatchesFoundOnlyWhenTheSearchMatchesNobody()
+        {
+            var book = System.IO.Path.GetTempFileName();
+            System.IO.File.WriteAllText(book, "Gil Book,gil.book@example.com\n");
+            Environment.SetEnvironmentVariable("APP_CONTACTS", book);
+            try
+            {
+                using (var host = new AppHost())
+                {
+                    SignedIn.Ensure(host);
+                    host.Wait(System.Threading.Tasks.Task.Run(() => global::Core.ContactManager.Instance.ImportContacts(true)));
+                    var shown = new System.Collections.Generic.List<Dialog>();
+                    Action<Java.Lang.Object> show = w => { if (w is Dialog d) shown.Add(d); };
+                    AndroidHost.Shown += show;
+                    var invite = host.Start(typeof(AddressBookInviteActivity));
+                    // The wait the screen shows while it loads is over before its search takes text.
+                    host.RunUntil(() => AppHost.Texts(invite.Window.DecorView).Contains("Gil Book") && shown.All(d => !d.IsShowing));
+                    AndroidHost.Shown -= show;
+                    Assert.DoesNotContain("No matches found.", AppHost.Texts(invite.Window.DecorView));
+
+                    host.Input("type addressbook_search zzz");
+                    host.RunUntil(() => AppHost.Texts(invite.Window.DecorView).Contains("No matches found."));
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("APP_CONTACTS", null);
             }
         }
 
