@@ -309,6 +309,10 @@ namespace Core
 				_ShowContactsProgress = true;
 
 				_SyncContactSpinner = PlatformTasks.ProgressDialog (_ViewContext, Vernacular.Catalog.GetString ("Please wait..."), Vernacular.Catalog.GetString ("Updating suggested contacts"), false);
+				// The list may have been built (off this thread) before the spinner was shown.
+				lock (_SyncLock)
+					if (_AllContacts != null)
+						TryHideSyncContactProgress ();
 			}
 		}
 
