@@ -35,6 +35,26 @@ namespace Tests.App
             }
         }
 
+        // The games list asks the service for the apps changed since the cursor stored in the
+        // settings (read by a query that names its key in double quotes); each answer with apps
+        // updates the list, which asks again.
+        [Fact]
+        public void TheGamesListsAppsUpdateAsksFromTheCursorStoredInTheSettings()
+        {
+            using (var host = new AppHost())
+            {
+                SignedIn.Ensure(host);
+                // The sign-in's own update of the items stores the cursor; the test moves it on.
+                global::Core.Model.Setting setting = null;
+                host.RunUntil(() => (setting = global::Core.App.Shared.Storage.Locked(sc => sc.GetObjectByKey<global::Core.Model.Setting>("LastModifiedApp"))) != null);
+                var cursor = global::Core.CommonUtils.CurrentTimeMillis();
+                setting.Value = System.Text.Encoding.UTF8.GetBytes(cursor.ToString());
+                global::Core.App.Shared.Storage.Locked(sc => sc.UpdateObject(setting));
+
+                Assert.Equal(cursor, host.Wait(global::Core.OmletItemUtils.GetLastModifiedItem(LDItemId.ITEM_TYPE_APP)));
+            }
+        }
+
         [Fact]
         public void AChallengeReceivedIsNotifiedAndItsNotificationOpensIt()
         {
