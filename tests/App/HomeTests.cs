@@ -41,6 +41,21 @@ namespace Tests.App
         }
 
         [Fact]
+        public void TheChatListsNotificationsBellInTheActionBarOpensTheNotifications()
+        {
+            using (var host = new AppHost())
+            {
+                SignedIn.Ensure(host);
+
+                var home = host.Start(typeof(HomeActivityPhone), new Intent(host.Context, typeof(HomeActivityPhone)));
+                host.RunUntil(() => home.FragmentManager.Fragments.OfType<FeedListFragment>().Any(f => f.IsResumed) && global::Core.MigrationUtils.MigrationTask.IsCompleted);
+                host.Input("wait 1");
+                host.Input("tap feed_notification");
+                host.RunUntil(() => host.Top is NotificationsActivity);
+            }
+        }
+
+        [Fact]
         public void ALongPressOnAChatOffersItsOptionsAndFavoriteMarksIt()
         {
             using (var host = new AppHost())

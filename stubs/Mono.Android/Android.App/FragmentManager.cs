@@ -48,15 +48,19 @@ namespace Android.App
             new Handler(Looper.MainLooper).Post(() => ExecutePendingTransactions());
         }
 
+        // Once they have run, a change in the fragments that fill the options menu makes it again.
         public bool ExecutePendingTransactions()
         {
             _Scheduled = false;
             var ran = false;
+            var menuFragments = MenuFragments;
             while (_PendingActions.Count > 0)
             {
                 _PendingActions.Dequeue()();
                 ran = true;
             }
+            if (ran && !menuFragments.SequenceEqual(MenuFragments))
+                _Activity?.InvalidateOptionsMenu();
             return ran;
         }
 

@@ -1,5 +1,6 @@
 // Stand-in for the menu Android builds for an activity or fragment (com.android.internal's
-// MenuBuilder): a list of items that keep their id, title, visibility and action view.
+// MenuBuilder): a list of items that keep their id, title, visibility, action view and whether they
+// show as actions.
 using System.Collections.Generic;
 
 namespace Android.Views
@@ -39,6 +40,9 @@ namespace Android.Views
         internal bool Visible { get; private set; } = true;
 
         public View ActionView { get; private set; }
+
+        // Shown in the action bar (its action view, if it has one) rather than in the overflow.
+        internal bool ShownAsAction { get; set; }
 
         public IMenuItem SetActionView(View view)
         {

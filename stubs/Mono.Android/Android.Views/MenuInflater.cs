@@ -1,5 +1,6 @@
 // Stand-in for Android.Views.MenuInflater: fills a menu with the items of a menu file
-// (res/menu/<name>.xml, found as LayoutInflater finds layouts): each <item> with its id and title.
+// (res/menu/<name>.xml, found as LayoutInflater finds layouts): each <item> with its id, title and
+// whether it shows as an action in the action bar (showAsAction always or ifRoom).
 using Android.Content;
 
 namespace Android.Views
@@ -19,13 +20,14 @@ namespace Android.Views
             {
                 if (item.Name.LocalName != "item")
                     continue;
-                string id = null, title = null;
+                string id = null, title = null, show = "";
                 foreach (var a in item.Attributes())
                 {
                     if (a.Name.LocalName == "id") id = a.Value;
                     else if (a.Name.LocalName == "title") title = a.Value;
+                    else if (a.Name.LocalName == "showAsAction") show = a.Value;
                 }
-                target.Add(AppResourceFiles.ResolveId(id), AppResourceFiles.ResolveText(title));
+                target.Add(AppResourceFiles.ResolveId(id), AppResourceFiles.ResolveText(title)).ShownAsAction = show.Contains("always") || show.Contains("ifRoom");
             }
         }
     }

@@ -4,8 +4,9 @@
 //   tap KEY          a click on what shows KEY: a shown text or a view's id name (Resource.Id), or
 //                    KEY:N, the Nth shown child of what KEY names (an icon in a row or a list). A
 //                    dialog over the screen takes it (its buttons, items and views); else the
-//                    screen, a row of a list getting its item click; else a notification (its
-//                    content intent, or the action KEY names, with or without its brackets).
+//                    screen (its action bar's action views too), a row of a list getting its
+//                    item click; else a notification (its content intent, or the action KEY
+//                    names, with or without its brackets).
 //                    KEY may be "ID in TEXT": the view of that id nearest around what shows
 //                    TEXT (the like button in a message's row, say).
 //   long KEY         a long press on it (a view that takes the touch itself is held two seconds)
@@ -229,13 +230,13 @@ namespace Android.Host
             return space < 0 ? (rest, "") : (rest.Substring(0, space), rest.Substring(space + 1));
         }
 
-        // The view that shows KEY in the dialog over the screen, else on the screen.
+        // The view that shows KEY in the dialog over the screen, else on the screen or in its action bar.
         View Find(string key)
         {
             var dialog = Dialogs().LastOrDefault();
             if (dialog != null)
                 return Find((dialog as AlertDialog)?.View, key) ?? Find(dialog.Window.DecorView, key);
-            return Top == null ? null : Find(Top.Window.DecorView, key);
+            return Top == null ? null : Find(Top.Window.DecorView, key) ?? ActionViews(Top).Select(v => Find(v, key)).FirstOrDefault(v => v != null);
         }
 
         // A view whose id has the name KEY, else one that shows KEY (its text or hint), else one whose text holds it.

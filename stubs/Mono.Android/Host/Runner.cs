@@ -7,10 +7,10 @@
 // how an intent finds its component). An intent no component of the app takes goes to another app:
 // it is printed, the app's screen waits behind it until the next input, and one asked for a result
 // is then answered Canceled, unless the input answers it (pick).
-// It prints each screen (the activity's name and the text of the views it shows) and each dialog,
-// toast and notification shown, and takes a user's input, one command a line (Input.cs). The app
-// is idle when no request waits, nothing is due on the main looper and no pooled work runs, for a
-// quiet second.
+// It prints each screen (the activity's name and the text of the views it shows, the action views
+// of its action bar first) and each dialog, toast and notification shown, and takes a user's
+// input, one command a line (Input.cs). The app is idle when no request waits, nothing is due on
+// the main looper and no pooled work runs, for a quiet second.
 // Core keeps its files in the user's documents folder (HOME/Documents): HOME points into the app's
 // folder under the data folder, so a run starts clean there and writes nothing outside it.
 using System;
@@ -317,9 +317,20 @@ namespace Android.Host
         void Show(Activity a)
         {
             var lines = new List<string> { a.GetType().Name };
+            foreach (var action in ActionViews(a))
+                Texts(action, lines);
             Texts(a.Window.DecorView, lines);
             Screens.Add(lines.ToArray());
             Print("==", lines);
+        }
+
+        // The action views the action bar shows atop the screen: those of the options menu's items
+        // shown as actions (the menu made as the bar makes it, when the screen first shows).
+        static List<View> ActionViews(Activity a)
+        {
+            var menu = a.OptionsMenu;
+            return Enumerable.Range(0, menu.Size()).Select(menu.GetItem).OfType<Android.Views.MenuItem>()
+                .Where(i => i.Visible && i.ShownAsAction && i.ActionView != null).Select(i => i.ActionView).ToList();
         }
 
         // The top screen, and the dialogs over it unless printed as they show; or the other app over it.
