@@ -1,5 +1,6 @@
 // Stand-in for Android.Accounts.AccountManager and AccountAuthenticatorActivity: the accounts on
-// the device, kept for this process (the stand-in device starts with none).
+// the device, kept in the data folder (a new folder is a device with none; a start on the same
+// folder finds those added before).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -18,12 +19,20 @@ namespace Android.Accounts
         public const string KeyIntent = "intent";
         public const string KeyAccountAuthenticatorResponse = "accountAuthenticatorResponse";
 
-        static readonly AccountManager Shared = new AccountManager();
+        const string AccountsFile = "accounts.json";
+        static readonly Lazy<AccountManager> Shared = new Lazy<AccountManager>(() => new AccountManager());
         readonly Dictionary<Account, string> _Accounts = new Dictionary<Account, string>();
 
-        AccountManager() { }
+        // The accounts stored, each as its type, name and password.
+        AccountManager()
+        {
+            foreach (var a in AndroidHost.ReadSystemFile<List<string[]>>(AccountsFile) ?? new List<string[]>())
+                _Accounts[new Account(a[1], a[0])] = a[2];
+        }
 
-        public static AccountManager Get(Context context) => Shared;
+        void Save() => AndroidHost.WriteSystemFile(AccountsFile, _Accounts.Select(kv => new[] { kv.Key.Type, kv.Key.Name, kv.Value }).ToList());
+
+        public static AccountManager Get(Context context) => Shared.Value;
 
         public Account[] GetAccounts()
         {
@@ -46,6 +55,7 @@ namespace Android.Accounts
                 if (_Accounts.ContainsKey(account))
                     return false;
                 _Accounts[account] = password;
+                Save();
                 return true;
             }
         }
@@ -60,7 +70,10 @@ namespace Android.Accounts
         {
             bool removed;
             lock (_Accounts)
+            {
                 removed = account != null && _Accounts.Remove(account);
+                Save();
+            }
             var future = new Future(new Java.Lang.Boolean(removed));
             if (callback != null)
                 (handler ?? new Handler(Looper.MainLooper)).Post(() => callback.Run(future));

@@ -2,8 +2,9 @@
 // app, reduced to what a runner in this process needs. Read this before writing a runner.
 //
 // - Data: every app folder (Context.FilesDir, CacheDir, GetDatabasePath, shared preferences) lies
-//   under DataRoot/PackageName. DataRoot is the environment variable APP_DATA_ROOT when set, else
-//   "<temp>/app-data"; both may be set before the first use.
+//   under DataRoot/PackageName; the device's accounts and sync settings under DataRoot/system.
+//   DataRoot is the environment variable APP_DATA_ROOT when set, else "<temp>/app-data"; both may
+//   be set before the first use.
 // - Requests: Context.StartActivity/StartActivityForResult/StartService/StopService/
 //   BindService/UnbindService/SendBroadcast, Activity.Finish/SetResult and
 //   ContentResolver.RequestSync do not act themselves;
@@ -108,6 +109,17 @@ namespace Android.App
             Directory.CreateDirectory(path);
             return path;
         }
+
+        // The device's own state (its accounts, their sync settings) lies in the data folder's
+        // "system" folder, as Android keeps it in /data/system: a start on the same folder finds it.
+        internal static T ReadSystemFile<T>(string name) where T : class
+        {
+            var path = Path.Combine(DataRoot, "system", name);
+            return File.Exists(path) ? System.Text.Json.JsonSerializer.Deserialize<T>(File.ReadAllText(path)) : null;
+        }
+
+        internal static void WriteSystemFile(string name, object value) =>
+            File.WriteAllText(Path.Combine(Folder(Path.Combine(DataRoot, "system")), name), System.Text.Json.JsonSerializer.Serialize(value));
 
         // The Application object; Context.ApplicationContext answers it when set.
         public static Application Application { get; set; }

@@ -3,8 +3,8 @@
 // app's own class marked [ContentProvider] with that authority (made and attached when the app's
 // Application is made, or on first use).
 // No other app's provider exists here: a query of another authority gives no cursor and a change
-// touches no row. "file:" URIs open local files. Sync settings are kept; a sync request goes to
-// the host's queue.
+// touches no row. "file:" URIs open local files. Sync settings are kept in the data folder (the
+// device's, across restarts); a sync request goes to the host's queue.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -28,8 +28,19 @@ namespace Android.Content
         public const string SyncExtrasManual = "force";
         public const string SyncExtrasExpedited = "expedited";
 
-        static readonly Dictionary<string, int> Syncable = new Dictionary<string, int>();
-        static readonly Dictionary<string, bool> AutoSync = new Dictionary<string, bool>();
+        // The device's sync settings, read from the data folder on first use and written there on
+        // each change.
+        sealed class SyncSettings
+        {
+            public Dictionary<string, int> Syncable { get; set; } = new Dictionary<string, int>();
+            public Dictionary<string, bool> AutoSync { get; set; } = new Dictionary<string, bool>();
+        }
+
+        const string SyncFile = "sync.json";
+        static readonly object SyncGate = new object();
+        static SyncSettings _Sync;
+
+        static SyncSettings Sync => _Sync ?? (_Sync = AndroidHost.ReadSystemFile<SyncSettings>(SyncFile) ?? new SyncSettings());
         static readonly List<KeyValuePair<Android.Net.Uri, KeyValuePair<bool, ContentObserver>>> Observers =
             new List<KeyValuePair<Android.Net.Uri, KeyValuePair<bool, ContentObserver>>>();
 
@@ -159,34 +170,40 @@ namespace Android.Content
 
         public static void SetIsSyncable(Account account, string authority, int syncable)
         {
-            lock (Syncable)
-                Syncable[SyncKey(account, authority)] = syncable;
+            lock (SyncGate)
+            {
+                Sync.Syncable[SyncKey(account, authority)] = syncable;
+                AndroidHost.WriteSystemFile(SyncFile, Sync);
+            }
         }
 
         public static int GetIsSyncable(Account account, string authority)
         {
-            lock (Syncable)
-                return Syncable.TryGetValue(SyncKey(account, authority), out var v) ? v : -1;
+            lock (SyncGate)
+                return Sync.Syncable.TryGetValue(SyncKey(account, authority), out var v) ? v : -1;
         }
 
         public static void SetSyncAutomatically(Account account, string authority, bool sync)
         {
-            lock (AutoSync)
-                AutoSync[SyncKey(account, authority)] = sync;
+            lock (SyncGate)
+            {
+                Sync.AutoSync[SyncKey(account, authority)] = sync;
+                AndroidHost.WriteSystemFile(SyncFile, Sync);
+            }
         }
 
         public static bool GetSyncAutomatically(Account account, string authority)
         {
-            lock (AutoSync)
-                return AutoSync.TryGetValue(SyncKey(account, authority), out var v) && v;
+            lock (SyncGate)
+                return Sync.AutoSync.TryGetValue(SyncKey(account, authority), out var v) && v;
         }
 
         // The authorities the account syncs automatically (what the system's periodic sync runs).
         internal static List<string> AuthoritiesSyncedAutomatically(Account account)
         {
             var prefix = SyncKey(account, "");
-            lock (AutoSync)
-                return AutoSync.Where(kv => kv.Value && kv.Key.StartsWith(prefix, StringComparison.Ordinal)).Select(kv => kv.Key.Substring(prefix.Length)).ToList();
+            lock (SyncGate)
+                return Sync.AutoSync.Where(kv => kv.Value && kv.Key.StartsWith(prefix, StringComparison.Ordinal)).Select(kv => kv.Key.Substring(prefix.Length)).ToList();
         }
 
         public static void RequestSync(Account account, string authority, Bundle extras) =>

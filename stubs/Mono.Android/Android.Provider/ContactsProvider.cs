@@ -1,7 +1,7 @@
 // Stand-in for the device's contacts provider (authority com.android.contacts): the address book of
 // the file the setting APP_CONTACTS names, one contact a line: the name, then its phone numbers and
 // email addresses, all separated by commas, and the raw contacts the app writes to it (a sync
-// adapter's, with their data rows), kept for this process as the device's accounts are. Its data
+// adapter's, with their data rows), kept for this process only. Its data
 // rows (a name row, then a row for each number or address, with ContactsContract's columns; none
 // starred or ever contacted) and the contacts and raw contacts made of them are queried in SQL, so
 // a query's selection and order work as on Android; the book is read again for each call. A raw
