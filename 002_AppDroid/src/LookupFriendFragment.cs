@@ -301,6 +301,10 @@ namespace App.Droid
                 if (idApp == null)
                 {
                     idApp = RawIdentity.Create(_SearchText);
+                    // A plain word typed is an ID, as the search bar's hint offers (no one types
+                    // an account's key); a word no ID can be leaves the no-match view.
+                    if (idApp.Type == RawIdentity.IdentityType.Gartevia)
+                        idApp = RawIdentity.Create(RawIdentity.ValidateOmletIdFormat(_SearchText), RawIdentity.IdentityType.OmletId);
                 }
                 _ProfileIdentity = idApp;
 
