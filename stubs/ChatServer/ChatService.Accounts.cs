@@ -81,7 +81,8 @@ namespace ChatServer
                 {
                     State.Accounts[account].Identities.Add(new LDIdentity { Type = identity.Type, Principal = identity.Principal });
                     IdentityAdded(State.Accounts[account]);
-                    Changed();
+                    // The ID is shown with the account's profile: its contacts' records carry it.
+                    ProfileChanged(State.Accounts[account]);
                 }
                 return new LDAccountDetailsResponse { AccountDetails = Details(State.Accounts[account]) };
             });
@@ -106,8 +107,8 @@ namespace ChatServer
                 Account account;
                 var me = Me(session);
                 if (request.RequestedAccount == null || !State.Accounts.TryGetValue(request.RequestedAccount, out account))
-                    return new LDGetOmletContactProfileResponse();
-                return new LDGetOmletContactProfileResponse { ContactProfile = Profile(account, Known(me, account.Id)) };
+                    throw new Refusal("AccountNotFound", "no account " + request.RequestedAccount);
+                return new LDGetOmletContactProfileResponse { ContactProfile = Profile(account, Known(me, account)) };
             });
             On<LDGetContactProfileRequest>((session, request) =>
             {
@@ -116,7 +117,7 @@ namespace ChatServer
                 var account = _Store.AccountByHash(key);
                 if (account == null)
                     return new LDGetContactProfileResponse();
-                var known = Known(me, account.Id);
+                var known = Known(me, account);
                 var identity = IdentityFor(account, key);
                 if (identity != null && !known.Any(i => i.Type == identity.Type && i.Principal == identity.Principal))
                     known.Add(identity);
@@ -237,11 +238,14 @@ namespace ChatServer
             };
         }
 
-        // The identities of an account that another knows it by.
-        static List<LDIdentity> Known(Account me, string account)
+        // The identities of an account that another knows it by, and its ID, which it chose to be
+        // found and shown by.
+        static List<LDIdentity> Known(Account me, Account account)
         {
             Contact contact;
-            return me.Contacts.TryGetValue(account, out contact) ? contact.Identities.ToList() : new List<LDIdentity>();
+            var known = me.Contacts.TryGetValue(account.Id, out contact) ? contact.Identities.ToList() : new List<LDIdentity>();
+            known.AddRange(account.Identities.Where(i => i.Type == "omlet" && !known.Any(k => k.Type == i.Type && k.Principal == i.Principal)));
+            return known;
         }
 
         static LDIdentity IdentityFor(Account account, string hashKey)
@@ -310,7 +314,7 @@ namespace ChatServer
                 Version = other.Version,
                 Blocked = contact.Blocked,
                 HasAppTime = other.Created,
-                Identities = contact.Identities,
+                Identities = Known(owner, other),
             };
             var contacts = ControlFeed(owner.Id, LDFeed.CONTACTS);
             Write(contacts, new LDMessage

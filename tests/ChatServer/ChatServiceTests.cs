@@ -146,6 +146,27 @@ namespace Tests.ChatServer
         }
 
         [Fact]
+        public async Task AnIdChosenAfterAContactKnewTheAccountIsInTheContactsRecordAndTheProfile()
+        {
+            var a = await SignUp("+12065550101");
+            var b = await SignUp("+12065550102");
+            // A knows B by B's number; then B chooses an ID.
+            await a.Cluster.Call(new LDUploadAddressBookEntriesRequest { IdentityHashes = new List<LDIdentityHash> { LDIdentityHash.Create(RawIdentity.Create("+12065550102", RawIdentity.IdentityType.PhoneNumber)) } }).WaitAsync(Timeout);
+            await b.Idp.Call<LDAccountDetailsResponse>(new LDLinkOmletIdentityRequest { Identity = new LDIdentity { Type = "omlet", Principal = "boris_b" } }).WaitAsync(Timeout);
+            var contacts = await a.Cluster.Call<LDGetMessagesResponse>(new LDGetMessagesSinceRequest { Feed = LDFeed.SpecificControlFeed(a.Account, LDFeed.CONTACTS) }).WaitAsync(Timeout);
+            var profile = await a.Cluster.Call<LDGetOmletContactProfileResponse>(new LDGetOmletContactProfileRequest { RequestedAccount = b.Account }).WaitAsync(Timeout);
+            foreach (var device in new[] { a, b })
+            {
+                device.Idp.Abort();
+                device.Cluster.Abort();
+            }
+
+            var record = ((global::Core.Model.IContactObj)JsonUtils.DeserializeObject<global::Core.Model.DbObj>(contacts.Messages.Last(m => m.Id.Type == "!contact").Body)).Details;
+            Assert.Contains(record.Identities, i => i.Type == "omlet" && i.Principal == "boris_b");
+            Assert.Contains(profile.ContactProfile.Identities, i => i.Type == "omlet" && i.Principal == "boris_b");
+        }
+
+        [Fact]
         public async Task AnEmailAddressIsConfirmedByItsPrintedLinkForANewAccountAndForAnAccountThatAddsIt()
         {
             var http = new HttpClient();

@@ -99,13 +99,14 @@ namespace Tests.Core
 
         /// <summary>
         /// The stand-in with two accounts: Kim Day's, named on the service from a device of its own,
-        /// and the owner's, with a chat of one text and its join link. A user signs in again to
-        /// Kim Day's account on the runner (the sign-in on the PIN screen takes a minute: one for
-        /// the jobs that follow it).
+        /// and the owner's, Lee Owner, with the ID lee.owner and a chat of one text and its join
+        /// link. A user signs in again to Kim Day's account on the runner (the sign-in on the PIN
+        /// screen takes a minute: one for the jobs that follow it).
         /// </summary>
         public sealed class SignedInAgain : IDisposable
         {
             public const string Text = "hello by the link";
+            public const string OwnerId = "lee.owner";
             readonly string _Folder = Path.Combine(Path.GetTempPath(), "service-run-tests-" + Guid.NewGuid().ToString("N"));
             readonly ChatService _Service;
             readonly List<string> _Printed = new List<string>();
@@ -124,11 +125,12 @@ namespace Tests.Core
 
                 var kim = Device("+12065550177").Result;
                 Kim = kim.Cluster;
+                var owner = Device("+12065550181", OwnerId).Result;
                 using (var http = new HttpClient())
-                    http.PostAsync(new Uri(_Service.Configuration.ClusterEndpoints[ChatService.ClusterName][0], "/a/api/0/profile/update"),
-                        new StringContent(JsonUtils.SerializeObject(new YJProfileUpdate { Requester = kim.Account, Name = "Kim Day" }))).Result.EnsureSuccessStatusCode();
+                    foreach (var named in new[] { (kim.Account, "Kim Day"), (owner.Account, "Lee Owner") })
+                        http.PostAsync(new Uri(_Service.Configuration.ClusterEndpoints[ChatService.ClusterName][0], "/a/api/0/profile/update"),
+                            new StringContent(JsonUtils.SerializeObject(new YJProfileUpdate { Requester = named.Item1, Name = named.Item2 }))).Result.EnsureSuccessStatusCode();
 
-                var owner = Device("+12065550181").Result;
                 Chat = LDFeed.Random(owner.Account);
                 owner.Cluster.Call(new LDCreateFeedRequest { Feed = Chat }).WaitAsync(Timeout).Wait();
                 owner.Cluster.Call(new LDOverwriteMessageRequest
@@ -172,8 +174,9 @@ namespace Tests.Core
                 return PrintedPins(phone).Last();
             }
 
-            // A device of another user, signed up by phone, on the cluster.
-            async Task<(WsRpcClient<LDDeviceToClusterRequestContainer, LDDeviceToClusterResponseContainer> Cluster, string Account)> Device(string phone)
+            // A device of another user, signed up by phone (with the ID chosen, if one is given), on
+            // the cluster.
+            async Task<(WsRpcClient<LDDeviceToClusterRequestContainer, LDDeviceToClusterResponseContainer> Cluster, string Account)> Device(string phone, string id = null)
             {
                 var key = RandomNumberGenerator.GetBytes(32);
                 var idp = new WsRpcClient<LDDeviceToIdpRequestContainer, LDDeviceToIdpResponseContainer>("idp", "/device", _Service.Configuration, key,
@@ -182,6 +185,8 @@ namespace Tests.Core
                 var identity = new LDIdentity { Type = "phone", Principal = phone };
                 await idp.Call(new LDRegisterWithTokenRequest { Identity = identity }).WaitAsync(Timeout);
                 var details = await idp.Call<LDAccountDetailsResponse>(new LDConfirmTokenRequest { Identity = identity, Token = PrintedPin(phone, 0) }).WaitAsync(Timeout);
+                if (id != null)
+                    await idp.Call<LDAccountDetailsResponse>(new LDLinkOmletIdentityRequest { Identity = new LDIdentity { Type = "omlet", Principal = id } }).WaitAsync(Timeout);
                 idp.Abort();
                 var cluster = new WsRpcClient<LDDeviceToClusterRequestContainer, LDDeviceToClusterResponseContainer>(ChatService.ClusterName, "/device", _Service.Configuration, key,
                     new WsRpcEncoder<LDDeviceToClusterRequestContainer, LDDeviceToClusterResponseContainer>());
@@ -225,6 +230,33 @@ namespace Tests.Core
 
             using (var db = new SQLite.SQLiteConnection(Path.Combine(_Run.User.Data, "app", "Documents", "omlet.db3"), SQLite.SQLiteOpenFlags.ReadOnly))
                 Assert.Equal(1, db.ExecuteScalar<int>("SELECT COUNT(*) FROM MFeed WHERE Identifier = ?", _Run.Chat.Encoded));
+        }
+
+        [Fact]
+        public void AFriendIsFoundByTheIdTheyChose()
+        {
+            // From the home screen: a chat another job opened is closed first.
+            _Run.User.Input("wait 1");
+            if (!_Run.User.WaitFor("wait 1", "== ").Contains("== HomeActivityPhone"))
+                _Run.User.Input("back");
+            _Run.User.Input("tap Contacts");
+            _Run.User.Input("tap Add friend");
+            _Run.User.WaitFor("tap Add friend", "== LookupFriendActivity");
+            _Run.User.Input("type search_bar " + SignedInAgain.OwnerId);
+            _Run.User.Input("enter search_bar");
+
+            var found = _Run.User.WaitFor("enter search_bar", "Add friend to your contacts list");
+            _Run.User.Input("back");
+            Assert.Contains("   Lee Owner\n   Omlet ID: " + SignedInAgain.OwnerId + "\n", found);
+        }
+
+        [Fact]
+        public void AnAddMeLinkToNoAccountClosesItsPromptAndTheAppRunsOn()
+        {
+            // The prompt opens and closes while the app is busy: the screen after it is the one below.
+            _Run.User.Input("open https://www.friendlink.example/addMe?t=bogus&a=nobody12");
+            _Run.User.Input("wait 2");
+            Assert.DoesNotContain("== PromptAddFriendActivity", _Run.User.WaitFor("wait 2", "== "));
         }
     }
 }
