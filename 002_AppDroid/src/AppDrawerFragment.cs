@@ -539,6 +539,11 @@ namespace App.Droid
             // a local.
             if (_Factory == null)
                 _Factory = new ElvoraDroidAppItemFactory ();
+            // This subscription is removed in OnDestroyView, so each view creation pairs with
+            // exactly one handler.
+            // It comes before the list is read, so apps stored meanwhile off this thread (the
+            // bundled ones, on first use) reload it.
+            AppPipelineProvider.Instance.EventCoordinator.AppItemUpdated += AppPinStateChanged;
             ReloadAppDrawer ();
 
             _AppPagerIndicator.SetViewPager (_AppViewPager);
@@ -568,9 +573,6 @@ namespace App.Droid
                 }
             }
 
-            // This subscription is removed in OnDestroyView, so each view creation pairs with
-            // exactly one handler.
-            AppPipelineProvider.Instance.EventCoordinator.AppItemUpdated += AppPinStateChanged;
             return appView;
         }
 

@@ -72,7 +72,9 @@ namespace Tests.App
                     Android.Graphics.Bitmap.CreateBitmap(8, 6, Android.Graphics.Bitmap.Config.Argb8888).Compress(Android.Graphics.Bitmap.CompressFormat.Png, 100, file);
 
                 screen.FindViewById(Resource.Id.button_drawer).PerformClick();
-                host.RunUntil(() => AppHost.Texts(screen.Window.DecorView).Contains("Edit Photo"));
+                // The chat's 'Just a moment...' may still be over the drawer: the tap waits for it to go.
+                host.RunUntil(() => AppHost.Texts(screen.Window.DecorView).Contains("Edit Photo")
+                    && !screen.FragmentManager.Fragments.OfType<DialogFragment>().Any(f => f.Dialog != null && f.Dialog.IsShowing));
                 host.Input("tap Edit Photo");
                 host.Input("tap Photo Library");
                 host.RunUntil(() => host.Top is Xamarin.Media.MediaPickerActivity);
