@@ -350,6 +350,10 @@ namespace App.Droid {
                 // still waiting for identity
             } else {
                 SignupComplete = true;
+                // The profile screen shows the name the account's profile gives: it opens once the
+                // sign-in (the claim, or the identity provider's push) has fetched that profile.
+                if (Source != SignupViewModel.SignupSource.AccountLink)
+                    await AppSupport.ProfileRefreshedTask;
                 if (Source == SignupViewModel.SignupSource.App && Feature != FeatureBriveriaSms) {
                     Logger.WriteLine("Signup complete, launching FirstIdentity...");
                     Intent target = new Intent(this, typeof(CreateProfileActivity));

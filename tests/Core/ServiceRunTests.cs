@@ -101,7 +101,7 @@ namespace Tests.Core
         /// The stand-in with two accounts: Kim Day's, named on the service from a device of its own,
         /// and the owner's, with a chat of one text and its join link. A user signs in again to
         /// Kim Day's account on the runner (the sign-in on the PIN screen takes a minute: one for
-        /// the jobs that follow it).
+        /// the jobs that follow it), while a new user signs up on a runner of their own.
         /// </summary>
         public sealed class SignedInAgain : IDisposable
         {
@@ -110,11 +110,13 @@ namespace Tests.Core
             readonly ChatService _Service;
             readonly List<string> _Printed = new List<string>();
             public readonly User User;
+            public readonly User NewUser;
             public readonly WsRpcClient<LDDeviceToClusterRequestContainer, LDDeviceToClusterResponseContainer> Kim;
             public readonly LDFeed Chat;
             public readonly string Link;
-            // The profile screen once the sign-in has settled.
+            // The profile screens as they opened after the PIN.
             public readonly string ProfileScreen;
+            public readonly string NewProfileScreen;
 
             public SignedInAgain()
             {
@@ -141,16 +143,25 @@ namespace Tests.Core
                 owner.Cluster.Abort();
 
                 User = new User(Path.Combine(_Folder, "user"), _Service.ConfigurationPath);
-                var earlier = PrintedPins("+12065550177").Count;
-                User.Input("type phone_number 2065550177");
-                User.Input("tap Next");
-                User.Input("type PinText " + PrintedPin("+12065550177", earlier));
-                User.Input("enter PinText");
-                User.WaitFor("enter PinText", "== CreateProfileActivity");
-                // The screen shows the account's name once the profile fetch has settled.
-                ProfileScreen = User.Settled("enter PinText", "\n   Kim Day\n");
+                NewUser = new User(Path.Combine(_Folder, "new-user"), _Service.ConfigurationPath);
+                var signUp = Task.Run(() => ProfileScreenAfterPin(NewUser, "+12065550178"));
+                ProfileScreen = ProfileScreenAfterPin(User, "+12065550177");
+                NewProfileScreen = signUp.Result;
                 User.Input("tap Next");
                 User.WaitFor("tap Next", "== HomeActivityPhone");
+            }
+
+            // The profile screen the user's runner opens after the PIN of a sign-in by the phone
+            // number, printed through the text under the name.
+            string ProfileScreenAfterPin(User user, string phone)
+            {
+                var earlier = PrintedPins(phone).Count;
+                user.Input("type phone_number " + phone.Substring(2));
+                user.Input("tap Next");
+                user.Input("type PinText " + PrintedPin(phone, earlier));
+                user.Input("enter PinText");
+                user.WaitFor("enter PinText", "== CreateProfileActivity");
+                return user.WaitFor("enter PinText", "Welcome to Omlet");
             }
 
             // The PINs the stand-in printed for the phone number, the latest last.
@@ -192,6 +203,7 @@ namespace Tests.Core
             public void Dispose()
             {
                 User.Dispose();
+                NewUser.Dispose();
                 Kim.Abort();
                 _Service.Dispose();
                 try { Directory.Delete(_Folder, true); } catch (IOException) { }
@@ -211,6 +223,12 @@ namespace Tests.Core
             Assert.Contains("\n   Kim Day\n", _Run.ProfileScreen);
             var profile = await _Run.Kim.Call<LDGetProfileDetailsResponse>(new LDGetProfileDetailsRequest()).WaitAsync(Timeout);
             Assert.Equal("Kim Day", profile.ProfileDetails.Name);
+        }
+
+        [Fact]
+        public void AFirstSignUpAsksTheNewAccountForItsName()
+        {
+            Assert.Contains("== CreateProfileActivity\n   Set your name\n", _Run.NewProfileScreen);
         }
 
         [Fact]

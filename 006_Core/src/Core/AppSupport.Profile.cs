@@ -42,8 +42,9 @@ namespace Core
         /// <summary>
         /// Signs this device in to the account the identity provider confirmed (details): the
         /// device takes the account, the pipeline connects to the account's cluster and the
-        /// account's profile is fetched; the user's identities take the account's name on the
-        /// service, or defaultName when it has none.
+        /// account's profile is fetched, which names the user's identities. A new account, without a
+        /// name on the service, has its own identity (the profile the sign-up waits for) named
+        /// defaultName; its addresses stay unnamed, so the profile screen asks for the name.
         /// </summary>
         public async Task ClaimAccountAsync(LDAccountDetailsResponse details, string defaultName)
         {
@@ -52,8 +53,12 @@ namespace Core
                 return;
             Pipeline.SharedInstance.Client.AccountCluster = new GarteviaClient.ClientIdentity() { Account = details.AccountDetails.Account, Cluster = details.AccountDetails.Cluster };
             await RefreshMyProfile();
-            var me = App.Shared.Storage.Locked(sc => sc.GetObjectByKey<Identity>(sc.Messaging.Device.AccountPrincipal));
-            await ActionUtility.ChangeProfile(me == null || string.IsNullOrEmpty(me.Name) ? defaultName : me.Name, null);
+            await Pipeline.SharedInstance.Client.MessageProcessor.ProcessActionAsync((storage, commit) =>
+            {
+                var me = storage.GetObjectByKey<Identity>(storage.Messaging.Device.AccountPrincipal);
+                if (me != null && me.Name == null)
+                    App.ContactProcessor.AddOrUpdateIdentity(storage, commit, RawIdentity.Parse(me.Principal), defaultName);
+            });
         }
 
         /// <summary>

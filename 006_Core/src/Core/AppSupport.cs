@@ -647,6 +647,10 @@ namespace Core
                         var my_identity =
                             App.ContactProcessor.AddOrUpdateIdentity(app_storage, commit, RawIdentity.Create(storage.Messaging.Device.Account, RawIdentity.IdentityType.Gartevia),
                                 profile.ProfileDetails.Name, version: profile.ProfileDetails.Version, hasAppTime: profile.ProfileDetails.HasAppTime, returnNullIfNoChanges: true);
+                        // The user's default address, whose name the profile screen shows, takes the account's name with it.
+                        var address = storage.Messaging.UncachedOwnedIdentities.FirstOrDefault();
+                        if (address != null)
+                            App.ContactProcessor.AddOrUpdateIdentity(app_storage, commit, RawIdentity.Parse(address), profile.ProfileDetails.Name);
                     });
                 }
                 _ProfileRefreshedTask.TrySetResult(true);

@@ -15,7 +15,7 @@ namespace Core
 			/// <summary>
 			/// Signs this device in to the account the confirmation gave (credentials), in the
 			/// background (AppSupport.ClaimAccountAsync); the profile's change then tells the
-			/// sign-up it is done. A new account's profile is named defaultName. The picture
+			/// sign-up it is done. A new account's own identity is named defaultName. The picture
 			/// address, the phone-in-China flag and the inviter are the sign-up's particulars,
 			/// logged with it.
 			/// </summary>
@@ -86,9 +86,9 @@ namespace Core
 
 			void OnIdentityChanged(object sender, EventCoordinator.IdentityChangedEventArgs e)
 			{
-				// The profile is the owned address the profile screen shows (the default identity),
-				// not the account's own identity, which the profile fetch names first.
-				var own = e.Identities.FirstOrDefault(i => i.Owned && i.ParsedPrincipal.Type != RawIdentity.IdentityType.Gartevia);
+				// The profile fetch names the account's own identity and the default address at once;
+				// the claim names a new account's own identity.
+				var own = e.Identities.FirstOrDefault(i => i.Owned);
 				if (own == null)
 					return;
 				var flags = ChangeFlags.None;
