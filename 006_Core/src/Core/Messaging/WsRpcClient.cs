@@ -407,7 +407,7 @@ namespace Core.Messaging
             }
             catch (Exception ex)
             {
-                authenticated.SetException(ex);
+                authenticated.TrySetException(ex);
                 SafeClose(socket, 1002, "Failed authentcation");
             }
         }
