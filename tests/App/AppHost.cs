@@ -47,6 +47,9 @@ namespace Tests.App
 
         public Activity Top => _Runner.Top;
 
+        // Whether a dialog shows over the top screen (a wait it shows while it loads, say).
+        public bool DialogShowing => _Runner.DialogShowing;
+
         public Activity Start(Type type, Intent intent = null) => _Runner.Launch(type, intent ?? new Intent(Context, type));
 
         // Plays the app until done() holds (asserting it does within the time).

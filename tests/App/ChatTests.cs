@@ -74,7 +74,7 @@ namespace Tests.App
                 screen.FindViewById(Resource.Id.button_drawer).PerformClick();
                 // The chat's 'Just a moment...' may still be over the drawer: the tap waits for it to go.
                 host.RunUntil(() => AppHost.Texts(screen.Window.DecorView).Contains("Edit Photo")
-                    && !screen.FragmentManager.Fragments.OfType<DialogFragment>().Any(f => f.Dialog != null && f.Dialog.IsShowing));
+                    && !host.DialogShowing);
                 host.Input("tap Edit Photo");
                 host.Input("tap Photo Library");
                 host.RunUntil(() => host.Top is Xamarin.Media.MediaPickerActivity);

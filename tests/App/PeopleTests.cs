@@ -73,17 +73,13 @@ namespace Tests.App
                 foreach (var id in new[] { "5743", "5744" })
                     global::Core.StickerUtils.AddStickerToLocalPack(global::Core.StickerUtils.ItemKeyCustomStickers,
                         new LDSticker { Id = id, Name = "Custom Sticker", ThumbnailBlobLinkString = "hosted://stickers#" + Convert.ToBase64String(System.Text.Encoding.ASCII.GetBytes(id)) });
-                var shown = new System.Collections.Generic.List<Dialog>();
-                Action<Java.Lang.Object> show = w => { if (w is Dialog d) shown.Add(d); };
-                AndroidHost.Shown += show;
                 var creator = host.Start(typeof(StickerPackContentActivity), new Intent(host.Context, typeof(StickerPackContentActivity))
                     .PutExtra(StickerPackContentActivity.CurrentSelectionMode, StickerPackContentActivity.CreateMode).PutExtra("CreatePackFromTray", "CreatePackFromTray"));
 
                 var grid = creator.FindViewById<Android.Widget.GridView>(Resource.Id.CustomStickerGridView);
                 // The dialog the screen shows first, a wait, is over before the grid takes taps.
                 host.RunUntil(() => Enumerable.Range(0, grid.ChildCount).Count(i => grid.GetChildAt(i).Visibility == Android.Views.ViewStates.Visible) >= 2
-                    && shown.All(d => !d.IsShowing));
-                AndroidHost.Shown -= show;
+                    && !host.DialogShowing);
                 host.Input("tap CustomStickerGridView:1");
                 host.Input("tap CustomStickerGridView:2");
                 host.Input("menu Create");
@@ -140,13 +136,9 @@ namespace Tests.App
                 {
                     SignedIn.Ensure(host);
                     host.Wait(System.Threading.Tasks.Task.Run(() => global::Core.ContactManager.Instance.ImportContacts(true)));
-                    var shown = new System.Collections.Generic.List<Dialog>();
-                    Action<Java.Lang.Object> show = w => { if (w is Dialog d) shown.Add(d); };
-                    AndroidHost.Shown += show;
                     var invite = host.Start(typeof(AddressBookInviteActivity));
                     // The wait the screen shows while it loads is over before its search takes text.
-                    host.RunUntil(() => AppHost.Texts(invite.Window.DecorView).Contains("Gil Book") && shown.All(d => !d.IsShowing));
-                    AndroidHost.Shown -= show;
+                    host.RunUntil(() => AppHost.Texts(invite.Window.DecorView).Contains("Gil Book") && !host.DialogShowing);
                     Assert.DoesNotContain("No matches found.", AppHost.Texts(invite.Window.DecorView));
 
                     host.Input("type addressbook_search zzz");

@@ -72,7 +72,8 @@ namespace Android.Accounts
             lock (_Accounts)
             {
                 removed = account != null && _Accounts.Remove(account);
-                Save();
+                if (removed)
+                    Save();
             }
             var future = new Future(new Java.Lang.Boolean(removed));
             if (callback != null)

@@ -86,6 +86,9 @@ namespace Android.Host
             }
         }
 
+        // Whether a dialog shows over the top screen.
+        public bool DialogShowing => Dialogs().Count > 0;
+
         // Prints the dialog; one printed showing the same is named by its first line.
         void PrintDialog(Dialog d)
         {
