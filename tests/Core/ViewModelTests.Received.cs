@@ -375,5 +375,41 @@ namespace Tests.Core
             Assert.Same(changed.Task, await Task.WhenAny(changed.Task, Task.Delay(10000)));
             Assert.Equal(47.6, ObjFor(settings).Latitude);
         }
+
+        // A chat's screen whose first refresh has run before Attach returns: the four workers of
+        // LimitedActionRunner's pool each take one of four jobs queued behind the refresh and hold
+        // it until all four are taken, so the worker that took the refresh is done with it.
+        class ChatRefreshedWhileOpening : FeedContentViewModel
+        {
+            public ChatRefreshedWhileOpening(long feedId) : base(feedId) { }
+
+            protected override void OnAttach()
+            {
+                base.OnAttach();
+                var workers = new System.Threading.CountdownEvent(4);
+                for (int i = 0; i < 4; i++)
+                    new global::Core.Util.LimitedActionRunner(() => { workers.Signal(); workers.Wait(); }).Execute();
+                workers.Wait();
+            }
+        }
+
+        [Fact]
+        public async Task AnOpenedChatShowsItsMessagesThoughItsFirstRefreshRunsBeforeTheOpeningEnds()
+        {
+            var chat = await KnownChat("first-load");
+            var feedId = Shared.Storage.Locked(sc => sc.GetObjectByKey<Feed>(chat.Encoded)).Id;
+            var told = new TaskCompletionSource<bool>();
+            AppPipelineProvider.Instance.EventCoordinator.AddObjWatcherForFeed(feedId, (s, e) => told.TrySetResult(true));
+            await Processor.ProcessLiveReceived(Message(chat, "text", new byte[] { 8 }, "ann", "{\"text\":\"welcome\"}"));
+            // The screen is made once the message's change is told, so the change starts no
+            // refresh of its own that would load the chat after the opening.
+            await told.Task.WaitAsync(TimeSpan.FromSeconds(10));
+            var screen = new ChatRefreshedWhileOpening(feedId);
+
+            screen.Attach();
+            Assert.True(System.Threading.SpinWait.SpinUntil(() => screen.Loaded, 10000));
+            Assert.Equal("welcome", Assert.Single(screen.Posts.Items.SelectMany(p => p.Objects)).Text);
+            screen.Destroy();
+        }
     }
 }

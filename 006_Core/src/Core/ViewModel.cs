@@ -38,9 +38,8 @@ namespace Core
 			foreach (var vm in _ViewModels) {
 				vm.Attach ();
 			}
-			OnAttach ();
-
 			IsAttached = true;
+			OnAttach ();
 		}
 
 		public void Detach()
