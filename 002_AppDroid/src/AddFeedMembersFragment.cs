@@ -540,15 +540,21 @@ namespace App.Droid
         {
             try {
                 var raw = RawIdentity.Create(entry);
+                // A plain word typed is an ID (no one types an account's key); a word no ID can be
+                // is not an entry.
+                if (raw.Type == RawIdentity.IdentityType.Gartevia)
+                    raw = RawIdentity.Create(RawIdentity.ValidateOmletIdFormat(entry), RawIdentity.IdentityType.OmletId);
                 var id = Core.App.Shared.Storage.Locked(sc => sc.GetObjectByKey<Identity>(raw.ToString()));
                 if (id == null) {
                     if (raw.Type == RawIdentity.IdentityType.OmletId) {
-                        // An unknown Omlet id becomes a chip only after the lookup confirms it.
-                        // The continuation runs on the UI thread and is skipped if the lookup
-                        // faults or is cancelled.
-                        _ViewModel.LookupOmletId(this, raw).ContinueWith(delegate(Task<bool> t) {
+                        // An unknown Omlet id becomes a chip only after the lookup confirms it: it
+                        // is added as a contact and chosen as one, as a typed chip's text is read
+                        // again as an account when the chat is made. The continuation runs on the
+                        // UI thread and is skipped if the lookup faults or is cancelled.
+                        _ViewModel.LookupOmletId(this, raw).ContinueWith(async delegate(Task<bool> t) {
                             if (t.Result) {
-                                AddToSelection(raw.Value);
+                                await ActionUtility.AddContactAsync(raw.Value, raw);
+                                AddIfValidContact(raw.Value);
                             }
                         }, CancellationToken.None, TaskContinuationOptions.OnlyOnRanToCompletion, TaskScheduler.FromCurrentSynchronizationContext());
 
