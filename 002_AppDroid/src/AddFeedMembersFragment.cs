@@ -589,6 +589,7 @@ namespace App.Droid
             if (IsAdded) {
                 _SearchBox = _ContactsViewPagerFragment.ContactsFragment.SearchBox;
                 _SearchBox.TextChanged += SearchTextChanged;
+                _SearchBox.SetOnEditorActionListener(this);
             }
         }
 
