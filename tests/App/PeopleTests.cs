@@ -13,7 +13,7 @@ namespace Tests.App
 {
     // The sidebar's Badges and the profile's Omlet ID row, tapped as a user taps them through the
     // runner's input, an add-me link opened, the sticker picker and the custom pack creator, the
-    // address book's friends searched.
+    // address book's friends searched, a friend's ID typed in the new chat's member field.
     [Collection("App")]
     public class PeopleTests
     {
@@ -168,6 +168,29 @@ namespace Tests.App
                 var texts = AppHost.Texts(profile.Window.DecorView);
                 Assert.Single(texts, t => t == "+12065550163");
                 Assert.DoesNotContain(texts, t => t.StartsWith("Omlet ID"));
+            }
+        }
+
+        [Fact]
+        public void AFriendsIdTypedInTheNewChatsMemberFieldIsChosenByTheDoneKey()
+        {
+            using (var host = new AppHost())
+            {
+                SignedIn.Ensure(host);
+                SignedIn.StoreFriend(host, "member-mel", "Mel", global::Core.RawIdentity.Create("mel_member", global::Core.RawIdentity.IdentityType.OmletId));
+                // No one-time tip over the field.
+                TutorialDialog.SetAllOneTimeDialogShowedPreferences();
+                var screen = host.Start(typeof(AddFeedMemberActivity));
+                // The field shows once the contacts are loaded.
+                host.RunUntil(() => AppHost.Texts(screen.Window.DecorView).Contains("Search...") && !host.DialogShowing);
+
+                host.Input("type search_box mel_member");
+                host.Input("enter search_box");
+
+                // The ID's identity is chosen: a chip, and its row ticked.
+                var mel = global::Core.App.Shared.Storage.Locked(sc => sc.GetObjectByKey<global::Core.Model.Identity>("omlet:mel_member"));
+                Assert.Equal(1, screen.FindViewById<Android.Views.ViewGroup>(Resource.Id.add_feed_members_container).ChildCount);
+                Assert.True(((ContactsViewPagerFragment)screen.FragmentManager.FindFragmentByTag("contacts")).ContactsFragment.ContactsAdapter.IsIdSelected(mel.Id));
             }
         }
     }
