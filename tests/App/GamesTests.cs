@@ -55,6 +55,31 @@ namespace Tests.App
             }
         }
 
+        // The tour's last step: its OK button lies in the tour's layout, whose touch handler takes
+        // every touch; the button, the innermost view under the finger, has the tap first.
+        [Fact]
+        public void TheGamesToursOkButtonClosesTheTourThoughItsLayoutTakesTouches()
+        {
+            using (var host = new AppHost())
+            {
+                SignedIn.Ensure(host);
+                // As joining the beta opens the games: the list and its tour.
+                global::Core.GamesUtil.OptInToGamesBeta();
+                var home = host.Start(typeof(HomeActivityPhone), new Intent(host.Context, typeof(HomeActivityPhone))
+                    .PutExtra("ShowGames", true).PutExtra("KEY_SHOULD_SHOW_GAME_TUTORIAL", true));
+                host.RunUntil(() => AppHost.Texts(home.Window.DecorView).Any(t => t.StartsWith("Hi, I am Omlet Robot!")) && !host.DialogShowing);
+                host.Input("tap CHALLENGE");
+                host.RunUntil(() => host.Top is NearbyGameChallengeActivity);
+                host.Input("back");
+                host.RunUntil(() => host.Top == home && AppHost.Texts(home.Window.DecorView).Contains("Bye~"));
+
+                host.Input("tap OK");
+                var texts = AppHost.Texts(home.Window.DecorView);
+                Assert.DoesNotContain("Bye~", texts);
+                Assert.Contains("Super Omlet", texts);
+            }
+        }
+
         [Fact]
         public void AChallengeReceivedIsNotifiedAndItsNotificationOpensIt()
         {

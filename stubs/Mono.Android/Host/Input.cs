@@ -353,9 +353,10 @@ namespace Android.Host
 
         // The finger comes down on the middle of the view, then lifts: the groups it lies in, from
         // the window in, see it first (OnInterceptTouchEvent), then the views under it, the
-        // innermost first, through their touch listeners. One that takes the touch sees the lift
-        // too, at once for a tap, after two seconds for a long press, and the press is its alone
-        // (true).
+        // innermost first, each through its touch listener, then its own OnTouchEvent (a clickable
+        // view takes it). One that takes the touch sees the lift too, at once for a tap, after two
+        // seconds for a long press (its long click first, when its OnTouchEvent took it; a long
+        // click taken, there is no click), and the press is its alone (true).
         bool Press(View view, bool longPress)
         {
             var path = new List<(View, float, float)>();
@@ -385,6 +386,7 @@ namespace Android.Host
                 path.Insert(0, (around, x, y));
             }
             var taker = -1;
+            var itself = false;
             foreach (var action in new[] { MotionEventActions.Down, MotionEventActions.Up })
             {
                 var clock = Stopwatch.StartNew();
@@ -394,10 +396,19 @@ namespace Android.Host
                     (v as ViewGroup)?.OnInterceptTouchEvent(MotionEvent.Obtain(0, 0, action, vx, vy, 0));
                 if (action == MotionEventActions.Down)
                     for (var k = path.Count - 1; k >= 0 && taker < 0; k--)
-                        if (path[k].Item1.TouchListened(MotionEvent.Obtain(0, 0, action, path[k].Item2, path[k].Item3, 0)))
+                    {
+                        var down = MotionEvent.Obtain(0, 0, action, path[k].Item2, path[k].Item3, 0);
+                        if (path[k].Item1.TouchListened(down) || (itself = path[k].Item1.OnTouchEvent(down)))
                             taker = k;
+                    }
                 if (action == MotionEventActions.Up && taker >= 0)
-                    path[taker].Item1.TouchListened(MotionEvent.Obtain(0, 0, action, path[taker].Item2, path[taker].Item3, 0));
+                {
+                    var (v, up) = (path[taker].Item1, MotionEvent.Obtain(0, 0, action, path[taker].Item2, path[taker].Item3, 0));
+                    if (!itself)
+                        v.TouchListened(up);
+                    else if (!longPress || !v.PerformLongClick())
+                        v.OnTouchEvent(up);
+                }
             }
             return taker >= 0;
         }
