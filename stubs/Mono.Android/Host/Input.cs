@@ -325,8 +325,8 @@ namespace Android.Host
             shown.Value.ContentIntent?.Send();
         }
 
-        // The touch goes to the view, else to the nearest one around it that takes it (its touch
-        // handlers first, as a finger's down and up do); a row of a list gets its item click.
+        // The touch goes to the view, else to the nearest one around it that takes it (as a
+        // finger's down and up, first); a row of a list gets its item click.
         void Click(View view, bool longPress)
         {
             if (Press(view, longPress))
@@ -344,8 +344,6 @@ namespace Android.Host
                         list.PerformItemClick(v, position, list.GetItemIdAtPosition(position));
                     return;
                 }
-                if (!longPress && Touched(v))
-                    return;
                 if ((longPress ? v.PerformLongClick() : v.PerformClick()) || v.Clickable || v is CompoundButton)
                     return;
             }
@@ -411,14 +409,6 @@ namespace Android.Host
                 }
             }
             return taker >= 0;
-        }
-
-        // A view and those around it that none of the views under the finger took see a touch
-        // of their own, down then up (their OnTouchEvent too).
-        static bool Touched(View v)
-        {
-            var down = v.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Down, 0, 0, 0));
-            return v.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Up, 0, 0, 0)) || down;
         }
 
         void Menu(string key)
