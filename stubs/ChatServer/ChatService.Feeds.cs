@@ -115,10 +115,16 @@ namespace ChatServer
                 if (feed.Members.Contains(request.Member))
                 {
                     // The removed member's devices take the removal too, then the feed is closed
-                    // to them.
+                    // to them; the members left get a notice naming the remover and the removed.
                     var time = Write(feed, new LDMessage { Id = new LDTypedId { Type = "!member", Id = Encoding.UTF8.GetBytes(request.Member) }, Owner = Me(session).Id, Deleted = true });
                     feed.Members.Remove(request.Member);
                     feed.Removed[request.Member] = time;
+                    Write(feed, new LDMessage
+                    {
+                        Id = new LDTypedId { Type = "removal_notice", Id = RandomNumberGenerator.GetBytes(32) },
+                        Owner = Me(session).Id,
+                        Body = Encoding.UTF8.GetBytes(JsonUtils.SerializeObject(new { removerAccount = Me(session).Id, removedAccount = request.Member })),
+                    });
                 }
                 return null;
             });

@@ -114,6 +114,7 @@ namespace Tests.Core
             public readonly User User;
             public readonly User NewUser;
             public readonly WsRpcClient<LDDeviceToClusterRequestContainer, LDDeviceToClusterResponseContainer> Kim;
+            public readonly string KimAccount;
             public readonly LDFeed Chat;
             public readonly string Link;
             // The profile screens as they opened after the PIN.
@@ -128,6 +129,7 @@ namespace Tests.Core
 
                 var kim = Device("+12065550177").Result;
                 Kim = kim.Cluster;
+                KimAccount = kim.Account;
                 var owner = Device("+12065550181", OwnerId).Result;
                 using (var http = new HttpClient())
                     foreach (var named in new[] { (kim.Account, "Kim Day"), (owner.Account, "Lee Owner") })
@@ -276,6 +278,26 @@ namespace Tests.Core
             _Run.User.Input("open https://www.friendlink.example/addMe?t=bogus&a=nobody12");
             _Run.User.Input("wait 2");
             Assert.DoesNotContain("== PromptAddFriendActivity", _Run.User.WaitFor("wait 2", "== "));
+        }
+
+        [Fact]
+        public void AMemberTheOwnerRemovesShowsRemovedByThemInTheirChat()
+        {
+            // A chat of the user's account with Lee Owner, made from its other device.
+            var chat = LDFeed.Random(_Run.KimAccount);
+            _Run.Kim.Call(new LDSetFeedNameRequest { Feed = chat, Name = "Removals" }).WaitAsync(Timeout).Wait();
+            _Run.Kim.Call(new LDAddMemberRequest { Feed = chat, Member = _Run.Chat.Account }).WaitAsync(Timeout).Wait();
+            var link = _Run.Kim.Call<string>(new LDGetJoinFeedLinkRequest { Feed = chat }).WaitAsync(Timeout).Result;
+            _Run.User.Input("open " + link);
+            _Run.User.Settled("open " + link, "Lee Owner was added.");
+            _Run.User.Input("long Lee Owner");
+            _Run.User.Input("tap Remove from chat");
+            _Run.User.Input("tap OK");
+            _Run.User.Input("back");
+            _Run.User.Input("open " + link);
+            var reopened = _Run.User.Settled("open " + link, "was removed by you.");
+            _Run.User.Input("back");
+            Assert.Contains("Lee Owner was removed by you.", reopened);
         }
     }
 }
