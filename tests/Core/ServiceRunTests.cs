@@ -293,11 +293,9 @@ namespace Tests.Core
             _Run.User.Input("long Lee Owner");
             _Run.User.Input("tap Remove from chat");
             _Run.User.Input("tap OK");
+            var removed = _Run.User.Settled("tap OK", "was removed by you.");
             _Run.User.Input("back");
-            _Run.User.Input("open " + link);
-            var reopened = _Run.User.Settled("open " + link, "was removed by you.");
-            _Run.User.Input("back");
-            Assert.Contains("Lee Owner was removed by you.", reopened);
+            Assert.Contains("Lee Owner was removed by you.", removed);
         }
     }
 }

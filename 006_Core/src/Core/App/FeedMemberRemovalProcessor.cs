@@ -40,6 +40,7 @@ namespace Core.App
 			notice_obj_with_dynamicfields.RemoverId = remover.Id;
 
 			storage.InsertObject (notice_obj_with_dynamicfields);
+			AppPipelineProvider.Instance.EventCoordinator.QueueObjInFeedEvent (new IObj[] { notice_obj_with_dynamicfields }, NoObjs, NoObjs);
 			return null;
 		}
 	}
