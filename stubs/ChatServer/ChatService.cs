@@ -1,9 +1,9 @@
 // The chat service stand-in's listeners and dispatch: the identity provider's and the cluster's
 // WebSocket endpoint ("/device" on a port each), the e-mails' confirmation links (/confirm/<token>)
 // on the identity provider's port, the cluster's REST calls (/a/api/0/…), the blobs
-// (/blob/<hash>) and the published apps' pages (/apps/<app>/…) on the cluster's port, the
-// configuration file that points the client at them, and each request handed to the handler of
-// its type.
+// (/blob/<hash>), the published apps' pages (/apps/<app>/…) and the search services' pictures
+// (/searches/<kind>/<file>) on the cluster's port, the configuration file that points the client
+// at them, and each request handed to the handler of its type.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -69,6 +69,7 @@ namespace ChatServer
             _Listener.Prefixes.Add(String.Format("http://127.0.0.1:{0}/", _ClusterPort));
             // A proxied request names the host it is for, so only a prefix for any host takes it.
             _Listener.Prefixes.Add(String.Format("http://*:{0}/", MapPort));
+            LoadAuthority(dataFolder);
             RegisterAccountHandlers();
             RegisterFeedHandlers();
             RegisterPeripheralHandlers();
@@ -101,11 +102,14 @@ namespace ChatServer
             }
             _Listener.Start();
             Task.Run(Serve);
+            _Proxy.Start();
+            Task.Run(ServeProxy);
         }
 
         public void Dispose()
         {
             _Listener.Close();
+            _Proxy.Stop();
         }
 
         async Task Serve()
@@ -149,12 +153,14 @@ namespace ChatServer
                         status = Blob(context.Request.HttpMethod, path.Substring(6), body.ToArray(), context.Request.ContentType, out answer, out type);
                     else if (cluster && path.StartsWith("/apps/"))
                         status = AppFile(path.Substring(6), out answer, out type);
+                    else if (cluster && path.StartsWith("/searches/"))
+                        status = SearchFile(path.Substring(10), out answer, out type);
                     else if (cluster && path.StartsWith("/a/api/0/"))
                         status = Rest(context.Request.HttpMethod, path.Substring(9), body.ToArray(), out answer, out type);
                     else if (context.Request.LocalEndPoint.Port == _IdpPort && path.StartsWith("/confirm/"))
                         status = ConfirmEmail(path.Substring(9), out answer, out type);
                     else if (context.Request.LocalEndPoint.Port == MapPort)
-                        status = StaticMap(path, context.Request.QueryString, out answer, out type);
+                        status = OutsideService(context.Request, body.ToArray(), out answer, out type);
                     else
                         status = NotFound(out answer, out type);
                     if (_Changed)

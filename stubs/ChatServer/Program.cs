@@ -24,7 +24,8 @@ namespace ChatServer
                 service.Start();
                 Console.WriteLine("Chat service on " + service.Configuration.IdpEndpoints[0] + " (sign-in) and " + service.Configuration.ClusterEndpoints[ChatService.ClusterName][0] + " (cluster)");
                 Console.WriteLine("APP_SERVICE_CONFIG=" + service.ConfigurationPath);
-                Console.WriteLine("HTTP_PROXY=http://127.0.0.1:" + service.MapPort + " NO_PROXY=127.0.0.1,localhost (the map service)");
+                Console.WriteLine("HTTP_PROXY=http://127.0.0.1:" + service.MapPort + " HTTPS_PROXY=http://127.0.0.1:" + service.ProxyPort
+                    + " NO_PROXY=127.0.0.1,localhost SSL_CERT_FILE=" + service.AuthorityPath + " (the map and search services)");
                 Thread.Sleep(Timeout.Infinite);
             }
             return 0;
