@@ -811,6 +811,7 @@ namespace Core
             {
                 var property = pair.Key;
                 var dataContainer = pair.Value;
+                property.SetValue(_RealObj, dataContainer.Hash);
 
                 blobUploader(
                     dataContainer.Hash,
