@@ -19,6 +19,7 @@ namespace ChatServer
         {
             switch (request.Url.Host)
             {
+                case "www.google.com": return ImageSearchPage(request.Url.AbsolutePath, request.QueryString, out answer, out type);
                 default:
                     return StaticMap(request.Url.AbsolutePath, request.QueryString, out answer, out type);
             }
