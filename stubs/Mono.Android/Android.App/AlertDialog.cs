@@ -44,6 +44,9 @@ namespace Android.App
 
         public void SetView(View view) => View = view;
 
+        // The view set is the dialog's content, where FindViewById finds its views.
+        public override View FindViewById(int id) => View?.FindViewById(id) ?? base.FindViewById(id);
+
         public void SetIcon(int iconId) => IconId = iconId;
 
         public Android.Graphics.Drawables.Drawable Icon { get; private set; }
