@@ -9,8 +9,8 @@ namespace App.Droid
 	{
 		/// <summary>
 		/// Shows the picked image in a dialog under the screen's title, at DIALOG_WIDTH in its
-		/// thumbnail's aspect; its confirm button hands the image's address back to the caller
-		/// (ChooseImage), the cancel button only closes the dialog.
+		/// thumbnail's aspect; its confirm button fetches the full-size image to a file and hands
+		/// the file back to the caller (ChooseImage), the cancel button only closes the dialog.
 		/// </summary>
 		void showPostDialogWithImage(SimpleImageItem image)
 		{
@@ -33,9 +33,9 @@ namespace App.Droid
 					return true;
 				}, () => preview.SetImageResource(0));
 
-			PostButton.Click += (sender, e) => {
+			PostButton.Click += async (sender, e) => {
 				PostImageDialog.Dismiss();
-				ChooseImage(new System.Uri(image.OriginalImageUrl));
+				ChooseImage(new System.Uri(await ElvoraBlobLoader.GetLocalPathForUrl(image.OriginalImageUrl, image.OriginalImageReferrerUrl)));
 			};
 			CancelButton.Click += (sender, e) => PostImageDialog.Dismiss();
 		}
