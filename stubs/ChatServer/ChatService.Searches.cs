@@ -19,7 +19,10 @@ namespace ChatServer
         {
             switch (request.Url.Host)
             {
-                case "api.giphy.com": return GifSearch(request.Url.AbsolutePath, request.QueryString, out answer, out type);
+                case "www.google.com":
+                    return ImageSearchPage(request.Url.AbsolutePath, request.QueryString, out answer, out type);
+                case "api.giphy.com":
+                    return GifSearch(request.Url.AbsolutePath, request.QueryString, out answer, out type);
                 default:
                     return StaticMap(request.Url.AbsolutePath, request.QueryString, out answer, out type);
             }
