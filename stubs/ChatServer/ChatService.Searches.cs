@@ -19,6 +19,7 @@ namespace ChatServer
         {
             switch (request.Url.Host)
             {
+                case "api.imoji.io": return ImojiSearch(request, body, out answer, out type);
                 default:
                     return StaticMap(request.Url.AbsolutePath, request.QueryString, out answer, out type);
             }
