@@ -44,6 +44,9 @@ namespace Android.App
 
         public void SetView(View view) => View = view;
 
+        // The view set is in the dialog's window, as on Android, so its views are found too.
+        public override View FindViewById(int id) => View?.FindViewById(id) ?? base.FindViewById(id);
+
         public void SetIcon(int iconId) => IconId = iconId;
 
         public Android.Graphics.Drawables.Drawable Icon { get; private set; }

@@ -55,9 +55,9 @@ namespace Android.App
 
         public void SetContentView(View view, ViewGroup.LayoutParams @params) => Window.SetContentView(view, @params);
 
-        public View FindViewById(int id) => Window.FindViewById(id);
+        public virtual View FindViewById(int id) => Window.FindViewById(id);
 
-        public T FindViewById<T>(int id) where T : View => Window.FindViewById<T>(id);
+        public T FindViewById<T>(int id) where T : View => FindViewById(id) as T;
 
         // The message a dismissal sends (Message.SendToTarget) to its handler.
         public Message DismissMessage { get; private set; }
