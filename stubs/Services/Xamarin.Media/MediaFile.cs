@@ -33,15 +33,15 @@ namespace Xamarin.Media
 
     public static class MediaFileExtensions
     {
-        // Reads the media file out of a picker's result; a result without one (the picker was
-        // cancelled) gives a cancelled task.
+        // Reads the media file out of a picker's result (its path, or a file Uri as the library
+        // reads it); a result without one (the picker was cancelled) gives a cancelled task.
         public static Task<MediaFile> GetMediaFileExtraAsync(this Intent self, Context context)
         {
             if (self == null)
                 throw new ArgumentNullException("self");
             if (context == null)
                 throw new ArgumentNullException("context");
-            var path = self.GetStringExtra(MediaPickerActivity.ExtraPath);
+            var path = self.GetStringExtra(MediaPickerActivity.ExtraPath) ?? (self.GetParcelableExtra(MediaPickerActivity.ExtraPath) as Android.Net.Uri)?.Path;
             if (string.IsNullOrEmpty(path))
                 return MediaPicker.Cancelled();
             return Task.FromResult(new MediaFile(path));
