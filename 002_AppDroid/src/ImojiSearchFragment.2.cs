@@ -9,8 +9,9 @@ namespace App.Droid
 	{
 		/// <summary>
 		/// Shows the picked sticker in a dialog under the screen's title, at DIALOG_WIDTH in its
-		/// thumbnail's aspect; its confirm button hands the sticker's address back to the caller
-		/// (ChooseImage), the cancel button only closes the dialog.
+		/// thumbnail's aspect; its confirm button fetches the sticker into the blob cache and hands
+		/// that file back to the caller (ChooseImage), whose media file is a file on the device; the
+		/// cancel button only closes the dialog.
 		/// </summary>
 		void showPostDialogWithImage(SimpleImageItem image)
 		{
@@ -33,9 +34,9 @@ namespace App.Droid
 					return true;
 				}, () => preview.SetImageResource(0));
 
-			PostButton.Click += (sender, e) => {
+			PostButton.Click += async (sender, e) => {
 				PostImageDialog.Dismiss();
-				ChooseImage(new System.Uri(image.OriginalImageUrl));
+				ChooseImage(new System.Uri(await ElvoraBlobLoader.GetLocalPathForUrl(image.OriginalImageUrl)));
 			};
 			CancelButton.Click += (sender, e) => PostImageDialog.Dismiss();
 		}
