@@ -23,6 +23,8 @@ namespace ChatServer
                     return ImageSearchPage(request.Url.AbsolutePath, request.QueryString, out answer, out type);
                 case "api.giphy.com":
                     return GifSearch(request.Url.AbsolutePath, request.QueryString, out answer, out type);
+                case "api.imoji.io":
+                    return ImojiSearch(request, body, out answer, out type);
                 default:
                     return StaticMap(request.Url.AbsolutePath, request.QueryString, out answer, out type);
             }
