@@ -1,6 +1,7 @@
 // Stand-in for the Android support library's Android.Support.V13.App.FragmentPagerAdapter: a pager
 // adapter whose pages are fragments, added to the fragment manager in the pager's container (a
-// page given back is detached and kept, as the library does).
+// page given back is detached and kept, as the library does); only the page shown (the primary
+// item) has its menu visible and is visible to the user.
 using System;
 using Android.App;
 using Android.Runtime;
@@ -13,6 +14,7 @@ namespace Android.Support.V13.App
     {
         readonly FragmentManager _FragmentManager;
         FragmentTransaction _Transaction;
+        Fragment _Primary;
 
         protected FragmentPagerAdapter(FragmentManager fm)
         {
@@ -48,6 +50,11 @@ namespace Android.Support.V13.App
                 fragment = GetItem(position);
                 _Transaction.Add(container.Id, fragment, name);
             }
+            if (fragment != _Primary)
+            {
+                fragment.SetMenuVisibility(false);
+                fragment.UserVisibleHint = false;
+            }
             return fragment;
         }
 
@@ -56,6 +63,21 @@ namespace Android.Support.V13.App
             if (_Transaction == null)
                 _Transaction = _FragmentManager.BeginTransaction();
             _Transaction.Detach((Fragment)@object);
+        }
+
+        public override void SetPrimaryItem(ViewGroup container, int position, Java.Lang.Object @object)
+        {
+            var fragment = (Fragment)@object;
+            if (fragment == _Primary)
+                return;
+            if (_Primary != null)
+            {
+                _Primary.SetMenuVisibility(false);
+                _Primary.UserVisibleHint = false;
+            }
+            fragment.SetMenuVisibility(true);
+            fragment.UserVisibleHint = true;
+            _Primary = fragment;
         }
 
         public override void FinishUpdate(ViewGroup container)
