@@ -22,14 +22,10 @@ namespace ChatServer
             if (!int.TryParse(query["limit"], out limit))
                 limit = 25;
             var found = FindPictures("Gifs", query["q"]);
-            var data = found.Take(limit).Select(p => new
+            var data = found.Take(limit).Select(p =>
             {
-                type = "gif",
-                images = new
-                {
-                    fixed_height = new { url = p.Url, width = p.Width.ToString(), height = p.Height.ToString() },
-                    fixed_height_still = new { url = p.Url, width = p.Width.ToString(), height = p.Height.ToString() },
-                },
+                var image = new { url = p.Url, width = p.Width.ToString(), height = p.Height.ToString() };
+                return new { type = "gif", images = new { fixed_height = image, fixed_height_still = image } };
             }).ToList();
             answer = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(new
             {

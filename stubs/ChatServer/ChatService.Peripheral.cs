@@ -384,12 +384,12 @@ namespace ChatServer
                 {
                     var png = File.ReadAllBytes(file);
                     var link = BlobLink(_Store.WriteBlob(png, "image/png"));
-                    // The PNG header's width and height (big-endian, at 16 and 20).
+                    var size = PictureSize(png);
                     stickers.Add(new LDSticker
                     {
                         Id = Path.GetFileNameWithoutExtension(file),
-                        Width = (png[16] << 24) | (png[17] << 16) | (png[18] << 8) | png[19],
-                        Height = (png[20] << 24) | (png[21] << 16) | (png[22] << 8) | png[23],
+                        Width = size.Width,
+                        Height = size.Height,
                         ThumbnailBlobLinkString = link,
                         FullsizeBlobLinkString = link,
                     });
@@ -431,14 +431,15 @@ namespace ChatServer
             Mutable(item).LastModifiedTimestamp = now;
         }
 
-        // GET /apps/<app>/<file>: a file of an app of the Apps folder (its pages).
-        int AppFile(string name, out byte[] answer, out string type)
+        // GET /apps/<app>/<file>, /searches/<kind>/<file>: a file of the Apps folder (an app's
+        // pages) or of the Searches folder (a search service's pictures).
+        int FolderFile(string folder, string name, out byte[] answer, out string type)
         {
-            var file = Path.GetFullPath(Path.Combine(AppsFolder, Uri.UnescapeDataString(name)));
-            if (!file.StartsWith(AppsFolder + Path.DirectorySeparatorChar) || !File.Exists(file))
+            var file = Path.GetFullPath(Path.Combine(folder, Uri.UnescapeDataString(name)));
+            if (!file.StartsWith(folder + Path.DirectorySeparatorChar) || !File.Exists(file))
                 return NotFound(out answer, out type);
             answer = File.ReadAllBytes(file);
-            type = file.EndsWith(".html") ? "text/html" : file.EndsWith(".png") ? "image/png" : "application/octet-stream";
+            type = file.EndsWith(".html") ? "text/html" : file.EndsWith(".png") ? "image/png" : file.EndsWith(".gif") ? "image/gif" : "application/octet-stream";
             return 200;
         }
 

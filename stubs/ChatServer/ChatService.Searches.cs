@@ -49,26 +49,23 @@ namespace ChatServer
                 .Where(f => Path.GetFileNameWithoutExtension(f).IndexOf(term.Trim(), StringComparison.OrdinalIgnoreCase) >= 0)
                 .Select(f =>
                 {
-                    var head = File.ReadAllBytes(f);
-                    var gif = head[0] == 'G';
+                    var size = PictureSize(File.ReadAllBytes(f));
                     return new SearchPicture
                     {
                         Url = String.Format("http://127.0.0.1:{0}/searches/{1}/{2}", _ClusterPort, kind, Uri.EscapeDataString(Path.GetFileName(f))),
-                        Width = gif ? head[6] | (head[7] << 8) : (head[16] << 24) | (head[17] << 16) | (head[18] << 8) | head[19],
-                        Height = gif ? head[8] | (head[9] << 8) : (head[20] << 24) | (head[21] << 16) | (head[22] << 8) | head[23],
+                        Width = size.Width,
+                        Height = size.Height,
                     };
                 }).ToList();
         }
 
-        // GET /searches/<kind>/<file>: a picture of a search folder.
-        int SearchFile(string name, out byte[] answer, out string type)
+        // The width and height a GIF's header gives (little-endian, at 6 and 8), or a PNG's
+        // (big-endian, at 16 and 20).
+        static (int Width, int Height) PictureSize(byte[] head)
         {
-            var file = Path.GetFullPath(Path.Combine(SearchesFolder, Uri.UnescapeDataString(name)));
-            if (!file.StartsWith(SearchesFolder + Path.DirectorySeparatorChar) || !File.Exists(file))
-                return NotFound(out answer, out type);
-            answer = File.ReadAllBytes(file);
-            type = file.EndsWith(".gif") ? "image/gif" : "image/png";
-            return 200;
+            if (head[0] == 'G')
+                return (head[6] | (head[7] << 8), head[8] | (head[9] << 8));
+            return ((head[16] << 24) | (head[17] << 16) | (head[18] << 8) | head[19], (head[20] << 24) | (head[21] << 16) | (head[22] << 8) | head[23]);
         }
     }
 }

@@ -152,9 +152,9 @@ namespace ChatServer
                     if (cluster && path.StartsWith("/blob/"))
                         status = Blob(context.Request.HttpMethod, path.Substring(6), body.ToArray(), context.Request.ContentType, out answer, out type);
                     else if (cluster && path.StartsWith("/apps/"))
-                        status = AppFile(path.Substring(6), out answer, out type);
+                        status = FolderFile(AppsFolder, path.Substring(6), out answer, out type);
                     else if (cluster && path.StartsWith("/searches/"))
-                        status = SearchFile(path.Substring(10), out answer, out type);
+                        status = FolderFile(SearchesFolder, path.Substring(10), out answer, out type);
                     else if (cluster && path.StartsWith("/a/api/0/"))
                         status = Rest(context.Request.HttpMethod, path.Substring(9), body.ToArray(), out answer, out type);
                     else if (context.Request.LocalEndPoint.Port == _IdpPort && path.StartsWith("/confirm/"))
