@@ -8,7 +8,7 @@ namespace App.Droid
 	public partial class ImageSearchFragment
 	{
 		/// <summary>
-		/// Shows the picked image in a dialog under the screen's title, at DIALOG_WIDTH in its
+		/// Shows the picked image in a dialog under the screen's title and text, at DIALOG_WIDTH in its
 		/// thumbnail's aspect; its confirm button fetches the full-size image to a file and hands
 		/// the file back to the caller (ChooseImage), the cancel button only closes the dialog.
 		/// </summary>
@@ -16,7 +16,7 @@ namespace App.Droid
 		{
 			PostImageDialog = new AlertDialog.Builder(Activity)
 				.SetView(Activity.LayoutInflater.Inflate(Resource.Layout.image_search_dialog, null))
-				.SetTitle(PostDialogTitleText).Create();
+				.SetTitle(PostDialogTitleText).SetMessage(Arguments.GetString(ImageSearchActivity.ExtraConfirmText)).Create();
 			PostImageDialog.Show();
 
 			PostButton = PostImageDialog.FindViewById<Button>(Resource.Id.gif_search_dialog_post_button);

@@ -8,7 +8,7 @@ namespace App.Droid
 	public partial class ImojiSearchFragment
 	{
 		/// <summary>
-		/// Shows the picked sticker in a dialog under the screen's title, at DIALOG_WIDTH in its
+		/// Shows the picked sticker in a dialog under the screen's title and text, at DIALOG_WIDTH in its
 		/// thumbnail's aspect; its confirm button fetches the sticker into the blob cache and hands
 		/// that file back to the caller (ChooseImage), whose media file is a file on the device; the
 		/// cancel button only closes the dialog.
@@ -17,7 +17,7 @@ namespace App.Droid
 		{
 			PostImageDialog = new AlertDialog.Builder(Activity)
 				.SetView(Activity.LayoutInflater.Inflate(Resource.Layout.image_search_dialog, null))
-				.SetTitle(PostDialogTitleText).Create();
+				.SetTitle(PostDialogTitleText).SetMessage(Arguments.GetString(ExtraConfirmText)).Create();
 			PostImageDialog.Show();
 
 			PostButton = PostImageDialog.FindViewById<Button>(Resource.Id.gif_search_dialog_post_button);

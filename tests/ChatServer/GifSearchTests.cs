@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -7,6 +8,7 @@ using System.Net.Security;
 using System.Security.Cryptography.X509Certificates;
 using System.Threading.Tasks;
 using ChatServer;
+using Core;
 using Core.CoreShared.ImageSearch;
 using Xunit;
 
@@ -58,19 +60,37 @@ namespace Tests.ChatServer
             StallableHttp.OverrideHandler(handler);
             try
             {
-                var cats = await ImageSearch.SearchGif()("cat").WaitAsync(Timeout);
-                var none = await ImageSearch.SearchGif()("zzzz").WaitAsync(Timeout);
+                // Through the GIF tab's view model, which escapes the term before the search does.
+                var cats = await Search("cat");
+                var dance = await Search("cat dance");
+                var none = await Search("zzzz");
 
                 var folder = "http://127.0.0.1:" + _Service.Configuration.ClusterEndpoints[ChatService.ClusterName][0].Port + "/searches/Gifs/";
                 Assert.Equal(new[] { folder + "cat%20dance.gif 200x150", folder + "cat%20jump.gif 120x160" },
-                    cats.Select(g => g.StaticURL + " " + g.ThumbWidth + "x" + g.ThumbHeight));
-                Assert.Equal(cats.Select(g => g.StaticURL), cats.Select(g => g.URL));
-                Assert.Empty(none);
+                    cats.Images.Select(g => g.StaticURL + " " + g.ThumbWidth + "x" + g.ThumbHeight));
+                Assert.Equal(cats.Images.Select(g => g.StaticURL), cats.Images.Select(g => g.URL));
+                Assert.Equal(new[] { folder + "cat%20dance.gif" }, dance.Images.Select(g => g.URL));
+                Assert.Empty(none.Images);
+                Assert.Equal("No results found.\nTry searching for a different term.", none.Message);
             }
             finally
             {
                 StallableHttp.OverrideHandler(previous);
             }
+        }
+
+        static Task<(List<PreparedGIF> Images, string Message)> Search(string term)
+        {
+            var binding = new ResultBinding();
+            new GifSearchViewModel(binding, 0).Search(term);
+            return binding.Result.Task.WaitAsync(Timeout);
+        }
+
+        sealed class ResultBinding : GifSearchViewModel.INativeBinding
+        {
+            public readonly TaskCompletionSource<(List<PreparedGIF>, string)> Result = new TaskCompletionSource<(List<PreparedGIF>, string)>();
+
+            public void UpdateImages(List<PreparedGIF> images, string message) => Result.TrySetResult((images, message));
         }
     }
 }

@@ -38,8 +38,8 @@ namespace Core.CoreShared.ImageSearch {
         }
 
         public static async System.Threading.Tasks.Task<List<PreparedGIF>> SearchGif(string searchTerm) {
-			// A null term is sent as an empty query rather than failing the escape call.
-			var request = new HttpRequestMessage(HttpMethod.Get, "https://api.giphy.com/v1/gifs/search?q=" + Uri.EscapeDataString(searchTerm ?? String.Empty) + "&api_key=YOUR_GIPHY_API_KEY&limit=10");
+			// The term comes escaped (ImageSearch.SearchGif's safeSearchTerm); a null one is sent as an empty query.
+			var request = new HttpRequestMessage(HttpMethod.Get, "https://api.giphy.com/v1/gifs/search?q=" + (searchTerm ?? String.Empty) + "&api_key=YOUR_GIPHY_API_KEY&limit=10");
 
             var response = await Services.SharedHttpClient.SendAsync(request);
             // The HTTP status is not checked; an error body that lacks "data" leaves Data null and
