@@ -1,6 +1,7 @@
 // Feeds (chats and control feeds): members and pending invitations, messages written with the
 // server's timestamps (µs) and pushed to every connected device of every member, the dirty-feed
-// sync and the fetches, realtime messages (typing), names, pictures and join links.
+// sync and the fetches, realtime messages (typing), names, pictures and join links, and the
+// direct chats that other apps' messages go to by phone number.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -195,6 +196,77 @@ namespace ChatServer
                         device.Push(push);
                 return Value(time);
             });
+
+            On<LDSetSmsParticipationRequest>((session, request) =>
+            {
+                Me(session).SmsOptOut = request.OptOut;
+                Changed();
+                return null;
+            });
+            On<LDGetDirectFeedRequest>((session, request) =>
+            {
+                var response = new LDGetDirectFeedResponse();
+                var feed = DirectFeed(session, request.Sender, request.Recipients, request.FeedKind, out response.Accounts, out response.UnmappedIdentities, out response.OptOutIdentities);
+                response.Feed = feed == null ? null : feed.Feed;
+                return response;
+            });
+            On<LDSendDirectMessageRequest>((session, request) =>
+            {
+                var response = new LDSendDirectMessageResponse();
+                var feed = DirectFeed(session, request.Sender, request.Recipients, request.FeedKind, out _, out response.UnmappedIdentities, out response.OptOutIdentities);
+                if (feed != null)
+                {
+                    response.Feed = feed.Feed;
+                    response.Timestamp = Write(feed, new LDMessage
+                    {
+                        Id = request.Id,
+                        Owner = Me(session).Id,
+                        Body = request.Body,
+                        Version = request.Version == 0 ? (long?)null : request.Version,
+                    });
+                }
+                return response;
+            });
+        }
+
+        // The direct chat of the sender's and the recipients' accounts (found by their identities,
+        // in the request's order), keyed as the client keys it and made once with them as its
+        // members; null, with the identities no account holds or whose accounts opted out, where
+        // there are any.
+        FeedData DirectFeed(Session session, LDIdentity sender, List<LDIdentity> recipients, string kind, out List<string> accounts, out List<LDIdentity> unmapped, out List<LDIdentity> optedOut)
+        {
+            var me = Me(session).Id;
+            accounts = new List<string>();
+            unmapped = new List<LDIdentity>();
+            optedOut = new List<LDIdentity>();
+            foreach (var identity in new[] { sender }.Concat(recipients ?? new List<LDIdentity>()))
+            {
+                var account = identity == null ? null : _Store.AccountByIdentity(identity.Type, identity.Principal);
+                if (account == null)
+                    unmapped.Add(identity);
+                else if (account.SmsOptOut)
+                    optedOut.Add(identity);
+                else
+                    accounts.Add(account.Id);
+            }
+            if (unmapped.Count > 0 || optedOut.Count > 0)
+            {
+                accounts = null;
+                unmapped = unmapped.Count > 0 ? unmapped : null;
+                optedOut = optedOut.Count > 0 ? optedOut : null;
+                return null;
+            }
+            unmapped = optedOut = null;
+            var key = FeedUtils.MakeCanonicalFeedKey(accounts.ToList(), kind);
+            FeedData feed;
+            if (!State.Feeds.TryGetValue(key.Encoded, out feed))
+            {
+                feed = new FeedData { Feed = key };
+                State.Feeds[key.Encoded] = feed;
+                foreach (var account in accounts)
+                    AddMember(feed, account, me);
+            }
+            return feed;
         }
 
         static bool SameId(LDTypedId a, LDTypedId b)

@@ -217,7 +217,6 @@ namespace ChatServer
             On<LDRefreshCloudConfigRequest>((session, request) => Ack(session));
             On<LDSetCloudConfigRequest>((session, request) => Ack(session));
             On<LDDisconnectCloudSyncRequest>((session, request) => Ack(session));
-            On<LDSetSmsParticipationRequest>((session, request) => Ack(session));
             On<LDUpdateChallengeLocationRequest>((session, request) => Ack(session));
         }
 

@@ -29,6 +29,8 @@ namespace ChatServer
         public string AddMeToken;
         public List<LDItemId> ProfileItems = new List<LDItemId>();
         public bool OptedInForChallenges;
+        // Out of the direct chats that other apps' messages go to until the account joins them.
+        public bool SmsOptOut = true;
 
         // The account's identity hashes as the client makes them (LDIdentityHash.Create): MD5 of
         // each identity's value, and of the account itself as a "gartevia" identity.
