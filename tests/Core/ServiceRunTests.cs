@@ -114,6 +114,7 @@ namespace Tests.Core
             public readonly User User;
             public readonly User NewUser;
             public readonly WsRpcClient<LDDeviceToClusterRequestContainer, LDDeviceToClusterResponseContainer> Kim;
+            public readonly WsRpcClient<LDDeviceToClusterRequestContainer, LDDeviceToClusterResponseContainer> Owner;
             public readonly string KimAccount;
             public readonly LDFeed Chat;
             public readonly string Link;
@@ -145,7 +146,7 @@ namespace Tests.Core
                     Body = Encoding.UTF8.GetBytes("{\"text\":\"" + Text + "\"}"),
                 }).WaitAsync(Timeout).Wait();
                 Link = owner.Cluster.Call<string>(new LDGetJoinFeedLinkRequest { Feed = Chat }).WaitAsync(Timeout).Result;
-                owner.Cluster.Abort();
+                Owner = owner.Cluster;
 
                 User = new User(Path.Combine(_Folder, "user"), _Service.ConfigurationPath);
                 NewUser = new User(Path.Combine(_Folder, "new-user"), _Service.ConfigurationPath);
@@ -213,6 +214,7 @@ namespace Tests.Core
                 User.Dispose();
                 NewUser.Dispose();
                 Kim.Abort();
+                Owner.Abort();
                 _Service.Dispose();
                 try { Directory.Delete(_Folder, true); } catch (IOException) { }
             }
@@ -296,6 +298,36 @@ namespace Tests.Core
             var removed = _Run.User.Settled("tap OK", "was removed by you.");
             _Run.User.Input("back");
             Assert.Contains("Lee Owner was removed by you.", removed);
+        }
+
+        [Fact]
+        public void AnotherAppsMessageToAPhoneNumberReachesThatNumbersAccountInTheDirectChatTheServiceFinds()
+        {
+            // Both accounts take part, set from their other devices.
+            foreach (var device in new[] { _Run.Kim, _Run.Owner })
+                device.Call(new LDSetSmsParticipationRequest { OptOut = false }).WaitAsync(Timeout).Wait();
+            var lookUp = "call isMessagingAvailable +12065550177 +12065550181 true";
+            var send = "call sendMessage +12065550177 +12065550181 text {\"text\":\"over_sms\"} sms7 null";
+            _Run.User.Input("bind com.android.launcher3 zaldaria.intent.action.OOB_BIND_SERVICE");
+            _Run.User.Input(lookUp);
+            _Run.User.Input(send);
+            var sent = _Run.User.WaitFor(send, "-- sendMessage:");
+
+            // The owner reads the direct chat of the two accounts until the message is in.
+            var chat = FeedUtils.MakeCanonicalFeedKey(new List<string> { _Run.KimAccount, _Run.Chat.Account }, "s");
+            var clock = Stopwatch.StartNew();
+            LDMessage received;
+            while ((received = _Run.Owner.Call<LDGetMessagesResponse>(new LDGetMessagesSinceRequest { Feed = chat }).WaitAsync(Timeout).Result.Messages.SingleOrDefault(m => m.Id.Type == "text")) == null)
+            {
+                Assert.True(clock.Elapsed < Timeout, "no message in the direct chat");
+                Thread.Sleep(100);
+            }
+            Assert.Contains("-- isMessagingAvailable: 0", _Run.User.WaitFor(lookUp, "-- isMessagingAvailable:"));
+            Assert.Contains("-- sendMessage: True", sent);
+            Assert.Equal(_Run.KimAccount, received.Owner);
+            var obj = JsonUtils.DeserializeObject<global::Core.Model.DbObj>(received.Body);
+            Assert.Equal("over_sms", obj.Text);
+            Assert.Equal("{\"smsInfo\":{\"i\":\"sms7\",\"m\":null}}", obj.EncodedJson);
         }
     }
 }
