@@ -118,6 +118,7 @@ namespace App.Droid
             base.OnResume();
             if (_FirstRun)
             {
+                _FirstRun = false;
                 SelectDefaultIdentities();
             }
             UpdateDoneButton();

@@ -193,5 +193,29 @@ namespace Tests.App
                 Assert.True(((ContactsViewPagerFragment)screen.FragmentManager.FindFragmentByTag("contacts")).ContactsFragment.ContactsAdapter.IsIdSelected(mel.Id));
             }
         }
+
+        // A chat's "new chat with its members": the members come chosen, and stay so when the
+        // screen is shown again (another screen over it, then back).
+        [Fact]
+        public void ANewChatsMembersGivenByItsCallerStayChosenWhenItsScreenIsShownAgain()
+        {
+            using (var host = new AppHost())
+            {
+                SignedIn.Ensure(host);
+                var nia = SignedIn.StoreFriend(host, "member-nia", "Nia");
+                TutorialDialog.SetAllOneTimeDialogShowedPreferences();
+                var screen = host.Start(typeof(AddFeedMemberActivity), new Intent(host.Context, typeof(AddFeedMemberActivity))
+                    .PutExtra(AddFeedMemberActivity.ExtraDefaultIdentityIds, new long[] { nia.Id }));
+                var chips = screen.FindViewById<Android.Views.ViewGroup>(Resource.Id.add_feed_members_container);
+                Func<bool> chosen = () => ((ContactsViewPagerFragment)screen.FragmentManager.FindFragmentByTag("contacts")).ContactsFragment?.ContactsAdapter?.IsIdSelected(nia.Id) == true;
+                host.RunUntil(() => chips.ChildCount == 1 && chosen());
+
+                host.Start(typeof(BlockedContactsActivity)).Finish();
+                host.RunUntil(() => host.Top == screen);
+
+                Assert.Equal(1, chips.ChildCount);
+                Assert.True(chosen());
+            }
+        }
     }
 }
