@@ -110,11 +110,14 @@ namespace App.Droid
             }
             else
             {
-                // With no usable extra, the error screen is set but never registered or shown with
+                // With no usable extra, the error screen is set, registered and shown with
                 // SetContentView.
                 var vm = new AddNewContactHtmlProvider(this);
                 vm._Error = true;
                 _MainView.Screen = vm;
+
+                RegisterWebView(_MainView);
+                SetContentView(_MainView.View);
             }
         }
         #endregion
