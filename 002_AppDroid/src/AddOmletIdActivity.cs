@@ -96,11 +96,11 @@ namespace App.Droid
             dialog.CancelEvent += (object sender, EventArgs args) => Finish();
         }
 
-        // Runs when the identity wait ends, whether completed, cancelled or failed; it dismisses
-        // only once an ID is owned and progress was shown.
+        // Runs when the identity wait ends, whether completed, cancelled or failed; once progress
+        // was shown it closes the progress and dismisses, with the result set by Dismiss.
         private void OnIdentityUpdateTaskCompleted(Task<List<Identity>> states)
         {
-            if (HasOmletId && _IdentityProgress != null) {
+            if (_IdentityProgress != null) {
                 _IdentityProgress.TrySetCanceled();
                 Dismiss();
             }
