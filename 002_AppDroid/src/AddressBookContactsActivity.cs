@@ -196,7 +196,7 @@ namespace App.Droid
 				}
 				await ActionUtility.AddContactsAsync(contacts, true, DisplayIdentityType.ImportFriendsInvite);
 				progressTask.TrySetResult(true);
-			});
+			}).Unwrap();
 		}
 
 		public override void OnBackPressed()
