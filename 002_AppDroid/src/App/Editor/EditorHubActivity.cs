@@ -263,6 +263,7 @@ namespace App.Editor
                 // On restore, the whole canvas comes back from the JSON saved in
                 // OnSaveInstanceState, not from the intent or from storage.
                 _FeedId = savedInstanceState.GetLong(ExtraFeedId, -1);
+                _ParentReferenceId = savedInstanceState.GetByteArray("parentReferenceId");
                 var json = savedInstanceState.GetString(ExtraCanvasJson);
                 canvasData = CanvasData.LoadData(json);
 
@@ -364,6 +365,10 @@ namespace App.Editor
 
             outState.PutBoolean(ExtraChangesMade, _ChangesMade);
             outState.PutLong(ExtraFeedId, _FeedId);
+            if(_ParentReferenceId != null)
+            {
+                outState.PutByteArray("parentReferenceId", _ParentReferenceId);
+            }
         }
 
         protected override void OnResume ()
@@ -425,7 +430,7 @@ namespace App.Editor
 
             if(requestCode == RequestExternalEditor && resultCode == Result.Ok)
             {
-                if(intent.Data != null)
+                if(intent != null && intent.Data != null)
                 {
                     _FlattenedImageUri = intent.Data;
                 }
@@ -435,8 +440,18 @@ namespace App.Editor
                 // same URI.
                 var imagePath = new System.Uri(_FlattenedImageUri.ToString());
                 var thumbnailImage = PlatformUtils.ResizeImage(imagePath, 540, false, false);
+                if(thumbnailImage == null)
+                {
+                    PlatformTasks.Toast (this, Catalog.GetString("Image not found for editing."));
+                    return;
+                }
                 var thumbnailHash = AppSupport.Shared.SaveAndHashBlob(thumbnailImage.Image);
                 var fullImage = PlatformUtils.ResizeImage(imagePath, 1920, false, false);
+                if(fullImage == null)
+                {
+                    PlatformTasks.Toast (this, Catalog.GetString("Image not found for editing."));
+                    return;
+                }
                 var fullImageHash = AppSupport.Shared.SaveAndHashBlob(fullImage.Image);
 
                 // Rebuilds the canvas from the externally edited bitmap, so any layered entities
