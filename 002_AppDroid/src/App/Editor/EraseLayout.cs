@@ -229,6 +229,7 @@ public class EraseView : View
 			mPaintErase.StrokeCap = Paint.Cap.Round;
 			mPaintErase.StrokeWidth = brushSize; 
 
+			this.toEditDrawable = toEditDrawable;
 			// Precondition: the drawable must be a BitmapDrawable, or this cast throws.
 			bm = ((BitmapDrawable)toEditDrawable).Bitmap;
 			bmpShow = Bitmap.CreateBitmap (bm.Width, bm.Height, Bitmap.Config.Argb8888);
@@ -463,6 +464,7 @@ public class EraseView : View
 				Invalidate();
 				break;
 			case MotionEventActions.Up:
+			case MotionEventActions.Cancel:
 				touch_up();
 				Invalidate();
 
@@ -595,9 +597,11 @@ public class EraseView : View
 		public void resetBg()
 		{
 			eraseFlag = 0;
-			// Recycles bm and reloads it from the drawable's Bitmap, so this relies on that
-			// property still returning a usable bitmap.
-			bm.Recycle();
+			// Reloads bm from the drawable's Bitmap, recycling the old one only when it is a
+			// different bitmap, so this relies on that property still returning a usable bitmap.
+			if (bm != ((BitmapDrawable)toEditDrawable).Bitmap) {
+				bm.Recycle();
+			}
 			bmpShow.Recycle();
 			bmpBorder.Recycle();
 			bm = ((BitmapDrawable)toEditDrawable).Bitmap;
