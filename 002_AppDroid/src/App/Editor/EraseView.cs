@@ -254,21 +254,6 @@ namespace App.Editor
 		protected override void OnDetachedFromWindow()
 		{
 			base.OnDetachedFromWindow();
-			if(bm != null && !bm.IsRecycled)
-			{
-				bm.Recycle();
-				bm = null;
-			}
-			if(bmpShow != null && !bmpShow.IsRecycled)
-			{
-				bmpShow.Recycle();
-				bmpShow = null;
-			}
-			if(bmpBorder != null && !bmpBorder.IsRecycled)
-			{
-				bmpBorder.Recycle();
-				bmpBorder = null;
-			}
 		}
 
 		#endregion
