@@ -553,7 +553,16 @@ namespace App.Editor {
                             stickerImage.Recycle();
                             stickerImage = null;
                         }
-                    });
+                    }).ContinueWith(t => {
+                        if (t.Exception != null) {
+                            Console.WriteLine(t.Exception);
+                            progressDialog.TrySetResult(true);
+                            PlatformTasks.AlertDialog(this,
+                                Vernacular.Catalog.GetString("Couldn't make sticker"),
+                                Vernacular.Catalog.GetString("Please try again."))
+                                    .DieOnException();
+                        }
+                    }, TaskScheduler.FromCurrentSynchronizationContext());
             }
             catch(Exception e) {
                 Console.WriteLine(e.StackTrace);
