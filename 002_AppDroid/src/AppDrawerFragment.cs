@@ -918,7 +918,7 @@ namespace App.Droid
                 {
                     JiffyGifWorkFragment fragment = (JiffyGifWorkFragment) _FragmentManager.FindFragmentByTag (JIFFYGIF_FRAGMENT_TAG);
 
-                    if (fragment == null) {
+                    if (fragment == null && jifVideo != null) {
                         jifVideo.GetMediaFileExtraAsync (Activity).ContinueWith (t => {
                             if (t.IsCanceled || t.IsFaulted)
                                 return;
