@@ -132,7 +132,7 @@ namespace App.Droid
 		}
 
         /// <summary>
-        /// async void: failures are only logged, and the caller cannot await completion.
+        /// async void: failures are logged and toasted, and the caller cannot await completion.
         /// </summary>
         async void StartAutomaticChatOfType(string chatType, Context context, FeedListFragment.IFeedListHandler feedListHandler)
         {
@@ -175,6 +175,14 @@ namespace App.Droid
             catch(Exception)
             {
                 Logger.WriteLine("Could not create chat type " + chatType);
+                this.Post(() =>
+                {
+                    if (spinner != null)
+                    {
+                        spinner.TrySetResult(true);
+                    }
+                    Toast.MakeText(context, Vernacular.Catalog.GetString("Could not create chat"), ToastLength.Short).Show();
+                });
             }
         }
 	}
