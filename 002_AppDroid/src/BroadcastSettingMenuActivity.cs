@@ -35,9 +35,9 @@ namespace App.Droid
 	})]
     public class BroadcastSettingMenuActivity : BaseHtmlProviderActivity, BroadcastSettingMenuHtmlProvider.INativeBinding, IContextProvider
     {
-	    // This is static, so it holds the last created instance's provider. The save and restore
+	    // Holds this instance's provider. The save and restore
 	    // methods read it.
-	    private static BroadcastSettingMenuHtmlProvider _Provider;
+	    private BroadcastSettingMenuHtmlProvider _Provider;
 
 	    private const string ExtraProtectionPublic = "protected_public";
 	    private const string ExtraProtectionPrivate = "protected_private";
