@@ -98,8 +98,7 @@ namespace App.Droid
             _OpponentId = intent.GetStringExtra("opponentId");
             if (_OpponentId == null)
                 _OpponentId = GamesUtil.GetOpponentId();
-            if (_OpponentId.Equals(GamesUtil.TutorialRobotAccount))
-                IsTutorialMode = true;
+            IsTutorialMode = _OpponentId.Equals(GamesUtil.TutorialRobotAccount);
 
             HideAllFragments();
 
@@ -154,14 +153,14 @@ namespace App.Droid
                     location = new Core.Nearby.Location(){ Time = DateTime.Now, Lat = Lat, Lng = Lng };
                     GamesUtil.CurrentLocation = location;
                     GamesUtil.SendHighScore (gameId, _GameScore, location.Lat, location.Lng);
-                    UpdateChallenge(location.Lat, location.Lng);
+                    RunOnUiThread(() => UpdateChallenge(Lat, Lng));
                 }, TaskContinuationOptions.OnlyOnRanToCompletion);
 
                 locTask.ContinueWith(t =>
                 {
                     var loc = GamesUtil.ReusePreviousLocation();
                     GamesUtil.SendHighScore (gameId, _GameScore, loc.Lat, loc.Lng);
-                    UpdateChallenge(loc.Lat, loc.Lng);
+                    RunOnUiThread(() => UpdateChallenge(loc.Lat, loc.Lng));
                 }, TaskContinuationOptions.NotOnRanToCompletion);
 
             } else {
@@ -239,7 +238,7 @@ namespace App.Droid
             }
             else
             {
-                frag.Arguments = args;
+                frag.Arguments.PutAll (args);
                 FragmentManager.BeginTransaction().SetTransition (FragmentTransit.None).Show(frag).Commit();
             }
         }
