@@ -410,8 +410,11 @@ namespace App.Droid
 			}
 
 			bool? userOptIn = await GamesUtil.IsUserOptedIn(_ViewModel.OpponentId);
-			// Reading Value throws if the lookup gives null, so the opt-in call has to return a
-			// definite answer.
+			// A null lookup gives no definite answer, so the tap is ignored.
+			if (!userOptIn.HasValue)
+			{
+				return;
+			}
 			bool isOptedIn = userOptIn.Value;
 			if (!isOptedIn)
 			{
