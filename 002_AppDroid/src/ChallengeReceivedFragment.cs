@@ -123,7 +123,7 @@ namespace App.Droid
         /// </summary>
         public async void ProblemLoadingChallenge()
         {
-            await PlatformTasks.AlertDialog(this, _ViewModel.LocalizedOops, _ViewModel.LocalizedThereWasAProblem);
+            await PlatformTasks.AlertDialog(this, Vernacular.Catalog.GetString("Oops!", "as in: Oops! there was a problem!"), Vernacular.Catalog.GetString("There was a problem loading this challenge.", "the system could not load a received game challenge"));
             Activity.OnBackPressed();
         }
 
@@ -180,6 +180,8 @@ namespace App.Droid
 
 		public override void OnCreateOptionsMenu (IMenu menu, MenuInflater inflater)
 		{
+			if (_ViewModel == null)
+				return;
 			inflater.Inflate (Resource.Menu.report, menu);
 			var reportItem = menu.FindItem (Resource.Id.action_report);
 			reportItem.SetTitle (_ViewModel.LocalizedMenuReport);
