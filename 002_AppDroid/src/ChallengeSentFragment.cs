@@ -201,7 +201,7 @@ namespace App.Droid
                     Activity.OnBackPressed();
                 }catch{
                  //happens when user press home while retrying to connect to game left
-                    Activity.OnBackPressed();
+                    Activity?.OnBackPressed();
                 }
                 return;
             }
