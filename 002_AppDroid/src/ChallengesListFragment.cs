@@ -558,6 +558,7 @@ namespace App.Droid
         private async Task LoadProfileInfo(ViewHolder holder)
         {
             //Fetch name and thumb image of challenger
+            var cancellationSource = holder.CancellationSource;
             var t = GamesUtil.GetAccountProfile(holder.ChallengerAccount);
 
             //If it is not finished initiate, set name to empty
@@ -570,7 +571,7 @@ namespace App.Droid
 
             // The await can outlive the row binding; if the holder was reused in the meantime, its
             // name and icon now belong to another challenge and must not be overwritten.
-            if (holder.CancellationSource.IsCancellationRequested)
+            if (cancellationSource.IsCancellationRequested)
             {
                 return;
             }

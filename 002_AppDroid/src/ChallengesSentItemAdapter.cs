@@ -100,10 +100,11 @@ namespace App.Droid
 
 		async Task LoadProfileInfo(ViewHolder holder)
 		{
+			var cancellationSource = holder.CancellationSource;
 			Gartevia.LDContactProfile senderToView = await GamesUtil.GetAccountProfile (holder.ChallengerAccount);
 			// Checked after the await because the row may have been recycled while the profile was
 			// fetched.
-			if (holder.CancellationSource.IsCancellationRequested) return;
+			if (cancellationSource.IsCancellationRequested) return;
 
             if (senderToView == null) return;
 
