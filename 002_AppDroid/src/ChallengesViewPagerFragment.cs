@@ -115,7 +115,8 @@ namespace App.Droid
 				GamesUtil.SetSidebarChallenges (false);
 
 				if (GamesUtil.IsUnreadChallenges) {
-					_Pager.SetCurrentItem (1, false);
+					// Posted so it runs after the adapter has been set on the pager.
+					this.View.Post (delegate { _Pager.SetCurrentItem (1, false); });
 					GamesUtil.SetUnreadChallenges (false);
 				}
 
