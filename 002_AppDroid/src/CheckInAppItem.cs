@@ -69,6 +69,7 @@ namespace App.Droid
 
 			if(!PlatformUtils.LocationAvailable(_Activity))
 			{
+				_Activity.RequestedOrientation = _PreviousOrientation;
 				PlatformTasks.PromptNoLocation(_Activity);
 				return;
 			}
@@ -92,6 +93,7 @@ namespace App.Droid
 				{
 					new DispatchAdapter().Invoke( () => {
 						CheckIn(false, null, null, binding);	
+						_Activity.RequestedOrientation = _PreviousOrientation;
 					});
 				}
 			});
@@ -184,7 +186,26 @@ namespace App.Droid
 						_Activity.RequestedOrientation = _PreviousOrientation;
 						_PreviousOrientation = ScreenOrientation.Landscape;
 					});
-				});
+				}).ContinueWith(rt => {
+					ExceptionSupport.LogAndIgnore(rt);
+
+					if(spinner.Task.IsCanceled)
+						return;
+
+					spinner.TrySetResult(true);
+
+					new DispatchAdapter().Invoke( () => {
+						CheckIn(false, null, null, binding);
+
+						_Activity.RequestedOrientation = _PreviousOrientation;
+						_PreviousOrientation = ScreenOrientation.Landscape;
+
+						PlatformTasks.AlertDialog(
+							binding.Context, 
+							Vernacular.Catalog.GetString("Uh oh!"), 
+							Vernacular.Catalog.GetString("Your location couldn't be identified"));
+					});
+				}, TaskContinuationOptions.OnlyOnFaulted);
 			}, TaskContinuationOptions.OnlyOnRanToCompletion));
 		}
 
