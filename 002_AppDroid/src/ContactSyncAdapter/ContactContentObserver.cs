@@ -187,7 +187,14 @@ namespace App.Droid.ContactSyncAdapter
 			{
 				var curr = await _Queue.Take();
 
-				await ScanForContacts();
+				try
+				{
+					await ScanForContacts();
+				}
+				catch (Exception ex)
+				{
+					Logger.WriteLine("Unable to scan contacts {0}", ex);
+				}
 			}
 		}
 
