@@ -81,6 +81,7 @@ namespace App.Droid.ContactSyncAdapter {
                     return;
                 _Running = true;
             }
+            try {
             // Startup must finish before any storage or preference reads.
             AppSupport.StartupApplicationTask.Wait();
 
@@ -170,8 +171,11 @@ namespace App.Droid.ContactSyncAdapter {
 
             if (DebugTiming)
                 Console.WriteLine("%%% SyncAdapter done in " + _Sw.ElapsedMilliseconds);
-            lock (_SyncLock) {
-                _Running = false;
+            }
+            finally {
+                lock (_SyncLock) {
+                    _Running = false;
+                }
             }
         }
 
