@@ -78,10 +78,17 @@ namespace App.Droid.ContactSyncAdapter
 				ContactsContract.CommonDataKinds.Phone.ContentUri,
 				null, "contact_id = ?",
 				new[] { idString }, null);
-			// This cursor is never closed here.
-			while (cursor.MoveToNext ())
+			// This cursor is closed once its rows have been logged.
+			try
 			{
-				DumpCursorData (cursor);
+				while (cursor.MoveToNext ())
+				{
+					DumpCursorData (cursor);
+				}
+			}
+			finally
+			{
+				cursor.Close();
 			}
 		}
 
