@@ -1175,6 +1175,7 @@ namespace App.Droid {
 
 				if (!PlatformUtils.LocationAvailable(_Activity))
 				{
+					_Activity.RequestedOrientation = _PreviousOrientation;
 					PlatformTasks.PromptNoLocation(_Activity);
 					return;
 				}
@@ -1226,6 +1227,7 @@ namespace App.Droid {
 							return;
 						}
 						pos = t.Result;
+						spinner.TrySetResult(true);
 						Task.Run(async () => {
 							try {
 								var mapStream = await MapService.GetDefaultMapImage(pos.Latitude, pos.Longitude);
@@ -1243,6 +1245,15 @@ namespace App.Droid {
 								// A cancelled map download still checks in with the position. The
 								// map hash is null in that case.
 								new DispatchAdapter().Invoke(() => CheckIn(true, null, pos, binding));
+							}
+							catch(Exception e)
+							{
+								Logger.WriteLine("Checkin map load failed: {0}", e);
+								new DispatchAdapter().Invoke(() =>
+								{
+									CheckIn(false, null, null, binding);
+									PlatformTasks.AlertDialog(binding.Context, Catalog.GetString("Uh oh!"), Catalog.GetString("Your location couldn't be identified"));
+								});
 							}
 						});
 					},
