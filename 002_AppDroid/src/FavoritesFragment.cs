@@ -120,6 +120,7 @@ namespace App.Droid
             // registered views, so no callback reaches a disposed view.
             _FavoritesListView.ItemClick -= OnFavoriteListItemClick;
             _FavoritesListView.Adapter = null;
+            _FavoritesListAdapter = null;
             _Tracker.OnDestroyView();
 			base.OnDestroyView ();
 		}
