@@ -229,6 +229,7 @@ namespace App.Droid
             _FeedListView.ItemLongClick -= OnFeedPostLongClick;
             _FeedListView.ItemClick -= OnFeedPostClick;
             _FeedListView.Adapter = null;
+            _FeedItemAdapter = null;
             _FeedPictureView.Click -= SetFeedPicture;
             _FeedTitleView.Click -= PromptFeedName;
             _ConnectCloudView.Click -= ConnectCloudStorage;
@@ -755,7 +756,11 @@ namespace App.Droid
 
         public void ShowContentLoading()
         {
-            _LoadingMoreProgress.Visibility = ViewStates.Visible;
+            _Dispatcher.Hop(() => {
+                if (IsDestroyed)
+                    return;
+                _LoadingMoreProgress.Visibility = ViewStates.Visible;
+            });
         }
         public void ShowConnectCloud()
         {
