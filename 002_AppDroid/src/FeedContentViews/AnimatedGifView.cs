@@ -212,6 +212,7 @@ namespace App.Droid.FeedContentViews
 		/// </summary>
 		async void LoadAnimatedGif(bool force)
 		{
+			var cancel = _RecycleCancel;
 			try
 			{
 				var gif = Post.LastObject;
@@ -262,6 +263,12 @@ namespace App.Droid.FeedContentViews
 			}catch(Exception e)
 			{
 				Logger.WriteLine("Error loading gif {0}", e);
+				// Let a later tap try again, unless the cell was recycled or its view disposed.
+				if (_State == GifState.LoadingGif && !cancel.IsCancellationRequested && Handle != IntPtr.Zero) {
+					_State = GifState.None;
+					_DownloadProgress.Visibility = ViewStates.Gone;
+					_PlayButtonView.Visibility = ViewStates.Visible;
+				}
 			}
 		}
 
