@@ -123,7 +123,10 @@ namespace App.Droid.FeedContentViews
 					feedKey,
 					obj.AudioHash,
 					id => {},
-					path => PlayAudio (path, obj.MimeType, instanceCancellationSource.Token, msOffset),
+					path => {
+						PlayAudio (path, obj.MimeType, instanceCancellationSource.Token, msOffset);
+						DoSeekbarLoop (objId, instanceCancellationSource.Token);
+					},
 					e1 => {}
 				);
 			}).IgnoreExceptions();
@@ -259,7 +262,7 @@ namespace App.Droid.FeedContentViews
         }
 
         /// <summary>
-        /// On cancel the player is stopped and released only while it is still playing. The field
+        /// On cancel the player is stopped if it is still playing, then released. The field
         /// is cleared only if a newer player has not already replaced it.
         /// </summary>
         private void PlayAudio(string filePath, string mimeType, CancellationToken cancellationToken, int msOffset) {
@@ -270,10 +273,10 @@ namespace App.Droid.FeedContentViews
                 {
                     if (mp.IsPlaying) {
                         mp.Stop();
-                        mp.Release();
-                        if (mp == _ActiveMediaPlayer) {
-                            _ActiveMediaPlayer = null;
-                        }
+                    }
+                    mp.Release();
+                    if (mp == _ActiveMediaPlayer) {
+                        _ActiveMediaPlayer = null;
                     }
                 });
             }
