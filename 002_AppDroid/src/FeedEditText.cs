@@ -34,8 +34,8 @@ namespace App.Droid
 		}
 
 		/// <summary>
-		/// The base call runs first so that Text already holds the pasted content when OnTextPaste
-		/// checks it.
+		/// The base call runs first so that the paste has been applied to the field when OnTextPaste
+		/// checks the pasted content.
 		/// </summary>
 		public override bool OnTextContextMenuItem (int id)
 		{
@@ -63,7 +63,10 @@ namespace App.Droid
 		{
 			// Only a paste whose text starts with the external media images URI counts as a
 			// picture; other pastes raise no event.
-			if (Text.StartsWith("content://media/external/images/media") && PastedPicture != null )
+			var clipboard = (ClipboardManager)context.GetSystemService (Context.ClipboardService);
+			var clip = clipboard != null ? clipboard.PrimaryClip : null;
+			var pasted = clip != null && clip.ItemCount > 0 ? clip.GetItemAt (0).CoerceToText (context) : null;
+			if (pasted != null && pasted.StartsWith("content://media/external/images/media") && PastedPicture != null )
 				PastedPicture ();
 
 		}

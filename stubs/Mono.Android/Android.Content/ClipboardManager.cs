@@ -76,6 +76,9 @@ namespace Android.Content
             public Android.Net.Uri Uri { get; }
 
             public Intent Intent { get; }
+
+            // The item as text: its text, else its Uri's.
+            public string CoerceToText(Context context) => Text ?? Uri?.ToString();
         }
     }
 
