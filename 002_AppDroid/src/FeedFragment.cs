@@ -195,8 +195,8 @@ namespace App.Droid
 				throw new InvalidProgramException("FeedFragment needs a FeedId!");
 			}
 
-			// If the feed does not exist the user is told and sent back, but the rest of OnCreate
-			// still runs with a null view model.
+			// If the feed does not exist the user is told and sent back, and the rest of OnCreate
+			// is skipped, leaving a null view model.
 			try	{
 				_ViewModel = new FeedContentViewModel (feedId, objectId, this);
 				_ViewModel.IsBlockedContactsInChatShown = shouldShowBlockedContactsAlert;
@@ -205,6 +205,7 @@ namespace App.Droid
 				Logger.WriteLine ("Feed not {0} found! {1}", feedId, e);
 				PlatformTasks.Toast (this, Catalog.GetString ("Chat not found!","This chat cannot be found in our system... maybe it doesn't exist anymore") , false);
 				Activity.OnBackPressed ();
+				return;
 			}
 
 			if (historyLimit != -1) {
@@ -294,7 +295,7 @@ namespace App.Droid
 			// restore it after recording locks it.
 			_RequestedActivityOrientation = Activity.RequestedOrientation;
 
-			if (Feed != null)
+			if (_ViewModel != null && Feed != null)
 				AppSupport.CurrentFeedId = Feed.Id;
 
 			GenerateCheckInView(_CheckInMapBlobHash, _CheckInPos);
@@ -350,7 +351,8 @@ namespace App.Droid
 
 			// Unsent text is kept on the view model and put back into the entry in OnViewCreated
 			// if the entry is empty.
-			_ViewModel.PendingText = _TextEntry.Text;
+			if (_ViewModel != null)
+				_ViewModel.PendingText = _TextEntry.Text;
 
 			// A recording in progress is always cancelled on pause and its bar hidden; OnResume
 			// then restores the controls.
@@ -367,8 +369,10 @@ namespace App.Droid
 		{
 			base.OnSaveInstanceState (outState);
 			outState.PutInt (ExtraDrawerState, (int) _DrawerState);
-			outState.PutLong (ExtraHistoryLimit, _ViewModel.HistoryLimit);
-			outState.PutBoolean (ExtraBlockedContactsAlertShown, _ViewModel.IsBlockedContactsInChatShown);
+			if (_ViewModel != null) {
+				outState.PutLong (ExtraHistoryLimit, _ViewModel.HistoryLimit);
+				outState.PutBoolean (ExtraBlockedContactsAlertShown, _ViewModel.IsBlockedContactsInChatShown);
+			}
 
 			// JMOI-1300 : bring the check in view to a no fault state
 			if (ValidCheckInState()) {
@@ -514,6 +518,10 @@ namespace App.Droid
 			_SearchButton = view.FindViewById<ImageButton>(Resource.Id.imageButton2);
 			_ButtonsContainer = view.FindViewById<FrozenHorizontalScrollView>(Resource.Id.buttons_container);
 
+			if (_ViewModel == null) {
+				return view;
+			}
+
 			// The feed content fragment is nested inside this fragment, and child
 			// fragment managers are only available from API 17 on, so the activity's
 			// fragment manager is used before that.
@@ -542,6 +550,9 @@ namespace App.Droid
 		public override void OnViewCreated(View view, Bundle savedInstanceState)
 		{
 			base.OnViewCreated(view, savedInstanceState);
+			if (_ViewModel == null) {
+				return;
+			}
 
 			_MainView = (View) view.Parent;
 			_MainView.ViewTreeObserver.AddOnGlobalLayoutListener (this);
@@ -621,6 +632,9 @@ namespace App.Droid
 		{
 			base.OnStart ();
 			_Tracker.OnStart ();
+			if (_ViewModel == null) {
+				return;
+			}
 
 			UpdateSendButton();
 			// A restored check-in or JiffyGIF drawer keeps _InitialDrawerState for later starts;
@@ -652,7 +666,8 @@ namespace App.Droid
 
 		public override void OnDestroyView ()
 		{
-			_FeedContentFragment.Delegate = null;
+			if (_FeedContentFragment != null)
+				_FeedContentFragment.Delegate = null;
 
 			_TextEntry.EditorAction -= TextEditorAction;
 			_TextEntry.FocusChange -= TextEntryFocusChanged;
@@ -668,7 +683,8 @@ namespace App.Droid
 			_SpecialGroupView.Click -= OnClickSpecialView;
 
 			_DrawerContainer.FocusChange -= DrawerSwitcherFocusChanged;
-            _MainView.ViewTreeObserver.RemoveGlobalOnLayoutListener(this);
+            if (_MainView != null)
+                _MainView.ViewTreeObserver.RemoveGlobalOnLayoutListener(this);
 
 			_Tracker.OnDestroyView ();
 			base.OnDestroyView ();
