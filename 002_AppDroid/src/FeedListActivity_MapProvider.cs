@@ -651,6 +651,9 @@ namespace App.Droid
 				if (!_LoadedMap)
 					LoadMap();
 
+				_MapView.View.LayoutParameters = new Android.Widget.LinearLayout.LayoutParams(Android.Views.ViewGroup.LayoutParams.MatchParent, 0, 1F);
+				_MapView.View.Visibility = Android.Views.ViewStates.Visible;
+
 				if (_MapView != null && Core.Nearby.LocationMonitor.SharedInstance.PreviousLocation != null) {
 					Core.Nearby.LocationMonitor.SharedInstance.DidUpdateLocation (Core.Nearby.LocationMonitor.SharedInstance.PreviousLocation);;
 				}
