@@ -59,6 +59,7 @@ namespace App.Droid
 		bool _ShowSelection;
 		bool _UpdateSelection;
 		BannerView _Banner;
+		long _SavedSelectionId = -1;
 
 		public FeedListFragment()
 			: base()
@@ -200,10 +201,10 @@ namespace App.Droid
 		public override void OnSaveInstanceState(Bundle outState)
 		{
 			base.OnSaveInstanceState(outState);
-			// The adapter is always the FeedListItemAdapter set in OnCreateView. Its SelectionId,
-			// possibly -1, is what OnCreateView restores.
-			var feedListItemAdapter = (FeedListItemAdapter)_FeedListView.Adapter;
-			outState.PutLong(ExtraShowSelection, feedListItemAdapter.SelectionId);
+			// The adapter is the FeedListItemAdapter set in OnCreateView, or null once the view is
+			// destroyed. Its SelectionId, possibly -1, is what OnCreateView restores.
+			var feedListItemAdapter = _FeedListView.Adapter as FeedListItemAdapter;
+			outState.PutLong(ExtraShowSelection, feedListItemAdapter != null ? feedListItemAdapter.SelectionId : _SavedSelectionId);
 		}
 
 		public override void OnDestroyView()
@@ -216,6 +217,7 @@ namespace App.Droid
 			_FabNewChat.Click -= OnClickNewChat;
 
 			var adapter = _FeedListView.Adapter;
+			_SavedSelectionId = ((FeedListItemAdapter)adapter).SelectionId;
 			// The adapter is detached before the tracker disposes the views it registered.
 			_FeedListView.Adapter = null;
 
@@ -468,7 +470,8 @@ namespace App.Droid
 			// soon as the menu exists, before any change event arrives.
 			Core.Util.TimeLimitedActionRunner.Invalidate("Notifications:" + this.GetType().FullName);
 			// This subscription is paired with the removal in OnDestroyOptionsMenu. The menu can
-			// be created more than once, so each creation adds one handler.
+			// be created more than once, so any earlier handler is removed before adding one.
+			global::Core.App.AppPipelineProvider.Instance.EventCoordinator.NotificationsChanged -= NotificationsChanged;
 			global::Core.App.AppPipelineProvider.Instance.EventCoordinator.NotificationsChanged += NotificationsChanged;
 			NotificationsChanged(this.Activity, null);
 
