@@ -230,6 +230,13 @@ namespace App.Droid
 				_Duration.Visibility = ViewStates.Visible;
 				_DurationFooter.Visibility = ViewStates.Visible;
 			}
+			else {
+				_PinSwitch.Checked = false;
+				_Pin.Visibility = ViewStates.Gone;
+				_Duration.Visibility = ViewStates.Gone;
+				_DurationFooter.Visibility = ViewStates.Gone;
+				CheckPinCodeView();
+			}
 		}
 
 		public override void OnPause()
@@ -325,10 +332,12 @@ namespace App.Droid
 				return;
 			}
 
-			// When access is denied or location is off, the switch stays in the state the click
-			// gave it; nothing here reverts it.
-			if (!PromptNearby(sender, e))
+			// When access is denied or location is off, the flip made by the click is undone so
+			// the switch keeps its old state.
+			if (!PromptNearby(sender, e)) {
+				_BroadcastSwitch.Checked = !_BroadcastSwitch.Checked;
 				return;
+			}
 
 			if (_BroadcastSwitch.Checked) {
 				// A fresh broadcast starts with a PIN requested and 14400 seconds, four hours, as
