@@ -61,6 +61,11 @@ namespace App.Droid
         public override void OnCreate (Bundle savedInstanceState)
         {
             base.OnCreate (savedInstanceState);
+            if (null != savedInstanceState) {
+                _DetailsFragment = ChildFragmentManager.FindFragmentByTag ("Details") as FeedSettingsDetailsFragment;
+                _PhotosFragment = ChildFragmentManager.FindFragmentByTag ("Photos") as FeedSettingsPhotosFragment;
+                _ShareFragment = ChildFragmentManager.FindFragmentByTag ("Share") as FeedSettingsShareFragment;
+            }
             _ViewModel = new FeedSettingsViewModel ();
             RegisterViewModel (_ViewModel);
         }
@@ -103,6 +108,7 @@ namespace App.Droid
             _DetailsButton.Click -= OnDetailsButtonClick;
             _PhotosButton.Click -= OnPhotosButtonClick;
             _ShareButton.Click -= OnShareButtonClick;
+            _CurrentActiveButton = ActiveButtonState.None;
             base.OnDestroyView ();
         }
 
@@ -114,7 +120,7 @@ namespace App.Droid
         /// </summary>
         private void DetachChildFragments ()
         {
-            var transaction = FragmentManager.BeginTransaction ();
+            var transaction = ChildFragmentManager.BeginTransaction ();
             if (null != _DetailsFragment) {
                 transaction.Detach (_DetailsFragment);
             }
@@ -174,9 +180,9 @@ namespace App.Droid
                 _DetailsFragment = new FeedSettingsDetailsFragment ();
                 // The child gets this fragment's own Arguments, so it sees the same feed ID extra.
                 _DetailsFragment.Arguments = Arguments;
-                FragmentManager.BeginTransaction ().Add (Resource.Id.SettingsContent, _DetailsFragment).Commit ();
+                ChildFragmentManager.BeginTransaction ().Add (Resource.Id.SettingsContent, _DetailsFragment, "Details").Commit ();
             } else {
-                FragmentManager.BeginTransaction ().Attach (_DetailsFragment).Commit ();
+                ChildFragmentManager.BeginTransaction ().Attach (_DetailsFragment).Commit ();
             }
 
             ReloadNavigator ();
@@ -193,9 +199,9 @@ namespace App.Droid
             if (null == _PhotosFragment) {
                 _PhotosFragment = new FeedSettingsPhotosFragment ();
                 _PhotosFragment.Arguments = Arguments;
-                FragmentManager.BeginTransaction ().Add (Resource.Id.SettingsContent, _PhotosFragment).Commit ();
+                ChildFragmentManager.BeginTransaction ().Add (Resource.Id.SettingsContent, _PhotosFragment, "Photos").Commit ();
             } else {
-                FragmentManager.BeginTransaction ().Attach (_PhotosFragment).Commit ();
+                ChildFragmentManager.BeginTransaction ().Attach (_PhotosFragment).Commit ();
             }
 
             ReloadNavigator ();
@@ -212,9 +218,9 @@ namespace App.Droid
             if (null == _ShareFragment) {
                 _ShareFragment = new FeedSettingsShareFragment ();
                 _ShareFragment.Arguments = Arguments;
-                FragmentManager.BeginTransaction ().Add (Resource.Id.SettingsContent, _ShareFragment).Commit ();
+                ChildFragmentManager.BeginTransaction ().Add (Resource.Id.SettingsContent, _ShareFragment, "Share").Commit ();
             } else {
-                FragmentManager.BeginTransaction ().Attach (_ShareFragment).Commit ();
+                ChildFragmentManager.BeginTransaction ().Attach (_ShareFragment).Commit ();
             }
 
             ReloadNavigator ();
