@@ -83,6 +83,12 @@ namespace App.Droid
                 Dismiss();
             }
 
+            public override void OnCancel(IDialogInterface dialog)
+            {
+                base.OnCancel(dialog);
+                _TaskCompletionSource.TrySetCanceled();
+            }
+
         }
 
         class FontAdapter : BaseAdapter
