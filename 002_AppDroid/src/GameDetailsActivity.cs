@@ -11,6 +11,7 @@ using Core.Model;
 using Android.Graphics.Drawables;
 using DK.Ostebaronen.Droid.ViewPagerIndicator;
 using Android.Graphics;
+using System.Linq;
 
 
 namespace App.Droid
@@ -63,10 +64,23 @@ namespace App.Droid
 
         protected override void OnNewIntent(Intent intent) {
             base.OnNewIntent(intent);
+            var id = intent.GetByteArrayExtra ("ItemId");
+            var oldId = this.Intent.GetByteArrayExtra ("ItemId");
+            var autoPlay = intent.GetBooleanExtra ("AutoPlay", false);
+            Intent = intent;
             // A screen reached through a new intent goes back to the games list, not to whatever
             // launched it first.
             _HasBackStack = false;
-            if (intent.GetBooleanExtra ("AutoPlay", false)) {
+            if (id != null && (oldId == null || !id.SequenceEqual(oldId))) {
+                var game = ElvoraDroidAppItemFactory.GetAppItem (id);
+                this.Title = game.Name;
+                var args = new Bundle();
+                args.PutBoolean("AutoPlay", autoPlay);
+                args.PutByteArray ("ItemId", id);
+                _Fragment = new GameDetailsFragment ();
+                _Fragment.Arguments = args;
+                FragmentManager.BeginTransaction ().Replace (Resource.Id.MainContent, _Fragment, FragmentGameDetails).CommitAllowingStateLoss ();
+            } else if (autoPlay) {
                 // Assumes the fragment exists, which holds because OnCreate always runs before
                 // OnNewIntent.
                 _Fragment.PlayGame(null, null);

@@ -35,6 +35,30 @@ namespace Tests.App
             }
         }
 
+        // The game's screen is a single instance: opened again for another game, it shows that
+        // game.
+        [Fact]
+        public void TheGameScreenOpenedAgainForAnotherGameShowsThatGame()
+        {
+            using (var host = new AppHost())
+            {
+                SignedIn.Ensure(host);
+                var factory = new ElvoraDroidAppItemFactory();
+                var first = factory.SuperElvoraApp();
+                var other = factory.FlyTrapApp();
+                var details = host.Start(typeof(GameDetailsActivity), new Intent(host.Context, typeof(GameDetailsActivity)).PutExtra("ItemId", first.AppItem.ItemId));
+                host.RunUntil(() => details.FindViewById(Resource.Id.play_button) != null);
+
+                host.Start(typeof(GameDetailsActivity), new Intent(host.Context, typeof(GameDetailsActivity)).PutExtra("ItemId", other.AppItem.ItemId));
+                host.RunUntil(() => details.FragmentManager.Fragments.OfType<GameDetailsFragment>().Count() == 1 && details.FindViewById(Resource.Id.play_button) != null);
+
+                Assert.Same(details, host.Top);
+                Assert.Equal(other.Name, details.Title);
+                var fragment = details.FragmentManager.Fragments.OfType<GameDetailsFragment>().Single();
+                Assert.Equal(other.AppItem.ItemId, fragment.Arguments.GetByteArray("ItemId"));
+            }
+        }
+
         // The games list asks the service for the apps changed since the cursor stored in the
         // settings (read by a query that names its key in double quotes); each answer with apps
         // updates the list, which asks again.
