@@ -79,7 +79,7 @@ namespace App.Droid
             base.OnCreate(savedInstanceState);
             Activity.ActionBar.Hide();
             // When true, the game is launched once as soon as the view exists (see OnViewCreated).
-            _AutoPlay = Arguments.GetBoolean("AutoPlay");
+            _AutoPlay = savedInstanceState == null && Arguments.GetBoolean("AutoPlay");
             var appBytes = Arguments.GetByteArray("ItemId");
             _TypeFace = Typeface.CreateFromAsset(Activity.Assets, "Shared/Fonts/PoetsenOne.ttf");
             // The same "ItemId" bytes are passed on to both leaderboard pages through the
@@ -199,7 +199,7 @@ namespace App.Droid
                 {
                     // If the extra is missing the score defaults to -1, and -1 is then forwarded
                     // unchanged.
-                    var score = data.GetLongExtra("zaldaria.intent.extra.GAME_SCORE", -1);
+                    var score = data != null ? data.GetLongExtra("zaldaria.intent.extra.GAME_SCORE", -1) : -1;
 
                     var intent = new Intent("zaldaria.intent.action.HIGH_SCORE");
                     intent.PutExtra("zaldaria.intent.extra.GAME_ID", _App.AndroidPackageName);
