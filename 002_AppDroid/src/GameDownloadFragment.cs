@@ -122,7 +122,7 @@ namespace App.Droid
 			public override void DestroyItem (ViewGroup container,int position,Java.Lang.Object @object)
 			{
 				var containerProper = Android.Runtime.Extensions.JavaCast<V4ViewPager> (container);
-				var viewProper = Android.Runtime.Extensions.JavaCast<View> (container);
+				var viewProper = Android.Runtime.Extensions.JavaCast<View> (@object);
 				containerProper.RemoveView (viewProper);
 			}
 
