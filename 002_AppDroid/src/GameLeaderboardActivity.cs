@@ -71,6 +71,21 @@ namespace App.Droid
             }
         }
 
+        protected override void OnNewIntent(Intent intent)
+        {
+            base.OnNewIntent(intent);
+            Intent = intent;
+            var bles = new Bundle ();
+            bles.PutString ("token", intent.GetStringExtra("zaldaria.intent.extra.HIGH_SCORE_TOKEN"));
+            bles.PutLong ("score", intent.GetLongExtra("zaldaria.intent.extra.GAME_SCORE", 0));
+            var frag = new GameLeaderboardFragment ();
+            frag.Arguments = bles;
+            FragmentManager
+            .BeginTransaction ()
+                .Replace (Resource.Id.MainContent, frag, TagLeaderboard)
+                .CommitAllowingStateLoss ();
+        }
+
         public override bool OnOptionsItemSelected (IMenuItem item)
         {
             switch (item.ItemId) {
