@@ -76,7 +76,7 @@ namespace App.Droid
 					Activity.OnBackPressed();
 					return true;
 				case Resource.Id.action_flag:
-					if (!DroidUtil.CheckIfNetworkAvailable(Activity))
+					if (_GamerProfile == null || !DroidUtil.CheckIfNetworkAvailable(Activity))
 					{
 						return true;
 					}

@@ -59,6 +59,23 @@ namespace Tests.App
             }
         }
 
+        // A player's profile is asked of the service; the report tapped before it came asks
+        // nothing, and the screen stays.
+        [Fact]
+        public void APlayerReportedBeforeTheirProfileCameKeepsTheScreen()
+        {
+            using (var host = new AppHost())
+            {
+                SignedIn.Ensure(host);
+                var profile = host.Start(typeof(GamerProfileActivity), new Intent(host.Context, typeof(GamerProfileActivity))
+                    .PutExtra(GamerProfileActivity.ExtraGamerId, "unknown-player-account"));
+
+                host.Input("menu Report");
+                Assert.Same(profile, host.Top);
+                Assert.False(host.DialogShowing);
+            }
+        }
+
         // The games list asks the service for the apps changed since the cursor stored in the
         // settings (read by a query that names its key in double quotes); each answer with apps
         // updates the list, which asks again.
