@@ -367,13 +367,15 @@ namespace App.Droid {
 
 
         /// <summary>
-        /// Runs once per registration. The listener is removed before the overlay is built, so
+        /// Runs once per registration, after the first row has been laid out. The listener is removed before the overlay is built, so
         /// later layout passes do not rebuild it. API 16 renamed the remove method, and the old
         /// name is kept for earlier versions.
         /// </summary>
         public void OnGlobalLayout() {
 
             if (GamesUtil.ShouldShowTutorial) {
+                if (!_HasShowntutorial && _GamesListView.GetChildAt(1) == null)
+                    return;
                 if ((int)Android.OS.Build.VERSION.SdkInt >= 16) {
                     _GamesListView.ViewTreeObserver.RemoveOnGlobalLayoutListener(this);
                 } else {
@@ -457,6 +459,11 @@ namespace App.Droid {
             base.OnPause();
 
             _ViewModel.Detach();
+            if ((int)Android.OS.Build.VERSION.SdkInt >= 16) {
+                _GamesListView.ViewTreeObserver.RemoveOnGlobalLayoutListener(this);
+            } else {
+                _GamesListView.ViewTreeObserver.RemoveGlobalOnLayoutListener(this);
+            }
             // Mirrors OnResume: the same cast is required so the listener added there can be
             // removed.
             if (Activity is IOmletHamburgerBack == false)
