@@ -138,10 +138,12 @@ namespace App.Droid
 
 		void OnIdentityUpdateTaskCompleted (Task<List<Identity>> states)
 		{
-			// The progress dialog is only closed and the screen dismissed once an OmletId is
-			// owned; otherwise the dialog stays up.
-			if (HasOmletId && _IdentityProgress != null) {
+			// The progress dialog is always closed; the screen is dismissed only once an OmletId
+			// is owned.
+			if (_IdentityProgress != null) {
 				_IdentityProgress.TrySetCanceled ();
+			}
+			if (HasOmletId) {
 				Dismiss ();
 			}
 		}
