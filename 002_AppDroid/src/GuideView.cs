@@ -86,16 +86,21 @@ namespace App.Droid
             eraseCanvas.SetBitmap(null);
             eraseCanvas.Dispose();
             canvas.DrawBitmap(bmp, 0, 0, null);
+            bmp.Recycle();
+            bmp.Dispose();
 
             bmp = BitmapFactory.DecodeResource(Resources, Resource.Drawable.ic_guide_arrow);
             int imgWidth = bmp.Width;
             // Caps the arrow at a third of the space left under the frame after one text line. For
             // example, canvas 1000, frame bottom 600 and text size 40 give (1000-600-40)/3 = 120.
             int imgHeight = Math.Min(bmp.Height, (canvas.Height - (int)DashRect.Bottom - (int)TextPaint.TextSize) / 3);
-            Bitmap scaledBmp = Bitmap.CreateScaledBitmap(bmp, imgWidth, imgHeight, false);
-            canvas.DrawBitmap(scaledBmp, SpotLightRect.Left + SpotLightRect.Width() / 2, SpotLightRect.Bottom + 2 * DASH_FRAME_OFFSET, null);
-            scaledBmp.Recycle();
-            scaledBmp.Dispose();
+            if (imgHeight > 0)
+            {
+                Bitmap scaledBmp = Bitmap.CreateScaledBitmap(bmp, imgWidth, imgHeight, false);
+                canvas.DrawBitmap(scaledBmp, SpotLightRect.Left + SpotLightRect.Width() / 2, SpotLightRect.Bottom + 2 * DASH_FRAME_OFFSET, null);
+                scaledBmp.Recycle();
+                scaledBmp.Dispose();
+            }
 
             Paint paint = new Paint(PaintFlags.FilterBitmap);
             var stream = Core.PlatformUtils.GetAssetStream("Shared/GIFSearch/egg.png");
@@ -103,10 +108,13 @@ namespace App.Droid
             int eggHeight = Math.Min(bmp.Height, (canvas.Height - (int)DashRect.Bottom - (int)TextPaint.TextSize) / 3);
             // Keeps the aspect ratio. For example, a 200x100 image at eggHeight 50 becomes 100x50.
             int eggWidth = (int)(bmp.Width * ((float)eggHeight / (float)bmp.Height));
-            scaledBmp = Bitmap.CreateScaledBitmap(bmp, eggWidth, eggHeight, false);
-            canvas.DrawBitmap(scaledBmp, SpotLightRect.Left + SpotLightRect.Width() / 2, SpotLightRect.Bottom + imgHeight + 120, paint);
-            scaledBmp.Recycle();
-            scaledBmp.Dispose();
+            if (eggWidth > 0 && eggHeight > 0)
+            {
+                Bitmap scaledBmp = Bitmap.CreateScaledBitmap(bmp, eggWidth, eggHeight, false);
+                canvas.DrawBitmap(scaledBmp, SpotLightRect.Left + SpotLightRect.Width() / 2, SpotLightRect.Bottom + imgHeight + 120, paint);
+                scaledBmp.Recycle();
+                scaledBmp.Dispose();
+            }
 
             // The hint text is optional; without it only the overlay, arrow and image are drawn.
             if (IntroText != null)
