@@ -316,10 +316,12 @@ namespace App.Droid {
                 _ShowChats = false;
             }
 
-            // The feed extra is never removed from Intent, so each resume reopens that chat.
+            // The feed extra is removed from Intent once read, so only one resume opens that chat.
             // FeedSelected returns early when the same chat is already showing beside the list.
             if (Intent.HasExtra(ExtraFeedId)) {
-                FeedSelected(Intent.GetLongExtra(ExtraFeedId, -1L), -1L, null);
+                long pendingFeedId = Intent.GetLongExtra(ExtraFeedId, -1L);
+                Intent.RemoveExtra(ExtraFeedId);
+                FeedSelected(pendingFeedId, -1L, null);
             }
 
             // The settings and favourites drawer can only be slid open on the chat list.
