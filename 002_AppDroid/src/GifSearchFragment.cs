@@ -284,6 +284,7 @@ namespace App.Droid
             // results arrive.
             Activity.RunOnUiThread(() => { loadingLayout.Visibility = ViewStates.Visible; });
             _Provider.Search(_SearchBox.Text);
+            Arguments.PutString("query", _SearchBox.Text);
             InputMethodManager imm = (InputMethodManager)Activity.GetSystemService(Context.InputMethodService);
             imm.HideSoftInputFromWindow(_SearchBox.WindowToken, HideSoftInputFlags.None);
             // History keeps no duplicates and is stored as JSON under PREF_KEY_SEARCH_HISTORY. The

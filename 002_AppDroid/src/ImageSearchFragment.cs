@@ -318,6 +318,7 @@ namespace App.Droid
             });
 
             _Provider.Search(_SearchBox.Text, _Transparent);
+            Arguments.PutString("query", _SearchBox.Text);
             
 			InputMethodManager inputManager = (InputMethodManager)Activity.GetSystemService (Context.InputMethodService);
             inputManager.HideSoftInputFromWindow (_SearchBox.WindowToken, 0);
@@ -471,8 +472,8 @@ namespace App.Droid
 
         public void UpdateImages(List<Core.CoreShared.ImageSearch.PreparedImage> images, string message)
         {
-            // UpdateImages can be called from a non-UI thread, so only the view changes are posted
-            // to the UI thread. The list rebuild below runs on the calling thread.
+            // UpdateImages can be called from a non-UI thread, so the view changes and the final
+            // list assignment are posted to the UI thread. A new list is built on the calling thread.
             Activity.RunOnUiThread(() =>
             {
                 loadingLayout.Visibility = ViewStates.Gone;
@@ -482,7 +483,7 @@ namespace App.Droid
                     Toast.MakeText(Activity, message, ToastLength.Long).Show();
             });
 
-			_imageItems.Clear ();
+			_imageItems = new List<SimpleImageItem> ();
 
             foreach (PreparedImage i in images)
             {
@@ -544,7 +545,11 @@ namespace App.Droid
 
 			// The list is assigned only after every height has been adjusted, so the adapter never
 			// sees rows with mixed heights.
-			_ImagesViewModelList.Items = _imageItems;
+			List<SimpleImageItem> items = _imageItems;
+			Activity.RunOnUiThread(() =>
+			{
+				_ImagesViewModelList.Items = items;
+			});
         }
 
         public void Dismiss()

@@ -292,6 +292,7 @@ namespace App.Droid
             _SearchBox.DismissDropDown();
             Activity.RunOnUiThread(() => _LoadingLayout.Visibility = ViewStates.Visible);
             _Provider.Search(_SearchBox.Text);
+            Arguments.PutString(ExtraQuery, _SearchBox.Text);
             InputMethodManager imm = (InputMethodManager)Activity.GetSystemService(Context.InputMethodService);
             imm.HideSoftInputFromWindow(_SearchBox.WindowToken, 0);
             //add keyword to search history
