@@ -20,7 +20,7 @@ namespace App.Droid
 	/// ConfigurationChanges keeps the activity alive across keyboard and rotation changes, so a
 	/// running import and its progress dialog are not torn down halfway.
 	/// </summary>
-	[Activity (Label = "@string/Import", Icon="@drawable/ic_launcher", ConfigurationChanges=Android.Content.PM.ConfigChanges.Keyboard | Android.Content.PM.ConfigChanges.Orientation | Android.Content.PM.ConfigChanges.ScreenLayout)]			
+	[Activity (Label = "@string/Import", Icon="@drawable/ic_launcher", ConfigurationChanges=Android.Content.PM.ConfigChanges.Keyboard | Android.Content.PM.ConfigChanges.Orientation | Android.Content.PM.ConfigChanges.ScreenLayout | Android.Content.PM.ConfigChanges.ScreenSize)]			
 	public class ImportActivity : BaseSherlockHtmlProviderActivity, IContextProvider
 	{
 		private const int RequestPickGroup = 1337;
@@ -94,8 +94,8 @@ namespace App.Droid
         }
 
         /// <summary>
-        /// async void: exceptions other than the two handled ones are rethrown with no caller to
-        /// catch them. The screen stays on for the whole import.
+        /// async void: every exception is caught here, since there is no caller to
+        /// catch it. The screen stays on for the whole import.
         /// </summary>
         async void ImportData (string feedIdentifier)
         {
@@ -127,9 +127,9 @@ namespace App.Droid
             } catch (Exporter.AlreadyImportedException) {
                 alert_dialog = PlatformTasks.AlertDialog (this, "Error", "This data was already imported. You must delete the chat you imported it into or clear the data of Omlet");
             } catch (Exception e) {
-                // Rethrowing with "throw e" resets the stack trace, and the screen flag, dialog
-                // and Finish below are skipped.
-                throw e;
+                // Any other failure is shown to the user, and the screen flag, dialog
+                // and Finish below still run.
+                alert_dialog = PlatformTasks.AlertDialog (this, "Error", e.Message);
             }
 
             // The screen flag is cleared and the progress dialog dismissed before any error alert
