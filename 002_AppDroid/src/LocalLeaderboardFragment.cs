@@ -131,6 +131,8 @@ namespace App.Droid
             _ListView.AddFooterView(_ListViewFooter);
             // Called once here so the footer matches the data present before any update arrives.
             _LeaderboardScrollListener.UpdateListViewFooter();
+            _ViewModel.OnUpdate -= OnLeaderboardUpdated;
+            _ViewModel.OnUpdate += OnLeaderboardUpdated;
 
             _Float_leaderboard_item.Click += _LeaderboardScrollListener.ShowSimilarScores;
 

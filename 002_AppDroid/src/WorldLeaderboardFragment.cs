@@ -113,6 +113,8 @@ namespace App.Droid
             _ListViewFooter = inflater.Inflate(Resource.Layout.LeaderboardNormalSpace, null);
             _ListView.AddFooterView(_ListViewFooter);
             _LeaderboardScrollListener.UpdateListViewFooter();
+            _ViewModel.OnUpdate -= OnLeaderboardUpdated;
+            _ViewModel.OnUpdate += OnLeaderboardUpdated;
 
             var magic = listHeader.FindViewById<View>(Resource.Id.leaderboard_magicspace_height);
             // Waits for layout so the spacer can take the screen height; the scroll listener is
