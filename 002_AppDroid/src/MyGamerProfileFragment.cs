@@ -160,7 +160,7 @@ namespace App.Droid
             // so later starts stay on the default tab.
             if (GamesUtil.IsUnreadCompletedChallenges)
             {
-                _Indicator.CurrentItem = 1;
+                View.Post(() => _Indicator.CurrentItem = 1);
                 GamesUtil.SetUnreadCompletedChallenges(false);
             }            
         }

@@ -121,6 +121,25 @@ namespace Tests.App
             }
         }
 
+        // A challenge completed while away: the game profile opens on its history tab, once the
+        // tabs are bound to their pager.
+        [Fact]
+        public void TheGameProfileOpensOnTheHistoryTabAfterAChallengeCompleted()
+        {
+            using (var host = new AppHost())
+            {
+                SignedIn.Ensure(host);
+                global::Core.GamesUtil.SetUnreadCompletedChallenges(true);
+                var profile = host.Start(typeof(MyGamerProfileActivity));
+                Android.Support.V4.View.ViewPager pager = null;
+                host.RunUntil(() => (pager = profile.FindViewById<Android.Support.V4.View.ViewPager>(Resource.Id.ProfilePager)) != null && pager.Adapter != null);
+                host.Input("wait 0.1");
+
+                Assert.Equal(1, pager.CurrentItem);
+                Assert.False(global::Core.GamesUtil.IsUnreadCompletedChallenges);
+            }
+        }
+
         [Fact]
         public void AChallengeReceivedIsNotifiedAndItsNotificationOpensIt()
         {
