@@ -101,6 +101,8 @@ namespace App.Droid
         private ImageView leftArrowImage;
         private CancellationTokenSource _CurrentCTS;
         private CancellationTokenSource _PreviousCTS;
+        // Completed in OnResume and replaced in OnPause, so loads held by a pause can continue.
+        private TaskCompletionSource<bool> _ResumedSource = new TaskCompletionSource<bool>();
 
         /// <summary>
         /// The entrance point of the fragment, init a _ViewModel and bind it with
@@ -557,10 +559,11 @@ namespace App.Droid
             _CancellationSourceCurrentGamer = new CancellationTokenSource();
             // Clears the flag set when a profile was opened by tap, re-enabling touches.
             _Updating = false;
+            _ResumedSource.TrySetResult(true);
             // A gamer blocked while the profile screen was open is skipped on return.
             if(_CurrentGamer != null && _CurrentGamer.Account != null && GamesUtil.IsGamerBlocked(_CurrentGamer.Account)){
                 PlatformTasks.Toast(this, UserProfileViewModel.LocalizedAlreadyBlocked);
-                FetchNextGamerAfterLocation(false);
+                Pass(true, true, true);
             }
         }
 
@@ -569,6 +572,7 @@ namespace App.Droid
             base.OnPause();
             // Cancels picture loads still running so their callbacks do not touch views while
             // paused.
+            _ResumedSource = new TaskCompletionSource<bool>();
             _CancellationSourceNextGamer.Cancel();
             _CancellationSourceCurrentGamer.Cancel();
         }
@@ -939,10 +943,10 @@ namespace App.Droid
                 }
             }
             var hash = GarteviaBlobProcessor.HashForGarteviaUrl(_CurrentGamer.Profile.ProfilePictureLink);
-            // A source cancelled by OnPause stops this load; otherwise the old source is replaced
-            // to drop any earlier load for this slot.
+            // A source cancelled by OnPause holds this load until OnResume; then the old source is
+            // replaced to drop any earlier load for this slot.
             if(_CancellationSourceCurrentGamer.Token.IsCancellationRequested) {
-                return;
+                await _ResumedSource.Task;
             }
             _CancellationSourceCurrentGamer.Cancel();
             _CancellationSourceCurrentGamer = new CancellationTokenSource();
@@ -1017,10 +1021,10 @@ namespace App.Droid
             }
             var hash = GarteviaBlobProcessor.HashForGarteviaUrl(_NextGamer.Profile.ProfilePictureLink);
 
-            // Aborts if OnPause cancelled the source; else takes a new source for this picture,
-            // which Pass tracks via _CurrentCTS.
+            // Waits for OnResume if OnPause cancelled the source; then takes a new source for this
+            // picture, which Pass tracks via _CurrentCTS.
             if(_CancellationSourceNextGamer.Token.IsCancellationRequested) {
-                return;
+                await _ResumedSource.Task;
             }
             _CancellationSourceNextGamer = new CancellationTokenSource();
             _NextGamerView = Activity.LayoutInflater.Inflate(Resource.Layout.NearbyGamerListView, null);
