@@ -64,11 +64,11 @@ namespace App.Droid
                 var existingFeed = Core.App.Shared.Storage.Locked(sc => sc.GetObjectByKey<Feed>(feedNameKey.Encoded));
                 if (existingFeed != null)
                 {
-                    new DispatchAdapter().Invoke(() =>
-                    {
-                        GoToFeed(existingFeed);
-                        Finish();
-                    });
+                    // Taken as the member picker's answer for that feed, so its first post, text, name
+                    // and a create-chat result apply as for a new feed.
+                    var existing = new Intent();
+                    existing.SetData(OSMContentProvider.UriForFeed(existingFeed));
+                    new DispatchAdapter().Invoke(() => OnActivityResult(RequestCreateChat, Result.Ok, existing));
                     return;
                 }
                 var feed = ActionUtility.CreateFeedWithKeyAsync(feedNameKey).Result;

@@ -84,6 +84,25 @@ namespace Tests.App
             }
         }
 
+        // Another app asks for its chat again (by its feed identifier) with a text: the chat made
+        // the first time takes the text and opens.
+        [Fact]
+        public void AnAppsChatRequestForItsChatMadeBeforeSendsItsTextThere()
+        {
+            using (var host = new AppHost())
+            {
+                SignedIn.Ensure(host);
+                var key = Gartevia.LDFeed.GenerateAppFeedKey(global::Core.AppSupport.Shared.MyAccount, host.Context.PackageName, "notes-chat");
+                key.Kind = null;
+                host.Wait(global::Core.ActionUtility.CreateFeedWithKeyAsync(key));
+
+                host.Start(typeof(NewChatActivity), new Intent("zaldaria.intent.action.CHAT")
+                    .PutExtra(NewChatActivity.ExtraAppFeedIdentifier, "notes-chat")
+                    .PutExtra(Intent.ExtraText, "from notes"));
+                host.RunUntil(() => host.Top is FeedActivity && AppHost.Texts(host.Top.Window.DecorView).Contains("from notes"));
+            }
+        }
+
         [Fact]
         public void TheCheckInsMapPictureIsDownloadedIntoTheBlobCache()
         {
