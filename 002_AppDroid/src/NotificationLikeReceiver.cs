@@ -9,7 +9,7 @@ namespace App.Droid
 {
 	[BroadcastReceiver(
             Enabled = true,
-            Exported = true
+            Exported = false
 	)]
 	class NotificationLikeReceiver : BroadcastReceiver
 	{
