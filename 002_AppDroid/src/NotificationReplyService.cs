@@ -12,7 +12,7 @@ namespace App.Droid
                 Enabled = true,
                 Icon = "@drawable/ic_launcher",
                 Label = "Omlet notification service",
-                Exported = true
+                Exported = false
                 )]
                 public class NotificationReplyService : Service
                 {
@@ -94,6 +94,8 @@ namespace App.Droid
 				
 				        lock(Core.App.Shared.Storage) {
 					        var origPollObj = Core.App.Shared.Storage.GetObjectById<Core.Model.DbObj>(objId);
+					        if (origPollObj == null)
+						        return;
 
 					        sendable.Obj.DisplayTitle = "WatchPoll";
 					        sendable.Obj.DisplayText = "I voted for: " + watchSelectedPollResponse;
