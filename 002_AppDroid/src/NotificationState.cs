@@ -711,7 +711,7 @@ namespace App.Droid {
                     var feedIntent = new Intent(context, typeof(FeedActivity));
                     feedIntent.PutExtra("zaldaria.intent.extra.FEED_ID", feedId);
                     stackBuilder.AddNextIntent(feedIntent);
-                    pendingIntent = stackBuilder.GetPendingIntent(0, (int)PendingIntentFlags.UpdateCurrent);
+                    pendingIntent = stackBuilder.GetPendingIntent(_NotificationId + 1, (int)PendingIntentFlags.UpdateCurrent);
                 }
                 else
                 {
@@ -1179,6 +1179,7 @@ namespace App.Droid {
                 // newer values.
                 if (_SaveNotificationPending)
                 {
+                    _SaveNotificationPending = false;
                     _SaveNotificationStateTimer.Change(SECONDS_TO_SAVE_NOTIFCATION_STATE*1000, Timeout.Infinite);
                     return;
                 }
