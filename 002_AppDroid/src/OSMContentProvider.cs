@@ -769,12 +769,12 @@ namespace App.Droid {
 				appId == "com.braribex.android.mail" ||
 				appId == "com.braribex.video" ||
 				appId == "com.briveria.zaldaria.test" ||
-				appId.StartsWith("com.briveria.ephoto", StringComparison.InvariantCultureIgnoreCase) ||
-				appId.StartsWith("com.briveria.gallery", StringComparison.InvariantCultureIgnoreCase) ||
-				appId.StartsWith("com.briveria.launcher", StringComparison.InvariantCultureIgnoreCase) ||
-				appId.StartsWith("com.android.launcher", StringComparison.InvariantCultureIgnoreCase) ||
-				appId.StartsWith("com.android.camera", StringComparison.InvariantCultureIgnoreCase) ||
-				appId.StartsWith("android.uid.system", StringComparison.InvariantCultureIgnoreCase)) {
+				IsTrustedPrefix(appId, "com.briveria.ephoto") ||
+				IsTrustedPrefix(appId, "com.briveria.gallery") ||
+				IsTrustedPrefix(appId, "com.briveria.launcher") ||
+				IsTrustedPrefix(appId, "com.android.launcher") ||
+				IsTrustedPrefix(appId, "com.android.camera") ||
+				appId.StartsWith("android.uid.system:", StringComparison.InvariantCultureIgnoreCase)) {
 				return true;
 			}
 			bool hasAccess;
@@ -793,6 +793,12 @@ namespace App.Droid {
 		public static bool IsSystemApp(string appId)
 		{
 			return PlatformUtils.IsSystemApp(appId);
+		}
+
+		private static bool IsTrustedPrefix(string appId, string prefix)
+		{
+			return appId.Equals(prefix, StringComparison.InvariantCultureIgnoreCase) ||
+				(appId.StartsWith(prefix, StringComparison.InvariantCultureIgnoreCase) && IsSystemApp(appId));
 		}
 
         private static string _UserAccountId;
