@@ -567,6 +567,7 @@ namespace App.Droid {
                         Console.Write("Unknown Exception while loading an image from the server: " + ex.Message);
                     }
                 }
+                if (thumbnail == null) return null;
 
 
                 ct.ThrowIfCancellationRequested();
@@ -667,6 +668,7 @@ namespace App.Droid {
                     // is honored only after it, before anything is cached.
                     thumbnail = await GetReducedBitmapFromAsset(null, filePath, maxSize, CancellationToken.None);
                 } catch { }
+                if (thumbnail == null) return null;
 
 
                 ct.ThrowIfCancellationRequested();
@@ -848,6 +850,7 @@ namespace App.Droid {
                     ct.ThrowIfCancellationRequested();
                     thumbnail = await GetReducedBitmapFromFile(context, filePath, maxSize, ct);
                 }
+                if (thumbnail == null) return null;
 
 
                 ct.ThrowIfCancellationRequested();
