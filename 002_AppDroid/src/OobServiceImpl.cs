@@ -19,7 +19,8 @@ namespace App.Droid
 
         private bool _DatabaseInitialized;
         private bool _ServicesInitialized;
-        private string _CallingPackageId;
+        [ThreadStatic]
+        private static string _CallingPackageId;
 
         public OobServiceImpl()
         {
@@ -440,9 +441,9 @@ namespace App.Droid
             if (!_DatabaseInitialized)
             {
                 DatabaseHelpers.DatabaseCreationTask.Wait();
-                _CallingPackageId = OSMContentProvider.GetCallingActivityId(Application.Context);
                 _DatabaseInitialized = true;
             }
+            _CallingPackageId = OSMContentProvider.GetCallingActivityId(Application.Context);
             if (startServices && !_ServicesInitialized)
             {
                 AppSupport.StartupApplicationTask.Wait();

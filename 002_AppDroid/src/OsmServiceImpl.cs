@@ -25,8 +25,10 @@ namespace App.Droid {
 
         private bool _DatabaseInitialized;
         private bool _ServicesInitialized;
-        private string _CallingPackageId;
-        private bool _Debug;
+        [ThreadStatic]
+        private static string _CallingPackageId;
+        [ThreadStatic]
+        private static bool _Debug;
 
         public OsmServiceImpl() {
         }
