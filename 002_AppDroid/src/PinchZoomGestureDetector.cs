@@ -20,6 +20,7 @@ namespace App.Droid
         private readonly IOnPinchZoomGestureListener _PinchZoomListener;
         private readonly PointF last = new PointF();
         private readonly PointF start = new PointF();
+        private bool _MultiTouch;
         public ZoomState Mode;
 
         private int _ActivePointerId = InvalidPointerId;
@@ -45,6 +46,7 @@ namespace App.Droid
             {
                 case MotionEventActions.Down:
                     _ActivePointerId = ev.GetPointerId(0);
+                    _MultiTouch = false;
                     last.Set(new PointF(ev.GetX(), ev.GetY()));
                     start.Set(last);
                     Mode = ZoomState.Drag;
@@ -86,7 +88,7 @@ namespace App.Droid
                         var deltaX = (int) Math.Abs(end.X - start.X);
                         var deltaY = (int) Math.Abs(end.Y - start.Y);
                         // The cast truncates, so a movement of 2.9 pixels still counts as a tap.
-                        if (deltaX < CLICK && deltaY < CLICK)
+                        if (!_MultiTouch && deltaX < CLICK && deltaY < CLICK)
                         {
                             _PinchZoomListener.OnClick(this);
                         }
@@ -94,6 +96,7 @@ namespace App.Droid
                     break;
 
                 case MotionEventActions.PointerUp:
+                    _MultiTouch = true;
                     // When one of two fingers lifts, the drag continues with the remaining finger.
                     // Start and last are reset so that neither a jump nor a false tap follows.
                     if (ev.PointerCount == 2) // Only start dragging if the down event is after our first touch
