@@ -42,9 +42,15 @@ namespace App.Droid {
         public bool IsDownloadCompleted;
 
         public void Cleanup() {
-            if(tmpBitmap != null && !tmpBitmap.IsRecycled) {
-                tmpBitmap.Recycle();
-            }
+            // The view lets go of the picture on the UI thread before its bitmap is recycled, so
+            // a redraw never meets a recycled bitmap.
+            var bitmap = tmpBitmap;
+            new DispatchAdapter().Invoke(() => {
+                if(Handle != IntPtr.Zero) SetImageDrawable(null);
+                if(bitmap != null && !bitmap.IsRecycled) {
+                    bitmap.Recycle();
+                }
+            });
             tmpBitmap = null;
             gifDecoder = null;
             gifBytes = null;
@@ -161,6 +167,7 @@ namespace App.Droid {
                             }
                             catch(Exception ex) {
                                 System.Console.WriteLine("Gif playback error {0}", ex);
+                                _Status = AnimationStatus.None;
                                 break;
                             }
 
