@@ -150,8 +150,21 @@ public static class PushUtils
                         Core.Messaging.GarteviaMessageProcessor.OkForExternalChannel = true;
                     }
                     // Runs after failure as well as success, and UpdatePushRegistration awaits
-                    // this same task again.
-                    PushUtils.UpdatePushRegistration();
+                    // this same task again. A failed task is dropped afterwards so a later call retries.
+                    var update = PushUtils.UpdatePushRegistration();
+                    if (t.IsFaulted || t.IsCanceled)
+                    {
+                        update.ContinueWith(_ =>
+                        {
+                            lock (typeof(PushUtils))
+                            {
+                                if (_RegistrationTask == t)
+                                {
+                                    _RegistrationTask = null;
+                                }
+                            }
+                        });
+                    }
                 });
                 return _RegistrationTask;
             }
