@@ -55,6 +55,7 @@ namespace App.Droid
 
 				// DELIVER_CONTENT goes to a service, not an activity, so the card is posted with
 				// no UI.
+				intent.SetPackage ("zaldaria.omlet");
 				this.StartService (intent);
 			};
 			SetContentView (button);
@@ -98,6 +99,7 @@ namespace App.Droid
 			intent.PutExtra ("zaldaria.intent.extra.OBJECT_TYPE", "+custom");
 			intent.PutExtra ("zaldaria.intent.extra.JSON", json);
 			intent.PutExtra (Intent.ExtraStream, jpg);
+			intent.SetPackage ("zaldaria.omlet");
 			this.StartService (intent);
 		}
 	}
@@ -584,8 +586,9 @@ namespace App.Droid
 				if (_Binding == null)
 				{
 					Logger.WriteLine("Binding service...");
-					// This bind intent has no package set, unlike the other screens that bind.
+					// This bind intent sets the same package as the other screens that bind.
 					var intent = new Intent("zaldaria.intent.action.BIND_SERVICE");
+					intent.SetPackage("zaldaria.omlet");
 					BindService(intent, this, Bind.AutoCreate);
 				}
 				else
