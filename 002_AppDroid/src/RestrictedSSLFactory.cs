@@ -151,10 +151,10 @@ namespace App.Droid
                 "TLS_ECDHE_ECDSA_WITH_AES_256_CBC_SHA",
                 "TLS_ECDHE_RSA_WITH_AES_256_CBC_SHA",
                 
-                "TLS_ECDHE_RSA_WITH_AES_128_GCM_SHA",
-                "TLS_DHE_DSS_WITH_AES_128_GCM_SHA",
-                "TLS_ECDHE_RSA_WITH_AES_256_GCM_SHA",
-                "TLS_DHE_DSS_WITH_AES_256_GCM_SHA",
+                "TLS_ECDHE_RSA_WITH_AES_128_GCM_SHA256",
+                "TLS_DHE_DSS_WITH_AES_128_GCM_SHA256",
+                "TLS_ECDHE_RSA_WITH_AES_256_GCM_SHA384",
+                "TLS_DHE_DSS_WITH_AES_256_GCM_SHA384",
 
 
                 "TLS_DHE_RSA_WITH_3DES_EDE_CBC_SHA",
