@@ -143,6 +143,7 @@ namespace App.Droid {
 								// The service is unbound after each successful send, and the next
 								// screenshot binds it again.
 								UnbindService(this);
+								_Binding = null;
 							}
 							else {
 								_PendingShareIntent = shareImageIntent;
@@ -209,10 +210,12 @@ namespace App.Droid {
 		{
 			Logger.WriteLine("Service connected!");
 			_Binding = service as IOsmService;
-			// Sends the share that was waiting for the connection, but the pending fields are not
+			// Sends the share that was waiting for the connection, and the pending fields are
 			// cleared afterwards.
 			if (_PendingShareIntent != null && _PendingShareUri != null) {
 				_Binding.SendContentFromIntent(_PendingShareUri, _PendingShareIntent);
+				_PendingShareIntent = null;
+				_PendingShareUri = null;
 			}
 		}
 
