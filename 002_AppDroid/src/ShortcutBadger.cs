@@ -466,15 +466,15 @@ namespace App.Droid
 						Color = Color.White
 					};
                                         // One digit uses 0.7 of the radius and two digits 0.5,
-                                        // then the size is scaled by density. Example: radius 48
-                                        // at density 2 gives 33*2=66 px for one digit and 24*2=48
+                                        // in bitmap pixels. Example: radius 48
+                                        // gives 33 px for one digit and 24
                                         // px for two.
                                         var countFontSize = (int)(maxBadgeWidth * 0.7);
                                         if (countString.Length > 1)
                                         {
                                             countFontSize = (int) (maxBadgeWidth * 0.5);
                                         }
-					textPaint.TextSize =  (int) (countFontSize * density);
+					textPaint.TextSize =  countFontSize;
 					textPaint.FakeBoldText = true;
 
 					Rect r = new Rect();
