@@ -37,6 +37,11 @@ namespace App.Droid
 
 		protected override void OnCreate(Bundle bundle) {
 			base.OnCreate(bundle);
+			// A view intent with no extras names no chat or picture to show.
+			if (Intent.Extras == null) {
+				Finish();
+				return;
+			}
 			
 			Title = Vernacular.Catalog.GetString("Gallery");
 			SetContentView(Resource.Layout.side_swipe_gallery_activity);
