@@ -851,6 +851,12 @@ namespace App.Droid
                         if (_ProfileImageView != null && senderId == obj.SenderId)
                         {
                             profilePic = BitmapFactory.DecodeFile(t.Result);
+                            if (profilePic == null)
+                            {
+                                Logger.WriteLine("Failed to update profile display, thumbnail could not be decoded!");
+                                _ProfileDecodeSemaphore.Release();
+                                return;
+                            }
                             new DispatchAdapter().Invoke(() =>
                             {
                                 SetProfilePicture(senderId, profilePic);
