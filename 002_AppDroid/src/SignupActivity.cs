@@ -521,6 +521,7 @@ namespace App.Droid {
             var dgWait = PlatformTasks.ProgressDialog(this, string.Empty, Vernacular.Catalog.GetString("Just a moment..."));
             try {
                 await FacebookUtil.FinishConnectingAccountAsync(_InstanceCancellationSource.Token);
+                dgWait.TrySetCanceled();
                 CheckForAuthenticatedUser();
             } catch (OperationCanceledException) {
                 dgWait.TrySetCanceled();
@@ -782,9 +783,9 @@ namespace App.Droid {
             } else {
                 Variant = ViewModel.DefaultVariant;
             }
-            // The state is reset with a baseline of 0, and the pending identity wait is cancelled,
-            // so the old attempt cannot finish the new one.
-            _State = new SignupState() {ActiveScreen = string.Empty, InitialIdentityCount = 0, AutoGoogle = false};
+            // The state is reset with the identities already owned as the baseline, and the pending
+            // identity wait is cancelled, so the old attempt cannot finish the new one.
+            _State = new SignupState() {ActiveScreen = string.Empty, InitialIdentityCount = AppSupport.Shared.OwnedIdentitiesUncached.Count, AutoGoogle = false};
             if (_InstanceCancellationSource != null) {
                 _InstanceCancellationSource.Cancel();
             }
