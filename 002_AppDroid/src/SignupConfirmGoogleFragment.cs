@@ -160,7 +160,7 @@ namespace App.Droid
             // Set before any Connect call so the following OnResume does not start a second
             // connection.
             _HandlingResult = true;
-            if (data == null) {
+            if (data == null && resultCode != (int)Result.Canceled) {
                 Logger.WriteLine ("Unknown error while connecting to Google.. Try to connect again.");
                 Connect ();
                 return;
