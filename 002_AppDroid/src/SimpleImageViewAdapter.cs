@@ -85,6 +85,7 @@ namespace App.Droid
 				{
 					holder.CancellationTokenSource.Cancel ();
 					holder.CancellationTokenSource = new CancellationTokenSource ();
+					holder.ThumbnailUrl = image.ThumbnailUrl;
 				}
                 holder.ThumbnailView.LayoutParameters.Width = LinearLayout.LayoutParams.MatchParent;
                 holder.ThumbnailView.LayoutParameters.Height = image.DisplayHeight;
@@ -110,7 +111,7 @@ namespace App.Droid
 				// Checks the URL again when the bitmap arrives, because the cell may have scrolled
 				// to another item in the meantime. Returning false reports that the bitmap was not
 				// used.
-				if (!holder.ThumbnailUrl.Equals (((ViewHolder)view.Tag).ThumbnailUrl))
+				if (!holder.ThumbnailUrl.Equals (image.ThumbnailUrl))
 					return false;
 
 				holder.ThumbnailUrl = image.ThumbnailUrl;
