@@ -297,6 +297,13 @@ namespace App.Droid
 			_StickerGrid.ItemClick -= OnGridItemClicked;
 		}
 
+		protected override void OnDestroy ()
+		{
+			if (_AddButton != null)
+				_Stickers.Remove (_AddButton);
+			base.OnDestroy ();
+		}
+
 		public override bool OnCreateOptionsMenu (IMenu menu)
 		{
 			switch (_ItemSelectionMode) {
@@ -424,7 +431,7 @@ namespace App.Droid
 						await StickerUtils.RemoveCustomStickerPack (_CustomPack.PackKey);
 						SetResult(Result.Ok);
 						OnBackPressed ();
-					}else if(_Stickers.Count <= 0){
+					}else if(_Stickers.Count <= 0 && _CustomPack != null){
 						await StickerUtils.RemoveCustomStickerPack (_CustomPack.PackKey);
 						var intent = new Intent (this, typeof(CustomStickerPackActivity));
 						intent.PutExtra ("DeletePackAtPosition", _Position);
@@ -441,6 +448,8 @@ namespace App.Droid
 						_ItemSelectionMode = ItemsSelectionMode.None;
 						Title = _CustomPack.Name;
 						item.SetTitle (Catalog.GetString ("Edit"));
+						if (_AddButton == null)
+							_AddButton = new LDSticker{ Id = "AddNewSticker" };
 						if (!_Stickers.Contains (_AddButton))
 							_Stickers.Insert (0, _AddButton);
 					}
