@@ -307,10 +307,8 @@ namespace App.Droid
 			outState.PutString (ExtraStickerState, JsonUtils.SerializeObject(this._State));
 		}
 
-		public override void OnDestroy ()
+		public override void OnDestroyView ()
 		{
-			base.OnDestroy ();
-
 			if (View != null && this.layoutListener != null) {
 				// RemoveOnGlobalLayoutListener exists from API 16; older devices only have the
 				// deprecated name.
@@ -320,6 +318,7 @@ namespace App.Droid
 					View.ViewTreeObserver.RemoveGlobalOnLayoutListener (this.layoutListener);
 				}
 			}
+			base.OnDestroyView ();
 		}
 
 		#endregion
