@@ -109,7 +109,7 @@ namespace App.Droid
         /// than the view never scrolls. E.g. original width 500 at scale 2 gives 1000 and view 400:
         /// with a 600 offset the right edge is reached.
         /// </summary>
-        public bool CanScrollHorizontally(int direction)
+        public override bool CanScrollHorizontally(int direction)
         {
             
             var mtx = _PinchZoomHelper.DisplayMatrixValues;

@@ -676,6 +676,12 @@ namespace Android.Views
             return true;
         }
 
+        // A plain view has no content to scroll.
+        public virtual bool CanScrollHorizontally(int direction)
+        {
+            return false;
+        }
+
         // A key goes to the key listener, then the KeyPress handlers.
         public virtual bool DispatchKeyEvent(KeyEvent e)
         {
