@@ -400,6 +400,8 @@ namespace App.Droid
 
             // Store data into static variable for static methods such as LocalizedTitle to work
             _CurrentOneTimeDialog = dialogTag;
+            string displayTitle = title ?? LocalizedTitle;
+            string displayMessage = message ?? LocalizedMessage;
 
             string dialogTagPref = string.Format("showed:{0}", dialogTag);
             var prefs = Core.AppPreferences.Load(PreferencesTutorial);
@@ -429,7 +431,7 @@ namespace App.Droid
                     if (forView.Handle != IntPtr.Zero && _RegisteredCallbacks.TryRemove(forView, out handler))
                     {
                         forView.ViewTreeObserver.GlobalLayout -= handler;
-                        dialog.ShowDialogForView(dialogLocation, forView, title ?? LocalizedTitle, message ?? LocalizedMessage,
+                        dialog.ShowDialogForView(dialogLocation, forView, displayTitle, displayMessage,
                                 dialogTag, offsetX, offsetY);
                         
                         if (!debug)
