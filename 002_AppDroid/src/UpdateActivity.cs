@@ -23,6 +23,8 @@ namespace App.Droid
 
 		static Task<string> _DownloadTask;
 
+		static UpdateActivity _Current;
+
 		const string LATEST_APK = "https://updates.example/app-Aligned.apk";
 
 		const string UPDATE_APK = "update.apk";
@@ -30,6 +32,7 @@ namespace App.Droid
 		protected override void OnCreate(Bundle bundle)
 		{
 			base.OnCreate(bundle);
+			_Current = this;
 			Title = Vernacular.Catalog.GetString("Update Required");
 
 			var layout = new LinearLayout(this) { Orientation = Orientation.Vertical };
@@ -105,6 +108,7 @@ namespace App.Droid
 
 				if (_DownloadTask.Exception != null) {
 					_Button.Text = Vernacular.Catalog.GetString("Retry");
+					_Button.Enabled = true;
 					return;
 				}
 			}
@@ -114,12 +118,12 @@ namespace App.Droid
 			_DownloadTask = OSMTask.Factory
 				.StartNew(DownloadApk);
 			_DownloadTask.ContinueWith(
-				EnableInstall, CancellationToken.None,
+				t => _Current.EnableInstall(t), CancellationToken.None,
 				TaskContinuationOptions.OnlyOnRanToCompletion,
 				TaskScheduler.FromCurrentSynchronizationContext()
 			);
 			_DownloadTask.ContinueWith(
-				EnableRetry, CancellationToken.None,
+				t => _Current.EnableRetry(t), CancellationToken.None,
 				TaskContinuationOptions.NotOnRanToCompletion,
 				TaskScheduler.FromCurrentSynchronizationContext()
 			);
@@ -140,7 +144,7 @@ namespace App.Droid
 						received += read;
 						var progress = (int)(100L * received / response.ContentLength);
 						new DispatchAdapter().Invoke(() => {
-							UpdateProgress(progress);
+							_Current.UpdateProgress(progress);
 						});
 
 						if (read == 0) {
