@@ -62,6 +62,11 @@ namespace App.Droid
         vm.Detach();
       }
 
+      if (Activity == null)
+      {
+        return;
+      }
+
       // Catching Android back button press, the backbuttonpressed will be invoked if registered
       if (!(Activity is Droid.IAndroidBack))
       {
