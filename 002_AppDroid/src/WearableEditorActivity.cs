@@ -99,9 +99,8 @@ namespace App.Droid
 			var jsonData = Core.JsonUtils.SerializeObject (items);
 
 			var request = PutDataRequest.Create (QUICKREPLIES_URI);
-			// Written as ASCII here but read back with Encoding.Default, so non-ASCII characters
-			// in a reply are not kept byte for byte.
-			request.SetData (Encoding.ASCII.GetBytes (jsonData));
+			// Written as UTF-8 here and read back with Encoding.Default.
+			request.SetData (Encoding.UTF8.GetBytes (jsonData));
 
 			WearableClass.DataApi.PutDataItem (_GoogleApiClient, request);
 		}
@@ -239,7 +238,7 @@ namespace App.Droid
 				defaultValues.Add (Vernacular.Catalog.GetString ("I miss you!"));
 				defaultValues.Add (Vernacular.Catalog.GetString ("Where are you?"));
 				var serialized = Core.JsonUtils.SerializeObject (defaultValues);
-				req.SetData (Encoding.ASCII.GetBytes (serialized));
+				req.SetData (Encoding.UTF8.GetBytes (serialized));
 
 				WearableClass.DataApi.PutDataItem (_GoogleApiClient, req);
 
