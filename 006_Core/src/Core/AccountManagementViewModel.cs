@@ -265,8 +265,8 @@ namespace Core
             var logoutDialog = PlatformTasks.ConfirmationDialog(ctx, t1, t2, t3, t4, true);
             try
             {
-                // Reading Result waits for the user's answer to the dialog.
-                if (logoutDialog.Result == false)
+                // Awaiting the dialog task waits for the user's answer.
+                if ((await logoutDialog) == false)
                 {
                     // cancel was pressed, do nothing
                     return;
@@ -280,11 +280,11 @@ namespace Core
                 Vernacular.Catalog.GetString("Please wait"),
                 Vernacular.Catalog.GetString("Logging you out...", "https://assets.example/translation/2014_June_V1/AccountManagementHtmlProvider_196.JPG"));
             var dispatcher = new DispatchAdapter();
-            dispatcher.Invoke(ctx.PrepareForLogout);
-            await ctx.PrepareForLogoutAsync();
             
             try
             {
+                dispatcher.Invoke(ctx.PrepareForLogout);
+                await ctx.PrepareForLogoutAsync();
                 // Now, kill all database contents we can find on this device
                 await ActionUtility.IntitiateLogout(true);
                 // The progress dialog is completed on both the success and failure paths, so it
@@ -361,19 +361,19 @@ namespace Core
                             if (resp.Stat == Gartevia.LDNotificationStat.OK) {
                                 App.Shared.Storage.Locked(sc => sc.DiscardState(ident));
                                 // After the discard, the first remaining identity that is neither
-                                // ElvoraId nor Gartevia type, and has a different Identifier
-                                // from the removed one, starts LogOut and ends the scan.
+                                // ElvoraId nor Gartevia type, and is not the removed one, ends
+                                // the scan; when none is found, LogOut starts.
                                 List<string> ownedIdentities = App.Shared.Storage.Locked(sc => sc.Messaging.Device.OwnedIdentities);
                                 foreach (var x in ownedIdentities) {
                                     Identity identity = App.Shared.Storage.GetObjectByKey<Identity>(x);
                                     RawIdentity.IdentityType t = identity.ParsedPrincipal.Type;
                                     if (t != RawIdentity.IdentityType.ElvoraId && t != RawIdentity.IdentityType.Gartevia) {
-                                        if (identity.ParsedPrincipal.Identifier != ident.ParsedPrincipal.Identifier) {
-                                            ExceptionSupport.IgnoreExceptions(LogOut(ctx),true);
+                                        if (identity.Principal != ident.Principal) {
                                             return;
                                         }
                                     }
                                 }
+                                ExceptionSupport.IgnoreExceptions(LogOut(ctx),true);
                             } else {
                                 // The server refused the removal, so local state is kept and its
                                 // ErrorMessage is shown.
