@@ -96,9 +96,12 @@ namespace Core.App
 				storage.UpdateObject(feed);
 			}
 
-			// The FavoriteFeed row is added in both branches, so favoriting an already-favorite
-			// feed inserts it again.
-			storage.InsertObject(new Core.Model.FavoriteFeed() { FeedId = feed.Id });
+			// The FavoriteFeed row is added in either branch unless one already exists for the
+			// feed.
+			if (storage.GetObjectByKey<Model.FavoriteFeed>(feed.Id) == null)
+			{
+				storage.InsertObject(new Core.Model.FavoriteFeed() { FeedId = feed.Id });
+			}
 		}
 
 
@@ -136,7 +139,10 @@ namespace Core.App
 				storage.UpdateObject(i);
 			}
 
-			storage.InsertObject(new Core.Model.FavoriteAccount { AccountId = linkedIdentity.AccountId });
+			if (storage.GetObjectByKey<Model.FavoriteAccount>(linkedIdentity.AccountId) == null)
+			{
+				storage.InsertObject(new Core.Model.FavoriteAccount { AccountId = linkedIdentity.AccountId });
+			}
 		}
 
 
