@@ -53,9 +53,11 @@ namespace Core.App
 			var game_settings = JsonUtils.DeserializeObject<GameChallengeSettingsObj> (msg.Body);
 			// Beta opt-in happens on every message, before the flag is read.
 			GamesUtil.OptInToGamesBeta ();
-			// bool.Parse throws when the flag is null or not "true"/"false", so the message fails
-			// before the call. Failures from the opt-in call itself are ignored.
-			ExceptionSupport.IgnoreExceptions (GamesUtil.OptInToGaming (bool.Parse (game_settings.OptInForAllGamesChallenges), false), true);
+			// A flag that is null or not "true"/"false" skips the call.
+			// Failures from the opt-in call itself are ignored.
+			bool opt_in;
+			if (bool.TryParse (game_settings.OptInForAllGamesChallenges, out opt_in))
+				ExceptionSupport.IgnoreExceptions (GamesUtil.OptInToGaming (opt_in, false), true);
 
 			return null;
 		}
