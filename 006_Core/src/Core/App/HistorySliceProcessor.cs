@@ -39,8 +39,9 @@ namespace Core.App
 				cloudSyncMessageBundle = new CloudSyncMessageBundle () { CloudSyncFeedId = cloudSyncFeed.Id, SliceHash = historySlice.SliceHash, Label = sliceLabel };
 				storage.InsertObject (cloudSyncMessageBundle);
 			} else {
-				// The new hash is only set on the object here; no UpdateObject call follows.
+				// The new hash is set on the object and then saved with UpdateObject.
 				cloudSyncMessageBundle.SliceHash = historySlice.SliceHash;
+				storage.UpdateObject (cloudSyncMessageBundle);
 			}
 
 			return null;
