@@ -224,7 +224,8 @@ namespace Core.App
            
             var existing = storage.Locked(sc=>sc.GetObjectByKey<Notification>(key));
 
-            storage.DeleteObject(existing);
+            if (null != existing)
+                storage.DeleteObject(existing);
 
             // counts are reset so we don't need to decrement like counts on notifs
         }
@@ -700,7 +701,8 @@ namespace Core.App
 
             if (details.IsFavorite)
             {
-                storage.InsertObject(new FavoriteFeed() { FeedId = feed.Id });
+                if (null == storage.GetObjectByKey<FavoriteFeed>(feed.Id))
+                    storage.InsertObject(new FavoriteFeed() { FeedId = feed.Id });
             }
             else
             {
