@@ -68,12 +68,13 @@ namespace Core
             var t1 = this.SyncAppsAsync(AppType.Drawer);
             // The editor sync is chained after the drawer sync and still runs if the drawer sync
             // fails, because both are wrapped to log and ignore exceptions. ContinueWith returns a
-            // task of a task, so the returned task finishes once the editor sync has been started,
-            // not when it ends.
+            // task of a task, which is unwrapped so the returned task finishes when the editor
+            // sync ends: the last continuation runs both after a success (which cancels the fault
+            // handler) and after a logged failure.
             return ExceptionSupport.HandleExceptions(t1, ExceptionSupport.LogAndIgnore).ContinueWith(t => {
                 var t2 = this.SyncAppsAsync(AppType.Editor);
-                return ExceptionSupport.HandleExceptions(t2, ExceptionSupport.LogAndIgnore);
-            });
+                return ExceptionSupport.HandleExceptions(t2, ExceptionSupport.LogAndIgnore).ContinueWith(t3 => { });
+            }).Unwrap();
         }
 
         [DataContract]
@@ -339,10 +340,10 @@ namespace Core
                     Console.WriteLine("AppListManager::LikeApp:: {0}", e.Message);
                 }
             }).ContinueWith(result => {
-                // The refresh is started but not awaited, so the returned task can finish before
-                // the like count is updated.
-                this.SyncAppAsync(developerIdentity, bundleID);
-            });
+                // The refresh is chained, so the returned task finishes after the like count is
+                // updated.
+                return this.SyncAppAsync(developerIdentity, bundleID);
+            }).Unwrap();
         }
 
         public Task UnlikeApp(string developerIdentity, string bundleID)
@@ -373,9 +374,9 @@ namespace Core
                     Console.WriteLine("AppListManager::UnlikeApp:: {0}", e.Message);
                 }
             }).ContinueWith(result => {
-                // As in LikeApp, the refresh is started but not awaited.
-                this.SyncAppAsync(developerIdentity, bundleID);
-            });
+                // As in LikeApp, the refresh is chained.
+                return this.SyncAppAsync(developerIdentity, bundleID);
+            }).Unwrap();
         }
 
         public Task<bool>HasLikedApp(string developerIdentity, string bundleID)
@@ -388,8 +389,8 @@ namespace Core
                 return null;
             }
 
-            // The task completes only on success. If the request throws, the exception is logged
-            // and the task is never completed, so awaiting it without a timeout can wait forever.
+            // The task completes with the result on success. If the request throws, the exception
+            // is logged and the task is faulted with it.
             var tcs = new TaskCompletionSource<bool>();
             Task.Run(async () =>
             {
@@ -409,6 +410,7 @@ namespace Core
                 catch (Exception e)
                 {
                     Console.WriteLine(e.Message);
+                    tcs.TrySetException(e);
                 }
             });
             return tcs.Task;
