@@ -194,11 +194,13 @@ namespace Core
 					if (onameIndex == -1)
 						return -1;
 
-					// Only the "x matched earlier" case returns -1 here. A later match in x falls
-					// through to the name comparison rather than returning 1, so the result can
-					// disagree with the reverse comparison.
+					// An earlier match in x returns -1 and a later match returns 1. Only equal
+					// positions fall through to the name comparison.
 					if (nameIndex < onameIndex)
 						return -1;
+
+					if (nameIndex > onameIndex)
+						return 1;
 
 					return string.Compare(name, oname, StringComparison.CurrentCultureIgnoreCase);
 				}
