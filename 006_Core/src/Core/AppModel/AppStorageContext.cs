@@ -200,7 +200,7 @@ namespace Core.AppModel
             /// are not filtered out, so they count as well. Unlike most feed queries here, the join
             /// has no Expired filter.
             /// </summary>
-            static string _SqlListContactedContacts = " SELECT Identity.*, IdentityLink.LinkedIdentities " +
+            static string _SqlListContactedContacts = " SELECT DISTINCT Identity.*, IdentityLink.LinkedIdentities " +
                                             " FROM Identity" +
                                             " JOIN IdentityLink ON " + ColumnName<Identity>.QualifiedOf(x => x.Id) + "=" + ColumnName<IdentityLink>.Of(x => x.MasterIdentity) +
                                             " LEFT JOIN FeedMember ON " + ColumnName<Identity>.QualifiedOf(x => x.Id) + "=" + ColumnName<FeedMember>.Of(x => x.IdentityId) +
