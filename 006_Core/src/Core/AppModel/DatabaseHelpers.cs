@@ -498,12 +498,12 @@ namespace Core.AppModel
 			// convert old mimetype data to new blob source
 			{
 				var cmd = $"UPDATE {nameof(MBlobSource)} "
-				+ $"SET {ColumnName<MBlobSource>.Of(x => x.MimeType)}=? WHERE {ColumnName<MBlobSource>.Of(x => x.Id)}=? ";
+				+ $"SET {ColumnName<MBlobSource>.Of(x => x.MimeType)}=? WHERE {ColumnName<MBlobSource>.Of(x => x.BlobId)}=? ";
 				using (var cmdObj = db.CreatePreparedCommand(cmd))
 				{
-					// The columns are named from MBlob properties but read from the MBlobSource
-					// table, so the column names have to match between the two types.
-					var q = $"SELECT {ColumnName<MBlob>.Of(x => x.Id)}, {ColumnName<MBlob>.Of(x => x.OldMimeType)} FROM {nameof(MBlobSource)}";
+					// The columns are named from MBlob properties and read from the MBlob
+					// table, then written to the MBlobSource rows of that blob.
+					var q = $"SELECT {ColumnName<MBlob>.Of(x => x.Id)}, {ColumnName<MBlob>.Of(x => x.OldMimeType)} FROM {nameof(MBlob)}";
 					foreach (var blob in db.Query<MBlob>(q))
 					{
 						cmdObj.BindArguments(blob.OldMimeType, blob.Id);
