@@ -20,6 +20,10 @@ namespace Core
 
         public static void ClearBitAtIndex(this BitArray bitArray, int index)
         {
+            if (index >= bitArray.Length)
+            {
+                return;
+            }
             bitArray[index] = false;
             for (var i = index + 1; i < bitArray.Length; i++)
             {
