@@ -80,7 +80,10 @@ namespace Core
 			// The handler is told only after the user dismisses the alert. The live context is
 			// expected to implement IReceivedChallengeHandler.
 			await PlatformTasks.AlertDialog (_Context, LocalizedReportedTitle, LocalizedReported);
-			(_ContextReference.Target as IReceivedChallengeHandler).OnGamerReported ();
+			var handler = _ContextReference.Target as IReceivedChallengeHandler;
+			if (handler != null) {
+				handler.OnGamerReported ();
+			}
 		}
 
 		/// <summary>
