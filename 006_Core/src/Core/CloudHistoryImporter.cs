@@ -132,6 +132,8 @@ namespace Core
 		{
 			cancellationToken.ThrowIfCancellationRequested();
 			var phases = new[] { (Func<CancellationToken,ICloudRestore,Task>) 
+				((ct,provider) => this.UpdateDirectoryList(ct, provider)),
+				(Func<CancellationToken,ICloudRestore,Task>)
 				((ct,provider) => this.UpdateFeedMapping(ct, provider, targetFeedIdentifier)) };
 			await RunPhases(cancellationToken, phases);
 		}
@@ -374,12 +376,16 @@ namespace Core
 			var rawBytes = await provider.GetContentAsBytes (bundle.PathIdentifier, ct);
 
 			var slice = JsonUtils.DeserializeObject<HistorySliceBlob> (Encoding.UTF8.GetString (rawBytes));
-			// Null, or an empty message list, ends the batch without setting Imported, so the same
-			// bundle is returned again on the next call.
+			// Null, or an empty message list, ends the batch after setting Imported, so the same
+			// bundle is not returned again on the next call.
 			if (slice == null || slice.Messages.Count == 0) {
 				// Non-SII formatted file, skip
 				string text = (slice == null) ? "expected" : "0 messages";
 				Logger.WriteLine ("Expected {0} messages but got null", text);
+				bundle.Imported = CommonUtils.CurrentTimeMillis ();
+				await Pipeline.SharedInstance.Client.MessageProcessor.ProcessActionAsync((storage, commit) => {
+					storage.UpdateObject (bundle);
+				});
 				return;
 			}
 
