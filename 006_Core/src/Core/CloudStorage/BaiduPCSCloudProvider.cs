@@ -357,7 +357,7 @@ namespace Core.CloudStorage
 					Size = !file.IsDir ? file.BlockList.Count * OutChunk.KChunkSize : -1,
 					Created = CloudFileInfo.ParseBaiduTimeStamp(file.Ctime),
 					LastModified = CloudFileInfo.ParseBaiduTimeStamp(file.Mtime),
-					MD5 = !file.IsDir ? file.BlockList[0] : null
+					MD5 = !file.IsDir && file.BlockList.Count > 0 ? file.BlockList[0] : null
 				};
 				ret.Add(info);
 			}
