@@ -373,7 +373,7 @@ namespace Core
                     using (var ms = new MemoryStream((int) stream.Length))
                     {
                         stream.CopyTo(ms);
-                        return ms.GetBuffer();
+                        return ms.Length == ms.Capacity ? ms.GetBuffer() : ms.ToArray();
                     }
                 }
             else
