@@ -73,7 +73,7 @@ namespace Core
 			bool ok = await ContactManager.Instance.FindFriends (ctx, ContactImportMode, false, true);
 
 			if (ok && InitialName == null) {
-				AppPreferences.Load().Edit().Set("showSayhiScreen", true);
+				AppPreferences.Load().Edit().Set("showSayhiScreen", true).Save();
 			}
 			return ok;
 		} 
