@@ -75,5 +75,18 @@ namespace Tests.Core
             Assert.Empty(canvas.Entities());
             Assert.False(canvas.HasChanges());
         }
+
+        [Fact]
+        public void BringToFrontPutsTheSelectedMiddleEntityOnTop()
+        {
+            var canvas = NewCanvas();
+            canvas.AddTextEntity(new Vec2(50, 50), 1f, new Vec2(40, 10), "a", "Sans", new Vec4());
+            canvas.AddTextEntity(new Vec2(90, 90), 1f, new Vec2(40, 10), "b", "Sans", new Vec4());
+            canvas.AddTextEntity(new Vec2(130, 130), 1f, new Vec2(40, 10), "c", "Sans", new Vec4());
+            canvas.SelectedEntity = canvas.Entities()[1];
+
+            Assert.True(canvas.BringEntityToFront());
+            Assert.Equal(new[] { "a", "c", "b" }, canvas.Entities().Cast<TextEntity>().Select(t => t.Text));
+        }
     }
 }

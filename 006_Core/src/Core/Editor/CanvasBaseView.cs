@@ -520,13 +520,7 @@ namespace Core.Editor{
 			if(SelectedEntity != null && CanvasData.Entities.Count > 1) {
 				int index = CanvasData.Entities.IndexOf(SelectedEntity);
 
-				EditorAction action;
-				// The actions are chosen by index: BringToFront only at index 0, SendToBack for
-				// any other index.
-				if (index == 0)
-				    action = new BringToFront(index);
-				else
-				    action = new SendToBack(index);
+				EditorAction action = new BringToFront(index);
 				AddAction(action, true);
 				return true;
 			}
