@@ -55,6 +55,7 @@ namespace Core
                         using (var stream = await httpResponse.Content.ReadAsStreamAsync().ConfigureAwait(false))
                         {
                             await stream.CopyToAsync(fs).ConfigureAwait(false);
+                            fs.Dispose();
                             var info = new FileInfo(blobPath);
 
                             // File.Move fails when the target exists, so a copy written by a
@@ -106,6 +107,7 @@ namespace Core
                         using (var stream = await httpResponse.Content.ReadAsStreamAsync().ConfigureAwait(false))
                         {
                             await stream.CopyToAsync(fs).ConfigureAwait(false);
+                            fs.Dispose();
                             var info = new FileInfo(blobPath);
 
                             if (File.Exists(blobPath))
