@@ -32,9 +32,9 @@ namespace Core
 			var page_states = await YeouijuContext.MessagingClient.PipelineInstance.StorageStub.GetPageStatesAsync(feed_key);
 
 			// Only pages older than twelve hours count toward the cutoff; the smallest such
-			// timestamp plus one becomes min_time. Min throws on an empty sequence, so a feed with
-			// no page older than twelve hours fails here.
-			var min_time = page_states.Where (x => x.Timestamp < JavaMilliTime.Now - 12 * 60 * 60 * 1000L).Min (x => x.Timestamp) + 1;
+			// timestamp becomes min_time. A feed with no page older than twelve hours gets a
+			// cutoff of zero.
+			var min_time = page_states.Where (x => x.Timestamp < JavaMilliTime.Now - 12 * 60 * 60 * 1000L).Select (x => x.Timestamp).DefaultIfEmpty ().Min ();
 
 			var binding = AppContext.Storage;
 
@@ -66,8 +66,7 @@ namespace Core
 					// length, so page ordering by time survives anonymisation.
 					var new_page_key = PageTimeKey.Explicit(page_timekey.Timestamp, CommonUtils.RandomBytes(page_timekey.Key.Length)).ToString();
 					// Only pages whose timestamp is at or after min_time have their messages
-					// rewritten. Pages at or before the oldest stale page are written out with
-					// their original identities, keys and ids.
+					// rewritten. The oldest stale page is itself at min_time, so it is rewritten too.
 					if(page_timekey.Timestamp >= min_time){
 						//this is a full JSON object
 
@@ -83,9 +82,9 @@ namespace Core
 					// 21 random characters. Entries therefore sort by page time, and the random
 					// tail keeps two pages with the same timestamp from colliding.
 					var bucket = "msm" + GeneralUtils.IntToSortableString(page_timekey.Timestamp, 15) + GeneralUtils.RandomId(rand, 21);
-					// The entry length is content.Length in UTF-16 characters while the writer
-					// emits UTF-8 bytes, so the two agree only for ASCII content.
-					archive.AddEntry(new ZipEntry("FeedPage_" + bucket+ ".json", ZipEntryType.File, content.Length, w => { 
+					// The entry length is the UTF-8 byte count of content, matching what the
+					// writer emits.
+					archive.AddEntry(new ZipEntry("FeedPage_" + bucket+ ".json", ZipEntryType.File, Encoding.UTF8.GetByteCount(content), w => { 
 						var bytes = Encoding.UTF8.GetBytes(content);
 						w(bytes, 0, bytes.Length);
 					}));
