@@ -1427,6 +1427,7 @@ namespace Core
                 // state event.
                 if (!IsAttached)
                 {
+                    _SyncState = HistorySyncState.None;
                     return;
                 }
 
