@@ -203,9 +203,12 @@ namespace Core
 		protected async void PromptFeedLeave(INativeBinding ctx, long feedId)
 		{
 			var confirmDialogTitle = Vernacular.Catalog.GetString("Leave {0}?", "{0} is the name of a chat.");
-			// There is no null check here, so a chat that has since been deleted throws when its
-			// name is read.
+			// A chat that has since been deleted is reported instead of having its name read.
 			var feed = App.Shared.Storage.Locked(sc => sc.GetObjectById<Feed>(feedId));
+			if (feed == null) {
+				PlatformTasks.Toast (ctx, Vernacular.Catalog.GetString ("Chat not found!", "This chat cannot be found in our system... maybe it doesn't exist anymore"), false);
+				return;
+			}
 			var confirmDialogTitleString = Vernacular.Catalog.Format(confirmDialogTitle, feed.Name);
 			var confirmDialogBody = Vernacular.Catalog.Format(
 				Vernacular.Catalog.GetString("Are you sure you want to leave the chat '{0}'?  You will not receive future messages for this chat.",
