@@ -147,6 +147,7 @@ namespace Core
                 }
                 catch(GarteviaException e)
                 {
+                    plz2wait.TrySetCanceled();
                     ShareNearbyFailure(e);
                     return;
                 }

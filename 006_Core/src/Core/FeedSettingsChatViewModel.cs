@@ -279,6 +279,7 @@ namespace Core
                             (_Feed.Id, GpsBroadcaster.DefaultHotspotName);
 				}
 			} catch (GarteviaException e) {
+				spinner.TrySetResult (true);
 				ShareNearbyFailure (ctx, e);
 				return;
 			}

@@ -204,6 +204,7 @@ namespace Core.Screens
 				}
 			}
 			catch(GarteviaException e) {
+				spinner.TrySetResult(true);
 				ShareNearbyFailure(e);
 				return;
 			}
