@@ -125,7 +125,10 @@ namespace Core
 		/// </summary>
 		public bool HasOwnedIdentity {
 			get {
-				var feed = App.Shared.Storage.Locked (sc => sc.GetObjectByKey<Feed> (Feed.Identifier));
+				var cached = Feed;
+				if (cached == null)
+					return false;
+				var feed = App.Shared.Storage.Locked (sc => sc.GetObjectByKey<Feed> (cached.Identifier));
 				if (feed == null)
 					return false;
 				return feed.HasWriteAccess;
