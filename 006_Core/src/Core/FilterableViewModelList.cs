@@ -76,10 +76,14 @@ namespace Core
                 // ref cannot cross an await directly, but the lambda captures the local;
                 // appliedFilter is read only after the task finishes.
                 var result = await Task.Run(() => DoFilter(filter, token, ref appliedFilter), token);
-                this.Items = result;
-                // Remembering the applied filter lets the next, longer query narrow the current
-                // Items instead of rescanning AllItems.
-                this._AppliedFilter = appliedFilter ? filter : null;
+                lock (SyncLock)
+                {
+                    token.ThrowIfCancellationRequested();
+                    this.Items = result;
+                    // Remembering the applied filter lets the next, longer query narrow the current
+                    // Items instead of rescanning AllItems.
+                    this._AppliedFilter = appliedFilter ? filter : null;
+                }
             }
             catch (OperationCanceledException)
             {
