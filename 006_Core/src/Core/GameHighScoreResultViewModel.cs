@@ -62,13 +62,13 @@ namespace Core {
 				// told and the screen is left.
 				if(_GameId == null)
 				{
+					TryCloseFindingDialog();
 					await PlatformTasks.AlertDialog(
 						ctx,
 						Catalog.GetString("Game Error!"),
 						Catalog.GetString("GameId could not be found because the token was not passed back correctly."),
 						null
 					);
-					TryCloseFindingDialog();
 					ctx.Leave();
 					return;
 				}
@@ -76,7 +76,9 @@ namespace Core {
 				if (_Game == null)
 				{
 					Logger.WriteLine("GameLeaderboardFragment::UpdateViewAfterLocation():: Could not find a valid game in the local database given the game's ldItemId");
+					TryCloseFindingDialog();
 					ctx.Leave();
+					return;
 				}
 			}
 			var cl = GamesUtil.CurrentLocation;
