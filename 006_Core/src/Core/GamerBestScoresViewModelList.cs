@@ -19,8 +19,8 @@ namespace Core
         bool? _IsUserOptedIn;
         GamesListViewModel _GamesListViewModel;
         /// <summary>
-        /// Counts only games that returned a ranked score. The count is never reset, so each reload
-        /// adds to it.
+        /// Counts only games that returned a ranked score. The count is reset at the start of each
+        /// reload.
         /// </summary>
         int _CountOfGamePlayedItems;
 
@@ -110,6 +110,8 @@ namespace Core
         {
             var list = new List<GameScoreItem> ();
             int indexCount = 0;
+            Items = new List<GameScoreItem> ();
+            _CountOfGamePlayedItems = 0;
             // The last stored location goes with each score request.
             var location = GamesUtil.CurrentLocationIgnoreInvalid;
 
