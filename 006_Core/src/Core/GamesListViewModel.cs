@@ -84,13 +84,15 @@ namespace Core
 				var j = b.IndexOf (_Filter, StringComparison.OrdinalIgnoreCase);
 
 				// Names that contain the filter sort first, and earlier matches come before later
-				// ones. When x's match is not earlier, the names are compared alphabetically.
+				// ones. When both matches are at the same position, the names are compared alphabetically.
 				if (i != -1) {
 					if (j == -1) {
 						return -1;
 					} else {
 						if (i < j) {
 							return -1;
+						} else if (i > j) {
+							return 1;
 						} else {
 							return String.Compare (a, b, StringComparison.OrdinalIgnoreCase);
 						}
