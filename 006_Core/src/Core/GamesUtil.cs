@@ -192,8 +192,9 @@ namespace Core
             // nothing was ever stored, both coordinates are the -999 sentinel.
             loc.Time = DateTime.Now;   // even though we are using old location, this is now a new location since the model of fetching is different
             // Going through the setter persists the coordinates and the new time. A -999 latitude
-            // written here still reads back as "no location".
-            CurrentLocation = loc; // save since we are sliding time
+            // is not written here, so it still reads back as "no location".
+            if (lat != -999)
+                CurrentLocation = loc; // save since we are sliding time
             return loc;
         }
         #endregion
