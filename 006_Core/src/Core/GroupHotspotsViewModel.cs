@@ -188,6 +188,7 @@ namespace Core
 		private readonly bool _IgnoreJoined;
 		private IHotspotsNativeBinding _NativeContext;
 		private Geolocator _Geolocator;
+		private EventHandler<PositionEventArgs> _PositionHandler;
 
 		public GroupHotspotViewModelList (IHotspotsNativeBinding context) : base(null)
 		{
@@ -218,6 +219,10 @@ namespace Core
 			LocationMonitor.SharedInstance.NoLongerMonitoring ();
 			if (_Geolocator != null) {
 				_Geolocator.StopListening ();
+				if (_PositionHandler != null) {
+					_Geolocator.PositionChanged -= _PositionHandler;
+					_PositionHandler = null;
+				}
 			}
 		}
 
@@ -270,9 +275,10 @@ namespace Core
 					PlatformTasks.AlertDialog (ctx, Catalog.GetString ("Uh Oh"), Catalog.GetString ("Couldn't identify your location.","https://translations.example/translation/2014_June_V1/GroupHotspotsHtmlProvider_97.jpg"));
 			}, TaskContinuationOptions.NotOnRanToCompletion);
 
-			// A new handler is added on every call and none are ever removed, so repeated calls
-			// fire NearbyChanged several times per position.
-			_Geolocator.PositionChanged += new EventHandler<PositionEventArgs>( 
+			// Any handler from an earlier call is removed first, so only one is attached at a time.
+			if (_PositionHandler != null)
+				_Geolocator.PositionChanged -= _PositionHandler;
+			_PositionHandler = new EventHandler<PositionEventArgs>( 
 				(sender, args) => {
 					Location myLocation = new Location();
 					myLocation.Lat = args.Position.Latitude;
@@ -287,6 +293,7 @@ namespace Core
 						}
 					}
 			});
+			_Geolocator.PositionChanged += _PositionHandler;
 
 			if (! _Geolocator.IsListening) {
 				// Minimum time 0 and minimum distance 10 meters between position events.
