@@ -81,6 +81,11 @@ namespace Core.Http {
 							completion.SetResult(null);
 						} catch (Exception e) {
 							Logger.WriteLine("Failed starting http server: {0}", e);
+							// A failed Start closes the listener, so the next attempt needs a new one.
+							if (_Starting) {
+								_Listener = new HttpListener();
+								_Listener.Prefixes.Add(BaseUrl + "/");
+							}
 						}
 						if (_Started) {
 							timer.Change(Timeout.Infinite, Timeout.Infinite);
