@@ -202,7 +202,7 @@ namespace Core
 		/// <summary>
 		/// Returns the cached list object when present, so callers that change it also change the
 		/// cache. If the file is missing, an empty list is created. If reading fails, an empty list
-		/// is cached without initializing Images.
+		/// is cached.
 		/// </summary>
 		private YJLibraryImageList ReadStickerList(CustomStickerCategories category)
 		{
@@ -219,6 +219,7 @@ namespace Core
 					}
 				} catch (Exception) {
 					Logger.WriteLine ("Failed to read recent sticker!");
+					stickerList.Images = new List<YJLibraryImage> ();
 				}
 			} else {
 				stickerList.Images = new List<YJLibraryImage> ();
