@@ -2,6 +2,7 @@ namespace Core.MapService
 {
     using System;
     using System.Collections.Generic;
+    using System.Globalization;
     using System.Linq;
 
     /// <summary>
@@ -77,7 +78,7 @@ namespace Core.MapService
             ps.Add(new KeyValuePair<string, string>("size", string.Format("{0}x{1}", width, height)));
             // The converted pair is formatted once and reused, so the map center and the marker
             // always fall on the same point.
-            string latLngStr = string.Format("{0},{1}", gg_lat, gg_lon);
+            string latLngStr = string.Format(CultureInfo.InvariantCulture, "{0},{1}", gg_lat, gg_lon);
             ps.Add(new KeyValuePair<string, string>("center", latLngStr));
             // The marker value is the style, then "|", then the location, for example
             // "color:red|lat,lon".
