@@ -174,6 +174,8 @@ namespace Core.Messaging
 			bool needToCommit = !DatabaseConnection.IsInTransaction;
 			if (needToCommit)
 				DatabaseConnection.BeginTransaction(); // so we save on flushes, etc
+			try
+			{
 
 			// Deletes run first, then inserts, then updates. Only deleted and updated types are
 			// sent to other contexts, because inserts do not make any cached copy stale.
@@ -200,6 +202,17 @@ namespace Core.Messaging
 
 			if (needToCommit)
 				DatabaseConnection.Commit();
+			}
+			catch
+			{
+				if (needToCommit)
+					DatabaseConnection.Rollback();
+				_PendingDeletes.Clear();
+				_PendingInserts.Clear();
+				_PendingUpdates.Clear();
+				BatchUpdates = false;
+				throw;
+			}
 
 			// Raised after the commit, so another context that reloads on the flag reads committed
 			// rows. The sender skips its own notification.
@@ -273,6 +286,7 @@ namespace Core.Messaging
 			else
 			{
 				DatabaseConnection.Update(thing);
+				InvalidateCaches(this, new CacheInvalidationEventArgs { Types = new HashSet<Type> { type ?? thing.GetType() } });
 			}
 		}
 
@@ -301,8 +315,8 @@ namespace Core.Messaging
 					_PendingDeletes.AddObject(thing, type);
 				}
 
-				// During a batch the object leaves this context's cache now. Outside a batch the
-				// cache is left untouched.
+				// During a batch the object leaves this context's cache now. Outside a batch it
+				// leaves the cache right after the delete.
 				DatabaseTypeLRU dtl;
 				if (_TypeCaches.TryGetValue(type, out dtl))
 				{
@@ -312,6 +326,12 @@ namespace Core.Messaging
 			else
 			{
 				DatabaseConnection.Delete(thing);
+				if (type == null)
+					type = thing.GetType();
+				DatabaseTypeLRU dtl;
+				if (_TypeCaches.TryGetValue(type, out dtl))
+					dtl.RemoveObject(thing, type);
+				InvalidateCaches(this, new CacheInvalidationEventArgs { Types = new HashSet<Type> { type } });
 			}
 		}
 
