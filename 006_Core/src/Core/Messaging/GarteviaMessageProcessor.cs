@@ -135,6 +135,7 @@ namespace Core.Messaging
                 var tcs = new TaskCompletionSource<object>();
                 var sampleTask = tcs.Task.ContinueWith(t =>
                 {
+                    t.GetAwaiter().GetResult();
                 });
 
                 try
@@ -144,7 +145,7 @@ namespace Core.Messaging
                     _Storage.BeginChanges();
                     persistentProc.BeginBatch(_Storage, sampleTask);
 
-                    _ActionProcessingTimer.Start();
+                    _ActionProcessingTimer.Restart();
                     while (true)
                     {
                         Action<YeouijuStorageContext, Task> lump;
@@ -170,8 +171,7 @@ namespace Core.Messaging
                         }
 
                         // Caps a batch at about 200 ms of action time; whatever remains is handled
-                        // on the next pass. _ActionProcessingTimer is never reset, so once its
-                        // total passes 200 ms each batch after that runs a single action.
+                        // on the next pass. _ActionProcessingTimer is restarted for each batch.
                         if (_ActionProcessingTimer.ElapsedMilliseconds > 200)
                             break;
                     }
@@ -196,9 +196,9 @@ namespace Core.Messaging
                 } catch (Exception ex)
                 {
                     Logger.WriteLine("SEVERE: Error saving processing batch\n{0}", ex);
-                    // The commit signal completes even when saving fails, so waiters are released
-                    // and continuations still run.
-                    tcs.SetResult(null);
+                    // The commit signal faults when saving fails, so waiters are released with the
+                    // error and continuations still run.
+                    tcs.SetException(ex);
                 } finally
                 {
                     _BatchTimer.Stop();
@@ -373,7 +373,10 @@ namespace Core.Messaging
                         action(storage, commit);
                         commit.ContinueWith(t =>
                         {
-                            completion.SetResult(null);
+                            if (t.IsFaulted)
+                                completion.SetException(t.Exception.InnerExceptions);
+                            else
+                                completion.SetResult(null);
                         }).DieOnException();
                     } catch (Exception ex)
                     {
