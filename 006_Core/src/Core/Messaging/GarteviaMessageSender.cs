@@ -163,6 +163,9 @@ namespace Core.Messaging
 						// Take the first item from the queue.
 						lock (_MessagesToSend)
 						{
+							// Abort may have emptied the list since the wait loop saw work.
+							if (_MessagesToSend.Count == 0)
+								continue;
 							next = _MessagesToSend.First.Value;
 							_MessagesToSend.RemoveFirst();
 						}
