@@ -283,6 +283,14 @@ namespace Tests.Core
         }
 
         [Fact]
+        public void AGiftLinkWhosePinTheServiceRefusesSaysTheItemWasNotAdded()
+        {
+            var open = "open omlet://item/add?pin=nosuchpin";
+            _Run.User.Input(open);
+            Assert.Contains("-- Toast: Failure: Item not added!", _Run.User.Settled(open, "-- Toast: Failure: Item not added!"));
+        }
+
+        [Fact]
         public void AMemberTheOwnerRemovesShowsRemovedByThemInTheirChat()
         {
             // A chat of the user's account with Lee Owner, made from its other device.

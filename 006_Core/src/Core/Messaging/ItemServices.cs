@@ -66,14 +66,15 @@ namespace Core.Messaging
             Grant = giftLinkGrantValue;
             try
             {
-                // Any call failure is swallowed and turns into a null result, which also shows no
-                // toast.
+                // Any call failure is logged and passed on to the queue so the request can be
+                // retried.
                 var response = await msgClient.Call<LDGetItemInfoResponse>(Request);
                 return response;
             }
             catch (Exception execption)
             {
                 Console.WriteLine("some gartevia exception error: " + execption.Message);
+                throw;
             }
             return null;
 
@@ -98,8 +99,8 @@ namespace Core.Messaging
         { }
 
         /// <summary>
-        /// Only a non-null LDGetItemInfoResponse reaches the store; any other result is dropped
-        /// silently.
+        /// Only a non-null LDGetItemInfoResponse reaches the store; a refused claim (an exception)
+        /// shows the failure toast, and any other result is dropped silently.
         /// </summary>
         public void RequestCompleted(object result, YeouijuStorageContext store, Task commit)
         {
@@ -107,7 +108,7 @@ namespace Core.Messaging
             if (result == null)
             { return; }
 
-            if (!(result is LDGetItemInfoResponse))
+            if (!(result is LDGetItemInfoResponse) && !(result is Exception))
             {
                 return;
             }
@@ -116,13 +117,13 @@ namespace Core.Messaging
 
             // Items already stored are only re-pinned; new ones are inserted with their blobs made
             // permanent.
-            bool alreadyHave = ItemUtils.AlreadyHave(response, store);
+            bool alreadyHave = response != null && ItemUtils.AlreadyHave(response, store);
             bool commitChange = false;
             if (alreadyHave)
             {
                 commitChange = EnableIfInDatabase(response, store, commit);
             }
-            else
+            else if (response != null)
             {
                 commitChange = InsertIntoDatabase(response, store, commit);
 
