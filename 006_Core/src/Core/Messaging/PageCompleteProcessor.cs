@@ -47,7 +47,7 @@ namespace Core.Messaging
                     storage.UpdateObject(page, null);
                 }
             }
-            else
+            else if (page != null)
             {
                 // An update is written only when the change key actually differs, and this branch
                 // needs the page to exist.
