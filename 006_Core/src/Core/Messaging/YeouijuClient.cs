@@ -310,7 +310,7 @@ namespace Core.Messaging
 					var newDeviceToken = System.Linq.Enumerable.FirstOrDefault<string>(YJTokenHeaderValues);
 
 					// Changing the token also clears the cached authorization header.
-					if (!currentDeviceToken.Equals(newDeviceToken))
+					if (!string.Equals(currentDeviceToken, newDeviceToken))
 					{
 						// This will also reset our _AuthorizationHeader to null so it can be recalculated
 						DeviceToken = newDeviceToken;
