@@ -210,9 +210,9 @@ namespace Core.Messaging {
                     int batchCount = 0;
                     int totalCount = 0;
                     var pageCompletion = new TaskCompletionSource<object>();
-                    // Handed to processors and actions as the commit signal. It completes even
-                    // when the batch throws, because pageCompletion is always set.
-                    var storageTask = pageCompletion.Task.ContinueWith(t => {});
+                    // Handed to processors and actions as the commit signal. It faults when the
+                    // batch throws, because pageCompletion is then given the exception.
+                    var storageTask = pageCompletion.Task;
                     
                     try {
                         _BatchTimer.Restart();
@@ -428,10 +428,10 @@ namespace Core.Messaging {
                     }
                     catch (Exception innerEx) {
                         // A failed batch is logged and dropped. Objects already dequeued are not
-                        // re-queued, and pageCompletion is still set so waiters on the commit are
-                        // released.
+                        // re-queued, and pageCompletion is faulted so waiters on the commit are
+                        // released and see the failure.
                         Logger.WriteLine("SEVERE: Error saving processing batch\n{0}", innerEx);
-                        pageCompletion.SetResult(null);
+                        pageCompletion.TrySetException(innerEx);
                     }
                     finally {
                         _BatchTimer.Stop();
@@ -539,7 +539,10 @@ namespace Core.Messaging {
                         action(storage, commit);
                         // The returned task completes only after the commit, not when the action
                         // returns. An exception thrown by the action faults it before the commit.
-                        commit.ContinueWith(t => completion.SetResult(null)).DieOnException();
+                        commit.ContinueWith(t => {
+                            if (t.IsFaulted) completion.SetException(t.Exception.InnerException);
+                            else completion.SetResult(null);
+                        }).DieOnException();
                     } catch (Exception ex) {
                         completion.SetException(ex);
                     }
@@ -576,7 +579,8 @@ namespace Core.Messaging {
                 storage.InsertObject(otp);
 
                 commit.ContinueWith(t => {
-                    ProcessOutboundPersistent(obj);
+                    if (t.Status == TaskStatus.RanToCompletion)
+                        ProcessOutboundPersistent(obj);
                 }).DieOnException();
             });
         }
