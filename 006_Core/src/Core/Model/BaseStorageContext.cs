@@ -188,6 +188,9 @@ namespace Core.Model
                 DatabaseConnection.BeginTransaction();
             }
 
+            try
+            {
+
             // Deletes run first, then inserts, then updates; inserted types are not added to
             // changedTypes, so other contexts' caches are only marked stale for deleted or updated
             // types.
@@ -215,6 +218,19 @@ namespace Core.Model
                     DatabaseConnection.FillQuickIndex(o);
                     DatabaseConnection.Update(o);
                 }
+            }
+            }
+            catch
+            {
+                if (tx)
+                {
+                    DatabaseConnection.Rollback();
+                }
+                _PendingDeletes.Clear();
+                _PendingInserts.Clear();
+                _PendingUpdates.Clear();
+                this.BatchUpdates = false;
+                throw;
             }
 
             // Pending maps are cleared before the commit, so if Commit throws, the queued changes
