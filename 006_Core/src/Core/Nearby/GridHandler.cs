@@ -163,7 +163,7 @@ namespace Core.Nearby
             // point in the same degree band uses the same scale. Math.Cos works in radians.
             bottomLat = (int)bottomLat;
             bottomLat += 0.5;
-            double LengthOfDegreeInMetersLat = 40074784.20772212 * Math.Cos(bottomLat) / 360.0;
+            double LengthOfDegreeInMetersLat = 40074784.20772212 * Math.Cos(bottomLat * Math.PI / 180.0) / 360.0;
             double tempLat = x;
             // The whole-degree part (flPoint) is set aside and added back after snapping, so the
             // grid only works on the fractional part.
