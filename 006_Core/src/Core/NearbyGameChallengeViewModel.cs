@@ -229,7 +229,8 @@ namespace Core
 			// The context is expected to implement INearbyGameChallengeHandler, which moves the
 			// screen on to the next gamer after a report.
 			var t = _ContextReference.Target as INearbyGameChallengeHandler;
-			t.ReportAndNextGamer ();
+			if (t != null)
+				t.ReportAndNextGamer ();
 		}
 		public async Task<long> GetChallengesCount (string account)
 		{
