@@ -322,6 +322,8 @@ namespace Core
 						if (item.SystemMutableContainer.AppInfoSystemMutable.PublishedState != PublishedState.Deleted.ToString())
 						{
 							//exist our just update our lists...
+							// The stored icon link is read before the Json below is reassigned.
+							string existingIconLink = exist.AppInfo.UserMutableContainer.AppInfoUserMutable.IconBlobLinkString;
 							exist.Json = json;
 							exist.LastModified = item.SystemMutableContainer.AppInfoSystemMutable.LastModifiedTimestamp.GetValueOrDefault();
 
@@ -329,7 +331,7 @@ namespace Core
 							// The icon is refetched only when the stored item already had an icon
 							// link and the new one differs. A stored item that had no icon keeps
 							// its ThumbnailHash as it was.
-							if (exist.AppInfo.UserMutableContainer.AppInfoUserMutable.IconBlobLinkString != null && appInfo.IconBlobLinkString != exist.AppInfo.UserMutableContainer.AppInfoUserMutable.IconBlobLinkString)
+							if (existingIconLink != null && appInfo.IconBlobLinkString != existingIconLink)
 							{
 								byte[] thumbnail = ensureItemImage(appInfo.IconBlobLinkString, null, Constants.MIMETYPE_PNG, storage);
 								exist.ThumbnailHash = thumbnail;
@@ -432,15 +434,15 @@ namespace Core
 						if (item.SystemMutableContainer.StickerPackInfoSystemMutable.PublishedState != PublishedState.Deleted.ToString())
 						{
 							//exist our just update our lists...
+							// The first sticker of the stored pack is read before the Json below is
+							// reassigned. The tray image is recached only when its link changes, and
+							// the returned hash is stored on the item.
+							var existingStickers = exist.StickerPackInfo.UserMutableContainer.StickerPackInfoUserMutable.Stickers;
+							string existingThumbnailLink = (existingStickers != null && existingStickers.Count > 0 && existingStickers[0] != null) ? existingStickers[0].ThumbnailBlobLinkString : null;
 							exist.Json = json;
 							exist.LastModified = item.SystemMutableContainer.StickerPackInfoSystemMutable.LastModifiedTimestamp.GetValueOrDefault();
 							//if there is any stickers check if its tray image and main image are up to date
 							LDStickerPackInfoUserMutable info = item.UserMutableContainer.StickerPackInfoUserMutable;
-							// Reads the first sticker of the stored pack before the Json above is
-							// reassigned only if StickerPackInfo is computed when read. The tray
-							// image is recached only when its link changes. The returned hash is
-							// not stored on the item.
-							string existingThumbnailLink = exist.StickerPackInfo.UserMutableContainer.StickerPackInfoUserMutable.Stickers[0].ThumbnailBlobLinkString;
 							if (info.Stickers.Count > 0 &&
 								info.Stickers[0] != null &&
 								info.Stickers[0].ThumbnailBlobLinkString != null &&
@@ -448,6 +450,7 @@ namespace Core
 							{
 								//store the tray image if its different than the local version
 								byte[] thumbnail = ensureItemImage(info.Stickers[0].ThumbnailBlobLinkString, info.Stickers[0].ThumbnailDecryptedHash, Constants.MIMETYPE_PNG, storage);
+								exist.ThumbnailHash = thumbnail;
 							}
 							storage.UpdateObject(exist);
 							
