@@ -827,7 +827,7 @@ namespace Core
                         // answering no does nothing.
                         if (!t.IsCanceled && t.Result) {
                             Intent settingsIntent = new Intent(global::Android.Provider.Settings.ActionLocationSourceSettings);
-                            NativeBinding.GetContext().StartActivity(settingsIntent);
+                            Dispatch(b => b.GetContext().StartActivity(settingsIntent));
                         }
                     }
                 )
