@@ -815,10 +815,10 @@ namespace Core
             int nsampbytes = 0;
             while (!cancellation.IsCancellationRequested && i < caff.RawData.Length)
             {
-                // The final packet may be shorter than bytesPerPacket. ByteToShortArray still
-                // fills the whole samples array, so it reads past the block end into the following
-                // bytes.
+                // The final packet may be shorter than bytesPerPacket. Such a partial packet
+                // cannot fill the samples array, so playback stops before it.
                 var blockSize = Math.Min(bytesPerPacket, caff.RawData.Length - i);
+                if (blockSize < bytesPerPacket) break;
                 PlatformUtils.ByteToShortArray(caff.RawData, i, blockSize, true, samples);
                 decoder.decode(speech, samples, 1);
 
@@ -1991,7 +1991,7 @@ namespace Core
 
         /// <summary>
         /// Screen size in density-independent units, cached until InvalidateScreenRect clears the
-        /// width. Density is truncated to an int, so a density of 1.5 divides by 1.
+        /// width. The full fractional density is used, so a density of 1.5 divides by 1.5.
         /// </summary>
         public static RectangleF ScreenRect
         {
@@ -2002,8 +2002,8 @@ namespace Core
                 var metrics = Application.Context.Resources.DisplayMetrics;
                 _ScreenRect = new RectangleF()
                 {
-                    Width = (float)metrics.WidthPixels / (int)metrics.Density,
-                    Height = (float)metrics.HeightPixels / (int)metrics.Density
+                    Width = (float)metrics.WidthPixels / metrics.Density,
+                    Height = (float)metrics.HeightPixels / metrics.Density
                 };
                 return _ScreenRect;
             }
