@@ -35,6 +35,8 @@ namespace Core
 		{
 			var tcs = new TaskCompletionSource<bool>();
 			var identities = Contacts.SelectedIdentities();
+			try
+			{
 
 
 			// Contacts are handled one at a time; if a send fails, the rest are not reached and
@@ -52,6 +54,13 @@ namespace Core
 				{
 					apis.App.RemoveAddressBookEntryByIdentityId(item.Identity.Id);
 				});
+			}
+
+			}
+			catch (Exception ex)
+			{
+				tcs.TrySetException(ex);
+				return;
 			}
 
 			tcs.TrySetResult(true);
