@@ -34,7 +34,7 @@ namespace Core.Screens
 						var principals = JsonUtils.DeserializeObject<string[]>(Principal);
 						var parts = principals[0].Split(':');
 						if (parts[0] == "fb" ){  return "Facebook"; }
-						return parts[1];
+						return HttpUtility.HtmlEncode (parts[1]);
 					}
 					// Placeholder shown when the identity has no principal.
 					return "???"; 
