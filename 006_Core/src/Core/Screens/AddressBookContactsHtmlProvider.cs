@@ -123,6 +123,9 @@ namespace Core.Screens
 		{
 			_ = OSMTask.Factory.StartNew(() =>
 				{
+					var suggested = new List<AddressBookContact>();
+					var contacts = new List<AddressBookContact>();
+
 					//get the list of starred contacts
 					var starredContacts = PlatformUtils.GetStarredContacts(null);
 
@@ -162,19 +165,23 @@ namespace Core.Screens
 						contact.Raw = account.Identity;
 
 						if(starredContacts.Contains(account.Identity) || topContactedContacts.Contains(account.Identity)){
-							_Suggested.Add(contact);
+							suggested.Add(contact);
 						}
 						else{
-							_Contacts.Add(contact);
+							contacts.Add(contact);
 						}
 					}
 
 					// Only the non-suggested list is sorted. Suggested contacts keep database
 					// order.
-					_Contacts.Sort((first, second) => 
+					contacts.Sort((first, second) => 
 						{
 							return first.Name.CompareTo(second.Name);
 						});
+					lock(App.Shared.Storage){
+						_Suggested = suggested;
+						_Contacts = contacts;
+					}
 					//load the chunks
 					Load();
 				});
