@@ -170,8 +170,8 @@ namespace Core.Screens
 	/// </summary>
 	class IlbcRecordingThread {
 		private Thread _Thread;
-		private bool _StopRequested;
-		private bool _Cancelled;
+		private volatile bool _StopRequested;
+		private volatile bool _Cancelled;
 		private readonly TaskCompletionSource<string> _TaskCompletionSource;
 		private Stream _PcmSource;
 		private readonly iLBC.ilbc_encoder _Encoder;
@@ -200,8 +200,8 @@ namespace Core.Screens
 
 		public void RequestStop(bool cancelling)
 		{
-			_StopRequested = true;
 			_Cancelled = cancelling;
+			_StopRequested = true;
 		}
 		
 		private void Record ()
@@ -213,18 +213,21 @@ namespace Core.Screens
 			short[] pcmShortsIn = new short[_Encoder.ULP_inst.blockl];
 			short[] ilbcShortsOut = new short[_Encoder.ULP_inst.no_of_bytes/2];
 			byte[] ilbcBytesOut = new byte[_Encoder.ULP_inst.no_of_bytes];
+			int bytesFilled = 0;
 
 			while (!_StopRequested) {
-				var bytesRead = _PcmSource.Read(pcmBuffer, 0, pcmBuffer.Length);
-				// Short reads are dropped and not buffered, so their samples are lost; frames are
+				var bytesRead = _PcmSource.Read(pcmBuffer, bytesFilled, pcmBuffer.Length - bytesFilled);
+				bytesFilled += bytesRead;
+				// Short reads are buffered until a full block is collected; frames are
 				// only encoded from full blocks.
-				if (bytesRead < pcmBufferSizeBytes) {
+				if (bytesFilled < pcmBufferSizeBytes) {
 					continue;
 				}
+				bytesFilled = 0;
 
 				// The boolean flags are passed as shown; the byte order has to match what the
 				// encoder and the reader of the file expect.
-				PlatformUtils.ByteToShortArray(pcmBuffer, 0, bytesRead, true, pcmShortsIn); // to convert to raw input format that ilbc can interpret. (Shorts)
+				PlatformUtils.ByteToShortArray(pcmBuffer, 0, pcmBufferSizeBytes, true, pcmShortsIn); // to convert to raw input format that ilbc can interpret. (Shorts)
 				_Encoder.encode(ilbcShortsOut, pcmShortsIn); // ilbcShortsOut now contains the encoded ilbc data			
 				PlatformUtils.ShortArrToByteArr(ilbcShortsOut, ilbcBytesOut, true); // again - to convert into byte format that can be written to file.
 				_FileOutStream.Write(ilbcBytesOut, 0, ilbcBytesOut.Length);
