@@ -209,12 +209,13 @@ namespace Core.Screens
 						// after the previous one so batches reach the page in order, after
 						// ClearContacts.
 						if (((++count) % 20) == 0) {
-							peopleAndGroups.Contacts = builder.ToString ();
+							var batch = new PeopleAndGroups ();
+							batch.FilterVersion = peopleAndGroups.FilterVersion;
+							batch.Contacts = builder.ToString ();
 							// The builder is cleared right after the call below, so this batch's
-							// text must already be copied into the shared PeopleAndGroups. Later
-							// batches overwrite that same object's Contacts field.
+							// text must already be copied into its own PeopleAndGroups.
 							layout = layout.ContinueWith (delegate(Task t) {
-								ToUi.Invoke (this, "AppendContacts", peopleAndGroups);
+								ToUi.Invoke (this, "AppendContacts", batch);
 							});
 							builder.Clear ();
 						}
@@ -243,10 +244,10 @@ namespace Core.Screens
 
 		protected async Task FilterTask (string filterString, int version)
 		{
-			// Fewer than two characters clears the search: the short string is stored so Load
+			// Fewer than two characters clears the search: the stored string is emptied so Load
 			// rebuilds the unfiltered lists instead of filtering again.
 			if (filterString.Length < 2) {
-				_FilterString = filterString;
+				_FilterString = string.Empty;
 				Load ();
 				ToUi.Invoke (this, "Done");
 				return;
@@ -458,8 +459,8 @@ namespace Core.Screens
 		{
 			Binding.Dispatch (binding => {
 				ExceptionSupport.DieOnException (binding.FilterTask (filterString).ContinueWith (t => {
-					// A cancelled directory search sends neither results nor Done.
-					if (!t.IsCanceled) {
+					// A cancelled or failed directory search sends neither results nor Done.
+					if (!t.IsCanceled && !t.IsFaulted) {
 						// A directory answer that comes back after the user typed more is dropped.
 						if (version != _FilterVersion) {
 							return;
