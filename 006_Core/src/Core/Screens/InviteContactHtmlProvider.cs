@@ -82,10 +82,10 @@ namespace Core.Screens
 		}
 		
 		/// <summary>
-		/// The name is formatted in before catalog lookup, so the lookup key includes the contact's
-		/// name.
+		/// The template is looked up in the catalog first, and the contact's name is formatted in
+		/// afterwards.
 		/// </summary>
-		public string LocalizedWasInvited { get { return Catalog.GetString (Catalog.Format ("{0} was invited! You can send them messages now and they will see them when they get the app.", ContactName), "{0} is the name of the person being invited; https://assets.example/translation/2014_June_V1/InviteContactHtmlProvider_92.jpg"); } }
+		public string LocalizedWasInvited { get { return Catalog.Format (Catalog.GetString ("{0} was invited! You can send them messages now and they will see them when they get the app.", "{0} is the name of the person being invited; https://assets.example/translation/2014_June_V1/InviteContactHtmlProvider_92.jpg"), ContactName); } }
 		public string LocalizedInvite { get { return Catalog.GetString ("Invite"); } }
 		public string LocalizedStartChat { get { return Catalog.GetString ("Start Chatting", "https://assets.example/translation/2014_June_V1/InviteContactHtmlProvider_113.jpg"); } }
 		public string LocalizedLater { get { return Catalog.GetString ("Later", "https://assets.example/translation/2014_June_V1/InviteContactHtmlProvider_118.jpg"); } }
