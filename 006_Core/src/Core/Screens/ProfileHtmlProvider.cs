@@ -314,10 +314,9 @@ namespace Core.Screens
                             result = b.MemberCount.CompareTo(a.MemberCount);
                             if (result == 0)
                             {
-                                // Name can be null (SafeFeedName falls back to "Untitled"), and
-                                // calling CompareTo on a null b.Name throws inside Sort, which
-                                // lets the exception escape Load.
-                                result = b.Name.CompareTo(a.Name);
+                                // Name can be null (SafeFeedName falls back to "Untitled");
+                                // string.Compare orders a null name before any other name.
+                                result = string.Compare(b.Name, a.Name);
                             }
                         }
                         return result;
