@@ -147,6 +147,8 @@ namespace Core.Screens
             }
             // Unless we are asking for a specified category, choose the one we are going to show.
             var categoriesContent = new StickerCategoriesContent();
+            bool wasRecent = _Categories != null && _CurrentCategoryId == CategoryIdRecent;
+            bool wasCustom = _Categories != null && _CurrentCategoryId == CategoryIdCustom;
             if (_CollectionType == LibraryImagesCollection.CollectionType.Chattable){
                 _Categories = _LibraryImageCollection.Tags.Chattables.ToList();
             } else {
@@ -156,6 +158,10 @@ namespace Core.Screens
             }
           
             categoriesContent.Count = _Categories.Count;
+            if (wasRecent)
+                _CurrentCategoryId = CategoryIdRecent;
+            else if (wasCustom)
+                _CurrentCategoryId = CategoryIdCustom;
             // Width is reserved for three special buttons even though only tags that have a
             // thumbnail get a button; the strip is never narrower than the screen.
             int numberOfButtons = _Categories.Count + 3; // Store, Recent and Customs, no matter what
