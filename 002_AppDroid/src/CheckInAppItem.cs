@@ -102,7 +102,8 @@ namespace App.Droid
 			// result runs the OnlyOnRanToCompletion branch.
 			var geolocation_task = geolocator.GetPositionAsync (6000);
 			
-			geolocation_task.ContinueWith (t => {
+			// Ends the check-in when the position lookup, or the map fetch after it, fails.
+			Action<Task> failed = t => {
 				ExceptionSupport.LogAndIgnore(t);
 				
 				if(spinner.Task.IsCanceled)
@@ -123,7 +124,8 @@ namespace App.Droid
 						Vernacular.Catalog.GetString("Uh oh!"), 
 						Vernacular.Catalog.GetString("Your location couldn't be identified"));
 				});
-			}, TaskContinuationOptions.NotOnRanToCompletion);
+			};
+			geolocation_task.ContinueWith (failed, TaskContinuationOptions.NotOnRanToCompletion);
 
 			ExceptionSupport.DieOnException(geolocation_task.ContinueWith (t => {
 				if(spinner.Task.IsCanceled)
@@ -186,26 +188,7 @@ namespace App.Droid
 						_Activity.RequestedOrientation = _PreviousOrientation;
 						_PreviousOrientation = ScreenOrientation.Landscape;
 					});
-				}).ContinueWith(rt => {
-					ExceptionSupport.LogAndIgnore(rt);
-
-					if(spinner.Task.IsCanceled)
-						return;
-
-					spinner.TrySetResult(true);
-
-					new DispatchAdapter().Invoke( () => {
-						CheckIn(false, null, null, binding);
-
-						_Activity.RequestedOrientation = _PreviousOrientation;
-						_PreviousOrientation = ScreenOrientation.Landscape;
-
-						PlatformTasks.AlertDialog(
-							binding.Context, 
-							Vernacular.Catalog.GetString("Uh oh!"), 
-							Vernacular.Catalog.GetString("Your location couldn't be identified"));
-					});
-				}, TaskContinuationOptions.OnlyOnFaulted);
+				}).ContinueWith(failed, TaskContinuationOptions.OnlyOnFaulted);
 			}, TaskContinuationOptions.OnlyOnRanToCompletion));
 		}
 

@@ -1202,8 +1202,8 @@ namespace App.Droid {
 				// This runs only when the lookup faults, is cancelled or times out. If the user
 				// already cancelled the spinner, the spinner's own continuation has already called
 				// CheckIn(false). Returning here keeps the drawer from being closed twice and
-				// stops the alert from appearing.
-				locationTask.ContinueWith(t =>
+				// stops the alert from appearing. A failed map fetch ends the check-in the same way.
+				Action<Task> failed = t =>
 					{
 						ExceptionSupport.LogAndIgnore(t);
 						if(spinner.Task.IsCanceled) {
@@ -1216,8 +1216,8 @@ namespace App.Droid {
 							CheckIn(false, null, null, binding);
 							PlatformTasks.AlertDialog(binding.Context, Catalog.GetString("Uh oh!"), Catalog.GetString("Your location couldn't be identified"));
 						});
-					},
-					TaskContinuationOptions.NotOnRanToCompletion);
+					};
+				locationTask.ContinueWith(failed, TaskContinuationOptions.NotOnRanToCompletion);
 
 				// This runs only on success. DieOnException means an exception thrown in this
 				// continuation itself is not swallowed.
@@ -1246,16 +1246,7 @@ namespace App.Droid {
 								// map hash is null in that case.
 								new DispatchAdapter().Invoke(() => CheckIn(true, null, pos, binding));
 							}
-							catch(Exception e)
-							{
-								Logger.WriteLine("Checkin map load failed: {0}", e);
-								new DispatchAdapter().Invoke(() =>
-								{
-									CheckIn(false, null, null, binding);
-									PlatformTasks.AlertDialog(binding.Context, Catalog.GetString("Uh oh!"), Catalog.GetString("Your location couldn't be identified"));
-								});
-							}
-						});
+						}).ContinueWith(failed, TaskContinuationOptions.OnlyOnFaulted);
 					},
 					TaskContinuationOptions.OnlyOnRanToCompletion));
 			}
