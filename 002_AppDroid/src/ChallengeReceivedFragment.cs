@@ -123,7 +123,7 @@ namespace App.Droid
         /// </summary>
         public async void ProblemLoadingChallenge()
         {
-            await PlatformTasks.AlertDialog(this, Vernacular.Catalog.GetString("Oops!", "as in: Oops! there was a problem!"), Vernacular.Catalog.GetString("There was a problem loading this challenge.", "the system could not load a received game challenge"));
+            await PlatformTasks.AlertDialog(this, ChallengeReceivedViewModel.LocalizedOops, ChallengeReceivedViewModel.LocalizedThereWasAProblem);
             Activity.OnBackPressed();
         }
 

@@ -139,8 +139,8 @@ namespace Core
 		/// <summary>
 		/// The second argument is a translator note rather than an image reference.
 		/// </summary>
-		public string LocalizedOops { get { return Catalog.GetString ("Oops!", "as in: Oops! there was a problem!"); } }
-		public string LocalizedThereWasAProblem { get { return Catalog.GetString ("There was a problem loading this challenge.", "the system could not load a received game challenge"); } }
+		public static string LocalizedOops { get { return Catalog.GetString ("Oops!", "as in: Oops! there was a problem!"); } }
+		public static string LocalizedThereWasAProblem { get { return Catalog.GetString ("There was a problem loading this challenge.", "the system could not load a received game challenge"); } }
 
 		/// <summary>
 		/// Text such as "Challenge 1 time" or "Challenge 4 times".
