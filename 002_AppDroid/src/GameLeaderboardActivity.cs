@@ -41,9 +41,6 @@ namespace App.Droid
                 return;
             }
             
-            var profileToken = Intent.GetStringExtra("zaldaria.intent.extra.HIGH_SCORE_TOKEN");
-            // A score of 0 is used when the caller sends none.
-            var gameScore = Intent.GetLongExtra("zaldaria.intent.extra.GAME_SCORE", 0);
             if (OmletApp.IsTablet) {
                 RequestedOrientation = ScreenOrientation.Portrait;
             } else {
@@ -59,11 +56,7 @@ namespace App.Droid
             // it is only created the first time.
             var frag = FragmentManager.FindFragmentByTag (TagLeaderboard);
             if (frag == null) {
-                var bles = new Bundle ();
-                bles.PutString ("token", profileToken);
-                bles.PutLong ("score", gameScore);
-                frag = new GameLeaderboardFragment ();
-                frag.Arguments = bles;
+                frag = LeaderboardFragmentFor (Intent);
                 FragmentManager
                 .BeginTransaction ()
                     .Add (Resource.Id.MainContent, frag, TagLeaderboard)
@@ -75,15 +68,22 @@ namespace App.Droid
         {
             base.OnNewIntent(intent);
             Intent = intent;
+            FragmentManager
+            .BeginTransaction ()
+                .Replace (Resource.Id.MainContent, LeaderboardFragmentFor (intent), TagLeaderboard)
+                .CommitAllowingStateLoss ();
+        }
+
+        // The leaderboard of the score token and score the intent carries.
+        static GameLeaderboardFragment LeaderboardFragmentFor (Intent intent)
+        {
             var bles = new Bundle ();
             bles.PutString ("token", intent.GetStringExtra("zaldaria.intent.extra.HIGH_SCORE_TOKEN"));
+            // A score of 0 is used when the caller sends none.
             bles.PutLong ("score", intent.GetLongExtra("zaldaria.intent.extra.GAME_SCORE", 0));
             var frag = new GameLeaderboardFragment ();
             frag.Arguments = bles;
-            FragmentManager
-            .BeginTransaction ()
-                .Replace (Resource.Id.MainContent, frag, TagLeaderboard)
-                .CommitAllowingStateLoss ();
+            return frag;
         }
 
         public override bool OnOptionsItemSelected (IMenuItem item)
