@@ -796,9 +796,9 @@ namespace App.Droid {
                 if (!PlatformUtils.IsKindleFire)
                 {
                     // Location messages fetch their map thumbnail and crop it to a centred square.
-                    // The uncropped bitmap is recycled straight away. If the fetch fails, the
-                    // notification is still posted, with a null picture.
-                    if ((obj != null) && (obj.Type == "location")) {
+                    // The uncropped bitmap is recycled straight away. Without a thumbnail, or if the
+                    // fetch fails, the notification is still posted, with a null picture.
+                    if ((obj != null) && (obj.Type == "location") && (obj.ThumbnailHash != null)) {
                         Core.AppSupport.Shared.GetBlob(null, obj.ThumbnailHash, true).ContinueWith(r => {
                             Bitmap croppedObjPicture = null;
                             if (!r.IsCanceled && r.Exception == null) {

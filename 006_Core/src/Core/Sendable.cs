@@ -746,10 +746,10 @@ namespace Core
                     locObj.Obj.PlaceName = dict["placeName"] as string;
                 }
 				if (dict.ContainsKey("latitude")) {
-					locObj.Obj.Latitude = (double)dict ["latitude"];
+					locObj.Obj.Latitude = Convert.ToDouble(dict ["latitude"], System.Globalization.CultureInfo.InvariantCulture);
 				}
 				if (dict.ContainsKey ("longitude")) {
-					locObj.Obj.Longitude = (double)dict ["longitude"];
+					locObj.Obj.Longitude = Convert.ToDouble(dict ["longitude"], System.Globalization.CultureInfo.InvariantCulture);
 				}
 
 				if (dict.ContainsKey ("thumbnailData")) {
