@@ -233,9 +233,9 @@ namespace Core
 				// The upload runs on the thread pool. Failures are reported here by dialog, so
 				// nothing is returned to the caller.
 				Task.Run(async () => {
+					AppProgress progress = null;
 					try
 					{
-						AppProgress progress = null;
 						// progress is declared before it is assigned so the cancel callback can
 						// refer to the same instance.
 						progress = new AppProgress( 0, 
@@ -250,6 +250,7 @@ namespace Core
 						Logger.WriteLine("[Facebook] AlbumId: {0}", albumId);
 
 						int upload_index = 0;
+						Exception upload_error = null;
 						foreach (var pic in pictures)
 						{
 							try 
@@ -267,12 +268,15 @@ namespace Core
 							catch (OperationCanceledException) { throw; }
 							catch (Exception e)
 							{
+								upload_error = e;
+								Logger.WriteLine("[Facebook] Exception while uploading picture to facebook: {0}", e);
+
 								var mhte = e as DorrobexHttpException;
 								if (mhte != null)
 								{
 									// A failed HTTP request with no result, or any HTTP failure
-									// after the screen is finishing, skips to the next picture
-									// without logging. Other failures are logged and the loop also
+									// after the screen is finishing, skips to the next picture.
+									// Every failure is logged and remembered, and the loop also
 									// continues.
 									if (mhte.Result == null)
 										continue;
@@ -280,10 +284,11 @@ namespace Core
 									if (context.IsFinishedOrFinishing)
 										continue;
 								}
-
-								Logger.WriteLine("[Facebook] Exception while uploading picture to facebook: {0}", e);
 							}
 						}
+
+						if (upload_index == 0 && upload_error != null)
+							throw upload_error;
 
 						progress.Done();
 						progress = null;
@@ -296,6 +301,8 @@ namespace Core
 					}
 					catch (OperationCanceledException e)
 					{
+						if (progress != null)
+							progress.Done();
 						Logger.WriteLine("[Facebook] Share album upload canceled by user.");
 					}
 					catch (Exception e)
@@ -326,6 +333,8 @@ namespace Core
 							}
 						}
 
+						if (progress != null)
+							progress.Done();
 						Logger.WriteLine("[Facebook] Exception while creating album: {0}", e);
 
 						if (!context.IsFinishedOrFinishing)
@@ -540,7 +549,7 @@ namespace Core
 
 			// Only the last fetched page is returned; earlier pages were handed to the contact
 			// tasks.
-			return receivedFriends.ProfileList;
+			return receivedFriends == null ? new List<FriendProfile>() : receivedFriends.ProfileList;
 		}
 
 		private static async Task<Friends> GetFriendsAsyncWithPage(string nextUrl)
@@ -589,9 +598,9 @@ namespace Core
 				// entry, so an empty list keeps the previous set.
 				if (permissionData.PermissionList.Count > 0)
 				{
-					// Clear and Add act on the list the getter returns. When nothing was cached,
-					// that is a new list, and here it is not written back to preferences.
-					Permission.Clear();
+					// The granted names are collected in a new list, which is then stored through
+					// the setter so it is cached and written back to preferences.
+					var granted = new List<string>();
 
 					foreach (var p in permissionData.PermissionList)
 					{
@@ -600,8 +609,10 @@ namespace Core
 						// Only entries with status "granted" are kept; any other status is dropped
 						// from the set.
 						if (p.Status.Equals("granted"))
-							Permission.Add(p.Name);
+							granted.Add(p.Name);
 					}
+
+					Permission = granted;
 				}
 			}
 
