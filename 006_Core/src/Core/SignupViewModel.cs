@@ -357,8 +357,8 @@ namespace Core
 
 				bool registered = false;
 				// Each pass builds a fresh DeviceRegistration. A GarteviaExceptionWithReason that
-				// does not map to BadCredentials is swallowed and the loop tries the same PIN
-				// again, so only success or another exception ends it.
+				// does not map to BadCredentials is rethrown to the handlers below, so success or
+				// any exception ends the loop.
 				while (!registered) {
 					var r = new DeviceRegistration ();
 					try {
@@ -389,6 +389,7 @@ namespace Core
 						var hadAccountBefore = account.IsValid; // If we have a valid account then we already know that the user is real - but the callback will only specify this when we initially recieve our username
 						// Watch for account change, so then we can confirm the message
 						if (!hadAccountBefore) {
+							var profileChangedTask = new TaskCompletionSource<bool>();
 							ProfileChangedEventHandler accStatus = null;
 							// The handler unsubscribes itself on the first name or picture change,
 							// so the wait below completes once and later profile edits do not
@@ -396,14 +397,14 @@ namespace Core
 							accStatus = (sender, e) => {
 								if (e.changeFlags.HasFlag(Account.ChangeFlags.FullName) || e.changeFlags.HasFlag(Account.ChangeFlags.ProfilePicture)) {
 									account.ProfileChanged -= accStatus;
-									waitForUserTask.TrySetResult (true);
+									profileChangedTask.TrySetResult (true);
 								}
 							};
 							account.ProfileChanged += accStatus;
 
 							try {
 								App.ClaimCurrentAccount ("default", "https://media.example/images/social_v4.jpg", identity.GetType () == typeof (PhoneIdentity) && PlatformUtils.IsChina, null, r.Credentials);
-								await waitForUserTask.Task;
+								await profileChangedTask.Task;
 							} finally {
 								// Removing the handler again here covers the case where the claim
 								// throws or the wait is cancelled before any profile change
@@ -423,6 +424,7 @@ namespace Core
 							FailedPinAttempts++;
 							throw new InvalidPinException (x);
 						}
+						throw;
 					}
 				}
 
