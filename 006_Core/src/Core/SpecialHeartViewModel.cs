@@ -115,6 +115,7 @@ namespace Core
                 // picked up until the next load.
                 if (isUnderEvent) {
                     var path = BlobCache.UrlToLocalPath (eventItem.ImageUrl);
+                    lock (SpecialHeartList)
                     SpecialHeartList.Add (
                         new Core.SpecialHeart (eventItem.Name,
                             DateTime.Parse (eventItem.StartTime),
@@ -140,9 +141,13 @@ namespace Core
 
         public void OnChecking (object sender, EventCoordinator.SpecialHeartCheckEventArgs e)
         {
-            // Runs on the event thread while the load may still be adding items. Concurrent
-            // modification of the list can throw here.
-            foreach (var item in SpecialHeartList) {
+            // Runs on the event thread while the load may still be adding items, so a
+            // snapshot of the list is taken under its lock.
+            SpecialHeart[] items;
+            lock (SpecialHeartList) {
+                items = SpecialHeartList.ToArray ();
+            }
+            foreach (var item in items) {
                 if (item.IsMatching (e.CheckValue)) {                    
                     item.DoSomethingSpecial ();
                 }
