@@ -874,9 +874,10 @@ namespace Core
                 List<LDSticker> stickerInfoList = itemInfo.UserMutableContainer.StickerPackInfoUserMutable.Stickers;
                 if (stickerInfoList == null)
                 {
-                    // A fresh list is not assigned back to itemInfo, so when the remote list is
-                    // null the edit below does not reach the request.
+                    // A fresh list is assigned back to itemInfo, so when the remote list is
+                    // null the edit below still reaches the request.
                     stickerInfoList = new List<LDSticker>();
+                    itemInfo.UserMutableContainer.StickerPackInfoUserMutable.Stickers = stickerInfoList;
                 }
                 if (DeleteStickers)
                 {
