@@ -27,7 +27,7 @@ namespace Core {
         }
 
         public Task Run(Action a, CancellationToken token = new CancellationToken()) {
-            var tcs = new TaskCompletionSource<object>();
+            var tcs = new TaskCompletionSource<object>(TaskCreationOptions.RunContinuationsAsynchronously);
 
             _Queue.Add(async () => {
                 try {
@@ -47,7 +47,7 @@ namespace Core {
         }
 
         public Task<T> Run<T>(Func<T> a, CancellationToken token = new CancellationToken()) {
-            var tcs = new TaskCompletionSource<T>();
+            var tcs = new TaskCompletionSource<T>(TaskCreationOptions.RunContinuationsAsynchronously);
 
             _Queue.Add(async () => {
                 try {
@@ -64,7 +64,7 @@ namespace Core {
         }
 
         public Task Run(Func<Task> a, CancellationToken token = new CancellationToken()) {
-            var tcs = new TaskCompletionSource<object>();
+            var tcs = new TaskCompletionSource<object>(TaskCreationOptions.RunContinuationsAsynchronously);
 
             _Queue.Add(async () => {
                 try {
