@@ -110,9 +110,9 @@ namespace Core
             // A real account is refreshed as a whole through its account. Otherwise each linked
             // identity is added or refreshed on its own. Both calls are started without waiting,
             // and their exceptions are ignored.
-            if (acc.Real)
+            if (acc != null && acc.Real)
                 ExceptionSupport.IgnoreExceptions(App.ContactProcessor.RefreshIdentityAsync(acc.Account));
-            else 
+            else if (acc != null)
             {
                 foreach (var li in acc.LinkedIdentities)
                 {
