@@ -77,6 +77,8 @@ namespace Core.Util
             catch (Exception e)
             {
                 Logger.WriteLine("LimitedActionRunner ended with exception {0}", e);
+                lock (_SyncLock)
+                    _Executing = false;
             }
         }
 
