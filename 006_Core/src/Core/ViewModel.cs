@@ -59,9 +59,8 @@ namespace Core
 		{
 			OnDestroy ();
 			foreach (var vm in _ViewModels) {
-				// Only the children's OnDestroy hooks run, not their own Destroy, so grandchildren
-				// are not reached.
-				vm.OnDestroy ();
+				// Each child's own Destroy runs, so grandchildren are reached too.
+				vm.Destroy ();
 			}
 		}
 
