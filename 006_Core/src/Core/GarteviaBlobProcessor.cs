@@ -1032,9 +1032,10 @@ namespace Core
                                     }
                                     catch(Exception e)
                                     {
-                                        // On a transform failure the partial temp file is removed.
-                                        // This request's task is left uncompleted.
+                                        // On a transform failure the partial temp file is removed
+                                        // and this request's task fails.
                                         Logger.WriteLine("failed applying blob filter {0}: {1}", request.Filter, e);
+                                        request.TaskCompletionSource.TrySetException(e);
                                         tempFile.Close();
                                         File.Delete(temporaryPath);
                                     }

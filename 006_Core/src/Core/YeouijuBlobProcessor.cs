@@ -146,7 +146,7 @@ namespace Core
                             foreach (var obj in haveBadObj)
                             {
                                 var objTimestamp = obj.ServerTimestamp;
-                                if (obj.ServerTimestamp > objTimestamp - 3 * 24 * 3600 * 1000)
+                                if (obj.ServerTimestamp > JavaMilliTime.Now - 3 * 24 * 3600 * 1000)
                                     continue;
 
                                 // The window runs from 12 hours before the object's timestamp to 3
@@ -210,7 +210,7 @@ namespace Core
 
                 Directory.CreateDirectory(BlobsPath);
 
-                lock (_ToUpload)
+                lock (_QueueLock)
                 {
                     // Persisted upload rows get a new completion source and go to the back of the
                     // queue. No earlier caller is waiting on them.
@@ -1130,6 +1130,11 @@ namespace Core
                     // so if at this point the file has been cleaned up - deleted.
                     if (local_copy != null && File.Exists (local_copy) == false) {
                         handled.Add(request);
+                        if (File.Exists(request.CachePath))
+                            request.TaskCompletionSource.TrySetResult(request.CachePath);
+                        else
+                            request.TaskCompletionSource.TrySetException(
+                                new FileNotFoundException("Downloaded blob is no longer available", local_copy));
                         continue;
                     }
 
@@ -1208,6 +1213,7 @@ namespace Core
                                 {
                                     Logger.WriteLine(
                                         "failed applying blob filter {0}: {1}", request.Filter, e);
+                                    request.TaskCompletionSource.TrySetException(e);
 
                                     // We made a half-created file.  Nuke it from orbit
                                     outStream.Close();
@@ -1472,7 +1478,7 @@ namespace Core
                     // The difference in milliseconds between the server's signing time and local
                     // time is kept in _AmazonTimeDelta, which is subtracted from the clock when
                     // request dates are built.
-                    var delta = awsInfo.SignedAt - JavaMilliTime.Now;
+                    var delta = JavaMilliTime.Now - awsInfo.SignedAt;
                     _AmazonTimeDelta = TimeSpan.FromMilliseconds(delta);
                     return;
                 }
