@@ -26,6 +26,22 @@ namespace Tests.App
             }
         }
 
+        [Fact]
+        public void ALocationAnotherAppSendsWithWholeNumberCoordinatesReachesTheChat()
+        {
+            using (var host = new AppHost())
+            {
+                SignedIn.Ensure(host);
+                var chat = SignedIn.StoreChat(host, "Places");
+
+                host.Input("bind com.example.notes zaldaria.intent.action.BIND_SERVICE");
+                host.Input("call sendObj content://zaldaria.osm/feeds/" + chat.Id + " location {\"latitude\":47,\"longitude\":-122,\"customName\":\"Pier\"}");
+
+                var sent = global::Core.App.Shared.Storage.Locked(sc => sc.App.ListObjBefore<DbObj>(chat.Id, long.MaxValue, 0));
+                Assert.Equal(47.0, sent.Single(o => o.Type == "location").Latitude);
+            }
+        }
+
         sealed class Connection : Java.Lang.Object, IServiceConnection
         {
             public Zaldaria.Osm.IOsmService Service;
