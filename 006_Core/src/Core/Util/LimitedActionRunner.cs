@@ -34,10 +34,11 @@ namespace Core.Util
         public async void Execute()
         {
             // Every call records its request time; a call made while a loop is active only updates
-            // that time and returns.
+            // that time and returns. The time moves on by at least 1 ms at each call, so a request in
+            // the same millisecond as the run's start still counts as new.
             lock (_SyncLock)
             {
-                _LastExecutionRequested = JavaMilliTime.Now;
+                _LastExecutionRequested = Math.Max(JavaMilliTime.Now, _LastExecutionRequested + 1);
                 if (_Executing)
                     return;
                 _Executing = true;
