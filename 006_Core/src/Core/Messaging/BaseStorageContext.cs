@@ -196,10 +196,6 @@ namespace Core.Messaging
 				DatabaseConnection.Update(o);
 			}
 
-			_PendingDeletes.Clear();
-			_PendingInserts.Clear();
-			_PendingUpdates.Clear();
-
 			if (needToCommit)
 				DatabaseConnection.Commit();
 			}
@@ -207,11 +203,14 @@ namespace Core.Messaging
 			{
 				if (needToCommit)
 					DatabaseConnection.Rollback();
+				BatchUpdates = false;
+				throw;
+			}
+			finally
+			{
 				_PendingDeletes.Clear();
 				_PendingInserts.Clear();
 				_PendingUpdates.Clear();
-				BatchUpdates = false;
-				throw;
 			}
 
 			// Raised after the commit, so another context that reloads on the flag reads committed

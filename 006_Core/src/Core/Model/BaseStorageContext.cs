@@ -226,18 +226,17 @@ namespace Core.Model
                 {
                     DatabaseConnection.Rollback();
                 }
-                _PendingDeletes.Clear();
-                _PendingInserts.Clear();
-                _PendingUpdates.Clear();
                 this.BatchUpdates = false;
                 throw;
             }
-
-            // Pending maps are cleared before the commit, so if Commit throws, the queued changes
-            // are gone from this context.
-            _PendingDeletes.Clear();
-            _PendingInserts.Clear();
-            _PendingUpdates.Clear();
+            finally
+            {
+                // Pending maps are cleared whether the writes failed or not, and before the
+                // commit, so if Commit throws, the queued changes are gone from this context.
+                _PendingDeletes.Clear();
+                _PendingInserts.Clear();
+                _PendingUpdates.Clear();
+            }
 
             if (tx)
             {
