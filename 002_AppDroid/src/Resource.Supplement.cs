@@ -3,7 +3,7 @@
 namespace App.Droid {
 
 	/// <summary>
-	/// Resource ids that the app looks up and the first commit's generated pieces of this class do
+	/// Resource ids that the app looks up and the generated pieces of this class do
 	/// not hold. Each kind keeps its aapt type byte (Animator, which the class lacks, takes the next
 	/// free one); the entries are numbered from 0x1000 within it, clear of the generated ones. The
 	/// layouts and values they name are under Resources/.
