@@ -5,7 +5,7 @@ namespace Com.Dropbox.Client2 {
 	public partial class DropboxAPI {
 		public sealed partial class CreatedCopyRef {
 			/// <summary>
-			/// The JNI ids CreatedCopyRef's members (DropboxAPI.3.cs) look up once and cache: zero
+			/// The JNI ids CreatedCopyRef's members (DropboxAPI.ResultTypes.cs) look up once and cache: zero
 			/// until the first use.
 			/// </summary>
 			static IntPtr copyRef_jfieldId;
