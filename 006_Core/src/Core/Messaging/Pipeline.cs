@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Concurrent;
 using System.Threading.Tasks;
+using Core.Model;
+using Core.Messaging;
+using SQLite;
 
 namespace Core.Messaging
 {
