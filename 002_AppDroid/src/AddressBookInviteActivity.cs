@@ -30,7 +30,7 @@ namespace App.Droid
         {
             base.OnCreate(bundle);
             Title = Vernacular.Catalog.GetString("Address Book");
-            SetContentView(2130903078);
+            SetContentView(Resource.Layout.AddressBookInviteActivity);
 
             // Without an identified user the signup flow starts instead and this activity
             // finishes.

@@ -78,7 +78,7 @@ namespace App.Droid {
         protected override void OnCreate(Bundle bundle) {
             base.OnCreate(bundle);
             base.Title = Vernacular.Catalog.GetString("Omlet Chat", null);
-            SetContentView(2130903221);
+            SetContentView(Resource.Layout.home_tablet);
 
             bool showingFeed = false;
             long feedId = -1L;
@@ -94,9 +94,9 @@ namespace App.Droid {
                 feedId = bundle.GetLong(ExtraShowingFeedId, -1L);
             }
 
-            _ThreePaneLayout = (ThreePaneLayout)FindViewById(2131428017);
+            _ThreePaneLayout = (ThreePaneLayout)FindViewById(Resource.Id.rootThreePaneLayout);
 
-            ActionBar.SetCustomView(2130903242);
+            ActionBar.SetCustomView(Resource.Layout.MenuViewWithNotifications);
             ActionBar.SetDisplayShowCustomEnabled(false);
             ActionBar.SetDisplayShowHomeEnabled(false);
             ActionBar.SetDisplayShowTitleEnabled(false);
@@ -111,9 +111,9 @@ namespace App.Droid {
             Intent.RemoveExtra("ShowSettings");
             Core.GamesUtil.ShouldShowTutorial = Intent.GetBooleanExtra("KEY_SHOULD_SHOW_GAME_TUTORIAL", false);
 
-            _MenuButton = ActionBar.CustomView.FindViewById<ImageView>(2131428064);
+            _MenuButton = ActionBar.CustomView.FindViewById<ImageView>(Resource.Id.home_menu_button);
             _MenuButton.Click += MenuButtonClicked;
-            ActionBar.CustomView.FindViewById<TextView>(2131428065).Visibility = ViewStates.Gone;
+            ActionBar.CustomView.FindViewById<TextView>(Resource.Id.home_text).Visibility = ViewStates.Gone;
 
             // The sliding drawer leaves about 2.09 inches of screen uncovered. On a 10 inch wide
             // screen at 160 dpi this gives (10 - 2.09) * 160, about 1265 px. It is never less than
@@ -144,7 +144,7 @@ namespace App.Droid {
             _SidebarFragment = (SidebarFragment)FragmentManager.FindFragmentByTag(TagMenu);
             if (_SidebarFragment == null) {
                 _SidebarFragment = new SidebarFragment();
-                transaction.Replace(2131428018, _SidebarFragment, TagMenu);
+                transaction.Replace(Resource.Id.left_panel, _SidebarFragment, TagMenu);
             }
 
             _ContentFragment = FragmentManager.FindFragmentByTag(TagContent) as FeedListFragment;
@@ -153,7 +153,7 @@ namespace App.Droid {
                 Bundle args = new Bundle();
                 args.PutBoolean("sel", true);
                 _ContentFragment.Arguments = args;
-                transaction.Replace(2131428019, _ContentFragment, TagContent);
+                transaction.Replace(Resource.Id.main_panel, _ContentFragment, TagContent);
             }
 
             // With no chat to restore, favourites fill the drawer. The chat fragment is created
@@ -197,7 +197,7 @@ namespace App.Droid {
                     feedArgs.PutLong(ExtraFeedId, feedId);
                     feedArgs.PutInt(ExtraPredecessorType, 1);
                     _FeedFragment.Arguments = feedArgs;
-                    transaction.Replace(2131428020, _FeedFragment, TagSecondaryContent);
+                    transaction.Replace(Resource.Id.right_panel, _FeedFragment, TagSecondaryContent);
                 }
 
                 // Hide the list without animation because the chat is already open at start. The
@@ -259,7 +259,7 @@ namespace App.Droid {
             // chat is open, the custom bar with the back button is shown instead.
             if (_ThreePaneLayout.CurrentViewState == ThreePaneLayout.ViewState.LeftVisible) {
                 if (_ActiveScreen == SidebarFragment.ScreenType.Chats) {
-                    MenuInflater.Inflate(2131689488, menu);
+                    MenuInflater.Inflate(Resource.Menu.home, menu);
                 }
                 ActionBar.SetDisplayShowCustomEnabled(false);
             } else {
@@ -269,7 +269,7 @@ namespace App.Droid {
         }
 
         public override bool OnOptionsItemSelected(IMenuItem item) {
-            if (item.ItemId == 2131428303) {
+            if (item.ItemId == Resource.Id.menu_favorites) {
                 if (!_SlidingMenu.IsSecondaryMenuShowing) {
                     _SlidingMenu.ShowSecondaryMenu();
                 } else {
@@ -447,7 +447,7 @@ namespace App.Droid {
             Intent intent = new Intent(this, typeof(FeedActivity));
             intent.PutExtra(ExtraFeedId, feedId);
             StartActivity(intent);
-            OverridePendingTransition(2130968603, 2130968604);
+            OverridePendingTransition(Resource.Animation.PushSlideIn, Resource.Animation.PushSlideOut);
         }
 
         // The badges screen (BadgesFragment) opens in this activity; a badge of the user's own,
@@ -480,7 +480,7 @@ namespace App.Droid {
             _FeedFragment = new FeedFragment();
             _FeedFragment.Arguments = args;
             _ContentFragment = _FeedFragment;
-            transaction.Replace(2131428020, _FeedFragment, TagSecondaryContent);
+            transaction.Replace(Resource.Id.right_panel, _FeedFragment, TagSecondaryContent);
 
             // The settings drawer shares the chat's arguments bundle, so both fragments describe
             // the same feed and object.
@@ -608,7 +608,7 @@ namespace App.Droid {
 
             _ContentFragment = SidebarFragment.FragmentForScreen(screen);
             FragmentTransaction transaction = FragmentManager.BeginTransaction();
-            transaction.Replace(2131428019, _ContentFragment, TagContent);
+            transaction.Replace(Resource.Id.main_panel, _ContentFragment, TagContent);
             transaction.Commit();
 
             _ActiveScreen = screen;

@@ -817,7 +817,7 @@ namespace App.Droid {
                 }
                 var context = Android.App.Application.Context;
                 var notification = new NotificationCompat.Builder(context)
-                   .SetSmallIcon(2130838118)
+                   .SetSmallIcon(Resource.Drawable.ic_notification)
                    .SetContentTitle(title)
                    .SetContentText(text)
                    .SetTicker(text)
@@ -916,7 +916,7 @@ namespace App.Droid {
                     stackBuilder.AddNextIntent(new Intent(context, OmletApp.GetHomeActivityType(context)));
                     stackBuilder.AddNextIntent(feedActivityIntent);
                     viewInOmletIntent = stackBuilder.GetPendingIntent(0, (int)PendingIntentFlags.UpdateCurrent);
-                    notification.AddAction(2130838253, Catalog.GetString("Reply", "https://screenshots.example/translation/2014_June_V1/NotificationState_482.jpg"), viewInOmletIntent);
+                    notification.AddAction(Resource.Drawable.ReplyIcon, Catalog.GetString("Reply", "https://screenshots.example/translation/2014_June_V1/NotificationState_482.jpg"), viewInOmletIntent);
                     // Like is offered only when the summary describes exactly one message or
                     // picture, so the like targets an unambiguous object.
                     if (obj != null && (notificationStyle == NotificationStyleGenerator.NotificationType.SingleFeedSingleMessage || notificationStyle == NotificationStyleGenerator.NotificationType.SingleFeedSinglePicture))
@@ -927,7 +927,7 @@ namespace App.Droid {
                         likeIntent.PutExtra("zaldaria.intent.extra.OBJECT_ID", obj.Id);
                         likeIntent.PutExtra("zaldaria.intent.extra.FEED_ID", feedId);
                         var likePendingIntent = PendingIntent.GetBroadcast(context, 0, likeIntent, PendingIntentFlags.CancelCurrent);
-                        notification.AddAction(2130837972, Catalog.GetString("Like", "as in to like something (to enjoy something), not \"like\" as in similar to something.; https://screenshots.example/translation/2014_June_V1/NotificationState_493.jpg"), likePendingIntent);
+                        notification.AddAction(Resource.Drawable.HeartIcon, Catalog.GetString("Like", "as in to like something (to enjoy something), not \"like\" as in similar to something.; https://screenshots.example/translation/2014_June_V1/NotificationState_493.jpg"), likePendingIntent);
                     }
                 }
                 else if (!OmletApp.IsTablet && challenge != null)
@@ -967,7 +967,7 @@ namespace App.Droid {
                     // feeds keep separate pending intents.
                     viewInOmletIntent = PendingIntent.GetActivity(context, feedId.GetHashCode(), shareIntent, PendingIntentFlags.UpdateCurrent);
                     notification.SetAutoCancel(true);
-                    notification.AddAction(2130838253, Catalog.GetString("View in Omlet", "https://screenshots.example/translation/2014_June_V1/NotificationState_500.jpg"), viewInOmletIntent);
+                    notification.AddAction(Resource.Drawable.ReplyIcon, Catalog.GetString("View in Omlet", "https://screenshots.example/translation/2014_June_V1/NotificationState_500.jpg"), viewInOmletIntent);
                 }
                 notification.SetContentIntent(viewInOmletIntent);
 
@@ -1060,7 +1060,7 @@ namespace App.Droid {
                                 replyIntent.PutExtra(NotificationReplyService.ExtraWatchPoll_Response, note);
 
                                 var pendingIntent = PendingIntent.GetService(context, _NotificationId + 1, replyIntent, PendingIntentFlags.CancelCurrent);
-                                wearableExtender.AddAction(new NotificationCompat.Action.Builder(2130838170, (string)null, pendingIntent).Build());
+                                wearableExtender.AddAction(new NotificationCompat.Action.Builder(Resource.Drawable.ic_watchpoll_vote, (string)null, pendingIntent).Build());
 
                                 var page = new NotificationCompat.Builder(context)
                .SetStyle(new NotificationCompat.BigTextStyle().BigText(note).SetBigContentTitle(Catalog.Format(optionString, i + 1)))
@@ -1102,7 +1102,7 @@ namespace App.Droid {
                                 replyIntent.PutExtra(NotificationReplyService.ExtraQuikPoll_Response_Index, i);
 
                                 var pendingIntent = PendingIntent.GetService(context, _NotificationId + 1, replyIntent, PendingIntentFlags.CancelCurrent);
-                                wearableExtender.AddAction(new NotificationCompat.Action.Builder(2130838170, (string)null, pendingIntent).Build());
+                                wearableExtender.AddAction(new NotificationCompat.Action.Builder(Resource.Drawable.ic_watchpoll_vote, (string)null, pendingIntent).Build());
 
                                 var page = new NotificationCompat.Builder(context)
                .SetStyle(new NotificationCompat.BigTextStyle().BigText(note).SetBigContentTitle(optionString + (i + 1)))
@@ -1128,7 +1128,7 @@ namespace App.Droid {
 
                     var replyLike = Catalog.GetString("Like", "https://screenshots.example/translation/2014_June_V1/NotificationState_493.jpg");
                     var pendingReplyLike = PendingIntent.GetService(context, _NotificationId + 1, replyIntent, PendingIntentFlags.CancelCurrent);
-                    wearableExtender.AddAction(new NotificationCompat.Action.Builder(2130837601, replyLike, pendingReplyLike).Build());
+                    wearableExtender.AddAction(new NotificationCompat.Action.Builder(Resource.Drawable.action_like, replyLike, pendingReplyLike).Build());
 
                     var replyReplyIntent = new Intent(context, typeof(NotificationReplyService));
                     replyReplyIntent.SetAction(NotificationReplyService.ActionReplyWithText);
@@ -1147,8 +1147,8 @@ namespace App.Droid {
 
                     // Only the reply action carries the remote input, which gives the voice reply
                     // and the quick-reply choices.
-                    wearableExtender.AddAction(new NotificationCompat.Action.Builder(2130837603, Catalog.GetString("Reply", "https://screenshots.example/translation/2014_June_V1/NotificationState_482.jpg"), pendingReplyReply).AddRemoteInput(remoteInput).Build());
-                    wearableExtender.AddAction(new NotificationCompat.Action.Builder(2130837600, Catalog.GetString("Check-In", "Check-In is a feature in our app to send your location to your friends; https://screenshots.example/translation/2014_June_V1/AppDrawerHtmlProvider_511.jpg"), pendingQuickReplyReplyCheckIn).Build());
+                    wearableExtender.AddAction(new NotificationCompat.Action.Builder(Resource.Drawable.action_voicereply, Catalog.GetString("Reply", "https://screenshots.example/translation/2014_June_V1/NotificationState_482.jpg"), pendingReplyReply).AddRemoteInput(remoteInput).Build());
+                    wearableExtender.AddAction(new NotificationCompat.Action.Builder(Resource.Drawable.action_checkin, Catalog.GetString("Check-In", "Check-In is a feature in our app to send your location to your friends; https://screenshots.example/translation/2014_June_V1/AppDrawerHtmlProvider_511.jpg"), pendingQuickReplyReplyCheckIn).Build());
                     
                 }
             }

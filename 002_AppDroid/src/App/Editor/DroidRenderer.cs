@@ -15,7 +15,7 @@ namespace App.Editor
         public DroidRenderer (Android.Content.Context context) : base ()
         {
             ScaleRotateIcon = BitmapFactory.DecodeResource (context.Resources, Resource.Drawable.rotate_scale_icon);
-            RemoveEntityIcon = BitmapFactory.DecodeResource (context.Resources, 2130838252);
+            RemoveEntityIcon = BitmapFactory.DecodeResource (context.Resources, Resource.Drawable.remove_entity);
         }
 
         public void RenderQuad (Canvas c, Vec2 position, Vec2 scale, float rotation, Bitmap b, bool flipped)
