@@ -211,7 +211,7 @@ namespace App.Droid
 						Activity.SetResult ((Result)(-1));
 					}
 					else {
-						Activity.SetResult((Result)0);
+						Activity.SetResult(Result.Canceled);
 					}
 					Activity.Finish();
 				}

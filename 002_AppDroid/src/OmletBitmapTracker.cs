@@ -382,7 +382,7 @@ namespace App.Droid
         public void GetBitmapFromUrl(string url, string referrerUrl, int maxSize, Core.BlobFilter filter, CancellationToken ct, Func<Bitmap, bool, bool> loaded, Action preRecycle)
         {
             var hash = Core.ElvoraBlobLoader.GetThumbnailHashForExternalUrl(url);
-            var thumbPath = Core.GarteviaBlobProcessor.LocalPathForBlob(hash, (Core.BlobFilter)0, maxSize);
+            var thumbPath = Core.GarteviaBlobProcessor.LocalPathForBlob(hash, Core.BlobFilter.None, maxSize);
             var targetPath = Core.GarteviaBlobProcessor.LocalPathForBlob(hash, filter, maxSize);
 
             GetBitmapFromPath(targetPath, maxSize, ct, loaded, preRecycle, async () =>
@@ -395,7 +395,7 @@ namespace App.Droid
         public void GetBitmapFromUrl(string url, int maxSize, Core.BlobFilter filter, CancellationToken ct, Func<Bitmap, bool, bool> loaded, Action preRecycle)
         {
             var hash = Core.ElvoraBlobLoader.GetThumbnailHashForExternalUrl(url);
-            var thumbPath = Core.GarteviaBlobProcessor.LocalPathForBlob(hash, (Core.BlobFilter)0, maxSize);
+            var thumbPath = Core.GarteviaBlobProcessor.LocalPathForBlob(hash, Core.BlobFilter.None, maxSize);
             var targetPath = Core.GarteviaBlobProcessor.LocalPathForBlob(hash, filter, maxSize);
 
             GetBitmapFromPath(targetPath, maxSize, ct, loaded, preRecycle, async () =>
@@ -408,7 +408,7 @@ namespace App.Droid
         public void GetBitmapFromAsset(string resource, int maxSize, Core.BlobFilter filter, CancellationToken ct, Func<Bitmap, bool, bool> loaded, Action preRecycle)
         {
             var hash = Core.ElvoraBlobLoader.GetThumbnailHashForExternalUrl("asset://" + resource);
-            var path = Core.GarteviaBlobProcessor.LocalPathForBlob(hash, (Core.BlobFilter)0, maxSize);
+            var path = Core.GarteviaBlobProcessor.LocalPathForBlob(hash, Core.BlobFilter.None, maxSize);
             var targetPath = Core.GarteviaBlobProcessor.LocalPathForBlob(hash, filter, maxSize);
 
             GetBitmapFromPath(targetPath, maxSize, ct, loaded, preRecycle, async () =>

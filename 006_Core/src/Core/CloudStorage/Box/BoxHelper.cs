@@ -307,13 +307,13 @@ namespace Core.CloudStorage.Box {
 					// we asked for a folder update when no update was available
 					throw new PermanentException( "precondition_failed " + path + ": " + message, null );
 				// 429 has no HttpStatusCode name and is cast directly; it is mapped as retryable.
-				case (HttpStatusCode)429: // rate_limit_exceeded
+				case HttpStatusCode.TooManyRequests: // rate_limit_exceeded
 					// box is angry, slow down
 					throw new NetworkException( "rate limited " + path + ": " + message, null );
 				case HttpStatusCode.InternalServerError: // 500
 					// box is broken, try again later
 					throw new NetworkException( "box internal server error " + path + ": " + message, null );
-				case (HttpStatusCode)507:
+				case HttpStatusCode.InsufficientStorage:
 					// box says we are out of space
 					throw new OutOfSpaceException( "user out of space " + path + ": " + message, null );
 				// Unlisted statuses, including 502 and 503, are treated as permanent.

@@ -59,7 +59,7 @@ namespace Core.CloudStorage.GoogleDrive
 				throw new PermanentAccountException("forbidden for google drive " + path + ": " + message);
 			case HttpStatusCode.NotFound:
 				throw new MissingException("file not found " + path + ": " + message);
-			case (HttpStatusCode)429:
+			case HttpStatusCode.TooManyRequests:
 				throw new NetworkException("rate limited " + path + ": " + message);
 			case HttpStatusCode.InternalServerError:
 			case HttpStatusCode.BadGateway:

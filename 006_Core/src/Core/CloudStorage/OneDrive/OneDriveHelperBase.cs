@@ -100,7 +100,7 @@ namespace Core.CloudStorage.OneDrive
             // integers.
             case (HttpStatusCode)420:
             throw new NetworkException("The request was throttled " + path + ": " + extra);
-            case (HttpStatusCode)423:
+            case HttpStatusCode.Locked:
             throw new NetworkException("The requested resource is locked and can't be updated " + path + ": " + extra);
             case (HttpStatusCode)499:
             throw new NetworkException("There is a connection issue with the client " + path + ": " + extra);
@@ -108,7 +108,7 @@ namespace Core.CloudStorage.OneDrive
             throw new NetworkException("The server has unexpected error " + path + ": " + extra);
             case HttpStatusCode.ServiceUnavailable:
             throw new NetworkException("The server is unavailable " + path + ": " + extra);
-            case (HttpStatusCode)507:
+            case HttpStatusCode.InsufficientStorage:
             throw new OutOfSpaceException("The user doesn't have enough available storage " + path + ": " + extra);
             }
 
