@@ -61,14 +61,14 @@ namespace Core
 		{
 			try
 			{
-				var eaz = Vernacular.Catalog.GetString("Invite your friend");
-				var eba = Vernacular.Catalog.GetString("Invite your friend {0}, {1}");
-				var ebb = Vernacular.Catalog.Format(eba, name, identity.ParsedPrincipal.Value);
-				var ebc = Vernacular.Catalog.GetString("Send an invite");
-				var ebd = Vernacular.Catalog.GetString("Cancel", "yes/no");
+				var title = Vernacular.Catalog.GetString("Invite your friend");
+				var messageFormat = Vernacular.Catalog.GetString("Invite your friend {0}, {1}");
+				var message = Vernacular.Catalog.Format(messageFormat, name, identity.ParsedPrincipal.Value);
+				var confirmTitle = Vernacular.Catalog.GetString("Send an invite");
+				var cancelTitle = Vernacular.Catalog.GetString("Cancel", "yes/no");
 
-				bool ebe = await PlatformTasks.ConfirmationDialog(_ViewContext, eaz, ebb, ebd, ebc);
-				if (ebe)
+				bool confirmed = await PlatformTasks.ConfirmationDialog(_ViewContext, title, message, cancelTitle, confirmTitle);
+				if (confirmed)
 				{				
 					// The contact is marked explicitly shown and added to the invited list before
 					// the message is sent, so this happens even if sending later fails.
@@ -76,10 +76,9 @@ namespace Core
 					_ViewContext.AddIdentityIdToInvitedList(identity.Id);
 
 					var campaign = wasSuggested ? "AddressBookSuggestedContact" : "AddressBookBasicContact";
-					var ebf = campaign;
 
-					bool ebg = await SendInviteToIdentity(_ViewContext, identity.ParsedPrincipal, ebf, false, tryAddToFeed, feedId);
-					if (ebg)
+					bool sent = await SendInviteToIdentity(_ViewContext, identity.ParsedPrincipal, campaign, false, tryAddToFeed, feedId);
+					if (sent)
 					{
 						// Only a successful send adds the principal to the cached pending set.
 						PendingContacts.Add(identity.Principal);
@@ -123,15 +122,15 @@ namespace Core
 		{
 			if(ShowConfirmDialog)
 			{
-				var cf1 = Vernacular.Catalog.GetString("Invite your friend");
-				var cf2 = Vernacular.Catalog.GetString("Invite your friend") + ": " + idApp.Value;
-				var cf3 = Vernacular.Catalog.GetString("Send an invite");
-				var cf4 = Vernacular.Catalog.GetString("Cancel", "yes/no");
+				var title = Vernacular.Catalog.GetString("Invite your friend");
+				var message = Vernacular.Catalog.GetString("Invite your friend") + ": " + idApp.Value;
+				var confirmTitle = Vernacular.Catalog.GetString("Send an invite");
+				var cancelTitle = Vernacular.Catalog.GetString("Cancel", "yes/no");
 
 				try
 				{
-					var cf = await PlatformTasks.ConfirmationDialog (ctx, cf1, cf2 , cf4, cf3);
-					if (!cf)
+					var confirmed = await PlatformTasks.ConfirmationDialog (ctx, title, message , cancelTitle, confirmTitle);
+					if (!confirmed)
 					{
 						return false;
 					}
@@ -220,9 +219,9 @@ namespace Core
 		{
 			try 
 			{
-				var eck = Vernacular.Catalog.GetString ("Chat with me on Omlet!");
-				var ecl = Vernacular.Catalog.Format (Vernacular.Catalog.GetString ("Get Omlet so we can chat for free! {0}"), linkToShare);
-				return await PlatformTasks.ComposeEmail (ctx, Vernacular.Catalog.GetString ("Invite"), email, eck, ecl);
+				var subject = Vernacular.Catalog.GetString ("Chat with me on Omlet!");
+				var body = Vernacular.Catalog.Format (Vernacular.Catalog.GetString ("Get Omlet so we can chat for free! {0}"), linkToShare);
+				return await PlatformTasks.ComposeEmail (ctx, Vernacular.Catalog.GetString ("Invite"), email, subject, body);
 			} 
 			catch 
 			{
