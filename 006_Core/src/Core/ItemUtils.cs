@@ -64,15 +64,12 @@ namespace Core
         /// </summary>
         public async static System.Threading.Tasks.Task<bool> HaveShareLink(LDItemId ldItemId)
         {
-            LDDoesItemHaveGrantRequest lDDoesItemHaveGrantRequest2;
             try
             {
-                WsRpcClient<LDDeviceToClusterRequestContainer, LDDeviceToClusterResponseContainer> pipelineClient2 = await Pipeline.SharedInstance.Client.MsgClient;
-                LDDoesItemHaveGrantRequest lDDoesItemHaveGrantRequest = new LDDoesItemHaveGrantRequest();
-                lDDoesItemHaveGrantRequest.ItemId = ldItemId;
-                lDDoesItemHaveGrantRequest2 = lDDoesItemHaveGrantRequest;
-                bool flag = await pipelineClient2.Call<bool>(lDDoesItemHaveGrantRequest2);
-                return flag;
+                WsRpcClient<LDDeviceToClusterRequestContainer, LDDeviceToClusterResponseContainer> msgClient = await Pipeline.SharedInstance.Client.MsgClient;
+                LDDoesItemHaveGrantRequest request = new LDDoesItemHaveGrantRequest();
+                request.ItemId = ldItemId;
+                return await msgClient.Call<bool>(request);
             }
             catch (Exception exception)
             {
@@ -88,8 +85,8 @@ namespace Core
         /// </summary>
         public static bool HaveShareLink(byte[] ldItemId)
         {
-            LDItemId lDItemId = JsonUtils.DeserializeObject<LDItemId>(ldItemId);
-            return HaveShareLink(lDItemId).Result;
+            LDItemId itemId = JsonUtils.DeserializeObject<LDItemId>(ldItemId);
+            return HaveShareLink(itemId).Result;
         }
 
         /// <summary>
@@ -100,14 +97,14 @@ namespace Core
         {
             try
             {
-                WsRpcClient<LDDeviceToClusterRequestContainer, LDDeviceToClusterResponseContainer> pipelineClient2 = await Pipeline.SharedInstance.Client.MsgClient;
-                LDGenerateGrantForItemRequest lDGenerateGrantForItemRequest = new LDGenerateGrantForItemRequest();
-                lDGenerateGrantForItemRequest.ItemId = ldItemId;
-                LDGenerateGrantForItemResponse lDGenerateGrantForItemResponse = await pipelineClient2.Call<LDGenerateGrantForItemResponse>(lDGenerateGrantForItemRequest);
+                WsRpcClient<LDDeviceToClusterRequestContainer, LDDeviceToClusterResponseContainer> msgClient = await Pipeline.SharedInstance.Client.MsgClient;
+                LDGenerateGrantForItemRequest request = new LDGenerateGrantForItemRequest();
+                request.ItemId = ldItemId;
+                LDGenerateGrantForItemResponse response = await msgClient.Call<LDGenerateGrantForItemResponse>(request);
 
-                if (lDGenerateGrantForItemResponse != null)
+                if (response != null)
                 {
-                    return lDGenerateGrantForItemResponse.ShareLink;
+                    return response.ShareLink;
                 }
             }
             catch (Exception exception)
@@ -122,8 +119,8 @@ namespace Core
         /// </summary>
         public static string GetShareLink(byte[] ldItemId)
         {
-            LDItemId lDItemId = JsonUtils.DeserializeObject<LDItemId>(ldItemId);
-            return GetShareLink(lDItemId).Result;
+            LDItemId itemId = JsonUtils.DeserializeObject<LDItemId>(ldItemId);
+            return GetShareLink(itemId).Result;
         }
     
         /// <summary>
@@ -134,14 +131,14 @@ namespace Core
         {
             try
             {
-                WsRpcClient<LDDeviceToClusterRequestContainer, LDDeviceToClusterResponseContainer> pipelineClient2 = await Pipeline.SharedInstance.Client.MsgClient;
-                LDGenerateGrantForItemRequest lDGenerateGrantForItemRequest = new LDGenerateGrantForItemRequest();
-                lDGenerateGrantForItemRequest.ItemId = ldItemId;
-                LDGenerateGrantForItemResponse lDGenerateGrantForItemResponse = await pipelineClient2.Call<LDGenerateGrantForItemResponse>(lDGenerateGrantForItemRequest);
+                WsRpcClient<LDDeviceToClusterRequestContainer, LDDeviceToClusterResponseContainer> msgClient = await Pipeline.SharedInstance.Client.MsgClient;
+                LDGenerateGrantForItemRequest request = new LDGenerateGrantForItemRequest();
+                request.ItemId = ldItemId;
+                LDGenerateGrantForItemResponse response = await msgClient.Call<LDGenerateGrantForItemResponse>(request);
 
-                if (lDGenerateGrantForItemResponse != null)
+                if (response != null)
                 {
-                    return lDGenerateGrantForItemResponse.ShareLink;
+                    return response.ShareLink;
                 }
             }
             catch (Exception exception)
@@ -160,9 +157,9 @@ namespace Core
             try
             {
                 WsRpcClient<LDDeviceToClusterRequestContainer, LDDeviceToClusterResponseContainer> msgClient = await Pipeline.SharedInstance.Client.MsgClient;
-                LDDeleteGrantForItemRequest lDDeleteGrantForItemRequest = new LDDeleteGrantForItemRequest();
-                lDDeleteGrantForItemRequest.ItemId = ldItemId;
-                LDSimpleResponse lDSimpleResponse = await msgClient.Call<LDSimpleResponse>(lDDeleteGrantForItemRequest);
+                LDDeleteGrantForItemRequest request = new LDDeleteGrantForItemRequest();
+                request.ItemId = ldItemId;
+                await msgClient.Call<LDSimpleResponse>(request);
             }
             catch (Exception exception)
             {
@@ -175,11 +172,11 @@ namespace Core
         /// </summary>
         public static bool AlreadyHave(LDGetItemInfoResponse response, YeouijuStorageContext storage)
         {
-            LDItemId lDItemId;
+            LDItemId itemId;
 
-            lDItemId = GetLDItemIdFromResponse(response);
+            itemId = GetLDItemIdFromResponse(response);
 
-            if (lDItemId == null)
+            if (itemId == null)
             {
                 return false;
             }
@@ -229,29 +226,29 @@ namespace Core
 
         public static AppItem GetAppFromResponse(LDGetItemInfoResponse response, YeouijuStorageContext storage)
         {
-            LDItemId lDItemId;
+            LDItemId itemId;
 
-            lDItemId = GetLDItemIdFromResponse(response);
+            itemId = GetLDItemIdFromResponse(response);
 
-            if (lDItemId == null)
+            if (itemId == null)
             {
                 return null;
             }
-            AppItem appItem = storage.GetObjectByKey<AppItem>(LDUtils.CreateKey(lDItemId));
+            AppItem appItem = storage.GetObjectByKey<AppItem>(LDUtils.CreateKey(itemId));
 
             return appItem;
         }
 
         public static StickerItem GetStickerFromResponse(LDGetItemInfoResponse response, YeouijuStorageContext storage)
         {
-            LDItemId lDItemId;
-            lDItemId = GetLDItemIdFromResponse(response);
+            LDItemId itemId;
+            itemId = GetLDItemIdFromResponse(response);
 
-            if (lDItemId == null)
+            if (itemId == null)
             {
                 return null;
             }
-            StickerItem stickerItem = storage.GetObjectByKey<StickerItem>(LDUtils.CreateKey(lDItemId));
+            StickerItem stickerItem = storage.GetObjectByKey<StickerItem>(LDUtils.CreateKey(itemId));
 
             return stickerItem;
         }
@@ -291,19 +288,19 @@ namespace Core
         /// </summary>
         public static void SetPlatformAppTypeFlags(ref AppItem localApp, LDAppInfo serverApp)
         {
-            LDAppInfoUserMutable appLDAppInfoUserMutable = serverApp.UserMutableContainer.AppInfoUserMutable;
-            bool wasAndroidEnabled = ParseBoolNullable(appLDAppInfoUserMutable.AndroidEnabled);
-            localApp.AndroidDrawer = wasAndroidEnabled && ParseBoolNullable(appLDAppInfoUserMutable.AndroidDrawer);
-            localApp.AndroidEditor = wasAndroidEnabled && ParseBoolNullable(appLDAppInfoUserMutable.AndroidEditor);
-            localApp.AndroidGame = wasAndroidEnabled && ParseBoolNullable(appLDAppInfoUserMutable.AndroidGame);
-            bool wasIOSEnabled = ParseBoolNullable(appLDAppInfoUserMutable.IOSEnabled);
-            localApp.IOSDrawer = wasIOSEnabled && SaneIOSMarketUrl(appLDAppInfoUserMutable.IOSDrawer);
-            localApp.IOSEditor = wasIOSEnabled && SaneIOSMarketUrl(appLDAppInfoUserMutable.IOSEditor);
-            localApp.IOSGame = wasIOSEnabled && SaneIOSMarketUrl(appLDAppInfoUserMutable.IOSGame);
-            bool wasWebEnabled = ParseBoolNullable(appLDAppInfoUserMutable.WebEnabled);
-            localApp.WebDrawer = wasWebEnabled && SaneWebUrl(appLDAppInfoUserMutable.WebDrawer);
-            localApp.WebEditor = wasWebEnabled && SaneWebUrl(appLDAppInfoUserMutable.WebEditor);
-            localApp.WebGame = wasWebEnabled && SaneWebUrl(appLDAppInfoUserMutable.WebGame);
+            LDAppInfoUserMutable userMutable = serverApp.UserMutableContainer.AppInfoUserMutable;
+            bool wasAndroidEnabled = ParseBoolNullable(userMutable.AndroidEnabled);
+            localApp.AndroidDrawer = wasAndroidEnabled && ParseBoolNullable(userMutable.AndroidDrawer);
+            localApp.AndroidEditor = wasAndroidEnabled && ParseBoolNullable(userMutable.AndroidEditor);
+            localApp.AndroidGame = wasAndroidEnabled && ParseBoolNullable(userMutable.AndroidGame);
+            bool wasIOSEnabled = ParseBoolNullable(userMutable.IOSEnabled);
+            localApp.IOSDrawer = wasIOSEnabled && SaneIOSMarketUrl(userMutable.IOSDrawer);
+            localApp.IOSEditor = wasIOSEnabled && SaneIOSMarketUrl(userMutable.IOSEditor);
+            localApp.IOSGame = wasIOSEnabled && SaneIOSMarketUrl(userMutable.IOSGame);
+            bool wasWebEnabled = ParseBoolNullable(userMutable.WebEnabled);
+            localApp.WebDrawer = wasWebEnabled && SaneWebUrl(userMutable.WebDrawer);
+            localApp.WebEditor = wasWebEnabled && SaneWebUrl(userMutable.WebEditor);
+            localApp.WebGame = wasWebEnabled && SaneWebUrl(userMutable.WebGame);
         }
 
         /// <summary>
