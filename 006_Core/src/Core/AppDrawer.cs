@@ -237,15 +237,15 @@ namespace Core
 			// the HTML margin disagree.
 			var margin = (_DrawerHeight - 2*_AppIconHeight)/(_RowsPerPage+1);
 
-			// Apps per page, not a row index: 2 rows times 4 columns = 8.
-			var rowIndex = (int) _RowsPerPage * 4;
+			// 2 rows times 4 columns = 8.
+			var appsPerPage = (int) _RowsPerPage * 4;
 
 			var sb = new StringBuilder ();
 
 			var i = 0;
 			foreach (var app in _Apps) {
 				//First row of every page after the first
-				if (i >= rowIndex && i % rowIndex < 4)
+				if (i >= appsPerPage && i % appsPerPage < 4)
 					app.TopMargin = String.Format (AppSupport.EnglishCulture, "{0}", (2 * margin));
 				else
 					app.TopMargin = String.Format (AppSupport.EnglishCulture, "{0}", margin);

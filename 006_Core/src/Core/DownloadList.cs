@@ -54,8 +54,8 @@ namespace Core {
         /// </summary>
         public bool Remove(byte[] item) {
             LinkedListNode<byte[]> node;
-            bool removed = m_Dictionary.TryGetValue(item, out node);
-            if (!removed) return false;
+            bool found = m_Dictionary.TryGetValue(item, out node);
+            if (!found) return false;
             m_Dictionary.Remove(item);
             m_LinkedList.Remove(node);
             return true;

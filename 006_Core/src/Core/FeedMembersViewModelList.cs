@@ -54,10 +54,10 @@ namespace Core
         /// </summary>
         async void ReloadMembers()
         {
-            List<FeedMemberItem> tmp =
+            List<FeedMemberItem> members =
                 await Task<List<FeedMemberItem>>.Run(() =>
                     {
-                        List<FeedMemberItem> tmp2;
+                        List<FeedMemberItem> feedMembers;
 
                         lock (App.Shared.Storage)
                         {
@@ -66,18 +66,18 @@ namespace Core
                             // empty instead of showing members.
                             if (f != null && f.HasWriteAccess)
                             {
-                                tmp2 = App.Shared.Storage.App.MasterIdentitiesForFeed<FeedMemberItem> (_Feed);
+                                feedMembers = App.Shared.Storage.App.MasterIdentitiesForFeed<FeedMemberItem> (_Feed);
 
                             }
                             else
                             {
-                                tmp2 = new List<FeedMemberItem>();
+                                feedMembers = new List<FeedMemberItem>();
                             }
 
                         }
-                        return tmp2;
+                        return feedMembers;
                     });
-            Items = tmp;
+            Items = members;
         }
     }
 }

@@ -89,16 +89,16 @@ namespace Core
             ExceptionSupport.DieOnException ( PlatformTasks.StringEntry(ctx, LocalizedSetChatName, Feed.Name, true, TextInputType.Text)
                 .ContinueWith( t => {
                     if (!t.IsCanceled && !t.IsFaulted) {
-                        var foo = t.Result;
-                        var bar = foo.Trim();
+                        var name = t.Result;
+                        var trimmedName = name.Trim();
                         // A name that is empty or only whitespace is refused with an alert instead
                         // of being saved.
-                        if (String.IsNullOrEmpty (bar)) {
+                        if (String.IsNullOrEmpty (trimmedName)) {
                             ExceptionSupport.DieOnException (
                                 PlatformTasks.AlertDialog (ctx, LocalizedCannotSetChatName, LocalizedCannotSetChatNameMsg)
                             );
                         } else {                            
-                            ActionUtility.SetFeedNameNoBackgrounding(Feed.Id, foo).IgnoreExceptions();;
+                            ActionUtility.SetFeedNameNoBackgrounding(Feed.Id, name).IgnoreExceptions();;
                         }
                     }
                     PlatformTasks.HideKeyboard (ctx);

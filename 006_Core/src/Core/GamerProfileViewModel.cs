@@ -69,21 +69,21 @@ namespace Core
         /// </summary>
         public async Task<bool> IsContact()
         {
-            bool foo;
+            bool isContact;
             try {
                 var rawIdentity = RawIdentity.Create (_GamerId, RawIdentity.IdentityType.Gartevia);
                 var result = Shared.Storage.Locked((sc) => {
                     return sc.GetObjectByKey<Identity>(rawIdentity.ToString());
                 });
                 if (result != null){
-                    foo = true;
+                    isContact = true;
                 } else {
-                    foo = false;
+                    isContact = false;
                 }
             } catch (Exception ex) {
-                foo = false;
+                isContact = false;
             }
-            return foo;
+            return isContact;
         }
 
         /// <summary>

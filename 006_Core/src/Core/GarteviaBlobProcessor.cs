@@ -217,21 +217,21 @@ namespace Core
                 
                 _Backoff.Reset();
 
-                bool attem = Directory.Exists(BlobsPath);
+                bool blobsDirExists = Directory.Exists(BlobsPath);
                 int createCount = 0;
                 // Directory creation is tried up to five times, 20 ms apart, before the processor
                 // refuses to start.
-                while(!attem && createCount++ < 5) {
+                while(!blobsDirExists && createCount++ < 5) {
                     try {
                         Directory.CreateDirectory(BlobsPath);
-                        attem = true;
+                        blobsDirExists = true;
                     } catch(Exception e) {
                         Logger.WriteLine("Failed to create blob directory! {0}", e);
                         Thread.Sleep(20);
                     }
                 }
 
-                if(!attem) {
+                if(!blobsDirExists) {
                     throw new System.InvalidProgramException("Failed to create blob directory, not running blob processor!");
                 }
 

@@ -80,10 +80,10 @@ namespace Core.Messaging
 
                     // A null result is taken to mean the page was already known, so it adds no
                     // discovered page and no feed check.
-                    MPageState obj2 = storage.Messaging.AddPage(page.Page, page.Feed, null, expire);
-                    if (obj2 != null)
+                    MPageState pageState = storage.Messaging.AddPage(page.Page, page.Feed, null, expire);
+                    if (pageState != null)
                     {
-                        discoveredPages.Add(obj2);
+                        discoveredPages.Add(pageState);
 
                         Feed feed = storage.GetObjectByKey<Feed>(page.Feed);
 
