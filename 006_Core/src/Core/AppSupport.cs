@@ -643,7 +643,7 @@ namespace Core
                 {
                     await Pipeline.SharedInstance.Client.MessageProcessor.ProcessActionAsync((storage, commit) =>
                     {
-                        var app_storage = (AppModel.AppStorageContext)(object)storage;
+                        var app_storage = (AppModel.AppStorageContext)storage;
                         var my_identity =
                             App.ContactProcessor.AddOrUpdateIdentity(app_storage, commit, RawIdentity.Create(storage.Messaging.Device.Account, RawIdentity.IdentityType.Gartevia),
                                 profile.ProfileDetails.Name, version: profile.ProfileDetails.Version, hasAppTime: profile.ProfileDetails.HasAppTime, returnNullIfNoChanges: true);
@@ -689,7 +689,7 @@ namespace Core
                 ddevice.Cluster = details.AccountDetails.Cluster;
 
                 var rawIdentity = RawIdentity.Parse(ddevice.AccountPrincipal);
-                var ownedOldIdentity = App.ContactProcessor.AddOrUpdateIdentity((AppModel.AppStorageContext)(object)storage, commit, rawIdentity, account: ddevice.Account);
+                var ownedOldIdentity = App.ContactProcessor.AddOrUpdateIdentity((AppModel.AppStorageContext)storage, commit, rawIdentity, account: ddevice.Account);
                 ownedOldIdentity.Owned = true; // Found my primary account
                 storage.UpdateObject(ownedOldIdentity);
 
@@ -702,7 +702,7 @@ namespace Core
                 foreach (var identity in newlyAdded)
                 {
                     var rawIdentityOfIdentity = RawIdentity.Parse(identity);
-                    var stateOfOnwedIdentity = App.ContactProcessor.AddOrUpdateIdentity((AppModel.AppStorageContext)(object)storage, commit, rawIdentityOfIdentity, account: ddevice.Account);
+                    var stateOfOnwedIdentity = App.ContactProcessor.AddOrUpdateIdentity((AppModel.AppStorageContext)storage, commit, rawIdentityOfIdentity, account: ddevice.Account);
                     stateOfOnwedIdentity.Owned = true; // Mark as owned if it isn't already
                     storage.UpdateObject(stateOfOnwedIdentity);
                 }

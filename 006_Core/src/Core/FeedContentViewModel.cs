@@ -1608,7 +1608,7 @@ namespace Core
                 this.IdentityCache = new IdentityCache();
                 // Sender is the author of the first object; an empty list gives a null sender, and
                 // properties such as SenderName then throw.
-                this.Sender = ((objects.Count == 0) ? ((Identity)null) : this.IdentityCache.GetIdentity(objects[0].SenderId));
+                this.Sender = ((objects.Count == 0) ? null : this.IdentityCache.GetIdentity(objects[0].SenderId));
                 this.FeedIdentifier = feedIdentifier;
             }
 
@@ -1616,7 +1616,7 @@ namespace Core
             {
                 this.Objects = objects;
                 this.IdentityCache = idCache;
-                this.Sender = ((objects.Count == 0) ? ((Identity)null) : this.IdentityCache.GetIdentity(objects[0].SenderId));
+                this.Sender = ((objects.Count == 0) ? null : this.IdentityCache.GetIdentity(objects[0].SenderId));
                 this.FeedIdentifier = feedIdentifier;
             }
 
@@ -1826,8 +1826,8 @@ namespace Core
 
                     }
 
-                    // Removes the newline left by the last AppendLine; char 10 is '\n'.
-                    return builder.ToString().TrimEnd(new char[] { ((char)(10)) });
+                    // Removes the newline left by the last AppendLine.
+                    return builder.ToString().TrimEnd(new char[] { '\n' });
                 }
 
             }
@@ -2086,7 +2086,7 @@ namespace Core
 
                     // Portrait example: 600x1200 on a 1280-high screen gives height 512 and width
                     // 1280*0.4*600/1200 = 256.
-                    float width = ((float)((((double)(Core.PlatformUtils.ScreenRect.Height)) 
+                    float width = ((float)((Core.PlatformUtils.ScreenRect.Height 
                                 * (0.4 * this.FullSizeWidth)) / this.FullSizeHeight));
                     return width;
                 }
@@ -2099,8 +2099,8 @@ namespace Core
                 {
                     if ((this.FullSizeWidth > this.FullSizeHeight))
                     {
-                        float height = ((float)((((double)(Core.PlatformUtils.ScreenRect.Width)) 
-                                    * (0.5 * (double)(this.FullSizeHeight)) / (double)(this.FullSizeWidth))));
+                        float height = ((float)((Core.PlatformUtils.ScreenRect.Width 
+                                    * (0.5 * this.FullSizeHeight) / this.FullSizeWidth)));
                         return height;
                     }
 
@@ -2167,7 +2167,7 @@ namespace Core
                     if (((this.Width == 0) 
                                 || (this.Width > ((int)(0.7 * Core.PlatformUtils.ScreenRect.Width)))))
                     {
-                        return ((int)(Math.Round(((double)(0.7 * Core.PlatformUtils.ScreenRect.Width)))));
+                        return ((int)(Math.Round(0.7 * Core.PlatformUtils.ScreenRect.Width)));
                     }
 
                     return this.Width;
@@ -2445,11 +2445,11 @@ namespace Core
                             continue;
                         }
 
-                        // Timestamps are in milliseconds, so 120000 is two minutes despite the
-                        // variable name; a post from the same sender more than two minutes after
-                        // the previous one starts a new bubble.
-                        long timeMinutes = item.ServerTimestamp - lastPost.ServerTimestamp;
-                        if ((timeMinutes > 120000))
+                        // Timestamps are in milliseconds, so 120000 is two minutes; a post from the
+                        // same sender more than two minutes after the previous one starts a new
+                        // bubble.
+                        long elapsedMilliseconds = item.ServerTimestamp - lastPost.ServerTimestamp;
+                        if ((elapsedMilliseconds > 120000))
                         {
                             BeginStreak(item);
                             continue;
@@ -2558,7 +2558,7 @@ namespace Core
                         float sourceHeight = pictures[i].FullSizeHeight;
                         // Each picture's height when scaled to column width; a zero FullSizeWidth
                         // gives infinity.
-                        float height = (sourceHeight * pictureWidth) / ((float)(pictures[i].FullSizeWidth));
+                        float height = (sourceHeight * pictureWidth) / pictures[i].FullSizeWidth;
                         pictureHeights[i] = height;
                     }
                 }
@@ -2601,7 +2601,7 @@ namespace Core
                         // With 3 or more pictures, the first one spans both columns (2*250+2 = 502
                         // wide) at double height, unless that would make it taller than wide.
                         float displayWidth = ((pictureWidth * 2) + 2);
-                        float ratioWidth = (displayWidth / ((float)((pictureWidth * 2))));
+                        float ratioWidth = (displayWidth / (pictureWidth * 2));
                         float displayHeight = (height * 2);
                         displayHeight *= ratioWidth;
                         float aspect = displayWidth / displayHeight;

@@ -236,7 +236,7 @@ namespace Core
 			// The coordinator raises this for every feed, so only changes to this feed are
 			// handled. The feed is reloaded before subscribers are notified so that they read
 			// fresh state.
-			if (_FeedId == (long) e.Feed.Id) {
+			if (_FeedId == e.Feed.Id) {
 				_Feed = Shared.Storage.Locked (sc => sc.GetObjectById<Feed> (_FeedId));
 
 				if (FeedChanged != null && _Feed != null) {

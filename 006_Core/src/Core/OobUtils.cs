@@ -76,7 +76,7 @@ namespace Core
 			{
 				// Rewrites the same flag once the server call completes, this time through the
 				// request's own storage context.
-				AppUtils.SetSetting((AppModel.AppStorageContext)(object)store, "smsOptOut", OptOut);
+				AppUtils.SetSetting((AppModel.AppStorageContext)store, "smsOptOut", OptOut);
 			}
 
 			/// <summary>

@@ -2113,7 +2113,7 @@ namespace Core
         {
 #pragma warning disable 618
             // Compares against the API level only; minor is not used.
-            return (int)major <= (int)Build.VERSION.SdkInt;
+            return major <= (int)Build.VERSION.SdkInt;
 #pragma warning restore 618
         }
 
@@ -2313,7 +2313,7 @@ namespace Core
         {
             // Converts longEdge from dip to pixels. For example, 100 at density 2.0 becomes 200.
             if (longEdge.HasValue)
-                longEdge = (int)((float?)((float?)longEdge * _Density)).Value;
+                longEdge = (int)(longEdge.Value * _Density);
             return GarteviaBlobProcessor.LocalUrlForBlob(hash, longEdge, webKitSafe);
         }
 

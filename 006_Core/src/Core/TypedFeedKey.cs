@@ -81,7 +81,7 @@ namespace Core {
             List<Object> list = JsonUtils.DeserializeObject<List<Object>>(key);
             // The ordered flag may deserialize as a long or an int depending on the JSON reader,
             // so both are accepted, and any non-zero value means ordered.
-            var orderedUnknown = ((Object) list[1]) is long ? (int) ((long) list[1]) : (int) list[1];
+            var orderedUnknown = list[1] is long ? (int) ((long) list[1]) : (int) list[1];
             bool ordered = orderedUnknown != 0;
             return Explicit((string) list[0], (string) list[2], ordered);
         }
