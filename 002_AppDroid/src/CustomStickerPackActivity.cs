@@ -87,8 +87,8 @@ namespace App.Droid
 
 		}
 		protected async void OnListItemLongClick(object sender, AdapterView.ItemLongClickEventArgs e){
-			bool b = await PlatformTasks.ConfirmationDialog(this, Vernacular.Catalog.GetString("Delete Sticker Pack"), Vernacular.Catalog.GetString("Are you sure you want to delete this custom sticker pack?"), "Cancel", "OK", false);
-			if(b)
+			bool confirmed = await PlatformTasks.ConfirmationDialog(this, Vernacular.Catalog.GetString("Delete Sticker Pack"), Vernacular.Catalog.GetString("Are you sure you want to delete this custom sticker pack?"), "Cancel", "OK", false);
+			if(confirmed)
 			{
 				// The position comes from the long-press event, taken before the dialog was
 				// awaited, so it indexes the list as it stands once the user confirms.

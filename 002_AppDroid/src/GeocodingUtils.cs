@@ -216,13 +216,12 @@ internal static class GeocodingUtils
 			{
 				locale = new Locale("en");
 			}
-			double wgsLat;
-			double wgsLng;
-			// The shifted coordinate is what gets looked up, despite the wgs names on the out
-			// variables.
-			GeolocationUtils.ConvertCoordinate_FromWgs84ToGcj02(latitude, longitude, out wgsLat, out wgsLng);
+			double gcjLat;
+			double gcjLng;
+			// The shifted coordinate is what gets looked up.
+			GeolocationUtils.ConvertCoordinate_FromWgs84ToGcj02(latitude, longitude, out gcjLat, out gcjLng);
 			Geocoder geocoder = new Geocoder(context, locale);
-			var address = geocoder.GetFromLocation(wgsLat, wgsLng, 1);
+			var address = geocoder.GetFromLocation(gcjLat, gcjLng, 1);
 			var a = address.FirstOrDefault();
 			if (a == null)
 			{
@@ -244,15 +243,15 @@ internal static class GeocodingUtils
 	{
 		try
 		{
-			double wgsLat;
-			double wgsLng;
-			GeolocationUtils.ConvertCoordinate_FromWgs84ToGcj02(latitude, longitude, out wgsLat, out wgsLng);
+			double gcjLat;
+			double gcjLng;
+			GeolocationUtils.ConvertCoordinate_FromWgs84ToGcj02(latitude, longitude, out gcjLat, out gcjLng);
 			var uri = "http://maps.googleapis.com/maps/api/geocode/json";
 			var arguments = new List<KeyValuePair<string, string>>();
 			arguments.Add(new KeyValuePair<string, string>("sensor", "true"));
 			// Invariant culture keeps the decimal point a '.', so for example 31.2,121.5 is never
 			// written as 31,2,121,5 under a comma-decimal locale.
-			var latlngText = string.Format(CultureInfo.InvariantCulture, "{0},{1}", wgsLat, wgsLng);
+			var latlngText = string.Format(CultureInfo.InvariantCulture, "{0},{1}", gcjLat, gcjLng);
 			arguments.Add(new KeyValuePair<string, string>("latlng", latlngText));
 			arguments.Add(new KeyValuePair<string, string>("language", PlatformUtils.OmletUILocale.GoogleWebInterfaceLanguageCode));
 			var finalUri = uri + "?" + CommonUtils.EncodeQueryString(arguments);

@@ -315,22 +315,22 @@ namespace App.Droid
 
             if (visible)
             {
-                string tmp = null;
+                string query = null;
                 // The host activity is assumed to be either ComboMediaSearchActivity or
                 // GifSearchActivity. The shared query text lives on it, and the non-combo cast
                 // throws for any other host.
                 if (Activity is ComboMediaSearchActivity)
                 {
-                    tmp = (Activity as ComboMediaSearchActivity).Text;
+                    query = (Activity as ComboMediaSearchActivity).Text;
                 }
                 else
                 {
-                    tmp = (Activity as GifSearchActivity).Text;
+                    query = (Activity as GifSearchActivity).Text;
                 }
-                if (tmp != null && tmp.Length > 0 && !_SearchBox.Text.Equals(tmp))
+                if (query != null && query.Length > 0 && !_SearchBox.Text.Equals(query))
                 {
-                    _SearchBox.Text = tmp;
-                    _SearchBox.SetSelection(tmp.Length);
+                    _SearchBox.Text = query;
+                    _SearchBox.SetSelection(query.Length);
                     Activity.Window.SetSoftInputMode(SoftInput.StateAlwaysHidden);
                     DoSearch();
                 }
@@ -548,24 +548,24 @@ namespace App.Droid
             _imageItems.Clear();
             foreach (PreparedGIF item in images)
             {
-                SimpleImageItem temp = new SimpleImageItem();
-                temp.ThumbnailUrl = item.StaticURL;
-                temp.ThumbnailReferrerUrl = item.StaticReferrerURL;
-                temp.ThumbnailWidth = item.ThumbWidth;
-                temp.ThumbnailHeight = item.ThumbHeight;
-                temp.OriginalImageUrl = item.URL;
-                temp.OriginalImageReferrerUrl = item.ReferrerURL;
+                SimpleImageItem imageItem = new SimpleImageItem();
+                imageItem.ThumbnailUrl = item.StaticURL;
+                imageItem.ThumbnailReferrerUrl = item.StaticReferrerURL;
+                imageItem.ThumbnailWidth = item.ThumbWidth;
+                imageItem.ThumbnailHeight = item.ThumbHeight;
+                imageItem.OriginalImageUrl = item.URL;
+                imageItem.OriginalImageReferrerUrl = item.ReferrerURL;
 
                 // Fit width of grid, Get ratio
-                temp.DisplayWidth = _GifGridView.ColumnWidth;
+                imageItem.DisplayWidth = _GifGridView.ColumnWidth;
                 // Scales each thumbnail to the grid column width and keeps its aspect. Example:
                 // column 150, thumbnail 300x400 gives ratio 0.5 and a display height of 200. A
                 // zero ThumbnailWidth makes the float ratio infinite, and the int cast then yields
                 // an undefined height.
-                var ratio = (float)temp.DisplayWidth / temp.ThumbnailWidth;
-                temp.DisplayHeight = (int)(temp.ThumbnailHeight * ratio);
+                var ratio = (float)imageItem.DisplayWidth / imageItem.ThumbnailWidth;
+                imageItem.DisplayHeight = (int)(imageItem.ThumbnailHeight * ratio);
 
-                _imageItems.Add(temp);
+                _imageItems.Add(imageItem);
             }
 
             // Sorting descending by ThumbnailWidth changes the order from the one the provider

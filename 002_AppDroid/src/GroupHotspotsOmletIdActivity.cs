@@ -114,16 +114,16 @@ namespace App.Droid
 		{
 			PlatformUtils.HideKeyboard (this);
 			var OmletId = input.Text;
-			var r = await _AddOmletIdViewModel.LinkOmletId (this, OmletId);
-			if (r.IsSuccess) {
+			var omletResult = await _AddOmletIdViewModel.LinkOmletId (this, OmletId);
+			if (omletResult.IsSuccess) {
 				// The count of owned identities before the update is passed to
 				// IdentityConfirmedAsync, which the call appears to compare against to spot a new
 				// identity.
-				int c = Core.Model.StorageContextExtensions.Locked (Core.App.Shared.Storage, sc => sc.Messaging.Device.OwnedIdentities.Count);
+				int ownedIdentityCount = Core.Model.StorageContextExtensions.Locked (Core.App.Shared.Storage, sc => sc.Messaging.Device.OwnedIdentities.Count);
 				_IdentityProgress = Core.PlatformTasks.ProgressDialog (this, String.Empty, _AddOmletIdViewModel.LocalizedUpdateAccount);
 				// The token comes from the source made in OnResume, so pausing the screen cancels
 				// this wait.
-				ExceptionSupport.IgnoreExceptions (Core.AppSupport.Shared.IdentityConfirmedAsync (_IdentityUpdateCancellationSource.Token, c, null, false).ContinueWith (OnIdentityUpdateTaskCompleted));
+				ExceptionSupport.IgnoreExceptions (Core.AppSupport.Shared.IdentityConfirmedAsync (_IdentityUpdateCancellationSource.Token, ownedIdentityCount, null, false).ContinueWith (OnIdentityUpdateTaskCompleted));
 				// If the identity is already present by now there is no need to keep waiting, so
 				// the pending update is cancelled; the continuation still runs and then closes the
 				// screen.
@@ -131,7 +131,7 @@ namespace App.Droid
 					_IdentityUpdateCancellationSource.Cancel ();
 				}
 			} else {
-				result.Text = r.Msg;
+				result.Text = omletResult.Msg;
 				result.Visibility = ViewStates.Visible;
 			}
 		}
@@ -208,7 +208,7 @@ namespace App.Droid
 			new DispatchAdapter ().Invoke (()=>{
 				if (Activity != null) {
 					if (HasOmletId) {
-						Activity.SetResult ((Result)(-1));
+						Activity.SetResult (Result.Ok);
 					}
 					else {
 						Activity.SetResult(Result.Canceled);
