@@ -42,7 +42,7 @@ namespace App.Droid {
             binding.DismissAppDrawer();
             // Request code 12 is how the hosting activity tells results from this picker apart
             // from those of the other drawer items (4, 5 and 20).
-            binding.Context.StartActivityForResult(MultiPhotoPickerIntent, 12);
+            binding.Context.StartActivityForResult(MultiPhotoPickerIntent, All.PHOTO_MULTIPICKER_REQUEST_CODE);
         }
 
         /// <summary>
@@ -131,7 +131,7 @@ namespace App.Droid {
 
 		public override void OnClick (IElvoraAppItemLaunch binding){
             binding.DismissAppDrawer();
-            PhotoSelectionUtil.ChoosePicture(binding.Context, 20);
+            PhotoSelectionUtil.ChoosePicture(binding.Context, All.SEND_CAMERA_CAPTURE_REQUEST_CODE);
         }
 
         public override bool IsBundled { get { return true; } }
@@ -223,7 +223,7 @@ namespace App.Droid {
 		public override void OnClick (IElvoraAppItemLaunch binding){
 			var intent = new Intent (binding.Context.GetContext(), typeof(AppExplorerActivity));
             // Request code 5 marks the result from the app explorer.
-            binding.Context.StartActivityForResult(intent, 5);
+            binding.Context.StartActivityForResult(intent, All.OMLET_APP_RESULT_PICK);
         }
 
 		public override bool IsBundled { get { return true; } }

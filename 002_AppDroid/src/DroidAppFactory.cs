@@ -149,7 +149,7 @@ namespace App.Droid {
                 // The same stored intent is reused on every click. The feed extra is overwritten
                 // each time, so it always names the feed of the latest click.
                 _Intent.PutExtra("zaldaria.intent.extra.FEED_URI", uri);
-                binding.Context.StartActivityForResult(_Intent, 4);
+                binding.Context.StartActivityForResult(_Intent, All.CONTENT_REQUEST_CODE);
             }
 
             public override string Title
@@ -248,7 +248,7 @@ namespace App.Droid {
             public override void OnClick(BaseAppFactory.IPlatformAppBinding binding)
             {
                 Intent intent = new Intent(binding.Context.GetContext(), typeof(AppExplorerActivity));
-                binding.Context.StartActivityForResult(intent, 5);
+                binding.Context.StartActivityForResult(intent, All.OMLET_APP_RESULT_PICK);
             }
 
             public override Boolean ShouldOpenInDrawer
@@ -314,8 +314,7 @@ namespace App.Droid {
             {
                 binding.DismissAppDrawer();
                 AppPipelineProvider.Instance.EventCoordinator.FeedActivity.ShareFeedActivity("taking a picture", binding.Feed.Identifier, 15);
-                // The camera result comes back under request code 16.
-                binding.Context.StartActivityForResult(AppDrawerFragment.CameraIntent, 16);
+                binding.Context.StartActivityForResult(AppDrawerFragment.CameraIntent, All.CAMERA_CAPTURE_REQUEST_CODE);
             }
             public override Boolean ShouldOpenInDrawer
             {
@@ -483,7 +482,7 @@ namespace App.Droid {
             public override void OnClick(BaseAppFactory.IPlatformAppBinding binding)
             {
                 binding.DismissAppDrawer();
-                PhotoSelectionUtil.ChoosePicture(binding.Context, 20);
+                PhotoSelectionUtil.ChoosePicture(binding.Context, All.SEND_CAMERA_CAPTURE_REQUEST_CODE);
             }
         }
 
@@ -523,7 +522,7 @@ namespace App.Droid {
 				binding.DismissAppDrawer();
 				// Both BRIVERIA variants use request code 12, so their results are handled by the same
 				// code path.
-				binding.Context.StartActivityForResult(MultiPhotoPickerIntent, 12);
+				binding.Context.StartActivityForResult(MultiPhotoPickerIntent, All.PHOTO_MULTIPICKER_REQUEST_CODE);
 			}
 		}
 
@@ -557,7 +556,7 @@ namespace App.Droid {
 			public override void OnClick(BaseAppFactory.IPlatformAppBinding binding)
 			{
 				binding.DismissAppDrawer();
-				binding.Context.StartActivityForResult(MultiPhotoPickerIntent, 12);
+				binding.Context.StartActivityForResult(MultiPhotoPickerIntent, All.PHOTO_MULTIPICKER_REQUEST_CODE);
 			}
 		}
 
@@ -613,7 +612,7 @@ namespace App.Droid {
 				// The result comes back under request code 22. The analytics event is recorded
 				// after the launch.
 				intent.PutExtra("transparent", false);
-				binding.Context.StartActivityForResult(intent, 22);
+				binding.Context.StartActivityForResult(intent, All.WEB_CAPTURE_REQUEST_CODE);
 				Core.GA.TrackEvent(GA.Category.OTHER_EVENTS, GA.Action.WEB_IMAGE_SEARCH_CLICKED);
 			}
 			public override Boolean ShouldOpenInDrawer
@@ -661,8 +660,8 @@ namespace App.Droid {
 					Xamarin.Media.MediaPicker mediaPicker1 = mediaPicker;
 					// Records up to 5 seconds of medium-quality video from the front camera, saved
 					// under the "jiffygif" name and directory.
-					Intent cameraUi = mediaPicker1.GetTakeVideoUI (new Xamarin.Media.StoreVideoOptions{ Directory = "jiffygif", Name = "jiffygif", DefaultCamera = Xamarin.Media.CameraDevice.Front, DesiredLength = TimeSpan.FromSeconds (5), Quality = Xamarin.Media.VideoQuality.Medium });
-					binding.Context.StartActivityForResult(cameraUi, 21);
+					Intent cameraUi = mediaPicker.GetTakeVideoUI (new Xamarin.Media.StoreVideoOptions{ Directory = "jiffygif", Name = "jiffygif", DefaultCamera = Xamarin.Media.CameraDevice.Front, DesiredLength = TimeSpan.FromSeconds (5), Quality = Xamarin.Media.VideoQuality.Medium });
+					binding.Context.StartActivityForResult(cameraUi, All.JIFFYGIF_VIDEO_REQUEST_CODE);
 				}
 			}
 			public override Boolean ShouldOpenInDrawer
@@ -864,7 +863,7 @@ namespace App.Droid {
 								new DispatchAdapter().Invoke(() => 
 									{
 									// The sticker editor result comes back under request code 11.
-									App.Editor.MakeStickerActivity.StartLocalPicEditorActivity(binding.Context, file.Path, 11);
+									App.Editor.MakeStickerActivity.StartLocalPicEditorActivity(binding.Context, file.Path, All.STICKER_MAKE_CODE);
 								}
 								);
 							} catch(Exception) {
@@ -894,7 +893,7 @@ namespace App.Droid {
 								var file = t.Result;
 								new DispatchAdapter().Invoke(() => 
 									{
-									App.Editor.MakeStickerActivity.StartLocalPicEditorActivity(binding.Context, file.Path, 11);
+									App.Editor.MakeStickerActivity.StartLocalPicEditorActivity(binding.Context, file.Path, All.STICKER_MAKE_CODE);
 								}
 								);
 							}

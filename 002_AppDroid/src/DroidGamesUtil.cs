@@ -445,7 +445,7 @@ namespace App.Droid
 				_Intent.PutExtra ("zaldaria.intent.extra.OMLET_ID", ophidIdents [0].Value);
 			}
 
-			binding.Context.StartActivityForResult (_Intent, 4);
+			binding.Context.StartActivityForResult (_Intent, All.CONTENT_REQUEST_CODE);
 		}
 
 		public Android.Graphics.Drawables.Drawable DrawableIcon

@@ -837,8 +837,8 @@ namespace App.Droid
 
                 // Only a state of 0 starts drawing. A missing extra defaults to 1 and does
                 // nothing.
-                int pen_state = intent.GetIntExtra("com.briveria.pen.extra.PEN_STATE", 1);
-                if (pen_state == 0)
+                int pen_state = intent.GetIntExtra(Com.Briveria.Pen.Intent.ExtraPenState, Com.Briveria.Pen.Intent.ExtraPenStatePlugIn);
+                if (pen_state == Com.Briveria.Pen.Intent.ExtraPenStatePlugOut)
                 {
                     var draw = new Intent(Intent.ActionDefault);
                     draw.SetAction("zaldaria.intent.action.DRAW");

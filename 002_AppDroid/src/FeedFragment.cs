@@ -1329,7 +1329,7 @@ namespace App.Droid
 			intent.PutExtra("text", Catalog.GetString("Send this image to chat?"));
 			intent.PutExtra("button", Catalog.GetString("Send"));
 			intent.PutExtra("query", currentText);
-			this.StartActivityForResult(intent, 22);
+			this.StartActivityForResult(intent, All.WEB_CAPTURE_REQUEST_CODE);
 			GA.TrackEvent(GA.Category.Navigation, GA.Action.SearchClick);			
 		}
 		

@@ -420,7 +420,7 @@ namespace App.Droid
 
                 intent.PutExtra("zaldaria.intent.extra.OBJECT_ID", photoObj.Id);
                 intent.PutExtra("zaldaria.intent.extra.FEED_ID", _FeedId);
-                StartActivityForResult(intent, 10);
+                StartActivityForResult(intent, (int)ActivityResult.ViewPictures);
             }
         }
 

@@ -58,7 +58,7 @@ namespace App.Droid
 				return;
 			}
 			// Request code 16 must match the code the host activity handles for a camera result.
-			binding.Context.StartActivityForResult(AppDrawerFragment.CameraIntent, 16);
+			binding.Context.StartActivityForResult(AppDrawerFragment.CameraIntent, All.CAMERA_CAPTURE_REQUEST_CODE);
 		}
 		public override bool IsBundled {
 			get { 
@@ -263,8 +263,7 @@ namespace App.Droid
 			i.PutExtra("title", Vernacular.Catalog.GetString ("Send Image"));
 			i.PutExtra("text", Vernacular.Catalog.GetString ("Send this image to chat?"));
 			i.PutExtra("button", Vernacular.Catalog.GetString ("Send"));
-			// Request code 22 is the code under which the host expects the chosen image to send.
-			activity.StartActivityForResult (i, 22);
+			activity.StartActivityForResult (i, All.WEB_CAPTURE_REQUEST_CODE);
 			GA.TrackEvent (GA.Category.APP_INTERACTION, GA.Action.INIT, null, null);
 		}
 		public override bool IsBundled {

@@ -101,7 +101,7 @@ namespace App.Droid.FeedContentViews
                 photoIntent.PutExtra("zaldaria.intent.extra.OBJECT_ID", parentId);
                 photoIntent.PutExtra("zaldaria.intent.extra.FEED_ID", last.FeedId);
                 photoIntent.PutExtra("zaldaria.intent.extra.COMMENTS", true);
-                a.StartActivityForResult(photoIntent, 10);
+                a.StartActivityForResult(photoIntent, (int)ActivityResult.ViewPictures);
             }
         }
 
