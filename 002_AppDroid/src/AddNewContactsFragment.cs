@@ -132,7 +132,7 @@ namespace App.Droid
 			_AddByFacebook.Click += OnAddByFacebook;
 			headerLayout.AddView(_AddByFacebook);
 
-			var headerTextLayout = new RelativeLayout((Context)Activity);
+			var headerTextLayout = new RelativeLayout(Activity);
 			headerTextLayout.LayoutParameters = new AbsListView.LayoutParams(AbsListView.LayoutParams.MatchParent, AbsListView.LayoutParams.WrapContent);
 			headerTextLayout.SetBackgroundColor(Resources.GetColor(Resource.Color.std_action_bar_color));
 

@@ -28,7 +28,7 @@ namespace App.Droid
 				return;
 			}
 
-			var unencryptedData = (string)intent.Extras.GetString("msg");
+			var unencryptedData = intent.Extras.GetString("msg");
 
 			LDMessage push = null;
 			try

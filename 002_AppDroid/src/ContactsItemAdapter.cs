@@ -210,7 +210,7 @@ namespace App.Droid
         {
             // The id is captured at request time; by the time the callback runs, the view may have
             // been rebound to another contact.
-            long tag = (long)holder.Id;
+            long tag = holder.Id;
             if (tag != ((ViewHolder)view.Tag).Id)
                 return; // View already recycled
 

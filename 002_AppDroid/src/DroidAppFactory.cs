@@ -657,7 +657,6 @@ namespace App.Droid {
 						Catalog.GetString ("There's no camera on this device!")
 					);
 				} else {
-					Xamarin.Media.MediaPicker mediaPicker1 = mediaPicker;
 					// Records up to 5 seconds of medium-quality video from the front camera, saved
 					// under the "jiffygif" name and directory.
 					Intent cameraUi = mediaPicker.GetTakeVideoUI (new Xamarin.Media.StoreVideoOptions{ Directory = "jiffygif", Name = "jiffygif", DefaultCamera = Xamarin.Media.CameraDevice.Front, DesiredLength = TimeSpan.FromSeconds (5), Quality = Xamarin.Media.VideoQuality.Medium });
@@ -852,10 +851,9 @@ namespace App.Droid {
 						Catalog.GetString ("There's no camera on this device!")
 					);
 				} else {
-					Xamarin.Media.MediaPicker mediaPicker1 = mediaPicker;
 					// The continuation reads t.Result inside try, so a cancelled or failed capture
 					// is caught here and does not reach DieOnException.
-					ExceptionSupport.DieOnException(mediaPicker1.TakePhotoAsync(new Xamarin.Media.StoreCameraMediaOptions{ Name="capture.jpg"}).ContinueWith(
+					ExceptionSupport.DieOnException(mediaPicker.TakePhotoAsync(new Xamarin.Media.StoreCameraMediaOptions{ Name="capture.jpg"}).ContinueWith(
 						(Task<Xamarin.Media.MediaFile> t) => {
 							Xamarin.Media.MediaFile file;
 							try {
@@ -1022,8 +1020,7 @@ namespace App.Droid {
 						Catalog.GetString ("There's no camera on this device!")
 					);
 				} else {
-					Xamarin.Media.MediaPicker mediaPicker1 = mediaPicker;
-					ExceptionSupport.DieOnException(mediaPicker1.TakePhotoAsync(new Xamarin.Media.StoreCameraMediaOptions{ Name="capture.jpg"}).ContinueWith(
+					ExceptionSupport.DieOnException(mediaPicker.TakePhotoAsync(new Xamarin.Media.StoreCameraMediaOptions{ Name="capture.jpg"}).ContinueWith(
 						(Task<Xamarin.Media.MediaFile> t) => {
 
 							// A cancelled capture returns before any progress dialog is shown.

@@ -589,7 +589,7 @@ namespace App.Droid
 
         }
         public string GetTextFromInputBox() {
-            return ((TextView)((FeedActivity)this.Activity).FeedFragment.TextEntry).Text;
+            return ((FeedActivity)this.Activity).FeedFragment.TextEntry.Text;
         }
         public void CopyTextToInputBox(string copyText) {
             var textEntry = ((FeedActivity)this.Activity).FeedFragment.TextEntry;

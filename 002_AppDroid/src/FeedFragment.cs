@@ -374,7 +374,7 @@ namespace App.Droid
 				outState.PutBoolean (ExtraBlockedContactsAlertShown, _ViewModel.IsBlockedContactsInChatShown);
 			}
 
-			// JMOI-1300 : bring the check in view to a no fault state
+			// Bring the check-in view to a no-fault state
 			if (ValidCheckInState()) {
 				outState.PutByteArray (CheckInTagMapBlobHash, _CheckInMapBlobHash);
 				outState.PutStringArrayList (CheckInTagPos, SerializeXamarinPosition (_CheckInPos));
@@ -382,7 +382,7 @@ namespace App.Droid
 				// The check-in text is read from the drawer's current view, which is expected to
 				// hold a message_text field while a check-in is shown.
 				View v = _DrawerContainer.CurrentView;
-				EditText et = (EditText)v.FindViewById<EditText> (Resource.Id.message_text);
+				EditText et = v.FindViewById<EditText> (Resource.Id.message_text);
 				outState.PutString (CheckInText, et.Text);
 			}
 
@@ -843,7 +843,7 @@ namespace App.Droid
 				if (!_ShowingSearchActions) {
 					_ShowingSearchActions = true;
 					_ButtonsContainer.SmoothScrollTo (_ButtonsContainer.Width, 0);
-					// JMOI-1387 : animating the .Visibility to .Visible breaks on < JB
+					// Animating the .Visibility to .Visible breaks on < JB
 					// so we're just going to change the alpha to 0 or 1.
 					if (Build.VERSION.SdkInt >= BuildVersionCodes.Honeycomb) {
 						ObjectAnimator animation = ObjectAnimator.OfFloat (_SearchButton, "alpha", 0, 1);

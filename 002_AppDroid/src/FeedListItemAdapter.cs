@@ -271,7 +271,7 @@ namespace App.Droid
 				width = Core.PlatformUtils.ConvertDipToPix (60);
             try
             {
-                _Tracker.GetFeedIconBitmapFromHash(feed.Identifier, feed.FeedThumbnail, (int)width, Core.BlobFilter.LongEdge, holder.CancellationTokenSource.Token, 
+                _Tracker.GetFeedIconBitmapFromHash(feed.Identifier, feed.FeedThumbnail, width, Core.BlobFilter.LongEdge, holder.CancellationTokenSource.Token, 
                     (b, initial) =>
                 {
 					// The view may have been recycled for another row while loading. Returning
@@ -309,7 +309,7 @@ namespace App.Droid
 				width = Core.PlatformUtils.ConvertDipToPix (60);
             try
             {
-			_Tracker.GetProfileBitmapFromHash(contact.ThumbnailHash, (int)width, BlobFilter.Circle, holder.CancellationTokenSource.Token, (b, initial) =>
+			_Tracker.GetProfileBitmapFromHash(contact.ThumbnailHash, width, BlobFilter.Circle, holder.CancellationTokenSource.Token, (b, initial) =>
 			{
 				if (((ViewHolder)v.Tag).Id != tag)
                     return false;

@@ -57,7 +57,7 @@ namespace App.Droid
 
 		public override bool OnOptionsItemSelected(IMenuItem item)
 		{
-			int id = (int)item.ItemId;
+			int id = item.ItemId;
 
 			switch (id) 
 			{

@@ -53,12 +53,12 @@ namespace App.Droid
                 if (s == "zaldaria.intent.category.CHALLENGE")
                 {
                     _ForChallenge = true;
-                    _ChallengeToken = (string)Intent.GetStringExtra("zaldaria.intent.extra.CHALLENGE_TOKEN");
+                    _ChallengeToken = Intent.GetStringExtra("zaldaria.intent.extra.CHALLENGE_TOKEN");
                 }
                 else if (s == "zaldaria.intent.category.HIGH_SCORE")
                 {
                     _ForHighScore = true;
-                    _HighScoreToken = (string)Intent.GetStringExtra("zaldaria.intent.extra.HIGH_SCORE_TOKEN");
+                    _HighScoreToken = Intent.GetStringExtra("zaldaria.intent.extra.HIGH_SCORE_TOKEN");
                 }
             }
 
@@ -102,7 +102,7 @@ namespace App.Droid
         // Used for back button
         public override bool OnOptionsItemSelected(IMenuItem item)
         {
-            int id = (int)item.ItemId;
+            int id = item.ItemId;
             switch (id)
             {
                 case (Android.Resource.Id.Home):

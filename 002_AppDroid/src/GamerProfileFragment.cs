@@ -141,8 +141,7 @@ namespace App.Droid
 			// square header region once the views exist.
 			view.Post(() => 
 			{
-				int a = width;
-				scrollview.storeCoordinate(0, a);
+				scrollview.storeCoordinate(0, width);
 			});
 
 			return view;

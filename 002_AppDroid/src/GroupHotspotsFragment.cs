@@ -61,7 +61,7 @@ namespace App.Droid
 			_HotSpotViewModel = new GroupHotspotsViewModel() {  };
 			RegisterViewModel(_HotSpotViewModel);
 
-			_HotSpotListViewModel = new GroupHotspotViewModelList((IHotspotsNativeBinding)this);
+			_HotSpotListViewModel = new GroupHotspotViewModelList(this);
 			RegisterViewModel(_HotSpotListViewModel);
 
 			Activity.RequestedOrientation = ScreenOrientation.FullUser;
@@ -204,7 +204,7 @@ namespace App.Droid
 		public override void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data)
 		{
 			if (requestCode == RequestCreateHotspot) {
-				if ((int)resultCode == (int)Result.Ok) {
+				if (resultCode == Result.Ok) {
 					// On success the result Uri ends in the id of the new feed. If that feed can't
 					// be found in local storage, the user gets an error toast instead.
 					var feedId = ContentUris.ParseId(data.Data);
@@ -218,14 +218,14 @@ namespace App.Droid
 				}
 			}
 			else if (requestCode == RequestCreateOmletIdForCreateHotspot) {
-				if ((int)resultCode == (int)Result.Ok) {
+				if (resultCode == Result.Ok) {
 					// Replays the create request after account setup succeeds. Passing null for
 					// sender and args is fine because StartGroupcast reads neither.
 					StartGroupcast(null, null);
 				}
 			}
 			else if (requestCode == RequestCreateOmletIdForOnHotspotItemClick) {
-				if ((int)resultCode == (int)Result.Ok && _tmpItemClickEventArgs != null) {
+				if (resultCode == Result.Ok && _tmpItemClickEventArgs != null) {
 					OnHotspotItemClick(null, _tmpItemClickEventArgs);
 				}
 			}
@@ -357,7 +357,7 @@ namespace App.Droid
 
 		public void PromptJoinHotspot(LDNearbyItemContainer feed, int specifiedIndex = -1)
 		{
-			GroupHotspotsViewModel.PromptJoinHotspot((IContextProvider)this, feed, specifiedIndex, 0);
+			GroupHotspotsViewModel.PromptJoinHotspot(this, feed, specifiedIndex, 0);
 		}
 
 		public bool IsValidHotspotMarker(HotspotClusterActivity.HotspotMarker hotspotMarker, LDNearbyItemContainer feed)

@@ -20,7 +20,7 @@ namespace App.Droid
             base.OnCreate(bundle);
             // The title is localized through the Vernacular catalog, even though NoTitle hides the
             // title bar.
-            Title = (string)Vernacular.Catalog.GetString("Dialog", null);
+            Title = Vernacular.Catalog.GetString("Dialog", null);
             // RequestWindowFeature must run before SetContentView or Android throws.
             RequestWindowFeature(WindowFeatures.NoTitle);
             

@@ -132,7 +132,7 @@ namespace App.Droid
 				// 5, which the list view clamps to the end.
 				_TextList.SmoothScrollToPosition (_WearTextListAdapter.Count);
 			} else {
-				PlatformTasks.Toast (this, (string)Vernacular.Catalog.GetString("Please enter a message to add"), false);
+				PlatformTasks.Toast (this, Vernacular.Catalog.GetString("Please enter a message to add"), false);
 			}
 		}
 

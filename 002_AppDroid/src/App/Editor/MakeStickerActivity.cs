@@ -613,7 +613,7 @@ namespace App.Editor {
                     this.Finish();
                     return;
                 }
-                var filePath = (string)data.GetStringExtra("image-path");
+                var filePath = data.GetStringExtra("image-path");
                 if(filePath == null) {
                     this.SetResult(Result.Canceled);
                     this.Finish();
