@@ -110,9 +110,9 @@ namespace Tests.Core
             var handler = new RecordingHandler { Answer = r => Json(status, "{\"code\":\"x\"}") };
             await WithHandler(handler, async () => {
                 await Assert.ThrowsAsync<TokenExpiredException>(() => BoxHelperBase.ListFolder(CancellationToken.None, Config, "1", 0, 10));
-                status = (HttpStatusCode)429;
+                status = HttpStatusCode.TooManyRequests;
                 await Assert.ThrowsAsync<NetworkException>(() => BoxHelperBase.ListFolder(CancellationToken.None, Config, "1", 0, 10));
-                status = (HttpStatusCode)507;
+                status = HttpStatusCode.InsufficientStorage;
                 await Assert.ThrowsAsync<OutOfSpaceException>(() => BoxHelperBase.ListFolder(CancellationToken.None, Config, "1", 0, 10));
                 status = HttpStatusCode.Forbidden;
                 await Assert.ThrowsAsync<PermanentAccountException>(() => BoxHelperBase.ListFolder(CancellationToken.None, Config, "1", 0, 10));

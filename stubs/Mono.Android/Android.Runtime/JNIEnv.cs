@@ -90,7 +90,7 @@ namespace Android.Runtime
         }
 
         public static IntPtr StartCreateInstance(IntPtr jclass, IntPtr constructorId, params JValue[] constructorParameters) =>
-            StartCreateInstance(jclass, (string)null, constructorParameters);
+            StartCreateInstance(jclass, null, constructorParameters);
 
         public static IntPtr StartCreateInstance(string jniClassName, string constructorSignature, params JValue[] constructorParameters) =>
             StartCreateInstance(FindClass(jniClassName), constructorSignature, constructorParameters);

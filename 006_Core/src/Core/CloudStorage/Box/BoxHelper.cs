@@ -306,7 +306,7 @@ namespace Core.CloudStorage.Box {
 				case HttpStatusCode.PreconditionFailed: // 412
 					// we asked for a folder update when no update was available
 					throw new PermanentException( "precondition_failed " + path + ": " + message, null );
-				// 429 has no HttpStatusCode name and is cast directly; it is mapped as retryable.
+				// 429 is mapped as retryable.
 				case HttpStatusCode.TooManyRequests: // rate_limit_exceeded
 					// box is angry, slow down
 					throw new NetworkException( "rate limited " + path + ": " + message, null );

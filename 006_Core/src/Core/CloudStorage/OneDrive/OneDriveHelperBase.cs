@@ -96,8 +96,7 @@ namespace Core.CloudStorage.OneDrive
             throw new PermanentException("The request entity body was too large " + path + ": " + extra);
             case HttpStatusCode.UnsupportedMediaType:
             throw new PermanentException("The request entity body was an invalid media type " + path + ": " + extra);
-            // 420, 423, 499 and 507 are not HttpStatusCode members, so they are matched as cast
-            // integers.
+            // 420 and 499 are not HttpStatusCode members, so they are matched as cast integers.
             case (HttpStatusCode)420:
             throw new NetworkException("The request was throttled " + path + ": " + extra);
             case HttpStatusCode.Locked:
