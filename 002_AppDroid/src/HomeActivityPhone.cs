@@ -104,22 +104,20 @@ namespace App.Droid
             var bofs = Core.PlatformUtils.ConvertDipToPix(50);
 
             _SlidingMenu = new SlidingMenuReseter(this);
-            // In the SlidingMenu library, mode 2 enables both the left sidebar and the right
-            // favourites panel. Mode 0 enables the left one only. Only the Chats screen uses 2
-            // (see OnResume and ShowScreen), so favourites can only be swiped in from the chat
-            // list.
-            _SlidingMenu.Mode = 2;
+            // LeftRight enables both the left sidebar and the right favourites panel, Left the
+            // left one only. Only the Chats screen uses LeftRight (see OnResume and ShowScreen),
+            // so favourites can only be swiped in from the chat list.
+            _SlidingMenu.Mode = Com.Jeremyfeinstein.Slidingmenu.Lib.SlidingMenu.LeftRight;
             _SlidingMenu.Menu = LayoutInflater.Inflate (Resource.Layout.sidebar, null);
             _SlidingMenu.SecondaryMenu = LayoutInflater.Inflate (Resource.Layout.sidebar_favourites, null);
             _SlidingMenu.BehindOffset = System.Math.Max ((int)pixw, bofs);
-            // Touch mode 1 lets a swipe anywhere on the content open the menus, not only one from
-            // the screen edge.
-            _SlidingMenu.TouchModeAbove = 1;
+            // A swipe anywhere on the content opens the menus, not only one from the screen edge.
+            _SlidingMenu.TouchModeAbove = Com.Jeremyfeinstein.Slidingmenu.Lib.SlidingMenu.TouchmodeFullscreen;
             _SlidingMenu.Closed += OnSlidingMenuClosed;
             _SlidingMenu.Open += _SlidingMenu_Open;
             _SlidingMenu.SecondaryOnOpe += _SlidingMenu_SecondaryOnOpe;
             _SlidingMenu.SetBackgroundColor (new Color (80, 80, 80));
-            _SlidingMenu.AttachToActivity (this, 0);
+            _SlidingMenu.AttachToActivity (this, Com.Jeremyfeinstein.Slidingmenu.Lib.SlidingMenu.SlidingWindow);
 
             // Fragments are looked up by tag before being added. After a configuration change the
             // FragmentManager has already restored them, and adding them again would stack
@@ -292,7 +290,7 @@ namespace App.Droid
 
             // The mode is re-applied on every resume because the active screen may have been
             // restored from state without passing through ShowScreen.
-            _SlidingMenu.Mode = (_ActiveScreen == SidebarFragment.ScreenType.Chats)? 2 : 0;
+            _SlidingMenu.Mode = (_ActiveScreen == SidebarFragment.ScreenType.Chats)? Com.Jeremyfeinstein.Slidingmenu.Lib.SlidingMenu.LeftRight : Com.Jeremyfeinstein.Slidingmenu.Lib.SlidingMenu.Left;
 
             UpdateOrientation();
             UpdateActionBar();
@@ -550,7 +548,7 @@ namespace App.Droid
 
             _SidebarFragment.HighlightButton(screen);
 
-            _SlidingMenu.Mode = (screen == SidebarFragment.ScreenType.Chats) ? 2 : 0;
+            _SlidingMenu.Mode = (screen == SidebarFragment.ScreenType.Chats) ? Com.Jeremyfeinstein.Slidingmenu.Lib.SlidingMenu.LeftRight : Com.Jeremyfeinstein.Slidingmenu.Lib.SlidingMenu.Left;
 			// Below API 17 the child fragments of the outgoing screen are removed by hand before
 			// it is replaced.
 			if ((int)Android.OS.Build.VERSION.SdkInt < 17)

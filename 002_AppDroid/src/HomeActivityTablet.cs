@@ -123,16 +123,16 @@ namespace App.Droid {
             double behindOffset = (screenRect.Width - sidebarWidthInches) * Application.Context.Resources.DisplayMetrics.Xdpi;
             int minimumOffset = Core.PlatformUtils.ConvertDipToPix(50);
 
-            // The drawer opens from the right only, and the main touch mode is 1. It is attached
-            // to the activity with slide style 1.
+            // The drawer opens from the right only, by a swipe anywhere on the content, and
+            // slides the content only.
             _SlidingMenu = new SlidingMenuReseter(this);
             _SlidingMenu.BehindOffset = Math.Max((int)behindOffset, minimumOffset);
             _SlidingMenu.Mode = (int)SlidingMenuMode.Right;
-            _SlidingMenu.TouchModeAbove = 1;
+            _SlidingMenu.TouchModeAbove = SlidingMenu.TouchmodeFullscreen;
             _SlidingMenu.Open += _SlidingMenu_Open;
             _SlidingMenu.SecondaryOnOpe += _SlidingMenu_SecondaryOnOpe;
             _SlidingMenu.Closed += _SlidingMenu_OnClose;
-            _SlidingMenu.AttachToActivity(this, 1);
+            _SlidingMenu.AttachToActivity(this, SlidingMenu.SlidingContent);
 
             // The drawer holds a plain frame with a fixed id. Fragments are placed into it by that
             // id, so the id must be set before any transaction that uses SecondaryMenu.Id.

@@ -125,7 +125,7 @@ namespace App.Droid
 				{
 					imageView = new SideSwipeImageView(container.Context, position, thumbHash, fullHash, objId, _FeedKey);
 					imageView.SetPadding(0, 0, 0, 0);
-					imageView.LayoutParameters = new ViewGroup.LayoutParams(-1, -1);
+					imageView.LayoutParameters = new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent);
 				}
 				((ImageViewPager)container).AddView(imageView, 0);
 				_LoadedImages[position] = imageView;

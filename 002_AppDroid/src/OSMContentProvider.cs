@@ -240,7 +240,7 @@ namespace App.Droid {
         private static Provided GetProvidedType(Android.Net.Uri uri)
         {
 			var match = ProviderUriMatcher.Match(uri);
-			if (match == -1) {
+			if (match == UriMatcher.NoMatch) {
 				return Provided.Unknown;
 			}
 			return (Provided)match;
@@ -249,7 +249,7 @@ namespace App.Droid {
 		public override string GetType (Android.Net.Uri uri)
 		{
 			var match = ProviderUriMatcher.Match (uri);
-			if (match == -1) {
+			if (match == UriMatcher.NoMatch) {
 				return null;
 			}
 			switch ((Provided)match) {
@@ -388,7 +388,7 @@ namespace App.Droid {
 			string sortOrder) {
 
             Core.Model.DatabaseHelpers.DatabaseCreationTask.Wait();
-            if (match == -1)
+            if (match == UriMatcher.NoMatch)
             {
                 SuckyXamarinException(new IllegalArgumentException("Unmatched uri."));
                 return null;

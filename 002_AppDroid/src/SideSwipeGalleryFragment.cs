@@ -689,7 +689,7 @@ namespace App.Droid
                     if (resultCode == Result.Ok)
                         Activity.Finish();
                     break;
-                case 4:
+                case All.CONTENT_REQUEST_CODE:
                     if (resultCode == Result.Ok)
                     {
                         try
