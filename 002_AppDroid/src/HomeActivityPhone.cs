@@ -248,7 +248,7 @@ namespace App.Droid
                 var prefs = Core.AppPreferences.Load();
                 if (prefs.Get("CloudStorageWarning", false))
                 {
-                    Core.PlatformTasks.AlertDialog(this as Core.Html.IContextProvider, Vernacular.Catalog.GetString("Out of Space"), Vernacular.Catalog.GetString("You are running out of space. Please add storage space to continue to save your data"));
+                    Core.PlatformTasks.AlertDialog(this, Vernacular.Catalog.GetString("Out of Space"), Vernacular.Catalog.GetString("You are running out of space. Please add storage space to continue to save your data"));
                     _AnnoyedUserForOutOfSpace = true;
                 }
             }
@@ -480,14 +480,14 @@ namespace App.Droid
         }
 
         void _SlidingMenu_Open(object sender, EventArgs e) {
-            Core.PlatformUtils.HideKeyboard(this as Core.Html.IContextProvider);
+            Core.PlatformUtils.HideKeyboard(this);
             // Sliding is switched back on each time the menu opens, in case some other code
             // disabled it.
             _SlidingMenu.SlidingEnabled = true;
             Core.GA.TrackEvent(Core.GA.Category.NAVIGATION, Core.GA.Action.HOME, "sidebar");
         }
         void _SlidingMenu_SecondaryOnOpe(object sender, EventArgs e) {
-            Core.PlatformUtils.HideKeyboard(this as Core.Html.IContextProvider);
+            Core.PlatformUtils.HideKeyboard(this);
             _FavoritesFragment.TrySetAdapter();
             Core.GA.TrackEvent(Core.GA.Category.NAVIGATION, Core.GA.Action.HOME, "favorites");
         }
@@ -618,7 +618,7 @@ namespace App.Droid
                 {
                     // When no direct feed exists yet, the user is asked to confirm before one is
                     // created.
-                    Core.ExceptionSupport.DieOnException(Core.PlatformTasks.ConfirmationDialog(this as Core.Html.IContextProvider, Vernacular.Catalog.Format(Vernacular.Catalog.GetString("Chat with {0}", "{0} is the name of the person you want to chat with"), user.Name), Vernacular.Catalog.Format(Vernacular.Catalog.GetString("Do you want to start a new chat with {0}?", "{0} is the name of the person you want to chat with"), user.Name), Vernacular.Catalog.GetString("Cancel"), Vernacular.Catalog.GetString("Start chat")).ContinueWith(task3 =>
+                    Core.ExceptionSupport.DieOnException(Core.PlatformTasks.ConfirmationDialog(this, Vernacular.Catalog.Format(Vernacular.Catalog.GetString("Chat with {0}", "{0} is the name of the person you want to chat with"), user.Name), Vernacular.Catalog.Format(Vernacular.Catalog.GetString("Do you want to start a new chat with {0}?", "{0} is the name of the person you want to chat with"), user.Name), Vernacular.Catalog.GetString("Cancel"), Vernacular.Catalog.GetString("Start chat")).ContinueWith(task3 =>
                 {
                     if (!task3.IsCanceled && task3.Result)
                     {

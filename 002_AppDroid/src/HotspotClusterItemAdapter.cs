@@ -19,8 +19,7 @@ namespace App.Droid
 
         public override View GetView(int position, View convertView, ViewGroup parent)
         {
-            var view = base.GetView(position, convertView, parent);
-            return view;
+            return base.GetView(position, convertView, parent);
         }
     }
 }

@@ -59,7 +59,7 @@ namespace App.Droid
             _Fragment = FragmentManager.FindFragmentByTag(TAG) as ImageSearchFragment;
             if (_Fragment == null)
             {
-                _Fragment = new ImageSearchFragment(this as IMediaSearchParent);
+                _Fragment = new ImageSearchFragment(this);
                 // The fragment reads its query and dialog options from these copied extras. An
                 // empty bundle stands in when the intent has none.
                 Bundle arguments = Intent.Extras != null ? new Bundle(Intent.Extras) : new Bundle();

@@ -77,7 +77,7 @@ namespace App.Droid
 			int percentCompleted = 0;
 			// Generate the first frame on it's own so we can get the dimensions needed to set the encoder size.
 			ImageReference img = PlatformUtils.FrameFromVideo (uri, 0, _JiffyGIFSquareEdge, true);
-			gifEncoder.SetSize ((int)img.Width, (int)img.Height);
+			gifEncoder.SetSize (img.Width, img.Height);
 			gifEncoder.AddFrame (img);
 			UpdatePreviewFromImageReference (img);
 

@@ -585,7 +585,7 @@ namespace App.Droid {
             if (y - offset_brief_intro < offset_my_Item_pos) {
                 ShowLeaderboard ();
             } else {				
-                _ListView.SmoothScrollToPositionFromTop(_ViewModel.OwnedItemIndex, screen.Height/2 - (int)_HeightOfLeaderboardIndicator);
+                _ListView.SmoothScrollToPositionFromTop(_ViewModel.OwnedItemIndex, screen.Height/2 - _HeightOfLeaderboardIndicator);
             }
         }
 

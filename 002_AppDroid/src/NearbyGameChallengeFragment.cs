@@ -677,7 +677,7 @@ namespace App.Droid
             // Blocks input until the restore animation ends, when the previous card starts taking
             // touches.
             _Updating = true;
-            var duration = (long) 200;
+            var duration = 200L;
             var rotateAnimator = ValueAnimator.OfFloat(_PreviousGamerView.Rotation, 0);
             rotateAnimator.SetDuration(duration);
             rotateAnimator.Update += (sender, e) => {
@@ -1315,7 +1315,7 @@ namespace App.Droid
             // Blocks touches and buttons until the fade finishes; the AnimationEnd handler clears
             // it.
             _Updating = true;
-            var duration = (long) 200;
+            var duration = 200L;
             // Left dismisses use +1, so the card slides to -500 px and tilts to -15 degrees; right
             // dismisses mirror both.
             var multiplier = toLeft ? 1 : -1;

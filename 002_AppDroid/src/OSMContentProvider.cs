@@ -818,8 +818,7 @@ namespace App.Droid {
 				return Authority;
 			}
 
-			var packageName = context.PackageManager.GetNameForUid(callingUid);
-			return packageName;
+			return context.PackageManager.GetNameForUid(callingUid);
 		}
 
 		public static void SuckyXamarinException(Throwable e) {

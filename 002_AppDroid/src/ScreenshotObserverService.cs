@@ -97,7 +97,7 @@ namespace App.Droid {
 				if (_Layout != null) {
 					_Layout.AnimateOut();
 				}
-				var layoutInflater = ((Context)this).GetSystemService(Context.LayoutInflaterService) as LayoutInflater;
+				var layoutInflater = GetSystemService(Context.LayoutInflaterService) as LayoutInflater;
 				_Layout = new ScreenshotShareAlertLayout(this);
 				// The observer gives a file name only, so the folder is prefixed to get the full
 				// path.

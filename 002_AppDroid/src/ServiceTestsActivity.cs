@@ -582,7 +582,7 @@ namespace App.Droid
                     // here is that service instance.
                     if (pin != null)
                     {
-                        ((SmsVerificationService)(object)context).OnPinReceived(pin);
+                        ((SmsVerificationService)context).OnPinReceived(pin);
                     }
                     } catch (Exception e) {
                         Logger.WriteLine("Bad pdu {0}", e);

@@ -761,16 +761,15 @@ namespace App.Droid
         {
             if (IsDestroyed)
                 return;
-            var obj = item;
             Identity sender = item.Sender;
-            long senderId = obj.SenderId;
+            long senderId = item.SenderId;
 
             _NameView.Text = sender.Name;
             _TimestampView.Text = item.DisplayDatetime;
 
             _IndexTextView.Text = _ViewModel.Title;
 
-            long commentCount = obj.CommentCount;
+            long commentCount = item.CommentCount;
             _CommentCountView.Text = commentCount.ToString();
             int commentImg = commentCount == 0 ? Resource.Drawable.comment_0 : Resource.Drawable.comment;
             _CommentButton.SetImageResource(commentImg);
@@ -791,7 +790,7 @@ namespace App.Droid
             }
             _LikeButton.SetImageResource(likeImg);
 
-            long likeCount = obj.LikeCount;
+            long likeCount = item.LikeCount;
 
             // The heart plays only when the stored like count is above the one on screen, that is,
             // when someone else's like has arrived. If the text cannot be parsed, the heart is
@@ -820,7 +819,7 @@ namespace App.Droid
                 //use the default person icon
                 using (var defaultImg = PlatformUtils.GetAssetStream("Shared/Images/DefaultPersonIcon.png"))
                 {
-                    if (_ProfileImageView != null && senderId == obj.SenderId)
+                    if (_ProfileImageView != null && senderId == item.SenderId)
                     {
                         profilePic = BitmapFactory.DecodeStream(defaultImg);
                         SetProfilePicture(senderId, profilePic);
@@ -839,7 +838,7 @@ namespace App.Droid
                         return;
                     }
  
-                    if (_ProfileImageView != null && senderId == obj.SenderId)
+                    if (_ProfileImageView != null && senderId == item.SenderId)
                     {
                         // The semaphore starts at 1, so only one profile image is decoded at a
                         // time. It is released on the UI thread after SetProfilePicture, which
@@ -848,7 +847,7 @@ namespace App.Droid
 
                         // Checked again after the wait, because the view may have been destroyed
                         // meanwhile. On that path the semaphore is released at once.
-                        if (_ProfileImageView != null && senderId == obj.SenderId)
+                        if (_ProfileImageView != null && senderId == item.SenderId)
                         {
                             profilePic = BitmapFactory.DecodeFile(t.Result);
                             if (profilePic == null)

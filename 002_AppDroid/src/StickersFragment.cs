@@ -192,7 +192,7 @@ namespace App.Droid
 				view.ViewTreeObserver.AddOnGlobalLayoutListener(this.layoutListener);
 			}
 
-			_StickerSheetPagerIndicator = (CirclePageIndicator)view.FindViewById<CirclePageIndicator>(Resource.Id.sticker_sheet_pager_indicator);
+			_StickerSheetPagerIndicator = view.FindViewById<CirclePageIndicator>(Resource.Id.sticker_sheet_pager_indicator);
 			_StickerSheetPagerIndicator.PageColor = Color.Black;
 			_StickerSheetPagerIndicator.FillColor = Color.Gray;
 			_StickerSheetPagerIndicator.StrokeWidth = 0f;

@@ -52,17 +52,16 @@ namespace Wear {
 			var data = new VoteDocument(response_index, identity.Principal, identity.Name);
 			var parameters = JsonUtils.SerializeObject(data);
 			var docIdBytes = UTF8Encoding.UTF8.GetBytes(document);
-			var feed_ = feed.DecodedFeed;
+			var decodedFeed = feed.DecodedFeed;
 			try {
-				var tf_ = new LDTypedId();
-				tf_.Type = "jdoc";
-				tf_.Id = docIdBytes;
-				var typedid = tf_;
+				var typedId = new LDTypedId();
+				typedId.Type = "jdoc";
+				typedId.Id = docIdBytes;
 
-				var response = await (await Pipeline.SharedInstance.Client.MsgClient).Call<LDGetMessageResponse>(
+				await (await Pipeline.SharedInstance.Client.MsgClient).Call<LDGetMessageResponse>(
 					new LDApplyDocumentTransformRequest {
-						Feed = feed_,
-						Id = typedid,
+						Feed = decodedFeed,
+						Id = typedId,
 						Javascript = UpdateScript,
 						Parameters = parameters
 					});
