@@ -199,7 +199,7 @@ namespace App.Droid
 		/// Holds the click that was made before the user had an Omlet ID, so it can be replayed
 		/// once account setup returns Ok. It is cleared on every new click.
 		/// </summary>
-		AdapterView.ItemClickEventArgs _tmpItemClickEventArgs;
+		AdapterView.ItemClickEventArgs _DeferredItemClickEventArgs;
 
 		public override void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data)
 		{
@@ -225,8 +225,8 @@ namespace App.Droid
 				}
 			}
 			else if (requestCode == RequestCreateOmletIdForOnHotspotItemClick) {
-				if (resultCode == Result.Ok && _tmpItemClickEventArgs != null) {
-					OnHotspotItemClick(null, _tmpItemClickEventArgs);
+				if (resultCode == Result.Ok && _DeferredItemClickEventArgs != null) {
+					OnHotspotItemClick(null, _DeferredItemClickEventArgs);
 				}
 			}
 		}
@@ -323,9 +323,9 @@ namespace App.Droid
 		{
 			// Clear any click stored earlier, so a stale click can't be replayed after a later
 			// account-setup result.
-			_tmpItemClickEventArgs = null;
+			_DeferredItemClickEventArgs = null;
 			if (AppSupport.Shared.HasOmletId == false) {
-				_tmpItemClickEventArgs = e;
+				_DeferredItemClickEventArgs = e;
 				var i = new Intent(Activity, typeof(GroupHotspotsOmletIdActivity));
 				StartActivityForResult(i, RequestCreateOmletIdForOnHotspotItemClick);
 				return;

@@ -609,10 +609,10 @@ namespace App.Droid
             // DieOnException.
             Core.ExceptionSupport.DieOnException(task.ContinueWith(task2 =>
             {
-                var ff = task2.Result;
-                if (ff != null)
+                var feed = task2.Result;
+                if (feed != null)
                 {
-                    StartChat(ff.Id);
+                    StartChat(feed.Id);
                 }
                 else
                 {
@@ -650,10 +650,10 @@ namespace App.Droid
             var task = Core.ActionUtility.CreateDirectFeedAsync(_ViewModel.Identity.Id);
             Core.ExceptionSupport.DieOnException(task.ContinueWith(task2 =>
             {
-                var ff = task2.Result;
-                if (ff != null)
+                var feed = task2.Result;
+                if (feed != null)
                 {
-                    StartChat(ff.Id);
+                    StartChat(feed.Id);
                 }
             }));
         }

@@ -39,7 +39,7 @@ namespace App.Droid
         /// Holds the click that was deferred while the user created a chat ID, so it can be
         /// replayed after a successful result.
         /// </summary>
-        private AdapterView.ItemClickEventArgs _tmpItemClickEventArgs;
+        private AdapterView.ItemClickEventArgs _DeferredItemClickEventArgs;
 
         public override void OnCreate(Bundle savedInstanceState)
         {
@@ -101,10 +101,10 @@ namespace App.Droid
         private void OnHotspotListItemClick(object sender, AdapterView.ItemClickEventArgs e)
         {
             // Clears any earlier deferred click, so only the latest click can be replayed.
-            _tmpItemClickEventArgs = null;
+            _DeferredItemClickEventArgs = null;
             if (!AppSupport.Shared.HasOmletId)
             {
-                _tmpItemClickEventArgs = e;
+                _DeferredItemClickEventArgs = e;
                 Intent intent = new Intent(Activity, typeof(GroupHotspotsOmletIdActivity));
                 StartActivityForResult(intent, RequestCreateOmletIdForOnHotspotItemClick);
                 return;
@@ -176,11 +176,11 @@ namespace App.Droid
             // Triggered by OnHotspotListItemClick
             if (requestCode == RequestCreateOmletIdForOnHotspotItemClick &&
                 resultCode == Result.Ok &&
-                _tmpItemClickEventArgs != null
+                _DeferredItemClickEventArgs != null
                )
             {
                 // Replays the saved click with a null sender. The handler does not use the sender.
-                OnHotspotListItemClick(null, _tmpItemClickEventArgs);
+                OnHotspotListItemClick(null, _DeferredItemClickEventArgs);
             }
         }
 

@@ -444,17 +444,17 @@ namespace App.Droid
             container.AddView(tutorialLayout, new FrameLayout.LayoutParams(displayMetrics.WidthPixels, displayMetrics.HeightPixels));
         }
 
-        private void TutorialTouchHandler(object sender2, View.TouchEventArgs event2)
+        private void TutorialTouchHandler(object sender, View.TouchEventArgs e)
         {
             if (GamesUtil.ShouldShowTutorial) {
                 Rect scrollBounds = new Rect();
                 _CurrentGamerView.GetGlobalVisibleRect(scrollBounds);
                 Rect touchBounds = new Rect(
-                    (int)event2.Event.GetX(), (int)event2.Event.GetY(),
-                    (int)event2.Event.GetX(), (int)event2.Event.GetY());
+                    (int)e.Event.GetX(), (int)e.Event.GetY(),
+                    (int)e.Event.GetX(), (int)e.Event.GetY());
                 // Touches outside the card are ignored while the tutorial is shown.
                 if (scrollBounds.Contains(touchBounds)) {
-                    CurrentGamerTouchHandler(sender2, event2);
+                    CurrentGamerTouchHandler(sender, e);
                 }
             }
         }

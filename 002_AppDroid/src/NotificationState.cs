@@ -626,9 +626,9 @@ namespace App.Droid {
                             if (obj.Noun == "poll")
                             {
                                 var json2 = obj.Json;
-                                var animal = json2["question"] as string;
+                                var question = json2["question"] as string;
                                 notification.SetStyle(new NotificationCompat.BigTextStyle().BigText(text + ": " +
-                                                                                                    animal)
+                                                                                                    question)
                                     .SetBigContentTitle(title));
                             }
                             else if (obj.Noun == "poll response")
@@ -1037,13 +1037,13 @@ namespace App.Droid {
                         var question = json["question"] as string;
                         if (obj.Noun.Equals("poll"))
                         {
-                            var animalArray = json["responses"] as string;
+                            var responsesJson = json["responses"] as string;
 
                             var optionString = Catalog.GetString("Option {0}",
                                                                  "When a user receives a poll (voting) request on their Android smart watch, each possibility has a title like Option 1, Option 2, Option 3.  The main text displayed on the screen with these is the things the user could vote for");
 
-                            var animalJsonArray = new Org.Json.JSONArray(animalArray);
-                            for (int i = 0; i < animalJsonArray.Length(); i++)
+                            var responses = new Org.Json.JSONArray(responsesJson);
+                            for (int i = 0; i < responses.Length(); i++)
                             {
                                 var replyIntent = new Intent(context, typeof(NotificationReplyService));
                                 // Each option gets its own action string, so the pending intents
@@ -1056,7 +1056,7 @@ namespace App.Droid {
                                 // posted, so the reply service can find that notification.
                                 replyIntent.PutExtra(NotificationReplyService.ExtraNotificationId, _NotificationId + 1);
 
-                                var note = animalJsonArray.GetString(i);
+                                var note = responses.GetString(i);
                                 replyIntent.PutExtra(NotificationReplyService.ExtraWatchPoll_Response, note);
 
                                 var pendingIntent = PendingIntent.GetService(context, _NotificationId + 1, replyIntent, PendingIntentFlags.CancelCurrent);
@@ -1080,12 +1080,12 @@ namespace App.Droid {
                         var question = json["question"] as string;
                         if (obj.Noun.Equals("poll"))
                         {
-                            var animalArray = json["responses"] as string;
+                            var responsesJson = json["responses"] as string;
 
                             var optionString = Catalog.GetString("Option");
 
-                            var animalJsonArray = new Org.Json.JSONArray(animalArray);
-                            for (int i = 0; i < animalJsonArray.Length(); i++)
+                            var responses = new Org.Json.JSONArray(responsesJson);
+                            for (int i = 0; i < responses.Length(); i++)
                             {
                                 var replyIntent = new Intent(context, typeof(NotificationReplyService));
                                 // Each option gets its own action string, so the pending intents
@@ -1096,7 +1096,7 @@ namespace App.Droid {
                                 replyIntent.PutExtra("zaldaria.intent.extra.FEED_ID", feedId);
                                 replyIntent.PutExtra(NotificationReplyService.ExtraNotificationId, _NotificationId + 1);
 
-                                var note = animalJsonArray.GetString(i);
+                                var note = responses.GetString(i);
                                 // Only the option index is sent here; the WatchPoll branch sends
                                 // the response text instead.
                                 replyIntent.PutExtra(NotificationReplyService.ExtraQuikPoll_Response_Index, i);

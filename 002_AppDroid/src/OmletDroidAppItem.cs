@@ -146,10 +146,10 @@ namespace App.Droid
 					var mediaFile = t.Result;
 					// GetTempFileName creates an empty file, which is why it can be opened with
 					// FileMode.Open below.
-					string pichUri = System.IO.Path.GetTempFileName();
+					string picturePath = System.IO.Path.GetTempFileName();
 					// The captured photo is scaled against a 1920 pixel limit before editing.
 					var ir = PlatformUtils.ResizeImage (new Uri (string.Format ("file://{0}", mediaFile.Path)), 1920, false, false);
-					using (var fs = new FileStream (pichUri, FileMode.Open, FileAccess.ReadWrite, FileShare.Read)) {
+					using (var fs = new FileStream (picturePath, FileMode.Open, FileAccess.ReadWrite, FileShare.Read)) {
 						ir.Image.CopyTo(fs);
 					}
 					ir.Cleanup();
@@ -157,7 +157,7 @@ namespace App.Droid
 					// closes it again on failure, and TrySetCanceled makes the second call
 					// harmless.
 					progress.TrySetCanceled();
-					global::App.Editor.EditorHubActivity.StartLocalPicEditorActivity (binding.Context, pichUri, binding.Feed.Id, 9);
+					global::App.Editor.EditorHubActivity.StartLocalPicEditorActivity (binding.Context, picturePath, binding.Feed.Id, 9);
 				} catch (Exception) {}
 				finally {
 					progress.TrySetCanceled();
@@ -180,9 +180,9 @@ namespace App.Droid
 				var progress = Core.PlatformTasks.ProgressDialog (binding.Context, String.Empty, Vernacular.Catalog.GetString("Just a moment..."));
 				try {
 					var mediaFile = _.Result;
-					var pichUri = PlatformUtils.ResizeImage (new Uri (string.Format ("file://{0}", mediaFile.Path)), 1920, false, false).SaveAsFile ();
+					var picturePath = PlatformUtils.ResizeImage (new Uri (string.Format ("file://{0}", mediaFile.Path)), 1920, false, false).SaveAsFile ();
 					progress.TrySetCanceled ();
-					global::App.Editor.EditorHubActivity.StartLocalPicEditorActivity (binding.Context, pichUri, binding.Feed.Id, 9);
+					global::App.Editor.EditorHubActivity.StartLocalPicEditorActivity (binding.Context, picturePath, binding.Feed.Id, 9);
 				} catch (GarteviaBlobProcessor.FileTooLargeException) {
 					PlatformTasks.AlertDialog (binding.Context, Vernacular.Catalog.GetString ("Uh Oh"), Vernacular.Catalog.GetString ("File too large.  Maximum size is 4MB.")).IgnoreExceptions ();
 				} catch (Exception e) {

@@ -268,10 +268,10 @@ namespace App.Droid
                 GA.TrackEvent(GA.Category.Sharing, GA.Action.SharingFeedLinkJoin);
                 RunOnUiThread(() =>
                                   {
-                                      var obj = new Intent(this, typeof (FeedActivity));
-                                      obj.PutExtra("zaldaria.intent.extra.FEED_ID", feed.Id);
+                                      var feedIntent = new Intent(this, typeof (FeedActivity));
+                                      feedIntent.PutExtra("zaldaria.intent.extra.FEED_ID", feed.Id);
                                       OmletStopwatch.DumpTime("Start feedIntent");
-                                      StartActivity(obj);
+                                      StartActivity(feedIntent);
                                       Finish();
                                   });
             }

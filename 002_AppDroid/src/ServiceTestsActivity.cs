@@ -170,10 +170,10 @@ namespace App.Droid
             // ContactId is static and increments after use, so successive clicks query 0, 1, 2 and
             // so on across activity instances.
             Uri u = Uri.Parse("content://zaldaria.osm/feeds_having_contact/" + ContactId++);
-            string[] ff = new string[]{
+            string[] projection = new string[]{
                 "Name"
             };
-            ICursor c = ContentResolver.Query(u,ff,null,null,null);
+            ICursor c = ContentResolver.Query(u,projection,null,null,null);
             while(c.MoveToNext())
             {
                 Console.WriteLine("GOT FRIEND FEED " + c.GetString(0));

@@ -776,14 +776,14 @@ namespace App.Droid
 
 			// Fade cancel and indicator in the last Learn More slide.
 
-			float i, cancelVisibility;
+			float i, cancelAlpha;
 			// On the form page the cancel button and indicator are hidden. On the slide before it
 			// they fade out over the first half of the swipe. On earlier slides they are fully
 			// shown.
 			if (e.Position == n - 1)
 			{
 				i = 1;
-				cancelVisibility = 0;
+				cancelAlpha = 0;
 			}
 			else
 			{
@@ -793,12 +793,12 @@ namespace App.Droid
 					// gives f 0.5 and cancel alpha 0.5; offset 0.5 or more gives alpha 0.
 					var f = e.PositionOffset * 2;
 					i = Math.Min(1, f);
-					cancelVisibility = Math.Max(0, 1 - f);
+					cancelAlpha = Math.Max(0, 1 - f);
 				}
 				else
 				{
 					i = 0;
-					cancelVisibility = 1;
+					cancelAlpha = 1;
 				}
 			}
 
@@ -806,20 +806,20 @@ namespace App.Droid
 			// zero-length AlphaAnimation that keeps its end state.
 			if ((int)Build.VERSION.SdkInt >= 11)
 			{
-				_CancelButton.Alpha = cancelVisibility;
-				_ViewPagerIndicator.Alpha = cancelVisibility;
+				_CancelButton.Alpha = cancelAlpha;
+				_ViewPagerIndicator.Alpha = cancelAlpha;
 			}
 			else
 			{
-				var a = new AlphaAnimation(cancelVisibility, cancelVisibility);
+				var a = new AlphaAnimation(cancelAlpha, cancelAlpha);
 				a.Duration = 0;
 				a.FillAfter = true;
 				_CancelButton.StartAnimation(a);
 				_ViewPagerIndicator.StartAnimation(a);
 			}
 			// Below 0.1 alpha the views are removed so they no longer take touches.
-			_CancelButton.Visibility = (cancelVisibility < 0.1f) ? ViewStates.Gone : ViewStates.Visible;
-			_ViewPagerIndicator.Visibility = (cancelVisibility < 0.1f) ? ViewStates.Gone : ViewStates.Visible;
+			_CancelButton.Visibility = (cancelAlpha < 0.1f) ? ViewStates.Gone : ViewStates.Visible;
+			_ViewPagerIndicator.Visibility = (cancelAlpha < 0.1f) ? ViewStates.Gone : ViewStates.Visible;
 		}
 
 		class SignupFlowAdapter : PagerAdapter

@@ -1025,18 +1025,18 @@ namespace App.Droid
 					// Ceiling division: 17 stickers at 8 per page give 2 plus 1 for the remainder,
 					// so 3 pages. The getter also sets the indicator's visibility, so every read
 					// of Count changes the UI.
-					int num = numStickersTotal / numStickersPerPage;
+					int pageCount = numStickersTotal / numStickersPerPage;
 					if (numStickersTotal % numStickersPerPage > 0) {
-						num += 1;
+						pageCount += 1;
 					}
 
-					if (num > 1) {
+					if (pageCount > 1) {
 						_Fragment._StickerSheetPagerIndicator.Visibility = ViewStates.Visible;
 					} else {
 						_Fragment._StickerSheetPagerIndicator.Visibility = ViewStates.Gone;
 					}
 
-					return num;
+					return pageCount;
 				}
 			}
 
@@ -1150,7 +1150,7 @@ namespace App.Droid
 						StickerUtils.AddRecentlyUsedSticker (currentSticker.Image);
 
 						GA.TrackEvent (GA.Category.ConversationView, GA.Action.StickerMessageSent, null, null);
-						var feed = Core.App.Shared.Storage.Locked (afe);
+						var feed = Core.App.Shared.Storage.Locked (GetFeed);
 						if (Core.FeedUtils.IsPlaygroundFeed (feed.Identifier)) {
 							GA.TrackEvent (GA.Category.Playground, GA.Action.PlaygroundSelectedStickerFromTray, null, null);
 						}
@@ -1241,7 +1241,7 @@ namespace App.Droid
 				}
 			}
 
-			private Feed afe(Core.AppModel.AppStorageContext sc) 
+			private Feed GetFeed(Core.AppModel.AppStorageContext sc) 
 			{
 				return sc.GetObjectById<Feed>(_Fragment._FeedId);
 			}
