@@ -143,7 +143,7 @@ namespace Core.AppModel
 						version = new Versions();
 						EnsureV0(db, version);
 						// bump this after each version ensure wodge
-						version.AppModelVersion = 79;
+						version.AppModelVersion = Versions.CurrentVersion;
 						db.Insert(version);
 					}
 					else
@@ -151,7 +151,7 @@ namespace Core.AppModel
 						// Each EnsureV* step checks the stored AppModelVersion and returns early
 						// when it is already at or past its target, so the steps must run in this
 						// order and a database at any older version resumes from its own point.
-						if(version.AppModelVersion != 79) {
+						if(version.AppModelVersion != Versions.CurrentVersion) {
 							EnsureNoBadFeeds(db);	// Have to make sure this is always being done
 							EnsureV1(db, version);
 							EnsureV2(db, version);
@@ -181,7 +181,7 @@ namespace Core.AppModel
 							EnsureV26(db, version);
 							EnsureV27(db, version);
 							// bump this after each version ensure wodge
-							version.AppModelVersion = 79;
+							version.AppModelVersion = Versions.CurrentVersion;
 							db.Update(version);
 						}
 					}
@@ -261,7 +261,7 @@ namespace Core.AppModel
         internal static void EnsureV0(SQLiteConnection db, Versions version)
         {
 			// Table creation methods are Idempotent, no harm in rerunning this
-			if (version.AppModelVersion >= 3)
+			if (version.AppModelVersion >= Versions.Maka0)
                 return;
             // this creates the database for the first time
             db.CreateTable<MDeviceToken>();
@@ -289,39 +289,39 @@ namespace Core.AppModel
 			db.CreateTable<OutOfBandFeed>();
 			db.CreateTable<ContactDataVersionCache>();
 
-			version.AppModelVersion = 3;
+			version.AppModelVersion = Versions.Maka0;
         }
 		static void EnsureV1(SQLiteConnection db, Versions version)
 		{
-			if (version.AppModelVersion >= 4)
+			if (version.AppModelVersion >= Versions.Maka1)
 				return;
 			db.CreateTable<FeedMember>();
 			foreach (var member in db.Table<FeedMember>()) {
 				member.IdentityFeedHash = CommonUtils.SafeHashCode(member.IdentityFeed);
 				db.Update(member);
 			}
-			version.AppModelVersion = 4;
+			version.AppModelVersion = Versions.Maka1;
 		}
 		static void EnsureV2(SQLiteConnection db, Versions version)
 		{
-			if (version.AppModelVersion >= 6)
+			if (version.AppModelVersion >= Versions.Maka2)
 				return;
 			db.CreateTable<MBlob>();
-			version.AppModelVersion = 6;
+			version.AppModelVersion = Versions.Maka2;
 		}
 
 		static void EnsureV3(SQLiteConnection db, Versions version)
 		{
-			if (version.AppModelVersion >= 8)
+			if (version.AppModelVersion >= Versions.Maka3)
 				return;
 			// messages might be lost...oh well
 			db.CreateTable<Notification>();
-			version.AppModelVersion = 8;
+			version.AppModelVersion = Versions.Maka3;
 		}
 
 		static void EnsureV4(SQLiteConnection db, Versions version)
 		{
-			if (version.AppModelVersion >= 11)
+			if (version.AppModelVersion >= Versions.Maka4)
 				return;
 			db.CreateTable<Identity>();
 			db.CreateTable<IdentityLink>();
@@ -341,12 +341,12 @@ namespace Core.AppModel
 				identity.LinkingTokenId = masterLink.Id;
 				db.Update(identity);
 			}
-			version.AppModelVersion = 11;
+			version.AppModelVersion = Versions.Maka4;
 		}
 
 		static void EnsureV5(SQLiteConnection db, Versions version)
 		{
-			if (version.AppModelVersion >= 13)
+			if (version.AppModelVersion >= Versions.Maka5)
 				return;
 			db.CreateTable<Identity>();
 
@@ -359,29 +359,29 @@ namespace Core.AppModel
 					File.Delete(addr_dat_file);
 				}
 			}
-			version.AppModelVersion = 13;
+			version.AppModelVersion = Versions.Maka5;
 		}
 
 		static void EnsureV6(SQLiteConnection db, Versions version)
 		{
-			if (version.AppModelVersion >= 17)
+			if (version.AppModelVersion >= Versions.Maka6)
 				return;
 			db.CreateTable<MObjToSend>();
-			version.AppModelVersion = 17;
+			version.AppModelVersion = Versions.Maka6;
 		}
 		static void EnsureV7(SQLiteConnection db, Versions version)
 		{
-			if (version.AppModelVersion >= 18)
+			if (version.AppModelVersion >= Versions.Maka7)
 				return;
 			db.CreateTable<Identity>();
-			version.AppModelVersion = 18;
+			version.AppModelVersion = Versions.Maka7;
 		}
 
 		// clean users old profiles whose LastModifiedDate is null
 		static void EnsureV8(SQLiteConnection db, Versions version)
 		{
 
-			if (version.AppModelVersion >= 25)
+			if (version.AppModelVersion >= Versions.Maka8)
 				return;
 			db.CreateTable<OutOfBandFeed>();
 			db.CreateTable<Feed>();
@@ -393,12 +393,12 @@ namespace Core.AppModel
 			// column always have a number to work with.
 			db.Execute($"UPDATE {nameof(Identity)} SET {ColumnName<Identity>.Of(x => x.LastModifiedDate)}=0 " +
 					   $" WHERE {ColumnName<Identity>.Of(x => x.LastModifiedDate)} IS NULL");
-			version.AppModelVersion = 25;
+			version.AppModelVersion = Versions.Maka8;
 		}
 
 		static void EnsureV9(SQLiteConnection db, Versions version)
 		{
-			if (version.AppModelVersion >= 38)
+			if (version.AppModelVersion >= Versions.Maka9)
 				return;
 
 			// create tables now, they're probably already created
@@ -485,12 +485,12 @@ namespace Core.AppModel
 
 		/// <summary>
 		/// Unlike the earlier steps, this step and the ones after it up to V27 do not advance
-		/// AppModelVersion themselves; only the final assignment of 79 in CreateDatabase records
+		/// AppModelVersion themselves; only the final assignment of Versions.CurrentVersion in CreateDatabase records
 		/// the new version.
 		/// </summary>
 		static void EnsureV10(SQLiteConnection db, Versions version)
 		{
-			if (version.AppModelVersion >= 43)
+			if (version.AppModelVersion >= Versions.Maka10)
 				return;
 			db.CreateTable<MBlob>();
 			db.CreateTable<MBlobSource>();
@@ -516,7 +516,7 @@ namespace Core.AppModel
 
 		static void EnsureV11(SQLiteConnection db, Versions version)
 		{
-			if (version.AppModelVersion >= 47)
+			if (version.AppModelVersion >= Versions.Maka11)
 				return;
 			// make thing needed for blocking uploads
 			db.CreateTable<MObjToSend>();
@@ -525,7 +525,7 @@ namespace Core.AppModel
 
 		static void EnsureV12(SQLiteConnection db, Versions version)
 		{
-			if (version.AppModelVersion >= 48)
+			if (version.AppModelVersion >= Versions.Maka12)
 				return;
 			// make thing needed for the new ban models
 			db.CreateTable<MIdentityState>();
@@ -533,28 +533,28 @@ namespace Core.AppModel
 
 		static void EnsureV13(SQLiteConnection db, Versions version)
 		{
-			if (version.AppModelVersion >= 50)
+			if (version.AppModelVersion >= Versions.Maka13)
 				return;
 			db.CreateTable<Feed>();
 		}
 
 		static void EnsureV14(SQLiteConnection db, Versions version)
 		{
-			if (version.AppModelVersion >= 51)
+			if (version.AppModelVersion >= Versions.Maka14)
 				return;
 			db.CreateTable<Feed>();
 		}
 
 		static void EnsureV15(SQLiteConnection db, Versions version)
 		{
-			if (version.AppModelVersion >= 52)
+			if (version.AppModelVersion >= Versions.Maka15)
 				return;
 			db.CreateTable<MDeviceToken>();
 		}
 
 		static void EnsureV16(SQLiteConnection db, Versions version)
 		{
-			if (version.AppModelVersion >= 54)
+			if (version.AppModelVersion >= Versions.Maka16)
 				return;
 			db.CreateTable<Identity>();
 			db.CreateTable<DbObj>();
@@ -562,14 +562,14 @@ namespace Core.AppModel
 
 		static void EnsureV17(SQLiteConnection db, Versions version)
 		{
-			if (version.AppModelVersion >= 55)
+			if (version.AppModelVersion >= Versions.Maka17)
 				return;
 			CleanPartialFeeds(db);
 		}
 
 		static void EnsureV18(SQLiteConnection db, Versions version)
 		{
-			if (version.AppModelVersion >= 57)
+			if (version.AppModelVersion >= Versions.Maka18)
 				return;
 			// this will try to regenerate missing thumbnail hashes
 			var sw = new Stopwatch();
@@ -643,7 +643,7 @@ namespace Core.AppModel
 
 		static void EnsureV19(SQLiteConnection db, Versions version)
 		{
-			if (version.AppModelVersion >= 61)
+			if (version.AppModelVersion >= Versions.Maka19)
 				return;
 			db.CreateTable<DbObj>();
 		}
@@ -651,28 +651,28 @@ namespace Core.AppModel
 		static void EnsureV20(SQLiteConnection db, Versions version)
 		{
 			// Table creation methods are Idempotent, no harm in rerunning this
-			if (version.AppModelVersion >= 64)
+			if (version.AppModelVersion >= Versions.Maka20)
 				return;
 			db.CreateTable<DbObj>();
 		}
 
 		static void EnsureV21(SQLiteConnection db, Versions version)
 		{
-			if (version.AppModelVersion >= 69)
+			if (version.AppModelVersion >= Versions.Maka21)
 				return;
 			db.CreateTable<Identity>();
 		}
 
 		static void EnsureV22(SQLiteConnection db, Versions version)
 		{
-			if (version.AppModelVersion >= 70)
+			if (version.AppModelVersion >= Versions.Maka22)
 				return;
 			db.CreateTable<Feed>();
 		}
 
 		static void EnsureV23(SQLiteConnection db, Versions version)
 		{
-			if (version.AppModelVersion >= 71)
+			if (version.AppModelVersion >= Versions.Maka23)
 				return;
 			db.CreateTable<DbObj>();
 			// in between Ember, Gadget and Grimoire, Identity.Display did not exist
@@ -695,7 +695,7 @@ namespace Core.AppModel
 
 		static void EnsureV24(SQLiteConnection db, Versions version)
 		{
-			if (version.AppModelVersion >= 74)
+			if (version.AppModelVersion >= Versions.Maka24)
 				return;
 			db.CreateTable<DbObj>();
 			db.CreateTable<MFeedState>();
@@ -703,7 +703,7 @@ namespace Core.AppModel
 
 		static void EnsureV25(SQLiteConnection db, Versions version)
 		{
-			if (version.AppModelVersion >= 75)
+			if (version.AppModelVersion >= Versions.Maka25)
 				return;
 			// This step changes app preferences, not the database, so a rollback of the
 			// transaction does not undo it.
@@ -718,7 +718,7 @@ namespace Core.AppModel
 
 		static void EnsureV26(SQLiteConnection db, Versions version)
 		{
-			if (version.AppModelVersion >= 77)
+			if (version.AppModelVersion >= Versions.Maka26)
 				return;
 			{
 				db.CreateTable<Identity>();
@@ -739,7 +739,7 @@ namespace Core.AppModel
 
 		static void EnsureV27(SQLiteConnection db, Versions version)
 		{
-			if (version.AppModelVersion >= 79)
+			if (version.AppModelVersion >= Versions.Maka27)
 				return;
 			// make sure that users preview contacts are correctly migrated.
 			// there may be problems with users who had significant quantities of contacts skipped (due to not having Identity rows) and thus would have not matched with their contacts

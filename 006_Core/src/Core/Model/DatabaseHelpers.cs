@@ -239,7 +239,7 @@ namespace Core.Model
 		private static void EnsureV0(SQLiteConnection db, Versions version)
 		{
 			// Runs only for a brand-new Versions row, whose ModelVersion is 0.
-			if (version.ModelVersion >= 1)
+			if (version.ModelVersion >= Versions.Maka0)
 			{
 				return;
 			}
@@ -291,7 +291,7 @@ namespace Core.Model
 
 		private static void EnsureV1(SQLiteConnection db, Versions version)
 		{
-			if (version.ModelVersion >= 13)
+			if (version.ModelVersion >= Versions.Maka1)
 			{
 				return;
 			}
@@ -335,7 +335,7 @@ namespace Core.Model
 
 		private static void EnsureV2(SQLiteConnection db, Versions version)
 		{
-			if (version.ModelVersion >= 15)
+			if (version.ModelVersion >= Versions.Maka2)
 			{
 				return;
 			}
@@ -348,7 +348,7 @@ namespace Core.Model
 
 		private static void EnsureV3(SQLiteConnection db, Versions version)
 		{
-			if (version.ModelVersion >= 21)
+			if (version.ModelVersion >= Versions.Maka3)
 			{
 				return;
 			}
@@ -369,7 +369,7 @@ namespace Core.Model
 
 		private static void EnsureV4(SQLiteConnection db, Versions version)
 		{
-			if (version.ModelVersion >= 25)
+			if (version.ModelVersion >= Versions.Maka4)
 			{
 				return;
 			}
@@ -385,7 +385,7 @@ namespace Core.Model
 
 		private static void EnsureV5(SQLiteConnection db, Versions version)
 		{
-			if (version.ModelVersion >= 26)
+			if (version.ModelVersion >= Versions.Maka5)
 			{
 				return;
 			}
@@ -433,7 +433,7 @@ namespace Core.Model
 
 		private static void EnsureV6(SQLiteConnection db, Versions version)
 		{
-			if (version.ModelVersion >= 28)
+			if (version.ModelVersion >= Versions.Maka6)
 			{
 				return;
 			}
@@ -767,7 +767,7 @@ namespace Core.Model
 		/// Must equal the highest threshold checked by the EnsureV steps, or every launch would
 		/// rerun the migrations.
 		/// </summary>
-		public const long CurrentVersion = 28;
+		public const long CurrentVersion = Maka6;
 
 		public const long Maka0 = 1;
 

@@ -77,7 +77,7 @@ namespace Core.Screens
 			await LoadContacts (loadHtml);
 			// A stored search of two or more characters is run again so the pane shows its results
 			// after the lists reload.
-			if (_FilterString.Length >= 2) {
+			if (_FilterString.Length >= FilterThreshold) {
 				Filter (_FilterString);
 			} else {
 				// With no active search the no-matches area is cleared by sending an empty
@@ -246,7 +246,7 @@ namespace Core.Screens
 		{
 			// Fewer than two characters clears the search: the stored string is emptied so Load
 			// rebuilds the unfiltered lists instead of filtering again.
-			if (filterString.Length < 2) {
+			if (filterString.Length < FilterThreshold) {
 				_FilterString = string.Empty;
 				Load ();
 				ToUi.Invoke (this, "Done");
