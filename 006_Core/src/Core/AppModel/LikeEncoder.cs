@@ -31,8 +31,8 @@ namespace Core.AppModel {
             using (var ms = new MemoryStream(encoded)) {
                 using (var r = new BinaryReader(ms)) {
                     // A count larger than the data makes ReadInt64 throw EndOfStreamException.
-                    var num = r.ReadInt64();
-                    for (int i = 0; i < num; i++) {
+                    var count = r.ReadInt64();
+                    for (int i = 0; i < count; i++) {
                         var id = r.ReadInt64();
                         var time = r.ReadInt64();
                         // If an id repeats, the later time wins.

@@ -25,12 +25,12 @@ namespace Core.Editor
             var canvasViewport = app.CanvasViewport;
             // Midpoint of each axis: x + width/2. A viewport at 0,0 sized 800 by 600 gives
             // 400,300.
-            var canvasCenter = new Vec2(((float)canvasViewport.X + ((float)canvasViewport.X + (float)canvasViewport.Width)) / 2.0f,
-                ((float)canvasViewport.Y + ((float)canvasViewport.Y + (float)canvasViewport.Height)) / 2.0f);
+            var canvasCenter = new Vec2((canvasViewport.X + (canvasViewport.X + canvasViewport.Width)) / 2.0f,
+                (canvasViewport.Y + (canvasViewport.Y + canvasViewport.Height)) / 2.0f);
 
             // Uses the smaller ratio so both sides fit; a 200 by 100 sticker in 800 by 600 gets 4,
             // halved to 2.
-            var scale = Math.Min(((float)canvasViewport.Width) / (float)stickerWidth, ((float)canvasViewport.Height) / (float)stickerHeight);
+            var scale = Math.Min(canvasViewport.Width / stickerWidth, canvasViewport.Height / stickerHeight);
 
             scale /= 2;
 

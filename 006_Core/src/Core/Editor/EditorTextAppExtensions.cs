@@ -47,7 +47,7 @@ namespace Core.Editor
 			var center = new Vec2((visible.X*2f + visible.Width) / 2f, (visible.Y*2f + visible.Height) / 2f);
 			// Picks the scale that fits the rendered text inside the viewport on both axes, then
 			// halves it; e.g. viewport 400x300 and text 200x50 gives min(2, 6) / 2 = 1.
-			float newScale = Math.Min((float)visible.Width / originalSize.X, (float)visible.Height / originalSize.Y);
+			float newScale = Math.Min(visible.Width / originalSize.X, visible.Height / originalSize.Y);
 			newScale /= 2f;
 
 			canvas.CanvasBase.AddTextEntity(center, newScale, originalSize, text, font, color);

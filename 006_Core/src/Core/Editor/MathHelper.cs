@@ -22,8 +22,8 @@ namespace Core.Editor
 			float ynew = p.X * s + p.Y * c;
 			
 			// translate point back:
-			p.X = (float)xnew + cx;
-			p.Y = (float)ynew + cy;
+			p.X = xnew + cx;
+			p.Y = ynew + cy;
 		}
 
 		/// <summary>

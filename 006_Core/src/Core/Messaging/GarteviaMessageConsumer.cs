@@ -230,7 +230,7 @@ namespace Core.Messaging {
                     Gartevia.LDDirtyFeedsResponse resp = null;
                     try {
                         resp = await msgClient.Call<Gartevia.LDDirtyFeedsResponse>(caught_up ?
-                            (object)new Gartevia.LDGetDirtyFeedsRequest {
+                            new Gartevia.LDGetDirtyFeedsRequest {
                                 Since = device_state.FeedSyncStart
                             } :
                             new Gartevia.LDGetDirtyFeedsRequest {
@@ -512,9 +512,9 @@ namespace Core.Messaging {
                     // EnqueueFeedsForFetch takes _FetchStateLock again. That works because Monitor
                     // locks are reentrant on the same thread.
                     if(next_step == PostFetchAction.Reschedule && feed != null) {
-                        var entry2 = new List<Feed>();
-                        entry2.Add(feed);
-                        EnqueueFeedsForFetch(entry2);
+                        var feedsToRequeue = new List<Feed>();
+                        feedsToRequeue.Add(feed);
+                        EnqueueFeedsForFetch(feedsToRequeue);
                     }
 
                     _ActivelyFetching.Remove(identifier_copy);

@@ -588,9 +588,8 @@ namespace Core.Messaging
 				Type = type,
 			};
 			long messageId = (long)await Client.Call(msg);
-			long MessageId = messageId;
 			Pipeline.UserTriedToSendData();
-			return MessageId;
+			return messageId;
 		}
 
 		void Enqueue(OutboundRequest outbound, bool atFront)

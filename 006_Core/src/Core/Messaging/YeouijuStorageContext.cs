@@ -36,8 +36,7 @@ namespace Core.Messaging
 
         public static YeouijuStorageContext Create(SQLiteConnection conn, bool ownsConnection)
         {
-            var result = new YeouijuStorageContext(conn, ownsConnection);
-            return result;
+            return new YeouijuStorageContext(conn, ownsConnection);
         }
 
         /// <summary>

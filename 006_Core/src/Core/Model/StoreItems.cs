@@ -67,8 +67,7 @@ namespace Core.Model
         {
             get
             {
-                var obj = JsonUtils.DeserializeObject<LDStickerPackInfo>(Json);
-                return obj;
+                return JsonUtils.DeserializeObject<LDStickerPackInfo>(Json);
             }
             set
             {

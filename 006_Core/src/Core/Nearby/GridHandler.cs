@@ -68,7 +68,7 @@ namespace Core.Nearby
                     float p1x = (float)(cx + 0.5);
                     float p1y = (float)(cy + 0.165);
                     float d1 = getDist(p1x, p1y, tx, ty);
-                    float p2x = (float)cx;
+                    float p2x = cx;
                     float p2y = (float)(cy + 0.665);
                     float d2 = getDist(p2x, p2y, tx, ty);
                     float p3x = (float)(cx + 1.0f);
@@ -112,7 +112,7 @@ namespace Core.Nearby
                     float p1x = (float)(cx + 0.5);
                     float p1y = (float)(cy + 1.165);
                     float d1 = getDist(p1x, p1y, tx, ty);
-                    float p2x = (float)cx;
+                    float p2x = cx;
                     float p2y = (float)(cy + 0.665);
                     float d2 = getDist(p2x, p2y, tx, ty);
                     float p3x = (float)(cx + 1.0f);
@@ -152,9 +152,9 @@ namespace Core.Nearby
         private static List<float> getXYZ(double x, double y, int gridsize, int gridType)
         {
             float sqrt3 = (float)Math.Sqrt(3);
-            float xsize = (float)gridsize;
-            float ysize = (float)xsize;
-            float xstep = (float)xsize * sqrt3;
+            float xsize = gridsize;
+            float ysize = xsize;
+            float xstep = xsize * sqrt3;
             // One degree of longitude is taken as a fixed number of meters.
             double LengthOfDegreeLng31 = 11132.944444444445;
 
@@ -204,9 +204,9 @@ namespace Core.Nearby
 					break;
 			}
 
-            XandY[0] = (float)((float)XandY[0] / LengthOfDegreeLng31);
-            XandY[0] = (float)((float)XandY[0] + flPoint);
-            XandY[1] = (float)((float)XandY[1] / LengthOfDegreeInMetersLat);
+            XandY[0] = (float)(XandY[0] / LengthOfDegreeLng31);
+            XandY[0] = (float)(XandY[0] + flPoint);
+            XandY[1] = (float)(XandY[1] / LengthOfDegreeInMetersLat);
 
             return XandY;
         }

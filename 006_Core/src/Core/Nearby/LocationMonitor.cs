@@ -44,7 +44,7 @@ namespace Core.Nearby
             lock (_NearbyItems)
             {
                 // Broadcasted may be null, and null counts as withdrawn, so the entry is removed.
-                bool broadcasted = msg.Item.Broadcasted == true ? true : false;
+                bool broadcasted = msg.Item.Broadcasted == true;
                 if (broadcasted)
                 {
                     _NearbyItems[msg.Item.Feed.Encoded] = msg.Item;

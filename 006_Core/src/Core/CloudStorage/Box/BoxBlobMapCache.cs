@@ -22,8 +22,7 @@ namespace Core.CloudStorage.Box
         public async Task<string> LookupCategory(CancellationToken cancellationToken, LDCloudConfig config, string feed_name, string category_name)
         {
             var dr = await this.InitDataRoot(cancellationToken, config);
-            var f = dr.GetFeed(feed_name) ?? (await dr.Refresh(cancellationToken, config)).GetFeed(feed_name);
-            var feed = f;
+            var feed = dr.GetFeed(feed_name) ?? (await dr.Refresh(cancellationToken, config)).GetFeed(feed_name);
             if (feed == null)
                 throw new MissingException(string.Format("Feed missing: {0}/{1}", feed_name, category_name), null);
             var folder = feed.GetCategory(category_name) ?? (await feed.Refresh(cancellationToken, config)).GetCategory(category_name);
