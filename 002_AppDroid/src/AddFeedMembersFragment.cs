@@ -374,7 +374,7 @@ namespace App.Droid
                 int idActionbarContainer = 0;
                 // The id of the action bar container comes from the app package on API 10 and
                 // below, and from the android package on API 11 and later.
-                if ((int)Android.OS.Build.VERSION.SdkInt < 11)
+                if (Android.OS.Build.VERSION.SdkInt < Android.OS.BuildVersionCodes.Honeycomb)
                 {   // API 10 or lower.
                     idActionbarContainer = Activity.Resources.GetIdentifier("action_bar_container", "id", Activity.PackageName);
                 }

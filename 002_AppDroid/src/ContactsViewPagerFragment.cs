@@ -155,7 +155,7 @@ namespace App.Droid
 			// Only below API 17 are the pages held by the activity's manager, so they outlive this
 			// fragment and must be removed explicitly. On newer versions they go away with the
 			// child manager.
-			if ((int)Build.VERSION.SdkInt < 17) {
+			if (Build.VERSION.SdkInt < BuildVersionCodes.JellyBeanMr1) {
 				for (var i = 0; i < 2; i++) {
 					var name = MakeFragmentName (_Pager.Id, i);
 					var f = this.Activity.FragmentManager.FindFragmentByTag (name);
@@ -183,7 +183,7 @@ namespace App.Droid
 			FragmentManager mgr;
 			// Matches the manager choice in ContactsPagerAdapter, so results reach the pages
 			// wherever they were added. Pages that are detached or being removed are skipped.
-			if ((int)Build.VERSION.SdkInt >= 17) {
+			if (Build.VERSION.SdkInt >= BuildVersionCodes.JellyBeanMr1) {
 				mgr = this.ChildFragmentManager;
 			} else {
 				mgr = this.Activity.FragmentManager;
@@ -243,8 +243,8 @@ namespace App.Droid
 			private Android.App.FragmentManager _FragmentManager;
 			private Android.App.Fragment[] _Fragments;
 			public ContactsPagerAdapter (ViewModelFragment parent, int containerViewId)
-				: base ((int)Build.VERSION.SdkInt >= 17 ? parent.ChildFragmentManager : parent.Activity.FragmentManager) {
-				if ((int)Build.VERSION.SdkInt >= 17) {
+				: base (Build.VERSION.SdkInt >= BuildVersionCodes.JellyBeanMr1 ? parent.ChildFragmentManager : parent.Activity.FragmentManager) {
+				if (Build.VERSION.SdkInt >= BuildVersionCodes.JellyBeanMr1) {
 					_FragmentManager = parent.ChildFragmentManager;
 				} else {
 					_FragmentManager = parent.Activity.FragmentManager;

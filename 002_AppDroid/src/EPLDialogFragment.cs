@@ -99,12 +99,12 @@ namespace App.Droid
             /// The base and _FragmentManager must pick the same manager, or the tag lookups below
             /// search a manager the adapter never adds to.
             /// </summary>
-            public EPLPagerAdapter(Android.App.Fragment parent, int containerViewId) : base((int)Android.OS.Build.VERSION.SdkInt >= 17 ? parent.ChildFragmentManager : parent.Activity.FragmentManager)
+            public EPLPagerAdapter(Android.App.Fragment parent, int containerViewId) : base(Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.JellyBeanMr1 ? parent.ChildFragmentManager : parent.Activity.FragmentManager)
             {
                 _Context = parent;
                 // Child fragment managers exist only from API 17; older devices fall back to the
                 // activity's manager.
-                if ((int)Android.OS.Build.VERSION.SdkInt >= 17)
+                if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.JellyBeanMr1)
                     _FragmentManager = parent.ChildFragmentManager;
                 else
                     _FragmentManager = parent.Activity.FragmentManager;

@@ -419,7 +419,7 @@ namespace App.Droid
 			{
 				return OldBriveriaPhotoPickerApp();
 			}
-			if ((int)(Android.OS.Build.VERSION.SdkInt) >= 19)
+			if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.Kitkat)
 			{
 				return MultiPickerApp();
 			}

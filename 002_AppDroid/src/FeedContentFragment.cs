@@ -515,7 +515,7 @@ namespace App.Droid
                 }
                 // SetY exists only from Honeycomb on. Older versions fake the shift with a
                 // zero-length TranslateAnimation.
-                if ((int)Build.VERSION.SdkInt >= (int)BuildVersionCodes.Honeycomb) {
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.Honeycomb) {
                     _FeedPictureView.SetY(translationY);
                 } else {
                     Animation a = new TranslateAnimation(0,0,translationY,translationY);
@@ -575,7 +575,7 @@ namespace App.Droid
 
             // Before Honeycomb, only the text clipboard service exists. Later versions take
             // ClipData.
-            if ((int)Build.VERSION.SdkInt < (int)BuildVersionCodes.Honeycomb)
+            if (Build.VERSION.SdkInt < BuildVersionCodes.Honeycomb)
             {
                 Android.Text.ClipboardManager clipboard = (Android.Text.ClipboardManager)Activity.GetSystemService(Context.ClipboardService);
                 clipboard.Text = copyText;

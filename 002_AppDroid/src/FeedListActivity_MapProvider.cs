@@ -594,7 +594,7 @@ namespace App.Droid
 				_MapView = Core.Html.BenchWebView.Create(activity);
 				_MapView.Screen = _MapProvider;
 				// Software layering from API 11 up; earlier versions have no SetLayerType.
-				if ((int)Android.OS.Build.VERSION.SdkInt >= 11)
+				if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.Honeycomb)
 				{
 					_MapView.View.SetLayerType (Android.Views.LayerType.Software,null);
 				}

@@ -517,7 +517,7 @@ namespace App.Droid
 		public void CopyTextToClipboard(System.String copyText)
 		{
 			// API levels below 11 only have the older text clipboard; newer ones take ClipData.
-			if((int) Android.OS.Build.VERSION.SdkInt < 11) {
+			if(Android.OS.Build.VERSION.SdkInt < Android.OS.BuildVersionCodes.Honeycomb) {
 				new DispatchAdapter().Invoke(() => {
 					// The copy runs later on the UI thread, by which time the fragment may be gone
 					// and Activity unusable.

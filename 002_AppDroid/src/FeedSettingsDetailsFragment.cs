@@ -189,7 +189,7 @@ namespace App.Droid
 			var offset = -top / 2;
 			// Before API 11 there is no SetY, so a translate animation draws the picture at the
 			// same offset instead.
-			if ((int)Build.VERSION.SdkInt >= 11) {
+			if (Build.VERSION.SdkInt >= BuildVersionCodes.Honeycomb) {
 				_FeedPictureView.SetY (offset);
 			} else {				
 				var offsetAnimation = new TranslateAnimation (0, 0, offset, offset);

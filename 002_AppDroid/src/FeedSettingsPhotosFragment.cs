@@ -62,7 +62,7 @@ namespace App.Droid
 
             Activity.Title = _ViewModel.LocalizedClose;
 
-            if (!Application.Context.Resources.GetBoolean(Resource.Boolean.tablet_ui) && (int)Android.OS.Build.VERSION.SdkInt >= (int)Android.OS.BuildVersionCodes.JellyBean)
+            if (!Application.Context.Resources.GetBoolean(Resource.Boolean.tablet_ui) && Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.JellyBean)
             {
                 Activity.ActionBar.SetDisplayHomeAsUpEnabled(false);
                 Activity.ActionBar.SetHomeButtonEnabled(true);
@@ -158,7 +158,7 @@ namespace App.Droid
             {
                 // View.Alpha exists only from Honeycomb on. Older versions just get the enabled
                 // state without dimming.
-                if ((int)Android.OS.Build.VERSION.SdkInt >= (int)Android.OS.BuildVersionCodes.Honeycomb)
+                if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.Honeycomb)
                 {
                     _DownloadButton.Alpha = 0.5f;
                     _UploadButton.Alpha = 0.5f;
@@ -168,7 +168,7 @@ namespace App.Droid
             }
             else
             {
-                if ((int)Android.OS.Build.VERSION.SdkInt >= (int)Android.OS.BuildVersionCodes.Honeycomb)
+                if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.Honeycomb)
                 {
                     _DownloadButton.Alpha = 1;
                     _UploadButton.Alpha = 1;
@@ -443,7 +443,7 @@ namespace App.Droid
                 _ActionSelect.Text = _ViewModel.LocalizedSave;
             }
 
-            if ((int)Android.OS.Build.VERSION.SdkInt >= (int)Android.OS.BuildVersionCodes.Honeycomb)
+            if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.Honeycomb)
             {
                 // The button is dimmed to 0.5 when the view model reports no pictures to upload,
                 // and is fully opaque otherwise.

@@ -79,7 +79,7 @@ namespace App.Droid
         public void CopyTextToClipboard (string copyText)
         {
             // Before Honeycomb only the older text clipboard exists; later versions use ClipData.
-            if ((int)Build.VERSION.SdkInt < (int)BuildVersionCodes.Honeycomb) {
+            if (Build.VERSION.SdkInt < BuildVersionCodes.Honeycomb) {
                 new DispatchAdapter ().Invoke (delegate {
                     if (IsDestroyed) {
                         return;

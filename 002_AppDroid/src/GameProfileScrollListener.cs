@@ -332,7 +332,7 @@ namespace App.Droid
 
 			// API 11 is the first level with View.Alpha; older devices fake it with a zero-length
 			// alpha animation whose result is kept.
-			if ((int)Android.OS.Build.VERSION.SdkInt >= 11)
+			if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.Honeycomb)
 			{
 				_ProfileRegion.Alpha = alpha;
 			}

@@ -246,7 +246,7 @@ namespace App.Droid
 			FragmentManager activity;
 			// Nested child fragments are used only on API 17 and later. Older versions use the
 			// activity's manager.
-			if ((int)Build.VERSION.SdkInt >= 17)
+			if (Build.VERSION.SdkInt >= BuildVersionCodes.JellyBeanMr1)
 			{
 				activity = ChildFragmentManager;
 			}

@@ -376,7 +376,7 @@ namespace App.Droid {
             if (GamesUtil.ShouldShowTutorial) {
                 if (!_HasShowntutorial && _GamesListView.GetChildAt(1) == null)
                     return;
-                if ((int)Android.OS.Build.VERSION.SdkInt >= 16) {
+                if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.JellyBean) {
                     _GamesListView.ViewTreeObserver.RemoveOnGlobalLayoutListener(this);
                 } else {
                     _GamesListView.ViewTreeObserver.RemoveGlobalOnLayoutListener(this);
@@ -459,7 +459,7 @@ namespace App.Droid {
             base.OnPause();
 
             _ViewModel.Detach();
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 16) {
+            if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.JellyBean) {
                 _GamesListView.ViewTreeObserver.RemoveOnGlobalLayoutListener(this);
             } else {
                 _GamesListView.ViewTreeObserver.RemoveGlobalOnLayoutListener(this);

@@ -56,7 +56,7 @@ namespace App.Droid
              * 
              */
 
-            if ((int)Build.VERSION.SdkInt >= (int)BuildVersionCodes.Honeycomb)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Honeycomb)
             {
                 // Movie drawing is done in a software layer, which is set on every supported API
                 // level from Honeycomb up.
@@ -219,7 +219,7 @@ namespace App.Droid
         {
             if (mVisible)
             {
-                if ((int)Build.VERSION.SdkInt >= (int)BuildVersionCodes.JellyBean)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.JellyBean)
                 {
                     PostInvalidateOnAnimation();
                 }

@@ -35,7 +35,7 @@ namespace App.Droid
 
         public override int NumColumns {
             get {
-                if ((int)Build.VERSION.SdkInt >= 11)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.Honeycomb)
                     return base.NumColumns;
                 try {
                     var mColumnWidth = base.Class.Superclass.GetDeclaredField ("mNumColumns");
@@ -48,7 +48,7 @@ namespace App.Droid
 
         public new int ColumnWidth {
             get {
-                if ((int)Build.VERSION.SdkInt >= 16)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.JellyBean)
                     return base.ColumnWidth;
                 try {
                     var mColumnWidth = base.Class.Superclass.GetDeclaredField ("mColumnWidth");

@@ -551,7 +551,7 @@ namespace App.Droid
             _SlidingMenu.Mode = (screen == SidebarFragment.ScreenType.Chats) ? Com.Jeremyfeinstein.Slidingmenu.Lib.SlidingMenu.LeftRight : Com.Jeremyfeinstein.Slidingmenu.Lib.SlidingMenu.Left;
 			// Below API 17 the child fragments of the outgoing screen are removed by hand before
 			// it is replaced.
-			if ((int)Android.OS.Build.VERSION.SdkInt < 17)
+			if (Android.OS.Build.VERSION.SdkInt < Android.OS.BuildVersionCodes.JellyBeanMr1)
 			{
                 var oldFragment = FragmentManager.FindFragmentByTag(TagContent);
                 if (oldFragment != null)

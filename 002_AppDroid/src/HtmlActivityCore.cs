@@ -51,7 +51,7 @@ namespace App.Droid
         {
             // WebView.OnResume and OnPause exist only from API level 11; older systems get just
             // the timer resume.
-            if ((int)Build.VERSION.SdkInt >= 11)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Honeycomb)
             {
                 webView.PostContentInvalidateAll();
                 webView.View.OnResume();
@@ -79,7 +79,7 @@ namespace App.Droid
                 webView.Screen.WillHide();
             }
             
-            if ((int)Build.VERSION.SdkInt >= 11)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Honeycomb)
             {
                 webView.View.OnPause();
             }

@@ -45,7 +45,7 @@ namespace App.Droid {
         /// From API 17 the fragment is nested and can reach its parent directly. Older versions
         /// look it up by tag instead.
         /// </summary>
-        private GameDetailsFragment _GameDetailFragment { get { if (_Fragment == null || _Fragment.Activity == null) { return null; } if((int)Android.OS.Build.VERSION.SdkInt >= 17) { return _Fragment.ParentFragment as GameDetailsFragment; } else { return _Fragment.Activity.FragmentManager.FindFragmentByTag("GameDetails") as GameDetailsFragment; } } }
+        private GameDetailsFragment _GameDetailFragment { get { if (_Fragment == null || _Fragment.Activity == null) { return null; } if(Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.JellyBeanMr1) { return _Fragment.ParentFragment as GameDetailsFragment; } else { return _Fragment.Activity.FragmentManager.FindFragmentByTag("GameDetails") as GameDetailsFragment; } } }
 
 
         public LeaderboardState CurrentLeaderboardState {

@@ -63,7 +63,7 @@ namespace App.Droid
             GameDetailsFragment parentFragment;
             // ParentFragment needs API 17; older versions look the parent up by its fragment tag,
             // which may yield null.
-            if ((int)Build.VERSION.SdkInt >= 17)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.JellyBeanMr1)
                 parentFragment = (GameDetailsFragment)this.ParentFragment;
             else
                 parentFragment = this.Activity.FragmentManager.FindFragmentByTag("GameDetails") as GameDetailsFragment;

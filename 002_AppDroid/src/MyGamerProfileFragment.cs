@@ -198,7 +198,7 @@ namespace App.Droid
         /// </summary>
         public void RemoveChildFragment()
         {
-            if ((int)Build.VERSION.SdkInt < 17)
+            if (Build.VERSION.SdkInt < BuildVersionCodes.JellyBeanMr1)
             {
                 for (int i = 0; i < 2; ++i)
                 {

@@ -279,7 +279,7 @@ namespace App.Droid
 
                 _Container.AddView(_CurrentGamerView);
 
-                if ((int)Build.VERSION.SdkInt >= 21)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
                 {
                     _CurrentGamerView.ClipToOutline = false;
                 }
@@ -327,7 +327,7 @@ namespace App.Droid
             // API 16 renamed the remove method.
             if (GamesUtil.ShouldShowTutorial)
             {
-                if ((int)Build.VERSION.SdkInt >= 16)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.JellyBean)
                 {
                     _CurrentGamerView.ViewTreeObserver.RemoveOnGlobalLayoutListener(this);
                 }
@@ -981,7 +981,7 @@ namespace App.Droid
 
                     _Container.AddView(_CurrentGamerView);
 
-                    if((int)Build.VERSION.SdkInt >= 21){
+                    if(Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop){
                         _CurrentGamerView.ClipToOutline = false;
                     }
 

@@ -880,7 +880,7 @@ namespace App.Droid {
                 {
                     notification.SetLargeIcon(_MissingBitmap);
                 }
-                else if ((int)Build.VERSION.SdkInt >= (int)BuildVersionCodes.Honeycomb)
+                else if (Build.VERSION.SdkInt >= BuildVersionCodes.Honeycomb)
                 {
                     // The feed picture is scaled to the system's large-icon size before it is
                     // handed to the builder.

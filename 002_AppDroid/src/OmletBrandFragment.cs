@@ -239,7 +239,7 @@ namespace App.Droid
 
 			// API level 11 added View.Alpha. Older levels hold the value with a zero-length
 			// AlphaAnimation that keeps its end state (FillAfter).
-			if ((int)Android.OS.Build.VERSION.SdkInt >= 11) {
+			if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.Honeycomb) {
 				_TitleLogoImage.Alpha = alpha;
 			} else {
 				var animation = new AlphaAnimation(alpha, alpha);

@@ -40,7 +40,7 @@ namespace App.Droid
 			            .Commit();
 
                 // SDK 16 and above only; the dialog root view gets the sherlock background.
-                if ((int)global::Android.OS.Build.VERSION.SdkInt >= 16)
+                if (global::Android.OS.Build.VERSION.SdkInt >= global::Android.OS.BuildVersionCodes.JellyBean)
                 {
                     ViewGroup root = FindViewById<ViewGroup>(Resource.Id.content);
                     var rootview = root.RootView;

@@ -306,7 +306,7 @@ namespace App.Droid
             {
                 // Before API 11 only the text clipboard service exists; later versions take a
                 // ClipData with an empty label.
-                if ((int)Build.VERSION.SdkInt < 11) // < Honeycomb
+                if (Build.VERSION.SdkInt < BuildVersionCodes.Honeycomb) // < Honeycomb
                 {
                     var clipboard = (Android.Text.ClipboardManager)Activity.GetSystemService(Context.ClipboardService);
                     clipboard.Text = (text);
@@ -341,7 +341,7 @@ namespace App.Droid
                     return;
 
                 // Below API 11 no heart animation is shown and the like still goes through.
-                if ((int)Build.VERSION.SdkInt >= 11)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.Honeycomb)
                 {
 
                     DisplayMetrics metrics = new DisplayMetrics();

@@ -590,7 +590,7 @@ namespace App.Droid {
     		// API level 14 and above use the activated state of the row so the background selector
     		// draws the highlight; older versions paint the highlight colour directly, and
     		// ResetButtons restores the plain background the same way.
-    		if((int)Build.VERSION.SdkInt >= 14)
+    		if(Build.VERSION.SdkInt >= BuildVersionCodes.IceCreamSandwich)
                 ((View)textToHightLight.Parent).Activated = true;
     		else
                 ((View)textToHightLight.Parent).SetBackgroundColor(_HighlightColor);
@@ -671,7 +671,7 @@ namespace App.Droid {
 
         private void ResetButtons()
         {
-			if((int)Build.VERSION.SdkInt >= 14)
+			if(Build.VERSION.SdkInt >= BuildVersionCodes.IceCreamSandwich)
 			{
                 _ChatsButton.Activated = false;
                 _HotspotsButton.Activated = false;

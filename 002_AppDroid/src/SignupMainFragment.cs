@@ -804,7 +804,7 @@ namespace App.Droid
 
 			// The Alpha property exists only from API 11. Older versions fake it with a
 			// zero-length AlphaAnimation that keeps its end state.
-			if ((int)Build.VERSION.SdkInt >= 11)
+			if (Build.VERSION.SdkInt >= BuildVersionCodes.Honeycomb)
 			{
 				_CancelButton.Alpha = cancelAlpha;
 				_ViewPagerIndicator.Alpha = cancelAlpha;

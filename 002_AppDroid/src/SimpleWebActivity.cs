@@ -100,7 +100,7 @@ namespace App.Droid
         private void CopyTextToClipboard(string copyText)
         {
             // Before API 11 only Android.Text.ClipboardManager exists; ClipData needs API 11.
-            if ((int)Build.VERSION.SdkInt < 11)
+            if (Build.VERSION.SdkInt < BuildVersionCodes.Honeycomb)
             {
                 var clipboardManager = (Android.Text.ClipboardManager)GetSystemService(ClipboardService);
                 clipboardManager.Text = copyText;

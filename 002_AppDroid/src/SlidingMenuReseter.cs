@@ -42,7 +42,7 @@ namespace App.Droid
         public override void ManageLayers(float p0)
         {
 			Android.App.Activity activity = (Android.App.Activity)this.Context;
-			if ((int) Android.OS.Build.VERSION.SdkInt < (int)Android.OS.BuildVersionCodes.JellyBean) 
+			if (Android.OS.Build.VERSION.SdkInt < Android.OS.BuildVersionCodes.JellyBean) 
 			{
 				ResetSurfaceViews (this.Content);
 			}

@@ -81,7 +81,7 @@ namespace App.Droid
             // XXX: see https://android.googlesource.com/platform/frameworks/base/+/3783464b008797349495f4257c9b553e43b641fe
             // not upstream until jellybean.
             Activity activity = (Activity) Context;
-            if ((int) Android.OS.Build.VERSION.SdkInt < (int) Android.OS.BuildVersionCodes.Honeycomb
+            if (Android.OS.Build.VERSION.SdkInt < Android.OS.BuildVersionCodes.Honeycomb
                     || activity.Window.DecorView.IsHardwareAccelerated) {
                 ResetSurfaceViews(Content);
             }

@@ -312,7 +312,7 @@ namespace App.Droid
 			if (View != null && this.layoutListener != null) {
 				// RemoveOnGlobalLayoutListener exists from API 16; older devices only have the
 				// deprecated name.
-				if ((int)Android.OS.Build.VERSION.SdkInt >= 16) {
+				if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.JellyBean) {
 					View.ViewTreeObserver.RemoveOnGlobalLayoutListener (this.layoutListener);
 				} else {
 					View.ViewTreeObserver.RemoveGlobalOnLayoutListener (this.layoutListener);
@@ -1132,7 +1132,7 @@ namespace App.Droid
 					} else {
 						// View.Alpha and Animate exist from API 12; older devices use an
 						// AlphaAnimation that keeps its end state.
-						if ((int)Android.OS.Build.VERSION.SdkInt >= 12) {
+						if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.HoneycombMr1) {
 							currentSticker.Alpha = 0.1f;
 							currentSticker.Animate().SetDuration(3400).Alpha(1f);
 						} else {

@@ -82,7 +82,7 @@ namespace App.Droid
 			Title = Vernacular.Catalog.GetString("Super Omlet");
       
       // On KitKat alone the WebView is drawn in software rendering.
-      if((int)Android.OS.Build.VERSION.SdkInt == (int)Android.OS.BuildVersionCodes.Kitkat) {
+      if(Android.OS.Build.VERSION.SdkInt == Android.OS.BuildVersionCodes.Kitkat) {
         _WebView.SetLayerType(Android.Views.LayerType.Software, null);
       }
       

@@ -557,7 +557,7 @@ namespace App.Droid
 
 		void OnThumbnailClicked(object sender, EventArgs e)
 		{
-			if ((int)Build.VERSION.SdkInt >= (int)BuildVersionCodes.IceCreamSandwich)
+			if (Build.VERSION.SdkInt >= BuildVersionCodes.IceCreamSandwich)
 				AnimateProfilePicture((View)sender);
 		}
 

@@ -49,7 +49,7 @@ namespace App.Droid
 
 			// These settings exist only from Jelly Bean on, so older devices keep the WebView
 			// defaults.
-			if ((int) Build.VERSION.SdkInt >= (int) BuildVersionCodes.JellyBean)
+			if (Build.VERSION.SdkInt >= BuildVersionCodes.JellyBean)
 			{
 				_WebView.View.Settings.AllowFileAccessFromFileURLs = false;
 				_WebView.View.Settings.AllowUniversalAccessFromFileURLs = false;

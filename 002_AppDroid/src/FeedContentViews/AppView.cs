@@ -474,7 +474,7 @@ namespace App.Droid.FeedContentViews
 		// Else, the text will hopefully wrap exactly as well as a floating positioned div in webkit. 
 		private static void FlowText(string text, int wrapViewWidth, int wrapViewHeight,  TextView messageView, Display display) {
 			Point displaySize = new Point();
-			if ((int)Build.VERSION.SdkInt>=13) {
+			if (Build.VERSION.SdkInt>=BuildVersionCodes.HoneycombMr2) {
 				display.GetSize(displaySize);
 			} else {
 				displaySize.X = display.Width;

@@ -958,7 +958,7 @@ namespace Core
             int longEdge = default(int), bool square = false)
         {
 #pragma warning disable 618
-            if ((int)Build.VERSION.SdkInt >= (int)BuildVersionCodes.JellyBean)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.JellyBean)
 #pragma warning restore 618
             {
                 foreach (var imageReference in FramesFromVideoJellybean(videoUri, startTime, timeStep,
@@ -2054,7 +2054,7 @@ namespace Core
             get
             {
 #pragma warning disable 618
-                if ((int)Build.VERSION.SdkInt < (int)BuildVersionCodes.IceCreamSandwich)
+                if (Build.VERSION.SdkInt < BuildVersionCodes.IceCreamSandwich)
                 {
                     return "Scaffolding/Droid_DDX2.js";
                 }

@@ -199,7 +199,7 @@ namespace Core.Html
 
         private static void LockedLazyStaticInitializer()
         {
-            if ((int)Build.VERSION.SdkInt < (int)BuildVersionCodes.Kitkat)
+            if (Build.VERSION.SdkInt < BuildVersionCodes.Kitkat)
             {
                 try
                 {
@@ -307,14 +307,14 @@ namespace Core.Html
             _View.Settings.DomStorageEnabled = true;
             _View.ScrollBarStyle = ScrollbarStyles.InsideOverlay;
 
-            if ((int)Build.VERSION.SdkInt >= 21)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
                 _View.Settings.MixedContentMode = MixedContentHandling.AlwaysAllow;
-            if ((int)Build.VERSION.SdkInt >= 16)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.JellyBean)
                 _View.Settings.AllowFileAccessFromFileURLs = true;
-            if ((int)Build.VERSION.SdkInt >= 16)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.JellyBean)
                 _View.Settings.AllowUniversalAccessFromFileURLs = true;
 
-            if ((int)Build.VERSION.SdkInt >= 11)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Honeycomb)
             {
                 // Watch out for the emulator which crashes unless we do this
                 if (Build.Fingerprint.Contains("generic"))
@@ -349,7 +349,7 @@ namespace Core.Html
                 JNIEnv.DeleteLocalRef(mWebViewCore);
                 JNIEnv.DeleteLocalRef(mWebViewProvider);
             }
-            else if (_WebView_mWebViewCore != IntPtr.Zero && (int)Build.VERSION.SdkInt >= 11)
+            else if (_WebView_mWebViewCore != IntPtr.Zero && Build.VERSION.SdkInt >= BuildVersionCodes.Honeycomb)
             {
                 var mWebViewCore = JNIEnv.GetObjectField(_View.Handle, _WebView_mWebViewCore);
                 JNIEnv.CallVoidMethod(mWebViewCore, _WebViewCore_sendMessage, new JValue(175), JValue.Zero);
@@ -364,7 +364,7 @@ namespace Core.Html
                 Screen.ToUi = Ignore;
                 _View.SetWebChromeClient(new WebChromeClient());
                 _View.SetWebViewClient(new WebViewClient());
-                if ((int)Build.VERSION.SdkInt >= 11)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.Honeycomb)
                     _View.RemoveJavascriptInterface("nativeDdx");
 
                 _View.LoadUrl("about:blank");
@@ -373,7 +373,7 @@ namespace Core.Html
 
                 _Ddx = null;
 
-                if ((int)Build.VERSION.SdkInt < (int)BuildVersionCodes.Kitkat)
+                if (Build.VERSION.SdkInt < BuildVersionCodes.Kitkat)
                     _View.FreeMemory();
             }
         }

@@ -16,7 +16,7 @@ namespace Core.Html
     {
         private static string LoadPlatformDdx()
         {
-			if ((int)Android.OS.Build.VERSION.SdkInt < (int)Android.OS.BuildVersionCodes.IceCreamSandwich)
+			if (Android.OS.Build.VERSION.SdkInt < Android.OS.BuildVersionCodes.IceCreamSandwich)
                 return CommonUtils.ReadAsString(PlatformUtils.GetScreenResourceStream("Scaffolding/Droid_DDX2.js"));
             return CommonUtils.ReadAsString(PlatformUtils.GetScreenResourceStream("Scaffolding/Droid_DDX.js"));
 
