@@ -65,7 +65,7 @@ namespace App.Droid
                 // Picks up to 10 rows starting at a random id. With max(id) = 100, the start is
                 // some id from 0 to 99, so fewer than 10 rows may come back near the top.
                 List<MBlob> h = database.DatabaseConnection.Query<MBlob>("SELECT * FROM MBlob WHERE id >= (abs(random()) % (SELECT max(id) FROM MBlob)) LIMIT 10");
-                int iii = 0;
+                int blobNumber = 0;
                 foreach(MBlob blob in h)
                 {
                     Android.Net.Uri uri = OSMContentProvider.UriForBlob(blob.BlobHash);
@@ -84,12 +84,12 @@ namespace App.Droid
                             }
                             // The counter advances in both branches, so the printed positions run
                             // 1..Count whatever the outcome.
-                            Console.WriteLine("Opened blob {0} of {1}",++iii,h.Count);
+                            Console.WriteLine("Opened blob {0} of {1}",++blobNumber,h.Count);
                         }
                     }
                     catch (Exception e)
                     {
-                        Console.WriteLine("Blob not available: {0} of {1}",++iii, h.Count);
+                        Console.WriteLine("Blob not available: {0} of {1}",++blobNumber, h.Count);
                     }
                 }
             }
