@@ -433,7 +433,7 @@ namespace App.Droid
 
         private bool IsAppAllowedForSms(string pkg)
         {
-            return true;
+            return OSMContentProvider.Whitelisted(pkg);
         }
 
         private void Initialize(bool startServices = true)

@@ -316,7 +316,12 @@ namespace Tests.Core
                 device.Call(new LDSetSmsParticipationRequest { OptOut = false }).WaitAsync(Timeout).Wait();
             var lookUp = "call isMessagingAvailable +12065550177 +12065550181 true";
             var send = "call sendMessage +12065550177 +12065550181 text {\"text\":\"over_sms\"} sms7 null";
-            _Run.User.Input("bind com.android.launcher3 zaldaria.intent.action.OOB_BIND_SERVICE");
+            // An app the service does not let in is refused.
+            _Run.User.Input("bind com.example.notes zaldaria.intent.action.OOB_BIND_SERVICE");
+            var refused = "call sendMessage +12065550177 +12065550181 text {\"text\":\"not_let_in\"} sms6 null";
+            _Run.User.Input(refused);
+            Assert.Contains("-- sendMessage threw Package com.example.notes not allowed", _Run.User.WaitFor(refused, "-- sendMessage"));
+            _Run.User.Input("bind com.briveria.launcher zaldaria.intent.action.OOB_BIND_SERVICE");
             _Run.User.Input(lookUp);
             _Run.User.Input(send);
             var sent = _Run.User.WaitFor(send, "-- sendMessage:");
