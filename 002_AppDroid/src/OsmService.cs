@@ -89,7 +89,7 @@ namespace App.Droid
 				return false;
 			bool b = false;
 			OsmService._DebugApps.TryGetValue(app, out b);
-			return OsmService._DebugApps.Count > 0;
+			return b;
 		}
 
 		public override StartCommandResult OnStartCommand(Intent intent, StartCommandFlags flags, int startId)

@@ -26,6 +26,21 @@ namespace Tests.App
             }
         }
 
+        // Debugging is turned on per app: another app that never asked for it is not reported.
+        [Fact]
+        public void OnlyTheAppThatTurnedOnDebuggingIsReportedAsDebugging()
+        {
+            using (var host = new AppHost())
+            {
+                SignedIn.Ensure(host);
+                host.Context.StartService(new Intent(global::App.Droid.OsmService.ActionDebug).PutExtra(global::App.Droid.OsmService.ExtraDebugEnabled, true));
+
+                // The app itself asked, known to the service by its provider's authority.
+                host.RunUntil(() => global::App.Droid.OsmService.IsDebugging("zaldaria.osm"));
+                Assert.False(global::App.Droid.OsmService.IsDebugging("com.example.notes"));
+            }
+        }
+
         [Fact]
         public void ALocationAnotherAppSendsWithWholeNumberCoordinatesReachesTheChat()
         {
