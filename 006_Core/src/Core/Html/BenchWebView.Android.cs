@@ -310,9 +310,9 @@ namespace Core.Html
             if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
                 _View.Settings.MixedContentMode = MixedContentHandling.AlwaysAllow;
             if (Build.VERSION.SdkInt >= BuildVersionCodes.JellyBean)
-                _View.Settings.AllowFileAccessFromFileURLs = true;
+                _View.Settings.AllowFileAccessFromFileURLs = false;
             if (Build.VERSION.SdkInt >= BuildVersionCodes.JellyBean)
-                _View.Settings.AllowUniversalAccessFromFileURLs = true;
+                _View.Settings.AllowUniversalAccessFromFileURLs = false;
 
             if (Build.VERSION.SdkInt >= BuildVersionCodes.Honeycomb)
             {
