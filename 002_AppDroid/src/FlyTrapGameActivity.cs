@@ -59,6 +59,7 @@ namespace App.Droid
                 {
                     _ForHighScore = true;
                     _HighScoreToken = Intent.GetStringExtra("zaldaria.intent.extra.HIGH_SCORE_TOKEN");
+                    _GameId = Intent.GetLongExtra("zaldaria.intent.extra.GAME_ID", 0);
                 }
             }
 
@@ -70,8 +71,8 @@ namespace App.Droid
             _WebView.Settings.JavaScriptEnabled = true;
             _WebView.Settings.SetRenderPriority(WebSettings.RenderPriority.High);
             _WebView.Settings.CacheMode = CacheModes.NoCache;
-            // The interface copies the flags and tokens at creation, so they must be set before
-            // this line; _GameId is never assigned here and is passed as 0.
+            // The interface copies the flags, tokens and game id at creation, so they must be set
+            // before this line.
             _JsInterface = new JavascriptInterface(this, _ForChallenge, _ForHighScore, _ChallengeToken, _HighScoreToken, _GameId);
             // The page reaches ExitWithScore through the name "AndroidFunction"; renaming it
             // breaks the game's script.

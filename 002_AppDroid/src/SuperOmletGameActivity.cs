@@ -52,6 +52,7 @@ namespace App.Droid
 				} else if(category == "zaldaria.intent.category.HIGH_SCORE") {
 					_ForHighScore = true;
 					_HighScoreToken = Intent.GetStringExtra("zaldaria.intent.extra.HIGH_SCORE_TOKEN");
+					_GameId = Intent.GetLongExtra("zaldaria.intent.extra.GAME_ID", 0);
 				}
 			}
 
@@ -65,8 +66,7 @@ namespace App.Droid
 			this._WebView.Settings.SetRenderPriority(WebSettings.RenderPriority.High);
 			this._WebView.Settings.CacheMode = CacheModes.NoCache;
 			     
-			// _GameId is never assigned here, so the high-score intent always carries its default
-			// of zero.
+			// The game id comes from the high-score launch, and zero otherwise.
 			_JsInterface = new JavascriptInterface(this, _ForChallenge, _ForHighScore, _ChallengeToken, _HighScoreToken, _GameId);
 			
 			// The page reaches the bridge as the global AndroidFunction, so the name must match

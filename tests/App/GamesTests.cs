@@ -27,11 +27,14 @@ namespace Tests.App
 
                 details.FindViewById(Resource.Id.play_button).PerformClick();
                 host.RunUntil(() => host.Top is SuperOmletGameActivity);
+                var gameId = host.Top.Intent.GetLongExtra("zaldaria.intent.extra.GAME_ID", 0);
                 host.Input("script AndroidFunction.ExitWithScore 120");
 
                 host.RunUntil(() => host.Top is GameLeaderboardActivity);
                 var board = host.Top.FragmentManager.Fragments.OfType<GameLeaderboardFragment>().Single();
                 Assert.Equal(120, board.Arguments.GetLong(GameLeaderboardFragment.ArgGameScore));
+                // The score names the game its launch named.
+                Assert.Equal(gameId, host.Top.Intent.GetLongExtra("zaldaria.intent.extra.GAME_ID", 0));
             }
         }
 
