@@ -259,11 +259,11 @@ namespace App.Droid
             var pin = pins.FirstOrDefault();
             if(string.IsNullOrEmpty(pin))
                 pin = null;
-            var decoded = Encoding.UTF8.GetString(CommonUtils.FromBase64String(query));
 
             var runtimeError = Task.FromResult<Exception>(null);
             try
             {
+                var decoded = Encoding.UTF8.GetString(CommonUtils.FromBase64String(query));
                 var feed = await ActionUtility.NewJoinFeedAsync(decoded, pin);
                 GA.TrackEvent(GA.Category.Sharing, GA.Action.SharingFeedLinkJoin);
                 RunOnUiThread(() =>
@@ -348,6 +348,11 @@ namespace App.Droid
                 intent.PutExtra("Contact.Id", t.Result.Id);
                 StartActivity(intent);
                 Finish();
+            }
+            else
+            {
+                Logger.WriteLine("Failed to add contact: {0}", t.Exception);
+                PlatformTasks.AlertDialog(this, Catalog.GetString("Uh Oh"), Catalog.GetString("There was a problem trying to add that contact...")).ContinueWith(dismissed => Finish());
             }
         }
 	}

@@ -168,9 +168,8 @@ namespace App.Droid
             SayHiContactItem model = Items[position];
 
             bool loaded = false;
-            // A contact whose Selected flag is set is drawn as a section title row, inflated fresh
-            // each time without reuse.
-            if (model.Selected)
+            // A section item is drawn as a title row, inflated fresh each time without reuse.
+            if (model.IsSection)
             {
                 view = ((Activity)parent.Context).LayoutInflater.Inflate(Resource.Layout.omlet_related_item, null);
 

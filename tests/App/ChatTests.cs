@@ -4,6 +4,7 @@ using Android.Content;
 using Android.Views;
 using Android.Widget;
 using App.Droid;
+using Core.AppModel;
 using Xunit;
 
 namespace Tests.App
@@ -100,6 +101,37 @@ namespace Tests.App
                     .PutExtra(NewChatActivity.ExtraAppFeedIdentifier, "notes-chat")
                     .PutExtra(Intent.ExtraText, "from notes"));
                 host.RunUntil(() => host.Top is FeedActivity && AppHost.Texts(host.Top.Window.DecorView).Contains("from notes"));
+            }
+        }
+
+        // A message's chat key, under which the GIF viewer fetches its picture, is its chat's (of
+        // two messages, the one whose id is not the chat's own, so the two cannot be taken for
+        // each other).
+        [Fact]
+        public void AMessagesChatKeyIsTheKeyOfItsChat()
+        {
+            using (var host = new AppHost())
+            {
+                SignedIn.Ensure(host);
+                var chat = SignedIn.StoreChat(host, "Keyed chat");
+                host.Wait(global::Core.Sendable.SendTextToFeed("keyed", chat.Id));
+                host.Wait(global::Core.Sendable.SendTextToFeed("keyed", chat.Id));
+
+                var message = global::Core.App.Shared.Storage.Locked(sc => sc.App.ListObjBefore<global::Core.Model.DbObj>(chat.Id, long.MaxValue, 0)).First(o => o.Text == "keyed" && o.Id != chat.Id);
+                Assert.Equal(chat.Identifier, global::Core.Html._SimpleHtmlProvider.FeedKeyForObjId(message.Id));
+            }
+        }
+
+        // A chat's join link cut short is no chat's key: the join's error shows.
+        [Fact]
+        public void AJoinLinkCutShortShowsTheJoinsError()
+        {
+            using (var host = new AppHost())
+            {
+                SignedIn.Ensure(host);
+                host.Input("open omlet://feed/join/abcde");
+
+                host.RunUntil(() => host.Top is OmletLaunchActivity && host.DialogShowing);
             }
         }
 

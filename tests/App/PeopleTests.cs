@@ -63,6 +63,50 @@ namespace Tests.App
             }
         }
 
+        // An add-me link the service refuses: the error shows, and its screen closes once it is
+        // dismissed.
+        [Fact]
+        public void AnAddMeLinkTheServiceRefusesShowsTheErrorAndCloses()
+        {
+            using (var host = new AppHost())
+            {
+                SignedIn.Ensure(host);
+                host.Input("open omlet://addMe?t=token&a=someone");
+
+                host.RunUntil(() => host.Top is OmletLaunchActivity && host.DialogShowing);
+                host.Input("tap OK");
+                host.RunUntil(() => !(host.Top is OmletLaunchActivity));
+            }
+        }
+
+        // The say-hi list shown after sign-up: friends ticked keep their rows and their checkboxes.
+        [Fact]
+        public void FriendsTickedInTheSayHiListKeepTheirRowsWithTheirCheckboxes()
+        {
+            using (var host = new AppHost())
+            {
+                SignedIn.Ensure(host);
+                foreach (var name in new[] { "Hana Hi", "Ivo Hi" })
+                {
+                    var friend = SignedIn.StoreFriend(host, name.Replace(' ', '-'), name);
+                    host.Wait(global::Core.Messaging.Pipeline.SharedInstance.Client.MessageProcessor.ProcessActionAsync((storage, commit) =>
+                    {
+                        friend.HasAppDate = global::Core.JavaMilliTime.Now;
+                        friend.InAddressBook = true;
+                        storage.UpdateObject(friend);
+                    }));
+                }
+                var screen = host.Start(typeof(SayHiActivity));
+                host.RunUntil(() => AppHost.Texts(screen.Window.DecorView).Contains("Ivo Hi"));
+
+                host.Input("tap Hana Hi");
+                host.Input("tap Ivo Hi");
+                var list = screen.FindViewById<Android.Widget.ListView>(Resource.Id.sayhi_contacts);
+                var ticked = Enumerable.Range(0, list.ChildCount).Select(i => list.GetChildAt(i).FindViewById<Android.Widget.CheckBox>(Resource.Id.checkbox));
+                Assert.Equal(2, ticked.Count(c => c != null && c.Checked));
+            }
+        }
+
         [Fact]
         public void TwoStickersTickedInTheCustomPackCreatorMakeAPackOfThem()
         {

@@ -58,6 +58,7 @@ namespace Core
 		public string AddressBookName;
 		public byte[] ThumbnailHash;
 		public bool Selected;
+		public bool IsSection;
 		public Identity Identity;
 	}
 }

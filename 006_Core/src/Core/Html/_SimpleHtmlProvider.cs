@@ -123,9 +123,8 @@ namespace Core.Html {
             if ( obj == null )
                 return null;
 
-            // The feed is looked up with the object's own Id, not a feed reference, and each
-            // lookup takes the storage lock separately.
-            var feed = App.Shared.Storage.Locked(sc=>sc.GetObjectById<Feed>(obj.Id));
+            // Each lookup takes the storage lock separately.
+            var feed = App.Shared.Storage.Locked(sc=>sc.GetObjectById<Feed>(obj.FeedId));
 
             if ( feed == null )
                 return null;
