@@ -811,16 +811,17 @@ namespace App.Droid
 				// holds the ViewHolder.
 				var holder = ((View) v.Parent).Tag as ViewHolder;
 				var name = holder.Name.Text;
+				var id = holder.Id;
 				var ctx = v.Context;
 				// The display setting is awaited before the toast and the event are raised, so
-				// listeners see the contact only after the setting has been applied.
-				await ContactManager.Instance.SetContactDisplaySetting(holder.Id, DisplayIdentityType.ImplicitShow);
+				// listeners see the contact only after the setting has been applied; the row may
+				// show another contact by then, so the id is the one read at the tap.
+				await ContactManager.Instance.SetContactDisplaySetting(id, DisplayIdentityType.ImplicitShow);
 				PlatformTasks.Toast((Core.Html.IContextProvider) ctx, Vernacular.Catalog.Format(Vernacular.Catalog.GetString("{0} will now show in your contacts list.", "{0} is the name of the contact who is being shown from the contacts list"), name), false);
-				var ident = Core.App.Shared.Storage.Locked(sc => sc.GetObjectById<Identity>(holder.Id));
+				var ident = Core.App.Shared.Storage.Locked(sc => sc.GetObjectById<Identity>(id));
 				// The adapter is reached through a weak reference, and _Parent is set to null when
-				// the adapter is disposed. A tap that finishes after the adapter is gone would
-				// therefore throw here, after the await.
-				holder.ItemAdapter._Parent.AddedNewContact(v, new AddedNewContactEventArgs { Identity = ident, Source = SourceRecommended });
+				// the adapter is disposed; a tap that finishes after the adapter is gone tells no one.
+				holder.ItemAdapter?._Parent?.AddedNewContact(v, new AddedNewContactEventArgs { Identity = ident, Source = SourceRecommended });
 			}
 
 			private static void OnClickContact(object sender, EventArgs e)

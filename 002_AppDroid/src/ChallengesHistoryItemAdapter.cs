@@ -238,13 +238,13 @@ namespace App.Droid
 		}
 
 		/// <summary>
-		/// The name is set as soon as the profile arrives; a null profile leaves both name and
-		/// picture as they were.
+		/// The name is set as soon as the profile arrives; a null profile, or a row recycled
+		/// meanwhile (its token cancelled), leaves both name and picture as they were.
 		/// </summary>
 		private async void UpdateContactProfile(string accountId, ImageView icon, TextView name, CancellationTokenSource cancellationSource)
 		{
 			LDContactProfile profile = await GamesUtil.GetAccountProfile(accountId);
-			if (profile == null)
+			if (profile == null || cancellationSource.IsCancellationRequested)
 				return;
 
 			name.Text = profile.Name;

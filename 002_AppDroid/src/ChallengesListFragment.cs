@@ -506,15 +506,18 @@ namespace App.Droid
 
             // Load the latest stats for this match
             var t = GamesUtil.GetGameStatsForOpponentAndGame(challenge.SenderId, challenge.EncodedGameId);
+            var token = holder.CancellationSource.Token;
             // The continuation runs off the UI thread, so the view update is marshalled back
-            // through DispatchAdapter. The holder may be rebound by then, because this result is
-            // not checked against the holder's token.
+            // through DispatchAdapter. A row rebound by then has cancelled this binding's token,
+            // and the late result is dropped.
             ExceptionSupport.IgnoreExceptions(t.ContinueWith(delegate (Task<GamesUtil.GameChallengeStatsObj> m)
             {
                 var challengeSenderStats = m.Result;
 
                 new DispatchAdapter().Invoke(delegate
                 {
+                    if (token.IsCancellationRequested)
+                        return;
                     if (challengeSenderStats != null )
                     {
                         // The stats are read from the sender's side, so the sender's losses become

@@ -413,14 +413,26 @@ namespace App.Droid
 
             GetBitmapFromPath(targetPath, maxSize, ct, loaded, preRecycle, async () =>
             {
-                // Copied through a temporary file and then renamed, so a reader never sees a half
-                // written file at the final path.
+                // Copied through a temporary file of its own and then renamed, so a reader never
+                // sees a half written file at the final path; a copy that finds the icon put in
+                // place meanwhile by another row's copy keeps that one.
+                var part = path + "." + Guid.NewGuid().ToString("N") + ".part";
                 using (var s = Core.PlatformUtils.GetAssetStream(resource))
-                using (var fs = new System.IO.FileStream(path + ".part", System.IO.FileMode.Create))
+                using (var fs = new System.IO.FileStream(part, System.IO.FileMode.Create))
                 {
                     await s.CopyToAsync(fs);
                 }
-                System.IO.File.Move(path + ".part", path);
+                try
+                {
+                    System.IO.File.Move(part, path);
+                }
+                catch (System.IO.IOException) when (System.IO.File.Exists(targetPath))
+                {
+                }
+                finally
+                {
+                    System.IO.File.Delete(part);
+                }
             });
         }
 

@@ -236,8 +236,7 @@ namespace App.Droid
 
         /// <summary>
         /// Switches the views between the three download states. The in-progress state hides the
-        /// button entirely. Only the done state makes it visible again; the enabled state does not
-        /// restore its visibility.
+        /// button entirely; the enabled and done states make it visible again.
         /// </summary>
         private void ToggleDownloadStatus(StickerItem item, int downloadState)
         {
@@ -245,6 +244,7 @@ namespace App.Droid
             {
 				downloadButton.SetBackgroundResource(Resource.Drawable.bluebutton);
                 progress.Visibility = ViewStates.Gone;
+				downloadButton.Visibility = ViewStates.Visible;
 				downloadButton.Enabled = true;
 				downloadButton.SetTextColor (Color.White);
 				if (item.StickerPackInfo.SystemMutableContainer.StickerPackInfoSystemMutable.Price.Free) {

@@ -230,6 +230,7 @@ namespace App.Droid
 			{
 				button.SetBackgroundResource (Resource.Drawable.RoundedGreen);
 				progress.Visibility = ViewStates.Gone;
+				button.Visibility = ViewStates.Visible;
 				button.Enabled = true;
 				button.SetTextColor (Android.Graphics.Color.White);
 				if (item.StickerPackInfo.SystemMutableContainer.StickerPackInfoSystemMutable.Price.Free) 
@@ -243,7 +244,8 @@ namespace App.Droid
 				}
 
 			} else if (downloadState == DownloadInProgress) {
-				// The in-progress state hides the button. The done state makes it visible again.
+				// The in-progress state hides the button. The enabled and done states make it
+				// visible again.
 				button.Visibility = ViewStates.Gone;
 				progress.Visibility = ViewStates.Visible;
 				progress.Progress = ((StickerDownloadProgress)StickerStoreViewModel.StickerProgress [item.Id]).ProgressValue;

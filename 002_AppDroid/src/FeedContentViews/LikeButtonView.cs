@@ -73,7 +73,8 @@ namespace App.Droid.FeedContentViews
 				// The icon depends on the count as well as on SelfLiked, so it is reloaded before
 				// the layout request.
 				ReloadView();
-				RequestLayout();
+				if (_LastLikes != value)
+					RequestLayout();
 			}
 		}
 
@@ -176,12 +177,11 @@ namespace App.Droid.FeedContentViews
 
 		public override void RequestLayout ()
 		{
-			// Layout is requested again only when the count differs from the last count seen, so
-			// SelfLiked changes and repeated sets of the same count cost no relayout.
-			if (_LastLikes != LikeCount) {
-				_LastLikes = LikeCount;
-				base.RequestLayout ();
-			}
+			// Every request is passed on and notes the count laid out, so LikeCount asks again only
+			// when the count differs from the last count seen: SelfLiked asks for none, and a
+			// repeated set of the same count costs no relayout.
+			_LastLikes = LikeCount;
+			base.RequestLayout ();
 		}
 	}
 
