@@ -203,8 +203,8 @@ namespace App.Droid
         protected override async void OnActivityResult (int requestCode, Result resultCode, Android.Content.Intent data)
         {
             if (requestCode == RequestSetProfilePhoto && resultCode == Result.Ok) {
-                var mediaFile = await Xamarin.Media.MediaFileExtensions.GetMediaFileExtraAsync(data, this);
                 try {
+                    var mediaFile = await Xamarin.Media.MediaFileExtensions.GetMediaFileExtraAsync(data, this);
                     // The picked photo is processed to a 640 square.
                     var thumbnail = await PhotoSelectionUtil.ProcessMediaFile (mediaFile, 640, square: true);
                     SetProfilePicture (thumbnail);

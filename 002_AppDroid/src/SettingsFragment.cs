@@ -69,7 +69,7 @@ namespace App.Droid
             _ViewModel              = new SettingsViewModel();
             RegisterViewModel(_ViewModel);
 
-            Activity.RequestedOrientation = (ScreenOrientation)RequestPlayService;
+            Activity.RequestedOrientation = ScreenOrientation.FullUser;
 
             _GoogleApiClient        =  new GoogleApiClientBuilder(Activity)
                             .AddApi(WearableClass.Api)

@@ -504,8 +504,10 @@ namespace Core
                         Logger.WriteLine("AppDrawerHtmlProvider::CheckInDrawerApp::Error getting map {0}.", ex);
                     }
 
-					// The spinner is closed before CheckIn whether or not the map worked;
-					// TrySetResult is harmless if it already ended.
+					// A cancel while the map was made has already reported the failure; otherwise
+					// the spinner is closed before CheckIn whether or not the map worked.
+					if(spinner.Task.IsCanceled)
+						return;
 					spinner.TrySetResult(true);
 
                     Binding.Dispatch(b => {

@@ -150,9 +150,9 @@ namespace Core
 			var client = await Pipeline.SharedInstance.Client.MsgClient;
 
 			List<LDItemId> items = new List<LDItemId>();
-			// This reads the item fetched above, so the pack must exist locally before the server
-			// removal can be requested.
-			LDItemId itemId = item.StickerPackInfo.ImmutableContainer.StickerPackInfoImmutable.ItemId;
+			// The pack's key is its item id's JSON, so a pack with no local record is still removed
+			// from the profile.
+			LDItemId itemId = item != null ? item.StickerPackInfo.ImmutableContainer.StickerPackInfoImmutable.ItemId : JsonUtils.DeserializeObject<LDItemId>(stickerPackKey);
 			items.Add(itemId);
 
 			try {
