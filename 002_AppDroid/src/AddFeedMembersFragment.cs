@@ -434,8 +434,8 @@ namespace App.Droid
                 if (_CreatingChat)
                 {
                     //we create a feed when we are sending a message/file and should not be sending a second message/file until
-                    //the first finishes, crash if we can't find the feed.
-                    throw new ArgumentNullException("Tried to send a chat while a chat was still being sent, this is an error");
+                    //the first finishes, so a second Done while the first is pending is ignored.
+                    return;
                 }
                 _CreatingChat = true;
                 var recipients = SelectedEntities;
@@ -444,10 +444,16 @@ namespace App.Droid
                 var fr = _ReuseExisting ? AddFeedMembersViewModel.FeedReuse.Reuse
                                         : _PrompReuseExisting ? AddFeedMembersViewModel.FeedReuse.Prompt
                                                               : AddFeedMembersViewModel.FeedReuse.Create;
-                var feed = await _ViewModel.GetChatWithIdentities(this, recipients, fr, _Feed);
-                // The flag is cleared once the await completes, so if the call throws, a second
-                // Done press will throw again.
-                _CreatingChat = false;
+                Feed feed;
+                try
+                {
+                    feed = await _ViewModel.GetChatWithIdentities(this, recipients, fr, _Feed);
+                }
+                finally
+                {
+                    // Cleared whether the call returns or throws, so a later Done press can try again.
+                    _CreatingChat = false;
+                }
 
                 if (feed != null)
                 {

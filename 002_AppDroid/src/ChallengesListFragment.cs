@@ -505,24 +505,24 @@ namespace App.Droid
             }
 
             // Load the latest stats for this match
-            var t = GamesUtil.GetGameStatsForOpponentAndGame(challenge.SenderId, challenge.EncodedGameId);
+            var t = GamesUtil.GetGameStatsForOpponentAndGame(peerAccount, challenge.EncodedGameId);
             var token = holder.CancellationSource.Token;
             // The continuation runs off the UI thread, so the view update is marshalled back
             // through DispatchAdapter. A row rebound by then has cancelled this binding's token,
             // and the late result is dropped.
             ExceptionSupport.IgnoreExceptions(t.ContinueWith(delegate (Task<GamesUtil.GameChallengeStatsObj> m)
             {
-                var challengeSenderStats = m.Result;
+                var challengeStats = m.Result;
 
                 new DispatchAdapter().Invoke(delegate
                 {
                     if (token.IsCancellationRequested)
                         return;
-                    if (challengeSenderStats != null )
+                    if (challengeStats != null )
                     {
-                        // The stats are read from the sender's side, so the sender's losses become
-                        // this player's wins and the sender's wins become the challenger's wins.
-                        updateWinBar(holder, (int)challengeSenderStats.Lost, (int)challengeSenderStats.Won);
+                        // The stats are this player's own tallies against the peer, so their wins
+                        // are this player's and their losses are the challenger's wins.
+                        updateWinBar(holder, (int)challengeStats.Won, (int)challengeStats.Lost);
                     }
                     else
                     {

@@ -152,7 +152,7 @@ namespace App.Droid
             if (Arguments.ContainsKey(ExtraConfirmButton))
                 PostDialogButtonText = Arguments.GetString(ExtraConfirmButton);
             else
-                PostDialogButtonText = _Provider.LocalizedCancel;
+                PostDialogButtonText = _Provider.LocalizedConfirm;
 
             //load last search history
             string jsonObj = AppPreferences.Load().Get<string>(PREF_KEY_SEARCH_HISTORY, null);

@@ -244,7 +244,7 @@ namespace App.Droid
 				}
 				
 				Feed feed = OSMContentProvider.FeedForUri(sc, feedUri);
-				if(feed.Id != obj.FeedId) {
+				if(feed == null || feed.Id != obj.FeedId) {
 					OSMContentProvider.SuckyXamarinException(new Java.Lang.IllegalArgumentException("feed does not match object"));
 					return;
 				}
@@ -286,7 +286,7 @@ namespace App.Droid
 				}
 
 				Feed feed = OSMContentProvider.FeedForUri(sc, feedUri);
-				if(feed.Id != obj.FeedId) {
+				if(feed == null || feed.Id != obj.FeedId) {
 					OSMContentProvider.SuckyXamarinException(new Java.Lang.IllegalArgumentException("feed does not match object"));
 				}
 
@@ -337,7 +337,7 @@ namespace App.Droid
 				}
 				
 				Feed feed = OSMContentProvider.FeedForUri(sc, feedUri);
-				if(feed.Id != obj.FeedId) {
+				if(feed == null || feed.Id != obj.FeedId) {
 					OSMContentProvider.SuckyXamarinException(new Java.Lang.IllegalArgumentException("feed does not match object"));
 				}
 

@@ -155,6 +155,8 @@ namespace App.Droid
 			public ProgressBar ThumbnailLoader;
 			public long Id;
 			public System.Threading.CancellationTokenSource CancellationTokenSource;
+			// Takes off the progress handler this row attached last.
+			public Action DetachProgressHandler;
 		}
 
 		public async Task LoadStickerThumbnail(View view, StickerItem stickerPack, ViewHolder holder)
@@ -218,7 +220,12 @@ namespace App.Droid
                         }
                     };
 
-                    ((StickerDownloadProgress)StickerStoreViewModel.StickerProgress[holder.Id]).Progress.ProgressChanged += d;
+                    // A row bound again while its pack downloads swaps its handler, so handlers
+                    // never pile up on the pack's progress.
+                    holder.DetachProgressHandler?.Invoke();
+                    var progress = ((StickerDownloadProgress)StickerStoreViewModel.StickerProgress[holder.Id]).Progress;
+                    progress.ProgressChanged += d;
+                    holder.DetachProgressHandler = () => progress.ProgressChanged -= d;
 
                     ExceptionSupport.IgnoreExceptions(StickerUtils.LaunchFreePurchaseFlow((Core.Html.IContextProvider)context, alreadyDownloading, stickerPack, ((StickerDownloadProgress)StickerStoreViewModel.StickerProgress[holder.Id]).Progress, StickerStoreViewModel.StickerProgress), true);
                 }

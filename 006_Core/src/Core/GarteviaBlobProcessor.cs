@@ -824,10 +824,9 @@ namespace Core
          * Reads a blob stream and saves it as a hash/filename pairing in public storage
          * */
         public async Task<byte[]> SaveAndHashBlobAsync(Stream blob, bool ignoreSizeLimitBecauseIamNotUploadingToOmletService = false) {
-            // The temp path is derived from one byte of the current tick count. For example, ticks
-            // ending in 0x3A give a name built from the single byte 0x3A.
+            // The temp path is named by a new Guid, so blobs saved at the same time never share it.
             var tempFile = await Task.Run(() => 
-                GarteviaBlobProcessor.LocalPathForTempBlob(new byte[]{(byte)DateTime.Now.Ticks})).ConfigureAwait(false);
+                GarteviaBlobProcessor.LocalPathForTempBlob(Guid.NewGuid().ToByteArray())).ConfigureAwait(false);
             // The temp and blob folders are made on first use, as the transform path makes them.
             Directory.CreateDirectory(Path.GetDirectoryName(tempFile));
 
@@ -926,7 +925,7 @@ namespace Core
                 return null;
             }
 
-            lock (_QueueLock)
+            lock (_UploadProgress)
             {
                 Progress<BlobProgress> progress = null;
                 _UploadProgress.TryGetValue(blobHash, out progress);

@@ -102,5 +102,10 @@ namespace Core
 		{
 			get { return Catalog.GetString ("Cancel"); }
 		}
+
+		public string LocalizedConfirm
+		{
+			get { return Catalog.GetString ("Confirm"); }
+		}
 	}
 }

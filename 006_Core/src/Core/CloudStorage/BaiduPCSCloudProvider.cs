@@ -78,11 +78,11 @@ namespace Core.CloudStorage
 		public static HttpResponseMessage MapException(string path, Task<HttpResponseMessage> rt)
 		{
 
-			// A failed send has no response to inspect. A WebException becomes a NetworkException,
-			// and any other inner exception is rethrown as it is.
+			// A failed send has no response to inspect. A WebException or HttpRequestException
+			// becomes a NetworkException, and any other inner exception is rethrown as it is.
 			if (rt.Exception != null)
 			{
-				if (rt.Exception.InnerException is WebException)
+				if (rt.Exception.InnerException is WebException || rt.Exception.InnerException is HttpRequestException)
 					throw new NetworkException(String.Format("network access failed for onedrive {0}", path), rt.Exception.InnerException);
 				throw rt.Exception.InnerException;
 			}

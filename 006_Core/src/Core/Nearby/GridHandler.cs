@@ -222,21 +222,21 @@ namespace Core.Nearby
             long gridID;
 
             List<float> p = getXYZ(latitude, longitude, meters, 0);
-            // Each coordinate is kept to six decimals; the first is shifted left 24 bits and the
-            // second is ORed into the low bits.
+            // Each coordinate is kept to six decimals; the first is shifted left 32 bits and the
+            // second (under 360 degrees, so under 2^32 millionths) fills the low 32 bits.
             gridID = (long)(p[0] * 1000000);
-            gridID <<= 24;
-            gridID |= (long)(p[1] * 1000000);
+            gridID <<= 32;
+            gridID |= (long)(p[1] * 1000000) & 0xFFFFFFFFL;
             returnPair.Add(gridID);
             p = getXYZ(latitude, longitude, meters, 1);
             gridID = (long)(p[0] * 1000000);
-            gridID <<= 24;
-            gridID |= (long)(p[1] * 1000000);
+            gridID <<= 32;
+            gridID |= (long)(p[1] * 1000000) & 0xFFFFFFFFL;
             returnPair.Add(gridID);
             p = getXYZ(latitude, longitude, meters, 2);
             gridID = (long)(p[0] * 1000000);
-            gridID <<= 24;
-            gridID |= (long)(p[1] * 1000000);
+            gridID <<= 32;
+            gridID |= (long)(p[1] * 1000000) & 0xFFFFFFFFL;
             returnPair.Add(gridID);
 
             return returnPair;

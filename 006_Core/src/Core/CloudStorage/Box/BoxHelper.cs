@@ -256,13 +256,13 @@ namespace Core.CloudStorage.Box {
 		/// <summary>
 		/// Turns a finished send into its response or a typed exception. Callers can retry
 		/// NetworkException and TokenExpiredException, which derive from TemporaryException, and
-		/// give up on PermanentException. Only a WebException failure becomes NetworkException; any
-		/// other fault is rethrown as it is.
+		/// give up on PermanentException. A WebException or HttpRequestException failure (no
+		/// connection) becomes NetworkException; any other fault is rethrown as it is.
 		/// </summary>
 		public static HttpResponseMessage MapException( string path, Task<HttpResponseMessage> rt ) {
 			if ( rt.Exception != null )
 			{
-				if ( rt.Exception.InnerException is WebException )
+				if ( rt.Exception.InnerException is WebException || rt.Exception.InnerException is HttpRequestException )
 					throw new NetworkException( string.Format( "network access failed for box {0}", path ), rt.Exception.InnerException, null );
 				else
 					throw rt.Exception.InnerException; // unknown

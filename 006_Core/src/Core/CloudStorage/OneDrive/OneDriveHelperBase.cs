@@ -47,10 +47,10 @@ namespace Core.CloudStorage.OneDrive
         /// </summary>
         public static HttpResponseMessage MapException(string path, Task<HttpResponseMessage> rt)
         {
-            // A faulted task is rethrown as its inner exception; only a WebException is wrapped as
-            // NetworkException, with the path for context.
+            // A faulted task is rethrown as its inner exception; only a WebException or
+            // HttpRequestException is wrapped as NetworkException, with the path for context.
             if (rt.Exception != null) {
-                if (rt.Exception.InnerException is WebException) {
+                if (rt.Exception.InnerException is WebException || rt.Exception.InnerException is HttpRequestException) {
                     throw new NetworkException(string.Format("network access failed for onedrive {0}", path), rt.Exception.InnerException);
                 }
                 throw rt.Exception.InnerException;
