@@ -309,6 +309,38 @@ namespace Tests.Core
         }
 
         [Fact]
+        public void TheChallengesListShowsThisPlayersWinsAgainstTheOtherPlayerOnTheChallengesTheySent()
+        {
+            // From their devices, both take challenges: Kim beats a challenge of Lee Owner's, Lee
+            // Owner challenges Kim again and Kim challenges Lee Owner, both waiting (the list shows
+            // its rows only while a challenge received waits).
+            var game = new LDItemId { ItemType = LDItemId.ITEM_TYPE_APP, Creator = "omlet", GivenId = "omlet.superomlet" };
+            foreach (var device in new[] { _Run.Kim, _Run.Owner })
+                device.Call(new LDOptInForAllGamesChallengesRequest { OptIn = true }).WaitAsync(Timeout).Wait();
+            var beaten = new LDGameChallengeId { Account = _Run.Chat.Account, Id = RandomNumberGenerator.GetBytes(16) };
+            _Run.Owner.Call(new LDExtendChallengeRequest { Id = beaten, GameId = game, ReceiverAccount = _Run.KimAccount, Score = 100 }).WaitAsync(Timeout).Wait();
+            _Run.Kim.Call(new LDGameChallengeCompleteRequest { Id = beaten, Score = 150 }).WaitAsync(Timeout).Wait();
+            _Run.Owner.Call(new LDExtendChallengeRequest { Id = new LDGameChallengeId { Account = _Run.Chat.Account, Id = RandomNumberGenerator.GetBytes(16) }, GameId = game, ReceiverAccount = _Run.KimAccount, Score = 90 }).WaitAsync(Timeout).Wait();
+            _Run.Kim.Call(new LDExtendChallengeRequest { Id = new LDGameChallengeId { Account = _Run.KimAccount, Id = RandomNumberGenerator.GetBytes(16) }, GameId = game, ReceiverAccount = _Run.Chat.Account, Score = 120 }).WaitAsync(Timeout).Wait();
+
+            // From the home screen (a chat another job opened is closed first), through the games
+            // beta, to Challenge Requests.
+            _Run.User.Input("wait 1.5");
+            if (!_Run.User.WaitFor("wait 1.5", "== ").Contains("== HomeActivityPhone"))
+                _Run.User.Input("back");
+            _Run.User.Input("tap Games");
+            _Run.User.Input("tap Join Game Beta");
+            _Run.User.Settled("tap Join Game Beta", "Challenge Requests");
+            _Run.User.Input("tap Challenge Requests");
+            var list = _Run.User.Settled("tap Challenge Requests", " win");
+            _Run.User.Input("tap Chats");
+
+            // Each row, the sent challenge's first (the newest), shows Kim's win and Lee Owner's none.
+            var rows = Regex.Matches(list.Substring(list.LastIndexOf("\n== ")), "Lee Owner\n   challenged you via Super Omlet\n   .+\n   (.+)\n   (.+)\n");
+            Assert.Equal("1 win, 0 wins; 1 win, 0 wins", string.Join("; ", rows.Select(row => row.Groups[1] + ", " + row.Groups[2])));
+        }
+
+        [Fact]
         public void AnotherAppsMessageToAPhoneNumberReachesThatNumbersAccountInTheDirectChatTheServiceFinds()
         {
             // Both accounts take part, set from their other devices.
