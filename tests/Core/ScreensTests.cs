@@ -116,6 +116,9 @@ namespace Tests.Core
                 await Assert.ThrowsAsync<OutOfSpaceException>(() => BoxHelperBase.ListFolder(CancellationToken.None, Config, "1", 0, 10));
                 status = HttpStatusCode.Forbidden;
                 await Assert.ThrowsAsync<PermanentAccountException>(() => BoxHelperBase.ListFolder(CancellationToken.None, Config, "1", 0, 10));
+                // No connection at all is retried as a network failure too.
+                handler.Answer = r => throw new HttpRequestException("connection refused");
+                await Assert.ThrowsAsync<NetworkException>(() => BoxHelperBase.ListFolder(CancellationToken.None, Config, "1", 0, 10));
             });
         }
     }
