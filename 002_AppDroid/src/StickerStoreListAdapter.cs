@@ -227,7 +227,7 @@ namespace App.Droid
                     progress.ProgressChanged += d;
                     holder.DetachProgressHandler = () => progress.ProgressChanged -= d;
 
-                    ExceptionSupport.IgnoreExceptions(StickerUtils.LaunchFreePurchaseFlow((Core.Html.IContextProvider)context, alreadyDownloading, stickerPack, ((StickerDownloadProgress)StickerStoreViewModel.StickerProgress[holder.Id]).Progress, StickerStoreViewModel.StickerProgress), true);
+                    ExceptionSupport.IgnoreExceptions(StickerUtils.LaunchFreePurchaseFlow((Core.Html.IContextProvider)context, alreadyDownloading, stickerPack, progress, StickerStoreViewModel.StickerProgress), true);
                 }
 		}
 
