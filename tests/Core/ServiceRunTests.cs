@@ -90,6 +90,15 @@ namespace Tests.Core
                 return printed;
             }
 
+            // Back on the home screen: a chat another job opened is closed first. The wait is the
+            // echo looked for, so each job types its own.
+            public void Home(string wait)
+            {
+                Input(wait);
+                if (!WaitFor(wait, "== ").Contains("== HomeActivityPhone"))
+                    Input("back");
+            }
+
             public void Dispose()
             {
                 _Process.Kill(true);
@@ -258,10 +267,7 @@ namespace Tests.Core
         [Fact]
         public void AFriendIsFoundByTheIdTheyChose()
         {
-            // From the home screen: a chat another job opened is closed first.
-            _Run.User.Input("wait 1");
-            if (!_Run.User.WaitFor("wait 1", "== ").Contains("== HomeActivityPhone"))
-                _Run.User.Input("back");
+            _Run.User.Home("wait 1");
             _Run.User.Input("tap Contacts");
             _Run.User.Input("tap Add friend");
             _Run.User.WaitFor("tap Add friend", "== LookupFriendActivity");
@@ -323,11 +329,8 @@ namespace Tests.Core
             _Run.Owner.Call(new LDExtendChallengeRequest { Id = new LDGameChallengeId { Account = _Run.Chat.Account, Id = RandomNumberGenerator.GetBytes(16) }, GameId = game, ReceiverAccount = _Run.KimAccount, Score = 90 }).WaitAsync(Timeout).Wait();
             _Run.Kim.Call(new LDExtendChallengeRequest { Id = new LDGameChallengeId { Account = _Run.KimAccount, Id = RandomNumberGenerator.GetBytes(16) }, GameId = game, ReceiverAccount = _Run.Chat.Account, Score = 120 }).WaitAsync(Timeout).Wait();
 
-            // From the home screen (a chat another job opened is closed first), through the games
-            // beta, to Challenge Requests.
-            _Run.User.Input("wait 1.5");
-            if (!_Run.User.WaitFor("wait 1.5", "== ").Contains("== HomeActivityPhone"))
-                _Run.User.Input("back");
+            // From the home screen, through the games beta, to Challenge Requests.
+            _Run.User.Home("wait 1.5");
             _Run.User.Input("tap Games");
             _Run.User.Input("tap Join Game Beta");
             _Run.User.Settled("tap Join Game Beta", "Challenge Requests");
